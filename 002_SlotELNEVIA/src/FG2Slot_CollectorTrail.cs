@@ -1,0 +1,14 @@
+using QuavoVia.Easing;
+using UnityEngine;
+using Utility;
+
+namespace Slot.ELNEVIA
+{
+	/// <summary>
+	/// Adds no members, so it acts exactly as a CollectorTrail.
+	/// </summary>
+	public class FG2Slot_CollectorTrail : CollectorTrail
+	{
+		
+	}
+}

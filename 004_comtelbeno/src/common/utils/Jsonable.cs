@@ -1,0 +1,15 @@
+using System.Text.Json;
+using UnityEngine.Profiling;
+
+namespace com.telbeno.common.utils
+{
+    public abstract class Jsonable
+    {
+        protected static JsonSerializerOptions serializerOptions = new JsonSerializerOptions { IncludeFields = true };
+        public static string asJson<T>(T obj)
+        {
+            CustomSampler.Create("Serialize " + obj.GetType().Name);
+            return JsonSerializer.Serialize(obj, serializerOptions);
+        }
+    }
+}

@@ -1,0 +1,78 @@
+using com.telbeno.common.meters;
+using com.telbeno.common.utils;
+using System.Collections.Generic;
+
+namespace com.telbeno.cabinet.network
+{
+    /// <summary>
+    /// Meter snapshot sent to the server. fillMeters overwrites every field from the meter store.
+    /// </summary>
+    public class CabinetMeterAnswer : Jsonable
+    {
+        public DoorMeter door = new DoorMeter();
+        public GameMasterMeter gamesTotal = new GameMasterMeter();
+
+        public long create_timestamp;
+        public long poweron;
+        public string reason;
+
+        public void fillMeters(IMeterAPI meterAPI)
+        {
+            door.bellyDoorClosed = meterAPI.getMeterValue(SecureStorageKey.BELLY_DOOR_CLOSED);
+            door.mainDoorClosed = meterAPI.getMeterValue(SecureStorageKey.MAIN_DOOR_CLOSED);
+            door.logicDoorClosed = meterAPI.getMeterValue(SecureStorageKey.LOGIC_BOX_DOOR_CLOSED);
+            door.CashboxDoorClosed = meterAPI.getMeterValue(SecureStorageKey.CASHBOX_DOOR_CLOSED);
+
+            //doors opened
+            door.bellyDoorOpen = meterAPI.getMeterValue(SecureStorageKey.BELLY_DOOR_OPEN);
+            door.mainDoorOpen = meterAPI.getMeterValue(SecureStorageKey.MAIN_DOOR_OPEN);
+            door.logicDoorOpen = meterAPI.getMeterValue(SecureStorageKey.LOGIC_BOX_DOOR_OPEN);
+            door.CashboxDoorOpen = meterAPI.getMeterValue(SecureStorageKey.CASHBOX_DOOR_OPEN);
+
+            //Games
+            gamesTotal.countGamesPlayed = meterAPI.getMeterValue(SecureStorageKey.RND_COUNT_PLAYED);
+            gamesTotal.valueGamesPlayed = meterAPI.getMeterValue(SecureStorageKey.RND_VALUE_PLAYED);
+            gamesTotal.countGamesWon    = meterAPI.getMeterValue(SecureStorageKey.RND_COUNT_WON);
+            gamesTotal.valueGamesWon    = meterAPI.getMeterValue(SecureStorageKey.RND_VALUE_WON);
+
+            //For game meters
+            Dictionary<string, List<string>> gamesMeters = meterAPI.getGames();
+            // The first pass sizes the array exactly, so {"A":[g1,g2],"B":[g3]} gives 3 slots.
+            // Both passes must walk the same unchanged dictionary, or the fill overruns or leaves
+            // null slots. With no games the array is empty, not null.
+            int cont = 0;
+            foreach (KeyValuePair<string, List<string>> games in gamesMeters)
+            {
+                cont += games.Value.Count;
+            }
+
+            gamesTotal.gameMeters = new GameMeter[cont];
+            int count = 0;
+            foreach (KeyValuePair<string, List<string>> games in gamesMeters)
+            {
+                string gameName = games.Key;
+                foreach (string game in games.Value)
+                {
+                    GameMeter gameMeter = new GameMeter()
+                    {
+                        countGamesPlayed = meterAPI.getGameMeter(gameName, game, SecureStorageKey.GAME_COUNT_PLAYED),
+                        valueGamesPlayed = meterAPI.getGameMeter(gameName, game, SecureStorageKey.GAME_VALUE_PLAYED),
+                        countGamesWon    = meterAPI.getGameMeter(gameName, game, SecureStorageKey.GAME_COUNT_WON),
+                        valueGamesWon    = meterAPI.getGameMeter(gameName, game, SecureStorageKey.GAME_VALUE_WON),
+                        gameName         = gameName,
+                        game_id          = game
+                    };
+
+                    gamesTotal.gameMeters[count] = gameMeter;
+                    count++;
+                }
+            }
+
+            //Poweron time
+            poweron = meterAPI.getMeterValue(SecureStorageKey.ADDED_TIME);
+            // Unix milliseconds from the cabinet clock. A local or unspecified DateTime is shifted
+            // by the local offset.
+            create_timestamp = new System.DateTimeOffset(Cabinet.HAL.clock.getCurrentDatetime()).ToUnixTimeMilliseconds();
+        }
+    }
+}

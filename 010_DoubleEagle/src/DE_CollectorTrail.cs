@@ -1,0 +1,12 @@
+using DoubleEagle.Common;
+
+namespace DoubleEagle
+{
+    /// <summary>
+    /// Game-specific CollectorTrail type that adds no members.
+    /// </summary>
+    public class DE_CollectorTrail : CollectorTrail
+    {
+        
+    }
+}

@@ -1,0 +1,142 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Cinemachine;
+using com.telbeno.common.log;
+
+public sealed class CM_ShakeManager : Singleton<CM_ShakeManager>
+{
+    private static readonly ILog logger = LoggerFactory.getLogger(typeof(CM_ShakeManager));
+
+    private Dictionary<string, CinemachineImpulseSource> impulses = new Dictionary<string, CinemachineImpulseSource>();
+
+    [Header("ContinuousShake")]
+    [SerializeField]
+    private CinemachineBrain brain;
+    private bool cShaking = false;
+    private CinemachineBasicMultiChannelPerlin cShakeNoise;
+    private CinemachineImpulseDefinition cDefinition;
+
+
+    [Header("Editor Test Only")]
+    [SerializeField]
+    private KeyCode shakeKey = KeyCode.Space;
+    [SerializeField]
+    private string shakeName = "";
+    [SerializeField]
+    private float force = 1f;
+    [SerializeField]
+    private bool enableShakeTest;
+    [SerializeField]
+    private bool useCustomForce;
+    [SerializeField]
+    private bool continuousShake;
+
+    protected override void Awake()
+    {
+        base.Awake();
+
+        // Impulse sources are keyed by GameObject name. A duplicate child name makes Add throw,
+        // which stops Awake.
+        var temp = GetComponentsInChildren<CinemachineImpulseSource>();
+
+        foreach (CinemachineImpulseSource source in temp)
+        {
+            impulses.Add(source.name, source);
+        }
+    }
+    /// <summary>
+    /// An unknown preset name only logs a warning.
+    /// </summary>
+    public void Shake(string shakeName)
+    {
+        CinemachineImpulseSource impulse;
+
+        if (impulses.TryGetValue(shakeName, out impulse))
+        {
+            impulse.GenerateImpulse();
+            logger.PLAYER_DEBUG(GameLogCategory.INGAME, "Shaking camera with preset: ", shakeName,
+                " Settings: ", impulse.m_ImpulseDefinition);
+        }
+        else
+        {
+            logger.PLAYER_WARNING(GameLogCategory.INGAME, "Shake preset: ", shakeName, " not found");
+        }
+    }
+    public void Shake(string shakeName, float force)
+    {
+        CinemachineImpulseSource impulse;
+
+        if (impulses.TryGetValue(shakeName, out impulse))
+        {
+            impulse.GenerateImpulse(force);
+            logger.PLAYER_DEBUG(GameLogCategory.INGAME, "Shaking camera with preset: ", shakeName,
+                "Custom Force: ", force, " Settings: ", impulse.m_ImpulseDefinition);
+        }
+        else
+        {
+            logger.PLAYER_WARNING(GameLogCategory.INGAME, "Shake preset: ", shakeName, " not found");
+        }
+    }
+
+    /// <summary>
+    /// Drives Perlin noise on the active camera from an impulse preset. The active virtual camera
+    /// must be a CinemachineVirtualCamera, and the preset's raw signal must be NoiseSettings, or no
+    /// noise profile is set.
+    /// </summary>
+    public void StartContinuousShake(string shakeName)
+    {
+        CinemachineImpulseSource impulse;
+
+        // cShaking becomes true only when the attack ramp finishes. Until then, another start
+        // passes this check and StopContinuousShake does nothing.
+        if (impulses.TryGetValue(shakeName, out impulse) && !cShaking)
+        {
+            var vcam = brain.ActiveVirtualCamera as CinemachineVirtualCamera;
+            cShakeNoise = vcam.GetCinemachineComponent<CinemachineBasicMultiChannelPerlin>();
+            if (cShakeNoise == null)
+            {
+                cShakeNoise = vcam.AddCinemachineComponent<CinemachineBasicMultiChannelPerlin>();
+            }
+
+            cDefinition = impulse.m_ImpulseDefinition;
+            cShakeNoise.m_NoiseProfile = cDefinition.m_RawSignal as NoiseSettings;
+            cShakeNoise.m_FrequencyGain = cDefinition.m_FrequencyGain;
+
+            var envelope = cDefinition.m_TimeEnvelope;
+            // The amplitude rises as the attack curve value times the preset gain, then settles at
+            // the full gain.
+            StartCoroutine(CoroutineUtility.CurveRoutine(envelope.m_AttackTime, envelope.m_AttackShape,
+                (t, v) => cShakeNoise.m_AmplitudeGain = v * cDefinition.m_AmplitudeGain,
+                () =>
+                {
+                    cShakeNoise.m_AmplitudeGain = cDefinition.m_AmplitudeGain;
+                    cShaking = true;
+                }));
+
+            logger.PLAYER_DEBUG(GameLogCategory.INGAME, "Shaking camera with preset: ", shakeName,
+                    "Custom Force: ", force, " Settings: ", impulse.m_ImpulseDefinition);
+        }
+        else
+        {
+            logger.PLAYER_WARNING(GameLogCategory.INGAME, "Shake preset: ", shakeName, " not found");
+        }
+    }
+    public void StopContinuousShake()
+    {
+        if (cShaking)
+        {
+            var envelope = cDefinition.m_TimeEnvelope;
+            // The decay curve scales the gain on the way down. The amplitude ends at exactly zero.
+            StartCoroutine(CoroutineUtility.CurveRoutine(envelope.m_DecayTime, envelope.m_DecayShape,
+                 (t, v) => cShakeNoise.m_AmplitudeGain = v * cDefinition.m_AmplitudeGain,
+                 () =>
+                 {
+                     cShakeNoise.m_AmplitudeGain = 0f;
+                     cShaking = false;
+                 }));
+
+            logger.PLAYER_DEBUG(GameLogCategory.INGAME, "Stopping continuous camera shake");
+        }
+
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+public static class Extensions_IEnumerable
+{
+    /// <summary>
+    /// Deferred: action runs only as results are enumerated, once per pass.
+    /// </summary>
+    public static IEnumerable<T> Map<T>(this IEnumerable<T> source, Action<T> action)
+    {
+        foreach (T item in source)
+        {
+            action?.Invoke(item);
+            yield return item;
+        }
+    }
+}

@@ -1,0 +1,74 @@
+using com.telbeno.cabinet;
+using com.telbeno.cabinet.Analytics;
+using com.telbeno.cabinet.context;
+using com.telbeno.cabinet.events;
+
+public sealed class LobbyVdeoDeckController : CanvasGroupDeckControllerBase<LobbyVdeoDeckController, CanvasGroupVideoDeckWindow>
+{
+    private ControlContext lastOwnerContext;
+
+    protected override void Start ()
+    {
+        base.Start();
+        // These events bring the deck back on its default window.
+        Cabinet.gameEvents.registerCallback(OnGameEvent);
+    }
+
+    private void OnGameEvent (GameEvent gameEvent)
+    {
+        switch (gameEvent.EventType)
+        {
+            case GameEventType.SCW_PresentationComplete:
+            case GameEventType.GameOverContinue:
+                ShowDeck();
+                ChangeWindow(defaultWindow.id);
+                break;
+                   
+        }
+    }
+
+    protected override void OnContextOwnerOrStateChanged(DeckContextData contextData)
+    {
+        // A repeated owner returns early, so the base handler also runs only when the owner
+        // changes.
+        if (lastOwnerContext == contextData.ownerContext)
+        {
+            return;
+        }
+
+        lastOwnerContext = contextData.ownerContext;
+        // Owners not listed leave the deck visible or hidden as it was.
+        switch (contextData.ownerContext)
+        {
+            case ControlContext.Back:
+            case ControlContext.Bonus:
+            case ControlContext.GameOver:
+                ShowDeck();
+                ChangeWindow(defaultWindow.id);
+                break;
+            case ControlContext.FreePlay:
+                ShowDeck();
+                ChangeWindow("MainWindow", true);
+                break;
+            case ControlContext.Debug:
+                ShowDeck();
+                ChangeWindow("TouchTestWindow");
+                break;
+            case ControlContext.BlindsSlot:
+            case ControlContext.BlindsWagerOffer:
+            case ControlContext.BonusWheel:
+            case ControlContext.DoubleCards:
+            case ControlContext.HighCard:
+            case ControlContext.JoinGame:
+            case ControlContext.MEAgifting:
+            case ControlContext.PickGames:
+                // These contexts hide the deck entirely.
+                HideDeck();
+                break;
+                
+        }
+
+        base.OnContextOwnerOrStateChanged(contextData);
+    }
+
+}

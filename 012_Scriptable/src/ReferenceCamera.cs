@@ -1,0 +1,20 @@
+using UnityEngine;
+using Scriptable.Sheets;
+
+public class ReferenceCamera : MonoBehaviour
+{
+    [SerializeField] private Camera cam;
+    [SerializeField] private bool stayActive;
+
+    void Reset()
+    {
+        cam = GetComponent<Camera>();
+    }
+
+
+    void Start()
+    {
+        cam.enabled = false;
+    }
+
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Scriptable.Events
+{
+    /// <summary>
+    /// Scene component that forwards TransformEvent values to its UnityEvent response.
+    /// </summary>
+    public class TransformGameEventListener : GameEventListener<Transform, TransformEvent>
+    {
+    }
+}

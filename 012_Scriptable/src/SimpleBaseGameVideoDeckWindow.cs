@@ -1,0 +1,4 @@
+public class SimpleBaseGameVideoDeckWindow : BaseGameVideoDeckWindowBase<AbstractGameController, AbstractGameLayout, MainButtonBar, SimpleGameVideoDeckPopup>
+{
+    
+}
