@@ -1,5 +1,5 @@
 using System;
-using com.telbeno.utils.data_structures;
+using com.telbeno.cabinet.data_structures;
 using com.telbeno.utils;
 using UnityEngine;
 

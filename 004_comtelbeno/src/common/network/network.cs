@@ -6,7 +6,7 @@ using com.telbeno.common.log;
 using System.Collections.Specialized;
 using System.IO;
 using System.Text;
-using com.telbeno.utils.data_structures;
+using com.telbeno.cabinet.data_structures;
 using System.Text.Json;
 using System.Collections.Generic;
 using System.Diagnostics;

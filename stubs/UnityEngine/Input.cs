@@ -1,0 +1,39 @@
+// Stand-in for Unity's Input: key state fed by the player (stubs/Player) or a test through
+// PressKey/ReleaseKey; a press shows in GetKeyDown for the frame after it is fed.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public static class Input
+    {
+        static readonly object gate = new object();
+        static readonly List<KeyValuePair<KeyCode, bool>> queued = new List<KeyValuePair<KeyCode, bool>>();
+        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
+
+        public static bool anyKey { get { return held.Count > 0; } }
+        public static bool GetKey(KeyCode key) { return held.Contains(key); }
+        public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
+        public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
+
+        public static void PressKey(KeyCode key) { lock (gate) queued.Add(new KeyValuePair<KeyCode, bool>(key, true)); }
+        public static void ReleaseKey(KeyCode key) { lock (gate) queued.Add(new KeyValuePair<KeyCode, bool>(key, false)); }
+
+        /// <summary>Called by the player loop at the start of each frame.</summary>
+        public static void NextFrame()
+        {
+            down.Clear();
+            up.Clear();
+            lock (gate)
+            {
+                foreach (var e in queued)
+                {
+                    if (e.Value && held.Add(e.Key)) down.Add(e.Key);
+                    else if (!e.Value && held.Remove(e.Key)) up.Add(e.Key);
+                }
+                queued.Clear();
+            }
+        }
+    }
+}

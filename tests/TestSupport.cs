@@ -1,0 +1,49 @@
+using System;
+using System.IO;
+using com.telbeno.common.log;
+
+namespace Program.Tests
+{
+    /// <summary>The shared set-up of the tests: one log folder for the whole run, fresh temporary folders.</summary>
+    public static class TestSupport
+    {
+        static readonly object gate = new object();
+        static string logFolder;
+
+        /// <summary>HydraLogger is configured once per process, as the cabinet does at its start.</summary>
+        public static string LogFolder
+        {
+            get
+            {
+                lock (gate)
+                {
+                    if (logFolder == null)
+                    {
+                        logFolder = NewFolder();
+                        HydraLogger.configure(logFolder, "test");
+                    }
+                    return logFolder;
+                }
+            }
+        }
+
+        public static string NewFolder()
+        {
+            var path = Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(path);
+            return path;
+        }
+
+        /// <summary>Waits up to the timeout for the condition, polling it.</summary>
+        public static bool WaitFor(Func<bool> condition, int timeoutMs = 5000)
+        {
+            var end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
+            while (!condition())
+            {
+                if (DateTime.UtcNow > end) return false;
+                System.Threading.Thread.Sleep(20);
+            }
+            return true;
+        }
+    }
+}
