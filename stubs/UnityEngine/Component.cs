@@ -1,0 +1,96 @@
+// Stand-in for Unity's UnityEngine.Component: a part attached to a GameObject.
+using System;
+
+namespace UnityEngine
+{
+    public class Component : Object
+    {
+        internal GameObject owner;
+
+        public GameObject gameObject
+        {
+            get { return owner; }
+            internal set { owner = value; }
+        }
+
+        public Transform transform => owner?.transform;
+
+        public override string name
+        {
+            get { return owner != null ? owner.name : base.name; }
+            set { if (owner != null) owner.name = value; else base.name = value; }
+        }
+
+        public string tag
+        {
+            get { return owner.tag; }
+            set { owner.tag = value; }
+        }
+
+        public bool CompareTag(string tag)
+        {
+            return owner.CompareTag(tag);
+        }
+
+        public T GetComponent<T>() => owner.GetComponent<T>();
+
+        public Component GetComponent(Type type) => owner.GetComponent(type);
+
+        public Component GetComponent(string type) => owner.GetComponent(type);
+
+        public bool TryGetComponent<T>(out T component) => owner.TryGetComponent(out component);
+
+        public bool TryGetComponent(Type type, out Component component) => owner.TryGetComponent(type, out component);
+
+        public T[] GetComponents<T>() => owner.GetComponents<T>();
+
+        public Component[] GetComponents(Type type) => owner.GetComponents(type);
+
+        public T GetComponentInChildren<T>(bool includeInactive = false) => owner.GetComponentInChildren<T>(includeInactive);
+
+        public Component GetComponentInChildren(Type type, bool includeInactive = false) => owner.GetComponentInChildren(type, includeInactive);
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => owner.GetComponentsInChildren<T>(includeInactive);
+
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => owner.GetComponentsInChildren(type, includeInactive);
+
+        public T GetComponentInParent<T>(bool includeInactive = false) => owner.GetComponentInParent<T>(includeInactive);
+
+        public Component GetComponentInParent(Type type, bool includeInactive = false) => owner.GetComponentInParent(type, includeInactive);
+
+        public T[] GetComponentsInParent<T>(bool includeInactive = false) => owner.GetComponentsInParent<T>(includeInactive);
+
+        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+            => owner.SendMessage(methodName, value, options);
+
+        public void SendMessage(string methodName, SendMessageOptions options) => owner.SendMessage(methodName, options);
+
+        // Destroying a component removes it from its object; a Transform goes only with its object.
+        internal override void DestroyNow()
+        {
+            if (destroyed) return;
+            if (this is Transform && owner != null && !owner.destroyed)
+            {
+                Debug.LogError("Can't destroy Transform component of '" + owner.name + "'. If you want to destroy the game object, please call 'Destroy' on the game object instead.");
+                return;
+            }
+            OnDestroying();
+            owner?.components.Remove(this);
+            Unregister();
+        }
+
+        // What a component does as it goes (a MonoBehaviour's OnDisable and OnDestroy).
+        internal virtual void OnDestroying()
+        {
+        }
+
+        // A field-by-field copy attached to another object, as Instantiate makes it.
+        internal virtual Component CloneFor(GameObject newOwner)
+        {
+            var copy = (Component)MemberwiseClone();
+            copy.Register();
+            copy.owner = newOwner;
+            return copy;
+        }
+    }
+}

@@ -1,0 +1,326 @@
+// Stand-in for Unity's UnityEngine.GameObject: a named node that holds components and a Transform in a hierarchy.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> components = new List<Component>();
+        bool isActive = true;
+
+        public GameObject() : this("New Game Object")
+        {
+        }
+
+        public GameObject(string name) : this(name, new Type[0])
+        {
+        }
+
+        public GameObject(string name, params Type[] components)
+        {
+            this.name = name;
+            AttachComponent(new Transform());
+            foreach (Type type in components) AddComponent(type);
+        }
+
+        GameObject(bool bare)
+        {
+        }
+
+        public string tag { get; set; } = "Untagged";
+
+        public int layer { get; set; }
+
+        public Transform transform => (Transform)components[0];
+
+        public GameObject gameObject => this;
+
+        public bool activeSelf => isActive;
+
+        public bool activeInHierarchy => !destroyed && isActive && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+
+        [Obsolete("GameObject.active is obsolete. Use GameObject.SetActive(), GameObject.activeSelf or GameObject.activeInHierarchy.")]
+        public bool active
+        {
+            get { return activeInHierarchy; }
+            set { SetActive(value); }
+        }
+
+        public bool CompareTag(string tag)
+        {
+            return this.tag == tag;
+        }
+
+        public void SetActive(bool value)
+        {
+            if (isActive == value) return;
+            bool wasActive = activeInHierarchy;
+            if (!value && wasActive) Deactivate();
+            isActive = value;
+            if (value && activeInHierarchy) Activate();
+        }
+
+        // Awake (once) and OnEnable for every enabled behaviour that is now active, children after parents.
+        internal void Activate()
+        {
+            if (!activeInHierarchy) return;
+            foreach (Component c in components.ToArray())
+                (c as Behaviour)?.OnBecameActive();
+            foreach (Transform child in transform.children.ToArray())
+                if (child.gameObject.activeSelf) child.gameObject.Activate();
+        }
+
+        // OnDisable for every enabled behaviour that was active; their coroutines stop.
+        internal void Deactivate()
+        {
+            foreach (Transform child in transform.children.ToArray())
+                if (child.gameObject.activeSelf) child.gameObject.Deactivate();
+            foreach (Component c in components.ToArray())
+            {
+                (c as Behaviour)?.OnBecameInactive();
+                (c as MonoBehaviour)?.StopAllCoroutines();
+            }
+        }
+
+        public T AddComponent<T>() where T : Component
+        {
+            return (T)AddComponent(typeof(T));
+        }
+
+        public Component AddComponent(Type componentType)
+        {
+            if (componentType.IsAbstract || !typeof(Component).IsAssignableFrom(componentType))
+                throw new ArgumentException("AddComponent: " + componentType + " is not a component type.");
+            if (typeof(Transform).IsAssignableFrom(componentType))
+            {
+                if (!componentType.IsInstanceOfType(transform)) ReplaceTransform((Transform)Activator.CreateInstance(componentType, true));
+                return transform;
+            }
+            var component = (Component)Activator.CreateInstance(componentType, true);
+            AttachComponent(component);
+            if (activeInHierarchy) (component as Behaviour)?.OnBecameActive();
+            return component;
+        }
+
+        void AttachComponent(Component component)
+        {
+            component.gameObject = this;
+            components.Add(component);
+        }
+
+        // A RectTransform (or other Transform) put in place of the plain one, as Unity does when a UI component is added.
+        internal void ReplaceTransform(Transform replacement)
+        {
+            Transform old = transform;
+            replacement.gameObject = this;
+            replacement.CopyFrom(old);
+            components[0] = replacement;
+            old.Unregister();
+        }
+
+        public T GetComponent<T>()
+        {
+            return (T)(object)GetComponent(typeof(T));
+        }
+
+        public Component GetComponent(Type type)
+        {
+            return components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
+        }
+
+        public Component GetComponent(string type)
+        {
+            return components.FirstOrDefault(c => c.GetType().Name == type && !c.destroyed);
+        }
+
+        public bool TryGetComponent<T>(out T component)
+        {
+            component = GetComponent<T>();
+            return component != null;
+        }
+
+        public bool TryGetComponent(Type type, out Component component)
+        {
+            component = GetComponent(type);
+            return component != null;
+        }
+
+        public T[] GetComponents<T>()
+        {
+            return GetComponents(typeof(T)).Cast<T>().ToArray();
+        }
+
+        public Component[] GetComponents(Type type)
+        {
+            return components.Where(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray();
+        }
+
+        public T GetComponentInChildren<T>(bool includeInactive = false)
+        {
+            return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
+        }
+
+        public Component GetComponentInChildren(Type type, bool includeInactive = false)
+        {
+            return GetComponentsInChildren(type, includeInactive).FirstOrDefault();
+        }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+        {
+            return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
+        }
+
+        // This object's components, then its children's, depth first; inactive ones only when asked for.
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
+        {
+            var found = new List<Component>();
+            CollectInChildren(type, includeInactive, found);
+            return found.ToArray();
+        }
+
+        void CollectInChildren(Type type, bool includeInactive, List<Component> found)
+        {
+            if (!includeInactive && !activeInHierarchy) return;
+            found.AddRange(GetComponents(type));
+            foreach (Transform child in transform.children)
+                child.gameObject.CollectInChildren(type, includeInactive, found);
+        }
+
+        public T GetComponentInParent<T>(bool includeInactive = false)
+        {
+            return (T)(object)GetComponentInParent(typeof(T), includeInactive);
+        }
+
+        public Component GetComponentInParent(Type type, bool includeInactive = false)
+        {
+            return GetComponentsInParent(type, includeInactive).FirstOrDefault();
+        }
+
+        public T[] GetComponentsInParent<T>(bool includeInactive = false)
+        {
+            return GetComponentsInParent(typeof(T), includeInactive).Cast<T>().ToArray();
+        }
+
+        public Component[] GetComponentsInParent(Type type, bool includeInactive = false)
+        {
+            var found = new List<Component>();
+            for (Transform t = transform; t != null; t = t.parent)
+                if (includeInactive || t.gameObject.activeInHierarchy) found.AddRange(t.gameObject.GetComponents(type));
+            return found.ToArray();
+        }
+
+        // Calls the named method on every MonoBehaviour of this object that has it.
+        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            bool received = false;
+            foreach (Component c in components.ToArray())
+            {
+                if (!(c is MonoBehaviour) || c.destroyed) continue;
+                MethodInfo method = PlayerLoopDriver.FindMethod(c.GetType(), methodName);
+                if (method == null) continue;
+                received = true;
+                ParameterInfo[] parameters = method.GetParameters();
+                method.Invoke(c, parameters.Length == 0 ? null : new[] { value });
+            }
+            if (!received && options == SendMessageOptions.RequireReceiver)
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+        }
+
+        public void SendMessage(string methodName, SendMessageOptions options)
+        {
+            SendMessage(methodName, null, options);
+        }
+
+        // An active object by name, or by a path of names from a root ("a/b/c").
+        public static GameObject Find(string name)
+        {
+            Object[] all;
+            lock (live) all = live.ToArray();
+            string[] path = name.Trim('/').Split('/');
+            foreach (GameObject g in all.OfType<GameObject>())
+            {
+                if (!g.activeInHierarchy || g.name != path[path.Length - 1]) continue;
+                Transform t = g.transform;
+                int i = path.Length - 1;
+                while (i > 0 && t.parent != null && t.parent.name == path[i - 1]) { t = t.parent; i--; }
+                if (i == 0 && (!name.StartsWith("/") || t.parent == null)) return g;
+            }
+            return null;
+        }
+
+        internal override void DestroyNow()
+        {
+            if (destroyed) return;
+            if (activeInHierarchy) Deactivate();
+            foreach (Transform child in transform.children.ToArray())
+                child.gameObject.DestroyNow();
+            transform.SetParent(null, false);
+            for (int i = components.Count - 1; i > 0; i--)
+                components[i].DestroyNow();
+            transform.Unregister();
+            Unregister();
+        }
+
+        // A copy of the object, its components and its children; map holds each original and its copy.
+        internal static GameObject CloneHierarchy(GameObject source, Dictionary<Object, Object> map)
+        {
+            var copy = new GameObject(true);
+            copy.name = source.name;
+            copy.tag = source.tag;
+            copy.layer = source.layer;
+            copy.isActive = source.isActive;
+            map[source] = copy;
+            foreach (Component c in source.components)
+            {
+                if (c.destroyed) continue;
+                Component cc = c.CloneFor(copy);
+                copy.components.Add(cc);
+                map[c] = cc;
+            }
+            foreach (Transform child in source.transform.children)
+            {
+                GameObject childCopy = CloneHierarchy(child.gameObject, map);
+                childCopy.transform.parent_ = copy.transform;
+                copy.transform.children.Add(childCopy.transform);
+            }
+            return copy;
+        }
+
+        // Fields of the copied components that point into the original hierarchy are pointed at the copies.
+        internal static void RemapReferences(Dictionary<Object, Object> map)
+        {
+            foreach (Object copy in map.Values.ToArray())
+            {
+                if (!(copy is Component) || copy is Transform) continue;
+                for (Type t = copy.GetType(); t != typeof(Component) && t != null; t = t.BaseType)
+                {
+                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        object value = f.GetValue(copy);
+                        if (value is Object o && map.TryGetValue(o, out Object mapped))
+                            f.SetValue(copy, mapped);
+                        else if (value is Array array && typeof(Object).IsAssignableFrom(f.FieldType.GetElementType()))
+                        {
+                            var copied = (Array)array.Clone();
+                            for (int i = 0; i < copied.Length; i++)
+                                if (copied.GetValue(i) is Object e && map.TryGetValue(e, out Object m)) copied.SetValue(m, i);
+                            f.SetValue(copy, copied);
+                        }
+                        else if (value is IList list && f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)
+                            && typeof(Object).IsAssignableFrom(f.FieldType.GetGenericArguments()[0]))
+                        {
+                            var copied = (IList)Activator.CreateInstance(f.FieldType);
+                            foreach (object e in list)
+                                copied.Add(e is Object eo && map.TryGetValue(eo, out Object m) ? m : e);
+                            f.SetValue(copy, copied);
+                        }
+                    }
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,216 @@
+// Stand-in for Unity's UnityEngine.Object: the base of every engine object (name, id, null semantics, Destroy, Instantiate, Find).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class Object
+    {
+        static int nextInstanceId;
+        internal static readonly List<Object> live = new List<Object>();
+
+        int instanceId;
+        string objectName = "";
+        internal bool destroyed;
+
+        public Object()
+        {
+            Register();
+        }
+
+        internal void Register()
+        {
+            lock (live)
+            {
+                instanceId = ++nextInstanceId;
+                destroyed = false;
+                live.Add(this);
+            }
+        }
+
+        public virtual string name
+        {
+            get { return objectName; }
+            set { objectName = value; }
+        }
+
+        public int GetInstanceID()
+        {
+            return instanceId;
+        }
+
+        public override int GetHashCode()
+        {
+            return instanceId;
+        }
+
+        public override bool Equals(object other)
+        {
+            if (other is Object o) return this == o;
+            return other == null && destroyed;
+        }
+
+        public override string ToString()
+        {
+            return name + " (" + GetType().FullName + ")";
+        }
+
+        static bool IsNull(Object o)
+        {
+            return ReferenceEquals(o, null) || o.destroyed;
+        }
+
+        public static bool operator ==(Object a, Object b)
+        {
+            bool aNull = IsNull(a), bNull = IsNull(b);
+            if (aNull || bNull) return aNull && bNull;
+            return ReferenceEquals(a, b);
+        }
+
+        public static bool operator !=(Object a, Object b)
+        {
+            return !(a == b);
+        }
+
+        public static implicit operator bool(Object o)
+        {
+            return !IsNull(o);
+        }
+
+        // Destroyed at the end of the current frame, or t seconds later.
+        public static void Destroy(Object obj, float t = 0f)
+        {
+            if (IsNull(obj)) return;
+            PlayerLoopDriver.ScheduleDestroy(obj, t);
+        }
+
+        public static void DestroyImmediate(Object obj)
+        {
+            if (IsNull(obj)) return;
+            obj.DestroyNow();
+        }
+
+        // Marks the object dead; GameObject and Component extend this to tear down what they hold.
+        internal virtual void DestroyNow()
+        {
+            Unregister();
+        }
+
+        internal void Unregister()
+        {
+            lock (live)
+            {
+                destroyed = true;
+                live.Remove(this);
+            }
+        }
+
+        // There are no scenes to unload, so there is nothing to keep an object from.
+        public static void DontDestroyOnLoad(Object target)
+        {
+        }
+
+        public static T Instantiate<T>(T original) where T : Object
+        {
+            return (T)Instantiate((Object)original);
+        }
+
+        public static T Instantiate<T>(T original, Transform parent) where T : Object
+        {
+            return (T)Instantiate((Object)original, parent, false);
+        }
+
+        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
+        {
+            return (T)Instantiate((Object)original, parent, worldPositionStays);
+        }
+
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
+        {
+            return (T)Instantiate((Object)original, position, rotation);
+        }
+
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
+        {
+            return (T)Instantiate((Object)original, position, rotation, parent);
+        }
+
+        public static Object Instantiate(Object original)
+        {
+            return Clone(original, null, false);
+        }
+
+        public static Object Instantiate(Object original, Transform parent)
+        {
+            return Clone(original, parent, false);
+        }
+
+        public static Object Instantiate(Object original, Transform parent, bool worldPositionStays)
+        {
+            return Clone(original, parent, worldPositionStays);
+        }
+
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+        {
+            return Instantiate(original, position, rotation, null);
+        }
+
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
+        {
+            Object copy = Clone(original, parent, true);
+            Transform t = copy is GameObject g ? g.transform : (copy as Component)?.transform;
+            if (t != null)
+            {
+                t.position = position;
+                t.rotation = rotation;
+            }
+            return copy;
+        }
+
+        static Object Clone(Object original, Transform parent, bool worldPositionStays)
+        {
+            if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
+            GameObject sourceObject = original as GameObject ?? (original as Component)?.gameObject;
+            if (sourceObject == null)
+            {
+                Object copy = (Object)original.MemberwiseClone();
+                copy.Register();
+                copy.name = original.name + "(Clone)";
+                return copy;
+            }
+            var map = new Dictionary<Object, Object>();
+            GameObject clone = GameObject.CloneHierarchy(sourceObject, map);
+            clone.name = sourceObject.name + "(Clone)";
+            if (parent != null) clone.transform.SetParent(parent, worldPositionStays);
+            GameObject.RemapReferences(map);
+            clone.Activate();
+            return original is GameObject ? clone : map[original];
+        }
+
+        public static T FindObjectOfType<T>() where T : Object
+        {
+            return (T)FindObjectOfType(typeof(T));
+        }
+
+        public static Object FindObjectOfType(Type type)
+        {
+            return FindObjectsOfType(type).FirstOrDefault();
+        }
+
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            return FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
+        }
+
+        // Live objects of the type; components only while their GameObject is active in the hierarchy.
+        public static Object[] FindObjectsOfType(Type type)
+        {
+            Object[] all;
+            lock (live) all = live.ToArray();
+            return all.Where(o => type.IsInstanceOfType(o) && !o.destroyed
+                && (!(o is Component c) || c.gameObject.activeInHierarchy)
+                && (!(o is GameObject g) || g.activeInHierarchy)).ToArray();
+        }
+    }
+}

@@ -1,0 +1,13 @@
+// Stand-in for Unity's UnityEngine.TooltipAttribute (inspector only; does nothing here).
+using System;
+
+namespace UnityEngine
+{
+    [AttributeUsage(AttributeTargets.Field)]
+    public class TooltipAttribute : PropertyAttribute
+    {
+        public TooltipAttribute(string tooltip)
+        {
+        }
+    }
+}
