@@ -100,6 +100,9 @@ namespace UnityEngine
                 if (!componentType.IsInstanceOfType(transform)) ReplaceTransform((Transform)Activator.CreateInstance(componentType, true));
                 return transform;
             }
+            foreach (RequireComponent required in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+                foreach (Type type in required.types)
+                    if (type != null && !type.IsAbstract && GetComponent(type) == null) AddComponent(type);
             var component = (Component)Activator.CreateInstance(componentType, true);
             AttachComponent(component);
             if (activeInHierarchy) (component as Behaviour)?.OnBecameActive();

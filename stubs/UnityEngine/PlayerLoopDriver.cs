@@ -33,6 +33,7 @@ namespace UnityEngine
         static readonly List<PendingDestroy> destroys = new List<PendingDestroy>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         static bool quitRequested;
+        static bool initialized;
 
         // Raised once a frame, after Update and the coroutines, before LateUpdate: other stand-ins (tweens, Spine) run on it.
         public static event Action frameUpdate;
@@ -45,6 +46,11 @@ namespace UnityEngine
         public static void Step()
         {
             if (hasQuit) return;
+            if (!initialized)
+            {
+                initialized = true;
+                RunInitializeOnLoadMethods();
+            }
             Time.Advance(frameStep);
             while (Time.fixedTimeAccumulated + Time.fixedDeltaTime <= Time.time)
             {
@@ -98,6 +104,7 @@ namespace UnityEngine
             destroys.Clear();
             behaviours.Clear();
             quitRequested = false;
+            initialized = false;
             hasQuit = false;
             Time.Restart();
         }
@@ -110,6 +117,38 @@ namespace UnityEngine
                 if (!b) continue;
                 SendMessage(b, "OnApplicationFocus", hasFocus);
                 SendMessage(b, "OnApplicationPause", !hasFocus);
+            }
+        }
+
+        // The static methods marked [RuntimeInitializeOnLoadMethod] in the assemblies built on this one.
+        static void RunInitializeOnLoadMethods()
+        {
+            string self = typeof(PlayerLoopDriver).Assembly.GetName().Name;
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                if (!assembly.GetReferencedAssemblies().Any(a => a.Name == self)) continue;
+                Type[] types;
+                try
+                {
+                    types = assembly.GetTypes();
+                }
+                catch (ReflectionTypeLoadException e)
+                {
+                    types = e.Types.Where(t => t != null).ToArray();
+                }
+                foreach (Type type in types)
+                    foreach (MethodInfo method in type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        if (!method.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute), false) || method.ContainsGenericParameters) continue;
+                        try
+                        {
+                            method.Invoke(null, null);
+                        }
+                        catch (TargetInvocationException e)
+                        {
+                            Debug.LogException(e.InnerException);
+                        }
+                    }
             }
         }
 

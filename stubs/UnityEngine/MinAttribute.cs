@@ -1,0 +1,12 @@
+// Stand-in for Unity's UnityEngine.MinAttribute (inspector/editor only; does nothing here).
+using System;
+
+namespace UnityEngine
+{
+    public sealed class MinAttribute : PropertyAttribute
+    {
+        public MinAttribute(float min)
+        {
+        }
+    }
+}
