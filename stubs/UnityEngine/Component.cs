@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.Component: a part attached to a GameObject.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -36,11 +37,7 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) => owner.GetComponent(type);
 
-        public Component GetComponent(string type) => owner.GetComponent(type);
-
         public bool TryGetComponent<T>(out T component) => owner.TryGetComponent(out component);
-
-        public bool TryGetComponent(Type type, out Component component) => owner.TryGetComponent(type, out component);
 
         public T[] GetComponents<T>() => owner.GetComponents<T>();
 
@@ -48,22 +45,11 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>(bool includeInactive = false) => owner.GetComponentInChildren<T>(includeInactive);
 
-        public Component GetComponentInChildren(Type type, bool includeInactive = false) => owner.GetComponentInChildren(type, includeInactive);
-
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => owner.GetComponentsInChildren<T>(includeInactive);
 
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => owner.GetComponentsInChildren(type, includeInactive);
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) => owner.GetComponentsInChildren(includeInactive, result);
 
-        public T GetComponentInParent<T>(bool includeInactive = false) => owner.GetComponentInParent<T>(includeInactive);
-
-        public Component GetComponentInParent(Type type, bool includeInactive = false) => owner.GetComponentInParent(type, includeInactive);
-
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => owner.GetComponentsInParent<T>(includeInactive);
-
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-            => owner.SendMessage(methodName, value, options);
-
-        public void SendMessage(string methodName, SendMessageOptions options) => owner.SendMessage(methodName, options);
+        public void SendMessage(string methodName, object value = null) => owner.SendMessage(methodName, value);
 
         // Destroying a component removes it from its object; a Transform goes only with its object.
         internal override void DestroyNow()

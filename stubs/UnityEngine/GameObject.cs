@@ -100,7 +100,7 @@ namespace UnityEngine
                 if (!componentType.IsInstanceOfType(transform)) ReplaceTransform((Transform)Activator.CreateInstance(componentType, true));
                 return transform;
             }
-            foreach (RequireComponent required in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+            foreach (RequireComponentAttribute required in componentType.GetCustomAttributes(typeof(RequireComponentAttribute), true))
                 foreach (Type type in required.types)
                     if (type != null && !type.IsAbstract && GetComponent(type) == null) AddComponent(type);
             var component = (Component)Activator.CreateInstance(componentType, true);
@@ -135,20 +135,9 @@ namespace UnityEngine
             return components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
         }
 
-        public Component GetComponent(string type)
-        {
-            return components.FirstOrDefault(c => c.GetType().Name == type && !c.destroyed);
-        }
-
         public bool TryGetComponent<T>(out T component)
         {
             component = GetComponent<T>();
-            return component != null;
-        }
-
-        public bool TryGetComponent(Type type, out Component component)
-        {
-            component = GetComponent(type);
             return component != null;
         }
 
@@ -164,25 +153,21 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
-            return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-        }
-
-        public Component GetComponentInChildren(Type type, bool includeInactive = false)
-        {
-            return GetComponentsInChildren(type, includeInactive).FirstOrDefault();
+            return GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
-            return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
+            var found = new List<Component>();
+            CollectInChildren(typeof(T), includeInactive, found);
+            return found.Cast<T>().ToArray();
         }
 
         // This object's components, then its children's, depth first; inactive ones only when asked for.
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result)
         {
-            var found = new List<Component>();
-            CollectInChildren(type, includeInactive, found);
-            return found.ToArray();
+            result.Clear();
+            result.AddRange(GetComponentsInChildren<T>(includeInactive));
         }
 
         void CollectInChildren(Type type, bool includeInactive, List<Component> found)
@@ -193,49 +178,17 @@ namespace UnityEngine
                 child.gameObject.CollectInChildren(type, includeInactive, found);
         }
 
-        public T GetComponentInParent<T>(bool includeInactive = false)
-        {
-            return (T)(object)GetComponentInParent(typeof(T), includeInactive);
-        }
-
-        public Component GetComponentInParent(Type type, bool includeInactive = false)
-        {
-            return GetComponentsInParent(type, includeInactive).FirstOrDefault();
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            return GetComponentsInParent(typeof(T), includeInactive).Cast<T>().ToArray();
-        }
-
-        public Component[] GetComponentsInParent(Type type, bool includeInactive = false)
-        {
-            var found = new List<Component>();
-            for (Transform t = transform; t != null; t = t.parent)
-                if (includeInactive || t.gameObject.activeInHierarchy) found.AddRange(t.gameObject.GetComponents(type));
-            return found.ToArray();
-        }
-
-        // Calls the named method on every MonoBehaviour of this object that has it.
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        // Calls the named method on every script of this object that has it; an error is logged when none has.
+        public void SendMessage(string methodName, object value = null)
         {
             bool received = false;
             foreach (Component c in components.ToArray())
             {
-                if (!(c is MonoBehaviour) || c.destroyed) continue;
-                MethodInfo method = PlayerLoopDriver.FindMethod(c.GetType(), methodName);
-                if (method == null) continue;
+                if (!(c is MonoBehaviour b) || b.destroyed || PlayerLoopDriver.FindMethod(b.GetType(), methodName) == null) continue;
                 received = true;
-                ParameterInfo[] parameters = method.GetParameters();
-                method.Invoke(c, parameters.Length == 0 ? null : new[] { value });
+                PlayerLoopDriver.SendMessage(b, methodName, value);
             }
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            SendMessage(methodName, null, options);
+            if (!received) Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
 
         // An active object by name, or by a path of names from a root ("a/b/c").

@@ -18,7 +18,7 @@ namespace UnityEngine
         }
 
         // Element by index in column order (0 = m00, 1 = m10, ...).
-        public float this[int index]
+        float this[int index]
         {
             get
             {
@@ -80,25 +80,13 @@ namespace UnityEngine
             return r;
         }
 
-        public Vector3 MultiplyPoint(Vector3 p)
-        {
-            Vector3 v = MultiplyPoint3x4(p);
-            float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-            return w == 0f ? v : v / w;
-        }
-
         public Vector3 MultiplyPoint3x4(Vector3 p)
         {
             return new Vector3(m00 * p.x + m01 * p.y + m02 * p.z + m03, m10 * p.x + m11 * p.y + m12 * p.z + m13, m20 * p.x + m21 * p.y + m22 * p.z + m23);
         }
 
-        public Vector3 MultiplyVector(Vector3 v)
-        {
-            return new Vector3(m00 * v.x + m01 * v.y + m02 * v.z, m10 * v.x + m11 * v.y + m12 * v.z, m20 * v.x + m21 * v.y + m22 * v.z);
-        }
-
         // The inverse by Gauss-Jordan elimination; a singular matrix gives the zero matrix.
-        public Matrix4x4 inverse
+        internal Matrix4x4 inverse
         {
             get
             {

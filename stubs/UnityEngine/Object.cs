@@ -190,27 +190,27 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object
         {
-            return (T)FindObjectOfType(typeof(T));
+            return (T)Find(typeof(T), false).FirstOrDefault();
         }
 
-        public static Object FindObjectOfType(Type type)
+        public static T FindObjectOfType<T>(bool includeInactive) where T : Object
         {
-            return FindObjectsOfType(type).FirstOrDefault();
+            return (T)Find(typeof(T), includeInactive).FirstOrDefault();
         }
 
         public static T[] FindObjectsOfType<T>() where T : Object
         {
-            return FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
+            return Find(typeof(T), false).Cast<T>().ToArray();
         }
 
-        // Live objects of the type; components only while their GameObject is active in the hierarchy.
-        public static Object[] FindObjectsOfType(Type type)
+        // Live objects of the type; GameObjects and components only while active in the hierarchy, unless inactive ones are asked for.
+        static IEnumerable<Object> Find(Type type, bool includeInactive)
         {
             Object[] all;
             lock (live) all = live.ToArray();
             return all.Where(o => type.IsInstanceOfType(o) && !o.destroyed
-                && (!(o is Component c) || c.gameObject.activeInHierarchy)
-                && (!(o is GameObject g) || g.activeInHierarchy)).ToArray();
+                && (includeInactive || ((!(o is Component c) || c.gameObject.activeInHierarchy)
+                    && (!(o is GameObject g) || g.activeInHierarchy))));
         }
     }
 }

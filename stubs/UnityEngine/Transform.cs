@@ -58,10 +58,7 @@ namespace UnityEngine
             set { localRot = Quaternion.Euler(value); }
         }
 
-        public Vector3 lossyScale
-        {
-            get { return parent_ == null ? localScl : Vector3.Scale(parent_.lossyScale, localScl); }
-        }
+        Vector3 lossyScale => parent_ == null ? localScl : Vector3.Scale(parent_.lossyScale, localScl);
 
         public Vector3 right => rotation * Vector3.right;
 
@@ -74,8 +71,6 @@ namespace UnityEngine
             get { return parent_; }
             set { SetParent(value, true); }
         }
-
-        public Transform root => parent_ == null ? this : parent_.root;
 
         public int childCount => children.Count;
 
@@ -117,26 +112,11 @@ namespace UnityEngine
             }
         }
 
-        public int GetSiblingIndex()
-        {
-            return parent_ == null ? 0 : parent_.children.IndexOf(this);
-        }
-
         public void SetSiblingIndex(int index)
         {
             if (parent_ == null) return;
             parent_.children.Remove(this);
             parent_.children.Insert(Mathf.Clamp(index, 0, parent_.children.Count), this);
-        }
-
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
-        }
-
-        public void SetAsLastSibling()
-        {
-            SetSiblingIndex(int.MaxValue);
         }
 
         // A child by name, or a path of names below this one ("a/b").
@@ -154,65 +134,28 @@ namespace UnityEngine
             return t;
         }
 
-        public bool IsChildOf(Transform parent)
-        {
-            for (Transform t = this; t != null; t = t.parent_)
-                if (t == parent) return true;
-            return false;
-        }
-
-        public Vector3 TransformPoint(Vector3 point)
+        Vector3 TransformPoint(Vector3 point)
         {
             Vector3 p = localPos + localRot * Vector3.Scale(localScl, point);
             return parent_ == null ? p : parent_.TransformPoint(p);
         }
 
-        public Vector3 InverseTransformPoint(Vector3 point)
+        Vector3 InverseTransformPoint(Vector3 point)
         {
             Vector3 p = parent_ == null ? point : parent_.InverseTransformPoint(point);
             return Vector3.Scale(Quaternion.Inverse(localRot) * (p - localPos), Inverse(localScl));
         }
 
-        public Vector3 TransformDirection(Vector3 direction)
-        {
-            return rotation * direction;
-        }
-
-        public Vector3 InverseTransformDirection(Vector3 direction)
-        {
-            return Quaternion.Inverse(rotation) * direction;
-        }
-
+        // Moves the object by the translation along its own axes.
         public void Translate(Vector3 translation)
         {
-            Translate(translation, Space.Self);
+            position += rotation * translation;
         }
 
-        public void Translate(Vector3 translation, Space relativeTo)
-        {
-            position += relativeTo == Space.World ? translation : TransformDirection(translation);
-        }
-
-        public void Translate(float x, float y, float z)
-        {
-            Translate(new Vector3(x, y, z), Space.Self);
-        }
-
+        // Turns the object by the Euler angles about its own axes.
         public void Rotate(Vector3 eulers)
         {
-            Rotate(eulers, Space.Self);
-        }
-
-        public void Rotate(Vector3 eulers, Space relativeTo)
-        {
-            Quaternion r = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) localRot = localRot * r;
-            else rotation = r * rotation;
-        }
-
-        public void Rotate(float xAngle, float yAngle, float zAngle)
-        {
-            Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
+            localRot = localRot * Quaternion.Euler(eulers);
         }
 
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
@@ -222,16 +165,13 @@ namespace UnityEngine
             rotation = r * rotation;
         }
 
-        public Matrix4x4 localToWorldMatrix
+        Matrix4x4 LocalToWorld()
         {
-            get
-            {
-                Matrix4x4 local = Matrix4x4.TRS(localPos, localRot, localScl);
-                return parent_ == null ? local : parent_.localToWorldMatrix * local;
-            }
+            Matrix4x4 local = Matrix4x4.TRS(localPos, localRot, localScl);
+            return parent_ == null ? local : parent_.LocalToWorld() * local;
         }
 
-        public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
+        public Matrix4x4 worldToLocalMatrix => LocalToWorld().inverse;
 
         public IEnumerator GetEnumerator()
         {

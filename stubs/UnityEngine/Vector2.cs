@@ -21,7 +21,7 @@ namespace UnityEngine
 
         public float magnitude => (float)Math.Sqrt(x * x + y * y);
 
-        public float sqrMagnitude => x * x + y * y;
+        float sqrMagnitude => x * x + y * y;
 
         public Vector2 normalized
         {
@@ -40,7 +40,7 @@ namespace UnityEngine
 
         public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
 
-        public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
+        static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
 
         // The unsigned angle in degrees between the two directions.
         public static float Angle(Vector2 from, Vector2 to)

@@ -21,7 +21,7 @@ namespace UnityEngine
 
         public static Vector4 zero => new Vector4(0f, 0f, 0f, 0f);
 
-        public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z + w * w);
+        float magnitude => (float)Math.Sqrt(x * x + y * y + z * z + w * w);
 
         public static Vector4 Lerp(Vector4 a, Vector4 b, float t)
         {

@@ -1,9 +1,0 @@
-// Stand-in for Unity's UnityEngine.Space.
-namespace UnityEngine
-{
-    public enum Space
-    {
-        World = 0,
-        Self = 1
-    }
-}
