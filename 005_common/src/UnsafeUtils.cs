@@ -6,7 +6,7 @@ public static unsafe class UnsafeUtils
     /// <summary>
     /// Reads the enum's storage as a uint, so the enum must be four bytes wide.
     /// </summary>
-    public static uint NumericType<TEnum>(TEnum t) where TEnum : unmanaged, Enum
+    public static uint NumericType<TEnum>(TEnum t) where TEnum : struct, Enum
     {
         return *(uint*)UnsafeUtility.AddressOf(ref t);
     }

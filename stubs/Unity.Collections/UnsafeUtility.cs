@@ -1,12 +1,12 @@
 // Stand-in for Unity's Collections.LowLevel.Unsafe.UnsafeUtility: the address of a variable.
+
 namespace Unity.Collections.LowLevel.Unsafe
 {
     public static unsafe class UnsafeUtility
     {
-        public static void* AddressOf<T>(ref T output) where T : unmanaged
+        public static void* AddressOf<T>(ref T output) where T : struct
         {
-            fixed (T* address = &output)
-                return address;
+            return System.Runtime.CompilerServices.Unsafe.AsPointer(ref output);
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Caching: the bundle caches, folders under Application.temporaryCachePath by default.
+// Stand-in for Unity's Caching: the bundle caches, by default a folder under Application.persistentDataPath.
 using System.Collections.Generic;
 using System.IO;
 
@@ -15,7 +15,7 @@ namespace UnityEngine
         {
             get
             {
-                var path = Path.Combine(Application.temporaryCachePath, "UnityCache");
+                var path = Path.Combine(Application.persistentDataPath, "UnityCache");
                 Directory.CreateDirectory(path);
                 return new Cache { path = path };
             }

@@ -52,6 +52,7 @@ namespace UnityEngine
                 RunInitializeOnLoadMethods();
             }
             Time.Advance(frameStep);
+            Input.NextFrame();
             while (Time.fixedTimeAccumulated + Time.fixedDeltaTime <= Time.time)
             {
                 Time.fixedTimeAccumulated += Time.fixedDeltaTime;

@@ -13,6 +13,7 @@ using System.Text.Json.Serialization;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.Profiling;
+using Object = System.Object;
 
 namespace com.telbeno.common.network
 {

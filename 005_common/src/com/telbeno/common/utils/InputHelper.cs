@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-using Assert = UnityEngine.Assertions.Assert;
 
 namespace com.telbeno.common.utils
 {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace com.telbeno.cabinet.data_structures
 {
@@ -117,6 +118,23 @@ namespace com.telbeno.cabinet.data_structures
         public bool empty()
         {
             return (itemAmount == 0);
+        }
+
+        /// <summary>
+        /// The items from the oldest to the newest.
+        /// </summary>
+        public List<T> getItems()
+        {
+            var result = new List<T>(itemAmount);
+            for (int i = 0; i < itemAmount; i++)
+                result.Add(items[(beginIndex + i) % items.Length]);
+            return result;
+        }
+
+        public void clear()
+        {
+            itemAmount = 0;
+            nextIndex = beginIndex = -1;
         }
     }
 }
