@@ -22,15 +22,9 @@ namespace UnityEngine
             set { if (owner != null) owner.name = value; else base.name = value; }
         }
 
-        public string tag
-        {
-            get { return owner.tag; }
-            set { owner.tag = value; }
-        }
-
         public bool CompareTag(string tag)
         {
-            return owner.CompareTag(tag);
+            return owner.tag == tag;
         }
 
         public T GetComponent<T>() => owner.GetComponent<T>();

@@ -12,17 +12,7 @@ namespace UnityEngine
             Write(LogType.Log, message, "");
         }
 
-        public static void Log(object message, Object context)
-        {
-            Write(LogType.Log, message, "");
-        }
-
         public static void LogWarning(object message)
-        {
-            Write(LogType.Warning, message, "");
-        }
-
-        public static void LogWarning(object message, Object context)
         {
             Write(LogType.Warning, message, "");
         }
@@ -32,24 +22,9 @@ namespace UnityEngine
             Write(LogType.Error, message, "");
         }
 
-        public static void LogError(object message, Object context)
-        {
-            Write(LogType.Error, message, "");
-        }
-
         public static void LogException(Exception exception)
         {
             Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "");
-        }
-
-        public static void LogException(Exception exception, Object context)
-        {
-            LogException(exception);
-        }
-
-        public static void LogFormat(string format, params object[] args)
-        {
-            Write(LogType.Log, string.Format(format, args), "");
         }
 
         static readonly object consoleLock = new object();

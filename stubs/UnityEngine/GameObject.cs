@@ -12,10 +12,6 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         bool isActive = true;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(name, new Type[0])
         {
         }
@@ -31,7 +27,7 @@ namespace UnityEngine
         {
         }
 
-        public string tag { get; set; } = "Untagged";
+        internal string tag = "Untagged";
 
         public int layer { get; set; }
 
@@ -43,17 +39,7 @@ namespace UnityEngine
 
         public bool activeInHierarchy => !destroyed && isActive && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
-        [Obsolete("GameObject.active is obsolete. Use GameObject.SetActive(), GameObject.activeSelf or GameObject.activeInHierarchy.")]
-        public bool active
-        {
-            get { return activeInHierarchy; }
-            set { SetActive(value); }
-        }
-
-        public bool CompareTag(string tag)
-        {
-            return this.tag == tag;
-        }
+        public bool active => activeInHierarchy;
 
         public void SetActive(bool value)
         {

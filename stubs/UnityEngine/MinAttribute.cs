@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-    public sealed class MinAttribute : PropertyAttribute
+    public sealed class MinAttribute : Attribute
     {
         public MinAttribute(float min)
         {

@@ -1,6 +1,5 @@
 // Stand-in for Unity's UnityEngine.MonoBehaviour: a script component whose messages (Awake, Start, Update ...) the player loop calls.
 using System.Collections;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -42,24 +41,7 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
-            return PlayerLoopDriver.StartCoroutine(this, routine, null);
-        }
-
-        public Coroutine StartCoroutine(string methodName)
-        {
-            return StartCoroutine(methodName, null);
-        }
-
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            MethodInfo method = PlayerLoopDriver.FindMethod(GetType(), methodName);
-            if (method == null)
-            {
-                Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
-                return null;
-            }
-            var routine = (IEnumerator)method.Invoke(this, method.GetParameters().Length == 0 ? null : new[] { value });
-            return PlayerLoopDriver.StartCoroutine(this, routine, methodName);
+            return PlayerLoopDriver.StartCoroutine(this, routine);
         }
 
         public void StopCoroutine(IEnumerator routine)
@@ -70,11 +52,6 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine)
         {
             PlayerLoopDriver.StopCoroutines(this, c => c == routine);
-        }
-
-        public void StopCoroutine(string methodName)
-        {
-            PlayerLoopDriver.StopCoroutines(this, c => c.methodName == methodName);
         }
 
         public void StopAllCoroutines()
@@ -100,16 +77,6 @@ namespace UnityEngine
         public void CancelInvoke(string methodName)
         {
             PlayerLoopDriver.CancelInvokes(this, methodName);
-        }
-
-        public bool IsInvoking()
-        {
-            return PlayerLoopDriver.IsInvoking(this, null);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return PlayerLoopDriver.IsInvoking(this, methodName);
         }
 
         public static void print(object message)

@@ -78,11 +78,11 @@ namespace UnityEngine
             return !IsNull(o);
         }
 
-        // Destroyed at the end of the current frame, or t seconds later.
-        public static void Destroy(Object obj, float t = 0f)
+        // Destroyed at the end of the current frame.
+        public static void Destroy(Object obj)
         {
             if (IsNull(obj)) return;
-            PlayerLoopDriver.ScheduleDestroy(obj, t);
+            PlayerLoopDriver.ScheduleDestroy(obj);
         }
 
         public static void DestroyImmediate(Object obj)
@@ -113,59 +113,22 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            return (T)Instantiate((Object)original);
+            return (T)Clone(original, null, false);
         }
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
-            return (T)Instantiate((Object)original, parent, false);
+            return (T)Clone(original, parent, false);
         }
 
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Instantiate((Object)original, parent, worldPositionStays);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return (T)Instantiate((Object)original, position, rotation);
-        }
-
+        // The copy is placed at the world position and rotation given.
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
         {
-            return (T)Instantiate((Object)original, position, rotation, parent);
-        }
-
-        public static Object Instantiate(Object original)
-        {
-            return Clone(original, null, false);
-        }
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Clone(original, parent, false);
-        }
-
-        public static Object Instantiate(Object original, Transform parent, bool worldPositionStays)
-        {
-            return Clone(original, parent, worldPositionStays);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Instantiate(original, position, rotation, null);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
             Object copy = Clone(original, parent, true);
-            Transform t = copy is GameObject g ? g.transform : (copy as Component)?.transform;
-            if (t != null)
-            {
-                t.position = position;
-                t.rotation = rotation;
-            }
-            return copy;
+            Transform t = copy is GameObject g ? g.transform : ((Component)copy).transform;
+            t.position = position;
+            t.rotation = rotation;
+            return (T)copy;
         }
 
         static Object Clone(Object original, Transform parent, bool worldPositionStays)

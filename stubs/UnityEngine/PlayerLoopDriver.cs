@@ -18,19 +18,13 @@ namespace UnityEngine
             public int frame;
         }
 
-        class PendingDestroy
-        {
-            public Object target;
-            public float time;
-        }
-
         // Game time each frame adds (before Time.timeScale), so runs are repeatable.
         public static float frameStep = 1f / 60f;
 
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<PendingInvoke> invokes = new List<PendingInvoke>();
-        static readonly List<PendingDestroy> destroys = new List<PendingDestroy>();
+        static readonly List<Object> destroys = new List<Object>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         static bool quitRequested;
         static bool initialized;
@@ -41,7 +35,7 @@ namespace UnityEngine
         // True once Quit has run (after Application.Quit, at the end of that frame).
         public static bool hasQuit { get; private set; }
 
-        // One frame: time advances, FixedUpdate as due, Start, Update, Invokes, coroutines, frameUpdate, LateUpdate,
+        // One frame: time advances, Start, FixedUpdate as due, Update, Invokes, coroutines, frameUpdate, LateUpdate,
         // end-of-frame coroutines, then the destruction asked for; a quit asked for ends the frame.
         public static void Step()
         {
@@ -52,30 +46,39 @@ namespace UnityEngine
                 RunInitializeOnLoadMethods();
             }
             Time.Advance(frameStep);
+            foreach (MonoBehaviour b in behaviours.ToArray())
+            {
+                if (b.started || !b.isActiveAndEnabled) continue;
+                b.started = true;
+                if (SendMessage(b, "Start") is IEnumerator routine) StartCoroutine(b, routine);
+            }
             while (Time.fixedTimeAccumulated + Time.fixedDeltaTime <= Time.time)
             {
                 Time.fixedTimeAccumulated += Time.fixedDeltaTime;
                 ForEachBehaviour("FixedUpdate");
                 RunCoroutines(c => c.waitingFor is WaitForFixedUpdate);
             }
-            foreach (MonoBehaviour b in behaviours.ToArray())
-            {
-                if (b.started || !b.isActiveAndEnabled) continue;
-                b.started = true;
-                if (SendMessage(b, "Start") is IEnumerator routine) StartCoroutine(b, routine, null);
-            }
             ForEachBehaviour("Update");
             RunInvokes();
             RunCoroutines(IsReady);
-            frameUpdate?.Invoke();
+            if (frameUpdate != null)
+                foreach (Action handler in frameUpdate.GetInvocationList())
+                {
+                    try
+                    {
+                        handler();
+                    }
+                    catch (Exception e)
+                    {
+                        Debug.LogException(e);
+                    }
+                }
             ForEachBehaviour("LateUpdate");
             RunCoroutines(c => c.waitingFor is WaitForEndOfFrame);
-            foreach (PendingDestroy d in destroys.ToArray())
-            {
-                if (d.time > Time.time) continue;
-                destroys.Remove(d);
-                if (d.target) d.target.DestroyNow();
-            }
+            Object[] doomed = destroys.ToArray();
+            destroys.Clear();
+            foreach (Object d in doomed)
+                if (d) d.DestroyNow();
             if (quitRequested) Quit();
         }
 
@@ -107,17 +110,6 @@ namespace UnityEngine
             initialized = false;
             hasQuit = false;
             Time.Restart();
-        }
-
-        // OnApplicationFocus and OnApplicationPause to every live script, as the player gains or loses focus.
-        public static void SetFocus(bool hasFocus)
-        {
-            foreach (MonoBehaviour b in behaviours.ToArray())
-            {
-                if (!b) continue;
-                SendMessage(b, "OnApplicationFocus", hasFocus);
-                SendMessage(b, "OnApplicationPause", !hasFocus);
-            }
         }
 
         // The static methods marked [RuntimeInitializeOnLoadMethod] in the assemblies built on this one.
@@ -177,9 +169,9 @@ namespace UnityEngine
             behaviours.Remove(b);
         }
 
-        internal static void ScheduleDestroy(Object target, float t)
+        internal static void ScheduleDestroy(Object target)
         {
-            destroys.Add(new PendingDestroy { target = target, time = Time.time + t });
+            destroys.Add(target);
         }
 
         static void ForEachBehaviour(string message)
@@ -213,7 +205,7 @@ namespace UnityEngine
             }
             catch (TargetInvocationException e)
             {
-                Debug.LogException(e.InnerException, target);
+                Debug.LogException(e.InnerException);
                 return null;
             }
         }
@@ -228,11 +220,6 @@ namespace UnityEngine
             invokes.RemoveAll(i => i.owner == (object)owner && (methodName == null || i.methodName == methodName));
         }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string methodName)
-        {
-            return invokes.Any(i => i.owner == (object)owner && (methodName == null || i.methodName == methodName));
-        }
-
         static void RunInvokes()
         {
             foreach (PendingInvoke i in invokes.ToArray())
@@ -244,15 +231,15 @@ namespace UnityEngine
             }
         }
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null) throw new NullReferenceException("routine is null");
             if (!owner.gameObject.activeInHierarchy)
             {
-                Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!", owner);
+                Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+            var c = new Coroutine { owner = owner, routine = routine };
             coroutines.Add(c);
             Advance(c);
             return c;
@@ -283,7 +270,7 @@ namespace UnityEngine
                 }
                 catch (Exception e)
                 {
-                    Debug.LogException(e, c.owner);
+                    Debug.LogException(e);
                     more = false;
                 }
                 if (c.done) return;
@@ -360,7 +347,7 @@ namespace UnityEngine
                 }
                 catch (Exception e)
                 {
-                    Debug.LogException(e, c.owner);
+                    Debug.LogException(e);
                     Stop(c);
                     continue;
                 }

@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-    public sealed class RangeAttribute : PropertyAttribute
+    public sealed class RangeAttribute : Attribute
     {
         public RangeAttribute(float min, float max)
         {

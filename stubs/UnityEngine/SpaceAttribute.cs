@@ -4,7 +4,7 @@ using System;
 namespace UnityEngine
 {
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = true)]
-    public class SpaceAttribute : PropertyAttribute
+    public class SpaceAttribute : Attribute
     {
         public SpaceAttribute()
         {

@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-    public sealed class TextAreaAttribute : PropertyAttribute
+    public sealed class TextAreaAttribute : Attribute
     {
         public TextAreaAttribute(int minLines, int maxLines)
         {
