@@ -1,0 +1,78 @@
+// Stand-in for the Unity player's part, no more: creates the start objects on GameObjects, as the
+// first scene would, runs the player loop frame after frame, turns keys typed on standard input
+// into Input key presses, and on end of input (or Application.Quit) calls OnApplicationQuit.
+using System;
+using System.Collections.Concurrent;
+using System.Threading;
+using UnityEngine;
+
+namespace Player
+{
+    public static class Program
+    {
+        /// <summary>The start objects, by type name, in the order the first scene creates them.</summary>
+        static readonly string[] startObjects = { "com.telbeno.cabinet.CabinetMain", "GameTerminal" };
+
+        static readonly ConcurrentQueue<char> typed = new ConcurrentQueue<char>();
+        static volatile bool inputEnded;
+
+        public static int Main(string[] args)
+        {
+            var assembly = System.Reflection.Assembly.Load("Assembly-CSharp");
+            foreach (var name in startObjects)
+            {
+                var type = assembly.GetType(name);
+                if (type != null)
+                    new GameObject(type.Name).AddComponent(type);
+            }
+
+            new Thread(ReadInput) { IsBackground = true }.Start();
+
+            KeyCode held = KeyCode.None;
+            while (!PlayerLoopDriver.hasQuit)
+            {
+                if (held != KeyCode.None)
+                {
+                    Input.ReleaseKey(held);
+                    held = KeyCode.None;
+                }
+                else if (typed.TryDequeue(out var c) && (held = ToKey(c)) != KeyCode.None)
+                {
+                    Input.PressKey(held);
+                }
+                else if (inputEnded && typed.IsEmpty)
+                {
+                    PlayerLoopDriver.Quit();
+                    break;
+                }
+                PlayerLoopDriver.Step();
+                Thread.Sleep((int)(PlayerLoopDriver.frameStep * 1000));
+            }
+            return 0;
+        }
+
+        static void ReadInput()
+        {
+            int c;
+            while ((c = Console.In.Read()) >= 0)
+                typed.Enqueue((char)c);
+            inputEnded = true;
+        }
+
+        static KeyCode ToKey(char c)
+        {
+            switch (c)
+            {
+                case '\n': return KeyCode.Return;
+                case ' ': return KeyCode.Space;
+                case '\b': return KeyCode.Backspace;
+            }
+            if (char.IsDigit(c) || char.IsLetter(c))
+            {
+                var key = (KeyCode)char.ToLowerInvariant(c);
+                return Enum.IsDefined(typeof(KeyCode), key) ? key : KeyCode.None;
+            }
+            return KeyCode.None;
+        }
+    }
+}
