@@ -1,7 +1,6 @@
 using System;
 using com.telbeno.common.io;
 using com.telbeno.common.model;
-using UnityEngine.PlayerLoop;
 
 namespace com.telbeno.common.door
 {

@@ -36,7 +36,7 @@ namespace com.telbeno.common.hal
             Type t2 = null;
             if (s.Contains(","))
             {
-                s = s.Split(",")[0].Trim();
+                s = s.Split(',')[0].Trim();
             }
 
             foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())

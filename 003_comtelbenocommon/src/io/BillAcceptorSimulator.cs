@@ -77,7 +77,7 @@ namespace com.telbeno.common.io
                     // value raises none.
                     if (status != currentStatus)
                     {
-                        _debugStatusCallback?.Invoke(string.Join(':', command));
+                        _debugStatusCallback?.Invoke(string.Join(":", command));
                         _eventManager.dispatch(IOEventType.BILL_STATUS_CHANGED, (object)status);
                     }
                     currentStatus = status;

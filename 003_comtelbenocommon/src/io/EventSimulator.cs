@@ -58,9 +58,9 @@ namespace com.telbeno.common.io
                 var changeEvent = new BatteryStatusChangeEvent();
 
                 // Expects the battery number, then "true" or "false" in any case; other text
-                // throws, and true means HIGH.
+                // throws, and true means CORRECT.
                 changeEvent.batteryNumber = Convert.ToInt32(command[1]);
-                changeEvent.status = Convert.ToBoolean(command[2]) ? BatteryStatus.HIGH : BatteryStatus.LOW;
+                changeEvent.status = Convert.ToBoolean(command[2]) ? BatteryStatus.CORRECT : BatteryStatus.LOW;
                 
                 eventManager.dispatch(new IOEvent(IOEventType.BATTERY_STATUS_CHANGED, changeEvent));
             }

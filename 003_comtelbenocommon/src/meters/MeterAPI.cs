@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using com.telbeno.common.io;
 using com.telbeno.common.model;
-using com.telbeno.common.security;
 using com.telbeno.common.storage;
 using com.telbeno.common.log;
-using com.telbeno.cabinet.utils;
 
 namespace com.telbeno.common.meters {
     /// <summary>

@@ -1,7 +1,5 @@
 using System;
-using com.telbeno.common.exception;
 using com.telbeno.common.hal;
-using com.telbeno.common.hal.touchbar;
 using com.telbeno.common.io;
 
 namespace com.telbeno.common.touchbar
