@@ -70,7 +70,7 @@ namespace com.telbeno.common.io
 
         public void dispatch(U type, object data = null)
         {
-            var baseType = typeof(T);
+            var baseType = typeof(T).GetGenericTypeDefinition();
             var genericArguments = new[] { typeof(U) };
             
             var instance = Activator.CreateInstance(baseType.MakeGenericType(genericArguments), type, data) as T;
