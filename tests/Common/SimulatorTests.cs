@@ -72,6 +72,14 @@ namespace Program.Tests.Common
 
         public void Dispose() => simulator.Dispose();
 
+        /// <summary>Initializes the device with this test's event manager, and attaches it when asked.</summary>
+        static T device<T>(T device, IOEventManager manager, object config = null, bool attach = true) where T : com.telbeno.common.hal.HALInterface
+        {
+            device.initialize(manager, config);
+            if (attach) device.attach();
+            return device;
+        }
+
         List<IOEvent> waitEvents(int count)
         {
             TestSupport.WaitFor(() => { manager.ProcessEvents(); return events.Count >= count; }, 3000);
@@ -81,9 +89,7 @@ namespace Program.Tests.Common
         [Fact]
         public void InsertedBillGivesEscrowAndStackedEventsWithItsValue()
         {
-            var bill = new BillAcceptorSimulator();
-            bill.initialize(manager, null);
-            bill.attach();
+            var bill = device(new BillAcceptorSimulator(), manager);
             Assert.True(simulator.got("billacceptor|OK"));
 
             simulator.send("billacceptor|escrow|500");
@@ -100,8 +106,7 @@ namespace Program.Tests.Common
         [Fact]
         public void BillStatusRaisesAnEventOnlyWhenItChanges()
         {
-            var bill = new BillAcceptorSimulator();
-            bill.initialize(manager, null);
+            var bill = device(new BillAcceptorSimulator(), manager, attach: false);
             bill.onReceiveCommand(new[] { "status", "ENABLED" });
             bill.onReceiveCommand(new[] { "status", "ENABLED" });
             bill.onReceiveCommand(new[] { "status", "ERROR_JAM" });
@@ -159,9 +164,7 @@ namespace Program.Tests.Common
         [Fact]
         public void PrintedTicketGivesTicketPrintedAndSilenceTimesOut()
         {
-            var printer = new TicketPrinterSimulator();
-            printer.initialize(manager, null);
-            printer.attach();
+            var printer = device(new TicketPrinterSimulator(), manager);
             printer.print(new TicketPrinterOptions { printTimeout = 2000 }, new TicketInfo { barcode = 123, amountInCents = 500 });
             Assert.True(TestSupport.WaitFor(() => simulator.received.Any(m => m.StartsWith("ticketprinter|print_ticket|TYPE:NORMAL - BARCODE:123,AMOUNT:500,")), 3000));
             simulator.send("ticketprinter|ticket_printed");
@@ -178,8 +181,7 @@ namespace Program.Tests.Common
         [Fact]
         public void PrinterStatusGenericErrorCarriesItsCodeAndBlocksPrinting()
         {
-            var printer = new TicketPrinterSimulator();
-            printer.initialize(manager, null);
+            var printer = device(new TicketPrinterSimulator(), manager, attach: false);
             printer.onReceiveCommand(new[] { "status", "ERROR_GENERIC" });
             Assert.Equal(81, printer.status().code);
             Assert.False(printer.status().CanPrint);
@@ -190,9 +192,7 @@ namespace Program.Tests.Common
         [Fact]
         public void LightFramesGoOutOnlyWhileTheSimulatorAsksForThem()
         {
-            var lights = new LightSimulator();
-            lights.initialize(manager, null);
-            lights.attach();
+            var lights = device(new LightSimulator(), manager);
             Assert.True(simulator.got("lights|light_enabled|true"));
             var frame = new[] { new byte[] { 255, 0, 16 } };
             System.Threading.Thread.Sleep(40);
@@ -237,9 +237,7 @@ namespace Program.Tests.Common
         [Fact]
         public void BridgeKeepsRoutingAfterAReplyForAnUnknownDevice()
         {
-            var bill = new BillAcceptorSimulator();
-            bill.initialize(manager, null);
-            bill.attach();
+            var bill = device(new BillAcceptorSimulator(), manager);
             simulator.send("nodevice|escrow|100");
             simulator.send("billacceptor|rejected");
             Assert.Equal(IOEventType.BILL_REJECTED_EVENT, waitEvents(1)[0].EventType);
