@@ -134,13 +134,13 @@ namespace UnityEngine
             return t;
         }
 
-        Vector3 TransformPoint(Vector3 point)
+        public Vector3 TransformPoint(Vector3 point)
         {
             Vector3 p = localPos + localRot * Vector3.Scale(localScl, point);
             return parent_ == null ? p : parent_.TransformPoint(p);
         }
 
-        Vector3 InverseTransformPoint(Vector3 point)
+        public Vector3 InverseTransformPoint(Vector3 point)
         {
             Vector3 p = parent_ == null ? point : parent_.InverseTransformPoint(point);
             return Vector3.Scale(Quaternion.Inverse(localRot) * (p - localPos), Inverse(localScl));
