@@ -26,6 +26,7 @@ using offlinePlayHandlerNS;
 using UnityEngine;
 using com.telbeno.cabinet.model;
 using UnityEngine.SceneManagement;
+using SlotsGame.SharedResources;
 using BDebug = UnityEngine.Debug;
 
 public abstract class AbstractGameController : Singleton<AbstractGameController>

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
+using SlotsGame.SharedResources;
 /// <summary>
 /// Base for a grid of slots. Awake calls Setup, which builds the slots through AssembleSlots.
 /// </summary>

@@ -14,6 +14,8 @@ using Newtonsoft.Json.Linq;
 using Core.Gameplay;
 using uniLynx.service;
 using Toped;
+using SlotsGame.SharedResources;
+using PassKit;
 
 [Serializable]
 public class AbstractGridData

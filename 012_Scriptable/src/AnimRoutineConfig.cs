@@ -1,11 +1,5 @@
 using UnityEngine;
 
-public enum EAnimTimeType
-{
-    DURATION,
-    SPEED
-}
-
 /// <summary>
 /// Shared settings of a pooled animation. magnitude is the distance between start and end and is
 /// set only by the typed subclass.

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using _Core._Scripts.Utility;
 using UnityEngine;
+using QuavoVia.Easing;
 using Random = UnityEngine.Random;
 
 /// <summary>

@@ -7,6 +7,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using _Core._Scripts.Utility;
+using SlotsGame.SharedResources;
 using static UnityEngine.Debug;
 
 public abstract class BaseGrid  : AbstractGrid

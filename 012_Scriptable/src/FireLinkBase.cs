@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using SlotsGame.SharedResources;
 
 /// <summary>
 /// Free-play grid that parses per-play data into GridData and FireLinkData. Play and win output are

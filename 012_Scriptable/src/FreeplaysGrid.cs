@@ -7,6 +7,7 @@ using TMPro;
 using UnityEngine;
 using _Core._Scripts.Utility;
 using com.telbeno.cabinet;
+using SlotsGame.SharedResources;
 
 /// <summary>
 /// Base for the free-play bonus grid. Subclasses supply the plays and win displays, and

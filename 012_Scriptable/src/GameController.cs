@@ -5,6 +5,7 @@ using _Core._Scripts.Utility;
 using com.telbeno.cabinet;
 using com.telbeno.cabinet.events;
 using UnityEngine;
+using SlotsGame.SharedResources;
 
 //Base class to control Slot loops and events.
 public class GameController : AbstractGameController

@@ -1,6 +1,7 @@
 using com.telbeno.common.log;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 
 public class GameRecallEntry : LogLine
 {

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
+using SlotsGame.SharedResources;
 
 [System.Serializable]
 public class GenerateRandomFloat : MonoBehaviour

@@ -2,6 +2,7 @@ using System.Collections;
 using UnityEngine;
 
 using NaughtyAttributes;
+using SlotsGame.SharedResources;
 
 public class GroupOfEvents : Sender_Generic, IParallelTask, ISpeedScalable
 {

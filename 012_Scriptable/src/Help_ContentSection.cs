@@ -1,6 +1,7 @@
 using QuavoVia.Easing;
 using UnityEngine;
 using UnityEngine.UI;
+using SlotsGame.SharedResources;
 
 /// <summary>
 /// Base for one help section: the look of its tab button, plus show and hide. Subclasses fill in

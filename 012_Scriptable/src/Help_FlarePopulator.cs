@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using SlotsGame.SharedResources;
 
 /// <summary>
 /// Lists prize values beside ticket counts, once from the split paytable and once from the flare

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using com.telbeno.common.log;
+using SlotsGame.SharedResources;
 
 /// <summary>
 /// Fills the per-symbol prize displays found among its children, plus the bonus flare tables.

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using SlotsGame.SharedResources;
 
 /// <summary>
 /// Display one row representing a symbol in the help screen

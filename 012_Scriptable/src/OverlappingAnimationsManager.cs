@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using SlotsGame.Utility;
 
 public class OverlappingAnimationsManager : MonoBehaviour
 {

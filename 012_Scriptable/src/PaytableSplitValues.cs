@@ -6,6 +6,7 @@ using System.Text.Json;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using com.telbeno.cabinet.network;
+using SlotsGame.SharedResources;
 
 /// <summary>
 ///     A helper class for viewing game data easily in the Unity Editor.

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using System.Text.Json;
 using UnityEngine;
+using SlotsGame.SharedResources;
 using Random = UnityEngine.Random;
 
 /// <summary>

@@ -8,6 +8,7 @@ using com.telbeno.common.log;
 using com.telbeno.common.utils;
 using Newtonsoft.Json;
 using UnityEngine;
+using SlotsGame.SharedResources;
 
 public class PulltabsPlayer : MonoBehaviour
 {

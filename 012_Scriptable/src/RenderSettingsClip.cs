@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.Playables;
 using UnityEngine.Timeline;
+using Cabinet.PlayableTween;
 
 [Serializable]
 public class RenderSettingsClip : TweenClipBase<RenderSettingsBehaviour>

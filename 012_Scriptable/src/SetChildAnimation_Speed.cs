@@ -1,6 +1,7 @@
 using NaughtyAttributes;
 using UnityEngine;
 using UnityEngine.Playables;
+using SlotsGame.SharedResources;
 
 //-----------------------------------------------------------------
 

@@ -1,6 +1,7 @@
 using System.Collections;
 using NaughtyAttributes;
 using UnityEngine;
+using SlotsGame.SharedResources;
 
 //-----------------------------------------------------------------
 

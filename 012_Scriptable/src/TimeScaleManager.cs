@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using SlotsGame.SharedResources;
 
 /// <summary>
 /// Each frame blends the queued speed-up and slow-down curves into Time.timeScale, then eases back

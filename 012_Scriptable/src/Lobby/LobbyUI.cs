@@ -1,6 +1,5 @@
 namespace Lobby
 {
-    using Button;
     using com.telbeno.common.log;
     using com.telbeno.common.model;
     using com.telbeno.cabinet;

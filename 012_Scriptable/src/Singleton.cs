@@ -1,0 +1,65 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// One live instance of T: set in Awake, found among the live objects when asked for before that,
+/// and cleared when it is destroyed. A subclass may keep its object across scene loads
+/// (dontDestroyOnLoad) and destroy any later copy (destroyNewInstances).
+/// </summary>
+public class Singleton<T> : MonoBehaviour where T : Singleton<T>
+{
+    private static T instance;
+
+    public static T Instance
+    {
+        get
+        {
+            if (instance == null)
+            {
+                instance = FindObjectOfType<T>();
+            }
+            return instance;
+        }
+    }
+
+    public static U InstanceAs<U>() where U : T
+    {
+        return Instance as U;
+    }
+
+    public static void IfInstanceNotNull(Action<T> action)
+    {
+        T current = Instance;
+        if (current != null)
+        {
+            action?.Invoke(current);
+        }
+    }
+
+    protected virtual bool dontDestroyOnLoad => false;
+
+    protected virtual bool destroyNewInstances => false;
+
+    protected virtual void Awake()
+    {
+        if (instance != null && instance != this && destroyNewInstances)
+        {
+            Destroy(gameObject);
+            return;
+        }
+
+        instance = (T)this;
+        if (dontDestroyOnLoad)
+        {
+            DontDestroyOnLoad(gameObject);
+        }
+    }
+
+    protected virtual void OnDestroy()
+    {
+        if (instance == this)
+        {
+            instance = null;
+        }
+    }
+}
