@@ -12,8 +12,6 @@ using core.services.client.model;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Core.Gameplay;
-using uniLynx.service;
-using Toped;
 using SlotsGame.SharedResources;
 using PassKit;
 

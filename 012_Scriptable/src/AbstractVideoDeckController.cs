@@ -2,7 +2,6 @@ using System.Collections;
 using System.Linq;
 using System.Collections.Generic;
 using com.telbeno.cabinet;
-using pilotgames.cabinet.events;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Rendering.Universal;

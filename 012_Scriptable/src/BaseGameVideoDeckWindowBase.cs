@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Linq;
 using com.telbeno.common.log;
-using pilotgames.cabinet.events;
 using TMPro;
 
 

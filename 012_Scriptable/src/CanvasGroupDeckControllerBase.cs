@@ -1,6 +1,5 @@
 using UnityEngine;
 using QuavoVia.Easing;
-using pilotgames.cabinet.log;
 using UnityEngine.Rendering.Universal;
 using com.telbeno.common.log;
 

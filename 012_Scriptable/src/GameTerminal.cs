@@ -18,7 +18,6 @@ using com.telbeno.common.network;
 using com.telbeno.common.utils;
 using com.telbeno.hardware;
 using com.telbeno.utils;
-using OperatorMenuScreen;
 using Packages.telbeno_common.Runtime.Utils;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Pilot.Utils;
 using com.telbeno.common.log;
 
 public class HackTools : MonoBehaviour

@@ -1,4 +1,3 @@
-using Pilot.Localization;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

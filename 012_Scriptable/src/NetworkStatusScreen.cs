@@ -1,6 +1,5 @@
 using _Core._Scripts.Core;
 using com.telbeno.cabinet;
-using pigeonlib;
 using UnityEngine;
 
 public class NetworkStatusScreen : MonoBehaviour

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using _Core._Scripts.Utility;
 using Lobby;
-using Packages.pilotgames_common.Runtime.Utils;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.ResourceManagement.AsyncOperations;

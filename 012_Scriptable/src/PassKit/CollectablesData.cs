@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
-using PassKit.Pulltabs;
-using SlotsGame.Tools;
 
 namespace PassKit
 {
-    using Settings;
     using SlotsGame.SharedResources;
 
     /// <summary>

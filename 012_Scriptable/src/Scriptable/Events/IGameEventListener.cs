@@ -1,5 +1,4 @@
 using _Core._Scripts.Entities;
-using _Core._Scripts.Singleton;
 using UnityEngine;
 using UnityEngine.Scripting;
 using Lannovan.GameTerminal.Slots;

@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using com.telbeno.cabinet.network;
-using SlotsGame.Tools;
-using PassKit.Pulltabs;
 using Random = UnityEngine.Random;
-using ISlotsGame.SharedResources;
 using SlotsGame.Utility;
 
 namespace SlotsGame.SharedResources

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using SlotsGame.Settings;
 using SlotsGame.Utility;
 
 namespace SlotsGame.SharedResources

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using ISlotsGame.SharedResources;
 using NaughtyAttributes;
-using SlotsGame.Settings;
 using SlotsGame.Utility;
 using UnityEngine;
 using com.telbeno.cabinet.network;

@@ -1,8 +1,6 @@
 using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
-using PassKit.Pulltabs;
-using SlotsGame.Settings;
 using SlotsGame.Utility;
 using System;
 

@@ -1,8 +1,5 @@
 using com.telbeno.cabinet.network;
-using ISlotsGame.SharedResources;
 using NaughtyAttributes;
-using SlotsGame.Settings;
-using SlotsGame.Tools;
 using SlotsGame.Utility;
 using UnityEngine;
 
