@@ -11,6 +11,8 @@ namespace TMPro
     public abstract class TMP_Text : MaskableGraphic
     {
         static readonly Regex RichTextTag = new Regex("<[^<>]*>");
+        // The quad's two triangles, by its vertices: bottom left, top left, top right, bottom right.
+        static readonly int[] QuadTriangles = { 0, 1, 2, 2, 3, 0 };
         static readonly HashSet<TMP_Text> changed = new HashSet<TMP_Text>();
         string m_text = "";
         bool m_havePropertiesChanged;
@@ -185,13 +187,7 @@ namespace TMPro
                     normals[v] = new Vector3(0f, 0f, -1f);
                     tangents[v] = new Vector4(-1f, 0f, 0f, 1f);
                 }
-                int t = vertex / 4 * 6;
-                triangles[t] = vertex;
-                triangles[t + 1] = vertex + 1;
-                triangles[t + 2] = vertex + 2;
-                triangles[t + 3] = vertex + 2;
-                triangles[t + 4] = vertex + 3;
-                triangles[t + 5] = vertex;
+                for (int k = 0; k < 6; k++) triangles[vertex / 4 * 6 + k] = vertex + QuadTriangles[k];
                 vertex += 4;
             }
             info.meshInfo = new[]
