@@ -9,6 +9,6 @@ namespace TMPro
     {
         Mesh m_mesh;
 
-        public Mesh mesh => m_mesh ?? (m_mesh = new Mesh());
+        public new Mesh mesh => m_mesh ?? (m_mesh = new Mesh());
     }
 }

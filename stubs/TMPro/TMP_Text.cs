@@ -79,10 +79,16 @@ namespace TMPro
             }
         }
 
-        public Mesh mesh => m_mesh ?? (m_mesh = new Mesh());
+        public new Mesh mesh => m_mesh ?? (m_mesh = new Mesh());
 
         // Raised after the layout, before the geometry goes to the mesh: handlers may move the vertices.
         public event Action<TMP_TextInfo> OnPreRenderText;
+
+        // A change to the graphic (its colour, its enabling) lays the text out again.
+        public override void SetVerticesDirty()
+        {
+            havePropertiesChanged = true;
+        }
 
         public void SetText(string sourceText, bool syncTextInputBox = true)
         {
