@@ -79,6 +79,12 @@ namespace UnityEngine
             return children[index];
         }
 
+        public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
+        {
+            this.position = position;
+            this.rotation = rotation;
+        }
+
         public void SetParent(Transform parent)
         {
             SetParent(parent, true);
