@@ -181,7 +181,7 @@ namespace UnityEngine
                 if (b.started && b.isActiveAndEnabled) SendMessage(b, message);
         }
 
-        // A method of the type or its bases by name, public or not, as Unity finds its messages.
+        // A method of the type or its bases by name, public or not, as Unity finds its messages; the form without a parameter first.
         internal static MethodInfo FindMethod(Type type, string name)
         {
             lock (methods)
@@ -189,7 +189,8 @@ namespace UnityEngine
                 if (methods.TryGetValue((type, name), out MethodInfo found)) return found;
                 for (Type t = type; t != null && found == null; t = t.BaseType)
                     found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                        .FirstOrDefault(m => m.Name == name && m.GetParameters().Length <= 1);
+                        .Where(m => m.Name == name && m.GetParameters().Length <= 1)
+                        .OrderBy(m => m.GetParameters().Length).FirstOrDefault();
                 methods[(type, name)] = found;
                 return found;
             }
