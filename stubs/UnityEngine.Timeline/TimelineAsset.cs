@@ -1,6 +1,7 @@
 // Stand-in for Unity's UnityEngine.Timeline.TimelineAsset: a timeline of tracks; played by a director, each track's mixer runs with the object
 // bound to the track.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.Playables;
 
 namespace UnityEngine.Timeline
@@ -27,16 +28,7 @@ namespace UnityEngine.Timeline
         }
 
         // The end of the last clip.
-        public override double duration
-        {
-            get
-            {
-                double end = 0d;
-                foreach (TrackAsset track in m_Tracks)
-                    if (track.duration > end) end = track.duration;
-                return end;
-            }
-        }
+        public override double duration => m_Tracks.Select(t => t.duration).DefaultIfEmpty(0d).Max();
 
         public override Playable CreatePlayable(PlayableGraph graph, GameObject owner)
         {

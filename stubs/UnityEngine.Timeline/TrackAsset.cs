@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.Timeline.TrackAsset: a track of a timeline: its clips, and the mixer that blends their playables.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.Playables;
 
 namespace UnityEngine.Timeline
@@ -13,16 +14,7 @@ namespace UnityEngine.Timeline
             return m_Clips;
         }
 
-        public override double duration
-        {
-            get
-            {
-                double end = 0d;
-                foreach (TimelineClip clip in m_Clips)
-                    if (clip.end > end) end = clip.end;
-                return end;
-            }
-        }
+        public override double duration => m_Clips.Select(c => c.end).DefaultIfEmpty(0d).Max();
 
         public override Playable CreatePlayable(PlayableGraph graph, GameObject owner)
         {
