@@ -10,7 +10,6 @@ namespace UnityEngine.Playables
         readonly Dictionary<Object, Object> bindings = new Dictionary<Object, Object>();
         PlayableGraph graph;
         Playable root;
-        bool ticking;
 
         public PlayableAsset playableAsset { get; set; }
 
@@ -39,7 +38,7 @@ namespace UnityEngine.Playables
 
         internal override void OnDestroying()
         {
-            Tick(false);
+            FrameTicker.Set(OnFrame, false);
             graph.Destroy();
             base.OnDestroying();
         }
@@ -63,7 +62,7 @@ namespace UnityEngine.Playables
             if (playableAsset == null) return;
             if (!graph.IsValid()) RebuildGraph();
             state = PlayState.Playing;
-            Tick(true);
+            FrameTicker.Set(OnFrame, true);
         }
 
         public void Pause()
@@ -80,7 +79,7 @@ namespace UnityEngine.Playables
         public void Stop()
         {
             bool wasBuilt = graph.IsValid();
-            Tick(false);
+            FrameTicker.Set(OnFrame, false);
             state = PlayState.Paused;
             time = initialTime;
             if (!wasBuilt) return;
@@ -117,13 +116,6 @@ namespace UnityEngine.Playables
             return key != null && bindings.TryGetValue(key, out Object value) ? value : null;
         }
 
-        void Tick(bool on)
-        {
-            if (on == ticking) return;
-            ticking = on;
-            if (on) PlayerLoopDriver.frameUpdate += OnFrame;
-            else PlayerLoopDriver.frameUpdate -= OnFrame;
-        }
 
         void OnFrame()
         {
