@@ -1,7 +1,8 @@
 // Stand-in for Unity's Addressables: the player ships no content catalog, so the main catalog it
 // loads is empty; keys are looked up in the loaded catalogs, and every operation is finished when
-// it is handed out.
+// it is handed out. Loads of assets finish Failed with an exception naming the key, as nothing holds them.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.AddressableAssets.ResourceLocators;
@@ -10,8 +11,17 @@ using UnityEngine.ResourceManagement.ResourceLocations;
 
 namespace UnityEngine.AddressableAssets
 {
-    public static class Addressables
+    public static partial class Addressables
     {
+        // How the assets found under several keys are put together.
+        public enum MergeMode
+        {
+            None = 0,
+            UseFirst = 0,
+            Union,
+            Intersection
+        }
+
         static readonly List<IResourceLocator> locators = new List<IResourceLocator>();
 
         public static Func<IResourceLocation, string> InternalIdTransformFunc { get; set; }
@@ -27,6 +37,21 @@ namespace UnityEngine.AddressableAssets
                 locators.Add(main);
             }
             return new AsyncOperationHandle<IResourceLocator>(main, null);
+        }
+
+        public static AsyncOperationHandle<TObject> LoadAssetAsync<TObject>(object key)
+        {
+            return new AsyncOperationHandle<TObject>(default, NotFound(key));
+        }
+
+        public static AsyncOperationHandle<IList<TObject>> LoadAssetsAsync<TObject>(IEnumerable keys, Action<TObject> callback, MergeMode mode, bool releaseDependenciesOnFailure = true)
+        {
+            return new AsyncOperationHandle<IList<TObject>>(null, NotFound(string.Join(", ", keys.Cast<object>())));
+        }
+
+        static Exception NotFound(object key)
+        {
+            return new KeyNotFoundException("No content holds the key '" + key + "': the player ships no addressable assets.");
         }
 
         public static string ResolveInternalId(string id)
