@@ -1,0 +1,8 @@
+// Stand-in for Unity's SkinnedMeshRenderer: draws a mesh bent by bones; here it holds its settings.
+namespace UnityEngine
+{
+    public class SkinnedMeshRenderer : Renderer
+    {
+        public Mesh sharedMesh { get; set; }
+    }
+}
