@@ -3,5 +3,6 @@ namespace UnityEngine.Rendering.Universal
 {
     public class UniversalRenderPipelineAsset : ScriptableObject
     {
+        public float shadowDistance { get; set; } = 50f;
     }
 }

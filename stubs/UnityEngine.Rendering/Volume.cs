@@ -3,5 +3,11 @@ namespace UnityEngine.Rendering
 {
     public class Volume : MonoBehaviour
     {
+        // 0..1: how much of the volume's effect shows.
+        public float weight { get; set; } = 1f;
+
+        public float priority { get; set; }
+
+        public bool isGlobal { get; set; } = true;
     }
 }

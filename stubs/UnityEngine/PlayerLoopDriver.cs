@@ -32,10 +32,13 @@ namespace UnityEngine
         // Raised once a frame, after Update and the coroutines, before LateUpdate: other stand-ins (tweens, Spine) run on it.
         public static event Action frameUpdate;
 
+        // Raised once a frame after LateUpdate, where Unity renders, before the end-of-frame coroutines: the render pipeline stand-in runs on it.
+        internal static event Action render;
+
         // True once Quit has run (after Application.Quit, at the end of that frame).
         public static bool hasQuit { get; private set; }
 
-        // One frame: time advances, Start, FixedUpdate as due, Update, Invokes, coroutines, frameUpdate, LateUpdate,
+        // One frame: time advances, Start, FixedUpdate as due, Update, Invokes, coroutines, frameUpdate, LateUpdate, render,
         // end-of-frame coroutines, then the destruction asked for; a quit asked for ends the frame.
         public static void Step()
         {
@@ -75,6 +78,7 @@ namespace UnityEngine
                     }
                 }
             ForEachBehaviour("LateUpdate");
+            render?.Invoke();
             RunCoroutines(c => c.waitingFor is WaitForEndOfFrame);
             Object[] doomed = destroys.ToArray();
             destroys.Clear();

@@ -19,6 +19,7 @@ namespace UnityEngine
             this.height = height;
             this.colorFormat = colorFormat;
             this.depthBufferBits = depthBufferBits;
+            autoGenerateMips = true;
         }
 
         public int width { get; set; }
@@ -28,6 +29,8 @@ namespace UnityEngine
         public RenderTextureFormat colorFormat { get; set; }
 
         public int depthBufferBits { get; set; }
+
+        public bool autoGenerateMips { get; set; }
 
         // 8 bits a channel, as the player reads its screen back.
         public GraphicsFormat graphicsFormat => GraphicsFormat.R8G8B8A8_UNorm;
