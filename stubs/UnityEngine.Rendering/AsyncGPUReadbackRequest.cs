@@ -15,8 +15,6 @@ namespace UnityEngine.Rendering
             hasError = layers == null;
         }
 
-        public bool done => true;
-
         public bool hasError { get; }
 
         public int width { get; }

@@ -11,8 +11,6 @@ namespace UnityEngine.Rendering
 
         public string name { get; set; } = "";
 
-        public int sizeInBytes => commands.Count;
-
         public void GetTemporaryRT(int nameID, RenderTextureDescriptor desc)
         {
             commands.Add(() =>

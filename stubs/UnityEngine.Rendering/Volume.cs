@@ -5,9 +5,5 @@ namespace UnityEngine.Rendering
     {
         // 0..1: how much of the volume's effect shows.
         public float weight { get; set; } = 1f;
-
-        public float priority { get; set; }
-
-        public bool isGlobal { get; set; } = true;
     }
 }

@@ -13,8 +13,6 @@ namespace UnityEngine.SceneManagement
 
         public string name { get; }
 
-        public bool isLoaded => SceneManager.IsLoaded(this);
-
         public bool IsValid() => handle != 0;
 
         public static bool operator ==(Scene lhs, Scene rhs) => lhs.handle == rhs.handle;

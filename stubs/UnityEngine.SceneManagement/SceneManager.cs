@@ -24,8 +24,6 @@ namespace UnityEngine.SceneManagement
             return loaded.Find(s => s.name == name);
         }
 
-        public static Scene GetActiveScene() => active;
-
         public static bool SetActiveScene(Scene scene)
         {
             if (!IsLoaded(scene)) throw new ArgumentException("SceneManager.SetActiveScene failed; scene '" + scene.name + "' is not loaded and therefore cannot be set active");

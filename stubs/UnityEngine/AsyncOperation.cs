@@ -11,8 +11,6 @@ namespace UnityEngine
 
         public float progress => isDone ? 1f : 0f;
 
-        public bool allowSceneActivation { get; set; } = true;
-
         // Called at once when the operation is already done.
         public event Action<AsyncOperation> completed
         {

@@ -25,10 +25,6 @@ namespace UnityEngine
 
         public float focalLength { get; set; } = 50f;
 
-        public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
-
-        public int cullingMask { get; set; } = -1;
-
         // The part of the target it draws on, 0..1 of its width and height.
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 
@@ -93,11 +89,6 @@ namespace UnityEngine
             customWorldToCamera = null;
         }
 
-        public void ResetAspect()
-        {
-            customAspect = null;
-        }
-
         // Enabled cameras on active objects tagged MainCamera: the first of them.
         public static Camera main => allCameras.FirstOrDefault(c => c.CompareTag("MainCamera"));
 
@@ -113,8 +104,6 @@ namespace UnityEngine
             nearClipPlane = other.nearClipPlane;
             farClipPlane = other.farClipPlane;
             focalLength = other.focalLength;
-            backgroundColor = other.backgroundColor;
-            cullingMask = other.cullingMask;
             rect = other.rect;
             targetTexture = other.targetTexture;
             targetDisplay = other.targetDisplay;

@@ -7,17 +7,11 @@ namespace UnityEngine
 
         public static Display[] displays { get; } = { new Display() };
 
-        public static Display main => displays[0];
-
         public bool active { get; private set; } = true;
 
         public int renderingWidth => width ?? Screen.width;
 
         public int renderingHeight => height ?? Screen.height;
-
-        public int systemWidth => renderingWidth;
-
-        public int systemHeight => renderingHeight;
 
         public void Activate()
         {

@@ -22,12 +22,6 @@ namespace UnityEngine
             set { alphas = value.OrderBy(k => k.time).ToArray(); }
         }
 
-        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
-        {
-            this.colorKeys = colorKeys;
-            this.alphaKeys = alphaKeys;
-        }
-
         // Linear blend between the keys on either side of time; before the first key and after the last, that key's value.
         public Color Evaluate(float time)
         {

@@ -15,11 +15,6 @@ namespace UnityEngine
             return Encode(tex.GetPixels32(), tex.width, tex.height, ImageFormat.Jpeg, quality);
         }
 
-        public static byte[] EncodeToPNG(this Texture2D tex)
-        {
-            return Encode(tex.GetPixels32(), tex.width, tex.height, ImageFormat.Png, 100);
-        }
-
         // The texture takes the image's size and pixels; false when the data is no image.
         public static bool LoadImage(this Texture2D tex, byte[] data)
         {

@@ -4,7 +4,5 @@ namespace UnityEngine
     public class Light : Behaviour
     {
         public float intensity { get; set; } = 1f;
-
-        public Color color { get; set; } = Color.white;
     }
 }

@@ -23,10 +23,5 @@ namespace UnityEngine
         {
             return positions[index];
         }
-
-        public void SetPositions(Vector3[] newPositions)
-        {
-            System.Array.Copy(newPositions, positions, Mathf.Min(newPositions.Length, positions.Length));
-        }
     }
 }

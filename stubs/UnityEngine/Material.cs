@@ -29,12 +29,6 @@ namespace UnityEngine
             set { SetColor("_Color", value); }
         }
 
-        public Texture mainTexture
-        {
-            get { return GetTexture("_MainTex"); }
-            set { SetTexture("_MainTex", value); }
-        }
-
         public bool HasProperty(string name) => values.ContainsKey(Shader.PropertyToID(name));
 
         public void SetFloat(string name, float value) => values[Shader.PropertyToID(name)] = value;
@@ -49,10 +43,6 @@ namespace UnityEngine
 
         public void SetVector(int nameID, Vector4 value) => values[nameID] = value;
 
-        public Vector4 GetVector(string name) => GetVector(Shader.PropertyToID(name));
-
-        public Vector4 GetVector(int nameID) => values.TryGetValue(nameID, out object v) && v is Vector4 f ? f : Vector4.zero;
-
         public void SetColor(string name, Color value) => values[Shader.PropertyToID(name)] = value;
 
         public void SetColor(int nameID, Color value) => values[nameID] = value;
@@ -64,9 +54,5 @@ namespace UnityEngine
         public void SetTexture(string name, Texture value) => values[Shader.PropertyToID(name)] = value;
 
         public void SetTexture(int nameID, Texture value) => values[nameID] = value;
-
-        public Texture GetTexture(string name) => GetTexture(Shader.PropertyToID(name));
-
-        public Texture GetTexture(int nameID) => values.TryGetValue(nameID, out object v) ? v as Texture : null;
     }
 }

@@ -7,8 +7,6 @@ namespace UnityEngine
     {
         internal readonly Dictionary<int, object> values = new Dictionary<int, object>();
 
-        public bool isEmpty => values.Count == 0;
-
         public void Clear() => values.Clear();
 
         public void SetFloat(string name, float value) => values[Shader.PropertyToID(name)] = value;
@@ -26,13 +24,5 @@ namespace UnityEngine
         public void SetTexture(string name, Texture value) => values[Shader.PropertyToID(name)] = value;
 
         public void SetTexture(int nameID, Texture value) => values[nameID] = value;
-
-        public float GetFloat(int nameID) => values.TryGetValue(nameID, out object v) && v is float f ? f : 0f;
-
-        public Vector4 GetVector(int nameID) => values.TryGetValue(nameID, out object v) && v is Vector4 f ? f : Vector4.zero;
-
-        public Color GetColor(int nameID) => values.TryGetValue(nameID, out object v) && v is Color c ? c : Color.clear;
-
-        public Texture GetTexture(int nameID) => values.TryGetValue(nameID, out object v) ? v as Texture : null;
     }
 }

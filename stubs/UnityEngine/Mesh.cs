@@ -55,8 +55,6 @@ namespace UnityEngine
             set { triangleArray = (int[])value.Clone(); }
         }
 
-        public int vertexCount => vertexArray.Length;
-
         public void Clear()
         {
             vertexArray = new Vector3[0];

@@ -23,12 +23,6 @@ namespace UnityEngine
             set { shared = new[] { value }; instanced = false; }
         }
 
-        public Material[] sharedMaterials
-        {
-            get { return (Material[])shared.Clone(); }
-            set { shared = (Material[])value.Clone(); instanced = false; }
-        }
-
         // The renderer's own copy of its first material, made on first use, as Unity does.
         public Material material
         {
@@ -49,10 +43,10 @@ namespace UnityEngine
                 }
                 return (Material[])shared.Clone();
             }
-            set { sharedMaterials = value; instanced = true; }
+            set { shared = (Material[])value.Clone(); instanced = true; }
         }
 
-        public bool HasPropertyBlock() => block != null && !block.isEmpty;
+        public bool HasPropertyBlock() => block != null && block.values.Count > 0;
 
         // Copies the renderer's values into the block given.
         public void GetPropertyBlock(MaterialPropertyBlock properties)

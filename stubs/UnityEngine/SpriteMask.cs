@@ -1,8 +1,7 @@
-// Stand-in for Unity's SpriteMask: a sprite that masks other sprites; here it holds its sprite.
+// Stand-in for Unity's SpriteMask: a sprite that masks other sprites; here it holds its settings.
 namespace UnityEngine
 {
     public class SpriteMask : Renderer
     {
-        public Sprite sprite { get; set; }
     }
 }

@@ -9,10 +9,6 @@ namespace UnityEngine
 
         public Color color { get; set; } = Color.white;
 
-        public bool flipX { get; set; }
-
-        public bool flipY { get; set; }
-
         public SpriteMaskInteraction maskInteraction { get; set; }
 
         // The drawn size in local units: the sprite's own size until set.

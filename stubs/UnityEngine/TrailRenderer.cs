@@ -5,9 +5,5 @@ namespace UnityEngine
     {
         // How long in seconds a point of the trail lasts.
         public float time { get; set; } = 5f;
-
-        public void Clear()
-        {
-        }
     }
 }
