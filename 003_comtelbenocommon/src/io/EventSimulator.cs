@@ -3,6 +3,7 @@ using com.telbeno.common.events;
 using com.telbeno.common.hal;
 using com.telbeno.common.model;
 using UnityEngine;
+using BatteryStatus = com.telbeno.common.model.BatteryStatus;
 
 namespace com.telbeno.common.io
 {
