@@ -2,8 +2,6 @@ using System;
 using com.telbeno.common.events;
 using com.telbeno.common.hal;
 using com.telbeno.common.model;
-using UnityEngine;
-using BatteryStatus = com.telbeno.common.model.BatteryStatus;
 
 namespace com.telbeno.common.io
 {
