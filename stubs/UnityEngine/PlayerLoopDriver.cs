@@ -32,10 +32,13 @@ namespace UnityEngine
         // Raised once a frame, after Update and the coroutines, before LateUpdate: other stand-ins (tweens, Spine) run on it.
         public static event Action frameUpdate;
 
+        // Raised once a frame after LateUpdate, where Unity renders, before the end-of-frame coroutines: the render pipeline stand-in runs on it.
+        internal static event Action render;
+
         // True once Quit has run (after Application.Quit, at the end of that frame).
         public static bool hasQuit { get; private set; }
 
-        // One frame: time advances, Start, FixedUpdate as due, Update, Invokes, coroutines, frameUpdate, LateUpdate,
+        // One frame: time advances, Start, FixedUpdate as due, Update, Invokes, coroutines, frameUpdate, LateUpdate, render,
         // end-of-frame coroutines, then the destruction asked for; a quit asked for ends the frame.
         public static void Step()
         {
@@ -75,6 +78,7 @@ namespace UnityEngine
                     }
                 }
             ForEachBehaviour("LateUpdate");
+            render?.Invoke();
             RunCoroutines(c => c.waitingFor is WaitForEndOfFrame);
             Object[] doomed = destroys.ToArray();
             destroys.Clear();
@@ -181,7 +185,7 @@ namespace UnityEngine
                 if (b.started && b.isActiveAndEnabled) SendMessage(b, message);
         }
 
-        // A method of the type or its bases by name, public or not, as Unity finds its messages.
+        // A method of the type or its bases by name, public or not, as Unity finds its messages; the form without a parameter first.
         internal static MethodInfo FindMethod(Type type, string name)
         {
             lock (methods)
@@ -189,7 +193,8 @@ namespace UnityEngine
                 if (methods.TryGetValue((type, name), out MethodInfo found)) return found;
                 for (Type t = type; t != null && found == null; t = t.BaseType)
                     found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                        .FirstOrDefault(m => m.Name == name && m.GetParameters().Length <= 1);
+                        .Where(m => m.Name == name && m.GetParameters().Length <= 1)
+                        .OrderBy(m => m.GetParameters().Length).FirstOrDefault();
                 methods[(type, name)] = found;
                 return found;
             }

@@ -2,7 +2,6 @@ using System;
 using com.telbeno.common.events;
 using com.telbeno.common.hal;
 using com.telbeno.common.model;
-using UnityEngine;
 
 namespace com.telbeno.common.io
 {
