@@ -1,4 +1,3 @@
-using Cysharp.Threading.Tasks;
 using QuavoVia.Easing;
 using System.Collections;
 using System.Collections.Generic;
@@ -18,10 +17,7 @@ using com.telbeno.common;
 using com.telbeno.common.log;
 using com.telbeno.common.model;
 using com.telbeno.common.network;
-using HardwareUtility;
 using NaughtyAttributes;
-using static UnityEngine.Rendering.DebugUI;
-using UMessage = com.telbeno.utility.i18n.Text;
 using offlinePlayHandlerNS;
 using UnityEngine;
 using com.telbeno.cabinet.model;

@@ -1,6 +1,4 @@
 using com.telbeno.cabinet.events;
-using com.telbeno.common.GS2C;
-using com.telbeno.platform.games.PulltabsPB.core.models.rew;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,6 +1,3 @@
-using com.telbeno.common.GS2C;
-using com.telbeno.platform.games.PulltabsPB.core.models.rew;
-using core.models.rew;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -4,14 +4,11 @@ using System.Linq;
 
 using UnityEngine;
 
-using com.telbeno.common.core.service;
 using com.telbeno.common.log;
 using core.models;
 using System.Text.Json.Nodes;
-using core.services.client.model;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Core.Gameplay;
 using SlotsGame.SharedResources;
 using PassKit;
 

@@ -1,5 +1,4 @@
 using com.telbeno.cabinet.events;
-using com.telbeno.common.GS2C;
 using System;
 using UnityEngine;
 

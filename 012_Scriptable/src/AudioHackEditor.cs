@@ -1,4 +1,3 @@
-using Core._Scripts.Input;
 using QuavoVia.Pool;
 using System;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Diagnostics;
 
 /// <summary>
 /// Counts revealed slots in groups of TOTAL_SYMBOLS_PER_COLUMN per column. It plays a rising

@@ -1,4 +1,3 @@
-using Core.Data;
 using com.telbeno.common.log;
 using UnityEngine;
 using NaughtyAttributes;

@@ -4,8 +4,6 @@ using com.telbeno.cabinet.constants;
 using com.telbeno.cabinet.context;
 using com.telbeno.cabinet.events;
 using com.telbeno.cabinet.fsm;
-using _Core._Scripts.Domain.Requests;
-using GameLogic;
 using UnityEngine;
 using UnityEngine.UI;
 using System;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using TMPro;
 using UnityEngine;
-using _Core._Scripts.Core;
 using com.telbeno.cabinet;
 
 public class ChecksumPanel : OperatorPanel

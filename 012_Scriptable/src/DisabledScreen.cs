@@ -5,7 +5,6 @@ using com.telbeno.cabinet.context;
 using com.telbeno.cabinet.fsm;
 using com.telbeno.cabinet.measurements;
 using com.telbeno.common.log;
-using GameLogic;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -93,7 +92,7 @@ public class DisabledScreen : GameTerminalScreen<DisabledScreen>
         var isSmallDoorOpen = Cabinet.hardwareControl.containsAny(ControlContext.LOCAL_GAMEPLAY);
         var isMainCabinetAccess = tiltController.hasDoorsOpen();
         var hasActiveTutorial = Cabinet.hardwareControl.containsAny(ControlContext.NOT_COMPATIBLE_GAME_TERMINAL_ACCESS);
-        var canAccessSmallDoor = FSM.isInState(CabinetState.TutorialPlaying) || FSM.isInState(CabinetState.TutorialCashOut) || FSM.isInState(CabinetState.TutorialError);
+        var canAccessSmallDoor = Cabinet.FSM.isInState(CabinetState.TutorialPlaying) || Cabinet.FSM.isInState(CabinetState.TutorialCashOut) || Cabinet.FSM.isInState(CabinetState.TutorialError);
         var isDropModeEnabled = Cabinet.status.isInDropMode();
 
         var isUnreachableOrClosedWithoutOpenedTutorial = hasActiveTutorial || (isSmallDoorOpen && (!isMainCabinetAccess || isServerUnreachableOrNotAcceptingPlays));

@@ -5,7 +5,6 @@ using System.Linq;
 
 using _Core._Scripts.Utility;
 
-using Core._Scripts.Input;
 
 using com.telbeno.common.log;
 

@@ -1,4 +1,3 @@
-using telbeno.cabinet.operatormenu;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;

@@ -941,7 +941,7 @@ public class GameTerminal : MonoBehaviour
                     break;
                 case GameEventType.OPERATOR_MENU_WARNING:
                     string warningMessage = (string)evt.Data;
-                    OperatorMenu.SetNewWarning(warningMessage);
+                    screenController.operatorMenuScreen.SetNewWarning(warningMessage);
                     break;
                 case GameEventType.TOGGLE_EDITOR_CONSOLE:
                     EditorConsole console = FindObjectOfType<EditorConsole>();

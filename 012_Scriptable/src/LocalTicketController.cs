@@ -9,7 +9,6 @@ using UnityEngine.ResourceManagement.AsyncOperations;
 using UnityEngine.ResourceManagement.ResourceProviders;
 using core.models;
 using com.telbeno.common.log;
-using _Core.LocalSettings.Scripts;
 using _Core._Scripts.Utility;
 
 public class LocalTicketController : MonoBehaviour

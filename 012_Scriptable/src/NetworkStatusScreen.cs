@@ -1,4 +1,3 @@
-using _Core._Scripts.Core;
 using com.telbeno.cabinet;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using Scripts;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Scriptable.Sheets;
 
 public class ReferenceCamera : MonoBehaviour
 {

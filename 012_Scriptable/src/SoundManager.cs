@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using QuavoVia.Easing;
 using QuavoVia.Pool;
 using UnityEngine;
-using QuavoVia.Event;
 using _Core._Scripts.Utility;
 using UnityEngine.Audio;
-using UnityEngine.Diagnostics;
 
 [RequireComponent(typeof(SFXPoolManager))]
 public class SoundManager : Singleton<SoundManager>

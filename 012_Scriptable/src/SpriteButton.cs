@@ -1,5 +1,4 @@
 using UnityEngine;
-using Utility;
 
 /// <summary>
 /// Note: If you want a 3D Button, you require the following objects under the WorldButton hierarchy to work:

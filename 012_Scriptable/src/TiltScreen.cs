@@ -7,7 +7,6 @@ using _Core._Scripts.Utility;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
-using InvokeAlternatives = com.telbeno.common.InvokeAlternatives;
 
 /// <summary>
 /// Shows hardware tilt notifications at the top, mirrors door tilts in a bottom bar, and shows

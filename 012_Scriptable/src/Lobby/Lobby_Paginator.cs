@@ -5,7 +5,6 @@ namespace Lobby
     using System;
     using System.Collections;
     using System.Collections.Generic;
-    using Tayx.Graphy.Utils.NumString;
     using UnityEngine;
     using UnityEngine.UI;
 

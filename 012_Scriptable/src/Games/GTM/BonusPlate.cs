@@ -1,5 +1,3 @@
-using Core.Scripts.Utility.Extensions;
-using Core.Scripts.Utility.Holders;
 using Games.GTM;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using com.telbeno.common.log;
-using Core.Scripts.Utility.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using _Core._Scripts.Utility;
 using com.telbeno.cabinet;
 using com.telbeno.cabinet.context;
-using Core.Scripts.Audio;
-using QuavoVia.Models;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Playables;

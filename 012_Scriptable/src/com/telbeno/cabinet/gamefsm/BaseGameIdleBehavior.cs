@@ -12,7 +12,6 @@ using com.telbeno.common.platform;
 using offlinePlayHandlerNS;
 using UnityEngine;
 using Timer = System.Timers.Timer;
-using static InputModeHelper;
 
 namespace com.telbeno.cabinet.gamefsm
 {
