@@ -38,15 +38,15 @@ using ZXing.Common;
 
         IEnumerator LoadImage(string url)
         {
-            BarcodeWriter qrcode = new BarcodeWriter();
+            BarcodeWriterPixelData qrcode = new BarcodeWriterPixelData();
             qrcode.Format = ZXing.BarcodeFormat.QR_CODE;
-            // These sizes must match the 256 x 256 texture below. SetPixels32 needs exactly 256 *
-            // 256 = 65,536 pixels.
+            // These sizes must match the 256 x 256 texture below. LoadRawTextureData needs exactly
+            // 256 * 256 = 65,536 pixels of 4 bytes.
             qrcode.Options = new EncodingOptions { Width = 256, Height = 256, Margin = 1 };
 
             var encodedQR = qrcode.Write(url);
             Texture2D qrCodeTexture = new Texture2D(256, 256);
-            qrCodeTexture.SetPixels32(encodedQR);
+            qrCodeTexture.LoadRawTextureData(encodedQR.Pixels);
             qrCodeTexture.Apply();
 
             Sprite newSprite = TextureToSprite(qrCodeTexture);

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 public class SetMeshColor : MonoBehaviour
@@ -22,7 +21,7 @@ public class SetMeshColor : MonoBehaviour
             cachedColors = new Color32[mesh.vertices.Length];
         }
 
-        Array.Fill(cachedColors, color);
+        for (int i = 0; i < cachedColors.Length; i++) cachedColors[i] = color;
         mesh.SetColors(cachedColors);
     }
 }

@@ -118,7 +118,7 @@ public class TestGoldfinger : MonoBehaviour
         currentPattern = ClampAndCycleBoundaries(currentPattern + val, 0, MAX_PATTERNS);        
         lightPattern = (IPatternLight.LightPattern)currentPattern;
         // Only the first character of the enum name is shown.
-        patternText.text = "PATTERN: " + $"{lightPattern}"[0..1];
+        patternText.text = "PATTERN: " + $"{lightPattern}".Substring(0, 1);
     }
 
     private void OnChangeColor(int val)
@@ -148,7 +148,7 @@ public class TestGoldfinger : MonoBehaviour
         {
             Cabinet.HAL.patternlights.pattern(lightPattern, lightColor, speedLevel, brightnessLevel);
         }
-        currentLog.Append($"\nColor:{lightColor}, Bright:{brightnessLevel}, Speed:{speedLevel}, Mode:{$"{lightPattern}"[0..1]}");
+        currentLog.Append($"\nColor:{lightColor}, Bright:{brightnessLevel}, Speed:{speedLevel}, Mode:{$"{lightPattern}".Substring(0, 1)}");
         logText.text = currentLog.ToString();
     }
 
@@ -225,7 +225,7 @@ public class TestGoldfinger : MonoBehaviour
     {
         testInfoText.text = 
             $"TEST CASE {i}/{count}\n\n" +
-            $"Mode: {$"{lightsData.pattern}"[0..1]}\n" + 
+            $"Mode: {$"{lightsData.pattern}".Substring(0, 1)}\n" + 
             $"Color: {lightsData.color}\n" +
             $"Brightness: {lightsData.brightness}\n" +
             $"Speed: {lightsData.speed}\n";

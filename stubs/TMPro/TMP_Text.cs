@@ -50,11 +50,6 @@ namespace TMPro
             }
         }
 
-        public void SetAlpha(float alpha)
-        {
-            this.alpha = alpha;
-        }
-
         public Material fontSharedMaterial { get; set; }
 
         public Material[] fontSharedMaterials => fontSharedMaterial == null ? null : new[] { fontSharedMaterial };

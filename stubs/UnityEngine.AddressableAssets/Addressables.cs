@@ -100,6 +100,12 @@ namespace UnityEngine.AddressableAssets
             Release((AsyncOperationHandle)handle);
         }
 
+        // Releases an asset loaded through Addressables. No load here ever finds an asset, so
+        // there is none to let go.
+        public static void Release<TObject>(TObject obj)
+        {
+        }
+
         static IList<IResourceLocation> Locate(object key, Type type)
         {
             var found = new List<IResourceLocation>();

@@ -103,6 +103,7 @@ namespace UnityEngine.Playables
             graph = PlayableGraph.Create();
             graph.evaluator = Advance;
             root = playableAsset.CreatePlayable(graph, gameObject);
+            graph.root = root;
             foreach (PlayableHandle node in graph.nodes) node.behaviour?.OnGraphStart(new Playable(node));
         }
 
@@ -120,7 +121,8 @@ namespace UnityEngine.Playables
         void OnFrame()
         {
             if (state != PlayState.Playing || !isActiveAndEnabled || timeUpdateMode == DirectorUpdateMode.Manual) return;
-            graph.Evaluate(timeUpdateMode == DirectorUpdateMode.GameTime ? Time.deltaTime : Time.unscaledDeltaTime);
+            float deltaTime = timeUpdateMode == DirectorUpdateMode.GameTime ? Time.deltaTime : Time.unscaledDeltaTime;
+            graph.Evaluate(deltaTime * (float)root.GetSpeed());
         }
 
         // The graph's time moves on by deltaTime; at the end of the asset it wraps, holds or stops as extrapolationMode says.

@@ -39,5 +39,15 @@ namespace UnityEngine.Playables
         {
             playable.GetHandle().time = value;
         }
+
+        public static double GetSpeed<U>(this U playable) where U : struct, IPlayable
+        {
+            return playable.GetHandle()?.speed ?? 1d;
+        }
+
+        public static void SetSpeed<U>(this U playable, double value) where U : struct, IPlayable
+        {
+            playable.GetHandle().speed = value;
+        }
     }
 }

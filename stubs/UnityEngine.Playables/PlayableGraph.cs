@@ -11,6 +11,7 @@ namespace UnityEngine.Playables
             internal readonly List<PlayableHandle> nodes = new List<PlayableHandle>();
             internal Action<float> evaluate;
             internal bool destroyed;
+            internal Playable root;
         }
 
         readonly Data data;
@@ -31,6 +32,17 @@ namespace UnityEngine.Playables
         }
 
         internal IEnumerable<PlayableHandle> nodes => data.nodes;
+
+        // The playable the director built from its asset; the graph has one root.
+        internal Playable root
+        {
+            set { data.root = value; }
+        }
+
+        public Playable GetRootPlayable(int index)
+        {
+            return index == 0 && data != null ? data.root : default;
+        }
 
         internal void Add(PlayableHandle node)
         {

@@ -9,6 +9,8 @@ namespace UnityEngine.Playables
         internal readonly List<PlayableHandle> inputs = new List<PlayableHandle>();
         internal readonly List<float> weights = new List<float>();
         internal double time;
+        // How fast the node's time runs against the graph's; 1 is normal speed.
+        internal double speed = 1d;
         // What the node and its inputs drive (a track's binding), where it is set; else what its output passes on.
         internal object playerData;
 

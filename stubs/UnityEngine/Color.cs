@@ -28,6 +28,16 @@ namespace UnityEngine
         public static Color clear => new Color(0f, 0f, 0f, 0f);
         public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1f);
         public static Color grey => gray;
+
+        // The colour with its RGB moved from gamma (sRGB) space to linear space; alpha is kept.
+        public Color linear => new Color(GammaToLinear(r), GammaToLinear(g), GammaToLinear(b), a);
+
+        static float GammaToLinear(float value)
+        {
+            if (value <= 0.04045f) return value / 12.92f;
+            return (float)Math.Pow((value + 0.055f) / 1.055f, 2.4f);
+        }
+
         public static Color red => new Color(1f, 0f, 0f, 1f);
         public static Color green => new Color(0f, 1f, 0f, 1f);
         public static Color blue => new Color(0f, 0f, 1f, 1f);

@@ -31,6 +31,9 @@ namespace UnityEngine
 
         public int layer { get; set; }
 
+        // The editor's static flag: held, with no effect in the player.
+        public bool isStatic { get; set; }
+
         public Transform transform => (Transform)components[0];
 
         public GameObject gameObject => this;

@@ -21,6 +21,12 @@ namespace UnityEngine
 
         public float magnitude => (float)Math.Sqrt(x * x + y * y);
 
+        // Makes this vector one long in its own direction (zero stays zero).
+        public void Normalize()
+        {
+            this = normalized;
+        }
+
         float sqrMagnitude => x * x + y * y;
 
         public Vector2 normalized

@@ -37,6 +37,13 @@ namespace UnityEngine
 
         internal float sqrMagnitude => x * x + y * y + z * z;
 
+        public void Set(float newX, float newY, float newZ)
+        {
+            x = newX;
+            y = newY;
+            z = newZ;
+        }
+
         public Vector3 normalized
         {
             get
