@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 
 namespace com.telbeno.common.utils
 {
-    public class StringUtil
+    public static class StringUtil
     {
         private static Regex simpleFormRgx = new Regex (@"[^a-zA-Z0-9]");
         private static Regex onlyAlpha = new Regex (@"[^a-zA-Z0-9]");
@@ -21,7 +21,7 @@ namespace com.telbeno.common.utils
             return tmp.PadRight(w);
         }
 
-        public static string toSimpleForm(string tmp)
+        public static string toSimpleForm(this string tmp)
         {
             tmp = tmp.ToLower();
             tmp = simpleFormRgx.Replace(tmp, "");
