@@ -28,7 +28,7 @@ public class AnimRoutine : IEnumerator, IAnimRoutine
         {
             // Both kinds are scaled by speed. A duration of 4 at speed 2 gives 2. At speed 0 the
             // division gives infinity.
-            return config.type == AnimRoutineConfigBase.ConfigType.DURATION
+            return config.type == EAnimTimeType.DURATION
                 ? (config.duration / speed)
                 : (config.magnitude / speed);
         }

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using CoroutineUtility = NewCoroutineUtility.CoroutineUtility;
 using WaitForSecondsCustom = _Core._Scripts.Utility.WaitForSecondsCustom;
 
 /// <summary>
