@@ -15,4 +15,12 @@ public static class Extensions_IEnumerable
             yield return item;
         }
     }
+
+    /// <summary>
+    /// An item picked at random with UnityEngine.Random; the default value when the list is empty.
+    /// </summary>
+    public static T GetRandom<T>(this IList<T> source)
+    {
+        return source.Count == 0 ? default : source[UnityEngine.Random.Range(0, source.Count)];
+    }
 }

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.Playables;
 using UnityEngine.Timeline;
 using Object = System.Object;
