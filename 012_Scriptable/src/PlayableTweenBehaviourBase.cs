@@ -1,5 +1,5 @@
 using System;
-using Cabinet.PlayableTween;
+using PlayableTween;
 using UnityEngine;
 
 /// <summary>

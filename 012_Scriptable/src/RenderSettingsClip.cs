@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.Playables;
 using UnityEngine.Timeline;
-using Cabinet.PlayableTween;
+using PlayableTween;
 
 [Serializable]
 public class RenderSettingsClip : TweenClipBase<RenderSettingsBehaviour>

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-namespace Cabinet.PlayableTween {
+namespace PlayableTween {
     /// <summary>
     /// A clip that tweens position, rotation (Euler angles) and scale. A channel whose parameter
     /// is off keeps the value the mixer hands in.

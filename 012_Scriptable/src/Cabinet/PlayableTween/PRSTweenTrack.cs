@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.Playables;
 using UnityEngine.Timeline;
 
-namespace Cabinet.PlayableTween {
+namespace PlayableTween {
     /// <summary>
     /// A track of position/rotation/scale tween clips on a bound transform. The flags say which
     /// channels the mixer drives and in which space; a track that follows a master track (another

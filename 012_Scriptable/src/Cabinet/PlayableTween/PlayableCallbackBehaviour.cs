@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Playables;
 
-namespace Cabinet.PlayableTween {
+namespace PlayableTween {
     /// <summary>
     /// The behaviour of a tween clip: knows the clip's length, so its local time reads as a 0–1
     /// fraction, and fires its callbacks as that fraction passes their times.

@@ -4,7 +4,7 @@ using UnityEngine.Playables;
 using UnityEngine.Timeline;
 using Object = System.Object;
 
-namespace Cabinet.PlayableTween {
+namespace PlayableTween {
     [TrackColor(0.55f, 1f, 0.5f)]
     [TrackClipType(typeof(TransformTweenClip))]
     [TrackBindingType(typeof(Transform))]

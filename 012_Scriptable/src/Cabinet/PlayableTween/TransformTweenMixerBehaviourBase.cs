@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.Playables;
 using UnityEngine.Timeline;
 
-namespace Cabinet.PlayableTween {
+namespace PlayableTween {
     /// <summary>
     /// Blends the position/rotation/scale clips of a track onto the bound transform. The values
     /// the binding had when first met are the defaults: each frame starts from them, each playing

@@ -6,7 +6,7 @@ using UnityEngine.Timeline;
 using UnityEngine.UI;
 using Object = System.Object;
 
-namespace Cabinet.PlayableTween {
+namespace PlayableTween {
     [Serializable]
     public class TweenCallbackBase {
         /// <summary>

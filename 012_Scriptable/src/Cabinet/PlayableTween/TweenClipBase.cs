@@ -4,7 +4,7 @@ using UnityEngine.Playables;
 using UnityEngine.Timeline;
 using Object = System.Object;
 
-namespace Cabinet.PlayableTween {
+namespace PlayableTween {
     public abstract class TweenClipBase<T> : PlayableAsset, ITimelineClipAsset where T : PlayableCallbackBehaviour, new() {
         public virtual ClipCaps clipCaps => (ClipCaps) (ClipCaps.Blending | ClipCaps.SpeedMultiplier | ClipCaps.Extrapolation);
 

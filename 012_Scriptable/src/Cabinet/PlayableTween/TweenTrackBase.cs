@@ -4,7 +4,7 @@ using UnityEngine.Playables;
 using UnityEngine.Timeline;
 using Object = System.Object;
 
-namespace Cabinet.PlayableTween {
+namespace PlayableTween {
     /// <summary>
     /// Generic blend entry; the light and transform structs below carry the same mode and weight
     /// with fixed fields instead of one data value.
