@@ -4,7 +4,6 @@ using com.telbeno.common.io;
 using com.telbeno.common.log;
 using com.telbeno.common.model;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
 
 public class CabinetTouchBarController : MonoBehaviour {

@@ -7,6 +7,8 @@ using System.Linq;
 using UnityEngine.AddressableAssets.ResourceLocators;
 using UnityEngine.ResourceManagement.AsyncOperations;
 using UnityEngine.ResourceManagement.ResourceLocations;
+using UnityEngine.ResourceManagement.ResourceProviders;
+using UnityEngine.SceneManagement;
 
 namespace UnityEngine.AddressableAssets
 {
@@ -73,6 +75,24 @@ namespace UnityEngine.AddressableAssets
         public static void Release<TObject>(AsyncOperationHandle<TObject> handle)
         {
             Release((AsyncOperationHandle)handle);
+        }
+
+        /// <summary>A scene is loaded by its key's location; a key the catalogs don't hold fails the operation.</summary>
+        public static AsyncOperationHandle<SceneInstance> LoadSceneAsync(object key, LoadSceneMode loadMode = LoadSceneMode.Single, bool activateOnLoad = true, int priority = 100)
+        {
+            if (Locate(key, null).Count == 0)
+                return new AsyncOperationHandle<SceneInstance>(default, new Exception("No location found for scene key " + key));
+            return new AsyncOperationHandle<SceneInstance>(new SceneInstance { Scene = new Scene { name = key.ToString() } }, null);
+        }
+
+        public static AsyncOperationHandle<SceneInstance> LoadScene(object key, LoadSceneMode loadMode = LoadSceneMode.Single, bool activateOnLoad = true, int priority = 100)
+        {
+            return LoadSceneAsync(key, loadMode, activateOnLoad, priority);
+        }
+
+        public static AsyncOperationHandle<SceneInstance> UnloadSceneAsync(SceneInstance scene, UnloadSceneOptions unloadOptions, bool autoReleaseHandle = true)
+        {
+            return new AsyncOperationHandle<SceneInstance>(scene, null);
         }
 
         static IList<IResourceLocation> Locate(object key, Type type)

@@ -11,5 +11,11 @@ namespace com.telbeno.common.utils
             CustomSampler.Create("Serialize " + obj.GetType().Name);
             return JsonSerializer.Serialize(obj, serializerOptions);
         }
+
+        /// <summary>This object's JSON, with the fields of its own class.</summary>
+        public string asJson()
+        {
+            return JsonSerializer.Serialize(this, GetType(), serializerOptions);
+        }
     }
 }

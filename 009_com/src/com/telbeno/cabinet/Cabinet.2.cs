@@ -9,7 +9,7 @@ using com.telbeno.common.log;
 
 using com.telbeno.cabinet.fsm;
 using com.telbeno.hardware;
-using com.telbeno.cabinet.io.Persistence;
+using static com.telbeno.cabinet.io.Persistence;
 using com.telbeno.common.utils;
 using com.telbeno.common.meters;
 using com.telbeno.cabinet.network;

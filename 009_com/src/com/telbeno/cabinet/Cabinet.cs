@@ -1,6 +1,7 @@
 using com.telbeno.cabinet.context;
 using com.telbeno.cabinet.events;
 using com.telbeno.cabinet.fsm;
+using com.telbeno.cabinet.model;
 using com.telbeno.cabinet.network;
 using com.telbeno.common.io;
 using com.telbeno.common.persistence;

@@ -8,25 +8,16 @@ using UnityEngine.SceneManagement;
 using com.telbeno.cabinet.context;
 using com.telbeno.common.log;
 using com.telbeno.cabinet.fsm;
-using com.telbeno.cabinet.gui;
 using com.telbeno.cabinet.model;
-using com.telbeno.cabinet.utils;
-using com.telbeno.common.api;
 using com.telbeno.cabinet.network;
 using com.telbeno.common.utils;
 using com.telbeno.common.model;
 using com.telbeno.common.io;
 using com.telbeno.common.hal;
-using com.telbeno.common.utils.dictionary;
 using com.telbeno.cabinet.log;
 using com.telbeno.cabinet.thread;
 using com.telbeno.hardware;
-using com.telbeno.common.task;
-using com.telbeno.common.evaluation;
 using System.Linq.Expressions;
-using CommonHelpers = com.telbeno.common.model.CommonHelpers;
-using com.telbeno.cabinet.scriptable;
-using com.telbeno.cabinet.gui.foxenglass;
 
 namespace com.telbeno.cabinet
 {

@@ -1,27 +1,17 @@
 using com.telbeno.cabinet.context;
 using com.telbeno.cabinet.fsm;
-using com.telbeno.common.lang;
 using com.telbeno.common.log;
-using com.telbeno.cabinet.gui.foxenglass;
 using com.telbeno.cabinet.log;
 using com.telbeno.cabinet.model;
 using com.telbeno.cabinet.network;
-using com.telbeno.cabinet.scriptable;
 using com.telbeno.cabinet.thread;
-using com.telbeno.cabinet.utils;
-using com.telbeno.common.api;
-using com.telbeno.common.evaluation;
 using com.telbeno.common.model;
-using com.telbeno.common.task;
 using com.telbeno.common.utils;
-using com.telbeno.common.utils.dictionary;
-using HybridWebSocket;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 using UnityEngine;
-using CommonHelpers = com.telbeno.common.model.CommonHelpers;
 using com.telbeno.hardware;
 
 namespace com.telbeno.cabinet

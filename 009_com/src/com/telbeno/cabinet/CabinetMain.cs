@@ -11,7 +11,6 @@ using com.telbeno.common.io;
 using com.telbeno.common.log;
 using com.telbeno.common.network;
 using com.telbeno.common.utils;
-using com.telbeno.common.zenity;
 using com.telbeno.hardware;
 using com.telbeno.utils;
 using UnityEngine;

@@ -4,7 +4,6 @@ using com.telbeno.common.model;
 using com.telbeno.cabinet.model;
 using com.telbeno.cabinet.io;
 using com.telbeno.cabinet.log;
-using com.telbeno.cabinet.utils;
 
 namespace com.telbeno.cabinet
 {

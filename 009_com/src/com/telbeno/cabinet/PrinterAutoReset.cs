@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using com.telbeno.cabinet.hal;
 using com.telbeno.common.log;
 
 namespace com.telbeno.cabinet

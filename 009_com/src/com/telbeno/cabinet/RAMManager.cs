@@ -2,7 +2,6 @@ using com.telbeno.cabinet.log;
 using com.telbeno.common.log;
 using com.telbeno.common.meters;
 using com.telbeno.common.model;
-using com.telbeno.cabinet.modules;
 using com.telbeno.common.storage;
 using System.Collections.Generic;
 

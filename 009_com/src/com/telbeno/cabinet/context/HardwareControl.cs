@@ -7,7 +7,6 @@ using UnityEngine;
 using com.telbeno.common.log;
 using com.telbeno.common.model;
 using com.telbeno.common.utils;
-using com.telbeno.cabinet.utils;
 using com.telbeno.common.button;
 
 namespace com.telbeno.cabinet.context {

@@ -2,14 +2,12 @@ using System;
 
 namespace com.telbeno.cabinet.fsm
 {
-    using Core;
     using common.log;
     using events;
-	using Log;
 	using model;
 	using common.network;
+    using network;
 	using common.utils;
-    using Network;
 	using cabinet.context;
 	using common.fsm;
 	using common.clock;

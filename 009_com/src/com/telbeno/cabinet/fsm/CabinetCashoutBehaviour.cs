@@ -1,7 +1,5 @@
 using com.telbeno.cabinet.compliance;
-using com.telbeno.cabinet.Core;
 using com.telbeno.cabinet.events;
-using com.telbeno.cabinet.Model;
 using com.telbeno.cabinet.network;
 using com.telbeno.common.io;
 using com.telbeno.common.log;
@@ -11,7 +9,6 @@ using com.telbeno.common.fsm;
 
 namespace com.telbeno.cabinet.fsm
 {
-	using Utils;
 
 	/// <summary>
 	/// Runs in CASHOUT. It checks the session with the server, then prints a cashout ticket. If the

@@ -1,7 +1,5 @@
 using com.telbeno.cabinet.events;
-using com.telbeno.cabinet.Log;
 using com.telbeno.cabinet.model;
-using com.telbeno.cabinet.Model;
 using com.telbeno.common.io;
 using com.telbeno.common.log;
 using com.telbeno.common.model;
@@ -10,7 +8,6 @@ using com.telbeno.common.fsm;
 
 namespace com.telbeno.cabinet.fsm
 {
-	using Utils;
 
 	/// <summary>
 	/// Runs in CASHOUT_OFFLINE. It prints the cashout ticket without the server and ends in

@@ -1,31 +1,24 @@
 using System.Collections.Generic;
 using com.telbeno.cabinet.compliance;
-using com.telbeno.cabinet.Core;
 using com.telbeno.cabinet.events;
 using com.telbeno.cabinet.log;
-using com.telbeno.cabinet.Model;
 using com.telbeno.common.clock;
 using com.telbeno.common.hal;
 using com.telbeno.common.light;
 using com.telbeno.common.log;
-using com.telbeno.cabinet.Network;
 using com.telbeno.cabinet.network;
 using com.telbeno.common.network;
 using com.telbeno.common.storage;
 using com.telbeno.common.utils;
-using Meleagre.Network;
 using com.telbeno.common.fsm;
 using UnityEngine;
 using com.telbeno.common.touchbar;
 using com.telbeno.cabinet.fsm;
 using System;
 using com.telbeno.common.meters;
-using com.telbeno.cabinet.utils;
-using Serializer = com.telbeno.common.storage.Serializer;
 
 namespace com.telbeno.cabinet.fsm
 {
-	using Utils;
 	using common.io;
 	using UnityEngine.Networking;
 

@@ -8,7 +8,6 @@ using com.telbeno.common.log;
 using com.telbeno.common.network;
 using com.telbeno.cabinet.context;
 using com.telbeno.common.model;
-using ConnectivityStatePoll = com.telbeno.cabinet.network.ConnectivityStatePoll;
 
 namespace com.telbeno.cabinet.fsm
 {

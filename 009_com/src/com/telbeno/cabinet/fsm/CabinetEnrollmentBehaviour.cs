@@ -7,7 +7,6 @@ using com.telbeno.cabinet.context;
 using com.telbeno.cabinet.events;
 
 using com.telbeno.common.log;
-using com.telbeno.common.label;
 
 namespace com.telbeno.cabinet.fsm
 {

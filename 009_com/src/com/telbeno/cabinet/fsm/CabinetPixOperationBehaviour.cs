@@ -2,7 +2,6 @@ using System;
 
 using com.telbeno.common.log;
 using com.telbeno.common.network;
-using com.telbeno.common.util;
 
 using com.telbeno.cabinet.network;
 using com.telbeno.cabinet.context;

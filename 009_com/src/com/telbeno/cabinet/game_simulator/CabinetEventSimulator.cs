@@ -1,11 +1,7 @@
 using com.telbeno.common.battery;
-using com.telbeno.common.dispenser;
-using com.telbeno.common.game_simulator;
 using com.telbeno.common.io;
 using com.telbeno.common.log;
 using com.telbeno.common.model;
-using com.telbeno.common.printer;
-using com.telbeno.common.tilt;
 
 namespace com.telbeno.cabinet.game_simulator {
     public class CabinetEventSimulator : EventSimulator {

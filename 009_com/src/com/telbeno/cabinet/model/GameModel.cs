@@ -3,9 +3,8 @@ using UnityEngine;
 using com.telbeno.common.log;
 using com.telbeno.common.network;
 using com.telbeno.common.utils;
-using com.telbeno.cabinet.utils;
 using com.telbeno.cabinet.network;
-using com.telbeno.cabinet.io.Persistence;
+using static com.telbeno.cabinet.io.Persistence;
 
 namespace com.telbeno.cabinet.model
 {

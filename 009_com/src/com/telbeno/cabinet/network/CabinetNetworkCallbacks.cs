@@ -3,15 +3,9 @@ using System.Collections.Generic;
 using System.Net.Http;
 using System.Text.Json;
 using com.telbeno.cabinet.fsm;
-using com.telbeno.cabinet.crosshal.common;
 using com.telbeno.cabinet.events;
-using com.telbeno.cabinet.hal;
-using com.telbeno.cabinet.utils;
 using com.telbeno.common.clock;
 using com.telbeno.common.network;
-using com.telbeno.common.util;
-using Meleagre.Network;
-using Meleagre.Network.Publisher;
 using UnityEngine;
 using UnityEngine.Networking;
 

@@ -8,7 +8,6 @@ using System.Threading;
 using com.telbeno.common.log;
 using com.telbeno.common.utils;
 using com.telbeno.common.network;
-using Meleagre.Network;
 using System.Collections.Generic;
 using System.Linq;
 
