@@ -17,6 +17,18 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
 
+        /// <summary>A key by its Unity name, e.g. "joystick button 0"; an unknown name throws, as in Unity.</summary>
+        public static bool GetKeyDown(string name)
+        {
+            if (!System.Enum.TryParse(name.Replace(" ", ""), true, out KeyCode key))
+                throw new System.ArgumentException("Input Key named: " + name + " is unknown");
+            return down.Contains(key);
+        }
+
+        /// <summary>Mouse buttons are the keys from Mouse0 on; the pointer stays where the player last put it.</summary>
+        public static bool GetMouseButton(int button) { return held.Contains(KeyCode.Mouse0 + button); }
+        public static Vector3 mousePosition { get; set; }
+
         public static void PressKey(KeyCode key) { lock (gate) queued.Add(new KeyValuePair<KeyCode, bool>(key, true)); }
         public static void ReleaseKey(KeyCode key) { lock (gate) queued.Add(new KeyValuePair<KeyCode, bool>(key, false)); }
 

@@ -14,5 +14,7 @@ namespace UnityEngine
         RightShift = 303, LeftShift = 304,
         RightControl = 305, LeftControl = 306,
         RightAlt = 307, LeftAlt = 308,
+        Mouse0 = 323,
+        JoystickButton0 = 330, JoystickButton1 = 331, JoystickButton2 = 332,
     }
 }

@@ -195,7 +195,7 @@ namespace com.telbeno.cabinet
             UnityMainThreadDispatcher.Instance().Enqueue(() =>
             {
                 CabinetHelpers.clearGameRecall();
-                foreach(var (key, value) in unenrollActions)
+                foreach(var value in unenrollActions.Values)
                 {
                     value();
                 }

@@ -54,7 +54,7 @@ namespace com.telbeno.cabinet {
                     var route = Cabinet.network.networkManager.getRouteFor(CabinetNetwork.GET_CURRENT_SESSION_ROUTE, new System.Collections.Generic.Dictionary<string, string>() {
                         { "session_token", Cabinet.model.session_token }});
                     string url = Cabinet.network.networkManager.getUrlFor(CabinetNetwork.SERVER_ENDPOINT, route);
-                    var request = StableNetworkManager.instance.httpGet(url, responseTimeout: 10000).callAndWaitForEnd();
+                    var request = StableNetworkManager.instance.httpGet(url, timeout: 10000).callAndWaitForEnd();
                     if (request.result.isAllOK)
                     {
                         var reply = request.result.deserialize<com.telbeno.common.network.ResponseWithAnswer<CabinetSessionAnswer>>();

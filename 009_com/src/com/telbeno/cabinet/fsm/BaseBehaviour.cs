@@ -32,7 +32,7 @@ namespace com.telbeno.cabinet.fsm
         /// only when the cabinet state has changed since that event, so repeats inside one state
         /// are not logged again.
         /// </summary>
-        private static CabinetState lastBillAcceptorEnabledState = null;
+        private static CabinetState? lastBillAcceptorEnabledState = null;
 
         /// <summary>
         /// 401 asks the operator to reconnect. Any other code is reported with its response body,
