@@ -1,8 +1,22 @@
-// Stand-in for Unity UI's Button: a component that holds whether it takes clicks.
+// Stand-in for Unity's UnityEngine.UI.Button: a control whose onClick the press calls.
+using System;
+using UnityEngine.Events;
+
 namespace UnityEngine.UI
 {
-    public class Button : MonoBehaviour
+    public class Button : Selectable
     {
-        public bool interactable = true;
+        [Serializable]
+        public class ButtonClickedEvent : UnityEvent
+        {
+        }
+
+        [SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+
+        public ButtonClickedEvent onClick
+        {
+            get { return m_OnClick; }
+            set { m_OnClick = value; }
+        }
     }
 }
