@@ -18,7 +18,13 @@ namespace com.telbeno.common.io {
         RETURNING,
         ERROR_STACKER_FULL,
         ERROR_STACKER_OPEN,
-        ERROR_GENERIC
+        ERROR_GENERIC,
+
+        FAILURE,
+        COMMUNICATION_ERROR,
+        COMMUNICATION_REESTABLISHED,
+        READY_TO_ENABLE,
+        CONNECTED
     }
 
     public enum TicketPrinterStatusType

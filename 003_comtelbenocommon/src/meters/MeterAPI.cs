@@ -38,6 +38,7 @@ namespace com.telbeno.common.meters {
         POWER_ON = 10,
         CREDITS = 11,
         HARDDISK_MANUFACTURER_SERIAL = 12,
+        CHECKSUM_REBOOT_COUNT = 13,
 
         APP_NAME = 100,
         VERSION = 101,

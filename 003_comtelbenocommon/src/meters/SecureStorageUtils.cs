@@ -50,6 +50,7 @@ namespace com.telbeno.common.meters
                     "PREVIOUS_DROP_BV_DROP_COUNT_TOTAL"
                 },
                 { (int)SecureStorageKey.POWER_ON, "POWER_ON" },
+                { (int)SecureStorageKey.CHECKSUM_REBOOT_COUNT, "CHECKSUM_REBOOT_COUNT" },
                 {
                     (int)SecureStorageKey.PENDING_SESSION_POST_TICKET_CONFIRMATION,
                     "PENDING_SESSION_POST_TICKET_CONFIRMATION"

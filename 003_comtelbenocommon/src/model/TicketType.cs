@@ -6,6 +6,7 @@ namespace com.telbeno.common.model
 	public enum TicketType : uint
 	{
 		CASHOUT = 0,
-		JACKPOT = 1
+		JACKPOT = 1,
+		WITHDRAWAL = 2
 	}
 }

@@ -57,14 +57,14 @@ namespace com.telbeno.cabinet
         {
             switch (type)
             {
-                case EventLog.LogType.GENERIC           : return SecureStorageKey.CIRCULAR_EVENT;
-                case EventLog.LogType.CASH              : return SecureStorageKey.CIRCULAR_EVENT_CASH            ;
-                case EventLog.LogType.BILL_VALIDATOR    : return SecureStorageKey.CIRCULAR_EVENT_BILL_VALIDATOR  ;
-                case EventLog.LogType.SECURITY          : return SecureStorageKey.CIRCULAR_EVENT_SECURITY        ;
-                case EventLog.LogType.TICKET_PRINTER    : return SecureStorageKey.CIRCULAR_EVENT_TICKET_PRINTER  ;
-                case EventLog.LogType.VOUCHER           : return SecureStorageKey.CIRCULAR_EVENT_VOUCHER         ;
-                case EventLog.LogType.HARDWARE          : return SecureStorageKey.CIRCULAR_EVENT_HARDWARE        ;
-                default                                 : return SecureStorageKey.CIRCULAR_EVENT;
+                case EventLog.LogType.GENERIC           : return SecureStorageKey.AUDITLOG_EVENTS;
+                case EventLog.LogType.CASH              : return SecureStorageKey.AUDITLOG_EVENTS_CASH            ;
+                case EventLog.LogType.BILL_VALIDATOR    : return SecureStorageKey.AUDITLOG_EVENTS_BILL_VALIDATOR  ;
+                case EventLog.LogType.SECURITY          : return SecureStorageKey.AUDITLOG_EVENTS_SECURITY        ;
+                case EventLog.LogType.TICKET_PRINTER    : return SecureStorageKey.AUDITLOG_EVENTS_TICKET_PRINTER  ;
+                case EventLog.LogType.VOUCHER           : return SecureStorageKey.AUDITLOG_EVENTS_VOUCHER         ;
+                case EventLog.LogType.HARDWARE          : return SecureStorageKey.AUDITLOG_EVENTS_HARDWARE        ;
+                default                                 : return SecureStorageKey.AUDITLOG_EVENTS;
             }
         }
         public List<EventLog> listEventLogs(EventLog.LogType type)
@@ -76,14 +76,14 @@ namespace com.telbeno.cabinet
         public void auditLogPlay(GameRecallLog log)
         {
             storage.setCircular("AUDIT/PLAY",
-                                SecureStorageKey.CIRCULAR_PLAY,
+                                SecureStorageKey.AUDITLOG_PLAYS,
                                 JsonUtils.toJson(log),
                                 AUDITLOG_PLAYS_LIMIT);
         }
 
         public List<GameRecallLog> listPlayLogs()
         {
-            var circularList = storage.getAllCircular("AUDIT/PLAY", SecureStorageKey.CIRCULAR_PLAY, AUDITLOG_PLAYS_LIMIT);
+            var circularList = storage.getAllCircular("AUDIT/PLAY", SecureStorageKey.AUDITLOG_PLAYS, AUDITLOG_PLAYS_LIMIT);
             return toObjectList<GameRecallLog>(circularList);
         }
 
@@ -115,7 +115,7 @@ namespace com.telbeno.cabinet
         public void auditLogAuthError(string reason)
         {
             storage.setCircular("AUDIT/AUTH",
-                                SecureStorageKey.CIRCULAR_AUTH_ERROR,
+                                SecureStorageKey.AUDITLOG_AUTH_ERRORS,
                                 reason,
                                 AUDITLOG_AUTH_ERRORS_LIMIT);
         }
@@ -123,14 +123,14 @@ namespace com.telbeno.cabinet
         public void auditLogVoucher(TicketInfo ticket)
         {
             storage.setCircular("AUDIT/VOUCHER",
-                                SecureStorageKey.CIRCULAR_VOUCHER,
+                                SecureStorageKey.AUDITLOG_VOUCHERS,
                                 JsonUtils.toJson(ticket),
                                 AUDITLOG_VOUCHERS_LIMIT);
         }
 
         public List<TicketInfo> listVoucherLogs()
         {
-            var circularList = storage.getAllCircular("AUDIT/VOUCHER", SecureStorageKey.CIRCULAR_VOUCHER, AUDITLOG_VOUCHERS_LIMIT);
+            var circularList = storage.getAllCircular("AUDIT/VOUCHER", SecureStorageKey.AUDITLOG_VOUCHERS, AUDITLOG_VOUCHERS_LIMIT);
             return toObjectList<TicketInfo>(circularList);
         }
 
@@ -140,7 +140,7 @@ namespace com.telbeno.cabinet
         public void auditLogInvalidChecksum(InvalidChecksumError error)
         {
             storage.setCircular("AUDIT/INVALIDCHECKSUM",
-                                SecureStorageKey.CIRCULAR_INVALID_CHECKSUM,
+                                SecureStorageKey.AUDITLOG_INVALIDCHECKSUM,
                                 JsonUtils.toJson(error),
                                 AUDITLOG_INVALIDCHECKSUM_LIMIT);
         }

@@ -29,33 +29,33 @@ namespace com.telbeno.cabinet
     {
         private readonly ILog logger = LoggerFactory.getLogger(typeof(CabinetModel));
 
-        public PersistedInNVRAMandRegistryString app_name = new PersistedInNVRAMandRegistryString("App Name", SecureStorageKey.AppNameBackup);
-        public PersistedInNVRAMandRegistryString version = new PersistedInNVRAMandRegistryString("Version", SecureStorageKey.VersionBackup);
-        public PersistedInNVRAMandRegistryString serial_number = new PersistedInNVRAMandRegistryString("Serial Number", SecureStorageKey.SerialNumberBackup);
-        public PersistedInNVRAMandRegistryString alias = new PersistedInNVRAMandRegistryString("Alias", SecureStorageKey.AliasBackup);
-        public PersistedInNVRAMandRegistryString security_key = new PersistedInNVRAMandRegistryString("Security Key", SecureStorageKey.SecureKeyBackup);
-        public PersistedInNVRAMandRegistryString serverUrl = new PersistedInNVRAMandRegistryString("Server", SecureStorageKey.ServerUrlBackup);
-        public PersistedInNVRAMandRegistryString deploy = new PersistedInNVRAMandRegistryString("Deploy", SecureStorageKey.DeployBackup);
+        public PersistedInNVRAMandRegistryString app_name = new PersistedInNVRAMandRegistryString("App Name", SecureStorageKey.APP_NAME);
+        public PersistedInNVRAMandRegistryString version = new PersistedInNVRAMandRegistryString("Version", SecureStorageKey.VERSION);
+        public PersistedInNVRAMandRegistryString serial_number = new PersistedInNVRAMandRegistryString("Serial Number", SecureStorageKey.SERIAL);
+        public PersistedInNVRAMandRegistryString alias = new PersistedInNVRAMandRegistryString("Alias", SecureStorageKey.ALIAS);
+        public PersistedInNVRAMandRegistryString security_key = new PersistedInNVRAMandRegistryString("Security Key", SecureStorageKey.SECURITY_KEY);
+        public PersistedInNVRAMandRegistryString serverUrl = new PersistedInNVRAMandRegistryString("Server", SecureStorageKey.SERVER);
+        public PersistedInNVRAMandRegistryString deploy = new PersistedInNVRAMandRegistryString("Deploy", SecureStorageKey.DEPLOY);
 
         // Pix state
         public PersistedInRegistryString pixServerURL = new PersistedInRegistryString("Pix Server URL");
         public PersistedInRegistryBool pixForceInstall = new PersistedInRegistryBool("Pix Force Install");
-        public PersistedInNVRAMandRegistryString pixTerminalID = new PersistedInNVRAMandRegistryString("Pix terminal ID", SecureStorageKey.PixTerminalIDBackup);
-        public PersistedInNVRAMandRegistryString pixHardwareID = new PersistedInNVRAMandRegistryString("Pix hardware ID", SecureStorageKey.PixHardwareIDBackup);
+        public PersistedInNVRAMandRegistryString pixTerminalID = new PersistedInNVRAMandRegistryString("Pix terminal ID", SecureStorageKey.PIX_TERMINAL_ID);
+        public PersistedInNVRAMandRegistryString pixHardwareID = new PersistedInNVRAMandRegistryString("Pix hardware ID", SecureStorageKey.PIX_HARDWARE_ID);
 
-        public PersistedInNVRAMandRegistryString bundlesURLSentByServer = new PersistedInNVRAMandRegistryString("Bundles URL Sent By Server", SecureStorageKey.BundlesURLSentByServer);
-        public PersistedInNVRAMandRegistryString bundlesDownloadURLs = new PersistedInNVRAMandRegistryString("Bundles Download URLs", SecureStorageKey.BundlesDownloadURLsBackup);
+        public PersistedInNVRAMandRegistryString bundlesURLSentByServer = new PersistedInNVRAMandRegistryString("Bundles URL Sent By Server", SecureStorageKey.BUNDLES_URL_SENT_BY_SERVER);
+        public PersistedInNVRAMandRegistryString bundlesDownloadURLs = new PersistedInNVRAMandRegistryString("Bundles Download URLs", SecureStorageKey.BUNDLES_URL);
         public PersistedInRegistryInteger currentDownloadUrlIndex = new PersistedInRegistryInteger("0");
-        public PersistedInNVRAMandRegistryLong nextVoucherToken = new PersistedInNVRAMandRegistryLong("Next Voucher Token", SecureStorageKey.NextVoucherTokenBackup);
-        public PersistedInNVRAMandRegistryLong nextJackpotVoucherToken = new PersistedInNVRAMandRegistryLong("Next Jackpot Voucher Token", SecureStorageKey.NextJackpotVoucherTokenBackup);
-        public PersistedInNVRAMandRegistryString pendingSession = new PersistedInNVRAMandRegistryString("Pending Session", SecureStorageKey.PendingSessionBackup);
-        public PersistedInNVRAMandRegistryObject<GamePlaySummary> lastPlaySummary = new PersistedInNVRAMandRegistryObject<GamePlaySummary>("Last Play Summary", SecureStorageKey.LastPlaySummaryBackup);
-        public PersistedInNVRAMandRegistryString lastDropTime = new PersistedInNVRAMandRegistryString("Last Drop Time", SecureStorageKey.LastDropTimeBackup);
-        public PersistedInNVRAMandRegistryBool lastTicketPrintedConfirmedInServer = new PersistedInNVRAMandRegistryBool("Last Ticket Confirmed In Server", SecureStorageKey.LastTicketConfirmedInServerBackup);
-        public PersistedInNVRAMandRegistryBool lastJackpotTicketPrintedConfirmedInServer = new PersistedInNVRAMandRegistryBool("Last Cashout Ticket Confirmed In Server", SecureStorageKey.LastJackpotTicketConfirmedInServerBackup);
-        public PersistedInNVRAMandRegistryBool lastCashoutTicketPrintedConfirmedInServer = new PersistedInNVRAMandRegistryBool("Last Jackpot Ticket Confirmed In Server", SecureStorageKey.LastCashoutTicketConfirmedInServerBackup);
-        public PersistedInNVRAMandRegistryBool pendingSessionPostTicketConfirmation = new PersistedInNVRAMandRegistryBool("Pending Session After pending Ticket Confirmation", SecureStorageKey.PendingSessionAfterTicketConfirmationBackup);
-        public PersistedInNVRAMandRegistryBool pendingJackpotTicketPrint = new PersistedInNVRAMandRegistryBool("Pending Jackpot Ticket Ticket", SecureStorageKey.PendingJackpotTicketPrintBackup);
+        public PersistedInNVRAMandRegistryLong nextVoucherToken = new PersistedInNVRAMandRegistryLong("Next Voucher Token", SecureStorageKey.NEXT_VOUCHER_TOKEN);
+        public PersistedInNVRAMandRegistryLong nextJackpotVoucherToken = new PersistedInNVRAMandRegistryLong("Next Jackpot Voucher Token", SecureStorageKey.NEXT_JACKPOT_TOKEN);
+        public PersistedInNVRAMandRegistryString pendingSession = new PersistedInNVRAMandRegistryString("Pending Session", SecureStorageKey.PENDING_SESSION);
+        public PersistedInNVRAMandRegistryObject<GamePlaySummary> lastPlaySummary = new PersistedInNVRAMandRegistryObject<GamePlaySummary>("Last Play Summary", SecureStorageKey.LAST_PLAY_SUMMARY);
+        public PersistedInNVRAMandRegistryString lastDropTime = new PersistedInNVRAMandRegistryString("Last Drop Time", SecureStorageKey.LAST_DROP_TIME);
+        public PersistedInNVRAMandRegistryBool lastTicketPrintedConfirmedInServer = new PersistedInNVRAMandRegistryBool("Last Ticket Confirmed In Server", SecureStorageKey.TICKET_CONFIRMED_IN_SERVER);
+        public PersistedInNVRAMandRegistryBool lastJackpotTicketPrintedConfirmedInServer = new PersistedInNVRAMandRegistryBool("Last Cashout Ticket Confirmed In Server", SecureStorageKey.JACKPOT_TICKET_CONFIRMED_IN_SERVER);
+        public PersistedInNVRAMandRegistryBool lastCashoutTicketPrintedConfirmedInServer = new PersistedInNVRAMandRegistryBool("Last Jackpot Ticket Confirmed In Server", SecureStorageKey.CASHOUT_TICKET_CONFIRMED_IN_SERVER);
+        public PersistedInNVRAMandRegistryBool pendingSessionPostTicketConfirmation = new PersistedInNVRAMandRegistryBool("Pending Session After pending Ticket Confirmation", SecureStorageKey.PENDING_SESSION_POST_TICKET_CONFIRMATION);
+        public PersistedInNVRAMandRegistryBool pendingJackpotTicketPrint = new PersistedInNVRAMandRegistryBool("Pending Jackpot Ticket Ticket", SecureStorageKey.PENDING_JACKPOT_TICKET_PRINT);
         
         public PersistedInRegistryBool enrolled = new PersistedInRegistryBool("Enrolled");
         public PersistedInRegistryInteger currentIdLog = new PersistedInRegistryInteger("Current Log Id");
@@ -84,7 +84,7 @@ namespace com.telbeno.cabinet
         public TicketDropInfoHolder lastDropTicketPrinted = new TicketDropInfoHolder();
         public BillStateHolder currentBillState = new BillStateHolder();
         public string[] currentCachedBundles;
-        public PersistedInNVRAMandRegistryObject<SiteConfigAnswer> currentSiteConfig = new PersistedInNVRAMandRegistryObject<SiteConfigAnswer>("Site Config", SecureStorageKey.SiteConfigBackup);
+        public PersistedInNVRAMandRegistryObject<SiteConfigAnswer> currentSiteConfig = new PersistedInNVRAMandRegistryObject<SiteConfigAnswer>("Site Config", SecureStorageKey.CURRENT_SITE_CONFIG);
         public GamePlayResultsAnswer lastPlay = null;
         public SiteConfigAnswer siteConfig = new SiteConfigAnswer();
         public SiteStatusMsgAnswer siteStatus = new SiteStatusMsgAnswer();
@@ -97,7 +97,7 @@ namespace com.telbeno.cabinet
         public PersistedInRegistryInteger gameRecallMonitor = new PersistedInRegistryInteger("GameRecall Monitor", 0);
         public PersistedInRegistryString gameRecallMode = new PersistedInRegistryString("GameRecall Mode");
         public PersistedInRegistryBool videoDeckEnabled = new PersistedInRegistryBool("Video Deck Enabled", true);
-        public PersistedInNVRAMandRegistryString harddiskManufacturerSerial = new PersistedInNVRAMandRegistryString("Harddisk Manufacturer serial", SecureStorageKey.HarddiskManufacturerSerialBackup);
+        public PersistedInNVRAMandRegistryString harddiskManufacturerSerial = new PersistedInNVRAMandRegistryString("Harddisk Manufacturer serial", SecureStorageKey.HARDDISK_MANUFACTURER_SERIAL);
         public PersistedInRegistryBool enabledHarddiskSerialCheckRemoveLater = new PersistedInRegistryBool("Temporary Flag");
         
         public bool isSendingLogs = false;

@@ -79,26 +79,26 @@ namespace com.telbeno.cabinet
         {
             switch (ioEvent.EventType)
             {
-                case IOEventType.DOOR_OPEN:
+                case IOEventType.DOOR_OPENED_EVENT:
                     logDoorStatusChange(getDoorType(ioEvent.Data.ToString()), true);
                     break;
 
-                case IOEventType.DOOR_CLOSED:
+                case IOEventType.DOOR_CLOSED_EVENT:
                     logDoorStatusChange(getDoorType(ioEvent.Data.ToString()), false);
                     break;
 
 
-                case IOEventType.POWER_FAIL:
+                case IOEventType.POWERFAIL_DETECTED:
                     saveAuditLogEvent(EventLog.LogType.HARDWARE, EventLog.LogCode.HARDWARE_MISC, " A POWERFAIL CONDITION WAS MET");
                     saveHistoricalLog("POWERFAIL CONDITION HAPPENED");
                     break;
 
-                case IOEventType.OVER_UNDER_TEMPERATURE:
+                case IOEventType.TEMPERATURE_WARNING:
                     saveAuditLogEvent(EventLog.LogType.HARDWARE, EventLog.LogCode.OVER_UNDER_TEMPERATURE, "IT WAS DETECTED AN ABNORMAL TEMPERATURE IN THE HARDWARE");
                     saveHistoricalLog("IT WAS DETECTED AN ABNORMAL TEMPERATURE IN THE HARDWARE");
                     break;
 
-                case IOEventType.RESET:
+                case IOEventType.HARDWARE_RESET:
                     HardwareEvent evet = (HardwareEvent)ioEvent.Data;
                     saveAuditLogEvent(EventLog.LogType.HARDWARE, EventLog.LogCode.RESET, "THE HARDWARE WAS RESET: " + evet.ToString());
                     // Historical lines here use the event's own time, not the current time.
@@ -118,16 +118,16 @@ namespace com.telbeno.cabinet
 
                     break;
 
-                case IOEventType.TIME_CHANGED:
+                case IOEventType.TIME_UPDATED:
                     // A time change is written to the audit log only, with no historical line.
                     DateTime newTime = (DateTime)ioEvent.Data;
                     saveAuditLogEvent(EventLog.LogType.SECURITY, EventLog.LogCode.TIME_CHANGED, "TIME CHANGED TO " + newTime.ToString());
                     break;
 
-                case IOEventType.BATTERY_CHANGED:
+                case IOEventType.BATTERY_STATUS_CHANGED:
                     BatteryStatusChangeEvent evt = (BatteryStatusChangeEvent)ioEvent.Data;
                     string statusMessage = "BATTERY " + evt.batteryNumber + " IS " + evt.status.ToString().ToUpper();
-                    EventLog.LogCode logCode = evt.status == BatteryStatus.OK ? EventLog.LogCode.BATTERY_CLOSED : EventLog.LogCode.BATTERY_OPEN;
+                    EventLog.LogCode logCode = evt.status == BatteryStatus.CORRECT ? EventLog.LogCode.BATTERY_CLOSED : EventLog.LogCode.BATTERY_OPEN;
                     saveAuditLogEvent(EventLog.LogType.HARDWARE, logCode, statusMessage);
 
                     GameTiltStatusSender.instance.sendTiltStatus();
@@ -258,13 +258,13 @@ namespace com.telbeno.cabinet
         {
             switch (status)
             {
-                case BillAcceptorStatus.BILLACCEPTOR_ERROR:
+                case BillAcceptorStatus.ERROR_GENERIC:
                     return "ERROR";
-                case BillAcceptorStatus.BILLACCEPTOR_JAM:
+                case BillAcceptorStatus.ERROR_JAM:
                     return "JAM";
-                case BillAcceptorStatus.BILLACCEPTOR_STACKER_FULL:
+                case BillAcceptorStatus.ERROR_STACKER_FULL:
                     return "STACKER FULL";
-                case BillAcceptorStatus.BILLACCEPTOR_STACKER_OPEN:
+                case BillAcceptorStatus.ERROR_STACKER_OPEN:
                     return "STACKER OPEN";
             }
 
@@ -278,19 +278,19 @@ namespace com.telbeno.cabinet
         {
             switch (status)
             {
-                case BillAcceptorStatus.BILLACCEPTOR_ESCROW:
-                case BillAcceptorStatus.BILLACCEPTOR_STACKING:
-                case BillAcceptorStatus.BILLACCEPTOR_REJECTING:
-                case BillAcceptorStatus.BILLACCEPTOR_DISABLED:
-                case BillAcceptorStatus.BILLACCEPTOR_IDLING:
-                case BillAcceptorStatus.BILLACCEPTOR_ACCEPTING:
-                case BillAcceptorStatus.BILLACCEPTOR_RESET:
-                case BillAcceptorStatus.BILLACCEPTOR_RETURNING:
+                case BillAcceptorStatus.ESCROW:
+                case BillAcceptorStatus.BUSY:
+                case BillAcceptorStatus.REJECTING:
+                case BillAcceptorStatus.DISABLED:
+                case BillAcceptorStatus.ENABLED:
+                case BillAcceptorStatus.ACCEPTING:
+                case BillAcceptorStatus.INITIALIZING:
+                case BillAcceptorStatus.RETURNING:
                     return "OK";
-                case BillAcceptorStatus.BILLACCEPTOR_JAM:
-                case BillAcceptorStatus.BILLACCEPTOR_STACKER_FULL:
-                case BillAcceptorStatus.BILLACCEPTOR_STACKER_OPEN:
-                case BillAcceptorStatus.BILLACCEPTOR_ERROR:
+                case BillAcceptorStatus.ERROR_JAM:
+                case BillAcceptorStatus.ERROR_STACKER_FULL:
+                case BillAcceptorStatus.ERROR_STACKER_OPEN:
+                case BillAcceptorStatus.ERROR_GENERIC:
                     return billacceptorLogMessage(status);
             }
 

@@ -19,24 +19,24 @@ namespace com.telbeno.cabinet
         {
             var metersManager = Cabinet.ramManager.Meters;
 
-            metersManager.incrementMeterValue(SecureStorageKey.TOTAL_NUMBER_OF_PLAYS, 1);
-            metersManager.incrementMeterValue(SecureStorageKey.TOTAL_AMOUNT_BETTED, betAmount);
+            metersManager.incrementMeterValue(SecureStorageKey.GAME_MASTER_COUNT_PLAYED, 1);
+            metersManager.incrementMeterValue(SecureStorageKey.GAME_MASTER_VALUE_PLAYED, betAmount);
 
             string game = Cabinet.model.currentPlay.game;
 
             string gameId = Cabinet.model.currentPlay.gameId;
 
-            metersManager.increaseGameMeter(game, gameId, SecureStorageKey.GAME_NUMBER_OF_PLAYS, 1);
-            metersManager.increaseGameMeter(game, gameId, SecureStorageKey.GAME_TOTAL_AMOUNT_BETTED, betAmount);
-            metersManager.setGameMeter(game, gameId, SecureStorageKey.GAME_CURRENT_BET, betAmount);
+            metersManager.increaseGameMeter(game, gameId, SecureStorageKey.GAME_METER_COUNT_PLAYED, 1);
+            metersManager.increaseGameMeter(game, gameId, SecureStorageKey.GAME_METER_VALUE_PLAYED, betAmount);
+            metersManager.setGameMeter(game, gameId, SecureStorageKey.GAME_METER_WAGER, betAmount);
 
             if (wonAmount > 0)
             {
-                metersManager.incrementMeterValue(SecureStorageKey.NUMBER_OF_PLAYS_WON, 1);
-                metersManager.incrementMeterValue(SecureStorageKey.TOTAL_AMOUNT_WON, wonAmount);
+                metersManager.incrementMeterValue(SecureStorageKey.GAME_MASTER_COUNT_WON, 1);
+                metersManager.incrementMeterValue(SecureStorageKey.GAME_MASTER_VALUE_WON, wonAmount);
 
-                metersManager.increaseGameMeter(game, gameId, SecureStorageKey.GAME_NUMBER_OF_PLAYS_WON, 1);
-                metersManager.increaseGameMeter(game, gameId, SecureStorageKey.GAME_TOTAL_AMOUNT_WON, wonAmount);
+                metersManager.increaseGameMeter(game, gameId, SecureStorageKey.GAME_METER_COUNT_WON, 1);
+                metersManager.increaseGameMeter(game, gameId, SecureStorageKey.GAME_METER_VALUE_WON, wonAmount);
             }
         }
 
@@ -54,16 +54,16 @@ namespace com.telbeno.cabinet
                 switch (door)
                 {
                     case DoorType.MAIN:
-                        metersManager.incrementMeterValue(SecureStorageKey.MAIN_DOOR_OPENED_NUM, 1);
+                        metersManager.incrementMeterValue(SecureStorageKey.DOOR_MAIN_OPEN, 1);
                         break;
                     case DoorType.LOGIC:
-                        metersManager.incrementMeterValue(SecureStorageKey.LOGIC_DOOR_OPENED_NUM, 1);
+                        metersManager.incrementMeterValue(SecureStorageKey.DOOR_LOGIC_OPEN, 1);
                         break;
                     case DoorType.CASHBOX:
-                        metersManager.incrementMeterValue(SecureStorageKey.CASHBOX_DOOR_OPENED_NUM, 1);
+                        metersManager.incrementMeterValue(SecureStorageKey.DOOR_CASHBOX_OPEN, 1);
                         break;
                     case DoorType.BELLY:
-                        metersManager.incrementMeterValue(SecureStorageKey.BELLY_DOOR_OPENED_NUM, 1);
+                        metersManager.incrementMeterValue(SecureStorageKey.DOOR_BELLY_OPEN, 1);
                         break;
                 }
             }
@@ -72,16 +72,16 @@ namespace com.telbeno.cabinet
                 switch (door)
                 {
                     case DoorType.MAIN:
-                        metersManager.incrementMeterValue(SecureStorageKey.MAIN_DOOR_CLOSED_NUM, 1);
+                        metersManager.incrementMeterValue(SecureStorageKey.DOOR_MAIN_CLOSED, 1);
                         break;
                     case DoorType.LOGIC:
-                        metersManager.incrementMeterValue(SecureStorageKey.LOGIC_DOOR_CLOSED_NUM, 1);
+                        metersManager.incrementMeterValue(SecureStorageKey.DOOR_LOGIC_CLOSED, 1);
                         break;
                     case DoorType.CASHBOX:
-                        metersManager.incrementMeterValue(SecureStorageKey.CASHBOX_DOOR_CLOSED_NUM, 1);
+                        metersManager.incrementMeterValue(SecureStorageKey.DOOR_CASHBOX_CLOSED, 1);
                         break;
                     case DoorType.BELLY:
-                        metersManager.incrementMeterValue(SecureStorageKey.BELLY_DOOR_CLOSED_NUM, 1);
+                        metersManager.incrementMeterValue(SecureStorageKey.DOOR_BELLY_CLOSED, 1);
                         break;
                 }
             }

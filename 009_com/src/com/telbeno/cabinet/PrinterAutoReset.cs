@@ -36,7 +36,7 @@ namespace com.telbeno.cabinet
                     if (printerStatus.type == com.telbeno.common.io.TicketPrinterStatusType.READY)
                         resetAttempts = 0;
 
-                    var shouldTryResetPrinter = printerStatus.type == com.telbeno.common.io.TicketPrinterStatusType.ERROR;
+                    var shouldTryResetPrinter = printerStatus.type == com.telbeno.common.io.TicketPrinterStatusType.ERROR_GENERIC;
                     // Counts 0 through 5 pass, so at most six resets happen before the printer
                     // must report READY again.
                     var belowMaxResetAttempts = resetAttempts <= 5;

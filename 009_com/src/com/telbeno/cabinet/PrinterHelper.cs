@@ -81,7 +81,7 @@ namespace com.telbeno.cabinet {
             if (ticket.amountInCents == 0) {
                 //we should NEVER allow same amount to be printed
                 logger.ERROR (LogCategory.TICKET, "TRIED TO PRINT A 0 DOLAR TICKET! ", ticket);
-                Cabinet.ioEvents.dispatch (IOEventType.TICKET_PRINT_FAIL);
+                Cabinet.ioEvents.dispatch (IOEventType.TICKET_PRINT_FAILED);
                 return;
             }
             // The audit entry and the scheduled-to-print event come before the print call, so they
@@ -124,7 +124,7 @@ namespace com.telbeno.cabinet {
                 return false;
             }
 
-            TicketLayout layout = TicketLayout.FULL_PAPER;
+            TicketLayout layout = (TicketLayout)ticketType;
 
             var print = createTicket (ticketType, layout, barcode, amount);
             // creditsToAdd is added after createTicket, so the stored amount includes it, e.g.
@@ -255,17 +255,17 @@ namespace com.telbeno.cabinet {
         /// </summary>
         public static string printerStatusLogMessage (TicketPrinterStatus status, bool showPrinterErrorMessage) {
             switch (status.type) {
-            case TicketPrinterStatusType.OFF_LINE:
+            case TicketPrinterStatusType.SEARCHING_PRINTER:
                 return "PRINTER SEARCH";
             case TicketPrinterStatusType.NOT_READY:
                 return "PRINTER NOT READY";
-            case TicketPrinterStatusType.OUT_OF_PAPER:
+            case TicketPrinterStatusType.ERROR_OUT_OF_PAPER:
                 return "PRINTER OUT OF PAPER";
-            case TicketPrinterStatusType.LOW_PAPER:
+            case TicketPrinterStatusType.ERROR_PAPER_LOW:
                 return "PRINTER PAPER LOW";
-            case TicketPrinterStatusType.PAPER_JAM:
+            case TicketPrinterStatusType.ERROR_PAPER_JAM:
                 return "PRINTER PAPER JAM";
-            case TicketPrinterStatusType.ERROR:
+            case TicketPrinterStatusType.ERROR_GENERIC:
                 return "PRINTER ERROR " + (showPrinterErrorMessage ? "(" + status.errorMessage + ")" : "");
             default:
                 return "PRINTER " + Enum.GetName (typeof (TicketPrinterStatusType), status.type);

@@ -60,7 +60,7 @@ namespace com.telbeno.cabinet
 
         public bool isOK(Response response)
         {
-            return response.resultStatus == Status.CABINET_OK;
+            return response.resultStatus == Status.ok;
         }
 
         protected void DispatchEventInStates(CabinetStateEventType eventType, object data, Guid id)

@@ -102,17 +102,17 @@ namespace com.telbeno.cabinet
             return new TiltStatus
             {
                 billStackedNotConfirmedInServer = billStackedNotConfirmedInServer,
-                billAcceptorJam = (lastBillAcceptorStatus == BillAcceptorStatus.JAM),
-                billAcceptorStackerFull = (lastBillAcceptorStatus == BillAcceptorStatus.STACKER_FULL),
-                billAcceptorStackerOpen = (lastBillAcceptorStatus == BillAcceptorStatus.STACKER_OPEN),
-                billAcceptorError = (lastBillAcceptorStatus == BillAcceptorStatus.ERROR),
+                billAcceptorJam = (lastBillAcceptorStatus == BillAcceptorStatus.ERROR_JAM),
+                billAcceptorStackerFull = (lastBillAcceptorStatus == BillAcceptorStatus.ERROR_STACKER_FULL),
+                billAcceptorStackerOpen = (lastBillAcceptorStatus == BillAcceptorStatus.ERROR_STACKER_OPEN),
+                billAcceptorError = (lastBillAcceptorStatus == BillAcceptorStatus.ERROR_GENERIC),
 
-                printerPaperJam = (lastPrinterStatus.type == TicketPrinterStatusType.PAPER_JAM),
-                printerPaperLow = (lastPrinterStatus.type == TicketPrinterStatusType.PAPER_LOW),
-                printerPaperOut = (lastPrinterStatus.type == TicketPrinterStatusType.PAPER_OUT),
+                printerPaperJam = (lastPrinterStatus.type == TicketPrinterStatusType.ERROR_PAPER_JAM),
+                printerPaperLow = (lastPrinterStatus.type == TicketPrinterStatusType.ERROR_PAPER_LOW),
+                printerPaperOut = (lastPrinterStatus.type == TicketPrinterStatusType.ERROR_OUT_OF_PAPER),
                 printerNotReady = (lastPrinterStatus.type == TicketPrinterStatusType.NOT_READY),
-                printerSearching = (lastPrinterStatus.type == TicketPrinterStatusType.SEARCHING),
-                printerError = (lastPrinterStatus.type == TicketPrinterStatusType.ERROR),
+                printerSearching = (lastPrinterStatus.type == TicketPrinterStatusType.SEARCHING_PRINTER),
+                printerError = (lastPrinterStatus.type == TicketPrinterStatusType.ERROR_GENERIC),
                 printerErrorMessage = (lastPrinterStatus.errorMessage),
 
                 openDoorBelly = openDoorBelly,

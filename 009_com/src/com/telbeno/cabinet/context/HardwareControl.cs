@@ -294,7 +294,7 @@ namespace com.telbeno.cabinet.context {
             if (action == ButtonAction.SELECT) {
                 return Input.GetKeyDown("joystick button 1");
             }
-            if (action == ButtonAction.OPTION) {
+            if (action == ButtonAction.OPERATOR) {
                 return Input.GetKeyDown("joystick button 2");
             }
 
@@ -311,7 +311,7 @@ namespace com.telbeno.cabinet.context {
             if (action == ButtonAction.SELECT) {
                 return Input.GetKeyDown(KeyCode.Z);
             }
-            if (action == ButtonAction.OPTION) {
+            if (action == ButtonAction.OPERATOR) {
                 return Input.GetKeyDown(KeyCode.A);
             }
 
@@ -324,10 +324,10 @@ namespace com.telbeno.cabinet.context {
         /// released. CASHOUT wins over SELECT, and SELECT over PLAY.
         /// </summary>
         internal void initHardware() {
-            if (Cabinet.HAL.buttons.isPressed(ButtonAction.OPTION) ||
-                isKeyboardButtonPressed(ButtonAction.OPTION)) {
+            if (Cabinet.HAL.buttons.isPressed(ButtonAction.OPERATOR) ||
+                isKeyboardButtonPressed(ButtonAction.OPERATOR)) {
 
-                currentKey = ButtonAction.OPTION;
+                currentKey = ButtonAction.OPERATOR;
             }
 
             if (Cabinet.HAL.buttons.isPressed(ButtonAction.CASHOUT) ||
@@ -413,9 +413,9 @@ namespace com.telbeno.cabinet.context {
                 // The OPTION key is tracked apart from currentPressed, so it can be held together
                 // with another button.
                 if (currentKey == null) {
-                    if (Cabinet.HAL.buttons.isPressed(ButtonAction.OPTION) ||
-                         isKeyboardButtonPressed(ButtonAction.OPTION)) {
-                        currentKey = ButtonAction.OPTION;
+                    if (Cabinet.HAL.buttons.isPressed(ButtonAction.OPERATOR) ||
+                         isKeyboardButtonPressed(ButtonAction.OPERATOR)) {
+                        currentKey = ButtonAction.OPERATOR;
                     }
 
                     if (currentKey != null) {
@@ -434,7 +434,7 @@ namespace com.telbeno.cabinet.context {
 
                     }
                 }
-                else if (!Cabinet.HAL.buttons.isPressed(ButtonAction.OPTION) &&
+                else if (!Cabinet.HAL.buttons.isPressed(ButtonAction.OPERATOR) &&
                          currentKey != null) {
                     // Only the cabinet OPTION button keeps the key on. A press of the A key alone
                     // sends KEY_ON in one frame and KEY_OFF in the next.
@@ -513,7 +513,7 @@ namespace com.telbeno.cabinet.context {
             // their order is the owner priority.
             this.activeButtons.Clear();
             this.configure(false, false, false, true, true);
-            this.lampMode(LampMode.OFF, LampMode.OFF, LampMode.OFF);
+            this.lampMode(LampMode.STATIC, LampMode.STATIC, LampMode.STATIC);
 
             // An invalid cabinet state overrides every other context and keeps the baseline.
             if (containsAny(ControlContext.CABINET_INVALID_STATE)) {
@@ -671,13 +671,13 @@ namespace com.telbeno.cabinet.context {
                 else if (containsAny(ControlContext.BONUS_FLASH_SELECT_PLAY_BUTTONS)) {
                     this.configure(false, false, true, false, false);
                     // Lamp modes are set after the reset to OFF, so only these two branches flash.
-                    this.lampMode(LampMode.OFF, LampMode.FLASH, LampMode.FLASH);
+                    this.lampMode(LampMode.STATIC, LampMode.FLASH, LampMode.FLASH);
                     this.buttons(ButtonAction.PLAY, ButtonAction.SELECT);
                     return ControlContext.BONUS_FLASH_SELECT_PLAY_BUTTONS;
                 }
                 else if (containsAny(ControlContext.BONUS_FLASH_PLAY_BUTTON)) {
                     this.configure(false, false, true, false, false);
-                    this.lampMode(LampMode.OFF, LampMode.OFF, LampMode.FLASH);
+                    this.lampMode(LampMode.STATIC, LampMode.STATIC, LampMode.FLASH);
                     this.buttons(ButtonAction.PLAY);
                     return ControlContext.BONUS_FLASH_PLAY_BUTTON;
                 }

@@ -153,7 +153,7 @@ namespace com.telbeno.cabinet.fsm
             { 
                 // Escrow opens cash-in. cashinStartTime marks it as in progress until one of the
                 // exit paths clears it.
-                case IOEventType.BILLACCEPTOR_ESCROWED: 
+                case IOEventType.BILL_ESCROW_EVENT: 
                     Cabinet.model.cashinStartTime = DateTime.Now;
                     Cabinet.hardwareControl.contextEnter (ControlContext.CASHIN);
                     Cabinet.gameFSM.DispatchEventInStates (GameEventType.GAME_STARTED_PROCESSING_BILL);
@@ -166,7 +166,7 @@ namespace com.telbeno.cabinet.fsm
                 case IOEventType.PROGRESSIVE_JACKPOT_TILT_UPDATED:
                     GameTiltStatusSender.instance.sendTiltStatus ();
                     break;
-                case IOEventType.BILLACCEPTOR_STATUS: 
+                case IOEventType.BILL_STATUS_CHANGED: 
                     // Data must be a BillAcceptorStatus, because the cast throws on any other
                     // type.
                     var billAcceptorStatus = (BillAcceptorStatus)ioEvent.Data;
@@ -177,15 +177,15 @@ namespace com.telbeno.cabinet.fsm
                         case BillAcceptorStatus.FAILURE:
                         case BillAcceptorStatus.COMMUNICATION_ERROR:
                         case BillAcceptorStatus.COMMUNICATION_REESTABLISHED:
-                        case BillAcceptorStatus.GENERIC_ERROR:
-                        case BillAcceptorStatus.JAM:
+                        case BillAcceptorStatus.ERROR_GENERIC:
+                        case BillAcceptorStatus.ERROR_JAM:
                             LogHelper.addBillValidatorErrorLog (billAcceptorStatus);
                             GameTiltStatusSender.instance.sendTiltStatus ();
                             break;
                         // Outside DROP, an open stacker is treated as a removal: audit log, tilt
                         // update and a meter snapshot tagged STACKER_REMOVED. During DROP it is
                         // expected and nothing is recorded.
-                        case BillAcceptorStatus.STACKER_OPEN:
+                        case BillAcceptorStatus.ERROR_STACKER_OPEN:
                             if(!Cabinet.FSM.isInState(CabinetState.DROP)) {
                                 LogHelper.saveBillValidatorStackerAuditLog(isEventFromBillAcceptor: true);
                                 GameTiltStatusSender.instance.sendTiltStatus ();
@@ -194,7 +194,7 @@ namespace com.telbeno.cabinet.fsm
                             break;
                         // Routine statuses are not logged, but they still update
                         // lastBillAcceptorEnabledState below.
-                        case BillAcceptorStatus.INITIALIZED:
+                        case BillAcceptorStatus.INITIALIZING:
                         case BillAcceptorStatus.ENABLED:
                         case BillAcceptorStatus.READY_TO_ENABLE:
                         case BillAcceptorStatus.CONNECTED:
@@ -208,7 +208,7 @@ namespace com.telbeno.cabinet.fsm
                             // A rejection counts as leaving cash-in only while cashinStartTime is
                             // set, meaning an escrow started cash-in. Cash-in is exited before the
                             // bill is marked Returned.
-                            if (Cabinet.model.cashinStartTime.HasValue && BillAcceptorStatus.REJECTED == billAcceptorStatus) 
+                            if (Cabinet.model.cashinStartTime.HasValue && BillAcceptorStatus.REJECTING == billAcceptorStatus) 
                             {
                                 getOutCashinBecauseOfRejection ();
                                 markBillStateAsReturned ();
@@ -217,24 +217,24 @@ namespace com.telbeno.cabinet.fsm
                     }
                     lastBillAcceptorEnabledState = Cabinet.FSM.currentStateName;
                     break;
-                case IOEventType.BILLACCEPTOR_STACKED:
+                case IOEventType.BILL_STACKED_EVENT:
                     this.stackedBillState ();    
                     break;
                 // Items reported as stacked at power-up mark the current bill state Stacked, like
                 // a normal stack.
-                case IOEventType.BILLACCEPTOR_BILL_IN_STACKER: 
-                case IOEventType.BILLACCEPTOR_VOUCHER_IN_STACKER:
+                case IOEventType.BILL_STACKED_DURING_POWERUP: 
+                case IOEventType.VOUCHER_STACKED_DURING_POWERUP:
                     logger.DEBUG (LogCategory.HAL, "Bill or voucher was stacked during power up");
                     this.stackedBillState ();
                     break;
-                case IOEventType.BILLACCEPTOR_BILL_IN_RETURN:
+                case IOEventType.BILL_RETURNED_EVENT:
                     int amount = (int)ioEvent.Data;
                     this.stackedBillState ();    
                     break;
-                case IOEventType.TICKETPRINTER_SUCCESS: 
+                case IOEventType.TICKET_PRINTED: 
                     PrinterHelper.updateSuccessPrintStats ();
                     break;
-                case IOEventType.TICKETPRINTER_ERROR:
+                case IOEventType.TICKET_PRINT_FAILED:
                     PrinterHelper.updateFailedPrintStats((TicketPrinterStatus)ioEvent.Data, isPlayingEvent: false);
                     // Only failed reprints are written to the historical log. Failed first prints
                     // are only counted in the print stats above.
@@ -270,7 +270,7 @@ namespace com.telbeno.cabinet.fsm
                 case IOEventType.BILLACCEPTOR_RETURN_ESCROWED_BILL:
                     Cabinet.HAL.billacceptor.returnBill ();
                     break;
-                case IOEventType.BILLACCEPTOR_BILL_IN_RETURN: 
+                case IOEventType.BILL_RETURNED_EVENT: 
                     getOutCashinBecauseOfRejection();
                     break; 
                 case IOEventType.BILLACCEPTOR_CASHBOX_OPEN:

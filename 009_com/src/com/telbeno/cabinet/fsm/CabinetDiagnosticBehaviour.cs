@@ -205,11 +205,11 @@ namespace com.telbeno.cabinet.fsm
 				// with no further action.
 				switch (e.type)
 				{
-					case SecurityExceptionType.STORAGE_INITIALIZATION:
+					case SecurityExceptionType.STORAGE:
 						logger.EXCEPTION(LogCategory.SYSTEM, e, "SECURE STORAGE FAILED: ");
 						ComplianceChecks.markSecureStorageAsCorrupted("STORAGE INITIALIZATION", "Persistent Memory Not Compliant");
 						break;
-					case SecurityExceptionType.HARDWARE_CHECK:
+					case SecurityExceptionType.HARDWARE:
 						logger.EXCEPTION(LogCategory.SYSTEM, e, "HARDWARE CHECK FAILED: ");
 						ComplianceChecks.markSecureStorageAsCorrupted("HARDWARE CHECK", e.screenMessage);
 						break;
@@ -239,7 +239,7 @@ namespace com.telbeno.cabinet.fsm
 					logger.ERROR( LogCategory.SYSTEM, "REGISTRY SERIAL AND HARDWARE SERIAL DONT MATCH!!!!" );
 					throw new SecurityException("REGISTRY SERIAL AND HARDWARE SERIAL DONT MATCH!!!!")
 					{
-						type = SecurityExceptionType.HARDWARE_CHECK,
+						type = SecurityExceptionType.HARDWARE,
 						screenMessage = "HARDDISK NOT COMPLIANT"
 					};
 				}

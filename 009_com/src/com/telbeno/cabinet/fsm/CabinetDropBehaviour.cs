@@ -100,7 +100,7 @@ namespace com.telbeno.cabinet.fsm
                     step_1 = Cabinet.network.getSiteStatus();
                     break;
                 case DropPhase.SESSION_CASHOUT: // Check last session for pending cashout
-                    PrinterHelper.configureLastTicket(TicketType.NORMAL, 0);
+                    PrinterHelper.configureLastTicket(TicketType.CASHOUT, 0);
                     step_2 = Cabinet.network.getCurrentSession();
                     break;
                 case DropPhase.WAIT_STACKER_OPEN:
@@ -192,7 +192,7 @@ namespace com.telbeno.cabinet.fsm
                         // changed since the first check.
                         if (Cabinet.model.credit_meter > 0)
                         {
-                            PrinterHelper.configureLastTicket(TicketType.NORMAL, 0);
+                            PrinterHelper.configureLastTicket(TicketType.CASHOUT, 0);
                             step_3 = Cabinet.network.getNextVoucher();
                         }
                         else
@@ -215,7 +215,7 @@ namespace com.telbeno.cabinet.fsm
                         // 1 the jackpot voucher token.
                         Cabinet.model.nextVoucherToken.Value = vouchers[0];
                         Cabinet.model.nextJackpotVoucherToken.Value = vouchers[1];
-                        PrinterHelper.configureLastTicket(TicketType.NORMAL, 0);
+                        PrinterHelper.configureLastTicket(TicketType.CASHOUT, 0);
                         // The printer's confirm event reports to the server, and the server's
                         // success moves the drop to WAIT_STACKER_OPEN.
                         PrinterHelper.printLastTicket(true);
@@ -256,30 +256,30 @@ namespace com.telbeno.cabinet.fsm
             handleCommonIOEvents(ioEvent);
             switch (ioEvent.EventType)
             {
-                case IOEventType.TICKET_PRINTER_CONFIRM_TICKET_PRINTED:
+                case IOEventType.TICKET_PRINTED:
                     PrinterHelper.confirmToServerTicketWasPrinted();
                     break;
-                case IOEventType.TICKET_PRINTER_TICKET_PRINTING_FAILED:
+                case IOEventType.TICKET_PRINT_FAILED:
                     var status = (TicketPrinterStatus)ioEvent.Data;
                     updateStatus($"Failed to print: {status}");
                     // A failed print is still confirmed to the server so the workflow does not
                     // stall waiting on it.
                     PrinterHelper.confirmToServerTicketWasPrinted();
                     break;
-                case IOEventType.ASSET_DATA_BILL_INSERTED:
-                case IOEventType.ASSET_DATA_TICKET_INSERTED:
+                case IOEventType.BILL_ESCROW_EVENT:
+                case IOEventType.VOUCHER_ESCROW_EVENT:
                     // A bill or ticket inserted jumps straight to WAIT_DROP_END from any phase.
                     processNextState(DropPhase.WAIT_DROP_END);
                     break;
-                case IOEventType.BILL_ACCEPTOR_EVENT_STATE_CHANGE:
+                case IOEventType.BILL_STATUS_CHANGED:
                     // Failure is read as "stacker out". Both flags latch: opened becomes true on
                     // the first Failure, and closed on the first non-Failure after that.
                     var state = (BillAcceptorStatus)ioEvent.Data;
                     if (!stackerWasOpened)
-                        stackerWasOpened = state == BillAcceptorStatus.Failure;
+                        stackerWasOpened = state == BillAcceptorStatus.FAILURE;
 
                     if (stackerWasOpened && !stackerWasClosed)
-                        stackerWasClosed = state != BillAcceptorStatus.Failure;
+                        stackerWasClosed = state != BillAcceptorStatus.FAILURE;
 
                     if (Cabinet.status.currentDropPhase == DropPhase.WAIT_STACKER_OPEN)
                         this.processNextState(DropPhase.WAIT_STACKER_OPEN); // to take into account last state (from onStateEnter)

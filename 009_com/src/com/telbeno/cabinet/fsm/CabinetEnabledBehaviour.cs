@@ -59,7 +59,7 @@ namespace com.telbeno.cabinet.fsm
 
             switch (ioEvent.EventType)
             {
-                case IOEventType.BILLVALIDATOR_CASHIN:
+                case IOEventType.BILL_ESCROW_EVENT:
                     TicketPrinterStatus printerSts = Cabinet.HAL.ticketprinter.status();
                     // A bill is returned if a cashout context is active. This is checked before
                     // any printer status.
@@ -68,17 +68,17 @@ namespace com.telbeno.cabinet.fsm
                         logger.DEBUG(LogCategory.BILL_ACCEPTOR, "Attempt to escrow a bill during a cashout, ignoring");
                         Cabinet.HAL.billacceptor.returnBill();
                     }
-                    else if (printerSts.type == TicketPrinterStatusType.OUT_OF_PAPER)
+                    else if (printerSts.type == TicketPrinterStatusType.ERROR_OUT_OF_PAPER)
                     {
                         disableCabinet(CabinetDisableReasonType.BILLACCEPTOR_ERROR, "Printer Out of Paper. Cannot accept bills");
                         Cabinet.HAL.billacceptor.returnBill();
                     }
-                    else if(printerSts.type == TicketPrinterStatusType.JAM)
+                    else if(printerSts.type == TicketPrinterStatusType.ERROR_PAPER_JAM)
                     {
                         disableCabinet(CabinetDisableReasonType.BILLACCEPTOR_ERROR, "Printer Paper JAM. Cannot accept bills");
                         Cabinet.HAL.billacceptor.returnBill();
                     }
-                    else if(printerSts.type == TicketPrinterStatusType.DISABLED)
+                    else if(printerSts.type == TicketPrinterStatusType.NOT_READY)
                     {
                         disableCabinet(CabinetDisableReasonType.BILLACCEPTOR_ERROR, "Printer Not Available. Cannot accept bills");
                         Cabinet.HAL.billacceptor.returnBill();
@@ -100,7 +100,7 @@ namespace com.telbeno.cabinet.fsm
                         Cabinet.HAL.billacceptor.holdBill();
                     }
                     break;
-                case IOEventType.TICKET_IN:
+                case IOEventType.VOUCHER_ESCROW_EVENT:
 
                     // Vouchers are taken only when tito is exactly 1. Any other value shows an
                     // alert and returns the voucher.

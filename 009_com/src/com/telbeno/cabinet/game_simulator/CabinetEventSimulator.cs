@@ -16,7 +16,7 @@ namespace com.telbeno.cabinet.game_simulator {
                 bat = Cabinet.HAL.battery as MockBattery;
                 for (int i = 0; i < bat.getBatteryCount(); i++) {
                     // Any status other than OK is reported as LOW.
-                    HardwareSimulatorBridge.instance.sendCommand(deviceName, "set_battery_status", i.ToString(), bat.getBatteryStatus(i) == com.telbeno.common.battery.BatteryStatus.OK ? "OK" : "LOW");
+                    HardwareSimulatorBridge.instance.sendCommand(deviceName, "set_battery_status", i.ToString(), bat.getBatteryStatus(i) == com.telbeno.common.battery.BatteryStatus.CORRECT ? "OK" : "LOW");
                 }
             }
         }
@@ -27,7 +27,7 @@ namespace com.telbeno.cabinet.game_simulator {
                 evt.batteryNumber = System.Convert.ToInt32(command[1]);
                 // command[2] is parsed as boolean text such as "true", not the OK/LOW text sent in
                 // initialize. Other text throws FormatException.
-                evt.status = System.Convert.ToBoolean(command[2]) ? com.telbeno.common.model.BatteryStatus.OK : com.telbeno.common.model.BatteryStatus.LOW;
+                evt.status = System.Convert.ToBoolean(command[2]) ? com.telbeno.common.model.BatteryStatus.CORRECT : com.telbeno.common.model.BatteryStatus.LOW;
                 bat.setStatus(evt.batteryNumber, evt.status);
 
                 Cabinet.ioEvents.dispatch(IOEventType.BATTERY_STATUS_CHANGED, evt);

@@ -36,7 +36,7 @@ namespace com.telbeno.cabinet.network
         private void pollCallback(LongPollResponse response)
         {
             // A response without SUCCESS dispatches nothing here.
-            if (response.resultStatus == Status.SUCCESS)
+            if (response.resultStatus == Status.ok)
             {
                 // Outdated drop notices are removed before any notification is dispatched.
                 var notifications = handleSpecialCases(response.answer);

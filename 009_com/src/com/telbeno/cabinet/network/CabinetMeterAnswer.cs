@@ -18,22 +18,22 @@ namespace com.telbeno.cabinet.network
 
         public void fillMeters(IMeterAPI meterAPI)
         {
-            door.bellyDoorClosed = meterAPI.getMeterValue(SecureStorageKey.BELLY_DOOR_CLOSED);
-            door.mainDoorClosed = meterAPI.getMeterValue(SecureStorageKey.MAIN_DOOR_CLOSED);
-            door.logicDoorClosed = meterAPI.getMeterValue(SecureStorageKey.LOGIC_BOX_DOOR_CLOSED);
-            door.CashboxDoorClosed = meterAPI.getMeterValue(SecureStorageKey.CASHBOX_DOOR_CLOSED);
+            door.bellyDoorClosed = meterAPI.getMeterValue(SecureStorageKey.DOOR_BELLY_CLOSED);
+            door.mainDoorClosed = meterAPI.getMeterValue(SecureStorageKey.DOOR_MAIN_CLOSED);
+            door.logicDoorClosed = meterAPI.getMeterValue(SecureStorageKey.DOOR_LOGIC_CLOSED);
+            door.CashboxDoorClosed = meterAPI.getMeterValue(SecureStorageKey.DOOR_CASHBOX_CLOSED);
 
             //doors opened
-            door.bellyDoorOpen = meterAPI.getMeterValue(SecureStorageKey.BELLY_DOOR_OPEN);
-            door.mainDoorOpen = meterAPI.getMeterValue(SecureStorageKey.MAIN_DOOR_OPEN);
-            door.logicDoorOpen = meterAPI.getMeterValue(SecureStorageKey.LOGIC_BOX_DOOR_OPEN);
-            door.CashboxDoorOpen = meterAPI.getMeterValue(SecureStorageKey.CASHBOX_DOOR_OPEN);
+            door.bellyDoorOpen = meterAPI.getMeterValue(SecureStorageKey.DOOR_BELLY_OPEN);
+            door.mainDoorOpen = meterAPI.getMeterValue(SecureStorageKey.DOOR_MAIN_OPEN);
+            door.logicDoorOpen = meterAPI.getMeterValue(SecureStorageKey.DOOR_LOGIC_OPEN);
+            door.CashboxDoorOpen = meterAPI.getMeterValue(SecureStorageKey.DOOR_CASHBOX_OPEN);
 
             //Games
-            gamesTotal.countGamesPlayed = meterAPI.getMeterValue(SecureStorageKey.RND_COUNT_PLAYED);
-            gamesTotal.valueGamesPlayed = meterAPI.getMeterValue(SecureStorageKey.RND_VALUE_PLAYED);
-            gamesTotal.countGamesWon    = meterAPI.getMeterValue(SecureStorageKey.RND_COUNT_WON);
-            gamesTotal.valueGamesWon    = meterAPI.getMeterValue(SecureStorageKey.RND_VALUE_WON);
+            gamesTotal.countGamesPlayed = meterAPI.getMeterValue(SecureStorageKey.GAME_MASTER_COUNT_PLAYED);
+            gamesTotal.valueGamesPlayed = meterAPI.getMeterValue(SecureStorageKey.GAME_MASTER_VALUE_PLAYED);
+            gamesTotal.countGamesWon    = meterAPI.getMeterValue(SecureStorageKey.GAME_MASTER_COUNT_WON);
+            gamesTotal.valueGamesWon    = meterAPI.getMeterValue(SecureStorageKey.GAME_MASTER_VALUE_WON);
 
             //For game meters
             Dictionary<string, List<string>> gamesMeters = meterAPI.getGames();
@@ -55,10 +55,10 @@ namespace com.telbeno.cabinet.network
                 {
                     GameMeter gameMeter = new GameMeter()
                     {
-                        countGamesPlayed = meterAPI.getGameMeter(gameName, game, SecureStorageKey.GAME_COUNT_PLAYED),
-                        valueGamesPlayed = meterAPI.getGameMeter(gameName, game, SecureStorageKey.GAME_VALUE_PLAYED),
-                        countGamesWon    = meterAPI.getGameMeter(gameName, game, SecureStorageKey.GAME_COUNT_WON),
-                        valueGamesWon    = meterAPI.getGameMeter(gameName, game, SecureStorageKey.GAME_VALUE_WON),
+                        countGamesPlayed = meterAPI.getGameMeter(gameName, game, SecureStorageKey.GAME_METER_COUNT_PLAYED),
+                        valueGamesPlayed = meterAPI.getGameMeter(gameName, game, SecureStorageKey.GAME_METER_VALUE_PLAYED),
+                        countGamesWon    = meterAPI.getGameMeter(gameName, game, SecureStorageKey.GAME_METER_COUNT_WON),
+                        valueGamesWon    = meterAPI.getGameMeter(gameName, game, SecureStorageKey.GAME_METER_VALUE_WON),
                         gameName         = gameName,
                         game_id          = game
                     };
@@ -69,7 +69,7 @@ namespace com.telbeno.cabinet.network
             }
 
             //Poweron time
-            poweron = meterAPI.getMeterValue(SecureStorageKey.ADDED_TIME);
+            poweron = meterAPI.getMeterValue(SecureStorageKey.POWER_ON);
             // Unix milliseconds from the cabinet clock. A local or unspecified DateTime is shifted
             // by the local offset.
             create_timestamp = new System.DateTimeOffset(Cabinet.HAL.clock.getCurrentDatetime()).ToUnixTimeMilliseconds();

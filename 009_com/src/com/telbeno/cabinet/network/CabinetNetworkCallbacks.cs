@@ -94,7 +94,7 @@ namespace com.telbeno.cabinet.network
         /// </summary>
         public bool isOK(Response response)
         {
-            return response.resultStatus == Status.OK;
+            return response.resultStatus == Status.ok;
         }
 
 

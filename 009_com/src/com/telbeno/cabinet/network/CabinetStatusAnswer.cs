@@ -30,10 +30,10 @@ namespace com.telbeno.cabinet.network {
             BillAcceptorStatus bvStatus = hal.billacceptor.status();
             bv_status = BillAcceptorStatusUtils.isError(bvStatus) ? bvStatus.ToString() : "";
 
-            main_door_status = hal.doors.isOpen(DoorType.MAIN_DOOR) ? 1 : 0;
-            logic_door_status = hal.doors.isOpen(DoorType.LOGICBOX_DOOR) ? 1 : 0;
-            cashbox_door_status = hal.doors.isOpen(DoorType.CASHBOX_DOOR) ? 1 : 0;
-            belly_door_status = hal.doors.isOpen(DoorType.BELLY_DOOR) ? 1 : 0;
+            main_door_status = hal.doors.isOpen(DoorType.MAIN) ? 1 : 0;
+            logic_door_status = hal.doors.isOpen(DoorType.LOGIC) ? 1 : 0;
+            cashbox_door_status = hal.doors.isOpen(DoorType.CASHBOX) ? 1 : 0;
+            belly_door_status = hal.doors.isOpen(DoorType.BELLY) ? 1 : 0;
 
             // Always reported as 0; this door is not read from the hardware.
             drop_door_status = 0;

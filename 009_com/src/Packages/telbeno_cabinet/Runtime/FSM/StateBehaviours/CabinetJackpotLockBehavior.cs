@@ -86,14 +86,14 @@ namespace Packages.telbeno_cabinet.Runtime.FSM.StateBehaviours
 
             switch (ioEvent.EventType)
             {
-                case IOEventType.PRINT:
+                case IOEventType.TICKET_PRINTED:
                     {
                         // Both print outcomes end the jackpot. On failure the ticket is also shown
                         // on screen.
                         endJackpot();
                         break;
                     }
-                case IOEventType.PRINT_FAILED:
+                case IOEventType.TICKET_PRINT_FAILED:
                     {
                         endJackpot();
                         PrinterHelper.showTicketPrintInScreen();
@@ -116,7 +116,7 @@ namespace Packages.telbeno_cabinet.Runtime.FSM.StateBehaviours
             // Marks the last ticket as a jackpot ticket, passing 0 as its second argument, and
             // then requests the print.
             PrinterHelper.configureLastTicket(TicketType.JACKPOT, 0);
-            Cabinet.ioEvents.dispatch(IOEventType.PRINT);
+            PrinterHelper.printLastTicket();
         }
 
         public override void OnStateEvent(CabinetStateEvent stateEvent)
