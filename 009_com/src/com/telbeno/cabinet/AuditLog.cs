@@ -57,7 +57,6 @@ namespace com.telbeno.cabinet
         {
             switch (type)
             {
-                case EventLog.LogType.GENERIC           : return SecureStorageKey.AUDITLOG_EVENTS;
                 case EventLog.LogType.CASH              : return SecureStorageKey.AUDITLOG_EVENTS_CASH            ;
                 case EventLog.LogType.BILL_VALIDATOR    : return SecureStorageKey.AUDITLOG_EVENTS_BILL_VALIDATOR  ;
                 case EventLog.LogType.SECURITY          : return SecureStorageKey.AUDITLOG_EVENTS_SECURITY        ;

@@ -30,7 +30,7 @@ namespace com.telbeno.cabinet {
         /// </summary>
         private void sendBillInsertConfirmation(BillState billState)
         {
-            billState.status = BillState.BillStateStatus.RECEIVED_BY_ACCEPTOR;
+            billState.status = BillState.BillStateStatus.INSERT_CONFIRMATION_SENT;
             billState.type = BillState.BillStateType.BILL;
             billState.timestamp = DateTime.Now;
 
@@ -42,7 +42,7 @@ namespace com.telbeno.cabinet {
 
         private void sendBillStackConfirmation(BillState billState)
         {
-            billState.status = BillState.BillStateStatus.VOUCHER_VALIDATED;
+            billState.status = BillState.BillStateStatus.STACK_CONFIRMATION_SENT;
             billState.type = BillState.BillStateType.BILL;
             billState.timestamp = DateTime.Now;
 
@@ -59,7 +59,7 @@ namespace com.telbeno.cabinet {
 
         private void sendVoucherInsertConfirmation(BillState billState)
         {
-            billState.status = BillState.BillStateStatus.RECEIVED_BY_ACCEPTOR;
+            billState.status = BillState.BillStateStatus.INSERT_CONFIRMATION_SENT;
             billState.type = BillState.BillStateType.VOUCHER;
             billState.timestamp = DateTime.Now;
 
@@ -70,7 +70,7 @@ namespace com.telbeno.cabinet {
 
         private void sendVoucherStackConfirmation(BillState billState)
         {
-            billState.status = BillState.BillStateStatus.VOUCHER_VALIDATED;
+            billState.status = BillState.BillStateStatus.STACK_CONFIRMATION_SENT;
             billState.type = BillState.BillStateType.VOUCHER;
             billState.timestamp = DateTime.Now;
 
@@ -99,7 +99,7 @@ namespace com.telbeno.cabinet {
                 {
                     switch (billState.status)
                     {
-                        case BillState.BillStateStatus.RECEIVED:
+                        case BillState.BillStateStatus.ESCROW:
                             if (billState.type == BillState.BillStateType.BILL)
                             {
                                 sendBillInsertConfirmation(billState);
@@ -109,7 +109,7 @@ namespace com.telbeno.cabinet {
                                 sendVoucherInsertConfirmation(billState);
                             }
                             break;
-                        case BillState.BillStateStatus.RECEIVED_BY_ACCEPTOR:
+                        case BillState.BillStateStatus.INSERT_CONFIRMATION_SENT:
                             // The timestamp is local DateTime.Now, so a clock change can shorten
                             // or stretch this wait.
                             if ((DateTime.Now - billState.timestamp).TotalMilliseconds > INSERT_CONFIRMATION_TIMEOUT)
@@ -124,7 +124,7 @@ namespace com.telbeno.cabinet {
                                 }
                             }
                             break;
-                        case BillState.BillStateStatus.BILL_STACKED:
+                        case BillState.BillStateStatus.STACKED:
                             if (billState.type == BillState.BillStateType.BILL)
                             {
                                 sendBillStackConfirmation(billState);
@@ -134,7 +134,7 @@ namespace com.telbeno.cabinet {
                                 sendVoucherStackConfirmation(billState);
                             }
                             break;
-                        case BillState.BillStateStatus.VOUCHER_VALIDATED:
+                        case BillState.BillStateStatus.STACK_CONFIRMATION_SENT:
                             if ((DateTime.Now - billState.timestamp).TotalMilliseconds > STACK_CONFIRMATION_TIMEOUT)
                             {
                                 if (billState.type == BillState.BillStateType.BILL)

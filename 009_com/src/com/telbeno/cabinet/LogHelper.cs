@@ -105,13 +105,13 @@ namespace com.telbeno.cabinet
                     // Hardware event types not listed get only the audit entry.
                     switch (evet.eventType)
                     {
-                        case HardwareEvent.HardwareEventType.POWER_DOWN:
+                        case HardwareEvent.HardwareEventType.RESET_POWERDOWN:
                             saveHistoricalLog("MACHINE POWER DOWN", evet.eventTime);
                             break;
-                        case HardwareEvent.HardwareEventType.POWER_UP:
+                        case HardwareEvent.HardwareEventType.RESET_POWERUP:
                             saveHistoricalLog("MACHINE POWER UP", evet.eventTime);
                             break;
-                        case HardwareEvent.HardwareEventType.INTRUSION_DETECTION_SYSTEM_RESET:
+                        case HardwareEvent.HardwareEventType.IDLP_RESET:
                             saveHistoricalLog("MACHINE INTRUSION DETECTION SYSTEM RESET", evet.eventTime);
                             break;
                     }
@@ -127,7 +127,7 @@ namespace com.telbeno.cabinet
                 case IOEventType.BATTERY_STATUS_CHANGED:
                     BatteryStatusChangeEvent evt = (BatteryStatusChangeEvent)ioEvent.Data;
                     string statusMessage = "BATTERY " + evt.batteryNumber + " IS " + evt.status.ToString().ToUpper();
-                    EventLog.LogCode logCode = evt.status == BatteryStatus.CORRECT ? EventLog.LogCode.BATTERY_CLOSED : EventLog.LogCode.BATTERY_OPEN;
+                    EventLog.LogCode logCode = evt.status == BatteryStatus.CORRECT ? EventLog.LogCode.BATTERY_CORRECT : EventLog.LogCode.BATTERY_LOW;
                     saveAuditLogEvent(EventLog.LogType.HARDWARE, logCode, statusMessage);
 
                     GameTiltStatusSender.instance.sendTiltStatus();
@@ -305,7 +305,7 @@ namespace com.telbeno.cabinet
         public static void saveBillValidatorStackerAuditLog(bool open)
         {
             string message = open ? "BILL ACCEPTOR STACKER OR CASSETTE REMOVED" : "BILL ACCEPTOR STACKER REPLACED";
-            EventLog.LogCode code = open ? EventLog.LogCode.OPEN_STACKER : EventLog.LogCode.CLOSED_STACKER;
+            EventLog.LogCode code = open ? EventLog.LogCode.STACKER_OPEN : EventLog.LogCode.STACKER_CLOSED;
             saveAuditLogEvent(EventLog.LogType.BILL_VALIDATOR, code, message);
         }
 

@@ -46,7 +46,7 @@ namespace com.telbeno.cabinet {
             return new TicketInfo (
                 type,
                 layout,
-                version: 1,
+                ticketNumber: 1,
                 alias,
                 site_name,
                 site_location,
@@ -54,7 +54,7 @@ namespace com.telbeno.cabinet {
                 serialNumber,
                 voucher_line1,
                 barcode: barcode,
-                amountInCents: amountInCents,
+                _amountInCents: amountInCents,
                 timestamp: timeLocal);
         }
 

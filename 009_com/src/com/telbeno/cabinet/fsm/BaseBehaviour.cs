@@ -187,7 +187,7 @@ namespace com.telbeno.cabinet.fsm
                         // expected and nothing is recorded.
                         case BillAcceptorStatus.ERROR_STACKER_OPEN:
                             if(!Cabinet.FSM.isInState(CabinetState.DROP)) {
-                                LogHelper.saveBillValidatorStackerAuditLog(isEventFromBillAcceptor: true);
+                                LogHelper.saveBillValidatorStackerAuditLog(open: true);
                                 GameTiltStatusSender.instance.sendTiltStatus ();
                                 MetersSender.instance.sendMeters (Cabinet.ramManager.Meters, NDConst.MeterReason.STACKER_REMOVED);
                             }
@@ -235,7 +235,7 @@ namespace com.telbeno.cabinet.fsm
                     PrinterHelper.updateSuccessPrintStats ();
                     break;
                 case IOEventType.TICKET_PRINT_FAILED:
-                    PrinterHelper.updateFailedPrintStats((TicketPrinterStatus)ioEvent.Data, isPlayingEvent: false);
+                    PrinterHelper.updateFailedPrintStats((TicketPrinterStatus)ioEvent.Data, offline: false);
                     // Only failed reprints are written to the historical log. Failed first prints
                     // are only counted in the print stats above.
                     TicketInfo ticketInfo = Cabinet.model.lastTicketPrinted.Value;
@@ -256,7 +256,7 @@ namespace com.telbeno.cabinet.fsm
         /// </summary>
         private void stackedBillState() {
             BillState billState = Cabinet.model.currentBillState.Value;
-            billState.status = BillState.BillStateStatus.Stacked;
+            billState.status = BillState.BillStateStatus.STACKED;
             Cabinet.model.currentBillState.Value = billState;
         }
 
@@ -309,7 +309,7 @@ namespace com.telbeno.cabinet.fsm
                 // stack the escrowed bill.
                 case CabinetStateEventType.BILL_INSERTED_CONFIRMATION_SUCCEEDED: 
                     BillState credits = Cabinet.model.currentBillState.Value; 
-                    credits.status = BillState.BillStateStatus.Accepted; 
+                    credits.status = BillState.BillStateStatus.STACKING; 
                     credits.timestamp = DateTime.Now; 
                     
                     Cabinet.model.currentBillState.Value = credits; 
@@ -365,7 +365,7 @@ namespace com.telbeno.cabinet.fsm
                     VoucherRecordAnswer voucher = (VoucherRecordAnswer)stateEvent.Data; 
                     BillState voucherState = Cabinet.model.currentBillState.Value;
                     voucherState.amount = voucher.amount; 
-                    voucherState.status = BillState.BillStateStatus.Accepted; 
+                    voucherState.status = BillState.BillStateStatus.STACKING; 
                     voucherState.timestamp = System.DateTime.Now; 
                     
                     Cabinet.model.currentBillState.Value = voucherState; 
@@ -403,7 +403,7 @@ namespace com.telbeno.cabinet.fsm
                 // in the bill state.
                 case CabinetStateEventType.VOUCHER_STACKED_CONFIRMATION_SUCCEDEED: 
                     BillState voucherState2 = Cabinet.model.currentBillState.Value;
-                    if (voucherState2.status == BillState.BillStateStatus.Returned) 
+                    if (voucherState2.status == BillState.BillStateStatus.RETURNED) 
                     {
                         Cabinet.model.cashinStartTime = null;
 
@@ -606,7 +606,7 @@ namespace com.telbeno.cabinet.fsm
             BillState billState = Cabinet.model.currentBillState.Value;
 
             if(billState != null) {
-                billState.status = BillState.BillStateStatus.Returned;
+                billState.status = BillState.BillStateStatus.RETURNED;
                 
                 Cabinet.model.currentBillState.Value = billState;
                 Cabinet.model.timestampFirstAttempConfirmBillVoucherStackedInServer = null;
@@ -825,7 +825,7 @@ namespace com.telbeno.cabinet.fsm
             }
 
             if (isError) {
-                PrinterHelper.updateFailedPrintStats(ticketPrinterStatus, isPlayingEvent: !Cabinet.status.session_active);
+                PrinterHelper.updateFailedPrintStats(ticketPrinterStatus, offline: !Cabinet.status.session_active);
             }
             else {
                 // Every non-error status sends a tilt update and logs "PRINTER READY".

@@ -100,7 +100,7 @@ namespace com.telbeno.cabinet.fsm
 						Cabinet.status.session_active = true;
 
 						step_2 = Cabinet.network.getSiteConfig();
-						GlobalClock.syncronizeRealtimeClockWithSystemTime(GlobalClock.TimeChangeReason.CABINET_ACTIVATION);
+						GlobalClock.syncronizeRealtimeClockWithSystemTime(GlobalClock.TimeChangeReason.ACTIVATION);
 					}
 					break;
 				case CabinetStateEventType.ACTIVATE_FAILED:

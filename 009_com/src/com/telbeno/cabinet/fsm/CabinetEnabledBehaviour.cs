@@ -85,11 +85,11 @@ namespace com.telbeno.cabinet.fsm
                     }
                     else
                     {
-                        // The model is set to STACKING before holdBill, so the bill state already
+                        // The model is set to ESCROW before holdBill, so the bill state already
                         // exists when the acceptor reports back.
                         BillState cashIn = new BillState();
-                        cashIn.status = BillState.BillStateStatus.STACKING;
-                        cashIn.type = BillState.BillStateType.CASHIN_BILL;
+                        cashIn.status = BillState.BillStateStatus.ESCROW;
+                        cashIn.type = BillState.BillStateType.BILL;
                         cashIn.amount = (int)ioEvent.Data;
 
                         //model updated on billacceptor rules
@@ -108,8 +108,8 @@ namespace com.telbeno.cabinet.fsm
                     {
                         long barcode = (long)ioEvent.Data;
                         BillState voucher = new BillState();
-                        voucher.status = BillState.BillStateStatus.STACKING;
-                        voucher.type = BillState.BillStateType.CASHIN_VOUCHER;
+                        voucher.status = BillState.BillStateStatus.ESCROW;
+                        voucher.type = BillState.BillStateType.VOUCHER;
                         voucher.barcode = barcode;
 
                         //model updated on billacceptor rules
@@ -151,7 +151,7 @@ namespace com.telbeno.cabinet.fsm
 
                     BillState autoCashIn = new BillState();
                     autoCashIn.status = BillState.BillStateStatus.STACKING;
-                    autoCashIn.type = BillState.BillStateType.CASHIN_BILL;
+                    autoCashIn.type = BillState.BillStateType.BILL;
                     autoCashIn.amount = amount;
 
                     // The autoplay amount is kept apart from the bill-acceptor state, which is
@@ -323,7 +323,7 @@ namespace com.telbeno.cabinet.fsm
                 // no matter what is sent by backend
                 // if there is a ticket in bill acceptor we should wait for print and cashout application
                 // and we should handle if the ticket fails to be printed
-                if (Cabinet.status.isGameLoading || Cabinet.model.currentBillState.Value != null && Cabinet.model.currentBillState.Value.status != BillState.BillStateStatus.ESCROWED)
+                if (Cabinet.status.isGameLoading || Cabinet.model.currentBillState.Value != null && Cabinet.model.currentBillState.Value.status != BillState.BillStateStatus.ESCROW)
                 {
                     postponeDrop(stateEvent);
                 }

@@ -39,8 +39,8 @@ namespace com.telbeno.cabinet.network {
             drop_door_status = 0;
 
             // Indexes 0 and 1 are the two batteries reported.
-            battery_1_low = hal.battery.getBatteryStatus(0) == BatteryStatus.LOW ? 1 : 0;
-            battery_2_low = hal.battery.getBatteryStatus(1) == BatteryStatus.LOW ? 1 : 0;
+            battery_1_low = hal.battery.getBatteryStatus(0) == com.telbeno.common.battery.BatteryStatus.LOW ? 1 : 0;
+            battery_2_low = hal.battery.getBatteryStatus(1) == com.telbeno.common.battery.BatteryStatus.LOW ? 1 : 0;
             
             // Pass false to keep the previous create_timestamp alongside fresh readings.
             if (updateTimestamp)
