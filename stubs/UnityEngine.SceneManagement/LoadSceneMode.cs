@@ -1,4 +1,4 @@
-// Stand-in for Unity's SceneManagement.LoadSceneMode.
+// Stand-in for Unity's SceneManagement.LoadSceneMode: a scene loaded alone or added to those loaded.
 namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode

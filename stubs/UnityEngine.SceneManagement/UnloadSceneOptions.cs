@@ -1,4 +1,4 @@
-// Stand-in for Unity's SceneManagement.UnloadSceneOptions.
+// Stand-in for Unity's SceneManagement.UnloadSceneOptions: what goes with an unloaded scene.
 namespace UnityEngine.SceneManagement
 {
     public enum UnloadSceneOptions

@@ -1,7 +1,12 @@
-// Stand-in for Unity's AudioClip: a sound asset; the player has none to load.
+// Stand-in for Unity's UnityEngine.AudioClip: an imported sound's length. The player ships no sound, so it has no samples unless set.
 namespace UnityEngine
 {
-    public class AudioClip : Object
+    public sealed class AudioClip : Object
     {
+        public int samples { get; set; }
+
+        public int frequency { get; set; }
+
+        public float length => frequency > 0 ? (float)samples / frequency : 0f;
     }
 }
