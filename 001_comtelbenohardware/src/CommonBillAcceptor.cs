@@ -136,7 +136,7 @@ namespace com.telbeno.hardware
         protected void goToRecoveryMode(BillAcceptorStatus errorStatus)
         {
             currentStatus = errorStatus;
-            _eventManager.dispatch(IOEventType.BILLACCEPTOR_STATUS, currentStatus);
+            _eventManager.dispatch(IOEventType.BILL_STATUS_CHANGED, currentStatus);
 
             isRecoveryMode = true;
         }
@@ -189,7 +189,7 @@ namespace com.telbeno.hardware
                             returnBillRequested = false;
                             if (!internalReturnBill())
                             {
-                                _eventManager.dispatch(IOEventType.BILLACCEPTOR_BILL_RETURNED);
+                                _eventManager.dispatch(IOEventType.BILL_RETURNED_EVENT);
                             }
                         }
 
@@ -204,11 +204,11 @@ namespace com.telbeno.hardware
                             acceptBillInEscrowRequested = false;
                             if (internalAcceptEscrow())
                             {
-                                _eventManager.dispatch(IOEventType.BILLACCEPTOR_BILL_ACCEPTED);
+                                _eventManager.dispatch(IOEventType.BILL_ACCEPT_ESCROW_EVENT);
                             }
                             else
                             {
-                                _eventManager.dispatch(IOEventType.BILLACCEPTOR_BILL_REJECTED);
+                                _eventManager.dispatch(IOEventType.BILL_REJECTED_EVENT);
                             }
                         }
 
@@ -217,11 +217,11 @@ namespace com.telbeno.hardware
                             acceptBarcodeInEscrowRequested = false;
                             if (internalAcceptBarcodeEscrow())
                             {
-                                _eventManager.dispatch(IOEventType.BILLACCEPTOR_BILL_ACCEPTED);
+                                _eventManager.dispatch(IOEventType.BILL_ACCEPT_ESCROW_EVENT);
                             }
                             else
                             {
-                                _eventManager.dispatch(IOEventType.BILLACCEPTOR_BILL_REJECTED);
+                                _eventManager.dispatch(IOEventType.BILL_REJECTED_EVENT);
                             }
                         }
                         
@@ -243,7 +243,7 @@ namespace com.telbeno.hardware
                             if (pollFailedAttempts > 3)
                             {
                                 logger.ERROR(LogCategory.HARDWARE, $"Connection to bill acceptor failed, will enter recovery mode: Status {pollSuccess.ToString()}");
-                                goToRecoveryMode(BillAcceptorStatus.FAILED);
+                                goToRecoveryMode(BillAcceptorStatus.ERROR_GENERIC);
                             }
                         }
                     }
@@ -357,7 +357,7 @@ namespace com.telbeno.hardware
         {
             if (isRecoveryMode)
             {
-                return BillAcceptorStatus.FAILED;
+                return BillAcceptorStatus.ERROR_GENERIC;
             }
             
             return currentStatus;

@@ -18,6 +18,13 @@ public interface IPatternLight : HALInterface
         H_MOVING_RAINBOW_SPACED = 7,
         I_WHITE_LED_CHASER = 8,
         J_RAINBOW = 9,
+        SPINNING = 10,
+        REVERSE_SPINNING = 11,
+        GIG_SPINNING = 12,
+        GAMBLE_SPINNING = 13,
+        FLASHING = 14,
+        FAST_STROBING = 15,
+        CONSTANT = 16,
     }
 
     /// <summary>
@@ -41,6 +48,7 @@ public interface IPatternLight : HALInterface
         CYAN = 4,
         BLUE = 5,
         PURPLE = 6,
+        WHITE = 7,
     }
 
     public enum LightBrightness

@@ -78,9 +78,9 @@ namespace com.telbeno.hardware.battery
             // 0 maps to GOOD, any positive value to BAD, and a negative value throws.
             int status = dpci_bat_get_status(batteryNumber);
             if (status == 0)
-                return BatteryStatus.GOOD;
+                return BatteryStatus.CORRECT;
             if (status > 0)
-                return BatteryStatus.BAD;
+                return BatteryStatus.LOW;
 
             throw new Exception("Cannot read battery status");
         }

@@ -67,11 +67,11 @@ namespace com.telbeno.hardware.battery
             switch (status)
             {
             case 1:
-                return BatteryStatus.GOOD;
+                return BatteryStatus.CORRECT;
             case 3:
-                return BatteryStatus.BAD;
+                return BatteryStatus.LOW;
             default:
-                return BatteryStatus.NOT_FOUND;
+                return BatteryStatus.LOW;
             }
         }
 

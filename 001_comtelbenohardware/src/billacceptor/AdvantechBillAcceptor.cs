@@ -2,7 +2,6 @@ using System;
 using com.telbeno.common;
 using com.telbeno.common.log;
 using com.telbeno.common.hal;
-using com.telbeno.common.config;
 using com.telbeno.common.io;
 using com.telbeno.common.billacceptor;
 using System.Threading;
@@ -23,7 +22,7 @@ namespace com.telbeno.hardware.billacceptor
         /// These static fields are shared by every instance of this class.
         /// </summary>
         static IOEventManager _eventManager;
-        static BillAcceptorStatus currentStatus = BillAcceptorStatus.UNDEFINED;
+        static BillAcceptorStatus currentStatus = BillAcceptorStatus.NONE;
         int handle;
         Thread thread;
         private byte[] _version = new byte[1024];
@@ -80,9 +79,9 @@ namespace com.telbeno.hardware.billacceptor
                 // The port is parsed from an init string shaped like "x:port=COM3,baud=9600",
                 // which gives "COM3". An init string without ':', or without '=' in its first
                 // comma part, throws.
-                var a = connectedConfig.init.Split(":")[1];
-                var b = a.Split(",")[0];
-                return b.Split("=")[1];
+                var a = connectedConfig.init.Split(':')[1];
+                var b = a.Split(',')[0];
+                return b.Split('=')[1];
             }
         }
 
@@ -197,7 +196,7 @@ namespace com.telbeno.hardware.billacceptor
                     // once, so it is not lost across a reconnect.
                     if (statusCode == ID003Constants.DGI003_STATUS.STATUS_VEND_VALID || statusCode == ID003Constants.DGI003_STATUS.POWER_BILL_IN_STACKER)
                     {
-                        _eventManager.dispatch(IOEventType.BILLACCEPTOR_BILLINSTACKER, currentStatus.Data);
+                        _eventManager.dispatch(IOEventType.BILL_STACKED_DURING_POWERUP, currentStatus.Data);
                     }
 
                     return true;
@@ -319,7 +318,7 @@ namespace com.telbeno.hardware.billacceptor
                     }
                     if (!isSuccess(result, answectBytes))
                     {
-                        _eventManager.dispatch(IOEventType.BILLACCEPTOR_ERROR_RETURNING);
+                        _eventManager.dispatch(IOEventType.BILL_RETURN_FAILED);
                     }
                 }
                 if (acceptEscrowRequested)
@@ -333,11 +332,11 @@ namespace com.telbeno.hardware.billacceptor
                     }
                     if (isSuccess(result, answectBytes))
                     {
-                        _eventManager.dispatch(IOEventType.BILLACCEPTOR_ESCROW_ACCEPTED);
+                        _eventManager.dispatch(IOEventType.BILL_ACCEPT_ESCROW_EVENT);
                     }
                     else
                     {
-                        _eventManager.dispatch(IOEventType.BILLACCEPTOR_ERROR_ESCROW_ACCEPT);
+                        _eventManager.dispatch(IOEventType.BILL_ACCEPT_ESCROW_FAILED);
                     }
                 }
                 if (holdBillRequested)
@@ -364,29 +363,29 @@ namespace com.telbeno.hardware.billacceptor
                         // Every change clears the rejecting flag. Only REJECTING and RETURNING set
                         // it again, with a fresh start time.
                         inRejectingState = false;
-                        BillAcceptorStatus newStatus = BillAcceptorStatus.UNDEFINED;
+                        BillAcceptorStatus newStatus = BillAcceptorStatus.NONE;
                         logger.DEBUG(LogCategory.BILLIO, "Statuscode: " + tmpStatus.StatusCode.ToString("X2") + " - " + statusName(tmpStatus.StatusCode));
                         switch ((ID003Constants.DGI003_STATUS)tmpStatus.StatusCode)
                         {
                             case ID003Constants.DGI003_STATUS.ERROR_FAILURE:
                                 logger.ERROR(LogCategory.BILLIO, "FAILURE: ", statusName(tmpStatus.Data));
-                                newStatus = BillAcceptorStatus.BILLACCEPTOR_ERROR_FATAL;
+                                newStatus = BillAcceptorStatus.ERROR_GENERIC;
                                 enabledConsistentState = false;
                                 break;
 
                             case ID003Constants.DGI003_STATUS.ERROR_CHEATED:
                             case ID003Constants.DGI003_STATUS.ERROR_COMMUNICATION_ERROR:
-                                newStatus = BillAcceptorStatus.BILLACCEPTOR_ERROR_FATAL;
+                                newStatus = BillAcceptorStatus.ERROR_GENERIC;
                                 enabledConsistentState = false;
                                 break;
 
                             case ID003Constants.DGI003_STATUS.ERROR_STACKER_OPEN:
-                                newStatus = BillAcceptorStatus.BILLACCEPTOR_ERROR_STACKER_REMOVED;
+                                newStatus = BillAcceptorStatus.ERROR_STACKER_OPEN;
                                 enabledConsistentState = false;
                                 break;
 
                             case ID003Constants.DGI003_STATUS.ERROR_STACKER_FULL:
-                                newStatus = BillAcceptorStatus.BILLACCEPTOR_ERROR_STACKER_FULL;
+                                newStatus = BillAcceptorStatus.ERROR_STACKER_FULL;
                                 enabledConsistentState = false;
                                 break;
 
@@ -394,68 +393,68 @@ namespace com.telbeno.hardware.billacceptor
                             case ID003Constants.DGI003_STATUS.ERROR_JAM_IN_STACKER:
                             case ID003Constants.DGI003_STATUS.ERROR_PAUSE:
                                 enabledConsistentState = false;
-                                newStatus = BillAcceptorStatus.BILLACCEPTOR_ERROR_JAM;
+                                newStatus = BillAcceptorStatus.ERROR_JAM;
                                 break;
 
                             case ID003Constants.DGI003_STATUS.STATUS_REJECTING:
                                 enabledConsistentState = false;
-                                newStatus = BillAcceptorStatus.BILLACCEPTOR_ERROR_IN_REJECTING;
+                                newStatus = BillAcceptorStatus.REJECTING;
                                 inRejectingState = true;
                                 rejectingStartTime = DateTime.Now;
                                 break;
                             case ID003Constants.DGI003_STATUS.STATUS_RETURNING:
                                 enabledConsistentState = false;
-                                newStatus = BillAcceptorStatus.BILLACCEPTOR_ERROR_IN_RETURNING;
+                                newStatus = BillAcceptorStatus.RETURNING;
                                 inRejectingState = true;
                                 rejectingStartTime = DateTime.Now;
                                 break;
                             case ID003Constants.DGI003_STATUS.POWER_BILL_IN_STACKER:
-                                _eventManager.dispatch(IOEventType.BILLACCEPTOR_BILLINSTACKER, tmpStatus.Data);
+                                _eventManager.dispatch(IOEventType.BILL_STACKED_DURING_POWERUP, tmpStatus.Data);
                                 enabledConsistentState = false;
-                                newStatus = BillAcceptorStatus.UNDEFINED;
+                                newStatus = BillAcceptorStatus.NONE;
                                 break;
 
                             case ID003Constants.DGI003_STATUS.STATUS_INITIALISING:
                             case ID003Constants.DGI003_STATUS.POWER_UP:
                             case ID003Constants.DGI003_STATUS.POWER_BILL_IN_ACCEPTOR:
                                 enabledConsistentState = false;
-                                newStatus = BillAcceptorStatus.UNDEFINED;
+                                newStatus = BillAcceptorStatus.NONE;
                                 break;
 
                             case ID003Constants.DGI003_STATUS.STATUS_ENABLED:
                                 enabledConsistentState = true;
-                                newStatus = BillAcceptorStatus.BILLACCEPTOR_ENABLED;
+                                newStatus = BillAcceptorStatus.ENABLED;
                                 break;
 
                             case ID003Constants.DGI003_STATUS.STATUS_DISABLED:
                                 enabledConsistentState = false;
-                                newStatus = BillAcceptorStatus.BILLACCEPTOR_DISABLED;
+                                newStatus = BillAcceptorStatus.DISABLED;
                                 break;
 
                             case ID003Constants.DGI003_STATUS.STATUS_ACCEPTING:
                                 enabledConsistentState = true;
-                                newStatus = BillAcceptorStatus.BILLACCEPTOR_ACCEPTING;
-                                _eventManager.dispatch(IOEventType.BILLACCEPTOR_ACCEPTING);
+                                newStatus = BillAcceptorStatus.ACCEPTING;
+                                _eventManager.dispatch(IOEventType.BILL_ACCEPTING_EVENT);
                                 break;
 
                             case ID003Constants.DGI003_STATUS.STATUS_HOLDING:
                                 enabledConsistentState = true;
-                                newStatus = BillAcceptorStatus.BILLACCEPTOR_HOLDING;
+                                newStatus = BillAcceptorStatus.ESCROW;
                                 break;
 
                             case ID003Constants.DGI003_STATUS.STATUS_ESCROW:
 
-                                newStatus = BillAcceptorStatus.BILLACCEPTOR_HOLDING;
+                                newStatus = BillAcceptorStatus.ESCROW;
                                 // The escrow value is kept so that the later VEND_VALID reports it
                                 // as stacked. It stays at the last escrow value until the next
                                 // escrow.
                                 currentBillValue = toBillValue(tmpStatus.Data);
-                                _eventManager.dispatch(IOEventType.BILLACCEPTOR_BILLINESCROW, currentBillValue);
+                                _eventManager.dispatch(IOEventType.BILL_ESCROW_EVENT, currentBillValue);
                                 enabledConsistentState = true;
                                 break;
 
                             case ID003Constants.DGI003_STATUS.STATUS_VEND_VALID:
-                                newStatus = BillAcceptorStatus.BILLACCEPTOR_PROCESSING;
+                                newStatus = BillAcceptorStatus.BUSY;
                                 int ackResult = 0;
                                 lock (this)
                                 {
@@ -466,7 +465,7 @@ namespace com.telbeno.hardware.billacceptor
                                 // consistent flag lets a pending enable be sent again.
                                 if (isSuccess(ackResult))
                                 {
-                                    _eventManager.dispatch(IOEventType.BILLACCEPTOR_BILLSTACKED, currentBillValue);
+                                    _eventManager.dispatch(IOEventType.BILL_STACKED_EVENT, currentBillValue);
                                     enabledConsistentState = true;
                                 }
                                 else
@@ -482,7 +481,7 @@ namespace com.telbeno.hardware.billacceptor
 
                             default:
                                 logger.ERROR(LogCategory.BILLIO, "Unmapped billacceptor state ", (tmpStatus.StatusCode).ToString("X2"));
-                                newStatus = BillAcceptorStatus.BILLACCEPTOR_PROCESSING;
+                                newStatus = BillAcceptorStatus.BUSY;
                                 enabledConsistentState = false;
                                 break;
                         }
@@ -492,9 +491,9 @@ namespace com.telbeno.hardware.billacceptor
                         // value.
                         if (newStatus != currentStatus)
                         {
-                            if(currentStatus == BillAcceptorStatus.BILLACCEPTOR_ERROR_IN_REJECTING)_eventManager.dispatch(IOEventType.BILLACCEPTOR_VEND_REJECT);
-                            else if(currentStatus == BillAcceptorStatus.BILLACCEPTOR_ERROR_IN_RETURNING)_eventManager.dispatch(IOEventType.BILLACCEPTOR_VEND_RETURN);
-                            else _eventManager.dispatch(IOEventType.BILLACCEPTOR_STATUS, newStatus);
+                            if(currentStatus == BillAcceptorStatus.REJECTING)_eventManager.dispatch(IOEventType.BILL_REJECTED_EVENT);
+                            else if(currentStatus == BillAcceptorStatus.RETURNING)_eventManager.dispatch(IOEventType.BILL_RETURNED_EVENT);
+                            else _eventManager.dispatch(IOEventType.BILL_STATUS_CHANGED, newStatus);
                             currentStatus = newStatus;
                         }
                     }
@@ -509,7 +508,7 @@ namespace com.telbeno.hardware.billacceptor
                             {
                                 inRejectingState = false;
                                 logger.ERROR(LogCategory.BILLIO, "It is in rejecting state for more than 5 seconds, will enter recovery mode");
-                                goToRecoveryMode(BillAcceptorStatus.BILLACCEPTOR_ERROR_JAM);
+                                goToRecoveryMode(BillAcceptorStatus.ERROR_JAM);
                             }
                         }
                     }
@@ -520,7 +519,7 @@ namespace com.telbeno.hardware.billacceptor
                 else
                 {
                     logger.ERROR(LogCategory.BILLIO, "Connection to bill acceptor failed, will enter recovery mode: Status " + getStatusResult);
-                    goToRecoveryMode(BillAcceptorStatus.BILLACCEPTOR_ERROR_FATAL);
+                    goToRecoveryMode(BillAcceptorStatus.ERROR_GENERIC);
                 }
 
 
@@ -607,7 +606,7 @@ namespace com.telbeno.hardware.billacceptor
         private void goToRecoveryMode(BillAcceptorStatus errorStatus)
         {
             currentStatus = errorStatus;
-            _eventManager.dispatch(IOEventType.BILLACCEPTOR_STATUS, currentStatus);
+            _eventManager.dispatch(IOEventType.BILL_STATUS_CHANGED, currentStatus);
             enabledConsistentState = false;
             // Clearing the last status makes the first successful read after reconnect count as a
             // change, unless the device reports the default code.
@@ -668,7 +667,7 @@ namespace com.telbeno.hardware.billacceptor
         public BillAcceptorStatus status()
         {
             // While recovering, callers see FATAL whatever the last mapped status was.
-            if (isRecoveryMode) return BillAcceptorStatus.BILLACCEPTOR_ERROR_FATAL;
+            if (isRecoveryMode) return BillAcceptorStatus.ERROR_GENERIC;
             return currentStatus;
         }
 

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading;
-using CommonBillacceptor;
+using static com.telbeno.hardware.CommonBillacceptor;
 using UnityEngine;
 
 namespace com.telbeno.hardware.billacceptor
@@ -21,7 +21,7 @@ namespace com.telbeno.hardware.billacceptor
         /// example, "x:port=COM3,baud=9600" gives "COM3". An init string without ':' or '=' throws
         /// here.
         /// </summary>
-        public string capturePort => connectedConfig == null ? "" : connectedConfig.init.Split(":")[1].Split(",")[0].Split("=")[1];
+        public string capturePort => connectedConfig == null ? "" : connectedConfig.init.Split(':')[1].Split(',')[0].Split('=')[1];
         public bool isBarcodeSupported => barcodeSupported;
         private BillAcceptorConfig _config;
         /// <summary>
@@ -75,7 +75,7 @@ namespace com.telbeno.hardware.billacceptor
         /// <summary>
         /// Static, so the last reported status is shared by all instances of this driver.
         /// </summary>
-        private static com.telbeno.common.io.BillAcceptorStatus currentStatus = com.telbeno.common.io.BillAcceptorStatus.BA_STATUS_IDLE;
+        private static com.telbeno.common.io.BillAcceptorStatus currentStatus = com.telbeno.common.io.BillAcceptorStatus.INITIALIZING;
         private static com.telbeno.common.log.ILog logger = com.telbeno.common.log.LoggerFactory.getLogger(typeof(ID003BillAcceptor));
         /// <summary>
         /// Marks a polling timeout from internalGetStatus. Its low 16 bits are nonzero, so
@@ -207,7 +207,7 @@ namespace com.telbeno.hardware.billacceptor
                     // on reconnect. The raw status Data byte is passed with the event.
                     if (statusEnum == ID003Constants.DGI003_STATUS.STATUS_VEND_VALID || statusEnum == ID003Constants.DGI003_STATUS.POWER_BILL_IN_STACKER)
                     {
-                        _eventManager.dispatch(com.telbeno.common.io.IOEventType.IO_BA_BILL_CURRENT, status.Data);
+                        _eventManager.dispatch(com.telbeno.common.io.IOEventType.BILL_STACKED_DURING_POWERUP, status.Data);
                     }
 
                     found = true;
@@ -354,7 +354,7 @@ namespace com.telbeno.hardware.billacceptor
                             // the RETURNING status change.
                             if (!isSuccess(code, data))
                             {
-                                _eventManager.dispatch(com.telbeno.common.io.IOEventType.IO_BA_RETURN_CURRENT_FAIL, null);
+                                _eventManager.dispatch(com.telbeno.common.io.IOEventType.BILL_RETURN_FAILED, null);
                             }
                         }
 
@@ -366,11 +366,11 @@ namespace com.telbeno.hardware.billacceptor
                             code = ID003Wrapper.id003_stack_1(handle, ref data);
                             if (isSuccess(code, data))
                             {
-                                _eventManager.dispatch(com.telbeno.common.io.IOEventType.IO_BA_ACCEPT_CURRENT_SUCCESS, null);
+                                _eventManager.dispatch(com.telbeno.common.io.IOEventType.BILL_ACCEPT_ESCROW_EVENT, null);
                             }
                             else
                             {
-                                _eventManager.dispatch(com.telbeno.common.io.IOEventType.IO_BA_ACCEPT_CURRENT_FAIL, null);
+                                _eventManager.dispatch(com.telbeno.common.io.IOEventType.BILL_ACCEPT_ESCROW_FAILED, null);
                             }
                         }
 
@@ -398,77 +398,77 @@ namespace com.telbeno.hardware.billacceptor
                                 // Any status change clears the reject timer. The REJECTING and
                                 // RETURNING cases arm it again.
                                 inRejectingState = false;
-                                com.telbeno.common.io.BillAcceptorStatus notifyStatus = com.telbeno.common.io.BillAcceptorStatus.BA_STATUS_UNKNOWN;
+                                com.telbeno.common.io.BillAcceptorStatus notifyStatus = com.telbeno.common.io.BillAcceptorStatus.NONE;
 
                                 logger.DEBUG(com.telbeno.common.log.LogCategory.CABINET_HARDWARE, $"Statuscode: {statusName(tmpStatus.StatusCode)} Data: {(int)tmpStatus.Data}");
                                 switch (tmpStatus.StatusCode)
                                 {
                                     case (int)ID003Constants.DGI003_STATUS.ERROR_FAILURE:
                                         logger.ERROR(com.telbeno.common.log.LogCategory.CABINET_HARDWARE, "FAILURE: ", statusName(tmpStatus.Data));
-                                        notifyStatus = com.telbeno.common.io.BillAcceptorStatus.BA_STATUS_THREAD_ERROR;
+                                        notifyStatus = com.telbeno.common.io.BillAcceptorStatus.ERROR_GENERIC;
                                         break;
 
                                     case (int)ID003Constants.DGI003_STATUS.ERROR_CHEATED:
                                     case (int)ID003Constants.DGI003_STATUS.ERROR_COMMUNICATION_ERROR:
-                                        notifyStatus = com.telbeno.common.io.BillAcceptorStatus.BA_STATUS_THREAD_ERROR;
+                                        notifyStatus = com.telbeno.common.io.BillAcceptorStatus.ERROR_GENERIC;
                                         break;
 
                                     case (int)ID003Constants.DGI003_STATUS.ERROR_STACKER_OPEN:
-                                        notifyStatus = com.telbeno.common.io.BillAcceptorStatus.BA_STATUS_STACKER_OPEN;
+                                        notifyStatus = com.telbeno.common.io.BillAcceptorStatus.ERROR_STACKER_OPEN;
                                         break;
 
                                     case (int)ID003Constants.DGI003_STATUS.ERROR_STACKER_FULL:
-                                        notifyStatus = com.telbeno.common.io.BillAcceptorStatus.BA_STATUS_STACKER_FULL;
+                                        notifyStatus = com.telbeno.common.io.BillAcceptorStatus.ERROR_STACKER_FULL;
                                         break;
 
                                     case (int)ID003Constants.DGI003_STATUS.ERROR_JAM_IN_ACCEPTOR:
                                     case (int)ID003Constants.DGI003_STATUS.ERROR_JAM_IN_STACKER:
                                     case (int)ID003Constants.DGI003_STATUS.ERROR_PAUSE:
-                                        notifyStatus = com.telbeno.common.io.BillAcceptorStatus.BA_STATUS_JAMMED;
+                                        notifyStatus = com.telbeno.common.io.BillAcceptorStatus.ERROR_JAM;
                                         break;
 
                                     case (int)ID003Constants.DGI003_STATUS.STATUS_REJECTING:
-                                        notifyStatus = com.telbeno.common.io.BillAcceptorStatus.BA_STATUS_REJECTING;
+                                        notifyStatus = com.telbeno.common.io.BillAcceptorStatus.REJECTING;
                                         inRejectingState = true;
                                         rejectingStartTime = DateTime.Now;
                                         break;
 
                                     case (int)ID003Constants.DGI003_STATUS.STATUS_RETURNING:
-                                        notifyStatus = com.telbeno.common.io.BillAcceptorStatus.BA_STATUS_RETURNING;
+                                        notifyStatus = com.telbeno.common.io.BillAcceptorStatus.RETURNING;
                                         inRejectingState = true;
                                         rejectingStartTime = DateTime.Now;
                                         break;
 
                                     case (int)ID003Constants.DGI003_STATUS.POWER_BILL_IN_STACKER:
-                                        _eventManager.dispatch(com.telbeno.common.io.IOEventType.IO_BA_BILL_CURRENT, tmpStatus.Data);
-                                        notifyStatus = com.telbeno.common.io.BillAcceptorStatus.BA_STATUS_IDLE;
+                                        _eventManager.dispatch(com.telbeno.common.io.IOEventType.BILL_STACKED_DURING_POWERUP, tmpStatus.Data);
+                                        notifyStatus = com.telbeno.common.io.BillAcceptorStatus.INITIALIZING;
                                         break;
 
                                     case (int)ID003Constants.DGI003_STATUS.STATUS_INITIALISING:
                                     case (int)ID003Constants.DGI003_STATUS.POWER_UP:
                                     case (int)ID003Constants.DGI003_STATUS.POWER_BILL_IN_ACCEPTOR:
-                                        notifyStatus = com.telbeno.common.io.BillAcceptorStatus.BA_STATUS_IDLE;
+                                        notifyStatus = com.telbeno.common.io.BillAcceptorStatus.INITIALIZING;
                                         break;
 
                                     case (int)ID003Constants.DGI003_STATUS.STATUS_ENABLED:
-                                        notifyStatus = com.telbeno.common.io.BillAcceptorStatus.BA_STATUS_ENABLED;
+                                        notifyStatus = com.telbeno.common.io.BillAcceptorStatus.ENABLED;
                                         break;
 
                                     case (int)ID003Constants.DGI003_STATUS.STATUS_DISABLED:
-                                        notifyStatus = com.telbeno.common.io.BillAcceptorStatus.BA_STATUS_DISABLED;
+                                        notifyStatus = com.telbeno.common.io.BillAcceptorStatus.DISABLED;
                                         break;
 
                                     case (int)ID003Constants.DGI003_STATUS.STATUS_ACCEPTING:
-                                        notifyStatus = com.telbeno.common.io.BillAcceptorStatus.BA_STATUS_ACCEPTING;
-                                        _eventManager.dispatch(com.telbeno.common.io.IOEventType.IO_BA_ACCEPTING, null);
+                                        notifyStatus = com.telbeno.common.io.BillAcceptorStatus.ACCEPTING;
+                                        _eventManager.dispatch(com.telbeno.common.io.IOEventType.BILL_ACCEPTING_EVENT, null);
                                         break;
 
                                     case (int)ID003Constants.DGI003_STATUS.STATUS_HOLDING:
-                                        notifyStatus = com.telbeno.common.io.BillAcceptorStatus.BA_STATUS_WAITING_REMOVE;
+                                        notifyStatus = com.telbeno.common.io.BillAcceptorStatus.ESCROW;
                                         break;
 
                                     case (int)ID003Constants.DGI003_STATUS.STATUS_ESCROW:
-                                        notifyStatus = com.telbeno.common.io.BillAcceptorStatus.BA_STATUS_WAITING_REMOVE;
+                                        notifyStatus = com.telbeno.common.io.BillAcceptorStatus.ESCROW;
 
                                         // A Data byte of 0x6F in escrow marks a voucher. Any other
                                         // value is a bill denomination.
@@ -480,20 +480,20 @@ namespace com.telbeno.hardware.billacceptor
                                             // number. An 18-digit value fits in a long, which
                                             // holds up to about 9.2e18.
                                             currentBarcode = Convert.ToInt64(System.Text.Encoding.UTF8.GetString(tmpStatus.x_data, 0, tmpStatus.x_data_len).Trim());
-                                            _eventManager.dispatch(com.telbeno.common.io.IOEventType.IO_BA_BARCODE_ESCROW, currentBarcode);
+                                            _eventManager.dispatch(com.telbeno.common.io.IOEventType.VOUCHER_ESCROW_EVENT, currentBarcode);
                                         }
                                         else
                                         {
                                             // The escrow value is kept so VEND_VALID can confirm
                                             // the same amount without reading it again.
                                             currentBillValue = toBillValue(tmpStatus.Data);
-                                            _eventManager.dispatch(com.telbeno.common.io.IOEventType.IO_BA_BILL_ESCROW, currentBillValue);
+                                            _eventManager.dispatch(com.telbeno.common.io.IOEventType.BILL_ESCROW_EVENT, currentBillValue);
                                         }
 
                                         break;
 
                                     case (int)ID003Constants.DGI003_STATUS.STATUS_VEND_VALID:
-                                        notifyStatus = com.telbeno.common.io.BillAcceptorStatus.BA_STATUS_BUSY;
+                                        notifyStatus = com.telbeno.common.io.BillAcceptorStatus.BUSY;
 
                                         int c = 0;
                                         // VEND_VALID must be acknowledged before the credit is
@@ -504,11 +504,11 @@ namespace com.telbeno.hardware.billacceptor
                                         {
                                             if (isProcessingBarcode)
                                             {
-                                                _eventManager.dispatch(com.telbeno.common.io.IOEventType.IO_BA_BARCODE_CONFIRMED_ONCE, currentBarcode);
+                                                _eventManager.dispatch(com.telbeno.common.io.IOEventType.VOUCHER_STACKED_EVENT, currentBarcode);
                                             }
                                             else
                                             {
-                                                _eventManager.dispatch(com.telbeno.common.io.IOEventType.IO_BA_BILL_CONFIRMED, currentBillValue);
+                                                _eventManager.dispatch(com.telbeno.common.io.IOEventType.BILL_STACKED_EVENT, currentBillValue);
                                             }
                                         }
                                         else
@@ -520,12 +520,12 @@ namespace com.telbeno.hardware.billacceptor
 
                                     case (int)ID003Constants.DGI003_STATUS.STATUS_STACKING:
                                     case (int)ID003Constants.DGI003_STATUS.STATUS_STACKED:
-                                        notifyStatus = com.telbeno.common.io.BillAcceptorStatus.BA_STATUS_BUSY;
+                                        notifyStatus = com.telbeno.common.io.BillAcceptorStatus.BUSY;
                                         break;
 
                                     default:
                                         logger.ERROR(com.telbeno.common.log.LogCategory.CABINET_HARDWARE, "Unmapped billacceptor state ", statusName(tmpStatus.StatusCode));
-                                        notifyStatus = com.telbeno.common.io.BillAcceptorStatus.BA_STATUS_BUSY;
+                                        notifyStatus = com.telbeno.common.io.BillAcceptorStatus.BUSY;
                                         break;
                                 }
 
@@ -535,17 +535,17 @@ namespace com.telbeno.hardware.billacceptor
                                 if (notifyStatus != currentStatus)
                                 {
 
-                                    if (currentStatus == com.telbeno.common.io.BillAcceptorStatus.BA_STATUS_REJECTING)
+                                    if (currentStatus == com.telbeno.common.io.BillAcceptorStatus.REJECTING)
                                     {
-                                        _eventManager.dispatch(com.telbeno.common.io.IOEventType.IO_BA_BILL_REJECTED, null);
+                                        _eventManager.dispatch(com.telbeno.common.io.IOEventType.BILL_REJECTED_EVENT, null);
                                     }
-                                    else if (currentStatus == com.telbeno.common.io.BillAcceptorStatus.BA_STATUS_RETURNING)
+                                    else if (currentStatus == com.telbeno.common.io.BillAcceptorStatus.RETURNING)
                                     {
-                                        _eventManager.dispatch(com.telbeno.common.io.IOEventType.IO_BA_BILL_RETURNED, null);
+                                        _eventManager.dispatch(com.telbeno.common.io.IOEventType.BILL_RETURNED_EVENT, null);
                                     }
                                     else
                                     {
-                                        _eventManager.dispatch(com.telbeno.common.io.IOEventType.IO_BA_STATUS_CHANGED, notifyStatus);
+                                        _eventManager.dispatch(com.telbeno.common.io.IOEventType.BILL_STATUS_CHANGED, notifyStatus);
                                     }
 
                                     currentStatus = notifyStatus;
@@ -562,7 +562,7 @@ namespace com.telbeno.hardware.billacceptor
                                     {
                                         inRejectingState = false;
                                         logger.ERROR(com.telbeno.common.log.LogCategory.CABINET_HARDWARE, "It is in rejecting state for more than 5 seconds, will enter recovery mode");
-                                        goToRecoveryMode(com.telbeno.common.io.BillAcceptorStatus.BA_STATUS_JAMMED);
+                                        goToRecoveryMode(com.telbeno.common.io.BillAcceptorStatus.ERROR_JAM);
                                     }
                                 }
                             }
@@ -570,7 +570,7 @@ namespace com.telbeno.hardware.billacceptor
                         else if (result == CONNECTION_ERROR)
                         {
                             logger.ERROR(com.telbeno.common.log.LogCategory.CABINET_HARDWARE, "Connection to bill acceptor failed, will enter recovery mode: Status " + result.ToString());
-                            goToRecoveryMode(com.telbeno.common.io.BillAcceptorStatus.BA_STATUS_THREAD_ERROR);
+                            goToRecoveryMode(com.telbeno.common.io.BillAcceptorStatus.ERROR_GENERIC);
                         }
                     }
                 }
@@ -680,7 +680,7 @@ namespace com.telbeno.hardware.billacceptor
         private void goToRecoveryMode(com.telbeno.common.io.BillAcceptorStatus errorStatus)
         {
             currentStatus = errorStatus;
-            _eventManager.dispatch(com.telbeno.common.io.IOEventType.IO_BA_STATUS_CHANGED, currentStatus);
+            _eventManager.dispatch(com.telbeno.common.io.IOEventType.BILL_STATUS_CHANGED, currentStatus);
             lastInternalStatus = new ID003Enums.DG_ID003_STATUS();
             isRecoveryMode = true;
         }
@@ -756,7 +756,7 @@ namespace com.telbeno.hardware.billacceptor
         {
             if (isRecoveryMode)
             {
-                return com.telbeno.common.io.BillAcceptorStatus.BA_STATUS_THREAD_ERROR;
+                return com.telbeno.common.io.BillAcceptorStatus.ERROR_GENERIC;
             }
 
             return currentStatus;

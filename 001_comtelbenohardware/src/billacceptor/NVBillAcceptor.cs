@@ -89,7 +89,7 @@ namespace com.telbeno.hardware.billacceptor {
 			// While _holdingBill is set, polls send HoldBill. Clearing it and polling here is what
 			// lets the held note go on. If that poll fails, the note is returned.
 			if ( !_validator.DoPoll() ) {
-				_eventManager.dispatch( IOEventType.BAR_ACCEPTOR_ESCROW_ERROR );
+				_eventManager.dispatch( IOEventType.BILL_ACCEPT_ESCROW_FAILED );
 				internalReturnBill();
 				return false;
 			}
@@ -124,7 +124,7 @@ namespace com.telbeno.hardware.billacceptor {
 			// BAR_ACCEPTOR_BILL_RETURNED is not dispatched as it is in internalReturnBill.
 			if ( !_validator.DoPoll() ) {
 				_holdingBill = false;
-				_eventManager.dispatch( IOEventType.BAR_ACCEPTOR_ESCROW_ERROR );
+				_eventManager.dispatch( IOEventType.BILL_ACCEPT_ESCROW_FAILED );
 				_validator.ReturnNote();
 				return false;
 			}
@@ -141,7 +141,7 @@ namespace com.telbeno.hardware.billacceptor {
 					_holdingBill = false;
 					logger.DEBUG( LogCategory.HARDWARE, "Bill hold timeout" );
 					if ( _validator.ReturnNote() ) {
-						_eventManager.dispatch( IOEventType.BAR_ACCEPTOR_BILL_HELD_TO_ESCROW_TIMEOUT );
+						_eventManager.dispatch( IOEventType.BILL_RETURNED_EVENT );
 					}
 					// The timeout counts as a handled poll even if ReturnNote failed. The timeout
 					// event is dispatched only when the return succeeded.
@@ -176,7 +176,7 @@ namespace com.telbeno.hardware.billacceptor {
 			
 			// NOT_READY means no event in this response set a status. After the loop, IDLING or
 			// DISABLED is then derived from _enabled.
-			pollStatus = BillAcceptorStatus.NOT_READY;
+			pollStatus = BillAcceptorStatus.NONE;
 			// Byte 0 is skipped and events start at index 1. Events that carry a channel byte
 			// consume it with i++, so the next pass reads the next event code.
 			for ( var i = 1; i < bufferLength; i++ ) {
@@ -189,11 +189,11 @@ namespace com.telbeno.hardware.billacceptor {
 				switch ( buffer[i] ) {
 					// COMMAND STATUS RESPONSES
 					case EVT_READ:
-						pollStatus = BillAcceptorStatus.READING_NOTE;
+						pollStatus = BillAcceptorStatus.ACCEPTING;
 						break;
 					case EVT_SLAVE_RESET:
 						logger.DEBUG( LogCategory.HARDWARE, "Received Slave RESET Event" );
-						pollStatus = BillAcceptorStatus.RESETING;
+						pollStatus = BillAcceptorStatus.INITIALIZING;
 						break;
 					// A nonzero channel means a note is in escrow. It is held at once, and the
 					// value stored here is what EVT_STACKED_SUCCESS later reports. Channel 0 only
@@ -201,7 +201,7 @@ namespace com.telbeno.hardware.billacceptor {
 					case EVT_STACKED:
 						// Is this a bill we held pack?
 						if ( buffer[i + 1] > 0 ) {
-							pollStatus = BillAcceptorStatus.ESCROWED;
+							pollStatus = BillAcceptorStatus.ESCROW;
 							int channel = buffer[i + 1];
 							value = _validator.GetChannelValue( channel );
 
@@ -209,9 +209,9 @@ namespace com.telbeno.hardware.billacceptor {
 
 							internalHoldBill();
 							currentBillValue = value;
-							_eventManager.dispatch( IOEventType.BAR_ACCEPTOR_ESCROWED, currentBillValue );
+							_eventManager.dispatch( IOEventType.BILL_ESCROW_EVENT, currentBillValue );
 						} else {
-							pollStatus = BillAcceptorStatus.INSERTED;
+							pollStatus = BillAcceptorStatus.ACCEPTING;
 						}
 						i++;
 						break;
@@ -233,20 +233,20 @@ namespace com.telbeno.hardware.billacceptor {
 						_holdingBill = false;
 						_validator.QueryRejection();
 						pollStatus = BillAcceptorStatus.REJECTING;
-						_eventManager.dispatch( IOEventType.BAR_ACCEPTOR_BILL_REJECTED, null );
+						_eventManager.dispatch( IOEventType.BILL_REJECTED_EVENT, null );
 						break;
 					case EVT_STACKING:
 						_holdingBill = false;
 						break;
 					case EVT_STACKED_SUCCESS:
 						_holdingBill = false;
-						_eventManager.dispatch( IOEventType.BAR_ACCEPTOR_STACKED, currentBillValue );
+						_eventManager.dispatch( IOEventType.BILL_STACKED_EVENT, currentBillValue );
 						logger.INFO( LogCategory.HARDWARE, "Note stacked" );
 						break;
 					case EVT_NOTE_HELD_IN_BEZEL:
 					case EVT_NOTE_JAM_IN_TRANSPORT:
 						logger.INFO( LogCategory.HARDWARE, "Jam" );
-						pollStatus = BillAcceptorStatus.JAMMED;
+						pollStatus = BillAcceptorStatus.ERROR_JAM;
 						break;
 					case EVT_DISABLED:
 						_enabled = false;
@@ -256,13 +256,13 @@ namespace com.telbeno.hardware.billacceptor {
 
 						logger.INFO( LogCategory.HARDWARE, "Fraud attempt, note type: " + _validator.GetChannelValue(ch2) );
 
-						pollStatus = BillAcceptorStatus.ERROR;
+						pollStatus = BillAcceptorStatus.ERROR_GENERIC;
 						i++;
 						break;
 
 					case EVT_CASHBOX_FULL:
 						logger.INFO( LogCategory.HARDWARE, "Stacker full" );
-						pollStatus = BillAcceptorStatus.STACKER_FULL;
+						pollStatus = BillAcceptorStatus.ERROR_STACKER_FULL;
 						break;
 					case EVT_NOTE_CLEARED_FRONT:
 						var ch3 = buffer[i + 1];
@@ -277,52 +277,52 @@ namespace com.telbeno.hardware.billacceptor {
 							//Bill
 							var val = _validator.GetChannelValue(ch4);
 							logger.INFO( LogCategory.HARDWARE, val  + " note cleared to stacker at reset." );
-							_eventManager.dispatch( IOEventType.BAR_ACCEPTOR_BILL_CLEARED, val );
+							_eventManager.dispatch( IOEventType.BILL_STACKED_DURING_POWERUP, val );
 						} else {
 							//Barcode Voucher
 							logger.INFO( LogCategory.HARDWARE,  "Previous barcode voucher cleared to stacker at reset" );
-							_eventManager.dispatch( IOEventType.BAR_ACCEPTOR_BARCODE_VOUCHER_CLEARED, null );
-							pollStatus = BillAcceptorStatus.READING_NOTE;
+							_eventManager.dispatch( IOEventType.VOUCHER_STACKED_DURING_POWERUP, null );
+							pollStatus = BillAcceptorStatus.ACCEPTING;
 						}
 						i++;
 						break;
 					case EVT_CASHBOX_REMOVED:
 						// This logs only on the transition, not on every poll while the cashbox
 						// stays out.
-						if ( currentStatus != BillAcceptorStatus.CASHBOX_REMOVED )
+						if ( currentStatus != BillAcceptorStatus.ERROR_STACKER_OPEN )
 							logger.INFO( LogCategory.HARDWARE, "Cashbox removed..." );
-						pollStatus = BillAcceptorStatus.CASHBOX_REMOVED;
+						pollStatus = BillAcceptorStatus.ERROR_STACKER_OPEN;
 						break;
 					case EVT_CASHBOX_REPLACED:
 						logger.INFO( LogCategory.HARDWARE, "Cashbox replaced" );
-						pollStatus = BillAcceptorStatus.IDLING;
+						pollStatus = BillAcceptorStatus.ENABLED;
 						reset();
 						break;
 					case EVT_NOTE_PATH_OPEN:
 						logger.INFO( LogCategory.HARDWARE, "Note path open" );
-						pollStatus = BillAcceptorStatus.ERROR;
+						pollStatus = BillAcceptorStatus.ERROR_GENERIC;
 						break;
 					case EVT_ALL_CHANNELS_INHIBITED:
 						logger.INFO( LogCategory.HARDWARE, "All channels inhibited, unit disabled" );
-						pollStatus = BillAcceptorStatus.ERROR;
+						pollStatus = BillAcceptorStatus.ERROR_GENERIC;
 						break;
 					// pollStatus becomes INSERTED and then ESCROWED before the status check below,
 					// so only ESCROWED reaches that check. The inserted event comes from the
 					// direct dispatch here. The sleep blocks the polling thread for 50 ms.
 					case EVT_BARCODE_READ:
 						internalHoldBill(); // Prevents bill from being stacked.
-						pollStatus = BillAcceptorStatus.INSERTED;
-						_eventManager.dispatch( IOEventType.BAR_ACCEPTOR_BILL_INSERTED, null );
+						pollStatus = BillAcceptorStatus.ACCEPTING;
+						_eventManager.dispatch( IOEventType.BILL_ACCEPTING_EVENT, null );
 						System.Threading.Thread.Sleep( 50 ); //Give time for the device to give us the barcode.
-						pollStatus = BillAcceptorStatus.ESCROWED;
+						pollStatus = BillAcceptorStatus.ESCROW;
 						currentBarcode = _validator.GetBarcodeData();
-						_eventManager.dispatch( IOEventType.BAR_ACCEPTOR_BARCODE_VOUCHER_DETECTED, currentBarcode );
+						_eventManager.dispatch( IOEventType.VOUCHER_ESCROW_EVENT, currentBarcode );
 						logger.INFO(LogCategory.HARDWARE, "Barcode voucher inserted, validating");
 						break;
 					case EVT_BARCODE_STACKED:
 						_holdingBill = false;
 						logger.INFO( LogCategory.HARDWARE, string.Format( "Barcode voucher stacked with number: {0}", currentBarcode ) );
-						_eventManager.dispatch( IOEventType.BAR_ACCEPTOR_BARCODE_VOUCHER_STACKED, currentBarcode );
+						_eventManager.dispatch( IOEventType.VOUCHER_STACKED_EVENT, currentBarcode );
 						break;
 					default:
 						logger.INFO( LogCategory.HARDWARE,
@@ -332,21 +332,21 @@ namespace com.telbeno.hardware.billacceptor {
 				
 				// Status events fire only when the status changes. Several event codes in one
 				// response can each cause a change.
-				if ( pollStatus != BillAcceptorStatus.NOT_READY && pollStatus != currentStatus ) {
+				if ( pollStatus != BillAcceptorStatus.NONE && pollStatus != currentStatus ) {
 					currentStatus = pollStatus;
 					_debugStatusCallback?.Invoke($"{pollStatus} - {hex}");
 					switch ( currentStatus ) {
-						case BillAcceptorStatus.INSERTED: {
-							_eventManager.dispatch( IOEventType.BAR_ACCEPTOR_BILL_INSERTED, null );
+						case BillAcceptorStatus.ACCEPTING: {
+							_eventManager.dispatch( IOEventType.BILL_ACCEPTING_EVENT, null );
 							break;
 						}
 						case BillAcceptorStatus.REJECTING: {
-							_eventManager.dispatch( IOEventType.BAR_ACCEPTOR_BILL_REJECTING, null );
+							_eventManager.dispatch( IOEventType.BILL_REJECTING_EVENT, null );
 							break;
 						}
 					}
 
-					_eventManager.dispatch( IOEventType.BAR_ACCEPTOR_BILLACCEPTOR_STATUS_CHANGED, pollStatus );
+					_eventManager.dispatch( IOEventType.BILL_STATUS_CHANGED, pollStatus );
 					logger.DEBUG( LogCategory.HARDWARE, "Billacceptor status " + Enum.GetName( typeof( BillAcceptorStatus ), pollStatus ) );
 
 					// This timeout is only checked inside the status-change block, not on every
@@ -358,15 +358,15 @@ namespace com.telbeno.hardware.billacceptor {
 						if ((DateTime.Now - rejectingStartTime).TotalMilliseconds > 5*1000) {
 							inRejectingState = false;
 							logger.ERROR(LogCategory.HARDWARE, "It is in rejecting state for more than 5 seconds, will enter recovery mode");
-							goToRecoveryMode(BillAcceptorStatus.JAMMED);
+							goToRecoveryMode(BillAcceptorStatus.ERROR_JAM);
 						}
 					}
 				}
 			}
 			
 			// No event set a status in this poll, so the idle state follows _enabled.
-			if ( pollStatus == BillAcceptorStatus.NOT_READY ) {
-				currentStatus = _enabled ? BillAcceptorStatus.IDLING : BillAcceptorStatus.DISABLED;
+			if ( pollStatus == BillAcceptorStatus.NONE ) {
+				currentStatus = _enabled ? BillAcceptorStatus.ENABLED : BillAcceptorStatus.DISABLED;
 			}
 
 			return true;
@@ -393,7 +393,7 @@ namespace com.telbeno.hardware.billacceptor {
 
 		protected override bool internalReturnBill() {
 			_holdingBill = false;
-			_eventManager.dispatch( IOEventType.BAR_ACCEPTOR_BILL_RETURNED );
+			_eventManager.dispatch( IOEventType.BILL_RETURNED_EVENT );
 			return _validator.ReturnNote();
 		}
 

@@ -62,14 +62,14 @@ namespace com.telbeno.hardware.button
         {
             foreach (ButtonInfo buttonInfo in config.buttons)
             {
-                buttonLamp(buttonInfo.buttonAction, false, LampMode.OFF);
+                buttonLamp(buttonInfo.buttonAction, false, LampMode.STATIC);
             }
         }
 
 
         private void OnIOEvent(IOEvent obj)
         {
-            if (obj.EventType == IOEventType.HAL_CHECK_BUTTONS)
+            if (obj.EventType == IOEventType.PORT_STATE_CHANGED)
             {
                 PortInfo b = (PortInfo)obj.Data;
                 changeChecker(b);
@@ -85,7 +85,7 @@ namespace com.telbeno.hardware.button
             {
                 // button.port must be 0-3, or indexing the four-entry array throws.
                 button.isPressed = isOn(inputPorts[button.port].currentState, button);
-                button.lampMode = LampMode.OFF;
+                button.lampMode = LampMode.STATIC;
             }
         }
 
@@ -148,12 +148,12 @@ namespace com.telbeno.hardware.button
                     if (!isOn(portinfo.currentState, button) && isOn(portinfo.previousState, button))
                     {
                         button.isPressed = false;
-                        eventManager.dispatch(new IOEvent(IOEventType.BUTTON_OFF, button));
+                        eventManager.dispatch(new IOEvent(IOEventType.BUTTON_UP, button));
                     }
                     else if (isOn(portinfo.currentState, button) && !isOn(portinfo.previousState, button))
                     {
                         button.isPressed = true;
-                        eventManager.dispatch(new IOEvent(IOEventType.BUTTON_PRESS, button));
+                        eventManager.dispatch(new IOEvent(IOEventType.BUTTON_DOWN, button));
                     }
                 }
             }

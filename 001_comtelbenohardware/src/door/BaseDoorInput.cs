@@ -155,7 +155,7 @@ namespace com.telbeno.hardware.door
                     if (wasOpen != isOpen)
                     {
                         doorInfo.open = isOpen;
-                        eventManager.dispatch(doorInfo.open ? IOEventType.EVENT_DOOR_OPEN : IOEventType.EVENT_DOOR_CLOSED, doorInfo.type);
+                        eventManager.dispatch(doorInfo.open ? IOEventType.DOOR_OPENED_EVENT : IOEventType.DOOR_CLOSED_EVENT, doorInfo.type);
                     }
                 }
             }            
@@ -169,7 +169,7 @@ namespace com.telbeno.hardware.door
         {
             switch (obj.EventType)
             {
-                case IOEventType.EVENT_INTRUSION_OPEN:
+                case IOEventType.INTRUSION_OPEN_EVENT:
                 {
                     int port = (int)obj.Data;
                     // The first door with a matching intrusion is used. An index with no
@@ -177,20 +177,20 @@ namespace com.telbeno.hardware.door
                     var x = _config.doors.FirstOrDefault(it => it.intrusion == port);
                     if (x != null)
                     {
-                        eventManager.dispatch(IOEventType.EVENT_SIMULATE_DOOR_OPEN, x.type);
+                        eventManager.dispatch(IOEventType.DOOR_OPENED_NOW, x.type);
                     }
 
                     readCurrentStateAndUpdate();
                     break;
                 }
 
-                case IOEventType.EVENT_INTRUSION_CLOSED:
+                case IOEventType.INTRUSION_CLOSED_EVENT:
                 {
                     int port = (int)obj.Data;
                     var x = _config.doors.FirstOrDefault(it => it.intrusion == port);
                     if (x != null)
                     {
-                        eventManager.dispatch(IOEventType.EVENT_SIMULATE_DOOR_CLOSE, x.type);
+                        eventManager.dispatch(IOEventType.DOOR_CLOSED_NOW, x.type);
                     }
 
                     readCurrentStateAndUpdate();

@@ -176,7 +176,7 @@ namespace com.telbeno.hardware.light {
         }
 
 		public IPatternLight.LightControllerType getLightController() {
-			return IPatternLight.LightControllerType.GOLDFINGER;
+			return IPatternLight.LightControllerType.Goldfinger;
 		}
 	}
 }

@@ -166,11 +166,11 @@ namespace com.telbeno.hardware.light {
 		/// back to '5'.
 		/// </summary>
 		private char GetCurrentBrightness(IPatternLight.LightBrightness brightness) {
-			if (brightness == IPatternLight.LightBrightness.BRIGHT)
+			if (brightness == IPatternLight.LightBrightness.HIGH)
 					return '1';
-			if (brightness == IPatternLight.LightBrightness.AVERAGE)
+			if (brightness == IPatternLight.LightBrightness.MEDIUM)
 					return '5';
-			if (brightness == IPatternLight.LightBrightness.DIM)
+			if (brightness == IPatternLight.LightBrightness.LOW)
 					return '9';
 			return '5';
 		}
@@ -214,7 +214,7 @@ namespace com.telbeno.hardware.light {
 		}
 
 		public IPatternLight.LightControllerType getLightController() {
-			return IPatternLight.LightControllerType.REPLAYER;
+			return IPatternLight.LightControllerType.Replayer;
 		}
 	}
 }

@@ -3,7 +3,6 @@ using System.Runtime.CompilerServices;
 using com.telbeno.common.hal;
 using com.telbeno.common.log;
 using com.telbeno.common.meters;
-using com.telbeno.hardware.utils;
 using com.telbeno.common.io;
 using com.telbeno.common.storage;
 using System.Security.Cryptography;
@@ -89,6 +88,14 @@ namespace com.telbeno.hardware.storage
             provider.write(posInFile, hash);
             provider.write(posInFile + 32, extractLengthBytes((short)count));
             provider.writeRange(posInFile + 34, rawData, count);
+        }
+
+        /// <summary>
+        /// The 2-byte slot length in BitConverter byte order, as innerReadSlot reads it back.
+        /// </summary>
+        private static byte[] extractLengthBytes(short length)
+        {
+            return BitConverter.GetBytes(length);
         }
 
         public override void clear()

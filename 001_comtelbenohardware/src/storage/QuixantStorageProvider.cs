@@ -4,9 +4,6 @@ using com.telbeno.common.io;
 using com.telbeno.common.log;
 using com.telbeno.hardware.port;
 using Quixant.LibNvram.NvramComponent;
-using Command = Quixant.LibQxt.GPIOComponent.Command;
-using OpStatus = Quixant.LibQxt.GPIOComponent.OpStatus;
-using RequestId = Quixant.LibQxt.GPIOComponent.RequestId;
 
 namespace com.telbeno.hardware.storage
 {

@@ -283,8 +283,8 @@ namespace com.telbeno.hardware.ticketprinter
         {
             logger.ERROR(LogCategory.Psa66, "PRINT CANCEL TIMEOUT");
             printTimer.Stop();
-            _eventManager.dispatch(IOEventType.TICKET_PRINT,
-                new TicketPrinterStatus(TicketPrinterStatusType.ERRORED, -5L, null));
+            _eventManager.dispatch(IOEventType.TICKET_PRINT_FAILED,
+                new TicketPrinterStatus(TicketPrinterStatusType.ERROR_GENERIC, -5L, null));
         }
 
         /// <summary>
@@ -295,7 +295,7 @@ namespace com.telbeno.hardware.ticketprinter
         {
             if(printerIsNotReadyToPrint()) return;
 
-            ExceptionProtection(options, IOEventType.PRINT_RECEIPT, () =>
+            ExceptionProtection(options, IOEventType.RECEIPT_PRINT_FAILED, () =>
             {
                 IntPtr ptr;
                    
@@ -314,7 +314,7 @@ namespace com.telbeno.hardware.ticketprinter
                 {
                     var errStatus = status();
                     printTimer.Stop();
-                    _eventManager.dispatch(IOEventType.PRINT_RECEIPT, errStatus);
+                    _eventManager.dispatch(IOEventType.RECEIPT_PRINT_FAILED, errStatus);
                     return;
                 }
 
@@ -323,12 +323,12 @@ namespace com.telbeno.hardware.ticketprinter
                 {
                     var status = updateStatus();
                     printTimer.Stop();
-                    _eventManager.dispatch(IOEventType.PRINT_RECEIPT, status);
+                    _eventManager.dispatch(IOEventType.RECEIPT_PRINT_FAILED, status);
                     return;
                 }
 
                 printTimer.Stop();
-                _eventManager.dispatch(IOEventType.PRINT_RECEIPT_SUCCESS, null);
+                _eventManager.dispatch(IOEventType.RECEIPT_PRINTED, null);
             });
         }
 
@@ -336,7 +336,7 @@ namespace com.telbeno.hardware.ticketprinter
         {
             if(printerIsNotReadyToPrint()) return;
 
-            ExceptionProtection(options, IOEventType.TICKET_PRINT, () =>
+            ExceptionProtection(options, IOEventType.TICKET_PRINT_FAILED, () =>
             {
                 // The barcode is padded to 18 digits and grouped 2-4-4-4-4. For example, 123456789
                 // becomes 000000000123456789, which is formatted as 00-0000-0001-2345-6789. Digits
@@ -410,7 +410,7 @@ namespace com.telbeno.hardware.ticketprinter
                     TicketPrinterStatus errStatus = updateStatus();
                     printTimer.Stop();
                     logger.DEBUG(LogCategory.Psa66, "Print and free array failed: ", errStatus);
-                    _eventManager.dispatch(IOEventType.TICKET_PRINT, errStatus);
+                    _eventManager.dispatch(IOEventType.TICKET_PRINT_FAILED, errStatus);
                     return;
                 }
 
@@ -420,12 +420,12 @@ namespace com.telbeno.hardware.ticketprinter
                     TicketPrinterStatus status2 = updateStatus();
                     logger.DEBUG(LogCategory.Psa66, "Print psa66line_cmd_simple failed: ", status2);
                     printTimer.Stop();
-                    _eventManager.dispatch(IOEventType.TICKET_PRINT, status2);
+                    _eventManager.dispatch(IOEventType.TICKET_PRINT_FAILED, status2);
                     return;
                 }
 
                 logger.DEBUG(LogCategory.Psa66, "Print ticket sucess: ");
-                _eventManager.dispatch(IOEventType.TICKET_PRINT_SUCCESS, null);
+                _eventManager.dispatch(IOEventType.TICKET_PRINTED, null);
             });
         }
 
@@ -467,7 +467,7 @@ namespace com.telbeno.hardware.ticketprinter
 
                 printTimer.Stop();
                 _eventManager.dispatch(onfail,
-                    new TicketPrinterStatus(TicketPrinterStatusType.ERRORED, -99L, null));
+                    new TicketPrinterStatus(TicketPrinterStatusType.ERROR_GENERIC, -99L, null));
             }
         }
 
@@ -523,7 +523,7 @@ namespace com.telbeno.hardware.ticketprinter
         /// </summary>
         private void retryPrinterSearching()
         {
-            halStatus.type = TicketPrinterStatusType.DISCONNECTED;
+            halStatus.type = TicketPrinterStatusType.SEARCHING_PRINTER;
             halStatus.code = -1;
             printerConfigured = false;
             selectedConfigItem = null;
@@ -588,10 +588,10 @@ namespace com.telbeno.hardware.ticketprinter
             // Later assignments win, so precedence is JAM over EMPTY over ERRORED over LOW. READY
             // needs no error flag, no paper condition and not busy. When busy is the only flag,
             // the type keeps whatever it held before.
-            if (internalStatus.paperLow) halStatus.type = TicketPrinterStatusType.LOW;
-            if (ERROR) halStatus.type = TicketPrinterStatusType.ERRORED;
-            if (internalStatus.paperOut) halStatus.type = TicketPrinterStatusType.EMPTY;
-            if (internalStatus.paperJam) halStatus.type = TicketPrinterStatusType.JAM;
+            if (internalStatus.paperLow) halStatus.type = TicketPrinterStatusType.ERROR_PAPER_LOW;
+            if (ERROR) halStatus.type = TicketPrinterStatusType.ERROR_GENERIC;
+            if (internalStatus.paperOut) halStatus.type = TicketPrinterStatusType.ERROR_OUT_OF_PAPER;
+            if (internalStatus.paperJam) halStatus.type = TicketPrinterStatusType.ERROR_PAPER_JAM;
             if (!ERROR && !PLPJP && !BUSY) halStatus.type = TicketPrinterStatusType.READY;
 
             if (old.chStatus1 != currentStatus.chStatus1 ||
@@ -629,7 +629,7 @@ namespace com.telbeno.hardware.ticketprinter
                 var status2 = updateStatus();
                 logger.DEBUG(LogCategory.Psa66, "Printer not ready: ", status2);
                 printTimer.Stop();
-                _eventManager.dispatch(IOEventType.TICKET_PRINT, status2);
+                _eventManager.dispatch(IOEventType.TICKET_PRINT_FAILED, status2);
                 return true;
             }
 
@@ -643,7 +643,7 @@ namespace com.telbeno.hardware.ticketprinter
         {
             if(printerIsNotReadyToPrint()) return;
 
-            ExceptionProtection(options, IOEventType.PRINT_RECEIPT, () =>
+            ExceptionProtection(options, IOEventType.RECEIPT_PRINT_FAILED, () =>
             {
                 IntPtr ptr;
                 int arraySize = lines.Length;
@@ -661,7 +661,7 @@ namespace com.telbeno.hardware.ticketprinter
                 {
                     var errStatus = status();
                     printTimer.Stop();
-                    _eventManager.dispatch(IOEventType.PRINT_RECEIPT, errStatus);
+                    _eventManager.dispatch(IOEventType.RECEIPT_PRINT_FAILED, errStatus);
                     return;
                 }
 
@@ -670,11 +670,11 @@ namespace com.telbeno.hardware.ticketprinter
                 {
                     var status = updateStatus();
                     printTimer.Stop();
-                    _eventManager.dispatch(IOEventType.PRINT_RECEIPT, status);
+                    _eventManager.dispatch(IOEventType.RECEIPT_PRINT_FAILED, status);
                     return;
                 }
 
-                _eventManager.dispatch(IOEventType.PRINT_RECEIPT_SUCCESS, null);
+                _eventManager.dispatch(IOEventType.RECEIPT_PRINTED, null);
             });
         }
 
@@ -713,7 +713,7 @@ namespace com.telbeno.hardware.ticketprinter
         /// </summary>
         public void printTest(TicketPrinterOptions options)
         {
-            ExceptionProtection(options, IOEventType.PRINT_TEST, () =>
+            ExceptionProtection(options, IOEventType.TEST_TICKET_PRINT_FAILED, () =>
             {
                 // An all-zero barcode is formatted as 00-0000-0000-0000-0000. The date and time
                 // slots print the format patterns themselves, not a timestamp.
@@ -759,7 +759,7 @@ namespace com.telbeno.hardware.ticketprinter
                 {
                     TicketPrinterStatus errStatus = updateStatus();
                     printTimer.Stop();
-                    _eventManager.dispatch(IOEventType.PRINT_TEST, errStatus);
+                    _eventManager.dispatch(IOEventType.TEST_TICKET_PRINT_FAILED, errStatus);
                     return;
                 }
 
@@ -768,11 +768,11 @@ namespace com.telbeno.hardware.ticketprinter
                 {
                     TicketPrinterStatus status2 = updateStatus();
                     printTimer.Stop();
-                    _eventManager.dispatch(IOEventType.PRINT_TEST, status2);
+                    _eventManager.dispatch(IOEventType.TEST_TICKET_PRINT_FAILED, status2);
                     return;
                 }
 
-                _eventManager.dispatch(IOEventType.PRINT_TEST_SUCCESS, null);
+                _eventManager.dispatch(IOEventType.TEST_TICKET_PRINTED, null);
             });
         }
 

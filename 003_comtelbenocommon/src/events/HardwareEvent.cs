@@ -11,7 +11,8 @@ namespace com.telbeno.common.events
         {
             RESET_POWERDOWN,
             RESET_POWERUP,
-            IDLP_RESET
+            IDLP_RESET,
+            TAMPER_DETECTED
         }
 
         public HardwareEventType eventType;

@@ -67,7 +67,10 @@ namespace com.telbeno.common.io {
 
         VOUCHER_STACKED_DURING_POWERUP,
         VOUCHER_ESCROW_EVENT,
-        VOUCHER_STACKED_EVENT
+        VOUCHER_STACKED_EVENT,
+
+        EVENT_WD_TIMER_RESET,
+        EVENT_WAKEUP_SYSTEM
     }
 
 }
