@@ -30,7 +30,7 @@ namespace com.telbeno.hardware.storage
                 Directory.CreateDirectory(config.directory);
             
                 // Initialize size if Missing
-                this.filename = config.directory + "\\secure_storage.bin";
+                this.filename = Path.Combine(config.directory, "secure_storage.bin");
                 if (!File.Exists(this.filename))
                 {
                     using (var fs = new FileStream(this.filename, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite, 4096, FileOptions.WriteThrough))

@@ -28,7 +28,7 @@ namespace com.telbeno.hardware.storage
                 Directory.CreateDirectory(config.directory);
             
                 // Initialize size if Missing
-                this.filename = config.directory + "\\secure_storage.bin";
+                this.filename = Path.Combine(config.directory, "secure_storage.bin");
                 // The view below spans the first size bytes, so an existing file is expected to be
                 // at least that long.
                 if (!File.Exists(this.filename))

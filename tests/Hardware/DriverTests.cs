@@ -1,0 +1,83 @@
+using System.IO;
+using System.Text;
+using com.telbeno.common.io;
+using com.telbeno.hardware.billacceptor;
+using com.telbeno.hardware.light;
+using com.telbeno.hardware.ticketprinter;
+using Xunit;
+
+namespace Program.Tests.Hardware
+{
+    public class DriverTests
+    {
+        [Fact]
+        public void NvValidatorBuildsTheBarcodeConfigurationCommand()
+        {
+            Assert.NotNull(TestSupport.LogFolder);
+            var validator = new NVValidator();
+            // No validator answers, so the command is built and the send fails.
+            Assert.False(validator.SetBarcodeReaderConfiguration());
+            Assert.Equal(new byte[] { 0x24, 3, 1, 18 }, System.Linq.Enumerable.Take(validator.CommandStructure.CommandData, 4));
+            Assert.Equal(4, validator.CommandStructure.CommandDataLength);
+            Assert.Equal(-1, validator.GetChannelValue(1));
+        }
+
+        [Fact]
+        public void Id003AcceptorWithNoDeviceStaysInRecovery()
+        {
+            Assert.NotNull(TestSupport.LogFolder);
+            var acceptor = new ID003BillAcceptor();
+            acceptor.initialize(new IOEventManager(), new com.telbeno.hardware.CommonBillacceptor.BillAcceptorConfig
+            {
+                acceptors = new[] { new com.telbeno.hardware.CommonBillacceptor.BillAcceptorConfigItem { name = "id003", init = "x:port=COM1,baud=9600" } }
+            });
+            acceptor.attach();
+            System.Threading.Thread.Sleep(300);
+            Assert.False(acceptor.isAttached);
+            Assert.Equal(BillAcceptorStatus.ERROR_GENERIC, acceptor.status());
+            Assert.Equal("", acceptor.capturePort);
+            acceptor.detach(true);
+        }
+
+        [Fact]
+        public void Psa66StatusBytesGiveTheFaults()
+        {
+            var status = new Psa66Printer.Psa66Status();
+            status.update(new Psa66Structs.DG_PSA66_STATUS { chStatus1 = 0x04, chStatus4 = 0x02 | 0x01 });
+            Assert.True(status.paperOut);
+            Assert.True(status.paperLow);
+            Assert.Equal("PAPER OUT,PAPER JAM", status.getErrorMessage());
+        }
+
+        [Fact]
+        public void Psa66LayoutDropsCommentsAndBlankLines()
+        {
+            string file = Path.Combine(TestSupport.NewFolder(), "layout.txt");
+            File.WriteAllText(file, "^P|0|1|R|// region\n\n  // only a comment\n^D|1|\n");
+            Assert.Equal(new[] { "^P|0|1|R|", "^D|1|" }, Psa66PrinterUtils.loadLayout(file));
+        }
+
+        [Fact]
+        public void Psa66FinderFindsNoPrinterWhenNonePresent()
+        {
+            Assert.NotNull(TestSupport.LogFolder);
+            var config = new Psa66Printer.TicketPrinterConfig
+            {
+                printers = new[] { new Psa66Printer.TicketPrinterConfigItem { name = "psa66", init = "x:port=COM1" } }
+            };
+            Assert.Null(new Psa66PrinterFinder(new object(), config).findAvailablePrinter());
+        }
+
+        [Fact]
+        public void LightLoaderReadsAVixenSequence()
+        {
+            string file = Path.Combine(TestSupport.NewFolder(), "seq.csv");
+            // Two steps of two channels, one LED and two LEDs.
+            File.WriteAllText(file, "255,0,0,0,255,0,0,0,255\n1,2,3,4,5,6,7,8,9\n");
+            var sequence = LightLoader.loadVixenCSV(file, new[] { 1, 2 });
+            Assert.Equal(new byte[] { 255, 1 }, sequence.channels[0].lights[0].r);
+            Assert.Equal(new byte[] { 255, 9 }, sequence.channels[1].lights[1].b);
+            Assert.Equal(new byte[] { 255, 5 }, sequence.channels[1].lights[0].g);
+        }
+    }
+}
