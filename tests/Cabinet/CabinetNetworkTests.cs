@@ -1,0 +1,65 @@
+using System.Linq;
+using com.telbeno.cabinet.network;
+using Xunit;
+using Cab = com.telbeno.cabinet.Cabinet;
+
+namespace Program.Tests.Cabinet
+{
+    public class CabinetNetworkTests : System.IDisposable
+    {
+        public void Dispose() => CabinetFixture.Settle();
+
+        static void Configure()
+        {
+            CabinetFixture.Start();
+            Cab.model.serverUrl.Value = "";
+            Cab.network.configure();
+            Cab.networkCallbacks.configure();
+            Cab.model.session_token = "tok";
+        }
+
+        [Fact]
+        public void SiteStatusIsAskedOfTheSettingsServerAndItsAnswerKeptInTheModel()
+        {
+            Configure();
+            // An empty stored URL takes the build settings' one, which is then stored.
+            Assert.Equal(CabinetFixture.ServerUrl, Cab.model.serverUrl.Value);
+            CabinetFixture.Replies["/get_site_status/"] =
+                "{\"status\":\"ok\",\"answer\":[{\"siteStatus\":{\"id_site\":4,\"open\":1},\"dropStatus\":null}]}";
+            Cab.model.siteStatus = null;
+
+            Cab.network.getSiteStatus();
+
+            Assert.True(CabinetFixture.RunUntil(() => Cab.model.siteStatus != null));
+            Assert.True(Cab.model.siteStatus.siteStatus.locationOpen);
+            Assert.Contains(CabinetFixture.Requests, r => r.StartsWith("GET /pt/get_site_status/tok"));
+        }
+
+        [Fact]
+        public void AnErrorAnswerLeavesTheModelAsItWas()
+        {
+            Configure();
+            CabinetFixture.Replies["/get_site_status/"] = "{\"status\":\"error\",\"message\":\"Location not found\",\"answer\":[]}";
+            Cab.model.siteStatus = new SiteStatusMsgAnswer();
+            int requests = CabinetFixture.Requests.Count;
+
+            Cab.network.getSiteStatus();
+
+            Assert.True(CabinetFixture.RunUntil(() => CabinetFixture.Requests.Count > requests));
+            for (int i = 0; i < 10; i++) UnityEngine.PlayerLoopDriver.Step();
+            Assert.Null(Cab.model.siteStatus.siteStatus);
+        }
+
+        [Fact]
+        public void LongPollAsksForNotificationsUnderTheSessionToken()
+        {
+            Configure();
+            CabinetFixture.Replies["/async_poll/"] = "{\"status\":\"ok\",\"answer\":[]}";
+            Cab.networkPoll.configure();
+            Cab.networkPoll.StartPolling("session_token", Cab.model.session_token);
+
+            Assert.True(CabinetFixture.RunUntil(() => CabinetFixture.Requests.Any(r => r.StartsWith("GET /async_poll/tok"))));
+            Cab.networkPoll.StopPolling();
+        }
+    }
+}
