@@ -1,6 +1,7 @@
 // Stand-in for the Unity player's part, no more: creates the start objects on GameObjects, as the
-// first scene would, runs the player loop frame after frame, turns keys typed on standard input
-// into Input key presses, and on end of input (or Application.Quit) calls OnApplicationQuit.
+// first scene would (with the serialized field values Data/Scene/<Type>.json gives them), runs the
+// player loop frame after frame, turns keys typed on standard input into Input key presses, and on
+// end of input (or Application.Quit) calls OnApplicationQuit.
 using System;
 using System.Collections.Concurrent;
 using System.Threading;
@@ -22,8 +23,15 @@ namespace Player
             foreach (var name in startObjects)
             {
                 var type = assembly.GetType(name);
-                if (type != null)
-                    new GameObject(type.Name).AddComponent(type);
+                if (type == null) continue;
+                // The scene's serialized values reach the object before its Awake, as in Unity.
+                var go = new GameObject(type.Name);
+                go.SetActive(false);
+                var component = go.AddComponent(type);
+                string values = System.IO.Path.Combine(Application.dataPath, "Scene", type.Name + ".json");
+                if (System.IO.File.Exists(values))
+                    Newtonsoft.Json.JsonConvert.PopulateObject(System.IO.File.ReadAllText(values), component);
+                go.SetActive(true);
             }
 
             new Thread(ReadInput) { IsBackground = true }.Start();
