@@ -1,11 +1,7 @@
 using com.telbeno.common.battery;
-using com.telbeno.common.dispenser;
-using com.telbeno.common.game_simulator;
 using com.telbeno.common.io;
 using com.telbeno.common.log;
 using com.telbeno.common.model;
-using com.telbeno.common.printer;
-using com.telbeno.common.tilt;
 
 namespace com.telbeno.cabinet.game_simulator {
     public class CabinetEventSimulator : EventSimulator {
@@ -20,7 +16,7 @@ namespace com.telbeno.cabinet.game_simulator {
                 bat = Cabinet.HAL.battery as MockBattery;
                 for (int i = 0; i < bat.getBatteryCount(); i++) {
                     // Any status other than OK is reported as LOW.
-                    HardwareSimulatorBridge.instance.sendCommand(deviceName, "set_battery_status", i.ToString(), bat.getBatteryStatus(i) == com.telbeno.common.battery.BatteryStatus.OK ? "OK" : "LOW");
+                    HardwareSimulatorBridge.instance.sendCommand(deviceName, "set_battery_status", i.ToString(), bat.getBatteryStatus(i) == com.telbeno.common.battery.BatteryStatus.CORRECT ? "OK" : "LOW");
                 }
             }
         }
@@ -31,7 +27,7 @@ namespace com.telbeno.cabinet.game_simulator {
                 evt.batteryNumber = System.Convert.ToInt32(command[1]);
                 // command[2] is parsed as boolean text such as "true", not the OK/LOW text sent in
                 // initialize. Other text throws FormatException.
-                evt.status = System.Convert.ToBoolean(command[2]) ? com.telbeno.common.model.BatteryStatus.OK : com.telbeno.common.model.BatteryStatus.LOW;
+                evt.status = System.Convert.ToBoolean(command[2]) ? com.telbeno.common.model.BatteryStatus.CORRECT : com.telbeno.common.model.BatteryStatus.LOW;
                 bat.setStatus(evt.batteryNumber, evt.status);
 
                 Cabinet.ioEvents.dispatch(IOEventType.BATTERY_STATUS_CHANGED, evt);
