@@ -1,6 +1,5 @@
 using com.telbeno.common.model;
 using com.telbeno.cabinet;
-using com.telbeno.cabinet.constants;
 using com.telbeno.cabinet.context;
 using com.telbeno.cabinet.events;
 using com.telbeno.cabinet.fsm;

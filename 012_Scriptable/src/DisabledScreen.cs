@@ -1,9 +1,7 @@
 using _Core._Scripts.Utility;
 using com.telbeno.cabinet;
-using com.telbeno.cabinet.constants;
 using com.telbeno.cabinet.context;
 using com.telbeno.cabinet.fsm;
-using com.telbeno.cabinet.measurements;
 using com.telbeno.common.log;
 using System;
 using System.Collections;

@@ -1,5 +1,4 @@
 using com.telbeno.cabinet;
-using com.telbeno.cabinet.Analytics;
 using com.telbeno.cabinet.context;
 using com.telbeno.cabinet.events;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using _Core._Scripts.Utility;
-using com.telbeno.cabinet.core.models;
 using com.telbeno.common.log;
 using UnityEngine;
 using static PulltabsUtility;

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using _Core._Scripts.Utility;
 using UnityEngine;
-using com.telbeno.cabinet.core.models;
 
 /// <summary>
 /// Keeps separate stores for local-sample mode and server mode. For example, prefsSaveName "stats"

@@ -11,7 +11,7 @@ namespace com.telbeno.utils
     /// connected. Windows answers through kernel32 and WinINet; elsewhere /proc and .NET's network
     /// interfaces answer.
     /// </summary>
-    public static class SOUtils
+    public static partial class SOUtils
     {
         [StructLayout(LayoutKind.Sequential)]
         private class MEMORYSTATUSEX

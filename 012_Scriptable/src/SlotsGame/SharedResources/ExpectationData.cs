@@ -4,7 +4,6 @@ using System.Linq;
 using NaughtyAttributes;
 using UnityEngine;
 using System.Text.Json;
-using com.telbeno.cabinet.hal;
 using com.telbeno.cabinet.network;
 using SlotsGame.Utility;
 

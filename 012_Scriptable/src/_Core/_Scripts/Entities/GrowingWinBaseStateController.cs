@@ -8,7 +8,6 @@ using UnityEngine;
 using UnityEngine.Playables;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
-using BigWinCallOutState = com.telbeno.cabinet.events.BigWinCallOutState;
 using GameEventType = com.telbeno.cabinet.events.GameEventType;
 
 namespace _Core._Scripts.Entities

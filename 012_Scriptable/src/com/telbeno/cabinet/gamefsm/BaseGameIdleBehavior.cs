@@ -8,7 +8,6 @@ using System;
 using System.Timers;
 using com.telbeno.common.network;
 using com.telbeno.common.utils;
-using com.telbeno.common.platform;
 using offlinePlayHandlerNS;
 using UnityEngine;
 using Timer = System.Timers.Timer;

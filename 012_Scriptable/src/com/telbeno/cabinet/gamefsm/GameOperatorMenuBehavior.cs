@@ -1,4 +1,3 @@
-using com.telbeno.cabinet.controls;
 using com.telbeno.cabinet.context;
 using com.telbeno.cabinet.events;
 using com.telbeno.cabinet.fsm;

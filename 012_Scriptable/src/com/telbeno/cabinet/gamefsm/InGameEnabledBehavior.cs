@@ -7,7 +7,6 @@ using com.telbeno.common.log;
 using com.telbeno.common.model;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Timer = com.telbeno.common.utils.Timer;
 
 namespace com.telbeno.cabinet.gamefsm
 {
