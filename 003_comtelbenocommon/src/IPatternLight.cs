@@ -25,6 +25,8 @@ public interface IPatternLight : HALInterface
         FLASHING = 14,
         FAST_STROBING = 15,
         CONSTANT = 16,
+        NONE = 17,
+        PILOT_GAMES = 18,
     }
 
     /// <summary>
@@ -37,6 +39,7 @@ public interface IPatternLight : HALInterface
         REGULAR = 2,
         SLOW = 3,
         VERY_SLOW = 4,
+        OFF = 5,
     }
 
     public enum LightColor
@@ -56,6 +59,7 @@ public interface IPatternLight : HALInterface
         HIGH = 0,
         MEDIUM = 1,
         LOW = 2,
+        OFF = 3,
     }
 
     public enum LightControllerType

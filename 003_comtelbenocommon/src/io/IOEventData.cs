@@ -24,7 +24,9 @@ namespace com.telbeno.common.io {
         COMMUNICATION_ERROR,
         COMMUNICATION_REESTABLISHED,
         READY_TO_ENABLE,
-        CONNECTED
+        CONNECTED,
+        CHEATED,
+        DETACHED
     }
 
     public enum TicketPrinterStatusType
@@ -35,7 +37,9 @@ namespace com.telbeno.common.io {
         ERROR_PAPER_LOW,
         ERROR_OUT_OF_PAPER,
         ERROR_PAPER_JAM,
-        ERROR_GENERIC
+        ERROR_GENERIC,
+        OUT_OF_HEAD,
+        UNKNOWN
     }
 
 }

@@ -79,7 +79,9 @@ namespace com.telbeno.common.io {
         PROGRESSIVE_JACKPOT_HALT_UPDATED,
         PROGRESSIVE_JACKPOT_TILT_UPDATED,
 
-        IO_ROM_ERROR_TILT_ERASED
+        IO_ROM_ERROR_TILT_ERASED,
+
+        MEDIALAB
     }
 
 }

@@ -21,6 +21,8 @@ namespace com.telbeno.cabinet
         /// </summary>
         NONE = 0xFFFFFF,
         PIX_CONNECTION_ERROR = 0x1000000,
-        PIX_SYNC_ERROR
+        PIX_SYNC_ERROR,
+        CHECK_PASSWORD,
+        MISSING_JACKPOT
     }
 }

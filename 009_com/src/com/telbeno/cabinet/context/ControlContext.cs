@@ -1,7 +1,7 @@
 namespace com.telbeno.cabinet.context
 {
     /// <summary>
-    /// Each value is the previous one plus one, from DEFAULT = 0 to PIX_CONFIRM_BET = 33. Inserting
+    /// Each value is the previous one plus one, from DEFAULT = 0 to ANY_WITHIN_RUNNING = 73. Inserting
     /// a value in the middle shifts every later number.
     /// </summary>
     public enum ControlContext : int
@@ -42,6 +42,50 @@ namespace com.telbeno.cabinet.context
         /// </summary>
         PIX_IN = ControlContext.REQUESTED_LOBBY + 1,
         PIX_QRCODE = ControlContext.PIX_IN + 1,
-        PIX_CONFIRM_BET = ControlContext.PIX_QRCODE + 1
+        PIX_CONFIRM_BET = ControlContext.PIX_QRCODE + 1,
+        /// <summary>
+        /// Contexts the game scripts (012) enter, exit and test; HardwareControl never makes them the
+        /// owner.
+        /// </summary>
+        SELECT = ControlContext.PIX_CONFIRM_BET + 1,
+        LOBBY_BUTTON = ControlContext.SELECT + 1,
+        INPUT_SUBSTITUTE = ControlContext.LOBBY_BUTTON + 1,
+        CASHOUT_PEPE_CAN_FLIP = ControlContext.INPUT_SUBSTITUTE + 1,
+        LOCAL_GAMEPLAY = ControlContext.CASHOUT_PEPE_CAN_FLIP + 1,
+        NOT_COMPATIBLE_GAME_TERMINAL_ACCESS = ControlContext.LOCAL_GAMEPLAY + 1,
+        GENERIC_USER_INPUT = ControlContext.NOT_COMPATIBLE_GAME_TERMINAL_ACCESS + 1,
+        UI = ControlContext.GENERIC_USER_INPUT + 1,
+        GIS_PROMPT = ControlContext.UI + 1,
+        GAME = ControlContext.GIS_PROMPT + 1,
+        BACK = ControlContext.GAME + 1,
+        BONUS = ControlContext.BACK + 1,
+        GAME_OVER = ControlContext.BONUS + 1,
+        FREE_PLAY = ControlContext.GAME_OVER + 1,
+        DEBUG = ControlContext.FREE_PLAY + 1,
+        BLINDS_SLOT = ControlContext.DEBUG + 1,
+        BLINDS_WAGER_OFFER = ControlContext.BLINDS_SLOT + 1,
+        BONUS_WHEEL = ControlContext.BLINDS_WAGER_OFFER + 1,
+        DOUBLE_CARDS = ControlContext.BONUS_WHEEL + 1,
+        HIGH_CARD = ControlContext.DOUBLE_CARDS + 1,
+        JOIN_GAME = ControlContext.HIGH_CARD + 1,
+        MEA_GIFTING = ControlContext.JOIN_GAME + 1,
+        PICK_GAMES = ControlContext.MEA_GIFTING + 1,
+        PIX = ControlContext.PICK_GAMES + 1,
+        PRINTER_FAIL = ControlContext.PIX + 1,
+        NEXT_PLAY = ControlContext.PRINTER_FAIL + 1,
+        DOOR = ControlContext.NEXT_PLAY + 1,
+        GAMESTART = ControlContext.DOOR + 1,
+        VOLATILE = ControlContext.GAMESTART + 1,
+        PERSISTENT = ControlContext.VOLATILE + 1,
+        SPIN = ControlContext.PERSISTENT + 1,
+        STOP = ControlContext.SPIN + 1,
+        COLLECT = ControlContext.STOP + 1,
+        REVEALSINGLE = ControlContext.COLLECT + 1,
+        REVEALALL = ControlContext.REVEALSINGLE + 1,
+        MODE = ControlContext.REVEALALL + 1,
+        AUTOPLAY = ControlContext.MODE + 1,
+        INFO_BUTTON_ONLY = ControlContext.AUTOPLAY + 1,
+        BUTTONS_FUNCTIONAL_ONLY = ControlContext.INFO_BUTTON_ONLY + 1,
+        ANY_WITHIN_RUNNING = ControlContext.BUTTONS_FUNCTIONAL_ONLY + 1
     }
 }

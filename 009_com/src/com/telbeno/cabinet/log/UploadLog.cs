@@ -25,6 +25,7 @@ public class UploadLogProgress
         COMPRESSING_FILES,
         UPLOADING,
         FINISHED,
+        CLEANING,
     }
     public UploadLogPhase phase;
     private TransferProgressReport _progressReport = new TransferProgressReport(0, 0);
@@ -262,6 +263,7 @@ public class UploadLog : MonoBehaviour
             }
         } while (!finished);
         
+        progress.phase = UploadLogProgress.UploadLogPhase.CLEANING;
         progress.ProgressMessage = "Cleaning up temporary files";
         progressCallback?.Invoke(progress);
 
