@@ -223,7 +223,7 @@ public abstract class AbstractGameController : Singleton<AbstractGameController>
 
         // Without an IDENTIFY context, scene load, readiness and the default wager are triggered
         // here instead of waiting for SceneLoader.
-        if (!GameTerminal.Instance.hardwareControl.containsAny(new ControlContext[] { ControlContext.IDENTIFY }))
+        if (!GameTerminal.Instance.hardwareControl.containsAny(new ControlContext[] { ControlContext.GAME_LOADING }))
         {
             OnSceneLoaded();
             OnGameReadyToInitialize();
@@ -241,10 +241,10 @@ public abstract class AbstractGameController : Singleton<AbstractGameController>
     {
         switch (controlEvent.type)
         {
-            case ControlEventType.BUTTON_BAR:
+            case ControlEventType.STATE_UPDATE:
                 // Buttons are enabled only when the button bar owns the hardware context and is
                 // not blocked. They are shown active only while play or select is active.
-                bool buttonBarTarget = gameTerminal.hardwareControl.ContextOwner == ControlContext.BUTTON_BAR;
+                bool buttonBarTarget = gameTerminal.hardwareControl.ContextOwner == ControlContext.GAME_IDLE;
                 bool buttonsEnabled = (!controlEvent.state.buttonBarBlocked && buttonBarTarget);
                 bool buttonsCanBeEnabled = controlEvent.state.playActive || controlEvent.state.selectActive;
                 buttonBar.SetButtonsEnabled(buttonsEnabled);
@@ -305,11 +305,11 @@ public abstract class AbstractGameController : Singleton<AbstractGameController>
 
             // Cabinet buttons are ignored during hack autoplay and whenever the button bar does
             // not own input.
-            case ControlEventType.CABINET_ACTION:
+            case ControlEventType.BUTTON_DOWN:
                 if (GameTerminal.Instance.isHacksEnabled && Singleton<AutoplayTerminal>.Instance.Active)
                     return;
 
-                if (gameTerminal.hardwareControl.ContextOwner != ControlContext.BUTTON_BAR)
+                if (gameTerminal.hardwareControl.ContextOwner != ControlContext.GAME_IDLE)
                     return;
 
                 if (controlEvent.action == ButtonAction.CASHOUT)
@@ -323,14 +323,14 @@ public abstract class AbstractGameController : Singleton<AbstractGameController>
                 }
                 return;
 
-            case ControlEventType.FREE_PLAY:
+            case ControlEventType.BUTTON_UP:
                 return;
 
-            case ControlEventType.CASH_OUT:
+            case ControlEventType.KEY_ON:
                 if (GameTerminal.Instance.isHacksEnabled && Singleton<AutoplayTerminal>.Instance.Active)
                     return;
 
-                if (gameTerminal.hardwareControl.ContextOwner != ControlContext.BUTTON_BAR)
+                if (gameTerminal.hardwareControl.ContextOwner != ControlContext.GAME_IDLE)
                     return;
 
                 // MENU opens the operator menu, except while hack autoplay is active.
@@ -389,12 +389,12 @@ public abstract class AbstractGameController : Singleton<AbstractGameController>
     public virtual void OnReturnToLobbyAction()
     {
         // Take lock context while Lobby is requested
-        gameTerminal.hardwareControl.contextEnter(ControlContext.REQUEST_LOBBY);
+        gameTerminal.hardwareControl.contextEnter(ControlContext.REQUESTED_LOBBY);
         if (layout.RollupActive)
         {
             if (layout.isInterruptingRollup)
             {
-                gameTerminal.hardwareControl.contextExit(ControlContext.REQUEST_LOBBY);
+                gameTerminal.hardwareControl.contextExit(ControlContext.REQUESTED_LOBBY);
             }
             else
                 layout.InterruptRollup(() => gameTerminal.RequestLobby());
@@ -409,7 +409,7 @@ public abstract class AbstractGameController : Singleton<AbstractGameController>
     public virtual void OnPlayAction()
     {
         // Take lock context while Play action is executed
-        GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.PLAY);
+        GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.PLAYING);
 
         // A press during an ongoing rollup interruption is ignored. A press during a plain rollup
         // first interrupts it, then plays.
@@ -445,7 +445,7 @@ public abstract class AbstractGameController : Singleton<AbstractGameController>
         if (pulltabsPlayer.CashAmount < CurrentWager)
         {
             logger.PLAYER_DEBUG(GameLogCategory.BUTTON_BAR, "PlayLocalGame: returned because balance is insufficient.");
-            GameTerminal.Instance.hardwareControl.contextExit(ControlContext.PLAY);
+            GameTerminal.Instance.hardwareControl.contextExit(ControlContext.PLAYING);
             return;
         }
 

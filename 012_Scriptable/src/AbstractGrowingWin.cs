@@ -49,17 +49,17 @@ public abstract class AbstractGrowingWin : MonoBehaviour
     {
         if (value)
         {
-            GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.BIG_WIN_SKIP, OnSkipButtonCallback);
+            GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.GROWING_WIN_SKIP_BUTTON, OnSkipButtonCallback);
         }
         else
         {
-            GameTerminal.Instance.hardwareControl.contextExit(ControlContext.BIG_WIN_SKIP);
+            GameTerminal.Instance.hardwareControl.contextExit(ControlContext.GROWING_WIN_SKIP_BUTTON);
         }
     }
 
     private void OnSkipButtonCallback(ControlEvent obj)
     {
-        if (obj.type == ControlEventType.ButtonAction)
+        if (obj.type == ControlEventType.BUTTON_DOWN)
         {
             if (obj.action == ButtonAction.Start || obj.action == ButtonAction.PlayAgainButton)
             {
@@ -86,7 +86,7 @@ public abstract class AbstractGrowingWin : MonoBehaviour
         }
         Active = true;
 
-        GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.BIG_WIN, null);
+        GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.GROWING_WIN, null);
         // Kept so a skip path can still reach the end callback.
         storedOnEndAction = onEnd;
 
@@ -112,7 +112,7 @@ public abstract class AbstractGrowingWin : MonoBehaviour
     {
         // The BIG_WIN control context is released before onEnd runs, so callbacks see the restored
         // button context. onEnd always fires before OnBigWinEnd.
-        GameTerminal.Instance.hardwareControl.contextExit(ControlContext.BIG_WIN);
+        GameTerminal.Instance.hardwareControl.contextExit(ControlContext.GROWING_WIN);
 
         onEnd?.Invoke();
         InvokeOnBigWinEnd();

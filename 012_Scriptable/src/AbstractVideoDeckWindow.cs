@@ -40,7 +40,7 @@ public abstract class AbstractVideoDeckWindow : MonoBehaviour
     [System.Serializable]
     protected class ContextContainer
     {
-        [SerializeField] public com.telbeno.cabinet.context.ControlContext ownerContext = com.telbeno.cabinet.context.ControlContext.default_game;
+        [SerializeField] public com.telbeno.cabinet.context.ControlContext ownerContext = com.telbeno.cabinet.context.ControlContext.DEFAULT;
     }
 
     [SerializeField] protected List<ContextContainer>  validContextsContainer = new List<ContextContainer>();

@@ -16,7 +16,7 @@ public class AutoCashoutScreen : GameTerminalScreen<AutoCashoutScreen>
     {
         // Update only runs while the screen is active. It hides the warning as soon as the control
         // context leaves cash-out.
-        if(hardwareControl.ContextOwner != ControlContext.CASH_OUT && hardwareControl.ContextOwner != ControlContext.CASH_OUT_WAITING)
+        if(hardwareControl.ContextOwner != ControlContext.CASHOUT && hardwareControl.ContextOwner != ControlContext.PROCESSING_CASHOUT)
         {
             this.gameObject.SetActive(false);
         }

@@ -69,9 +69,9 @@ public class CabinetLightController : Singleton<CabinetLightController>
         // value throws.
         lightController = lightType switch
         {
-            IPatternLight.LightControllerType.QUIXANT => quixantAdapter,
-            IPatternLight.LightControllerType.GOLDFINGER => goldfingerController,
-            IPatternLight.LightControllerType.REPLAYER => replayerController
+            IPatternLight.LightControllerType.Quixant => quixantAdapter,
+            IPatternLight.LightControllerType.Goldfinger => goldfingerController,
+            IPatternLight.LightControllerType.Replayer => replayerController
         };
 
         lightController.Initialize();
@@ -248,11 +248,11 @@ public class CabinetLightController : Singleton<CabinetLightController>
     {
         return lightPattern switch
         {
-            IPatternLight.LightPattern.LIGHT_ON_1 =>
-                (maxNormalizedBrightness, IPatternLight.LightBrightness.LIGHT_ON_SOLID),
+            IPatternLight.LightPattern.A_SOLID_COLOR =>
+                (maxNormalizedBrightness, IPatternLight.LightBrightness.HIGH),
 
-            IPatternLight.LightPattern.LIGHT_BLINK_1 or IPatternLight.LightPattern.LIGHT_BLINK_FAST =>
-                (maxNormalizedBrightness, IPatternLight.LightBrightness.LIGHT_OFF),
+            IPatternLight.LightPattern.FLASHING or IPatternLight.LightPattern.FAST_STROBING =>
+                (maxNormalizedBrightness, IPatternLight.LightBrightness.OFF),
 
             _ => (ConvertToScale((int)lightBrightness, minNormalizedBrightness, maxNormalizedBrightness,
                     (int)goldfingerMaxBrightness),
@@ -262,7 +262,7 @@ public class CabinetLightController : Singleton<CabinetLightController>
 
     public float GetNormalizedGoldfingerSpeed(IPatternLight.LightPattern lightPattern, int speed)
     {
-        return lightPattern is IPatternLight.LightPattern.LIGHT_ON_1 or IPatternLight.LightPattern.LIGHT_BLINK_1
+        return lightPattern is IPatternLight.LightPattern.A_SOLID_COLOR or IPatternLight.LightPattern.FLASHING
             ? maxNormalizedSpeed
             : ConvertToScale(speed, minNormalizedSpeed, maxNormalizedSpeed, goldfingerMaxSpeed);
     }
@@ -288,11 +288,11 @@ public class CabinetLightController : Singleton<CabinetLightController>
     {
         return lightPattern switch
         {
-            IPatternLight.LightPattern.LIGHT_ON_1 =>
-                (maxNormalizedBrightness, IPatternLight.LightBrightness.LIGHT_ON_SOLID),
+            IPatternLight.LightPattern.A_SOLID_COLOR =>
+                (maxNormalizedBrightness, IPatternLight.LightBrightness.HIGH),
 
-            IPatternLight.LightPattern.LIGHT_BLINK_1 or IPatternLight.LightPattern.LIGHT_BLINK_FAST =>
-                (maxNormalizedBrightness, IPatternLight.LightBrightness.LIGHT_OFF),
+            IPatternLight.LightPattern.FLASHING or IPatternLight.LightPattern.FAST_STROBING =>
+                (maxNormalizedBrightness, IPatternLight.LightBrightness.OFF),
 
             _ => (ConvertToScale((int)lightBrightness, minNormalizedBrightness, maxNormalizedBrightness,
                     (int)replayerMaxBrightness),
@@ -302,7 +302,7 @@ public class CabinetLightController : Singleton<CabinetLightController>
 
     public float GetNormalizedReplayerSpeed(IPatternLight.LightPattern lightPattern, int speed)
     {
-        return lightPattern is IPatternLight.LightPattern.LIGHT_ON_1 or IPatternLight.LightPattern.LIGHT_BLINK_1
+        return lightPattern is IPatternLight.LightPattern.A_SOLID_COLOR or IPatternLight.LightPattern.FLASHING
             ? maxNormalizedSpeed
             : ConvertToScale(speed, minNormalizedSpeed, maxNormalizedSpeed, replayerMaxSpeed);
     }
@@ -320,12 +320,12 @@ public class CabinetLightController : Singleton<CabinetLightController>
         // back to red.
         return lightColor switch
         {
-            IPatternLight.LightColor.LIGHT_RED => Color.red,
-            IPatternLight.LightColor.LIGHT_ORANGE or IPatternLight.LightColor.LIGHT_YELLOW => new Color(1, 0.6f, 0),
-            IPatternLight.LightColor.LIGHT_GREEN => Color.green,
-            IPatternLight.LightColor.LIGHT_CYAN => Color.cyan,
-            IPatternLight.LightColor.LIGHT_BLUE => Color.blue,
-            IPatternLight.LightColor.LIGHT_MAGENTA => Color.magenta,
+            IPatternLight.LightColor.RED => Color.red,
+            IPatternLight.LightColor.ORANGE or IPatternLight.LightColor.YELLOW => new Color(1, 0.6f, 0),
+            IPatternLight.LightColor.GREEN => Color.green,
+            IPatternLight.LightColor.CYAN => Color.cyan,
+            IPatternLight.LightColor.BLUE => Color.blue,
+            IPatternLight.LightColor.PURPLE => Color.magenta,
             _ => Color.red
         };
     }
@@ -340,13 +340,13 @@ public class CabinetLightController : Singleton<CabinetLightController>
 
         return lightColor switch
         {
-            IPatternLight.LightColor.LIGHT_RED => Color.red,
-            IPatternLight.LightColor.LIGHT_ORANGE => new Color(1, 0.6f, 0),
-            IPatternLight.LightColor.LIGHT_YELLOW => Color.yellow,
-            IPatternLight.LightColor.LIGHT_GREEN => Color.green,
-            IPatternLight.LightColor.LIGHT_CYAN => Color.cyan,
-            IPatternLight.LightColor.LIGHT_BLUE => Color.blue,
-            IPatternLight.LightColor.LIGHT_MAGENTA => Color.magenta,
+            IPatternLight.LightColor.RED => Color.red,
+            IPatternLight.LightColor.ORANGE => new Color(1, 0.6f, 0),
+            IPatternLight.LightColor.YELLOW => Color.yellow,
+            IPatternLight.LightColor.GREEN => Color.green,
+            IPatternLight.LightColor.CYAN => Color.cyan,
+            IPatternLight.LightColor.BLUE => Color.blue,
+            IPatternLight.LightColor.PURPLE => Color.magenta,
             _ => Color.red
         };
     }

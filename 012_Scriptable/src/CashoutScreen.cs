@@ -33,8 +33,8 @@ public class CashOutScreen : GameTerminalScreen<CashOutScreen>
         // activations.
         var isAlreadyActive = !IsActive;
         var hasCreditsToCashout = Cabinet.model.credit_meter > 0;
-        var isInCashInContext = hardwareControl.containsAny(ControlContext.SELECT_WINNING_BILL_OPERATION);
-        var isInPixQrCodeContext = hardwareControl.containsAny(ControlContext.QR_CODE_ACTION);
+        var isInCashInContext = hardwareControl.containsAny(ControlContext.CASHIN);
+        var isInPixQrCodeContext = hardwareControl.containsAny(ControlContext.PIX_QRCODE);
         
         // Opens only with positive credits and outside the bill-selection and QR-code contexts; in
         // any other case Activate does nothing.
@@ -51,7 +51,7 @@ public class CashOutScreen : GameTerminalScreen<CashOutScreen>
             
             // Entered after the screen is shown; Disable always exits OUT_TRANSFER, including when
             // the screen is closed by a door change.
-            hardwareControl.contextEnter(ControlContext.OUT_TRANSFER, new Action<ControlEvent>(OnControlEvent));
+            hardwareControl.contextEnter(ControlContext.CASHOUT, new Action<ControlEvent>(OnControlEvent));
 
             if (isAlreadyActive)
             {
@@ -65,13 +65,13 @@ public class CashOutScreen : GameTerminalScreen<CashOutScreen>
         var credits = 0;
         switch (evt.type)
         {
-            case ControlEventType.KNOBMOVE:
+            case ControlEventType.BUTTON_DOWN:
                 if (evt.action == ButtonAction.RIGHT) changeCurrentSelection(); 
                 if (evt.action == ButtonAction.SELECT) clickCurrentSelection();
                 if (evt.action == ButtonAction.HOME) OnConfirmClick();
                 break;
-            case ControlEventType.DOORS_CHANGED:
-                if (hardwareControl.containsAny(ControlContext.QR_CODE_ACTION))
+            case ControlEventType.STATE_UPDATE:
+                if (hardwareControl.containsAny(ControlContext.PIX_QRCODE))
                 {
                     Disable();
                 }
@@ -163,7 +163,7 @@ public class CashOutScreen : GameTerminalScreen<CashOutScreen>
     {
         // Credits are checked again at click time because a door change can leave zero credits
         // after the screen opened.
-        if (gameTerminal.GetCashoutCredits() > 0 && !hardwareControl.containsAny(ControlContext.QR_CODE_ACTION))
+        if (gameTerminal.GetCashoutCredits() > 0 && !hardwareControl.containsAny(ControlContext.PIX_QRCODE))
         {
             GameTerminal.Instance.screenController.pixQRCodeScreen.SetModePixOut();
             Cabinet.FSM.Go(CabinetState.Pix_Cashout);
@@ -191,7 +191,7 @@ public class CashOutScreen : GameTerminalScreen<CashOutScreen>
     {
         base.Disable();
         disableAfterUpdate = false;
-        hardwareControl.contextExit(ControlContext.OUT_TRANSFER);
+        hardwareControl.contextExit(ControlContext.CASHOUT);
         onCashoutScreenClose?.Invoke();
     }
 }

@@ -98,7 +98,7 @@ public class DiagnosticsPanel : OperatorPanel
 
     private void OnEnable()
     {
-        GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.Diagnostics, null);
+        GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.OPERATOR_DIAGNNOSTICS, null);
 
         // The flag ends the loop on its next tick after OnDisable. This covers disabling the
         // component, which, unlike deactivating the GameObject, does not stop coroutines.
@@ -108,7 +108,7 @@ public class DiagnosticsPanel : OperatorPanel
 
     void OnDisable()
     {
-        GameTerminal.Instance.hardwareControl.contextExit(ControlContext.Diagnostics);
+        GameTerminal.Instance.hardwareControl.contextExit(ControlContext.OPERATOR_DIAGNNOSTICS);
 
         updateRoutine = false;
     }
@@ -129,29 +129,29 @@ public class DiagnosticsPanel : OperatorPanel
     {
         switch (obj.EventType)
         {
-            case IOEventType.Button_Pressed:
+            case IOEventType.BUTTON_DOWN:
                 // Each cast assumes the payload type for that event; any other payload throws
                 // InvalidCastException.
                 var buttonInfoLogicElevator = (com.telbeno.common.button.ButtonInfo)obj.Data;
                 UpdateButton(buttonInfoLogicElevator.name, true);
                 break;
-            case IOEventType.Button_Released:
+            case IOEventType.BUTTON_UP:
                 var buttonInfo = (com.telbeno.common.button.ButtonInfo)obj.Data;
                 UpdateButton(buttonInfo.name, false);
                 break;
-            case IOEventType.Door_Closed:
+            case IOEventType.DOOR_CLOSED_EVENT:
                 var doorType = (com.telbeno.common.model.DoorType)obj.Data;
                 UpdateDoor(doorType, true);
                 break;
-            case IOEventType.Door_Opened:
+            case IOEventType.DOOR_OPENED_EVENT:
                 doorType = (com.telbeno.common.model.DoorType)obj.Data;
                 UpdateDoor(doorType, false);
                 break;
-            case IOEventType.BillAcceptor_Status:
+            case IOEventType.BILL_STATUS_CHANGED:
                 var bvStatus = (BillAcceptorStatus)obj.Data;
                 UpdateBillAcceptorText(bvStatus);
                 break;
-            case IOEventType.BatteryStatusChange:
+            case IOEventType.BATTERY_STATUS_CHANGED:
                 var batteryStatusEvent = (com.telbeno.common.model.BatteryStatusChangeEvent)obj.Data;
                 UpdateBatteryText(batteryStatusEvent.batteryNumber, batteryStatusEvent.status);
                 break;
@@ -172,7 +172,7 @@ public class DiagnosticsPanel : OperatorPanel
 
         // All four door types must be listed in `doors`, or this throws KeyNotFoundException.
         _doors[com.telbeno.common.model.DoorType.BELLY].isON = tilts.openDoorBelly;
-        _doors[com.telbeno.common.model.DoorType.CASH_BOX].isON = tilts.openDoorCashbox;
+        _doors[com.telbeno.common.model.DoorType.CASHBOX].isON = tilts.openDoorCashbox;
         _doors[com.telbeno.common.model.DoorType.LOGIC].isON = tilts.openDoorLogic;
         _doors[com.telbeno.common.model.DoorType.MAIN].isON = tilts.openDoorMain;
     }
@@ -240,13 +240,13 @@ public class DiagnosticsPanel : OperatorPanel
         {
             // The HAL is queried with 0-based indices, while events carry 1-based numbers: battery
             // 1 maps to batteries[0].
-            batteries[i].isON = Cabinet.HAL.battery.getBatteryStatus(i) == com.telbeno.common.battery.BatteryStatus.OK;
+            batteries[i].isON = Cabinet.HAL.battery.getBatteryStatus(i) == com.telbeno.common.battery.BatteryStatus.CORRECT;
         }
     }
 
     void UpdateBatteryText(int batteryNumber, com.telbeno.common.model.BatteryStatus batteryStatus)
     {
-        batteries[batteryNumber - 1].isON = batteryStatus == com.telbeno.common.model.BatteryStatus.OK;
+        batteries[batteryNumber - 1].isON = batteryStatus == com.telbeno.common.model.BatteryStatus.CORRECT;
     }
 
     void UpdateClockText()

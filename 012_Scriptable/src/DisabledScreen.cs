@@ -41,17 +41,17 @@ public class DisabledScreen : GameTerminalScreen<DisabledScreen>
     /// </summary>
     private bool isServerUnreachableOrNotAcceptingPlays =>
         Cabinet.status.currentDisabledReason != null &&
-        (Cabinet.status.currentDisabledReason.type == CabinetDisableReasonType.SERVER_UNREACHABLE ||
-         Cabinet.status.currentDisabledReason.type == CabinetDisableReasonType.LOCATION_NOT_FOUND ||
-         Cabinet.status.currentDisabledReason.type == CabinetDisableReasonType.NO_OPEN_QUARTERS ||
-         Cabinet.status.currentDisabledReason.type == CabinetDisableReasonType.GAME_TERMINAL_ACTIVATION ||
-         Cabinet.status.currentDisabledReason.type == CabinetDisableReasonType.PIX_UNAVAILABLE);
+        (Cabinet.status.currentDisabledReason.type == CabinetDisableReasonType.OFFLINE_ERROR ||
+         Cabinet.status.currentDisabledReason.type == CabinetDisableReasonType.LOCATION_NOT_OPEN_ERROR ||
+         Cabinet.status.currentDisabledReason.type == CabinetDisableReasonType.QUARTER_NOT_OPEN_ERROR ||
+         Cabinet.status.currentDisabledReason.type == CabinetDisableReasonType.DEVICE_NOT_ENROLLED ||
+         Cabinet.status.currentDisabledReason.type == CabinetDisableReasonType.PIX_CONNECTION_ERROR);
 
     private bool isVersionNotAllowed => Cabinet.status.currentDisabledReason != null &&
                                         Cabinet.status.currentDisabledReason.type == CabinetDisableReasonType.INVALID_VERSION;
 
     private bool isPixNotSync => Cabinet.status.currentDisabledReason != null &&
-                                        Cabinet.status.currentDisabledReason.type == CabinetDisableReasonType.PIX_NOT_SYNC;
+                                        Cabinet.status.currentDisabledReason.type == CabinetDisableReasonType.PIX_SYNC_ERROR;
 
     private readonly ControlContext[] playingContexts = { ControlContext.LOCAL_GAMEPLAY };
     
@@ -141,17 +141,17 @@ public class DisabledScreen : GameTerminalScreen<DisabledScreen>
 
         
         // The guard keeps repeated activations from entering BUTTON_SELECT_ACCESS twice.
-        if (!hardwareControl.containsAny(ControlContext.BUTTON_SELECT_ACCESS))
-            hardwareControl.contextEnter(ControlContext.BUTTON_SELECT_ACCESS, OnControlEvent);
+        if (!hardwareControl.containsAny(ControlContext.TILT))
+            hardwareControl.contextEnter(ControlContext.TILT, OnControlEvent);
 
         if (isServerUnreachableOrNotAcceptingPlays)
         {
             // Only one SERVER_UNREACHABLE entry is added across repeated activations; Disable
             // clears the set.
-            if (disableReasons.Where((x) => x.type == CabinetDisableReasonType.SERVER_UNREACHABLE).FirstOrDefault() == null)
+            if (disableReasons.Where((x) => x.type == CabinetDisableReasonType.OFFLINE_ERROR).FirstOrDefault() == null)
             {
                 var serverTimeOutReason =
-                    new CabinetDisableReason(CabinetDisableReasonType.SERVER_UNREACHABLE, CabinetState.Disabled, "Server Unreachable");
+                    new CabinetDisableReason(CabinetDisableReasonType.OFFLINE_ERROR, CabinetState.Disabled, "Server Unreachable");
                 disableReasons.Add(serverTimeOutReason);
             }
         }
@@ -204,11 +204,11 @@ public class DisabledScreen : GameTerminalScreen<DisabledScreen>
     {
         switch (evt.type)
         {
-            case ControlEventType.KEY_DOWN:
+            case ControlEventType.KEY_ON:
                 CabinetHelpers.goToOperatorMenu();
                 break;
 
-            case ControlEventType.DOORS_CHANGED:
+            case ControlEventType.STATE_UPDATE:
                 if (canCashout())
                 {
                     if (isActiveAndEnabled && !cashoutBtn.interactable && expandCashoutRoutine == null)
@@ -239,11 +239,11 @@ public class DisabledScreen : GameTerminalScreen<DisabledScreen>
         if (!gameObject.activeSelf)
             return;
 
-        if (hardwareControl.containsAny(ControlContext.MAIN_CABINET_ACCESS))
-            hardwareControl.contextExit(ControlContext.MAIN_CABINET_ACCESS);
+        if (hardwareControl.containsAny(ControlContext.TILT_CONFIRMATION))
+            hardwareControl.contextExit(ControlContext.TILT_CONFIRMATION);
 
-        if (hardwareControl.containsAny(ControlContext.BUTTON_SELECT_ACCESS))
-            hardwareControl.contextExit(ControlContext.BUTTON_SELECT_ACCESS);
+        if (hardwareControl.containsAny(ControlContext.TILT))
+            hardwareControl.contextExit(ControlContext.TILT);
         
         if (expandCashoutRoutine != null)
         {
@@ -282,15 +282,15 @@ public class DisabledScreen : GameTerminalScreen<DisabledScreen>
 
         // MAIN_CABINET_ACCESS is held only while the button is expanded; RetreatCashout exits it.
         // A knob movement in this context opens the cashout screen.
-        if (!hardwareControl.containsAny(ControlContext.MAIN_CABINET_ACCESS))
-            hardwareControl.contextEnter(ControlContext.MAIN_CABINET_ACCESS, OntTiltConfirmationControlEvent);
+        if (!hardwareControl.containsAny(ControlContext.TILT_CONFIRMATION))
+            hardwareControl.contextEnter(ControlContext.TILT_CONFIRMATION, OntTiltConfirmationControlEvent);
     }
 
     private void OntTiltConfirmationControlEvent(ControlEvent evt)
     {
         switch (evt.type)
         {
-            case ControlEventType.DOORS_CHANGED:
+            case ControlEventType.STATE_UPDATE:
                 if (canCashout())
                 {
                     if (!cashoutBtn.interactable && expandCashoutRoutine == null)
@@ -310,11 +310,11 @@ public class DisabledScreen : GameTerminalScreen<DisabledScreen>
                 }
                 break;
             
-            case ControlEventType.KNOBMOVE:
+            case ControlEventType.BUTTON_DOWN:
                 EnableCashoutScreen();
                 break;
                 
-            case ControlEventType.KEY_DOWN:
+            case ControlEventType.KEY_ON:
                 CabinetHelpers.goToOperatorMenu();
                 break;
         }
@@ -322,8 +322,8 @@ public class DisabledScreen : GameTerminalScreen<DisabledScreen>
     
     public void RetreatCashout()
     {
-        if (hardwareControl.containsAny(ControlContext.MAIN_CABINET_ACCESS))
-            hardwareControl.contextExit(ControlContext.MAIN_CABINET_ACCESS);
+        if (hardwareControl.containsAny(ControlContext.TILT_CONFIRMATION))
+            hardwareControl.contextExit(ControlContext.TILT_CONFIRMATION);
         
         cashoutBtn.gameObject.SetActive(false);
         cashoutBtn.interactable = false;
@@ -385,23 +385,23 @@ public class DisabledScreen : GameTerminalScreen<DisabledScreen>
         {
             case CabinetDisableReasonType.CHECK_PASSWORD:
                 break;
-            case CabinetDisableReasonType.SERVER_UNREACHABLE:
-            case CabinetDisableReasonType.PASSWORD_INVALID:
+            case CabinetDisableReasonType.OFFLINE_ERROR:
+            case CabinetDisableReasonType.AUTHORIZATION_ERROR:
                 message = "Server não encontrado";
                 break;
-            case CabinetDisableReasonType.NO_OPEN_QUARTERS:
+            case CabinetDisableReasonType.QUARTER_NOT_OPEN_ERROR:
                 message = "Trimestre não aberto";
                 break;
-            case CabinetDisableReasonType.LOCATION_NOT_FOUND:
+            case CabinetDisableReasonType.LOCATION_NOT_OPEN_ERROR:
                 message = "Local não encontrado";
                 break;
-            case CabinetDisableReasonType.UNKNOWN_SERVER_ERROR:
+            case CabinetDisableReasonType.GENERIC_SERVER_ERROR:
                 message = "Servidor Indisponível.";
                 break;
-            case CabinetDisableReasonType.GAME_TERMINAL_ACTIVATION:
+            case CabinetDisableReasonType.DEVICE_NOT_ENROLLED:
                 message = ActivationMessage;
                 break;
-            case CabinetDisableReasonType.PIX_NOT_SYNC:
+            case CabinetDisableReasonType.PIX_SYNC_ERROR:
                 message = "FALHA DE COMUNICAÇÃO.\nCHAME UM OPERADOR.";
                 break;
             case CabinetDisableReasonType.INVALID_VERSION:
@@ -409,9 +409,9 @@ public class DisabledScreen : GameTerminalScreen<DisabledScreen>
                 break;
             case CabinetDisableReasonType.MISSING_JACKPOT:
                 break;
-            case CabinetDisableReasonType.DISABLED:
+            case CabinetDisableReasonType.TERMINAL_DISABLED:
                 break;
-            case CabinetDisableReasonType.NO_PRINTER:
+            case CabinetDisableReasonType.TICKETPRINTER_ERROR:
                 break;
         }
 
@@ -448,18 +448,18 @@ public class DisabledScreen : GameTerminalScreen<DisabledScreen>
         if (reason == null) return string.Empty;
         switch (reason.type)
         {
-            case CabinetDisableReasonType.SERVER_UNREACHABLE:
-            case CabinetDisableReasonType.PASSWORD_INVALID:
+            case CabinetDisableReasonType.OFFLINE_ERROR:
+            case CabinetDisableReasonType.AUTHORIZATION_ERROR:
                 return "Server não encontrado";
-            case CabinetDisableReasonType.LOCATION_NOT_FOUND:
+            case CabinetDisableReasonType.LOCATION_NOT_OPEN_ERROR:
                 return "Local fechado";
-            case CabinetDisableReasonType.NO_OPEN_QUARTERS:
+            case CabinetDisableReasonType.QUARTER_NOT_OPEN_ERROR:
                 return "Trimestre não aberto";
-            case CabinetDisableReasonType.PIX_NOT_SYNC:
+            case CabinetDisableReasonType.PIX_SYNC_ERROR:
                 return "FALHA DE COMUNICAÇÃO.\nCHAME UM OPERADOR.";
-            case CabinetDisableReasonType.UNKNOWN_SERVER_ERROR:
+            case CabinetDisableReasonType.GENERIC_SERVER_ERROR:
                 return "Servidor Indisponível.";
-            case CabinetDisableReasonType.GAME_TERMINAL_ACTIVATION:
+            case CabinetDisableReasonType.DEVICE_NOT_ENROLLED:
                 return ActivationMessage;
             case CabinetDisableReasonType.INVALID_VERSION:
                 return "Versão inválida.";
@@ -512,7 +512,7 @@ public class DisabledScreen : GameTerminalScreen<DisabledScreen>
         else
         {
             // With nothing to show, DEVICE_DISABLED entries are removed from the set.
-            disableReasons.RemoveWhere(r => r.type == CabinetDisableReasonType.DEVICE_DISABLED);
+            disableReasons.RemoveWhere(r => r.type == CabinetDisableReasonType.TERMINAL_DISABLED);
         }
 
         // A server reason keeps the screen open: this returns before the closing checks below.

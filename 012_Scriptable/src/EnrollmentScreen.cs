@@ -412,10 +412,10 @@ public class EnrollmentScreen : GameTerminalScreen<EnrollmentScreen> {
     public void SetEnrollmentError(CabinetDisableReason error) {
         string errorMessage = "";
 
-        if (error.type == CabinetDisableReasonType.SERVER_NOT_FOUND) {
+        if (error.type == CabinetDisableReasonType.OFFLINE_ERROR) {
             errorMessage = "Server não encontrado";
         }
-        else if (error.type == CabinetDisableReasonType.SERVER_FAILURE) {
+        else if (error.type == CabinetDisableReasonType.INVALID_DATA) {
             if (error.message == "Device already enrolled.") {
                 errorMessage = "Não foi possivel registrar, número serial já existente";
             }
@@ -432,7 +432,7 @@ public class EnrollmentScreen : GameTerminalScreen<EnrollmentScreen> {
                 errorMessage = error.message;
             }
         }
-        else if (error.type == CabinetDisableReasonType.COMMS_ERROR) {
+        else if (error.type == CabinetDisableReasonType.GENERIC_HTTP_ERROR) {
             errorMessage = "Problema de comunicação com o server";
         }
         else {

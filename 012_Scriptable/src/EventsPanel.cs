@@ -171,22 +171,22 @@ public class EventsPanel : OperatorPanel
 
     public void OnSecurityFilter()
     {
-        SelectLogType(EventLog.LogType.Security);
+        SelectLogType(EventLog.LogType.SECURITY);
     }
 
     public void OnCashFilter()
     {
-        SelectLogType(EventLog.LogType.Cash);
+        SelectLogType(EventLog.LogType.CASH);
     }
 
     public void OnBillValidatorFilter()
     {
-        SelectLogType(EventLog.LogType.BillValidator);
+        SelectLogType(EventLog.LogType.BILL_VALIDATOR);
     }
 
     public void OnTicketPrinterFilter()
     {
-        SelectLogType(EventLog.LogType.TicketPrinter);
+        SelectLogType(EventLog.LogType.TICKET_PRINTER);
     }
 
     public void OnLogVoucherFilter()
@@ -196,7 +196,7 @@ public class EventsPanel : OperatorPanel
 
     public void OnHardwareFilter()
     {
-        SelectLogType(EventLog.LogType.Hardware);
+        SelectLogType(EventLog.LogType.HARDWARE);
     }
 
     public void OnHistoricalFilter()
@@ -221,7 +221,7 @@ public class EventsPanel : OperatorPanel
     void SelectVoucherLog()
     {
         loading.gameObject.SetActive(true);
-        selectedType = EventLog.LogType.VoucherAudit;
+        selectedType = EventLog.LogType.VOUCHER;
 
         // Voucher audit logs are shown all at once as a single page, with no offset.
         totalPages = 1;
@@ -233,7 +233,7 @@ public class EventsPanel : OperatorPanel
     void SelectHistoricalLog()
     {
         loading.gameObject.SetActive(true);
-        selectedType = EventLog.LogType.HistoricalLog;
+        selectedType = EventLog.LogType.HISTORICAL;
 
         List<string> lines = LogHelper.readHistoricalLog();
         historicalLogs = new EventLog[lines.Count];
@@ -265,7 +265,7 @@ public class EventsPanel : OperatorPanel
 
     void DisplayCurrentPage()
     {
-        bool isTypeHistorical = selectedType == EventLog.LogType.HistoricalLog;
+        bool isTypeHistorical = selectedType == EventLog.LogType.HISTORICAL;
         // Historical pages are sliced from the array already in memory. Other types are fetched
         // with offset currentPage * 44, so page index 2 starts at 88.
         EventLog[] logs = isTypeHistorical ? Cabinet.eventLogs.getEventLogs(historicalLogs, LINES_PER_PAGE, currentPage * LINES_PER_PAGE) : Cabinet.eventLogs.getEventLogs(selectedType, LINES_PER_PAGE, currentPage * LINES_PER_PAGE);
@@ -278,7 +278,7 @@ public class EventsPanel : OperatorPanel
 
         ClearHolder();
         //spawn header
-        bool isTypeHistorical = selectedType == EventLog.LogType.HistoricalLog;
+        bool isTypeHistorical = selectedType == EventLog.LogType.HISTORICAL;
         // Historical entries are plain text lines, so they use the one-column prefabs.
         GameObject theHeader = !isTypeHistorical ? logHeader : logHeaderOneColumn;
         GameObject theLogLine = !isTypeHistorical ? logLine : logLineOneColumn;

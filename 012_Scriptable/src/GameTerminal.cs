@@ -597,7 +597,7 @@ public class GameTerminal : MonoBehaviour
                     // This way, the state doesn't only depend on server confirmation of accepted bill state.
                     Cabinet.model.cashinStartTime = null;
                     Cabinet.model.timestampFirstAttempConfirmBillVoucherStackedInServer = null;
-                    Cabinet.hardwareControl.contextExit(ControlContext.BILLCASHIN_STACKING);
+                    Cabinet.hardwareControl.contextExit(ControlContext.CASHIN);
                 }
             }
             #endregion "Attempt Cashout Security Guard" 
@@ -875,17 +875,17 @@ public class GameTerminal : MonoBehaviour
                     break;
                 case GameEventType.GAME_END:
                     currentState = GameTerminalState.GAME;
-                    hardwareControl.contextExit(ControlContext.INGAME);
+                    hardwareControl.contextExit(ControlContext.PLAYING);
                     break;
                 case GameEventType.GAME_INIT:
                     PlayCashin();
                     break;
                 case GameEventType.BILLCASHIN_FINALIZED_SERVER_SYNC:
-                    hardwareControl.contextExit(ControlContext.BILLCASHIN_SYNC);
+                    hardwareControl.contextExit(ControlContext.CASHIN);
                     PlayCashout();
                     break;
                 case GameEventType.BILLCASHIN_FINALIZED_SERVER_SYNC_OFFLINE:
-                    hardwareControl.contextExit(ControlContext.BILLCASHIN_SYNC);
+                    hardwareControl.contextExit(ControlContext.CASHIN);
                     PlayCashout();
                     screenController.errorScreen.OnOfflineCashoutSucceeded();
                     break;
@@ -1365,7 +1365,7 @@ public class GameTerminal : MonoBehaviour
     public void EndGameplay()
     {
         currentState = GameTerminalState.GAME;
-        Instance.hardwareControl.contextExit(ControlContext.INGAME);
+        Instance.hardwareControl.contextExit(ControlContext.PLAYING);
         logger.DEBUG(LogCategory.GAME_TERMINAL, "END GAME PLAY");
         logger.PLAYER_DEBUG(LogCategory.GAME_TERMINAL, "Ending Gameplay");
         Cabinet.gameEvents.dispatch(GameEventType.END_GAME_PLAY, null);

@@ -61,31 +61,31 @@ public class GeneralSubpanel : OperatorPanel
         // search text.
         for (int i = 0; i < Cabinet.HAL.battery.getBatteryCount(); i++)
         {
-            if (Cabinet.HAL.battery.getBatteryStatus(i) != com.telbeno.common.battery.BatteryStatus.NORMAL)
+            if (Cabinet.HAL.battery.getBatteryStatus(i) != com.telbeno.common.battery.BatteryStatus.CORRECT)
             {
                 int batteryIndex = i + 1;
-                SetNextStatusText(EventLog.LogType.SYSTEM, EventLog.LogCode.LOW_BATTERY,
+                SetNextStatusText(EventLog.LogType.HARDWARE, EventLog.LogCode.LOW_BATTERY,
                     string.Format("{0}", batteryIndex),
                     string.Format("BATTERY {0} LOW", batteryIndex));
             }
         }
 
         // The order of these calls sets the order of the door labels.
-        addDoorStatus(com.telbeno.common.model.DoorType.BODY, STATUS_BELLY_DOOR);
-        addDoorStatus(com.telbeno.common.model.DoorType.DROP, STATUS_CASHBOX_DOOR);
+        addDoorStatus(com.telbeno.common.model.DoorType.BELLY, STATUS_BELLY_DOOR);
+        addDoorStatus(com.telbeno.common.model.DoorType.CASHBOX, STATUS_CASHBOX_DOOR);
         addDoorStatus(com.telbeno.common.model.DoorType.LOGIC, STATUS_LOGIC_DOOR);
-        addDoorStatus(com.telbeno.common.model.DoorType.DOOR, STATUS_MAIN_DOOR);
+        addDoorStatus(com.telbeno.common.model.DoorType.MAIN, STATUS_MAIN_DOOR);
 
         var billAcceptorStatus = Cabinet.HAL.billacceptor.status();
         statusText[STATUS_BV].text = LogHelper.billacceptorScreenMessage(billAcceptorStatus);
         // Only these four states add a log label; the slot text is set for every state.
-        if (billAcceptorStatus == com.telbeno.common.io.BillAcceptorStatus.JAMMED ||
+        if (billAcceptorStatus == com.telbeno.common.io.BillAcceptorStatus.ERROR_JAM ||
             billAcceptorStatus == com.telbeno.common.io.BillAcceptorStatus.CHEATED ||
             billAcceptorStatus == com.telbeno.common.io.BillAcceptorStatus.DETACHED ||
             billAcceptorStatus == com.telbeno.common.io.BillAcceptorStatus.FAILURE)
         {
             string message = LogHelper.billacceptorLogMessage(billAcceptorStatus);
-            SetNextStatusText(EventLog.LogType.BILLACCEPTOR, EventLog.LogCode.ERROR, message, "BILLACCEPTOR " + message);
+            SetNextStatusText(EventLog.LogType.BILL_VALIDATOR, EventLog.LogCode.ERROR, message, "BILLACCEPTOR " + message);
         }
 
         bool isDetached = billAcceptorStatus == com.telbeno.common.io.BillAcceptorStatus.DETACHED;
@@ -97,15 +97,15 @@ public class GeneralSubpanel : OperatorPanel
         // Only the printer states listed here add a log label.
         switch (printerStatus.type)
         {
-            case com.telbeno.common.io.TicketPrinterStatusType.NOT_CONNECTED:
-            case com.telbeno.common.io.TicketPrinterStatusType.OFFLINE:
+            case com.telbeno.common.io.TicketPrinterStatusType.SEARCHING_PRINTER:
+            case com.telbeno.common.io.TicketPrinterStatusType.NOT_READY:
             case com.telbeno.common.io.TicketPrinterStatusType.OUT_OF_HEAD:
-            case com.telbeno.common.io.TicketPrinterStatusType.BLOCKED:
+            case com.telbeno.common.io.TicketPrinterStatusType.ERROR_PAPER_JAM:
             case com.telbeno.common.io.TicketPrinterStatusType.UNKNOWN:
-            case com.telbeno.common.io.TicketPrinterStatusType.GET_STATUS_ERROR:
+            case com.telbeno.common.io.TicketPrinterStatusType.ERROR_GENERIC:
                 {
                     string printerMessage = PrinterHelper.printerStatusLogMessage(printerStatus);
-                    SetNextStatusText(EventLog.LogType.PRINTER, EventLog.LogCode.CLEAN, printerMessage, printerMessage);
+                    SetNextStatusText(EventLog.LogType.TICKET_PRINTER, EventLog.LogCode.CLEAN, printerMessage, printerMessage);
                 }
                 break;
         }
@@ -119,7 +119,7 @@ public class GeneralSubpanel : OperatorPanel
             // Built from the enum name, as in "DROP DOOR OPEN", and used both to search the log
             // and as label text.
             string FIRST_OPEN_TEXT = doorType + " DOOR OPEN";
-            SetNextStatusText(EventLog.LogType.GAME, EventLog.LogCode.DOOR_OPEN, FIRST_OPEN_TEXT, FIRST_OPEN_TEXT);
+            SetNextStatusText(EventLog.LogType.SECURITY, EventLog.LogCode.DOOR_OPEN, FIRST_OPEN_TEXT, FIRST_OPEN_TEXT);
         }
         statusText[doorStatusTextIndex].text = isOpen ? "OPEN" : "CLOSED";
     }

@@ -64,10 +64,10 @@ public class GoldfingerLightController : AbstractLightController
         // Turns the board pattern off whatever id is given.
         if (((SimpleCabinetHAL)Cabinet.HAL).patternlights != null)
         {
-            ((SimpleCabinetHAL)Cabinet.HAL).patternlights.pattern(IPatternLight.LightPattern.None,
-                IPatternLight.LightColor.Red,
-                IPatternLight.LightSpeed.Slowest,
-                IPatternLight.LightBrightness.Off);
+            ((SimpleCabinetHAL)Cabinet.HAL).patternlights.pattern(IPatternLight.LightPattern.NONE,
+                IPatternLight.LightColor.RED,
+                IPatternLight.LightSpeed.VERY_SLOW,
+                IPatternLight.LightBrightness.OFF);
         }
     }
 

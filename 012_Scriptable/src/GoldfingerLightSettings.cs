@@ -13,8 +13,8 @@ public class GoldfingerLightSettings : ScriptableObject
     /// <summary>
     /// Defaults for newly created assets.
     /// </summary>
-    [SerializeField] private IPatternLight.LightSpeed speed = IPatternLight.LightSpeed.Normal;    
-    [SerializeField] private IPatternLight.LightBrightness brightness = IPatternLight.LightBrightness.Medium;
+    [SerializeField] private IPatternLight.LightSpeed speed = IPatternLight.LightSpeed.REGULAR;    
+    [SerializeField] private IPatternLight.LightBrightness brightness = IPatternLight.LightBrightness.MEDIUM;
     
     public bool HasPatternOverride => patternOverrider != null;
     /// <summary>

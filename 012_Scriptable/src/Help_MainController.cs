@@ -171,7 +171,7 @@ public class Help_MainController : MonoBehaviour
                 GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.GIS_PROMPT, controlEvent =>
                 {
                     // CANCEL only leads to the operator menu once a fade routine has been started.
-                    if (controlEvent.type == ControlEventType.SELECTION && controlEvent.action == ButtonAction.CANCEL && fadeRoutine != null)
+                    if (controlEvent.type == ControlEventType.BUTTON_DOWN && controlEvent.action == ButtonAction.CANCEL && fadeRoutine != null)
                     {
                         CabinetHelpers.goToOperatorMenu();
                     }
@@ -266,7 +266,7 @@ public class Help_MainController : MonoBehaviour
     /// </summary>
     private IEnumerator FetchAndDisplayInfoRoutine()
     {
-        yield return new WaitUntil(() => Cabinet.network.networkManager.currentStatus == NetworkManager.NetworkStatus.CONNECTED);
+        yield return new WaitUntil(() => Cabinet.network.networkManager.currentStatus == NetworkManager.NetworkStatus.ONLINE);
 
         PulltabsPlayer.Instance.onGameUpdateSuccess = OnActiveGameDataUpdated;
         helpGameInformationRequest = PulltabsPlayer.Instance.UpdateActiveGameData();

@@ -155,7 +155,7 @@ public class JackpotScreen : GameTerminalScreen<JackpotScreen>
 
     private void OnHardwareButtonCallback(ControlEvent obj)
     {
-        if (obj.type == ControlEventType.BUTTON_PRESS)
+        if (obj.type == ControlEventType.BUTTON_DOWN)
         {
             // Cashout, play and spin all count as confirming the jackpot.
             if (obj.action == ButtonAction.CASHOUT || obj.action == ButtonAction.PLAY || obj.action == ButtonAction.SPIN)

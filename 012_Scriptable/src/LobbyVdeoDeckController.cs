@@ -39,28 +39,28 @@ public sealed class LobbyVdeoDeckController : CanvasGroupDeckControllerBase<Lobb
         // Owners not listed leave the deck visible or hidden as it was.
         switch (contextData.ownerContext)
         {
-            case ControlContext.Back:
-            case ControlContext.Bonus:
-            case ControlContext.GameOver:
+            case ControlContext.BACK:
+            case ControlContext.BONUS:
+            case ControlContext.GAME_OVER:
                 ShowDeck();
                 ChangeWindow(defaultWindow.id);
                 break;
-            case ControlContext.FreePlay:
+            case ControlContext.FREE_PLAY:
                 ShowDeck();
                 ChangeWindow("MainWindow", true);
                 break;
-            case ControlContext.Debug:
+            case ControlContext.DEBUG:
                 ShowDeck();
                 ChangeWindow("TouchTestWindow");
                 break;
-            case ControlContext.BlindsSlot:
-            case ControlContext.BlindsWagerOffer:
-            case ControlContext.BonusWheel:
-            case ControlContext.DoubleCards:
-            case ControlContext.HighCard:
-            case ControlContext.JoinGame:
-            case ControlContext.MEAgifting:
-            case ControlContext.PickGames:
+            case ControlContext.BLINDS_SLOT:
+            case ControlContext.BLINDS_WAGER_OFFER:
+            case ControlContext.BONUS_WHEEL:
+            case ControlContext.DOUBLE_CARDS:
+            case ControlContext.HIGH_CARD:
+            case ControlContext.JOIN_GAME:
+            case ControlContext.MEA_GIFTING:
+            case ControlContext.PICK_GAMES:
                 // These contexts hide the deck entirely.
                 HideDeck();
                 break;

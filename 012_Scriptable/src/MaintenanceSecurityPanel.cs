@@ -251,10 +251,10 @@ public class MaintenanceSecurityPanel : OperatorPanel
     {
         switch (obj.EventType)
         {
-            case IOEventType.PRINT_FINISH:
+            case IOEventType.TICKET_PRINTED:
                 printStatus.text = "TICKET PRINTED";
                 break;
-            case IOEventType.PRINT_ERROR:
+            case IOEventType.TICKET_PRINT_FAILED:
                 printStatus.text = "ERROR ON PRINTING";
                 break;
         }

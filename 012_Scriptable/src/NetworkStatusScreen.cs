@@ -15,7 +15,7 @@ public class NetworkStatusScreen : MonoBehaviour
 
     private void OnNetworkStatusChanged(com.telbeno.common.network.NetworkManager.NetworkStatus status)
     {
-        var active = status == com.telbeno.common.network.NetworkManager.NetworkStatus.Disconnected;
+        var active = status == com.telbeno.common.network.NetworkManager.NetworkStatus.OFFLINE;
         // Deactivating this object does not unsubscribe, so the next Disconnected status shows it
         // again.
         gameObject.SetActive(active);

@@ -132,13 +132,13 @@ public class OperatorMenuScreen : GameTerminalScreen<OperatorMenuScreen>
         OnMenuButtonClick(buttons[0]);
         sideMenu.Show();
         LogHelper.saveHistoricalLog("OPERATOR MENU OPENED");
-        hardwareControl.contextEnter(com.telbeno.cabinet.context.ControlContext.OperatorMenu, OnControlEvent);
+        hardwareControl.contextEnter(com.telbeno.cabinet.context.ControlContext.OPERATOR, OnControlEvent);
     }
 
     private void OnControlEvent(com.telbeno.cabinet.context.ControlEvent controlEvent)
     {
         // CashOut leaves the menu unless some panel reports an operation that blocks exit.
-        if (controlEvent.type == com.telbeno.cabinet.context.ControlEventType.BUTTON_PRESS && controlEvent.action == ButtonAction.CashOut)
+        if (controlEvent.type == com.telbeno.cabinet.context.ControlEventType.BUTTON_DOWN && controlEvent.action == ButtonAction.CashOut)
         {
             if (shouldBlockMenuOperatorexit())
             {
@@ -170,7 +170,7 @@ public class OperatorMenuScreen : GameTerminalScreen<OperatorMenuScreen>
     {
         // The control context is always exited. Time scale restore and logging happen only when
         // active, so a second Disable does not overwrite Time.timeScale.
-        hardwareControl.contextExit(com.telbeno.cabinet.context.ControlContext.OperatorMenu);
+        hardwareControl.contextExit(com.telbeno.cabinet.context.ControlContext.OPERATOR);
         if (IsActive)
         {
             Time.timeScale = lastTimeScale;

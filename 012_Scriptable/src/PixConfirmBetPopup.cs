@@ -35,7 +35,7 @@ public class PixConfirmBetPopup : GameTerminalScreen<PixConfirmBetPopup>
         willTrigger = false;
 
         // The GAME_RESULT context routes hardware buttons to this popup until Disable exits it.
-        GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.GAME_RESULT, OnHardwareButtonCallback);
+        GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.PIX_CONFIRM_BET, OnHardwareButtonCallback);
     }
 
     public override void Disable()
@@ -43,7 +43,7 @@ public class PixConfirmBetPopup : GameTerminalScreen<PixConfirmBetPopup>
         base.Disable();
         willTrigger = false;
 
-        GameTerminal.Instance.hardwareControl.contextExit(ControlContext.GAME_RESULT);
+        GameTerminal.Instance.hardwareControl.contextExit(ControlContext.PIX_CONFIRM_BET);
     }
 
     public override void SetMessage(string message)
@@ -59,7 +59,7 @@ public class PixConfirmBetPopup : GameTerminalScreen<PixConfirmBetPopup>
     private void OnHardwareButtonCallback(ControlEvent obj)
     {
         // CASH_IN, COLLECT and GAMBLE all act as the confirm button; other events are ignored.
-        if (obj.type == ControlEventType.BUTTON && (obj.action == ButtonAction.CASH_IN || obj.action == ButtonAction.COLLECT || obj.action == ButtonAction.GAMBLE))
+        if (obj.type == ControlEventType.BUTTON_DOWN && (obj.action == ButtonAction.CASH_IN || obj.action == ButtonAction.COLLECT || obj.action == ButtonAction.GAMBLE))
         {
             confirmButton.onClick.Invoke();
         }

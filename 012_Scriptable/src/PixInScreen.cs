@@ -64,7 +64,7 @@ public class PixInScreen : GameTerminalScreen<PixInScreen>
     {
         base.Activate();
         // The hardware context entered here is exited in Disable; both must name the same context.
-        gameTerminal.hardwareControl.contextEnter(ControlContext.PIX_WITHDRAW_PANEL);
+        gameTerminal.hardwareControl.contextEnter(ControlContext.PIX_IN);
         // Each opening starts from zero, whatever was typed last time.
         UpdateCashValue(0);
 
@@ -76,7 +76,7 @@ public class PixInScreen : GameTerminalScreen<PixInScreen>
     public override void Disable()
     {
         base.Disable();
-        gameTerminal.hardwareControl.contextExit(ControlContext.PIX_WITHDRAW_PANEL);
+        gameTerminal.hardwareControl.contextExit(ControlContext.PIX_IN);
 
         pageAddValue.SetActive(false);
         pageConfirmation.SetActive(false);

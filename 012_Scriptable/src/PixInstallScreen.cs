@@ -32,7 +32,7 @@ public class PixInstallScreen : GameTerminalScreen<PixInScreen>
     public override void Activate()
     {
         base.Activate();
-        gameTerminal.hardwareControl.contextEnter(ControlContext.PIX_WITHDRAW_PANEL);
+        gameTerminal.hardwareControl.contextEnter(ControlContext.PIX_IN);
 
         pixTargetImage.gameObject.SetActive(false);
         pixMessageText.text = "";
@@ -71,7 +71,7 @@ public class PixInstallScreen : GameTerminalScreen<PixInScreen>
     public override void Disable()
     {
         base.Disable();
-        gameTerminal.hardwareControl.contextExit(ControlContext.PIX_WITHDRAW_PANEL);
+        gameTerminal.hardwareControl.contextExit(ControlContext.PIX_IN);
     }
 
 

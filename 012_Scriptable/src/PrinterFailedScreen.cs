@@ -29,7 +29,7 @@ public class PrinterFailedScreen : GameTerminalScreen<PrinterFailedScreen>
         // Either collect button or cash out dismisses the warning.
         GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.PRINTER_FAIL, (ctx) =>
         {
-            if (ctx.type == ControlEventType.BUTTON)
+            if (ctx.type == ControlEventType.BUTTON_DOWN)
             {
                 if (ctx.action == ButtonAction.COLLECT_PRIMARY ||
                     ctx.action == ButtonAction.COLLECT_SECONDARY ||
@@ -45,7 +45,7 @@ public class PrinterFailedScreen : GameTerminalScreen<PrinterFailedScreen>
     {
         // The cashout is retreated unless the ticket is a game ticket and the disabled screen
         // still allows cashout.
-        if (!(_lastTicketInfo.type == TicketType.GAME && GameTerminal.Instance.screenController.disabledScreen.canCashout()))
+        if (!(_lastTicketInfo.type == TicketType.CASHOUT && GameTerminal.Instance.screenController.disabledScreen.canCashout()))
         {
             GameTerminal.Instance.screenController.disabledScreen.RetreatCashout();
         }

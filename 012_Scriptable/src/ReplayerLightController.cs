@@ -70,7 +70,7 @@ public class ReplayerLightController : AbstractLightController
     public override void Stop(string id, float fadeOut = 0, bool callOnEnded = false)
     {
         if (((SimpleCabinetHAL)Cabinet.HAL).patternlights != null)
-            ((SimpleCabinetHAL)Cabinet.HAL).patternlights.pattern(IPatternLight.LightPattern.NONE, IPatternLight.LightColor.BRIGHT_WHITE, IPatternLight.LightSpeed.OFF, 0);
+            ((SimpleCabinetHAL)Cabinet.HAL).patternlights.pattern(IPatternLight.LightPattern.NONE, IPatternLight.LightColor.WHITE, IPatternLight.LightSpeed.OFF, 0);
     }
 
     public override void StopAll()

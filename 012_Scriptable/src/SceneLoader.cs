@@ -263,7 +263,7 @@ public class SceneLoader : MonoBehaviour
     /// </summary>
     public static void OnHardwareControl(com.telbeno.cabinet.context.ControlEvent controlEvent)
     {
-        if (controlEvent.type == com.telbeno.cabinet.context.ControlEventType.PRESS &&
+        if (controlEvent.type == com.telbeno.cabinet.context.ControlEventType.BUTTON_DOWN &&
             GameTerminal.Instance.GameController != null)
         {
             GameTerminal.Instance.GameController.OnHardwareControl(controlEvent);

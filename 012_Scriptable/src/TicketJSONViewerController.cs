@@ -58,7 +58,7 @@ public class TicketJSONViewerController : MonoBehaviour
     /// </summary>
     private string GetCurrentTicketJSON()
     {
-        if (gameController.SelectedInputMode == InputMode.Sockets)
+        if (gameController.SelectedInputMode == InputMode.Server)
         {
             return GameTerminal.Instance.currentTicket;
         }else  if(gameController.SelectedInputMode == InputMode.TicketDummy)

@@ -34,14 +34,14 @@ public class TouchTestPanel : OperatorPanel, IDragHandler, IPointerDownHandler, 
     {
         base.Activate();
         // Entering TOUCH_TEST here must be matched by contextExit in Disable.
-        GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.TOUCH_TEST);
+        GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.OPERATOR_TOUCH);
 
         Expand();
     }
 
     public override void Disable()
     {
-        GameTerminal.Instance.hardwareControl.contextExit(ControlContext.TOUCH_TEST);
+        GameTerminal.Instance.hardwareControl.contextExit(ControlContext.OPERATOR_TOUCH);
         Shrink();
         crosshair.gameObject.SetActive(false);
 

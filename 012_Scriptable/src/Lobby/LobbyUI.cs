@@ -85,11 +85,11 @@ namespace Lobby
         {
             switch (controlEvent.type)
             {
-                case ControlEventType.BUTTON:
+                case ControlEventType.STATE_UPDATE:
                     {
                         // Icons and cash-out only respond while the lobby owns the hardware
                         // context and the button bar is not blocked.
-                        bool isContextOwner = gameTerminal.hardwareControl.ContextOwner == ControlContext.LOBBY;
+                        bool isContextOwner = gameTerminal.hardwareControl.ContextOwner == ControlContext.LOBBY_IDLE;
                         bool cashoutActive = controlEvent.state.cashoutActive && !controlEvent.state.buttonBarBlocked;
 						bool lobbyIconsInteractable = (controlEvent.state.playActive || controlEvent.state.selectActive) && !controlEvent.state.buttonBarBlocked;
 
@@ -110,9 +110,9 @@ namespace Lobby
 						
                         break;
                     }
-                case ControlEventType.GESTURE:
+                case ControlEventType.BUTTON_DOWN:
                     {
-                        if (gameTerminal.hardwareControl.ContextOwner != ControlContext.LOBBY) break;
+                        if (gameTerminal.hardwareControl.ContextOwner != ControlContext.LOBBY_IDLE) break;
                         // After a game is confirmed, gestures are ignored until SetupIconGrid
                         // clears this flag.
                         if (gameSelectionConfirmed) break;
@@ -131,9 +131,9 @@ namespace Lobby
                         }
                         break;
                     }
-                case ControlEventType.HOLD:
+                case ControlEventType.KEY_ON:
                     {
-                        if (gameTerminal.hardwareControl.ContextOwner != ControlContext.LOBBY) break;
+                        if (gameTerminal.hardwareControl.ContextOwner != ControlContext.LOBBY_IDLE) break;
 
                         if (controlEvent.action == ButtonAction.MENU)
                         {
@@ -573,7 +573,7 @@ namespace Lobby
         {
             // A load only starts while the lobby owns the context, no GAME context is active, and
             // the game is available at this version.
-            if (GameTerminal.Instance.hardwareControl.ContextOwner != ControlContext.LOBBY)
+            if (GameTerminal.Instance.hardwareControl.ContextOwner != ControlContext.LOBBY_IDLE)
             {
                 logger.PLAYER_DEBUG(GameLogCategory.LOBBY, "Cant start load game ", gameData.gameTitle + " because the application is not on lobby");
                 return;

@@ -123,7 +123,7 @@ namespace _Core._Scripts.Entities
             ResetState();
             targetPrize = prize;
 
-            GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.Autoplay, null); //the reason for disabling autoplay is growing win fade does not work with free spin and autoplay
+            GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.AUTOPLAY, null); //the reason for disabling autoplay is growing win fade does not work with free spin and autoplay
             storedOnEndAction = onEnd;
             
             Cabinet.gameFSM.DispatchEventInStates(GameEventType.Game_GrowingWin, null);
@@ -246,7 +246,7 @@ namespace _Core._Scripts.Entities
             // Restore default background music
             var gameLayout = Singleton<AbstractGameLayout>.InstanceAs<GameLayout>();
             gameLayout.PlayDefaultSoundtrack();
-            GameTerminal.Instance.hardwareControl.contextExit(ControlContext.Autoplay); //the reason for re-arming autoplay is after growing win fade's ending
+            GameTerminal.Instance.hardwareControl.contextExit(ControlContext.AUTOPLAY); //the reason for re-arming autoplay is after growing win fade's ending
 
             storedOnEndAction?.Invoke();
             InvokeOnBigWinEnd();

@@ -180,12 +180,12 @@ namespace com.telbeno.cabinet.gamefsm
                 // The info screen opens only between plays.
                 if (! Cabinet.status.playStarted)
                 {
-                    gameTerminal.hardwareControl.contextEnter(ControlContext.INFO, 
+                    gameTerminal.hardwareControl.contextEnter(ControlContext.GAME_INFO, 
                         (controlEvent) =>
                         {
                             // Holding a button while the info context is active leaves for the
                             // operator menu.
-                            if(controlEvent.type == ControlEventType.BUTTON && controlEvent.action is ButtonAction.HOLD )
+                            if(controlEvent.type == ControlEventType.KEY_ON && controlEvent.action is ButtonAction.HOLD )
                             {
                                 CabinetHelpers.goToOperatorMenu();
                             }
@@ -201,7 +201,7 @@ namespace com.telbeno.cabinet.gamefsm
                 // open leaves the control context alone.
                 if (gameInfoActive && ! Cabinet.status.playStarted)
                 {
-                    gameTerminal.hardwareControl.contextExit(ControlContext.INFO);
+                    gameTerminal.hardwareControl.contextExit(ControlContext.GAME_INFO);
                     gameInfoActive = false;
                 }
                 break;
@@ -258,7 +258,7 @@ namespace com.telbeno.cabinet.gamefsm
             if (GameTerminal.Instance.GameController != null)
             {
                 // Hardware input is routed to the game only once a controller exists.
-                GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.GAME_PLAY, GameTerminal.Instance.GameController.OnHardwareControl);
+                GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.GAME_IDLE, GameTerminal.Instance.GameController.OnHardwareControl);
             }
 
             // playLocked is written under a lock on the model, which is also touched outside the
@@ -319,7 +319,7 @@ namespace com.telbeno.cabinet.gamefsm
         /// </summary>
         public override void onStateExit() {
             resetPlayDelayed();
-            hardwareControl.contextExit(ControlContext.GAME_PLAY);
+            hardwareControl.contextExit(ControlContext.GAME_IDLE);
             Cabinet.gameEvents.unregisterCallback(OnGameEvent);
             logger.PLAYER_DEBUG(LogCategory.GAME, "Leaving state: BASE GAME IDLE");
             LogHelper.saveHistoricalLog("EXITED GAME IDLE");

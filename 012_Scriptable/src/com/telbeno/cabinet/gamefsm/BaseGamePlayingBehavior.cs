@@ -63,7 +63,7 @@ namespace com.telbeno.cabinet.gamefsm
         /// </summary>
         private void EndGamePlay()
         {
-            hardwareControl.contextEnter(ControlContext.GAME_PLAY, gameController.OnHardwareControl);
+            hardwareControl.contextEnter(ControlContext.GAME_IDLE, gameController.OnHardwareControl);
             Cabinet.gameEvents.dispatch(GameEventType.GAMEPLAYRESULTS_SHOWN, null);
             Cabinet.gameFSM.transition(GameState.BASE_GAME_IDLE);
         }

@@ -36,7 +36,7 @@ namespace com.telbeno.cabinet.gamefsm
                 case GameEventType.DOOR_ACTIVE:
                     //Hack to prevent second enrollment
                     if (gameEvent.EventType == GameEventType.DOOR_ACTIVE &&
-                        (gameEvent.Data as CabinetDisableReason).type == CabinetDisableReasonType.ENROLLMENT)
+                        (gameEvent.Data as CabinetDisableReason).type == CabinetDisableReasonType.DEVICE_NOT_ENROLLED)
                         return;
                     Cabinet.gameFSM.transition(GameState.LOBBY);
                     break;

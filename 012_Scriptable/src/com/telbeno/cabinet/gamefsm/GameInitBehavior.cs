@@ -67,7 +67,7 @@ namespace com.telbeno.cabinet.gamefsm
                     CabinetDisableReason doorActiveData = gameEvent.Data as CabinetDisableReason;
                     // Enrollment-related door events and the no-session case stay in GAMEINIT,
                     // showing the lobby screen directly. Any other reason moves to LOBBY.
-                    if (doorActiveData.type == CabinetDisableReasonType.ENROLLMENT || !Cabinet.status.session_active)
+                    if (doorActiveData.type == CabinetDisableReasonType.DEVICE_NOT_ENROLLED || !Cabinet.status.session_active)
                     {
                         GameTerminal.Instance.PrepareLobby();
                         screenController.lobbyScreen.Activate();

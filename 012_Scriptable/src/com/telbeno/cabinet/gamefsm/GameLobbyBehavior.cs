@@ -96,9 +96,9 @@ namespace com.telbeno.cabinet.gamefsm
 
             GameTerminal.Instance.lobbyUI?.ResetLobbyUI(); // Only refresh lobby when lobbyScreen is unlocked already
 
-            if (!GameTerminal.Instance.hardwareControl.containsAny(ControlContext.PHYSICAL_UI_SINGLE_TOUCH))
+            if (!GameTerminal.Instance.hardwareControl.containsAny(ControlContext.LOBBY_IDLE))
             {
-                hardwareControl.contextEnter(ControlContext.PHYSICAL_UI_SINGLE_TOUCH, GameTerminal.Instance.lobbyUI.OnControlEvent);
+                hardwareControl.contextEnter(ControlContext.LOBBY_IDLE, GameTerminal.Instance.lobbyUI.OnControlEvent);
                 Cabinet.hardwareControl.contextExit(ControlContext.BUTTONS_FUNCTIONAL_ONLY);
             }
 
@@ -166,7 +166,7 @@ namespace com.telbeno.cabinet.gamefsm
 
             // The idle timers advance only while the lobby touch context owns the controls.
             // Otherwise both are reset to zero.
-            if (hardwareControl.ContextOwner == ControlContext.PHYSICAL_UI_SINGLE_TOUCH)
+            if (hardwareControl.ContextOwner == ControlContext.LOBBY_IDLE)
             {
                 accumulatedTime += deltaTime;
                 // With no credit there is nothing to cash out, so the cashout countdown is held at
@@ -350,9 +350,9 @@ namespace com.telbeno.cabinet.gamefsm
 
             // The touch context is entered only if it is not already present. This avoids
             // registering the handler twice when entry and a later update both reach this point.
-            if (!GameTerminal.Instance.hardwareControl.containsAny(ControlContext.PHYSICAL_UI_SINGLE_TOUCH))
+            if (!GameTerminal.Instance.hardwareControl.containsAny(ControlContext.LOBBY_IDLE))
             {
-                hardwareControl.contextEnter(ControlContext.PHYSICAL_UI_SINGLE_TOUCH, GameTerminal.Instance.lobbyUI.OnControlEvent);
+                hardwareControl.contextEnter(ControlContext.LOBBY_IDLE, GameTerminal.Instance.lobbyUI.OnControlEvent);
                 Cabinet.hardwareControl.contextExit(ControlContext.BUTTONS_FUNCTIONAL_ONLY);
             }
             hardwareControl.EvaluateContexts();
@@ -361,7 +361,7 @@ namespace com.telbeno.cabinet.gamefsm
         public override void onStateExit()
         {
             // The touch context is released first, so lobby input stops before the base exit runs.
-            hardwareControl.contextExit(ControlContext.PHYSICAL_UI_SINGLE_TOUCH);
+            hardwareControl.contextExit(ControlContext.LOBBY_IDLE);
 
             base.onStateExit();
             Cabinet.gameEvents.unregisterCallback(OnGameEvent);

@@ -92,7 +92,7 @@ namespace com.telbeno.cabinet.gamefsm
             base.onStateEnter();
             _callingLobbyInfo = false;
             // Entered here, left in onStateExit.
-            GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.CUP_HOLDER, OnHardwareButtonCallback);
+            GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.DOWNLOADING, OnHardwareButtonCallback);
             logger.DEBUG(LogCategory.LOADING, "Current bundle download mode: " + CurrentDownloadMode);
             // WaitForSeconds uses scaled time, so every retry delay in this state would stall at a
             // time scale of 0.
@@ -393,7 +393,7 @@ namespace com.telbeno.cabinet.gamefsm
 
         private void OnInitializeAdressables(BundlesInitializeResult result)
         {
-            if (result.Status == BundlesDownloaderStatus.Completed)
+            if (result.Status == BundlesDownloaderStatus.Succeeded)
             {
                 screenController.downloadScreen.Disable();
                 logger.PLAYER_INFO(GameLogCategory.LOADING, "Addressables initialization succeeded");
@@ -528,12 +528,12 @@ namespace com.telbeno.cabinet.gamefsm
 
         private void OnUpdateCatalogs(BundlesUpdateCatalogsResult result)
         {
-            LogHelper.saveHistoricalLog(result.Status == BundlesDownloaderStatus.Completed ? "Catalog changes found" : "No Catalog changes");
+            LogHelper.saveHistoricalLog(result.Status == BundlesDownloaderStatus.Succeeded ? "Catalog changes found" : "No Catalog changes");
         }
 
         private void OnGetDownloadSizes(BundlesGetDownloadSizeAsyncResult result)
         {
-            if (result.Status == BundlesDownloaderStatus.Completed)
+            if (result.Status == BundlesDownloaderStatus.Succeeded)
             {
                 logger.DEBUG(LogCategory.LOADING, "DOWNLOAD SHARED BUNDLES STARTED");
                 LogHelper.saveHistoricalLog("Bundles download started");
@@ -581,33 +581,33 @@ namespace com.telbeno.cabinet.gamefsm
             // check and update errors retry the download. Cache-cleaning and download errors only
             // warn and fall through to the cached-bundle checks, so the lobby can open on older
             // bundles.
-            if (result.Status == BundlesDownloaderStatus.Error)
+            if (result.Status == BundlesDownloaderStatus.Failed)
             {
-                if (result.InitializeResult.Status == BundlesDownloaderStatus.Error)
+                if (result.InitializeResult.Status == BundlesDownloaderStatus.Failed)
                 {
                     const string errorInitializing = "Addressables initialization failed. Retrying";
                     OnBundlesDownloadFailed(errorInitializing, DownloadStep.INITIALIZATION_FAILED);
                     return;
                 }
-                if (result.CheckForCatalogUpdatesResult.Status == BundlesDownloaderStatus.Error)
+                if (result.CheckForCatalogUpdatesResult.Status == BundlesDownloaderStatus.Failed)
                 {
                     const string errorCheckingForUpdates = "Couldn't check for catalog updates. Retrying";
                     OnBundlesDownloadFailed(errorCheckingForUpdates);
                     return;
                 }
-                if (result.UpdateCatalogsResult.Status == BundlesDownloaderStatus.Error)
+                if (result.UpdateCatalogsResult.Status == BundlesDownloaderStatus.Failed)
                 {
                     const string errorUpdatingCatalogs = "Error updating catalogs. We can't load the Lobby knowing there're catalog updates available";
                     OnBundlesDownloadFailed(errorUpdatingCatalogs);
                     return;
                 }
-                if (result.CleanBundleCacheResult.Status == BundlesDownloaderStatus.Error)
+                if (result.CleanBundleCacheResult.Status == BundlesDownloaderStatus.Failed)
                 {
                     var errorCleaningBundlesCache = $"Error clearing old bundles. Will try again later";
                     logger.WARNING(LogCategory.LOADING, errorCleaningBundlesCache);
                 }
-                if (result.GetDownloadSizeAsyncResult.Status == BundlesDownloaderStatus.Error ||
-                    result.DownloadDependenciesAsyncResult.Status == BundlesDownloaderStatus.Error)
+                if (result.GetDownloadSizeAsyncResult.Status == BundlesDownloaderStatus.Failed ||
+                    result.DownloadDependenciesAsyncResult.Status == BundlesDownloaderStatus.Failed)
                 {
                     var errorDownloadingBundles = "Error downloading bundles. Using already cached ones...";
                     LogHelper.saveHistoricalLog(errorDownloadingBundles);
@@ -704,7 +704,7 @@ namespace com.telbeno.cabinet.gamefsm
         /// </summary>
         public override void onStateExit()
         {
-            GameTerminal.Instance.hardwareControl.contextExit(ControlContext.CUP_HOLDER);
+            GameTerminal.Instance.hardwareControl.contextExit(ControlContext.DOWNLOADING);
             _callingLobbyInfo = false;
             StopPendingCoroutines();
             Cabinet.gameEvents.unregisterCallback(OnGameEvent);
@@ -723,14 +723,14 @@ namespace com.telbeno.cabinet.gamefsm
         {
             switch (obj.type)
             {
-                case ControlEventType.PRESS:
+                case ControlEventType.BUTTON_DOWN:
                     if (obj.action == ButtonAction.CASH_OUT)
                     {
                         GameTerminal.Instance.screenController.cashOutScreen.Activate();
                     }
 
                     break;
-                case ControlEventType.OPERATOR_MENU:
+                case ControlEventType.KEY_ON:
                     CabinetHelpers.goToOperatorMenu();
                     break;
             }

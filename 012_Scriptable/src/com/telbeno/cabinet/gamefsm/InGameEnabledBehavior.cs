@@ -203,7 +203,7 @@ namespace com.telbeno.cabinet.gamefsm
         {
             // The timers run only while the game owns hardware input. In any other context both
             // are reset.
-            if (hardwareControl.ContextOwner == ControlContext.GAME_PLAY)
+            if (hardwareControl.ContextOwner == ControlContext.GAME_IDLE)
             {
                         //Ultimo jogo habilitado fechado
                         if (Cabinet.model.currentGamesAllowed.Value.Count == 0)

@@ -178,7 +178,7 @@ namespace com.telbeno.cabinet.gamerecall
                                 // increment above.
                                 var cameraPath = ts.ToString() + "." + screenshotCounter + "." + context + ".videodeck.jpg";
                                 var path2 = Path.Combine(gameRecallDirectory, cameraPath);
-                                CameraScreenshotCapture.instance.captureScreenshot(CameraScreenshotCapture.CameraType.VIDEO_DECK,
+                                CameraScreenshotCapture.instance.captureScreenshot(CameraScreenshotCapture.CameraType.VIDEODECK,
                                     320,
                                     200,
                                     path2,
