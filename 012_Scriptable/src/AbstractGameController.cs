@@ -221,7 +221,7 @@ public abstract class AbstractGameController : Singleton<AbstractGameController>
         buttonBar.OnToggleHelpScreenActionEvent += OnToggleHelpScreenAction;
 
 
-        // Without an IDENTIFY context, scene load, readiness and the default wager are triggered
+        // Without an GAME_LOADING context, scene load, readiness and the default wager are triggered
         // here instead of waiting for SceneLoader.
         if (!GameTerminal.Instance.hardwareControl.containsAny(new ControlContext[] { ControlContext.GAME_LOADING }))
         {
@@ -382,7 +382,7 @@ public abstract class AbstractGameController : Singleton<AbstractGameController>
     }
 
     /// <summary>
-    /// REQUEST_LOBBY is held while the lobby request is pending. If a rollup interruption is
+    /// REQUESTED_LOBBY is held while the lobby request is pending. If a rollup interruption is
     /// already running, the context is released and this request is dropped; otherwise the lobby is
     /// requested once the interruption finishes.
     /// </summary>

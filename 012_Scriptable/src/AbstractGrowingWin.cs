@@ -110,7 +110,7 @@ public abstract class AbstractGrowingWin : MonoBehaviour
 
     protected IEnumerator FinishBigwin_Routine(Action onEnd)
     {
-        // The BIG_WIN control context is released before onEnd runs, so callbacks see the restored
+        // The GROWING_WIN control context is released before onEnd runs, so callbacks see the restored
         // button context. onEnd always fires before OnBigWinEnd.
         GameTerminal.Instance.hardwareControl.contextExit(ControlContext.GROWING_WIN);
 

@@ -239,7 +239,7 @@ public class CabinetLightController : Singleton<CabinetLightController>
     }
 
     /// <summary>
-    /// LIGHT_ON_1 and the blink patterns use full brightness, and blinks report LIGHT_OFF as the
+    /// A_SOLID_COLOR and the blink patterns use full brightness, and blinks report OFF as the
     /// second value. Other patterns are scaled.
     /// </summary>
     public (float, IPatternLight.LightBrightness) GetGoldfingerBrightness(

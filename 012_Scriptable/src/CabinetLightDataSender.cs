@@ -83,7 +83,7 @@ public class CabinetLightDataSender : PoolObjectBehaviour
         }
         var tracks = timeline.GetRootTracks();
         // All other patterns return without changing any clip.
-        if(lightPattern == IPatternLight.LightPattern.PILOT_GAMES) //the only pattern using track tints is the PilotGames
+        if(lightPattern == IPatternLight.LightPattern.PILOT_GAMES) //the only pattern using track tints is PILOT_GAMES
         {
             // Only the first root track whose name contains "Background" is used, and only its
             // direct child tracks are visited.

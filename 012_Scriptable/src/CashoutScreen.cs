@@ -49,7 +49,7 @@ public class CashOutScreen : GameTerminalScreen<CashOutScreen>
             Cabinet.gameEvents.dispatch(GameEventType.REFRESH_ALL_MONEY_TEXT_REQUESTED, null);
             setCurrentOutline(yesButton);
             
-            // Entered after the screen is shown; Disable always exits OUT_TRANSFER, including when
+            // Entered after the screen is shown; Disable always exits CASHOUT, including when
             // the screen is closed by a door change.
             hardwareControl.contextEnter(ControlContext.CASHOUT, new Action<ControlEvent>(OnControlEvent));
 

@@ -140,7 +140,7 @@ public class DisabledScreen : GameTerminalScreen<DisabledScreen>
             return;
 
         
-        // The guard keeps repeated activations from entering BUTTON_SELECT_ACCESS twice.
+        // The guard keeps repeated activations from entering TILT twice.
         if (!hardwareControl.containsAny(ControlContext.TILT))
             hardwareControl.contextEnter(ControlContext.TILT, OnControlEvent);
 
@@ -280,7 +280,7 @@ public class DisabledScreen : GameTerminalScreen<DisabledScreen>
         cashoutBtn.interactable = true;
         anim.SetBool("open", true);
 
-        // MAIN_CABINET_ACCESS is held only while the button is expanded; RetreatCashout exits it.
+        // TILT_CONFIRMATION is held only while the button is expanded; RetreatCashout exits it.
         // A knob movement in this context opens the cashout screen.
         if (!hardwareControl.containsAny(ControlContext.TILT_CONFIRMATION))
             hardwareControl.contextEnter(ControlContext.TILT_CONFIRMATION, OntTiltConfirmationControlEvent);

@@ -53,7 +53,7 @@ public class TicketJSONViewerController : MonoBehaviour
     }
 
     /// <summary>
-    /// Sockets reads the terminal's current ticket, TicketDummy reads the dummy text asset, and
+    /// Server reads the terminal's current ticket, TicketDummy reads the dummy text asset, and
     /// every other mode asks the local ticket controller.
     /// </summary>
     private string GetCurrentTicketJSON()
