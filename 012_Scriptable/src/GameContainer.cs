@@ -42,16 +42,16 @@ public class GameContainer : MonoBehaviour
     /// </summary>
     public void refreshMeters(IMeterAPI meters)
     {
-        gameMetersText[GAME_METER_COUNT_PLAYED].text = meters.getGameMeter(game, formId, SecureStorageKey.COUNT_TO_PLAY).ToString();
+        gameMetersText[GAME_METER_COUNT_PLAYED].text = meters.getGameMeter(game, formId, SecureStorageKey.GAME_METER_COUNT_PLAYED).ToString();
         // Cash values are cast to int before formatting, and counts are printed raw.
-        gameMetersText[GAME_METER_VALUE_PLAYED].text = PulltabsUtility.FormatCash((int)meters.getGameMeter(game, formId, SecureStorageKey.VALUE_TO_PLAY), false);
-        gameMetersText[GAME_METER_COUNT_WON].text = meters.getGameMeter(game, formId, SecureStorageKey.COUNT_TO_PAYOUT).ToString();
-        gameMetersText[GAME_METER_VALUE_WON].text = PulltabsUtility.FormatCash((int)meters.getGameMeter(game, formId, SecureStorageKey.VALUE_TO_PAYOUT), false);
+        gameMetersText[GAME_METER_VALUE_PLAYED].text = PulltabsUtility.FormatCash((int)meters.getGameMeter(game, formId, SecureStorageKey.GAME_METER_VALUE_PLAYED), false);
+        gameMetersText[GAME_METER_COUNT_WON].text = meters.getGameMeter(game, formId, SecureStorageKey.GAME_METER_COUNT_WON).ToString();
+        gameMetersText[GAME_METER_VALUE_WON].text = PulltabsUtility.FormatCash((int)meters.getGameMeter(game, formId, SecureStorageKey.GAME_METER_VALUE_WON), false);
 
         // Same four meters, read from their since-drop keys.
-        gameMetersSinceDropText[GAME_METER_COUNT_PLAYED].text = meters.getGameMeter(game, formId, SecureStorageKey.COUNT_TO_PLAY_SINCE_DROP).ToString();
-        gameMetersSinceDropText[GAME_METER_VALUE_PLAYED].text = PulltabsUtility.FormatCash((int)meters.getGameMeter(game, formId, SecureStorageKey.VALUE_TO_PLAY_SINCE_DROP), false);
-        gameMetersSinceDropText[GAME_METER_COUNT_WON].text = meters.getGameMeter(game, formId, SecureStorageKey.COUNT_TO_PAYOUT_SINCE_DROP).ToString();
-        gameMetersSinceDropText[GAME_METER_VALUE_WON].text = PulltabsUtility.FormatCash((int)meters.getGameMeter(game, formId, SecureStorageKey.VALUE_TO_PAYOUT_SINCE_DROP), false);
+        gameMetersSinceDropText[GAME_METER_COUNT_PLAYED].text = meters.getGameMeter(game, formId, SecureStorageKey.GAME_METER_COUNT_PLAYED_SINCE_DROP).ToString();
+        gameMetersSinceDropText[GAME_METER_VALUE_PLAYED].text = PulltabsUtility.FormatCash((int)meters.getGameMeter(game, formId, SecureStorageKey.GAME_METER_VALUE_PLAYED_SINCE_DROP), false);
+        gameMetersSinceDropText[GAME_METER_COUNT_WON].text = meters.getGameMeter(game, formId, SecureStorageKey.GAME_METER_COUNT_WON_SINCE_DROP).ToString();
+        gameMetersSinceDropText[GAME_METER_VALUE_WON].text = PulltabsUtility.FormatCash((int)meters.getGameMeter(game, formId, SecureStorageKey.GAME_METER_VALUE_WON_SINCE_DROP), false);
     }
 }

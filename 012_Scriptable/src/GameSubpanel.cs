@@ -72,7 +72,7 @@ public class GameSubpanel : OperatorPanel
         for (int j = 0; j < gamesList.Count; j++)
         {
             string gameId = gamesList[j];
-            int gameWager = (int)meterApi.getGameMeter(gameName, gameId, SecureStorageKey.WAGER);
+            int gameWager = (int)meterApi.getGameMeter(gameName, gameId, SecureStorageKey.GAME_METER_WAGER);
             gameWagerList.Add(new GameWager(gameId, gameWager));
         }
 

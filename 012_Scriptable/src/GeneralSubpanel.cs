@@ -55,7 +55,7 @@ public class GeneralSubpanel : OperatorPanel
         // are listed.
         ClearStatusTexts();
 
-        statusText[STATUS_POWER_ON].text = meterApi.getMeterValue(SecureStorageKey.AC_POWER_CYCLES).ToString();
+        statusText[STATUS_POWER_ON].text = meterApi.getMeterValue(SecureStorageKey.POWER_ON).ToString();
 
         // Batteries are shown 1-based: battery 0 appears as "BATTERY 1 LOW", and "1" is the log
         // search text.
@@ -64,7 +64,7 @@ public class GeneralSubpanel : OperatorPanel
             if (Cabinet.HAL.battery.getBatteryStatus(i) != com.telbeno.common.battery.BatteryStatus.NORMAL)
             {
                 int batteryIndex = i + 1;
-                SetNextStatusText(EventLog.LogType.SYSTEM, EventLog.LogCode.LOW_BATTERY,
+                SetNextStatusText(EventLog.LogType.SYSTEM, EventLog.LogCode.BATTERY_LOW,
                     string.Format("{0}", batteryIndex),
                     string.Format("BATTERY {0} LOW", batteryIndex));
             }
@@ -85,7 +85,7 @@ public class GeneralSubpanel : OperatorPanel
             billAcceptorStatus == com.telbeno.common.io.BillAcceptorStatus.FAILURE)
         {
             string message = LogHelper.billacceptorLogMessage(billAcceptorStatus);
-            SetNextStatusText(EventLog.LogType.BILLACCEPTOR, EventLog.LogCode.ERROR, message, "BILLACCEPTOR " + message);
+            SetNextStatusText(EventLog.LogType.BILLACCEPTOR, EventLog.LogCode.BILL_VALIDATOR_ERROR, message, "BILLACCEPTOR " + message);
         }
 
         bool isDetached = billAcceptorStatus == com.telbeno.common.io.BillAcceptorStatus.DETACHED;
@@ -104,8 +104,8 @@ public class GeneralSubpanel : OperatorPanel
             case com.telbeno.common.io.TicketPrinterStatusType.UNKNOWN:
             case com.telbeno.common.io.TicketPrinterStatusType.GET_STATUS_ERROR:
                 {
-                    string printerMessage = PrinterHelper.printerStatusLogMessage(printerStatus);
-                    SetNextStatusText(EventLog.LogType.PRINTER, EventLog.LogCode.CLEAN, printerMessage, printerMessage);
+                    string printerMessage = PrinterHelper.printerStatusLogMessage(printerStatus, true);
+                    SetNextStatusText(EventLog.LogType.PRINTER, EventLog.LogCode.PRINTER_TILT, printerMessage, printerMessage);
                 }
                 break;
         }

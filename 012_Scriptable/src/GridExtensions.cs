@@ -429,7 +429,7 @@ public static class GridExtensions
         return slotIndexes;
     }
 
-    public static Vector3 AverageSlotsPosition<GRIDSLOT>(List<GRIDSLOT> slots) where GRIDSLOT : AbstractGridSlot
+    public static Vector3 AverageSlotsPosition<GRIDSLOT>(this List<GRIDSLOT> slots) where GRIDSLOT : AbstractGridSlot
     {
         Vector3 averagePosition = new Vector3();
         for (int i = 0; i < slots.Count; i++)

@@ -6,7 +6,8 @@ using UnityEngine;
 /// <summary>
 /// Coroutine counterparts of MonoBehaviour.Invoke and InvokeRepeating that take a delegate instead
 /// of a method name. The routine runs on the owner, so it stops when the owner is disabled or
-/// destroyed; the returned Coroutine can be stopped with StopCoroutine.
+/// destroyed; the returned Coroutine can be stopped with StopCoroutine. Each is also an extension
+/// of the owner (this.Invoke(delay, action)).
 /// </summary>
 public static class InvokeAlternatives
 {
@@ -14,7 +15,7 @@ public static class InvokeAlternatives
     /// Calls action after delay seconds; scaledTime false counts real seconds, ignoring
     /// Time.timeScale.
     /// </summary>
-    public static Coroutine Invoke(MonoBehaviour owner, float delay, Action action, bool scaledTime = true)
+    public static Coroutine Invoke(this MonoBehaviour owner, float delay, Action action, bool scaledTime = true)
     {
         return owner.StartCoroutine(InvokeRoutine());
 
@@ -28,7 +29,7 @@ public static class InvokeAlternatives
     /// <summary>
     /// Calls action on the next frame.
     /// </summary>
-    public static Coroutine InvokeAfterFrame(MonoBehaviour owner, Action action)
+    public static Coroutine InvokeAfterFrame(this MonoBehaviour owner, Action action)
     {
         return owner.StartCoroutine(InvokeAfterFrameRoutine());
 
@@ -42,7 +43,7 @@ public static class InvokeAlternatives
     /// <summary>
     /// Calls action after delay seconds, then every rate seconds until the routine is stopped.
     /// </summary>
-    public static Coroutine InvokeRepeating(MonoBehaviour owner, float delay, float rate, Action action)
+    public static Coroutine InvokeRepeating(this MonoBehaviour owner, float delay, float rate, Action action)
     {
         return owner.StartCoroutine(InvokeRepeatingRoutine());
 

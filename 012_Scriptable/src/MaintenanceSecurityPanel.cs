@@ -223,7 +223,7 @@ public class MaintenanceSecurityPanel : OperatorPanel
     {
         profileDropdown.options.Clear();
 
-        string[] profiles = CabinetUtils.listProfiles();
+        string[] profiles = com.telbeno.cabinet.CabinetUtils.listProfiles();
         int current = 0;
         for (int i = 0; i < profiles.Length; i++)
         {
@@ -392,7 +392,7 @@ public class MaintenanceSecurityPanel : OperatorPanel
                 if (state.result.isAllOK)
                 {
                     ResponseWithAnswer<EnrollAnswer> response = state.result.deserialize<ResponseWithAnswer<EnrollAnswer>>();
-                    if (response.resultStatus == Status.SUCCESS)
+                    if (response.resultStatus == Status.ok)
                     {
                         CabinetHelpers.clearUnenrollData();
                         UnityMainThreadDispatcher.Instance().Enqueue(() =>

@@ -138,7 +138,7 @@ public class OperatorMenuScreen : GameTerminalScreen<OperatorMenuScreen>
     private void OnControlEvent(com.telbeno.cabinet.context.ControlEvent controlEvent)
     {
         // CashOut leaves the menu unless some panel reports an operation that blocks exit.
-        if (controlEvent.type == com.telbeno.cabinet.context.ControlEventType.BUTTON_PRESS && controlEvent.action == ButtonAction.CashOut)
+        if (controlEvent.type == com.telbeno.cabinet.context.ControlEventType.BUTTON_PRESS && controlEvent.action == ButtonAction.CASHOUT)
         {
             if (shouldBlockMenuOperatorexit())
             {

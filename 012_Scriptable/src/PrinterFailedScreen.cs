@@ -33,7 +33,7 @@ public class PrinterFailedScreen : GameTerminalScreen<PrinterFailedScreen>
             {
                 if (ctx.action == ButtonAction.COLLECT_PRIMARY ||
                     ctx.action == ButtonAction.COLLECT_SECONDARY ||
-                    ctx.action == ButtonAction.CASH_OUT)
+                    ctx.action == ButtonAction.CASHOUT)
                 {
                     Disable();
                 }

@@ -4,7 +4,8 @@ using UnityEngine;
 /// <summary>
 /// One live instance of T: set in Awake, found among the live objects when asked for before that,
 /// and cleared when it is destroyed. A subclass may keep its object across scene loads
-/// (dontDestroyOnLoad) and destroy any later copy (destroyNewInstances).
+/// (dontDestroyOnLoad) and destroy any later copy (destroyNewInstances). OnWillDestroy tells
+/// listeners that this object is being destroyed.
 /// </summary>
 public class Singleton<T> : MonoBehaviour where T : Singleton<T>
 {
@@ -36,6 +37,8 @@ public class Singleton<T> : MonoBehaviour where T : Singleton<T>
         }
     }
 
+    public event Action<T> OnWillDestroy;
+
     protected virtual bool dontDestroyOnLoad => false;
 
     protected virtual bool destroyNewInstances => false;
@@ -57,6 +60,7 @@ public class Singleton<T> : MonoBehaviour where T : Singleton<T>
 
     protected virtual void OnDestroy()
     {
+        OnWillDestroy?.Invoke((T)this);
         if (instance == this)
         {
             instance = null;

@@ -39,6 +39,7 @@ namespace com.telbeno.common.meters {
         CREDITS = 11,
         HARDDISK_MANUFACTURER_SERIAL = 12,
         CHECKSUM_REBOOT_COUNT = 13,
+        COINS = 14,
 
         APP_NAME = 100,
         VERSION = 101,

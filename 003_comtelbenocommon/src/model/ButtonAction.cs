@@ -12,6 +12,23 @@ namespace com.telbeno.common.model
         OPERATOR,
         WAGER_CHANGE,
         MENU,
-        GAMEINFO
+        GAMEINFO,
+        // The screens' other inputs (knob, gestures, touch bar, other panels); no button config names them.
+        BET_CYCLE,
+        Start,
+        PlayAgainButton,
+        SPIN,
+        HOLD,
+        RIGHT,
+        HOME,
+        CANCEL,
+        FORWARD,
+        STOP,
+        BACKWARD,
+        CASH_IN,
+        COLLECT,
+        COLLECT_PRIMARY,
+        COLLECT_SECONDARY,
+        GAMBLE
     }
 }

@@ -22,6 +22,7 @@ namespace QuavoVia.Pool
         private readonly Stack<T> pooledClones = new Stack<T>();
 
         public event Action<T> OnSpawned;
+        public event Action<T> OnDespawned;
 
         protected virtual void Awake()
         {
@@ -128,6 +129,7 @@ namespace QuavoVia.Pool
             {
                 clone.transform.SetParent(transform, false);
                 pooledClones.Push(clone);
+                OnDespawned?.Invoke(clone);
             }
         }
     }

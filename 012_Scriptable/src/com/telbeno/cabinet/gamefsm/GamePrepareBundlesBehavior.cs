@@ -724,7 +724,7 @@ namespace com.telbeno.cabinet.gamefsm
             switch (obj.type)
             {
                 case ControlEventType.PRESS:
-                    if (obj.action == ButtonAction.CASH_OUT)
+                    if (obj.action == ButtonAction.CASHOUT)
                     {
                         GameTerminal.Instance.screenController.cashOutScreen.Activate();
                     }
