@@ -55,6 +55,8 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         public bool IsDone { get { return state != null; } }
         public bool IsValid() { return state != null && !state.released; }
 
+        public DownloadStatus GetDownloadStatus() { return new DownloadStatus { IsDone = IsDone }; }
+
         public event Action<AsyncOperationHandle<TObject>> Completed
         {
             add { value(this); }

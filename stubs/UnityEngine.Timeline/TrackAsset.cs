@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Timeline.TrackAsset: a track of a timeline: its clips, and the mixer that blends their playables.
+// Stand-in for Unity's UnityEngine.Timeline.TrackAsset: a track of a timeline: its clips, its child tracks, and the mixer that blends their playables.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.Playables;
@@ -8,10 +8,17 @@ namespace UnityEngine.Timeline
     public abstract class TrackAsset : PlayableAsset
     {
         [SerializeField] List<TimelineClip> m_Clips = new List<TimelineClip>();
+        [SerializeField] List<TrackAsset> m_Children = new List<TrackAsset>();
 
         public IEnumerable<TimelineClip> GetClips()
         {
             return m_Clips;
+        }
+
+        // The tracks nested directly under this one (a group's tracks).
+        public IEnumerable<TrackAsset> GetChildTracks()
+        {
+            return m_Children;
         }
 
         public override double duration => m_Clips.Select(c => c.end).DefaultIfEmpty(0d).Max();

@@ -85,7 +85,7 @@ namespace UnityEngine
         }
 
         // Uploads the pixels to the GPU, which there is none of.
-        public void Apply()
+        public void Apply(bool updateMipmaps = true)
         {
         }
     }
