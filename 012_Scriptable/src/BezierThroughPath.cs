@@ -27,12 +27,12 @@ public class BezierThroughPath : BezierPathBase
         }
     }
 
-    public BezierThroughPath(float smoothness = 0.5f) : base(.1f)
+    public BezierThroughPath(float smoothness = 0.5f) : base(.1f, true)
     {
         this.smoothness = smoothness;
     }
 
-    public BezierThroughPath(System.Collections.Generic.List<Vector3> nodes) : base(nodes, .1f)
+    public BezierThroughPath(System.Collections.Generic.List<Vector3> nodes) : base(nodes, .1f, true)
     {
         SetNodes(nodes);
     }

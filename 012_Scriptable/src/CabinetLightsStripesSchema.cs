@@ -47,7 +47,7 @@ public class CabinetLightsStripesSchema : MonoBehaviour
         {
             for (int stripeId = 0; stripeId < allStripes.Length; stripeId++)
             {
-                if (allStripes[stripeId].channel == channelId)
+                if ((int)allStripes[stripeId].channel == channelId)
                 {
                     if (!lightsByChannel.ContainsKey(channelId))
                     {

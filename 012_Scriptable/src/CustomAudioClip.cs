@@ -35,6 +35,10 @@ public class CustomAudioClip : ScriptableObject
     [SerializeField] private bool loop;
     [SerializeField] private int maxLoops = -1;
     public bool bypassPlay;
+    /// <summary>
+    /// Unity audio priority of the source that plays it as a track: 0 is the most important.
+    /// </summary>
+    [Range(0, 255)] public int priority = 128;
     [SerializeField] private bool oneShot;
 
     private float lastPlayTime = float.MinValue;

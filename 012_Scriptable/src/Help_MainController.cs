@@ -8,6 +8,7 @@ using com.telbeno.cabinet.events;
 using com.telbeno.cabinet.context;
 using com.telbeno.common.model;
 using com.telbeno.common.network;
+using SlotsGame.SharedResources;
 
 /// <summary>
 /// Opens and closes the game-information overlay, fills every section from the active game data,

@@ -119,7 +119,7 @@ public class JackpotScreen : GameTerminalScreen<JackpotScreen>
             gameId = Cabinet.model.currentPlay.guid;
         }
 
-        GameRecallEvent gameRecallEvent = new GameRecallEvent(context: context, bet: 0, id: gameId);
+        GameRecallEvent gameRecallEvent = new GameRecallEvent(context, 0, gameId);
         gameTerminal.TakeGameRecall(gameRecallEvent);
     }
 

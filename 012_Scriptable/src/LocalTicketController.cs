@@ -129,7 +129,7 @@ public class LocalTicketController : MonoBehaviour
         // models, not the assets.
         UnLoadFormsAssets();
         string formID = string.Empty;
-        PaytableValues[] paytables = PulltabsPlayer.Instance.ActiveGameData.GetPaytables();
+        PaytableValues[] paytables = PulltabsPlayer.Instance.ActiveGameData.GetPaytables(true);
         for (int i = 0; i < paytables.Length; i++)
         {
             // Visits forms starting after the current wager's paytable and wrapping, so the
@@ -219,7 +219,7 @@ public class LocalTicketController : MonoBehaviour
         string formID = string.Empty;
         string content = "";
 
-        PaytableValues[] paytables = PulltabsPlayer.Instance.ActiveGameData.GetPaytables();
+        PaytableValues[] paytables = PulltabsPlayer.Instance.ActiveGameData.GetPaytables(true);
         for (int i = 0; i < paytables.Length; i++)
         {
             formID = paytables[i].FormId;

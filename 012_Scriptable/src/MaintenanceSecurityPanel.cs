@@ -7,7 +7,6 @@ using com.telbeno.common.io;
 using com.telbeno.common.log;
 using com.telbeno.common.network;
 using com.telbeno.common.ticketprinter;
-using com.telbeno.common.utils;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -223,7 +222,7 @@ public class MaintenanceSecurityPanel : OperatorPanel
     {
         profileDropdown.options.Clear();
 
-        string[] profiles = com.telbeno.cabinet.CabinetUtils.listProfiles();
+        string[] profiles = CabinetUtils.listProfiles();
         int current = 0;
         for (int i = 0; i < profiles.Length; i++)
         {

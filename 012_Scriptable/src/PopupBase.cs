@@ -87,9 +87,9 @@ public class PopupBase : AbstractPopup
             {
                 rollupStartSfx, rollupLoopSfx, rollupEndSfx
             },
-            crossfadeDuration: 0,
-            playOnAwake: false,
-            ESequenceType.TimelineSFX
+            crossFadeDuration: 0,
+            autoStart: false,
+            type: ESequenceType.TimelineSFX
         );
     }
     #endregion

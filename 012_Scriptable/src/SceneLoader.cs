@@ -1,4 +1,6 @@
 using System;
+using com.telbeno.cabinet;
+using Packages.telbeno_common.Runtime.Utils;
 using System.Collections;
 using System.Collections.Generic;
 using _Core._Scripts.Utility;

@@ -28,12 +28,19 @@ public class Singleton<T> : MonoBehaviour where T : Singleton<T>
         return Instance as U;
     }
 
-    public static void IfInstanceNotNull(Action<T> action)
+    /// <summary>
+    /// Calls action with the live instance, or orElse when there is none.
+    /// </summary>
+    public static void IfInstanceNotNull(Action<T> action, Action orElse = null)
     {
         T current = Instance;
         if (current != null)
         {
             action?.Invoke(current);
+        }
+        else
+        {
+            orElse?.Invoke();
         }
     }
 

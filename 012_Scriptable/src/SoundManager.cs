@@ -878,7 +878,7 @@ public class SoundManager : Singleton<SoundManager>
 
     public IEnumerator StopSourceDelayedRoutine(AudioPoolObject source, float delay, bool useFadeout = false, float fadeoutDuration = 0.15f)
     {
-        yield return YieldInstructionUtility.RequestWaitForSeconds(delay, rightAway: true);
+        yield return YieldInstructionUtility.RequestWaitForSeconds(delay);
 
         if (useFadeout)
         {
@@ -892,7 +892,7 @@ public class SoundManager : Singleton<SoundManager>
 
     public IEnumerator StopSourceDelayedRoutine(AudioSource source, float delay, bool useFadeout = false, float fadeoutDuration = 0.15f)
     {
-        yield return YieldInstructionUtility.RequestWaitForSeconds(delay, rightAway: true);
+        yield return YieldInstructionUtility.RequestWaitForSeconds(delay);
         
         if (useFadeout)
         {

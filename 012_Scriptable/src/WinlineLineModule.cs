@@ -51,7 +51,7 @@ public class WinlineLineModule : WinlineModuleBase
     public override void Animate(GridSlot[] slots, WinlineData winline)
     {
         var firstPos = slots[0].transform.position;
-        var lastPos = slots[^1].transform.position;
+        var lastPos = slots[slots.Length - 1].transform.position;
 
         //rotate start and end
         var angle = Vector2.Angle(Vector2.right, (lastPos - firstPos).normalized);

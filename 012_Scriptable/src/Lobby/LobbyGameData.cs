@@ -18,6 +18,8 @@ namespace Lobby
         }
 
         public string gameTitle;
+        /// <summary>The game's tag, the name its GameServerData goes by; tells two entries apart.</summary>
+        public string gameTag;
         public GameObject loadingScreenPrefab;
         public float startDelay;
         public float endDelay;

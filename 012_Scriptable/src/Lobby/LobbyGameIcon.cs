@@ -19,6 +19,9 @@ namespace Lobby
 
         public LobbyGameData GameData { get; private set; }
 
+        /// <summary>Shows a game and is not faded out to nothing.</summary>
+        public bool IsVisible => GameData != null && (canvasGroup == null || canvasGroup.alpha > 0f);
+
         public void Setup(LobbyGameData gameData)
         {
             GameData = gameData;

@@ -114,7 +114,7 @@ namespace Packages.telbeno_common.Runtime.Utils
             // The bytes are decoded with the platform default encoding.
             return StringUtil.padStringToSize(size, Encoding.Default.GetString(bytes));
         }
-        public static AsyncOperationHandle<SceneInstance> LoadSceneAsync(string sceneName, LoadSceneMode loadSceneMode)
+        public static AsyncOperationHandle<SceneInstance> LoadSceneAsync(this string sceneName, LoadSceneMode loadSceneMode)
         {
             // Appends ".unity" to form the Addressables key. activateOnLoad is false, so the
             // caller must activate the returned scene. 100 is the load priority.

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using com.telbeno.common.log;
+using SlotsGame.SharedResources;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
@@ -108,7 +109,7 @@ namespace _Core._Scripts.Components.Paytable
         {
             for (int i = 0; i < output.Length; i++)
             {
-                PaytableElement paytableElement = paytable.GetPaytableElement(output[i].type, addTiePrize: true);
+                PaytableElement paytableElement = paytable.GetPaytableElement(output[i].type, maxRequiredSymbols: true);
                 if (paytableElement != null)
                 {
                     output[i].SetText(paytableElement.prize);

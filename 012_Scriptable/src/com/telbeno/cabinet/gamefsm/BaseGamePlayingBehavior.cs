@@ -24,7 +24,7 @@ namespace com.telbeno.cabinet.gamefsm
             }
             else if (eventObj.EventType == GameEventType.TRANSITION_TO_BONUS)
             {
-                gameFSM.transition(GameState.BONUS_PLAYING);
+                Cabinet.gameFSM.transition(GameState.BONUS_PLAYING);
             }
             else if (eventObj.EventType == GameEventType.ROLLUP_STARTED)
             {

@@ -13,7 +13,7 @@ namespace com.telbeno.cabinet.gamefsm
         public override void processInternalEvents(GameStateEvent eventObj) {
             // A bonus always returns to base playing, not to idle.
             if (eventObj.EventType == GameEventType.POST_BONUS) {
-                gameFSM.transition(GameState.BASE_GAME_PLAYING);
+                Cabinet.gameFSM.transition(GameState.BASE_GAME_PLAYING);
             } else if (eventObj.EventType == GameEventType.ROLLUP_STARTED) {
                 TakeGameRecall("Rollup Started");
             }

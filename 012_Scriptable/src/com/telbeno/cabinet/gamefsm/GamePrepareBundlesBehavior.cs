@@ -311,7 +311,7 @@ namespace com.telbeno.cabinet.gamefsm
 
             if (!String.IsNullOrEmpty(Cabinet.model.bundlesURLSentByServer.Value))
             {
-                String[] urls = Cabinet.model.bundlesURLSentByServer.Value.Split(',',
+                String[] urls = Cabinet.model.bundlesURLSentByServer.Value.Split(new[] { ',' },
                     StringSplitOptions.RemoveEmptyEntries);
 
                 // With --localbundles, the server-sent URLs are ignored but the configured ones
@@ -323,7 +323,7 @@ namespace com.telbeno.cabinet.gamefsm
             }
             if (!String.IsNullOrEmpty(Cabinet.model.bundlesDownloadURLs.Value))
             {
-                String[] urls = Cabinet.model.bundlesDownloadURLs.Value.Split(',',
+                String[] urls = Cabinet.model.bundlesDownloadURLs.Value.Split(new[] { ',' },
                     StringSplitOptions.RemoveEmptyEntries);
 
                 if (urls.Length > 0)
