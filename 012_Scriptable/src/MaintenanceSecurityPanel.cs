@@ -7,7 +7,6 @@ using com.telbeno.common.io;
 using com.telbeno.common.log;
 using com.telbeno.common.network;
 using com.telbeno.common.ticketprinter;
-using com.telbeno.common.utils;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -392,7 +391,7 @@ public class MaintenanceSecurityPanel : OperatorPanel
                 if (state.result.isAllOK)
                 {
                     ResponseWithAnswer<EnrollAnswer> response = state.result.deserialize<ResponseWithAnswer<EnrollAnswer>>();
-                    if (response.resultStatus == Status.SUCCESS)
+                    if (response.resultStatus == Status.ok)
                     {
                         CabinetHelpers.clearUnenrollData();
                         UnityMainThreadDispatcher.Instance().Enqueue(() =>
