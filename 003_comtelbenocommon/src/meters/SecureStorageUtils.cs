@@ -51,6 +51,7 @@ namespace com.telbeno.common.meters
                 },
                 { (int)SecureStorageKey.POWER_ON, "POWER_ON" },
                 { (int)SecureStorageKey.CHECKSUM_REBOOT_COUNT, "CHECKSUM_REBOOT_COUNT" },
+                { (int)SecureStorageKey.COINS, "COINS" },
                 {
                     (int)SecureStorageKey.PENDING_SESSION_POST_TICKET_CONFIRMATION,
                     "PENDING_SESSION_POST_TICKET_CONFIRMATION"
