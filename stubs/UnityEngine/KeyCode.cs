@@ -15,6 +15,6 @@ namespace UnityEngine
         RightControl = 305, LeftControl = 306,
         RightAlt = 307, LeftAlt = 308,
         Mouse0 = 323,
-        JoystickButton0 = 330, JoystickButton1 = 331, JoystickButton2 = 332,
+        JoystickButton0 = 330, JoystickButton1 = 331, JoystickButton2 = 332, JoystickButton3 = 333,
     }
 }
