@@ -22,6 +22,9 @@ namespace Program.Tests.Cabinet
             Cab.networkPoll.StopPolling();
             Cab.network.networkManager.enabled = true;
             CabinetFixture.Settle();
+            // The registry outlives the run: an enrolled cabinet would fail the next start's disk serial check.
+            Cab.model.enrolled.Value = false;
+            Cab.model.serial_number.Value = Cab.model.security_key.Value = Cab.model.alias.Value = "";
         }
 
         static void Serve(string path, string answer) => CabinetFixture.Replies[path] = "{\"status\":\"ok\",\"answer\":[" + answer + "]}";

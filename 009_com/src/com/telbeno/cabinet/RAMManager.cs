@@ -61,10 +61,11 @@ namespace com.telbeno.cabinet {
         public void auditLogEvent (EventLog log) {
             // Logs arriving before initialize are dropped.
             if (!initialized) return;
+            auditLog.auditLogEvent(log);
         }
 
         public List<EventLog> listEventLogs (EventLog.LogType logType) {
-            return null;
+            return auditLog.listEventLogs(logType);
         }
 
         public void auditLogPlay(GameRecallLog log)
