@@ -79,19 +79,22 @@ namespace com.telbeno.cabinet {
         }
 
         public void auditLogAuthError(string reason) {
+            auditLog.auditLogAuthError(reason);
         }
 
         public void auditLogVoucher(TicketInfo ticket)
         {
+            auditLog.auditLogVoucher(ticket);
         }
 
         public List<TicketInfo> listVoucherLogs()
         {
-            return null;
+            return auditLog.listVoucherLogs();
         }
 
         public void auditLogInvalidChecksum(InvalidChecksumError error)
         {
+            auditLog.auditLogInvalidChecksum(error);
         }
 
         /// <summary>
