@@ -246,7 +246,9 @@ public enum EJazzBezierType
 public enum EAudioType
 {
     SFX,
-    MUSIC
+    MUSIC,
+    GameSession,
+    FEATURE
 }
 
 public enum ELightChannel
@@ -342,6 +344,26 @@ public enum SymbolType
     p22 = 34,
     p23 = 35,
     p24 = 36,
+    pot_collector,
+    pot_collector_free,
+    pot_1,
+    pot_2,
+    pot_3,
+    pot_4,
+    ES,
+    SW,
+    tiki_coin,
+    Wheel,
+    HERONS,
+    GIGANTICA,
+    MORPHO,
+    URANIIDAE,
+    GOLD_BIRD,
+    SYMBOL_RECYCLING_110,
+    NONE,
+    M,
+    JackpotTrigger,
+    COLLECT,
 }
 
 public enum EButtonState
@@ -379,7 +401,13 @@ public enum GameLogCategory
     TIMELINE,
     INGAME,
     VIDEO_DECK,
-    DISPLAY
+    DISPLAY,
+    GAME_FLOW,
+    SERIALIZATION,
+    GAME,
+    GAME_CONTROLLER,
+    BONUS,
+    HARDWARE
 };
 
 public enum InputMode
@@ -387,7 +415,9 @@ public enum InputMode
     Server,
     LocalSamples,
     DemoMode,
-    TicketDummy
+    TicketDummy,
+    Cheat,
+    UiTouch
 }
 
 #endregion

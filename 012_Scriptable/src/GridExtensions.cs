@@ -276,7 +276,7 @@ public static class GridExtensions
     /// <summary>
     /// This is the inverse of the row-major index: 9 with 4 columns gives (1, 2).
     /// </summary>
-    public static Vector2Int OneToBiDimensionalIterator (Vector2Int bounds, int index)
+    public static Vector2Int OneToBiDimensionalIterator (this Vector2Int bounds, int index)
     {
         int x = index % bounds.x;
         int y = (index - x) / bounds.x;
@@ -429,7 +429,7 @@ public static class GridExtensions
         return slotIndexes;
     }
 
-    public static Vector3 AverageSlotsPosition<GRIDSLOT>(List<GRIDSLOT> slots) where GRIDSLOT : AbstractGridSlot
+    public static Vector3 AverageSlotsPosition<GRIDSLOT>(this List<GRIDSLOT> slots) where GRIDSLOT : AbstractGridSlot
     {
         Vector3 averagePosition = new Vector3();
         for (int i = 0; i < slots.Count; i++)

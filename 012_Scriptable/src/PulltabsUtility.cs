@@ -96,7 +96,7 @@ public static class PulltabsUtility
 		return string.Format(new CultureInfo("pt-BR"), format, value);
 	}
 
-	public static string FormatCash(int value, bool hideDecimalsIfViable = false)
+	public static string FormatCash(this int value, bool hideDecimalsIfViable = false)
 	{
 		string ret = MoneyFormatter.formatWithoutSpace(value, true);
 

@@ -325,8 +325,7 @@ namespace ELNEVIA
             if (m_TapToContinueBtn == null || featureStarted) return; // skips if there is no continue button
 
             if (controlEvent.type == com.telbeno.cabinet.context.ControlEventType.BUTTON_ACTION &&
-                (controlEvent.action == com.telbeno.common.model.ButtonAction.SPINSTART ||
-                controlEvent.action == com.telbeno.common.model.ButtonAction.START))
+                controlEvent.action == com.telbeno.common.model.ButtonAction.PLAY)
             {
                 OnTapToContinueBtnClick();
             }

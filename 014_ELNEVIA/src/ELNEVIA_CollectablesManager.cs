@@ -1,5 +1,3 @@
-using _Core._Scripts.GameStates;
-using ELNEVIA.Slots;
 using System;
 using System.Collections;
 using System.Linq;

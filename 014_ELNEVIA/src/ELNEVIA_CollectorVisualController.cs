@@ -1,12 +1,9 @@
 using _Core._Scripts.Utility;
-using _Core.Scripts.Utility;
 using com.telbeno.common.log;
-using SRF;
 using Spine.Unity;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Core._Scripts;
 using _Core._Scripts;
 using UnityEngine;
 using UnityEngine.Playables;

@@ -92,7 +92,7 @@ namespace ELNEVIA
             Singleton<AbstractGameController>.IfInstanceNotNull(gameController =>
             {
                 gameController.OnWagerChangeEvent -= OnWagerChange;
-            }, null);
+            });
         }
 
         private void OnWagerChange(int wager)

@@ -20,7 +20,7 @@ namespace ELNEVIA
         private bool introStage = true;
         [ReadOnly] public float loopSpeedMultiplier = 1f;
         public override void Build(List<ELNEVIA_GridSlotExtendedPlays> allSlots, WinlineData winlineData,
-            Action onBeforeBuild = null, ELNEVIA_WinlineControllerData data = null)
+            Action onBeforeBuild = null, ELNEVIA_WinlineControllerData data = default)
         {
             base.Build(allSlots, winlineData, onBeforeBuild, data);
             // The prize text sits at the average slot position and stays hidden until the loop

@@ -30,7 +30,7 @@ namespace ELNEVIA
             // it no longer triggers the hidden animator.
             StopAllCoroutines();
             yield return WaitForSecondsCustom.Get(1);
-            yield return fishingTimeline.PlayDelayed(0, 0);
+            yield return fishingTimeline.PlayDelayed(0);
         }
 
 

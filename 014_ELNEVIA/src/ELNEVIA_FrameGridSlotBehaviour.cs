@@ -1,4 +1,3 @@
-using _Core.LowLevelPhysics.Renderer;
 using UnityEngine;
 
 

@@ -3,13 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using _Core.Gameplay;
-using PilotGames.Cabinet.Core;
-using PilotGames.Cabinet.Gameplay;
-using _Core._Scripts.Sounds;
 using System;
-using PilotGames.Cabinet.SlotSymbolAnimations;
 using _Core._Scripts.Utility;
+using SlotsGame.SharedResources;
 
 namespace ELNEVIA
 {
@@ -277,7 +273,7 @@ namespace ELNEVIA
                 int slotIndex = columnSteps[i];
                 ELNEVIA_GridSlotBase slot = slots[slotIndex] as ELNEVIA_GridSlotBase;
                 slot.AppearRaw();
-                slot.SetFocused(isFocused: false, animate: false);
+                slot.SetFocused(false, false);
                 // Called once per slot, so the reveal sound plays for each slot in the column.
                 OnRevealInStep(i, columnSteps);
             }
@@ -288,7 +284,7 @@ namespace ELNEVIA
             {
                 SymbolType symbol = activeExpectations[i].symbol;
 
-                ELNEVIA_GridSlot[] columnSlotsWithSymbol = this.GetColumnSlots<ELNEVIA_GridSlot>(columnStepIndex);
+                List<ELNEVIA_GridSlot> columnSlotsWithSymbol = this.GetColumnSlots<ELNEVIA_GridSlot>(columnStepIndex);
                 foreach (ELNEVIA_GridSlot gridSlot in columnSlotsWithSymbol)
                 {
                     if (!gridSlot.isExpecting && gridSlot.Symbol == symbol)
@@ -302,7 +298,7 @@ namespace ELNEVIA
             foreach (ELNEVIA_GridSlot gridSlot in slotsToStopExpectation)
             {
                 gridSlot.StopExpect();
-                gridSlot.SetFocused(isFocused: false, animate: true);
+                gridSlot.SetFocused(false, true);
             }
 
             #endregion
@@ -316,7 +312,7 @@ namespace ELNEVIA
 
             for (int i = 0; i < activeExpectations.Count; i++)
             {
-                ELNEVIA_GridSlot[] columnSlotsWithSymbol = this.GetColumnSlots<ELNEVIA_GridSlot>(columnStepIndex);
+                List<ELNEVIA_GridSlot> columnSlotsWithSymbol = this.GetColumnSlots<ELNEVIA_GridSlot>(columnStepIndex);
                 SymbolType symbol = activeExpectations[i].symbol;
                 foreach (ELNEVIA_GridSlot gridSlot in columnSlotsWithSymbol)
                 {
@@ -376,7 +372,7 @@ namespace ELNEVIA
                 {
                     // The range drops the last index, so for slot indexes {2, 7, 12} only slots 2
                     // and 7 are affected.
-                    ELNEVIA_GridSlot[] expectationSlots = this.GetGridSlots<ELNEVIA_GridSlot>(currentExpectation.slotIndexes[..^1]);
+                    ELNEVIA_GridSlot[] expectationSlots = this.GetGridSlots<ELNEVIA_GridSlot>(currentExpectation.slotIndexes.Take(currentExpectation.slotIndexes.Length - 1).ToArray());
                     foreach (ELNEVIA_GridSlot gridSlot in expectationSlots)
                     {
                         slotsToStopExpectation.Add(gridSlot);
@@ -390,7 +386,7 @@ namespace ELNEVIA
             yield return WaitForSecondsCustom.Get(AbstractGameController.GetFloatSetting("Grid", "UpdateExpectationStatusDelay"));
             for (int i = 0; i < activeExpectations.Count; i++)
             {
-                ELNEVIA_GridSlot[] expectationSlots = this.GetGridSlots<ELNEVIA_GridSlot>(activeExpectations[i].slotIndexes[..^1]);
+                ELNEVIA_GridSlot[] expectationSlots = this.GetGridSlots<ELNEVIA_GridSlot>(activeExpectations[i].slotIndexes.Take(activeExpectations[i].slotIndexes.Length - 1).ToArray());
                 foreach (ELNEVIA_GridSlot gridSlot in expectationSlots)
                 {
                     if (!gridSlot.isExpecting)
@@ -408,7 +404,7 @@ namespace ELNEVIA
             {
                 if (!expectationSlot.isExpecting)
                 {
-                    expectationSlot.SetFocused(isFocused: false, animate: true);
+                    expectationSlot.SetFocused(false, true);
                 }
             }
 

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using core.models;
+using SlotsGame.SharedResources;
 
 namespace ELNEVIA
 {

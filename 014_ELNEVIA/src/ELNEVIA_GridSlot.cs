@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using QuavoVia.Easing;
 using UnityEngine;
 using DG.Tweening;
+using Ease = DG.Tweening.Ease;
 using _Core._Scripts.Utility;
 
 namespace ELNEVIA
@@ -139,7 +140,7 @@ namespace ELNEVIA
 		{
 			// Rows finish one after another: row 2 waits 0.8 + 2 * 0.2 = 1.2 seconds.
 			yield return WaitForSecondsCustom.Get(soaringWildsExpectAnimEndDelay + GetCoords().y * soaringWildsExpectRowDelayMultiplier, true);
-			transform.ScaleTo(this, AnimRoutineConfigVector3.Get(), defaultGridSlotScale, Interpolator.Get(EaseStyle.CircOut));
+			transform.ScaleTo(this, AnimRoutineConfigVector3.Get(), defaultGridSlotScale, Interpolator.Get(EaseStyle.CircleEaseOut));
 		}
 
 		public void PlayIdleBreaker()

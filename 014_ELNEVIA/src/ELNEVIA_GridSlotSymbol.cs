@@ -76,7 +76,7 @@ namespace ELNEVIA
 
 		public void PlayIdleBreaker()
 		{
-			spriteAnimationController.Play(idleBreakerIDDescriptor.idHash, SymbolTypeMapper.GetHashFromType(Symbol), 1, PlayBackwards: false, onCompleteCallback: () =>
+			spriteAnimationController.Play(idleBreakerIDDescriptor.idHash, SymbolTypeMapper.GetHashFromType(Symbol), 1, false, onEnd: () =>
 			{
 				// Once the idle breaker finishes, it is rewound to its first frame.
 				spriteAnimationController.externalControlled = true;

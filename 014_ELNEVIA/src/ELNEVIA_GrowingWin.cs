@@ -212,7 +212,7 @@ namespace ELNEVIA
             SetGrowingLevel(currentLevel);
             yield return BeforeGrowingWinRollup();
 
-            var coinsLoopPoolObject = Singleton<SoundManager>.Instance.PlayTimeline(coinsLoop, EAudioType.Sfx);
+            var coinsLoopPoolObject = Singleton<SoundManager>.Instance.PlayTimeline(coinsLoop, EAudioType.SFX);
             rollupRoutine = rollupCoroutineHandler.StartCoroutine(RollupAnimRoutine());
 
             yield return endRollupWait;
@@ -224,7 +224,7 @@ namespace ELNEVIA
 
             // This fade is not awaited, so the skip button fades out over 1 s while GrowingWinEnd
             // runs.
-            StartCoroutine(CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(1, 0, 1), Interpolator.Get(EaseStyle.QuintStrongOut), onUpdate => skipButtonAlpha = onUpdate.value));
+            StartCoroutine(CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(1, 0, 1), Interpolator.Get(EaseStyle.QuintEaseOut), onUpdate => skipButtonAlpha = onUpdate.value));
 
             yield return GrowingWinEnd();
 
@@ -266,7 +266,7 @@ namespace ELNEVIA
                         // Runs only after the new popup's intro completes.
                         base.LevelWillChange(newLevel, rollupAnimRoutine);
 
-                        rollupRampSpeedCoroutine = rollupCoroutineHandler.StartCoroutine(CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(startSpeed, 1, 1), Interpolator.Get(EaseStyle.QuadIn), onUpdate =>
+                        rollupRampSpeedCoroutine = rollupCoroutineHandler.StartCoroutine(CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(startSpeed, 1, 1), Interpolator.Get(EaseStyle.QuadEaseIn), onUpdate =>
                         {
                             rollupAnimRoutine.speed = onUpdate.value;
                         }, () =>
@@ -295,7 +295,7 @@ namespace ELNEVIA
             popupRoot.transform.localScale = Vector3.one;
             this.StartCoroutine(levelData[this.currentLevel].StartPopup());
 
-            coinsSfxTimeline = Singleton<SoundManager>.Instance.PlayTimeline(coinsLoopSfx, EAudioType.Sfx);
+            coinsSfxTimeline = Singleton<SoundManager>.Instance.PlayTimeline(coinsLoopSfx, EAudioType.SFX);
 
             prizeText.transform.localScale = Vector3.one;
             prizeText.canvasRenderer.SetAlpha(1f);
@@ -303,7 +303,7 @@ namespace ELNEVIA
             Singleton<AbstractGameLayout>.Instance.cabinetLightController.Play("GrowingWin");
 
             // Post-effect weights and the canvas fade in together, 0 to 1 over 1 s.
-            yield return CoroutineUtility.FloatRoutine(0, 1, 1, EaseStyle.QuintStrongOut, onUpdate =>
+            yield return CoroutineUtility.FloatRoutine(0, 1, 1, EaseStyle.QuintEaseOut, onUpdate =>
             {
                 var value = onUpdate.value;
                 foreach (Volume volume in postEffects)
@@ -322,7 +322,7 @@ namespace ELNEVIA
         {
             skipButton.GetComponentInChildren<TextMeshProUGUI>().color = Color.white;
             // The skip button is enabled only once its 0.25 s fade-in completes.
-            StartCoroutine(CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(0, 1, .25f), Interpolator.Get(EaseStyle.QuintStrongOut), onUpdate => skipButtonAlpha = onUpdate.value, () => skipButton.Disabled = false));
+            StartCoroutine(CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(0, 1, .25f), Interpolator.Get(EaseStyle.QuintEaseOut), onUpdate => skipButtonAlpha = onUpdate.value, () => skipButton.Disabled = false));
             ToogleSkipButtonContext(true);
 
             yield return base.BeforeGrowingWinRollup();
@@ -359,7 +359,7 @@ namespace ELNEVIA
             yield return WaitForSecondsCustom.Get(0.5f);
 
             OnGrowingWinEndFadeStarted?.Invoke();
-            yield return CoroutineUtility.FloatRoutine(1, 0, 0.5f, EaseStyle.QuintStrongOut, onUpdate =>
+            yield return CoroutineUtility.FloatRoutine(1, 0, 0.5f, EaseStyle.QuintEaseOut, onUpdate =>
             {
                 var value = onUpdate.value;
                 foreach (Volume volume in postEffects)

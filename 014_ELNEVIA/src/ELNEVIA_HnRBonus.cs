@@ -5,8 +5,6 @@ using System.Linq;
 using _Core._Scripts.Utility;
 using DG.Tweening;
 using ELNEVIA;
-using RTSLib.Logic;
-using RTSLib.Tweening;
 using Spine.Unity;
 using TMPro;
 using UnityEngine;
@@ -204,7 +202,7 @@ namespace ELNEVIA
                 
                     if (!symbolsToStick.Contains(gridSlot.Symbol))
                     {
-                        gridSlot.Darken();
+                        gridSlot.Darken(true, false);
                     }
                     
                 
@@ -363,7 +361,7 @@ namespace ELNEVIA
             {
                
                 m_CurrentPlay = m_GridData.freeplaysData.plays[i];
-                int prize = m_FreeplaysData.prizes[i];
+                var prize = m_FreeplaysData.prizes[i];
                 grid.PlayWithData(m_CurrentPlay);
 
                 spinning = true;
@@ -548,7 +546,7 @@ namespace ELNEVIA
             // The cast relies on the enum values 0 to 2 matching the number of unlocked rows.
             m_currentTransitionState = (TransitionStates)value;
             maskParent.DOScale(maskResetScale + maskSizesOffset * value, 0.15f);
-            grid.SetHnRToLastPlay(symbols,prizes);
+            grid.SetHnRToLastPlay(symbols,prizes, null);
             
             gameController.ChangeWager(0);
             currentPlayCount = CurrentTotalPlays;

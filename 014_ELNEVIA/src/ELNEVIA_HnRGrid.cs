@@ -95,7 +95,7 @@ namespace ELNEVIA
             }
 
             yield return waitSymbolsHiding;
-            yield return WaitForSecondsCustom.Get(AbstractGameController.GetFloatSetting("Grid", "RevealOutEndDelay", 0.0f));
+            yield return WaitForSecondsCustom.Get(AbstractGameController.GetFloatSetting("Grid", "RevealOutEndDelay"));
 
             InvokeRevealSymbolsOutEndedEvent();
         }

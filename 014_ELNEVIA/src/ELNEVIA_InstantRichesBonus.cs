@@ -87,7 +87,7 @@ namespace ELNEVIA
         /// </summary>
         protected override IEnumerator MainRoutine()
         {
-            backgroundFade.DOFade(fadeAlpha, fadeSpeed);
+            backgroundFade.DOFade(fadeAlpha, fadeSpeed, null);
             m_InstantRichesSkeleton.AnimationState.ClearTracks();
             m_InstantRichesSkeleton.state.SetAnimation(0, m_IntroInstantRiches, false);
             Singleton<SoundManager>.Instance.PlaySingle(m_InstantRichesWinAudio);
@@ -104,7 +104,7 @@ namespace ELNEVIA
             // the same frame and do not wait for the outro.
             StartCoroutine(EndRoutine());
             potVisualController.ResetChest();
-            backgroundFade.DOFade(0, fadeSpeed);
+            backgroundFade.DOFade(0, fadeSpeed, null);
         }
 
         /// <summary>

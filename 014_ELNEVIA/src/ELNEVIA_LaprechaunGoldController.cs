@@ -2,15 +2,14 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using _Core._Scripts.Utility;
-using DancingRosesUtility;
 using DG.Tweening;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityEngine.Video;
-using WCG_3;
 using Random = UnityEngine.Random;
+using SlotsGame.SharedResources;
 
 namespace ELNEVIA
 {

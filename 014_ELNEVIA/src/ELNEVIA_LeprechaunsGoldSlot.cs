@@ -1,5 +1,6 @@
 using _Core._Scripts.Utility;
 using DG.Tweening;
+using Ease = DG.Tweening.Ease;
 using QuavoVia.Easing;
 using Spine.Unity;
 using System.Collections;

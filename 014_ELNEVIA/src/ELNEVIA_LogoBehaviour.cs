@@ -13,10 +13,10 @@ namespace ELNEVIA
         {
             // Built in Awake so it exists before Start plays it. All controllers share this one
             // sequence.
-            logoAnimationSequence = new PlaySequenceDescriptor(bundleReferenceCount: -1,
-               (new PlayDescriptor("logo", "idle", loop: false), 60f),
-               (new PlayDescriptor("logo", "loop", loop: false), 0f),
-               (new PlayDescriptor("logo", "idle", loop: false), 0f));
+            logoAnimationSequence = new PlaySequenceDescriptor(-1,
+               (new PlayDescriptor("logo", "idle"), 60f),
+               (new PlayDescriptor("logo", "loop"), 0f),
+               (new PlayDescriptor("logo", "idle"), 0f));
         }
 
         private void Start()

@@ -1,4 +1,3 @@
-using _Core.Web_ApiAndServerData;
 using ELNEVIA;
 using Spine.Unity;
 using UnityEngine;

@@ -7,13 +7,11 @@ using com.telbeno.cabinet;
 using com.telbeno.cabinet.context;
 using core.models;
 using DG.Tweening;
-using FG1;
 using QuavoVia.Pool;
 using Spine.Unity;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Video;
-using NORRIMEX.Events.EventSystem;
 using Random = UnityEngine.Random;
 
 namespace ELNEVIA {
@@ -634,7 +632,6 @@ namespace ELNEVIA {
             m_CombinedCashPot.ClearState();
 
             GameTerminal.Instance.hardwareControl.contextExit(ControlContext.BUTTON_PANEL);
-            et = true;
 
             welcomePopup.gameObject.SetActive(false);
             m_SkipButton.Disabled = true;

@@ -3,7 +3,6 @@ namespace ELNEVIA {
     using UnityEngine;
     using DG.Tweening;
     using UnityEngine.SceneManagement;
-    using DynamicBarBarTools;
     using TMPro;
 
     public class ELNEVIA_WheelBonusJackpotAnimController : MonoBehaviour {

@@ -3,7 +3,6 @@ namespace ELNEVIA {
     using DG.Tweening;
     using System;
     using UnityEngine.SceneManagement;
-    using DynamicBarBarTools;
     using UnityEngine.Video;
     using UnityEngine.UI;
 

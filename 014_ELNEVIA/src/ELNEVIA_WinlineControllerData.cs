@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using PaytableValues.Logic;
+using static PaytableValues.Logic;
 using UnityEngine;
 
 namespace ELNEVIA

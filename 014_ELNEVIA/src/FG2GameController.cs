@@ -1,7 +1,8 @@
 using System.Collections;
-using _Core._Scripts.Gameplay.Prizes;
 using _Core._Scripts.Utility;
 using com.telbeno.cabinet;
+using com.telbeno.cabinet.context;
+using com.telbeno.common.model;
 using UnityEngine;
 using Component = UnityEngine.Component;
 using System.Linq;
@@ -9,8 +10,6 @@ using System.Collections.Generic;
 using UnityEngine.Rendering;
 using System;
 using DG.Tweening;
-using SymbolShatter;
-using ScriptsSharedByGames.Utils;
 using UnityEngine.SceneManagement;
 using Spine.Unity;
 
@@ -221,7 +220,7 @@ namespace ELNEVIA
 
         public override void PlayLocalGame(int? ticketId = null)
         {
-            if (SelectedInputMode == InputMode.SERVER)
+            if (SelectedInputMode == InputMode.Server)
             {
                 basegameGrid.RevealRoutine();
             }
@@ -313,7 +312,7 @@ namespace ELNEVIA
                     }
 
                     // The prize is credited only after the winlines have finished showing.
-                    AddToWinOutputs(currentData.totalPrize);
+                    AddToWinOutputs(currentData.totalPrize, true);
                     if (currentData.hasCollectable)
                     {
                         yield return WaitForSecondsCustom.Get(0.25f);
@@ -338,7 +337,7 @@ namespace ELNEVIA
             InvokeOnPrizeWinEvent();
             layout.UpdateWinOutput(amount, isAdditive, true, comingFrom, skipBigwin);
 
-            if (!gameTerminal.cabinetIntegration || inputMode == InputMode.LOCAL)
+            if (!gameTerminal.cabinetIntegration || inputMode == InputMode.LocalSamples)
             {
                 CashAmount += amount;
             }
@@ -382,13 +381,13 @@ namespace ELNEVIA
             CashAmount = balances[1];
             InvokeOnCashChangeEvent(CashAmount);
             // The win meter resets to zero for the new play.
-            layout.UpdateWinOutput(0);
+            layout.UpdateWinOutput(0, false);
             InvokeOnPlayStartEvent();
         }
 
         public override void OnServerTicketFailed()
         {
-            if (SelectedInputMode == InputMode.SERVER)
+            if (SelectedInputMode == InputMode.Server)
             {
                 OnTicketFailed?.Invoke();
             }
@@ -408,14 +407,14 @@ namespace ELNEVIA
         protected override GRIDDATA BuildGridData<GRIDDATA>()
         {
             string ticket = null;
-            if (inputMode == InputMode.LOCAL &&
+            if (inputMode == InputMode.LocalSamples &&
                 TryGetComponent(out LocalTicketController localTicketController)) {
                 ticket = localTicketController.GetNextTicket();
                 GameTerminal.Instance.currentTicket = ticket;
             }
             
             if (ticket == null) {
-                if (inputMode == InputMode.LOCAL) {
+                if (inputMode == InputMode.LocalSamples) {
                     Debug.Log("Returned no ticket string, using fallback: [Random Ticket]");
                     // Integer Random.Range excludes the upper bound, so the index is valid only
                     // while ticketSamples is not empty.
@@ -562,11 +561,10 @@ namespace ELNEVIA
                         return;
 
                     // Cash out, spin and play act on release, not on press.
-                    if (controlEvent.action == ButtonAction.CASH_OUT) {
+                    if (controlEvent.action == ButtonAction.CASHOUT) {
                         gameTerminal.screenController.cashOutScreen.Activate();
                     }
-                    if (controlEvent.action == ButtonAction.SPIN ||
-                        controlEvent.action == ButtonAction.PLAY) {
+                    if (controlEvent.action == ButtonAction.PLAY) {
                         ButtonBar.ExecutePlaySimulateClick();
                     }
                     return;

@@ -2,12 +2,12 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using DG.Tweening;
-using LogicUtilities;
 using TMPro;
 using _Core._Scripts.Utility;
 using UnityEngine;
-using UnityEngine.UIElements;
 using UnityEngine.Video;
+using core.models;
+using SlotsGame.SharedResources;
 
 namespace ELNEVIA
 {

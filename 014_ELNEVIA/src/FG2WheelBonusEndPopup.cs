@@ -1,4 +1,3 @@
-using Core.Scripts.Utility.Text;
 using UnityEngine;
 
 namespace ELNEVIA

@@ -1,5 +1,4 @@
 using System.Collections;
-using _Core._Scripts.Cabinet;
 using _Core._Scripts.Utility;
 using UnityEngine;
 using UnityEngine.Playables;

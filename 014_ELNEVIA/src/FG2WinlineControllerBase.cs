@@ -57,7 +57,7 @@ namespace ELNEVIA
 			// layer after the intro.
 			for (int j = 0; j < NonWinlineSlots.Count; j++)
 			{
-				NonWinlineSlots[j].SetFocused(false, immediate: true);
+				NonWinlineSlots[j].SetFocused(false, false);
 			}
 			yield break;
 		}
@@ -76,7 +76,7 @@ namespace ELNEVIA
 		{
 			for (int i = 0; i < NonWinlineSlots.Count; i++)
 			{
-				NonWinlineSlots[i].SetFocused(true, immediate: true);
+				NonWinlineSlots[i].SetFocused(true, false);
 				NonWinlineSlots[i].SetLayer(defaultLayer);
 			}
 			yield return null;
@@ -84,7 +84,7 @@ namespace ELNEVIA
 
 		protected override IEnumerator BeforeLoopRoutine()
 		{
-			yield return WaitForSecondsCustom.Get(0.5f, useSafely: true);
+			yield return WaitForSecondsCustom.Get(0.5f, true);
 		}
 
 		protected override void OnEndWinlinesStarted()

@@ -1,4 +1,4 @@
-using PaytableValues.Logic;
+using static PaytableValues.Logic;
 using System;
 using System.Collections;
 using System.Collections.Generic;

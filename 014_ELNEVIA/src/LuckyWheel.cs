@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using DG.Tweening;
-using ScriptsSharedByGames.Utils;
 using Spine.Unity;
 using core.models;
 using UnityEngine.Serialization;

@@ -53,7 +53,7 @@ namespace ELNEVIA
         public void AssignSegmentValue(int rewardValue, ref bool isMini)
         {
             m_SegmentPrize = rewardValue;
-            m_LabelTMP.text = ((PulltabsUtility.FormatCash(rewardValue, false)).ToString()).ConvertToFancyString();
+            m_LabelTMP.text = GenericExtensions.ConvertToFancyString((PulltabsUtility.FormatCash(rewardValue, false)).ToString());
             m_LabelTMP.ForceMeshUpdate();
             m_LabelTMP.gameObject.SetActive(false);
             m_LabelTMP.gameObject.SetActive(true);
@@ -65,7 +65,7 @@ namespace ELNEVIA
         public void Setjackpot(string segmentPrize)
         {
             m_LabelTMP.text = "";
-            m_LabelTMP.text = segmentPrize.ConvertToFancyString();
+            m_LabelTMP.text = GenericExtensions.ConvertToFancyString(segmentPrize);
             m_LabelTMP.ForceMeshUpdate();
             m_LabelTMP.gameObject.SetActive(false);
             m_LabelTMP.gameObject.SetActive(true);

@@ -12,7 +12,7 @@ namespace ELNEVIA
         [field: SerializeField] public SegmentSetup SelectedSegment { get; set; }
         [field: SerializeField] public WHEEL_SEGMENT_COLOUR SegmentColor { get; set; }
 
-        [Tooltip("Reward amount")] [field: SerializeField] public int Amount { get; set; }
+        [field: Tooltip("Reward amount")] [field: SerializeField] public int Amount { get; set; }
         /// <summary>
         /// Set 1-based at initialization; SkipWheel expects this numbering, SpinWheel does not.
         /// </summary>

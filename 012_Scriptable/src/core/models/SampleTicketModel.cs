@@ -27,6 +27,18 @@ namespace core.models
             /// </summary>
             public string bonus;
             public GameplayData gameplay;
+
+            /// <summary>
+            /// The grid's symbol names, one array per reel.
+            /// </summary>
+            public string[][] symbols;
+            public TicketPrizeModel[] prizes;
+            public TicketPrizeModel[] linked_prizes;
+
+            /// <summary>
+            /// The free plays the play awards, each with its own play.
+            /// </summary>
+            public TicketFreePlayEntryModel[] freeplays;
         }
 
         public class GameplayData
