@@ -1,0 +1,141 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Text.Json.Nodes;
+using ELNEVIA;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests.Elnevia
+{
+    public class ElneviaGameTests
+    {
+        // A 5x3 play, one list per reel: row 0 p1 p1 p1 p2 pot_1, row 1 p2 wild p2 p4 tiki_coin,
+        // row 2 p3 p3 p3 p5 p6.
+        const string Symbols = "[['p1','p2','p3'],['p1','wild','p3'],['p1','p2','p3'],['p2','p4','p5'],['pot_1','tiki_coin','p6']]";
+
+        static string Line(int row, int length)
+        {
+            var reels = Enumerable.Range(0, 5).Select(x => "[" + string.Join(",", Enumerable.Range(0, 3).Select(y => x < length && y == row ? "true" : "false")) + "]");
+            return "[" + string.Join(",", reels) + "]";
+        }
+
+        /// <summary>The play as the ticket's JSON gives it to the grid data: dictionaries, lists, doubles.</summary>
+        static Dictionary<string, object> Play(string json) => (Dictionary<string, object>)Plain(JToken.Parse(json.Replace('\'', '"')));
+
+        static object Plain(JToken token)
+        {
+            switch (token)
+            {
+                case JObject o: return o.Properties().ToDictionary(p => p.Name, p => Plain(p.Value));
+                case JArray a: return a.Select(Plain).ToList();
+                case JValue v when v.Type == JTokenType.Integer || v.Type == JTokenType.Float: return System.Convert.ToDouble(v.Value);
+                default: return ((JValue)token).Value;
+            }
+        }
+
+        class GridDataProbe : ELNEVIA_GridData
+        {
+            public GridDataProbe(PaytableValues paytable = null) : base(false, paytable) { }
+            public void Freeplays(Dictionary<string, object> play) => ParseFreeplaysValues(play);
+        }
+
+        [Fact]
+        public void GridDataMapsThePlaysSymbolsAndWinlines()
+        {
+            _ = TestSupport.LogFolder;
+            var data = new ELNEVIA_GridData(true, null);
+            data.SetPlayValues(Play("{'symbols':" + Symbols + ",'prizes':[" +
+                "{'line':2,'prize':40,'symbols':" + Line(2, 3) + "}," +
+                "{'line':0,'prize':100,'symbols':" + Line(0, 3) + "}," +
+                "{'line':1,'prize':20,'symbols':" + Line(1, 3) + "}]}"));
+
+            Assert.Equal(new Vector2Int(5, 3), data.bounds);
+            Assert.Equal(SymbolType.pot_1, data.symbols[4]);
+            Assert.Equal(SymbolType.tiki_coin, data.symbols[9]);
+            // Lines come ordered by the row they start on; a wild takes the line's symbol.
+            Assert.Equal(new[] { 0, 1, 2 }, data.winlinesData.Select(w => w.line));
+            Assert.Equal(new[] { SymbolType.p1, SymbolType.p2, SymbolType.p3 }, data.winlinesData.Select(w => w.symbol));
+            Assert.Equal(new List<int> { 10, 11, 12 }, data.winlinesData[2].slotIndexes);
+        }
+
+        [Fact]
+        public void PotPicksFollowTheFirstWinlinesLength()
+        {
+            var data = new ELNEVIA_GridData(true, null) { winlinesData = new WinlineData[0] };
+            Assert.Equal(0, data.PotPicks);
+            data.winlinesData = new[] { new WinlineData { slotIndexes = new List<int> { 0, 1, 2, 3, 4 } } };
+            Assert.Equal(3, data.PotPicks);
+            // Shorter lines give the floor of one pick.
+            data.winlinesData[0].slotIndexes = new List<int> { 0, 1 };
+            Assert.Equal(1, data.PotPicks);
+        }
+
+        [Fact]
+        public void MixedWinlineTakesItsPaytableGroupsSymbol()
+        {
+            _ = TestSupport.LogFolder;
+            var paytable = new PaytableValues();
+            var logic = new PaytableValues.Logic(JsonNode.Parse("{\"groups\":{\"p7\":[\"p1\",\"p2\"]}}"));
+            typeof(PaytableValues).GetField("mainLogic", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(paytable, logic);
+            var data = new ELNEVIA_GridData(true, paytable);
+            // Row 0 reads p1 p1 p1 p2: the fourth symbol differs, so the group decides.
+            data.SetPlayValues(Play("{'symbols':" + Symbols + ",'prizes':[{'line':0,'prize':60,'symbols':" + Line(0, 4) + "}]}"));
+
+            Assert.Equal(SymbolType.p7, data.winlinesData[0].symbol);
+        }
+
+        [Fact]
+        public void FreeplaysDataHoldsAwardsMultipliersAndLinkedPrizes()
+        {
+            _ = TestSupport.LogFolder;
+            var data = new GridDataProbe();
+            data.Freeplays(Play("{'freeplay_multiplier':3,'gameplay':{'freeplays_initial_count':2},'freeplays':[" +
+                "{'play':{'symbols':" + Symbols + ",'prizes':[{'line':0,'prize':100,'symbols':" + Line(0, 3) + "}]," +
+                    "'gameplay':{'freeplays_award':5,'multiplier':2,'columns':5,'rows':3,'freeplays_reset':3}}}," +
+                "{'play':{'symbols':" + Symbols + ",'freeplays_raw_play_prize':75," +
+                    "'linked_prizes':[{'prize':50,'symbols':" + Line(0, 2) + "},{'prize':30,'symbols':" + Line(0, 1) + "}]}}]}"));
+
+            var freeplays = (ELNEVIA_FreeplaysData)data.freeplaysData;
+            Assert.Equal(3, data.PickMultiplier);
+            Assert.Equal(2, freeplays.initialPlays);
+            Assert.Equal(2, freeplays.PlaysCount);
+            Assert.Equal(new[] { 5, 0 }, freeplays.awards);
+            Assert.Equal(new[] { 2, 0 }, freeplays.multipliers);
+            Assert.Equal(new Vector2Int(5, 3), freeplays.bounds[0]);
+            Assert.Equal(3, freeplays.resetValues[0]);
+            Assert.Equal(new[] { 100, 0 }, freeplays.plays.Select(p => p.totalPrize));
+            // The first play has no linked prizes; in the second a later prize overwrites an earlier one.
+            Assert.True(freeplays.prizes[0].All(reel => reel.All(v => v == 0)));
+            Assert.Equal(new[] { 30, 0, 0, 0, 0 }, freeplays.prizes[1][0]);
+            Assert.Equal(new[] { 50, 0, 0, 0, 0 }, freeplays.prizes[1][1]);
+            Assert.Equal(75, freeplays.rawPlayPrize);
+        }
+
+        [Fact]
+        public void CollectorCountsAreKeptPerInputMode()
+        {
+            var manager = new GameObject("collectables").AddComponent<ELNEVIA_CollectablesManager>();
+            manager.HandleInputUpdate(InputMode.Server);
+            manager.SaveCollector(SymbolType.pot_2, 4);
+            manager.HandleInputUpdate(InputMode.LocalSamples);
+            manager.SaveCollector(SymbolType.pot_2, 1);
+
+            Assert.Equal(1, manager.GetCollector(SymbolType.pot_2));
+            manager.HandleInputUpdate(InputMode.Server);
+            Assert.Equal(4, manager.GetCollector(SymbolType.pot_2));
+        }
+
+        [Fact]
+        public void GameComponentsAreTheFrameworksTypes()
+        {
+            var go = new GameObject("game");
+            Assert.IsAssignableFrom<GameLayout>(go.AddComponent<ELNEVIA_GameLayout>());
+            Assert.IsAssignableFrom<AbstractGameController>(go.AddComponent<FG2GameController>());
+            Assert.IsAssignableFrom<AbstractGrid>(new GameObject("grid").AddComponent<ELNEVIA_Grid>());
+            Assert.IsAssignableFrom<SlotSymbolAnimationBehaviour>(go.AddComponent<ELNEVIA_RevealInSlotAnimationBehaviour>());
+            Assert.IsAssignableFrom<ELNEVIA_PopupBase>(new GameObject("popup").AddComponent<FG2WheelBonusEndPopup>());
+        }
+    }
+}
