@@ -324,7 +324,7 @@ namespace ELNEVIA
             // button exists.
             if (m_TapToContinueBtn == null || featureStarted) return; // skips if there is no continue button
 
-            if (controlEvent.type == com.telbeno.cabinet.context.ControlEventType.BUTTON_ACTION &&
+            if (controlEvent.type == com.telbeno.cabinet.context.ControlEventType.BUTTON_UP &&
                 controlEvent.action == com.telbeno.common.model.ButtonAction.PLAY)
             {
                 OnTapToContinueBtnClick();

@@ -480,7 +480,7 @@ namespace ELNEVIA
            
             switch (type) {
                 default: return;
-                case ControlEventType.STATE_OR_CONTEXT_CHANGED: {
+                case ControlEventType.STATE_UPDATE: {
                     // Buttons are enabled only when this controller owns the context and the bar
                     // is not blocked. They toggle on only if play or select is also active.
                     bool shouldReact = gameTerminal.hardwareControl.ContextOwner == ControlContext.ABSTRACT_GAME_CONTROLLER;
@@ -550,7 +550,7 @@ namespace ELNEVIA
                     }
                     return;
                 }
-                case ControlEventType.BUTTON_RELEASE: {
+                case ControlEventType.BUTTON_UP: {
                     // While test autoplay runs, physical button releases are ignored.
                     if (GameTerminal.Instance.isHacksEnabled && Singleton<AutoplayTerminal>.Instance != null && Singleton<AutoplayTerminal>.Instance.Active)
                     {
@@ -569,7 +569,7 @@ namespace ELNEVIA
                     }
                     return;
                 }
-                case ControlEventType.BUTTON_PRESS: {
+                case ControlEventType.BUTTON_DOWN: {
                     // While test autoplay runs, physical button presses are ignored.
                     if (GameTerminal.Instance.isHacksEnabled && Singleton<AutoplayTerminal>.Instance != null && Singleton<AutoplayTerminal>.Instance.Active)
                     {

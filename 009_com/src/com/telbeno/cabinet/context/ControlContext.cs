@@ -1,7 +1,7 @@
 namespace com.telbeno.cabinet.context
 {
     /// <summary>
-    /// Each value is the previous one plus one, from DEFAULT = 0 to PIX_CONFIRM_BET = 33. Inserting
+    /// Each value is the previous one plus one, from DEFAULT = 0 to BONUS = 38. Inserting
     /// a value in the middle shifts every later number.
     /// </summary>
     public enum ControlContext : int
@@ -42,6 +42,11 @@ namespace com.telbeno.cabinet.context
         /// </summary>
         PIX_IN = ControlContext.REQUESTED_LOBBY + 1,
         PIX_QRCODE = ControlContext.PIX_IN + 1,
-        PIX_CONFIRM_BET = ControlContext.PIX_QRCODE + 1
+        PIX_CONFIRM_BET = ControlContext.PIX_QRCODE + 1,
+        ABSTRACT_GAME_CONTROLLER = ControlContext.PIX_CONFIRM_BET + 1,
+        ABSTRACT_PLAYER_MANAGER = ControlContext.ABSTRACT_GAME_CONTROLLER + 1,
+        BUTTON_PANEL = ControlContext.ABSTRACT_PLAYER_MANAGER + 1,
+        CONTINUE = ControlContext.BUTTON_PANEL + 1,
+        BONUS = ControlContext.CONTINUE + 1
     }
 }

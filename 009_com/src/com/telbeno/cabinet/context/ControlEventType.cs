@@ -1,7 +1,7 @@
 namespace com.telbeno.cabinet.context
 {
     /// <summary>
-    /// Values are fixed from 0 to 4. BUTTON_UP/BUTTON_DOWN and KEY_ON/KEY_OFF form pairs.
+    /// Values are fixed from 0 to 5. BUTTON_UP/BUTTON_DOWN and KEY_ON/KEY_OFF form pairs.
     /// </summary>
     public enum ControlEventType : int
     {
@@ -10,5 +10,6 @@ namespace com.telbeno.cabinet.context
         KEY_ON = 2,
         KEY_OFF = 3,
         STATE_UPDATE = 4,
+        COIN_OUT_COMPLETE = 5,
     }
 }
