@@ -18,6 +18,15 @@ public interface IPatternLight : HALInterface
         H_MOVING_RAINBOW_SPACED = 7,
         I_WHITE_LED_CHASER = 8,
         J_RAINBOW = 9,
+        SPINNING = 10,
+        REVERSE_SPINNING = 11,
+        GIG_SPINNING = 12,
+        GAMBLE_SPINNING = 13,
+        FLASHING = 14,
+        FAST_STROBING = 15,
+        CONSTANT = 16,
+        NONE = 17,
+        PILOT_GAMES = 18,
     }
 
     /// <summary>
@@ -30,6 +39,7 @@ public interface IPatternLight : HALInterface
         REGULAR = 2,
         SLOW = 3,
         VERY_SLOW = 4,
+        OFF = 5,
     }
 
     public enum LightColor
@@ -41,6 +51,7 @@ public interface IPatternLight : HALInterface
         CYAN = 4,
         BLUE = 5,
         PURPLE = 6,
+        WHITE = 7,
     }
 
     public enum LightBrightness
@@ -48,6 +59,7 @@ public interface IPatternLight : HALInterface
         HIGH = 0,
         MEDIUM = 1,
         LOW = 2,
+        OFF = 3,
     }
 
     public enum LightControllerType

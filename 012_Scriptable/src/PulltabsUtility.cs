@@ -149,7 +149,7 @@ public static class PulltabsUtility
 		return coords.x + (coords.y * gridBounds.x);
 	}
 
-	public static bool IsBonusSymbol(SymbolType symbol)
+	public static bool IsBonusSymbol(this SymbolType symbol)
 	{
 		return BonusSymbols.Contains(symbol);
 	}

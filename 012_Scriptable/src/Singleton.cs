@@ -4,7 +4,8 @@ using UnityEngine;
 /// <summary>
 /// One live instance of T: set in Awake, found among the live objects when asked for before that,
 /// and cleared when it is destroyed. A subclass may keep its object across scene loads
-/// (dontDestroyOnLoad) and destroy any later copy (destroyNewInstances).
+/// (dontDestroyOnLoad) and destroy any later copy (destroyNewInstances). OnWillDestroy tells
+/// listeners that this object is being destroyed.
 /// </summary>
 public class Singleton<T> : MonoBehaviour where T : Singleton<T>
 {
@@ -27,14 +28,23 @@ public class Singleton<T> : MonoBehaviour where T : Singleton<T>
         return Instance as U;
     }
 
-    public static void IfInstanceNotNull(Action<T> action)
+    /// <summary>
+    /// Calls action with the live instance, or orElse when there is none.
+    /// </summary>
+    public static void IfInstanceNotNull(Action<T> action, Action orElse = null)
     {
         T current = Instance;
         if (current != null)
         {
             action?.Invoke(current);
         }
+        else
+        {
+            orElse?.Invoke();
+        }
     }
+
+    public event Action<T> OnWillDestroy;
 
     protected virtual bool dontDestroyOnLoad => false;
 
@@ -57,6 +67,7 @@ public class Singleton<T> : MonoBehaviour where T : Singleton<T>
 
     protected virtual void OnDestroy()
     {
+        OnWillDestroy?.Invoke((T)this);
         if (instance == this)
         {
             instance = null;

@@ -139,7 +139,7 @@ namespace ELNEVIA
         /// </summary>
         void IdleBreakerChecker()
         {
-            if (Cabinet.hardwareControl.ContextOwner != ControlContext.ABSTRACT_GAME_CONTROLLER &&
+            if (Cabinet.hardwareControl.ContextOwner != ControlContext.GAME_IDLE &&
                 idleBreakerRoutine != null)
             {
                 StopCoroutine(idleBreakerRoutine);
@@ -168,7 +168,7 @@ namespace ELNEVIA
                     continue;
                 }
 
-                if (Cabinet.hardwareControl.ContextOwner != ControlContext.ABSTRACT_GAME_CONTROLLER)
+                if (Cabinet.hardwareControl.ContextOwner != ControlContext.GAME_IDLE)
                 {
                     continue;
                 }
@@ -483,7 +483,7 @@ namespace ELNEVIA
                 case ControlEventType.STATE_UPDATE: {
                     // Buttons are enabled only when this controller owns the context and the bar
                     // is not blocked. They toggle on only if play or select is also active.
-                    bool shouldReact = gameTerminal.hardwareControl.ContextOwner == ControlContext.ABSTRACT_GAME_CONTROLLER;
+                    bool shouldReact = gameTerminal.hardwareControl.ContextOwner == ControlContext.GAME_IDLE;
                     bool buttonBarInteractable = !controlEvent.state.buttonBarBlocked && shouldReact;
                     bool validButtonAction = controlEvent.state.playActive || controlEvent.state.selectActive;
                     // Button state is left alone during a game mode change.
@@ -557,7 +557,7 @@ namespace ELNEVIA
                         return;
                     }
 
-                    if (gameTerminal.hardwareControl.ContextOwner != ControlContext.ABSTRACT_GAME_CONTROLLER)
+                    if (gameTerminal.hardwareControl.ContextOwner != ControlContext.GAME_IDLE)
                         return;
 
                     // Cash out, spin and play act on release, not on press.
@@ -576,7 +576,7 @@ namespace ELNEVIA
                         return;
                     }
 
-                    if (gameTerminal.hardwareControl.ContextOwner != ControlContext.ABSTRACT_GAME_CONTROLLER)
+                    if (gameTerminal.hardwareControl.ContextOwner != ControlContext.GAME_IDLE)
                         return;
 
                     // With hacks enabled, MENU opens the operator menu only when the autoplay

@@ -18,7 +18,15 @@ namespace com.telbeno.common.io {
         RETURNING,
         ERROR_STACKER_FULL,
         ERROR_STACKER_OPEN,
-        ERROR_GENERIC
+        ERROR_GENERIC,
+
+        FAILURE,
+        COMMUNICATION_ERROR,
+        COMMUNICATION_REESTABLISHED,
+        READY_TO_ENABLE,
+        CONNECTED,
+        CHEATED,
+        DETACHED
     }
 
     public enum TicketPrinterStatusType
@@ -29,7 +37,9 @@ namespace com.telbeno.common.io {
         ERROR_PAPER_LOW,
         ERROR_OUT_OF_PAPER,
         ERROR_PAPER_JAM,
-        ERROR_GENERIC
+        ERROR_GENERIC,
+        OUT_OF_HEAD,
+        UNKNOWN
     }
 
 }

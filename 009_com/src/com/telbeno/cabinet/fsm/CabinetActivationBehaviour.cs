@@ -2,14 +2,12 @@ using System;
 
 namespace com.telbeno.cabinet.fsm
 {
-    using Core;
     using common.log;
     using events;
-	using Log;
 	using model;
 	using common.network;
+    using network;
 	using common.utils;
-    using Network;
 	using cabinet.context;
 	using common.fsm;
 	using common.clock;
@@ -102,7 +100,7 @@ namespace com.telbeno.cabinet.fsm
 						Cabinet.status.session_active = true;
 
 						step_2 = Cabinet.network.getSiteConfig();
-						GlobalClock.syncronizeRealtimeClockWithSystemTime(GlobalClock.TimeChangeReason.CABINET_ACTIVATION);
+						GlobalClock.syncronizeRealtimeClockWithSystemTime(GlobalClock.TimeChangeReason.ACTIVATION);
 					}
 					break;
 				case CabinetStateEventType.ACTIVATE_FAILED:

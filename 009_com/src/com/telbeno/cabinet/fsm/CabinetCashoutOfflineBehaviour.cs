@@ -1,7 +1,5 @@
 using com.telbeno.cabinet.events;
-using com.telbeno.cabinet.Log;
 using com.telbeno.cabinet.model;
-using com.telbeno.cabinet.Model;
 using com.telbeno.common.io;
 using com.telbeno.common.log;
 using com.telbeno.common.model;
@@ -10,7 +8,6 @@ using com.telbeno.common.fsm;
 
 namespace com.telbeno.cabinet.fsm
 {
-	using Utils;
 
 	/// <summary>
 	/// Runs in CASHOUT_OFFLINE. It prints the cashout ticket without the server and ends in
@@ -53,7 +50,7 @@ namespace com.telbeno.cabinet.fsm
 			
 			switch (ioEvent.EventType)
 			{
-				case IOEventType.PRINT_TICKET_SUCCESS:
+				case IOEventType.TICKET_PRINTED:
 					// The credits meter is reset on both success and error, because the cabinet is
 					// disabled after either.
 					resetCreditsMeter();
@@ -63,7 +60,7 @@ namespace com.telbeno.cabinet.fsm
 					Cabinet.gameEvents.dispatch(GameEventType.GAME_CASHOUT_SUCCEEDED, null);
 					Cabinet.FSM.Go(CabinetState.CABINET_DISABLED);
 					break;
-				case IOEventType.PRINT_TICKET_ERROR:
+				case IOEventType.TICKET_PRINT_FAILED:
 					PrinterHelper.showTicketPrintInScreen();
 					logger.ERROR(LogCategory.CASH_OUT,
 						"Ticket printer FAILED, dispatch and Go to state disabled ");
