@@ -56,7 +56,7 @@ namespace Program.Tests.Elnevia
             Assert.Equal(SymbolType.tiki_coin, data.symbols[9]);
             // Lines come ordered by the row they start on; a wild takes the line's symbol.
             Assert.Equal(new[] { 0, 1, 2 }, data.winlinesData.Select(w => w.line));
-            Assert.Equal(new[] { SymbolType.p1, SymbolType.p2, SymbolType.p3 }, data.winlinesData.Select(w => w.symbol));
+            Assert.Equal("p1 p2 p3", string.Join(" ", data.winlinesData.Select(w => w.symbol)));
             Assert.Equal(new List<int> { 10, 11, 12 }, data.winlinesData[2].slotIndexes);
         }
 
