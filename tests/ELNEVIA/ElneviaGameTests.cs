@@ -125,17 +125,32 @@ namespace Program.Tests.Elnevia
             Assert.Equal(1, manager.GetCollector(SymbolType.pot_2));
             manager.HandleInputUpdate(InputMode.Server);
             Assert.Equal(4, manager.GetCollector(SymbolType.pot_2));
+            Object.DestroyImmediate(manager.gameObject);
         }
 
         [Fact]
         public void GameComponentsAreTheFrameworksTypes()
         {
+            // Inactive, as a game's scene object is before it loads: the controller's Awake would join the cabinet's shared events.
             var go = new GameObject("game");
-            Assert.IsAssignableFrom<GameLayout>(go.AddComponent<ELNEVIA_GameLayout>());
-            Assert.IsAssignableFrom<AbstractGameController>(go.AddComponent<FG2GameController>());
-            Assert.IsAssignableFrom<AbstractGrid>(new GameObject("grid").AddComponent<ELNEVIA_Grid>());
-            Assert.IsAssignableFrom<SlotSymbolAnimationBehaviour>(go.AddComponent<ELNEVIA_RevealInSlotAnimationBehaviour>());
-            Assert.IsAssignableFrom<ELNEVIA_PopupBase>(new GameObject("popup").AddComponent<FG2WheelBonusEndPopup>());
+            go.SetActive(false);
+            var grid = new GameObject("grid");
+            var popup = new GameObject("popup");
+            try
+            {
+                Assert.IsAssignableFrom<GameLayout>(go.AddComponent<ELNEVIA_GameLayout>());
+                Assert.IsAssignableFrom<AbstractGameController>(go.AddComponent<FG2GameController>());
+                Assert.IsAssignableFrom<AbstractGrid>(grid.AddComponent<ELNEVIA_Grid>());
+                Assert.IsAssignableFrom<SlotSymbolAnimationBehaviour>(go.AddComponent<ELNEVIA_RevealInSlotAnimationBehaviour>());
+                Assert.IsAssignableFrom<ELNEVIA_PopupBase>(popup.AddComponent<FG2WheelBonusEndPopup>());
+            }
+            finally
+            {
+                // The game's objects would otherwise stay live in the player loop for the tests after this one.
+                Object.DestroyImmediate(go);
+                Object.DestroyImmediate(grid);
+                Object.DestroyImmediate(popup);
+            }
         }
     }
 }
