@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.Playables;
 using Object = UnityEngine.Object;
+using SlotsGame.SharedResources;
 
 namespace _Core._Scripts
 {

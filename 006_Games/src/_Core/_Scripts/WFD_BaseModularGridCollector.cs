@@ -2,6 +2,7 @@ using System;
 using Games.WFD2._Scripts;
 using UnityEngine;
 using UnityEngine.Playables;
+using PassKit;
 
 namespace _Core._Scripts
 {

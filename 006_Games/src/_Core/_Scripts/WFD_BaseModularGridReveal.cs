@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Games.WFD2._Scripts;
 using UnityEngine;
+using SlotsGame.SharedResources;
 
 namespace _Core._Scripts
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Pulltabs.PlayerServices;
 using UnityEngine;
 
 namespace _Core._Scripts

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using com.telbeno.cabinet;
 using com.telbeno.common;
 using com.telbeno.common.log;
-using DragonLogic.LoaderLogicHandler;
-using Games.PulltabsEngine;
 using QuavoVia.Pool;
 using Spine.Unity;
 using UnityEngine;
@@ -14,7 +12,6 @@ using UnityEngine.Serialization;
 using UnityEngine.Video;
 using _Core._Scripts;
 using _Core._Scripts.Entities;
-using _Core._Scripts.LogicScripts;
 using _Core._Scripts.Utility;
 using log = com.telbeno.common.log;
 

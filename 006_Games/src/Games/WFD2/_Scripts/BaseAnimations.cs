@@ -6,11 +6,6 @@ using com.telbeno.cabinet.hal;
 using com.telbeno.common;
 using com.telbeno.common.log;
 using DG.Tweening;
-using DragonLogic.LoaderLogicHandler;
-using Games.PulltabsEngine;
-using Games.WKD2.Core;
-using GFlex.Utils;
-using QuavoVia.CurrencyManager;
 using QuavoVia.Pool;
 using Sirenix.OdinInspector;
 using Spine;
@@ -22,8 +17,6 @@ using UnityEngine.UI;
 using UnityEngine.Video;
 using _Core._Scripts;
 using _Core._Scripts.Entities;
-using _Core._Scripts.Logic.Collector;
-using _Core._Scripts.LogicScripts;
 using _Core._Scripts.Utility;
 
 namespace Games.WFD2._Scripts

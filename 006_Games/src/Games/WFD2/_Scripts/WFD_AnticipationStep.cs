@@ -2,6 +2,7 @@ using System.Linq;
 using UnityEngine;
 using _Core._Scripts;
 using Random = UnityEngine.Random;
+using SlotsGame.SharedResources;
 
 
 namespace Games.WFD2._Scripts

@@ -1,3 +1,5 @@
+using PassKit;
+
 namespace Games.WFD2._Scripts
 {
     public class WFD_CollectablesData : CollectablesData

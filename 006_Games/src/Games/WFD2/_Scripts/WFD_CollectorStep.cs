@@ -1,8 +1,6 @@
 using _Core._Scripts;
-using com.telbeno.common.cabinet;
 using com.telbeno.common.log;
 using DG.Tweening;
-using QuavoVia.AnimConfig.Coroutines;
 using UnityEngine;
 
 namespace Games.WFD2._Scripts

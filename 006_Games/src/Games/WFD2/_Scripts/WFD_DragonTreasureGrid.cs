@@ -3,12 +3,12 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using _Core._Scripts;
-using _Core._Scripts.Managers;
 using _Core._Scripts.Utility;
 using DG.Tweening;
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.Playables;
+using SlotsGame.SharedResources;
 
 namespace Games.WFD2._Scripts
 {

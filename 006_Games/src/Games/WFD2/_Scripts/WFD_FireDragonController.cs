@@ -3,22 +3,17 @@ using System.Collections;
 using System.Collections.Generic;
 using _Core._Scripts;
 using _Core._Scripts.Utility;
-using Pilot.Client.Core;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Playables;
 using UnityEngine.UI;
-using Pilot.Common.Common.Log;
-using Pilot.Common;
 using Debug = UnityEngine.Debug;
 using com.telbeno.cabinet;
 using com.telbeno.cabinet.context;
 using com.telbeno.cabinet.hal;
 using com.telbeno.common.model;
 using com.telbeno.common.log;
-using Pilot.Common.Common.Architecture.Singletons;
-using Pilot.Common.Common.Managers;
 
 namespace Games.WFD2._Scripts
 {

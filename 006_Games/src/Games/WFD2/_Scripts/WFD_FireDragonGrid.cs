@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using UnityEngine.Serialization;
 using Random = UnityEngine.Random;
 using UnityEngine.Video;
-using WFD;
 using Object = UnityEngine.Object;
 
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using _Core._Scripts;
 using UnityEngine;
+using SlotsGame.SharedResources;
 
 namespace Games.WFD2._Scripts
 {

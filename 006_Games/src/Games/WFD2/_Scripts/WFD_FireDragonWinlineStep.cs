@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using _Core._Scripts;
-using _Core._Scripts.Models;
 using com.telbeno.common.log;
 using UnityEngine;
 using UnityEngine.Assertions;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using SlotsGame.SharedResources;
 
 namespace Games.WFD2._Scripts
 {

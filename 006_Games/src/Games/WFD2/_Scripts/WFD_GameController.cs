@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using com.telbeno.cabinet;
-using Games.WFD2._Scripts.Bonus;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Playables;

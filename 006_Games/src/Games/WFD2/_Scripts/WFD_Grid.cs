@@ -1,7 +1,6 @@
 using System;
 using _Core._Scripts;
 using DG.Tweening;
-using QuavoVia.AnimConfig.Coroutines;
 using UnityEngine;
 using UnityEngine.Serialization;
 using Random = UnityEngine.Random;

@@ -5,6 +5,7 @@ using com.telbeno.utils;
 using core.models;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
+using SlotsGame.SharedResources;
 
 namespace Games.WFD2._Scripts
 {

@@ -8,7 +8,6 @@ using Spine.Unity;
 using UnityEngine;
 using com.telbeno.common;
 using com.telbeno.common.log;
-using Games.PulltabsEngine._Scripts;
 using Sirenix.OdinInspector;
 using UnityEngine.Timeline;
 using UnityEngine.Serialization;

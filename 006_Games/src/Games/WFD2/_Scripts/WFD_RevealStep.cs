@@ -2,11 +2,10 @@ using System.Collections.Generic;
 using _Core._Scripts;
 using com.telbeno.common.log;
 using QuavoVia.Easing;
-using ModularSlot.Source._Core.Enums;
 using System.Linq;
-using Games.WFD2.Source.Script;
 using UnityEngine;
 using Object = UnityEngine.Object;
+using SlotsGame.SharedResources;
 
 namespace Games.WFD2._Scripts
 {

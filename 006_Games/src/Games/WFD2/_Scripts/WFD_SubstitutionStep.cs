@@ -2,8 +2,6 @@ using System;
 using _Core._Scripts;
 using com.telbeno.common.log;
 using DG.Tweening;
-using QuavoVia.AnimConfig.Coroutines;
-using QuavoVia.GridSystem.Extensions;
 using UnityEngine;
 
 namespace Games.WFD2._Scripts

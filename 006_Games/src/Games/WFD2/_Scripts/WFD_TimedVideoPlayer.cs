@@ -3,7 +3,6 @@ using _Core._Scripts.Entities;
 using UnityEngine;
 using UnityEngine.Playables;
 using UnityEngine.Serialization;
-using _Core._Scripts.LogicScripts;
 
 namespace Games.WFD2._Scripts
 {

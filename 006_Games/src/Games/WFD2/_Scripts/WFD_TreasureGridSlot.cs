@@ -1,4 +1,3 @@
-using Games.PulltabsEngine._Scripts;
 using Spine;
 using Spine.Unity;
 using UnityEngine;

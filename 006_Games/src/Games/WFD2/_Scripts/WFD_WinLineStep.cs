@@ -1,6 +1,5 @@
 using System.Linq;
 using _Core._Scripts;
-using com.telbeno.common.cabinet;
 using com.telbeno.common.log;
 using UnityEngine;
 
