@@ -342,6 +342,46 @@ public enum SymbolType
     p22 = 34,
     p23 = 35,
     p24 = 36,
+    // Symbols of the WFD game (006)
+    apsymbol = 37,
+    apsymbol0 = 38,
+    apsymbol1 = 39,
+    apsymbol2 = 40,
+    apsymbol3 = 41,
+    apsymbol4 = 42,
+    Scatter = 43,
+    SCATTER = 44,
+    SuperWild = 45,
+    SUPER_WILD = 46,
+    IdolRed = 47,
+    Coin = 48,
+    Random5x3 = 49,
+    B1 = 50,
+    B2 = 51,
+    K1 = 52,
+    K3 = 53,
+    S1 = 54,
+    S10 = 55,
+    D4 = 56,
+    D10 = 57,
+    BLANK = 58,
+    SEVENLOCK = 59,
+    DRAGON_BORN = 60,
+    DRAGON_FIRELINK = 61,
+    M10000 = 62,
+    RED = 63,
+    GREEN = 64,
+    BLUE = 65,
+    GOLD = 66,
+    MultiplierAlphaAlpha = 67,
+    VALUE_MULTIPLIER = 68,
+    RED_MULTIPLIER = 69,
+    BLUE_MULTIPLIER = 70,
+    GOLDEN_MULTIPLIER = 71,
+    RED_SILVER_MULTIPLIER = 72,
+    RED_EGG = 73,
+    WFD_Dragon = 74,
+    WFD_Egg = 75,
 }
 
 public enum EButtonState
@@ -379,7 +419,15 @@ public enum GameLogCategory
     TIMELINE,
     INGAME,
     VIDEO_DECK,
-    DISPLAY
+    DISPLAY,
+    // Categories of the WFD game (006)
+    BESPOKE,
+    BONUS,
+    Core,
+    EVENT_DATA,
+    GAME,
+    UI,
+    WFD
 };
 
 public enum InputMode
@@ -387,7 +435,10 @@ public enum InputMode
     Server,
     LocalSamples,
     DemoMode,
-    TicketDummy
+    TicketDummy,
+    // Play modes the WFD game (006) keeps its collector progress under
+    Normal,
+    FreeSpin
 }
 
 #endregion

@@ -432,7 +432,7 @@ namespace _Core._Scripts
                     }
                     
                     // The first 3 slot values before the reels needs to be stopped
-                    var lastValidTargetSlot = firstValidExpect.TargetSlotIndex[^1];
+                    var lastValidTargetSlot = firstValidExpect.TargetSlotIndex[firstValidExpect.TargetSlotIndex.Count - 1];
                     // Only the last added slot counts. For example, targets 0, 1, 2, 7 give slot
                     // 7, which is column 2 with 5 columns.
                     firstValidExpect.LastSlotIndexBeforeItStarts = lastValidTargetSlot;

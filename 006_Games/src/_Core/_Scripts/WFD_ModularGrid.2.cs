@@ -49,7 +49,18 @@ namespace _Core._Scripts
         /// <summary>
         /// Substitution step is in progress
         /// </summary>
-        Substitution
+        Substitution,
+
+        /// <summary>
+        /// Symbols fall into place; the collector step sets up as on Reveal
+        /// </summary>
+        Tumble,
+
+        /// <summary>
+        /// The grid waits for the next spin; the dragon treasure bonus waits for it as for the
+        /// win line loop's wait
+        /// </summary>
+        WaitingToPlayNewSpin
     }
     
     /// <summary>

@@ -238,7 +238,7 @@ namespace Games.WFD2._Scripts
 
         private void PlaySfx()
         {
-            sfxInstance = Singleton<SoundManager>.Instance.PlayTimeline(sfx, EAudioType.sfx);
+            sfxInstance = Singleton<SoundManager>.Instance.PlayTimeline(sfx, EAudioType.SFX);
         }
     }
 }

@@ -38,7 +38,7 @@ namespace Games.WFD2._Scripts
                 {
                     // Matching lines need at least seven semicolon-separated fields. Fewer fields
                     // make the indexing throw.
-                    string[] lineData = line.Split(";");
+                    string[] lineData = line.Split(';');
                     var path = lineData[0];
                     var pixelRect = lineData[1];
                     var scale = lineData[2];

@@ -106,7 +106,7 @@ namespace Games.WFD2._Scripts
 		protected override void UnFadeTargetSlot(AbstractGridSlot slot)
 		{
 			// The second argument is true only for Wild and SuperWild.
-			fadeController.UnFadeTargetObject(slot.transform, (slot.Symbol == SymbolType.Wild || slot.Symbol == SymbolType.SuperWild));
+			fadeController.UnFadeTargetObject(slot.transform, (slot.Symbol == SymbolType.wild || slot.Symbol == SymbolType.SuperWild));
 		}
 	}
 }

@@ -102,7 +102,7 @@ namespace Games.WFD2._Scripts
             // The sound is chosen by comparing the clip, so if both idle fields hold the same
             // clip, idle1's sound always plays.
             var audioClip = clip == idle1Clip ? idle1CustomAudioClip : idle2CustomAudioClip;
-            dragonidleSfxPoolObject = Singleton<SoundManager>.Instance.PlayTimeline(audioClip, EAudioType.BaseGameSfx);
+            dragonidleSfxPoolObject = Singleton<SoundManager>.Instance.PlayTimeline(audioClip, EAudioType.SFX);
             StartCoroutine(PlayVideo(clip, loop: true));
         }
         
@@ -127,7 +127,7 @@ namespace Games.WFD2._Scripts
         public void PlayTreasureTransition()
         {
             featureTransition.Play();
-            treasureTransitionVideoPlayer.Play(videoPlaybackCompleted: null);
+            treasureTransitionVideoPlayer.Play(onPlayFinished: null);
         }
 
         public void PlayDragonWildTransition()
@@ -140,7 +140,7 @@ namespace Games.WFD2._Scripts
 
         public void PlayWildTransition()
         {
-            wildTransitionVideoPlayer.Play(videoPlaybackCompleted: null);
+            wildTransitionVideoPlayer.Play(onPlayFinished: null);
         }
 
         /// <summary>

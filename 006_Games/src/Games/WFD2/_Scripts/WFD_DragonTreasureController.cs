@@ -58,7 +58,7 @@ namespace Games.WFD2._Scripts
         [SerializeField] private CustomAudioClip freeSpinDecrementCustomAudioClip;
         [SerializeField] private CustomAudioClip popOutCustomAudioClip;
         [SerializeField] private CustomAudioClip winCollectionSFX;
-        protected WFD_GameController gameController => Singleton<_Core._Scripts.AbstractGameController>.InstanceAs<WFD_GameController>();
+        protected WFD_GameController gameController => Singleton<AbstractGameController>.InstanceAs<WFD_GameController>();
         [SerializeField] private TextMeshProUGUI winUpToText;
         [SerializeField] private TextMeshProUGUI miniText;
         [SerializeField] private TextMeshProUGUI minorText;

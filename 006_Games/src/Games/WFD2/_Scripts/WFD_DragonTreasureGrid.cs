@@ -131,7 +131,7 @@ namespace Games.WFD2._Scripts
             {
                 // WILD is the jackpot value used for slots without a tier, as in the reveal's
                 // default case.
-                slot.SetJackpotIndex(SymbolType.WILD);
+                slot.SetJackpotIndex(SymbolType.wild);
             }
 
             trailsPool = new List<Transform>();
@@ -286,7 +286,7 @@ namespace Games.WFD2._Scripts
                             slot.SetJackpotIndex(type);
                             break;
                         default:
-                            slot.SetJackpotIndex(SymbolType.WILD);
+                            slot.SetJackpotIndex(SymbolType.wild);
                             break;
                     }
                 }
@@ -346,7 +346,7 @@ namespace Games.WFD2._Scripts
                             or SymbolType.GOLDEN_MULTIPLIER or SymbolType.RED_SILVER_MULTIPLIER)
                             slot.SetJackpotIndex(expectedSymbolType);
                         else
-                            slot.SetJackpotIndex(SymbolType.WILD);
+                            slot.SetJackpotIndex(SymbolType.wild);
 
                         slot.SetSymbol(expectedSymbolType);
                         slot.ShowEggSpine(true);

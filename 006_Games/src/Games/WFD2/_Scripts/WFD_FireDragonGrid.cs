@@ -43,7 +43,7 @@ namespace Games.WFD2._Scripts
 
         int startIndex;
         
-        HashSet<SymbolType> wildSymbols = new HashSet<SymbolType> { SymbolType.Wild, SymbolType.SuperWild };
+        HashSet<SymbolType> wildSymbols = new HashSet<SymbolType> { SymbolType.wild, SymbolType.SuperWild };
         
         public HashSet<SymbolType> WildSymbols => wildSymbols;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using _Core._Scripts;
 using com.telbeno.common.log;
 using UnityEngine;
-using UnityEngine.Assertions;
 using _Core._Scripts.Utility;
 using DG.Tweening;
 using UnityEngine.Events;
@@ -42,12 +41,12 @@ namespace Games.WFD2._Scripts
 
         protected override void FadeTargetSlot(AbstractGridSlot slot)
         {
-            fadeController.FadeTargetObject(slot.transform, slot.Symbol == SymbolType.WILD || slot.Symbol == SymbolType.SUPER_WILD);
+            fadeController.FadeTargetObject(slot.transform, slot.Symbol == SymbolType.wild || slot.Symbol == SymbolType.SUPER_WILD);
         }
 
         protected override void UnFadeTargetSlot(AbstractGridSlot slot)
         {
-            fadeController.UnFadeTargetObject(slot.transform, slot.Symbol == SymbolType.WILD || slot.Symbol == SymbolType.SUPER_WILD);
+            fadeController.UnFadeTargetObject(slot.transform, slot.Symbol == SymbolType.wild || slot.Symbol == SymbolType.SUPER_WILD);
         }
 
         /// <summary>
@@ -138,7 +137,7 @@ namespace Games.WFD2._Scripts
                     // together.
                     if (slot.Symbol != SymbolType.SCATTER)
                     {
-                        fadeController.UnFadeTargetObject(slot.transform, slot.Symbol == SymbolType.WILD || slot.Symbol == SymbolType.SUPER_WILD);
+                        fadeController.UnFadeTargetObject(slot.transform, slot.Symbol == SymbolType.wild || slot.Symbol == SymbolType.SUPER_WILD);
                         slot.Trigger();
                     }
                     

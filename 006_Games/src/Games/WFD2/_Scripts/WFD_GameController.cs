@@ -36,7 +36,7 @@ namespace Games.WFD2._Scripts
             base.Start();
             // Idle breakers are re-evaluated on every hardware context or state change.
             // Unsubscribed in OnDestroy.
-            Cabinet.hardwareControl.OnContextsOrStateChanged += ContextsOrStateChanged;
+            com.telbeno.cabinet.Cabinet.hardwareControl.OnContextsOrStateChanged += ContextsOrStateChanged;
 
             // Needs at least three distinct entries in bonusList. A shorter list throws out of
             // range, and a repeated bonus throws on the duplicate dictionary key.
@@ -50,7 +50,7 @@ namespace Games.WFD2._Scripts
 
         protected override void OnDestroy()
         {
-            Cabinet.hardwareControl.OnContextsOrStateChanged -= ContextsOrStateChanged;
+            com.telbeno.cabinet.Cabinet.hardwareControl.OnContextsOrStateChanged -= ContextsOrStateChanged;
             base.OnDestroy();
         }
 
@@ -59,9 +59,9 @@ namespace Games.WFD2._Scripts
         {
             // The grid is told the input mode before the base call, so it is set up before the
             // game starts.
-            wfd_GridController.SetServerStatus(SelectedInputMode == InputMode.ServerBased);
+            wfd_GridController.SetServerStatus(SelectedInputMode == InputMode.Server);
 
-            if (SelectedInputMode == InputMode.ServerBased)
+            if (SelectedInputMode == InputMode.Server)
                 wfd_ModularGrid.CurrentState = _Core._Scripts.GridState.Reveal;
 
             base.PlayLocalGame(ticketId);
@@ -71,13 +71,13 @@ namespace Games.WFD2._Scripts
         {
             base.OnServerTicketArrival(rawTicket, balances);
 
-            if (SelectedInputMode == InputMode.ServerBased)
+            if (SelectedInputMode == InputMode.Server)
                 wfd_GridController.OnTicketArrival();
         }
 
         public override void OnServerTicketFailed()
         {
-            if (SelectedInputMode == InputMode.ServerBased)
+            if (SelectedInputMode == InputMode.Server)
                 OnServerTicketFail?.Invoke();
         }
 
@@ -88,7 +88,7 @@ namespace Games.WFD2._Scripts
             {
                 if (!currentData.IsBonus)
                 {
-                    AddToWinOutputs(totalPrize);
+                    AddToWinOutputs(totalPrize, true);
                     return;
                 }
                 if (CurrentBonus != null)
@@ -139,7 +139,7 @@ namespace Games.WFD2._Scripts
 
         void IdleBreakerChecker()
         {
-            if (Cabinet.hardwareControl.ContextOwner != Cabinet.hardwareControl.baseGameContext)
+            if (com.telbeno.cabinet.Cabinet.hardwareControl.ContextOwner != com.telbeno.cabinet.Cabinet.hardwareControl.baseGameContext)
             {
                 if (idleBreakerRoutine != null)
                 {

@@ -140,7 +140,7 @@ namespace Games.WFD2._Scripts
 
         protected override void SetWinWithRollup(int nextValue, int startCash, int targetCashValue, bool skipBigWin)
         {
-            rollupRoutine = StartCoroutine(WinAmountRollup_Routine(new LayoutRollupData(startCash, targetCashValue, nextValue, false, Cabinet.model.currentPlay?.guid ?? new Guid())));
+            rollupRoutine = StartCoroutine(WinAmountRollup_Routine(new LayoutRollupData(startCash, targetCashValue, nextValue, false, com.telbeno.cabinet.Cabinet.model.currentPlay?.guid ?? new Guid())));
         }
 
         public void SetWinText(int value)

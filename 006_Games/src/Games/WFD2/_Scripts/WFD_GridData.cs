@@ -316,7 +316,7 @@ namespace Games.WFD2._Scripts
                         fp.symbols = symbols;
                         // More than one Wild counts as expanded. Two wilds give true and a single
                         // wild gives false.
-                        fp.expandedWild = symbols.Count(symb => symb == SymbolType.Wild) > 1;
+                        fp.expandedWild = symbols.Count(symb => symb == SymbolType.wild) > 1;
                     }
 
                     if (item.ContainsKey("gameplay"))

@@ -161,7 +161,7 @@ namespace Games.WFD2._Scripts
 
             SoundManager.Instance.StopSource(winSfxTimeline);
 
-            StartCoroutine(CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(1, 0, 1), Interpolator.Get(EaseStyle.EaseOutQuad),
+            StartCoroutine(CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(1, 0, 1), Interpolator.Get(EaseStyle.QuadEaseOut),
             (onUpdate) =>
             {
                 skipButtonAlpha = onUpdate.value;
@@ -204,7 +204,7 @@ namespace Games.WFD2._Scripts
                      base.LevelWillChange(newLevel, rollupAnimRoutine);
 
                      rollupRampSpeedCoroutine = rollupCoroutineHandler.StartCoroutine(CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(startSpeed, 1, 1),
-                     Interpolator.Get(EaseStyle.EaseInQuad),
+                     Interpolator.Get(EaseStyle.QuadEaseIn),
                          (onUpdate) =>
                          {
                              rollupAnimRoutine.speed = onUpdate.value;
@@ -219,7 +219,7 @@ namespace Games.WFD2._Scripts
 
         protected override IEnumerator GrowingWinStart()
         {
-            var currentController = WFD_GameController.Instance.InstanceAs<WFD_GameController>();
+            var currentController = WFD_GameController.InstanceAs<WFD_GameController>();
             // maxPrize is the top of the rollup time and scale ranges, so it is read before any
             // rollup starts.
             maxPrize = currentController.ServerData.GetCurrentPaytable().GetHighestPrizeValue();
@@ -236,7 +236,7 @@ namespace Games.WFD2._Scripts
             prizeText.canvasRenderer.SetAlpha(1f);
             WFD_GameLayout.Instance.cabinetLightController.Play("GrowingWin");
 
-            yield return CoroutineUtility.FloatRoutine(0f, 1f, 1, EaseStyle.EaseOutQuad,
+            yield return CoroutineUtility.FloatRoutine(0f, 1f, 1, EaseStyle.QuadEaseOut,
             (onUpdate) =>
             {
                 float value = onUpdate.value;
@@ -251,7 +251,7 @@ namespace Games.WFD2._Scripts
         {
             skipButton.Disabled = false;
 
-            StartCoroutine(CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(0, 1, .25f), Interpolator.Get(EaseStyle.EaseOutQuad),
+            StartCoroutine(CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(0, 1, .25f), Interpolator.Get(EaseStyle.QuadEaseOut),
             (result) =>
             {
                 skipButtonAlpha = result.value;
@@ -289,7 +289,7 @@ namespace Games.WFD2._Scripts
             skipButton.Disabled = true;
             yield return _Core._Scripts.Utility.WaitForSecondsCustom.Get(.5f, true);
             OnGrowingWinEndFadeStarted?.Invoke();
-            yield return CoroutineUtility.FloatRoutine(1f, 0f, 0.5f, EaseStyle.EaseOutQuad,
+            yield return CoroutineUtility.FloatRoutine(1f, 0f, 0.5f, EaseStyle.QuadEaseOut,
             (onUpdate) =>
             {
                 float value = onUpdate.value;

@@ -85,7 +85,7 @@ namespace Games.WFD2._Scripts
         {
             // The handle is kept so that StopRollUpLoop stops this exact source and no other
             // effect.
-            rollUpAudioPoolObject = Singleton<SoundManager>.Instance.PlayTimeline(rollupLoopAudioClip, EAudioType.Effect);
+            rollUpAudioPoolObject = Singleton<SoundManager>.Instance.PlayTimeline(rollupLoopAudioClip, EAudioType.SFX);
         }
         
         private void StopRollUpLoop()

@@ -70,7 +70,7 @@ namespace Games.WFD2._Scripts
         /// <param name="totalWin">Total win.</param>
         private IEnumerator SetTotalWinRollupCoroutine(int currentWin, int totalWin) {
             // The roll-up always lasts about one second, whatever the amount.
-            rollUpSfxPoolObject = Singleton<SoundManager>.Instance.PlayTimeline(RollupLoopSfx, EAudioType.Master);
+            rollUpSfxPoolObject = Singleton<SoundManager>.Instance.PlayTimeline(RollupLoopSfx, EAudioType.SFX);
             for (float time = 0; time < 1; time += Time.deltaTime)
             {
                 // The curve maps time to a fraction of the gap. From 100 to 500 with a curve value

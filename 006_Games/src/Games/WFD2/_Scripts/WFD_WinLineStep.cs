@@ -46,7 +46,7 @@ namespace Games.WFD2._Scripts
                 // WinLineLoopStartDelaySeconds, and the waiting state returns to WinLineLoop.
                 case GridState.WinLineLoop:
                     modularGrid.CurrentState = GridState.WaitingWinLineLoopFinish;
-                    _timedEvents.AddTimedEvent(nameof(MoveToWinLineLoop), WinLineLoopStartDelaySeconds, WinLineLoopCheck);
+                    _timedEvents.AddTimedEvent("MoveToWinLineLoop", WinLineLoopStartDelaySeconds, WinLineLoopCheck);
                     break;
                 case GridState.WaitingWinLineLoopFinish:
                     modularGrid.CurrentState = GridState.WinLineLoop;
