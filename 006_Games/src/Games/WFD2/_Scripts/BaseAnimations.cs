@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using com.telbeno.cabinet;
-using com.telbeno.cabinet.hal;
-using com.telbeno.common;
 using com.telbeno.common.log;
 using DG.Tweening;
 using QuavoVia.Pool;

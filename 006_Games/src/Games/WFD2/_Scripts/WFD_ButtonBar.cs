@@ -1,7 +1,6 @@
 namespace Games.WFD2._Scripts
 {
     using _Core._Scripts;
-    using com.telbeno.cabinet.utils;
     using UnityEngine;
     using UnityEngine.UI;
 

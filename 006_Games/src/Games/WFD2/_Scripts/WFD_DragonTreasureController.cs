@@ -4,8 +4,6 @@ using System.Linq;
 using _Core._Scripts;
 using _Core._Scripts.Utility;
 using com.telbeno.cabinet.context;
-using com.telbeno.cabinet.hal;
-using com.telbeno.cabinet.utils;
 using com.telbeno.common.model;
 using DG.Tweening;
 using Games.WFD2._Scripts;

@@ -11,7 +11,6 @@ using UnityEngine.UI;
 using Debug = UnityEngine.Debug;
 using com.telbeno.cabinet;
 using com.telbeno.cabinet.context;
-using com.telbeno.cabinet.hal;
 using com.telbeno.common.model;
 using com.telbeno.common.log;
 
