@@ -1,4 +1,3 @@
-using Cysharp.Threading.Tasks;
 using QuavoVia.Easing;
 using System.Collections;
 using System.Collections.Generic;
@@ -6,22 +5,14 @@ using System;
 using System.Linq;
 using _Core._Scripts.Utility;
 using com.telbeno.cabinet;
-using com.telbeno.cabinet.config;
 using com.telbeno.cabinet.context;
-using com.telbeno.cabinet.defs;
 using com.telbeno.cabinet.events;
 using com.telbeno.cabinet.gamefsm;
-using com.telbeno.cabinet.hal.defs;
-using com.telbeno.cabinet.hal.global;
-using com.telbeno.cabinet.hal.model;
 using com.telbeno.common;
 using com.telbeno.common.log;
 using com.telbeno.common.model;
 using com.telbeno.common.network;
-using HardwareUtility;
 using NaughtyAttributes;
-using static UnityEngine.Rendering.DebugUI;
-using UMessage = com.telbeno.utility.i18n.Text;
 using offlinePlayHandlerNS;
 using UnityEngine;
 using com.telbeno.cabinet.model;
@@ -230,9 +221,9 @@ public abstract class AbstractGameController : Singleton<AbstractGameController>
         buttonBar.OnToggleHelpScreenActionEvent += OnToggleHelpScreenAction;
 
 
-        // Without an IDENTIFY context, scene load, readiness and the default wager are triggered
+        // Without an GAME_LOADING context, scene load, readiness and the default wager are triggered
         // here instead of waiting for SceneLoader.
-        if (!GameTerminal.Instance.hardwareControl.containsAny(new ControlContext[] { ControlContext.IDENTIFY }))
+        if (!GameTerminal.Instance.hardwareControl.containsAny(new ControlContext[] { ControlContext.GAME_LOADING }))
         {
             OnSceneLoaded();
             OnGameReadyToInitialize();
@@ -250,10 +241,10 @@ public abstract class AbstractGameController : Singleton<AbstractGameController>
     {
         switch (controlEvent.type)
         {
-            case ControlEventType.BUTTON_BAR:
+            case ControlEventType.STATE_UPDATE:
                 // Buttons are enabled only when the button bar owns the hardware context and is
                 // not blocked. They are shown active only while play or select is active.
-                bool buttonBarTarget = gameTerminal.hardwareControl.ContextOwner == ControlContext.BUTTON_BAR;
+                bool buttonBarTarget = gameTerminal.hardwareControl.ContextOwner == ControlContext.GAME_IDLE;
                 bool buttonsEnabled = (!controlEvent.state.buttonBarBlocked && buttonBarTarget);
                 bool buttonsCanBeEnabled = controlEvent.state.playActive || controlEvent.state.selectActive;
                 buttonBar.SetButtonsEnabled(buttonsEnabled);
@@ -314,11 +305,11 @@ public abstract class AbstractGameController : Singleton<AbstractGameController>
 
             // Cabinet buttons are ignored during hack autoplay and whenever the button bar does
             // not own input.
-            case ControlEventType.CABINET_ACTION:
+            case ControlEventType.BUTTON_DOWN:
                 if (GameTerminal.Instance.isHacksEnabled && Singleton<AutoplayTerminal>.Instance.Active)
                     return;
 
-                if (gameTerminal.hardwareControl.ContextOwner != ControlContext.BUTTON_BAR)
+                if (gameTerminal.hardwareControl.ContextOwner != ControlContext.GAME_IDLE)
                     return;
 
                 if (controlEvent.action == ButtonAction.CASHOUT)
@@ -332,14 +323,14 @@ public abstract class AbstractGameController : Singleton<AbstractGameController>
                 }
                 return;
 
-            case ControlEventType.FREE_PLAY:
+            case ControlEventType.BUTTON_UP:
                 return;
 
-            case ControlEventType.CASH_OUT:
+            case ControlEventType.KEY_ON:
                 if (GameTerminal.Instance.isHacksEnabled && Singleton<AutoplayTerminal>.Instance.Active)
                     return;
 
-                if (gameTerminal.hardwareControl.ContextOwner != ControlContext.BUTTON_BAR)
+                if (gameTerminal.hardwareControl.ContextOwner != ControlContext.GAME_IDLE)
                     return;
 
                 // MENU opens the operator menu, except while hack autoplay is active.
@@ -391,19 +382,19 @@ public abstract class AbstractGameController : Singleton<AbstractGameController>
     }
 
     /// <summary>
-    /// REQUEST_LOBBY is held while the lobby request is pending. If a rollup interruption is
+    /// REQUESTED_LOBBY is held while the lobby request is pending. If a rollup interruption is
     /// already running, the context is released and this request is dropped; otherwise the lobby is
     /// requested once the interruption finishes.
     /// </summary>
     public virtual void OnReturnToLobbyAction()
     {
         // Take lock context while Lobby is requested
-        gameTerminal.hardwareControl.contextEnter(ControlContext.REQUEST_LOBBY);
+        gameTerminal.hardwareControl.contextEnter(ControlContext.REQUESTED_LOBBY);
         if (layout.RollupActive)
         {
             if (layout.isInterruptingRollup)
             {
-                gameTerminal.hardwareControl.contextExit(ControlContext.REQUEST_LOBBY);
+                gameTerminal.hardwareControl.contextExit(ControlContext.REQUESTED_LOBBY);
             }
             else
                 layout.InterruptRollup(() => gameTerminal.RequestLobby());
@@ -418,7 +409,7 @@ public abstract class AbstractGameController : Singleton<AbstractGameController>
     public virtual void OnPlayAction()
     {
         // Take lock context while Play action is executed
-        GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.PLAY);
+        GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.PLAYING);
 
         // A press during an ongoing rollup interruption is ignored. A press during a plain rollup
         // first interrupts it, then plays.
@@ -454,7 +445,7 @@ public abstract class AbstractGameController : Singleton<AbstractGameController>
         if (pulltabsPlayer.CashAmount < CurrentWager)
         {
             logger.PLAYER_DEBUG(GameLogCategory.BUTTON_BAR, "PlayLocalGame: returned because balance is insufficient.");
-            GameTerminal.Instance.hardwareControl.contextExit(ControlContext.PLAY);
+            GameTerminal.Instance.hardwareControl.contextExit(ControlContext.PLAYING);
             return;
         }
 

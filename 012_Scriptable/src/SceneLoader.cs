@@ -1,4 +1,6 @@
 using System;
+using com.telbeno.cabinet;
+using Packages.telbeno_common.Runtime.Utils;
 using System.Collections;
 using System.Collections.Generic;
 using _Core._Scripts.Utility;
@@ -263,7 +265,7 @@ public class SceneLoader : MonoBehaviour
     /// </summary>
     public static void OnHardwareControl(com.telbeno.cabinet.context.ControlEvent controlEvent)
     {
-        if (controlEvent.type == com.telbeno.cabinet.context.ControlEventType.PRESS &&
+        if (controlEvent.type == com.telbeno.cabinet.context.ControlEventType.BUTTON_DOWN &&
             GameTerminal.Instance.GameController != null)
         {
             GameTerminal.Instance.GameController.OnHardwareControl(controlEvent);

@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using QuavoVia.Easing;
 using QuavoVia.Pool;
 using UnityEngine;
-using QuavoVia.Event;
 using _Core._Scripts.Utility;
 using UnityEngine.Audio;
-using UnityEngine.Diagnostics;
 
 [RequireComponent(typeof(SFXPoolManager))]
 public class SoundManager : Singleton<SoundManager>
@@ -880,7 +878,7 @@ public class SoundManager : Singleton<SoundManager>
 
     public IEnumerator StopSourceDelayedRoutine(AudioPoolObject source, float delay, bool useFadeout = false, float fadeoutDuration = 0.15f)
     {
-        yield return YieldInstructionUtility.RequestWaitForSeconds(delay, rightAway: true);
+        yield return YieldInstructionUtility.RequestWaitForSeconds(delay);
 
         if (useFadeout)
         {
@@ -894,7 +892,7 @@ public class SoundManager : Singleton<SoundManager>
 
     public IEnumerator StopSourceDelayedRoutine(AudioSource source, float delay, bool useFadeout = false, float fadeoutDuration = 0.15f)
     {
-        yield return YieldInstructionUtility.RequestWaitForSeconds(delay, rightAway: true);
+        yield return YieldInstructionUtility.RequestWaitForSeconds(delay);
         
         if (useFadeout)
         {
