@@ -405,7 +405,7 @@ public class WFD_QuickCashController : BonusBase
 
     public void ListenToTapOnPopup()
     {
-        GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.attractMode, OnTapPopup);
+        GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.ATTRACT_MODE, OnTapPopup);
     }
 
     public void OnTapPopup()
@@ -431,7 +431,7 @@ public class WFD_QuickCashController : BonusBase
 
         switch (controlEvent.type)
         {
-            case ControlEventType.button:
+            case ControlEventType.BUTTON_UP:
                 if (controlEvent.action == ButtonAction.pressEnd ||
                     controlEvent.action == ButtonAction.pressStart)
                 {
@@ -439,7 +439,7 @@ public class WFD_QuickCashController : BonusBase
                 }
 
                 break;
-            case ControlEventType.input:
+            case ControlEventType.STATE_UPDATE:
                 // Input events finish the popup only when autoplay is active and hacks are
                 // enabled.
                 if (Singleton<AutoplayTerminal>.Instance != null)
@@ -462,7 +462,7 @@ public class WFD_QuickCashController : BonusBase
             obj.stopped -= OnPopupEndTimelineFinished;
             // Leaves the attract-mode context entered in ListenToTapOnPopup, so the handler stops
             // receiving hardware taps.
-            GameTerminal.Instance.hardwareControl.contextExit(ControlContext.attractMode);
+            GameTerminal.Instance.hardwareControl.contextExit(ControlContext.ATTRACT_MODE);
             OnPlaysValueChangedEvent?.Invoke(0, maxPlayCount);
             introTimelineObjectsCanvasGrp.alpha = 0f;
             introTimelineObjectsCanvasGrp.blocksRaycasts = false;

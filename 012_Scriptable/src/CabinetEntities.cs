@@ -382,6 +382,7 @@ public enum SymbolType
     RED_EGG = 73,
     WFD_Dragon = 74,
     WFD_Egg = 75,
+    RedWild = 76,
 }
 
 public enum EButtonState

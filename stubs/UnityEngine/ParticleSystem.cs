@@ -5,7 +5,12 @@ namespace UnityEngine
     {
         public bool isPlaying { get; private set; }
 
-        public void Play(bool withChildren = true)
+        public void Play()
+        {
+            Play(true);
+        }
+
+        public void Play(bool withChildren)
         {
             Set(true, withChildren);
         }

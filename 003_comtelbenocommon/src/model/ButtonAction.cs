@@ -29,6 +29,11 @@ namespace com.telbeno.common.model
         COLLECT,
         COLLECT_PRIMARY,
         COLLECT_SECONDARY,
-        GAMBLE
+        GAMBLE,
+        // The WFD game's (006) popups close on these
+        CONTINUE,
+        ENTER,
+        pressStart,
+        pressEnd
     }
 }

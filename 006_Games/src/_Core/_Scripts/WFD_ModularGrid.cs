@@ -131,7 +131,7 @@ namespace _Core._Scripts
 			for (int i = 0; i < gridSlots.Count; ++i)
 			{
 				var gridSlot = gridSlots[i];
-				gridSlot.SetCoords(bounds.OneToBiDimensionalIterator(i));
+				gridSlot.SetCoords(GridExtensions.OneToBiDimensionalIterator(bounds, i));
 				slots.Add(gridSlot);
 
 				// Slots past the end of startingSymbols keep whatever symbol they had.

@@ -27,6 +27,21 @@ namespace core.models
             /// </summary>
             public string bonus;
             public GameplayData gameplay;
+
+            /// <summary>
+            /// The free plays the play awards, in the order they are shown; null when there are none.
+            /// </summary>
+            public FreeplayData[] freeplays;
+
+            /// <summary>
+            /// Prizes of a free play's linked symbols (the coins a hold-and-respin pays).
+            /// </summary>
+            public TicketPrizeModel[] linked_prizes;
+        }
+
+        public class FreeplayData
+        {
+            public PlayData play;
         }
 
         public class GameplayData

@@ -318,7 +318,7 @@ namespace Games.WFD2._Scripts
 
             switch (controlEvent.type)
             {
-                case ControlEventType.CONTROL_BUTTON:
+                case ControlEventType.BUTTON_UP:
                     // Only CONTINUE or ENTER closes the popup. Other buttons are ignored and the
                     // POPUP context stays entered.
                     if (controlEvent.action == ButtonAction.CONTINUE || controlEvent.action == ButtonAction.ENTER)
@@ -326,7 +326,7 @@ namespace Games.WFD2._Scripts
                         FinishPopup();
                     }
                     break;
-                case ControlEventType.AUTOPLAY:
+                case ControlEventType.STATE_UPDATE:
                     // Autoplay closes the popup only with hacks enabled and an active autoplay
                     // terminal.
                     if (GameTerminal.Instance.isHacksEnabled && Singleton<AutoplayTerminal>.Instance != null)

@@ -271,7 +271,7 @@ namespace Games.WFD2._Scripts
                     } 
                 } break; 
                  
-                case ControlEventType.AUTOPLAY_STATE: 
+                case ControlEventType.STATE_UPDATE: 
                 { 
                     if (AutoplayTerminal.Instance != null) 
                     { 
@@ -414,7 +414,7 @@ namespace Games.WFD2._Scripts
                 fs_incrementCustomAudioClip.Play();
                 (Singleton<AbstractGameController>.Instance).TakeGameRecall("RETRIGGER", .5f);
                 featureIntroCustomAudioClip.Play();
-                yield return awardsDirector.PlayDelayed(0f, 0f);
+                yield return awardsDirector.PlayDelayed(0f);
                 infoPanel.SetTotalPlays(totalPlays);
                 OnPlaysValueChangedEvent?.Invoke(playIndex + 1, totalPlays);
                 SetSkipDisabledStatus(false);

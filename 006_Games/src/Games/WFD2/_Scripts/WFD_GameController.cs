@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using com.telbeno.cabinet;
+using com.telbeno.cabinet.context;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Playables;
@@ -139,7 +140,7 @@ namespace Games.WFD2._Scripts
 
         void IdleBreakerChecker()
         {
-            if (com.telbeno.cabinet.Cabinet.hardwareControl.ContextOwner != com.telbeno.cabinet.Cabinet.hardwareControl.baseGameContext)
+            if (com.telbeno.cabinet.Cabinet.hardwareControl.ContextOwner != ControlContext.GAME_IDLE)
             {
                 if (idleBreakerRoutine != null)
                 {

@@ -86,6 +86,12 @@ namespace com.telbeno.cabinet.context
         AUTOPLAY = ControlContext.MODE + 1,
         INFO_BUTTON_ONLY = ControlContext.AUTOPLAY + 1,
         BUTTONS_FUNCTIONAL_ONLY = ControlContext.INFO_BUTTON_ONLY + 1,
-        ANY_WITHIN_RUNNING = ControlContext.BUTTONS_FUNCTIONAL_ONLY + 1
+        ANY_WITHIN_RUNNING = ControlContext.BUTTONS_FUNCTIONAL_ONLY + 1,
+        /// <summary>
+        /// Contexts the WFD game (006) enters while one of its popups waits for a tap.
+        /// </summary>
+        POPUP = ControlContext.ANY_WITHIN_RUNNING + 1,
+        FIRE_DRAGON_INTERACT = ControlContext.POPUP + 1,
+        ATTRACT_MODE = ControlContext.FIRE_DRAGON_INTERACT + 1
     }
 }
