@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using com.telbeno.cabinet;
-using com.telbeno.common;
 using com.telbeno.common.log;
 using QuavoVia.Pool;
 using Spine.Unity;

@@ -5,7 +5,6 @@ using DG.Tweening;
 using Spine;
 using Spine.Unity;
 using UnityEngine;
-using com.telbeno.common;
 using com.telbeno.common.log;
 using Sirenix.OdinInspector;
 using UnityEngine.Timeline;
