@@ -35,8 +35,51 @@ namespace Utf8Json
             bool excludeNull = resolver is Resolvers.StandardResolver standard && standard.ExcludesNull;
             return new JsonSerializerSettings
             {
-                NullValueHandling = excludeNull ? NullValueHandling.Ignore : NullValueHandling.Include
+                NullValueHandling = excludeNull ? NullValueHandling.Ignore : NullValueHandling.Include,
+                Converters = { new PlainObjectConverter() }
             };
+        }
+
+        /// <summary>
+        /// As Utf8Json reads a value typed object: an object is a Dictionary&lt;string, object&gt;,
+        /// an array a List&lt;object&gt;, a number a double.
+        /// </summary>
+        private class PlainObjectConverter : JsonConverter
+        {
+            public override bool CanWrite => false;
+
+            public override bool CanConvert(Type objectType) => objectType == typeof(object);
+
+            public override object ReadJson(Newtonsoft.Json.JsonReader reader, Type objectType, object existingValue, Newtonsoft.Json.JsonSerializer serializer)
+            {
+                return Plain(Newtonsoft.Json.Linq.JToken.ReadFrom(reader));
+            }
+
+            private static object Plain(Newtonsoft.Json.Linq.JToken token)
+            {
+                switch (token)
+                {
+                    case Newtonsoft.Json.Linq.JObject o:
+                        var map = new System.Collections.Generic.Dictionary<string, object>();
+                        foreach (var p in o.Properties()) map[p.Name] = Plain(p.Value);
+                        return map;
+                    case Newtonsoft.Json.Linq.JArray a:
+                        var list = new System.Collections.Generic.List<object>();
+                        foreach (var item in a) list.Add(Plain(item));
+                        return list;
+                    case Newtonsoft.Json.Linq.JValue v when v.Type == Newtonsoft.Json.Linq.JTokenType.Integer || v.Type == Newtonsoft.Json.Linq.JTokenType.Float:
+                        return Convert.ToDouble(v.Value, System.Globalization.CultureInfo.InvariantCulture);
+                    case Newtonsoft.Json.Linq.JValue v:
+                        return v.Value;
+                    default:
+                        return null;
+                }
+            }
+
+            public override void WriteJson(Newtonsoft.Json.JsonWriter writer, object value, Newtonsoft.Json.JsonSerializer serializer)
+            {
+                throw new NotSupportedException();
+            }
         }
     }
 }
