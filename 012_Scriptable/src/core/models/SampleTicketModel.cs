@@ -29,19 +29,16 @@ namespace core.models
             public GameplayData gameplay;
 
             /// <summary>
-            /// The free plays the play awards, in the order they are shown; null when there are none.
+            /// The grid's symbol names, one array per reel.
             /// </summary>
-            public FreeplayData[] freeplays;
+            public string[][] symbols;
+            public TicketPrizeModel[] prizes;
+            public TicketPrizeModel[] linked_prizes;
 
             /// <summary>
-            /// Prizes of a free play's linked symbols (the coins a hold-and-respin pays).
+            /// The free plays the play awards, each with its own play.
             /// </summary>
-            public TicketPrizeModel[] linked_prizes;
-        }
-
-        public class FreeplayData
-        {
-            public PlayData play;
+            public TicketFreePlayEntryModel[] freeplays;
         }
 
         public class GameplayData

@@ -1,22 +1,19 @@
 namespace core.models
 {
     /// <summary>
-    /// One prize of a ticket's play: what it pays and which cells pay it. symbols and values are
-    /// indexed [column][row], like the play's symbols.
+    /// One prize of a ticket's play, as the server sends it: its amount in cents, its kind (e.g.
+    /// CASH_WIN, MAJOR, GRAND) and, for a linked prize, the amounts per reel and row.
     /// </summary>
     public class TicketPrizeModel
     {
-        public string kind;
         public int prize;
+        public string kind;
 
         /// <summary>
-        /// True on the cells the prize counts.
+        /// For a linked prize, true on the cells it counts, per reel and row.
         /// </summary>
         public bool[][] symbols;
 
-        /// <summary>
-        /// The value each cell shows.
-        /// </summary>
         public int[][] values;
     }
 }
