@@ -22,7 +22,7 @@ namespace Program.Tests.WFD2
         internal static WFD_GridData Read(string play, bool useScatter = false, List<SymbolType> expectationSymbols = null)
         {
             _ = TestSupport.LogFolder;
-            if (Object.FindObjectOfType<WFD_GameController>() == null)
+            if (!(AbstractGameController.Instance is WFD_GameController))
             {
                 var controller = new GameObject("WFD_GameController").AddComponent<WFD_GameController>();
                 var serverData = new GameServerData();
