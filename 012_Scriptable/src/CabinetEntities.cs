@@ -364,6 +364,47 @@ public enum SymbolType
     M,
     JackpotTrigger,
     COLLECT,
+    // Symbols of the WFD game (006)
+    apsymbol,
+    apsymbol0,
+    apsymbol1,
+    apsymbol2,
+    apsymbol3,
+    apsymbol4,
+    Scatter,
+    SCATTER,
+    SuperWild,
+    SUPER_WILD,
+    IdolRed,
+    Coin,
+    Random5x3,
+    B1,
+    B2,
+    K1,
+    K3,
+    S1,
+    S10,
+    D4,
+    D10,
+    BLANK,
+    SEVENLOCK,
+    DRAGON_BORN,
+    DRAGON_FIRELINK,
+    M10000,
+    RED,
+    GREEN,
+    BLUE,
+    GOLD,
+    MultiplierAlphaAlpha,
+    VALUE_MULTIPLIER,
+    RED_MULTIPLIER,
+    BLUE_MULTIPLIER,
+    GOLDEN_MULTIPLIER,
+    RED_SILVER_MULTIPLIER,
+    RED_EGG,
+    WFD_Dragon,
+    WFD_Egg,
+    RedWild,
 }
 
 public enum EButtonState
@@ -407,7 +448,13 @@ public enum GameLogCategory
     GAME,
     GAME_CONTROLLER,
     BONUS,
-    HARDWARE
+    HARDWARE,
+    // Categories of the WFD game (006)
+    BESPOKE,
+    Core,
+    EVENT_DATA,
+    UI,
+    WFD
 };
 
 public enum InputMode
@@ -417,7 +464,10 @@ public enum InputMode
     DemoMode,
     TicketDummy,
     Cheat,
-    UiTouch
+    UiTouch,
+    // Play modes the WFD game (006) keeps its collector progress under
+    Normal,
+    FreeSpin
 }
 
 #endregion

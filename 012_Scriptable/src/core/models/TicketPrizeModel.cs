@@ -8,6 +8,12 @@ namespace core.models
     {
         public int prize;
         public string kind;
+
+        /// <summary>
+        /// For a linked prize, true on the cells it counts, per reel and row.
+        /// </summary>
+        public bool[][] symbols;
+
         public int[][] values;
     }
 }

@@ -2,10 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using com.telbeno.cabinet;
-using com.telbeno.common;
 using com.telbeno.common.log;
-using DragonLogic.LoaderLogicHandler;
-using Games.PulltabsEngine;
 using QuavoVia.Pool;
 using Spine.Unity;
 using UnityEngine;
@@ -14,7 +11,6 @@ using UnityEngine.Serialization;
 using UnityEngine.Video;
 using _Core._Scripts;
 using _Core._Scripts.Entities;
-using _Core._Scripts.LogicScripts;
 using _Core._Scripts.Utility;
 using log = com.telbeno.common.log;
 
@@ -241,7 +237,7 @@ namespace Games.WFD2._Scripts
 
         private void PlaySfx()
         {
-            sfxInstance = Singleton<SoundManager>.Instance.PlayTimeline(sfx, EAudioType.sfx);
+            sfxInstance = Singleton<SoundManager>.Instance.PlayTimeline(sfx, EAudioType.SFX);
         }
     }
 }

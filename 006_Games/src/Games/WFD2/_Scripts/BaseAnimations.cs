@@ -2,15 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using com.telbeno.cabinet;
-using com.telbeno.cabinet.hal;
-using com.telbeno.common;
 using com.telbeno.common.log;
 using DG.Tweening;
-using DragonLogic.LoaderLogicHandler;
-using Games.PulltabsEngine;
-using Games.WKD2.Core;
-using GFlex.Utils;
-using QuavoVia.CurrencyManager;
 using QuavoVia.Pool;
 using Sirenix.OdinInspector;
 using Spine;
@@ -22,8 +15,6 @@ using UnityEngine.UI;
 using UnityEngine.Video;
 using _Core._Scripts;
 using _Core._Scripts.Entities;
-using _Core._Scripts.Logic.Collector;
-using _Core._Scripts.LogicScripts;
 using _Core._Scripts.Utility;
 
 namespace Games.WFD2._Scripts

@@ -2,18 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using _Core._Scripts;
-using _Core._Scripts.SO;
 using _Core._Scripts.Utility;
-using Audio;
 using com.telbeno.cabinet.context;
-using com.telbeno.cabinet.hal;
-using com.telbeno.cabinet.utils;
 using com.telbeno.common.model;
 using DG.Tweening;
-using Games._Scripts.Data.GridData.Paytable;
-using Games._Scripts.Utility;
 using Games.WFD2._Scripts;
-using Models;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Playables;
@@ -63,7 +56,7 @@ namespace Games.WFD2._Scripts
         [SerializeField] private CustomAudioClip freeSpinDecrementCustomAudioClip;
         [SerializeField] private CustomAudioClip popOutCustomAudioClip;
         [SerializeField] private CustomAudioClip winCollectionSFX;
-        protected WFD_GameController gameController => Singleton<_Core._Scripts.AbstractGameController>.InstanceAs<WFD_GameController>();
+        protected WFD_GameController gameController => Singleton<AbstractGameController>.InstanceAs<WFD_GameController>();
         [SerializeField] private TextMeshProUGUI winUpToText;
         [SerializeField] private TextMeshProUGUI miniText;
         [SerializeField] private TextMeshProUGUI minorText;
@@ -325,7 +318,7 @@ namespace Games.WFD2._Scripts
 
             switch (controlEvent.type)
             {
-                case ControlEventType.CONTROL_BUTTON:
+                case ControlEventType.BUTTON_UP:
                     // Only CONTINUE or ENTER closes the popup. Other buttons are ignored and the
                     // POPUP context stays entered.
                     if (controlEvent.action == ButtonAction.CONTINUE || controlEvent.action == ButtonAction.ENTER)
@@ -333,7 +326,7 @@ namespace Games.WFD2._Scripts
                         FinishPopup();
                     }
                     break;
-                case ControlEventType.AUTOPLAY:
+                case ControlEventType.STATE_UPDATE:
                     // Autoplay closes the popup only with hacks enabled and an active autoplay
                     // terminal.
                     if (GameTerminal.Instance.isHacksEnabled && Singleton<AutoplayTerminal>.Instance != null)

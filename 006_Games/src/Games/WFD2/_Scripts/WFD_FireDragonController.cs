@@ -3,22 +3,16 @@ using System.Collections;
 using System.Collections.Generic;
 using _Core._Scripts;
 using _Core._Scripts.Utility;
-using Pilot.Client.Core;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Playables;
 using UnityEngine.UI;
-using Pilot.Common.Common.Log;
-using Pilot.Common;
 using Debug = UnityEngine.Debug;
 using com.telbeno.cabinet;
 using com.telbeno.cabinet.context;
-using com.telbeno.cabinet.hal;
 using com.telbeno.common.model;
 using com.telbeno.common.log;
-using Pilot.Common.Common.Architecture.Singletons;
-using Pilot.Common.Common.Managers;
 
 namespace Games.WFD2._Scripts
 {
@@ -277,7 +271,7 @@ namespace Games.WFD2._Scripts
                     } 
                 } break; 
                  
-                case ControlEventType.AUTOPLAY_STATE: 
+                case ControlEventType.STATE_UPDATE: 
                 { 
                     if (AutoplayTerminal.Instance != null) 
                     { 
@@ -420,7 +414,7 @@ namespace Games.WFD2._Scripts
                 fs_incrementCustomAudioClip.Play();
                 (Singleton<AbstractGameController>.Instance).TakeGameRecall("RETRIGGER", .5f);
                 featureIntroCustomAudioClip.Play();
-                yield return awardsDirector.PlayDelayed(0f, 0f);
+                yield return awardsDirector.PlayDelayed(0f);
                 infoPanel.SetTotalPlays(totalPlays);
                 OnPlaysValueChangedEvent?.Invoke(playIndex + 1, totalPlays);
                 SetSkipDisabledStatus(false);

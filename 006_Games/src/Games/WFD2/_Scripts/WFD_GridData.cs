@@ -5,6 +5,7 @@ using com.telbeno.utils;
 using core.models;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
+using SlotsGame.SharedResources;
 
 namespace Games.WFD2._Scripts
 {
@@ -315,7 +316,7 @@ namespace Games.WFD2._Scripts
                         fp.symbols = symbols;
                         // More than one Wild counts as expanded. Two wilds give true and a single
                         // wild gives false.
-                        fp.expandedWild = symbols.Count(symb => symb == SymbolType.Wild) > 1;
+                        fp.expandedWild = symbols.Count(symb => symb == SymbolType.wild) > 1;
                     }
 
                     if (item.ContainsKey("gameplay"))

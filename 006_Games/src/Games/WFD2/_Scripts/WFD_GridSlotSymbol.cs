@@ -1,14 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Cysharp.Threading.Tasks;
 using DG.Tweening;
 using Spine;
 using Spine.Unity;
 using UnityEngine;
-using com.telbeno.common;
 using com.telbeno.common.log;
-using Games.PulltabsEngine._Scripts;
 using Sirenix.OdinInspector;
 using UnityEngine.Timeline;
 using UnityEngine.Serialization;

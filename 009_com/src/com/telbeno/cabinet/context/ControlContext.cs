@@ -89,6 +89,12 @@ namespace com.telbeno.cabinet.context
         ANY_WITHIN_RUNNING = ControlContext.BUTTONS_FUNCTIONAL_ONLY + 1,
         ABSTRACT_PLAYER_MANAGER = ControlContext.ANY_WITHIN_RUNNING + 1,
         BUTTON_PANEL = ControlContext.ABSTRACT_PLAYER_MANAGER + 1,
-        CONTINUE = ControlContext.BUTTON_PANEL + 1
+        CONTINUE = ControlContext.BUTTON_PANEL + 1,
+        /// <summary>
+        /// Contexts the WFD game (006) enters while one of its popups waits for a tap.
+        /// </summary>
+        POPUP = ControlContext.CONTINUE + 1,
+        FIRE_DRAGON_INTERACT = ControlContext.POPUP + 1,
+        ATTRACT_MODE = ControlContext.FIRE_DRAGON_INTERACT + 1
     }
 }
