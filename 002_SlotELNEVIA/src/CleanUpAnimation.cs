@@ -1,4 +1,3 @@
-using _Core._Scripts.Core;
 using UnityEngine;
 
 namespace Slot.ELNEVIA

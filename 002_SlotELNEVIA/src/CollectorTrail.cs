@@ -1,4 +1,3 @@
-using _Core._Scripts.Extensions;
 using DG.Tweening;
 using QuavoVia.Easing;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using _Core._Scripts.Extensions;
 using _Core._Scripts.Utility;
 using DG.Tweening;
 using QuavoVia.Easing;

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using DG.Tweening;
 using DG.Tweening.Core;
 using DG.Tweening.Plugins.Options;
-using Slot;
-using Slot.Interface;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
@@ -65,7 +63,7 @@ namespace Slot.ELNEVIA {
 
         private IEnumerator MainRoutineInternal() {
             yield return BeginRoutine();
-            logger.PLAYER_DEBUG(GameLogCategory.BONUS_STATE_MACHINE, "Start Main sequence Bonus");
+            logger.PLAYER_DEBUG(GameLogCategory.GAME_FEATURE, "Start Main sequence Bonus");
             // The handle is kept so Skip can stop this routine.
             bonusMainCoroutine = StartCoroutine(MainRoutine());
             yield return waitWhileBonusRunning;
@@ -73,7 +71,7 @@ namespace Slot.ELNEVIA {
         }
 
         private IEnumerator BeginRoutine() {
-            logger.PLAYER_DEBUG(GameLogCategory.BONUS_STATE_MACHINE, "Start In Transition");
+            logger.PLAYER_DEBUG(GameLogCategory.GAME_FEATURE, "Start In Transition");
             InvokeOnTransitionInStartEvent();
             yield return TransitionInRoutineInternal();
             // Awake subscribed PlaySoundTrack here, so music starts before the bonus-started
@@ -87,7 +85,7 @@ namespace Slot.ELNEVIA {
         protected virtual IEnumerator EndRoutine() {
             // The 3 second pause also runs after a skip.
             yield return WaitForSecondsCustom.Get(3f);
-            logger.PLAYER_DEBUG(GameLogCategory.BONUS_STATE_MACHINE, "Start OUT Transition");
+            logger.PLAYER_DEBUG(GameLogCategory.GAME_FEATURE, "Start OUT Transition");
             // StopSoundTrack is subscribed here, so music stops before the out transition plays.
             InvokeOnTransitionOutStartEvent();
             yield return TransitionOutRoutineInternal();
@@ -111,7 +109,7 @@ namespace Slot.ELNEVIA {
         }
 
         public override void PlaySoundTrack() {
-            soundBGMSfx = Singleton<SoundManager>.Instance.PlayTimeline(soundtrack, EAudioType.BG);
+            soundBGMSfx = Singleton<SoundManager>.Instance.PlayTimeline(soundtrack, EAudioType.MUSIC);
         }
 
         public void StopSoundTrack() {
@@ -130,7 +128,7 @@ namespace Slot.ELNEVIA {
         /// after a skip.
         /// </summary>
         protected virtual void Skip() {
-            logger.PLAYER_DEBUG(GameLogCategory.BONUS_STATE_MACHINE, "Bonus Skipped");
+            logger.PLAYER_DEBUG(GameLogCategory.GAME_FEATURE, "Bonus Skipped");
             if (bonusMainCoroutine != null) {
                 StopCoroutine(bonusMainCoroutine);
             }

@@ -1,4 +1,3 @@
-using Slot.ELNEVIA;
 using UnityEngine;
 
 namespace Slot.ELNEVIA

@@ -1,9 +1,7 @@
 using System;
 using System.Collections;
-using _Core.Common.Scripts.Utils;
 using DG.Tweening;
 using QuavoVia.Easing;
-using Slot.ELNEVIA;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Playables;

@@ -1,6 +1,5 @@
 using QuavoVia.Easing;
 using UnityEngine;
-using Utility;
 
 namespace Slot.ELNEVIA
 {

@@ -4,7 +4,6 @@ using _Core._Scripts.Utility;
 using QuavoVia.Easing;
 using QuavoVia;
 using UnityEngine;
-using Utility;
 
 namespace Slot.ELNEVIA
 {

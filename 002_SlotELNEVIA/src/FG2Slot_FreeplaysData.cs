@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using ScriptsSharedByGames.Utils;
 using UnityEngine;
+using SlotsGame.SharedResources;
 
 namespace Slot.ELNEVIA
 {

@@ -3,37 +3,18 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
-using HotScreenFramework.NUI;
-using pilotgames.cabinet.common.logger;
-using Slot.ELNEVIA;
-using Small.CrossPromotion;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Rendering;
 using UnityEngine.Serialization;
 using UnityEngine.Video;
-using _Core._Scripts.Framework;
-using _Core._Scripts.Framework.Components;
-using _Core._Scripts.Framework.UI.Input;
-using _Core._Scripts.Framework.UI.NUI;
 using _Core._Scripts.Utility;
-using _Core._Slot_SM.Scripts.Framework.Components;
 using com.telbeno.cabinet;
 using com.telbeno.cabinet.context;
-using com.telbeno.cabinet.logger;
-using com.telbeno.cabinet.userinterface.bars.base_class;
-using com.telbeno.cabinet.userinterface.bars.model;
-using com.telbeno.cabinet.userinterface.bars.modules.denoms.utils;
-using com.telbeno.cabinet.userinterface.bars.modules.denoms.view;
 using com.telbeno.common.model;
-using HardwareHub;
-using MEC;
 using Newtonsoft.Json;
-using Slot.FG;
-using Slot.SM;
 using Spine.Unity;
 using UnityEngine.UI;
-using Logger = pilotgames.cabinet.common.logger.Logger;
 using Random = UnityEngine.Random;
 
 namespace Slot.ELNEVIA
@@ -140,7 +121,7 @@ namespace Slot.ELNEVIA
                 yield return WaitForSecondsCustom.Get(idlebreakerInterval, true);
                 if (!WinlineController.IsLoopingRunning)
                 {
-                    if (Cabinet.hardwareControl.ContextOwner == ControlContext.Game)
+                    if (Cabinet.hardwareControl.ContextOwner == ControlContext.GAME_IDLE)
                     {
                         basegameGrid.PlayIdleBreaker();
                     }
@@ -155,7 +136,7 @@ namespace Slot.ELNEVIA
         /// </summary>
         void IdleBreakerChecker()
         {
-            if (Cabinet.hardwareControl.ContextOwner != ControlContext.Game && idleBreakerRoutine != null)
+            if (Cabinet.hardwareControl.ContextOwner != ControlContext.GAME_IDLE && idleBreakerRoutine != null)
             {
                 StopCoroutine(idleBreakerRoutine);
                 idleBreakerRoutine = null;
@@ -279,7 +260,7 @@ namespace Slot.ELNEVIA
         {
             InvokeOnPrizeWinEvent();
             layout.UpdateWinOutput(amount, isAdditive, true, comingFrom, skipBigwin);
-            if (!gameTerminal.cabinetIntegration || this.inputMode == InputMode.Development)
+            if (!gameTerminal.cabinetIntegration || this.inputMode == InputMode.LocalSamples)
             {
                 CashAmount += amount;
             }
@@ -347,7 +328,7 @@ namespace Slot.ELNEVIA
 		{
             string ticket = null;
             
-            if (inputMode == InputMode.Development && TryGetComponent<LocalTicketController>(out var localTicketController))
+            if (inputMode == InputMode.LocalSamples && TryGetComponent<LocalTicketController>(out var localTicketController))
             {
                 ticket = localTicketController.GetNextTicket();
                 GameTerminal.Instance.currentTicket = ticket;
@@ -356,7 +337,7 @@ namespace Slot.ELNEVIA
             if (ticket == null)
             {
                 TextAsset ticketValue;
-                if (inputMode == InputMode.Development)
+                if (inputMode == InputMode.LocalSamples)
                 {
                     Debug.Log ("Returned no ticket string, using fallback: [Random Ticket]");
                     ticketValue = ticketSamples[Random.Range (0, ticketSamples.Length)];
@@ -419,8 +400,8 @@ namespace Slot.ELNEVIA
         {
             switch (controlEvent.type)
             {
-                case ControlEventType.BUTTONS:
-                    bool btnCtx = gameTerminal.hardwareControl.ContextOwner == ControlContext.Game;
+                case ControlEventType.STATE_UPDATE:
+                    bool btnCtx = gameTerminal.hardwareControl.ContextOwner == ControlContext.GAME_IDLE;
                     bool buttonBarEnabled = !controlEvent.state.buttonBarBlocked && btnCtx;
                     bool isGameState = controlEvent.state.playActive || controlEvent.state.selectActive;
                         // Button state is left alone while the game mode changes. The bar is only
@@ -428,7 +409,7 @@ namespace Slot.ELNEVIA
                         if (isGameModeChanging == false)
                         {
                             buttonBar.SetButtonsEnabled(buttonBarEnabled);
-                            if (Cabinet.network.networkManager.currentStatus == com.telbeno.common.network.NetworkManager.NetworkStatus.CONNECTED)
+                            if (Cabinet.network.networkManager.currentStatus == com.telbeno.common.network.NetworkManager.NetworkStatus.ONLINE)
 							{
 								ButtonBar.ToggleButtons(buttonBarEnabled && isGameState);
 							}
@@ -446,7 +427,7 @@ namespace Slot.ELNEVIA
                                 return;
                             }
                             // Autoplay only acts while UserInput is among the active contexts.
-                            if (!gameTerminal.hardwareControl.containsAny(new[] {ControlContext.UserInput}))
+                            if (!gameTerminal.hardwareControl.containsAny(new[] {ControlContext.CABINET_ENABLED}))
                             {
                                 return;
                             }
@@ -474,7 +455,7 @@ namespace Slot.ELNEVIA
                             {
                                 AutoplayTerminal.Instance.ExecuteAutoplayCallback(() =>
                                 {
-                                    logger.PLAYER_DEBUG(com.telbeno.cabinet.logger.GameLogCategory.SERIAL_COMM, "Playing local game");
+                                    logger.PLAYER_DEBUG(GameLogCategory.AUTOPLAY, "Playing local game");
                                     ButtonBar.ExecutePlaySimulateClick();
                                 });
                             }
@@ -483,7 +464,7 @@ namespace Slot.ELNEVIA
                     break; 
                 // Physical play, select and cashout presses are ignored while test autoplay is
                 // active.
-                case ControlEventType.BUTTONPRESS:
+                case ControlEventType.BUTTON_DOWN:
                     if(GameTerminal.Instance.isHacksEnabled)
 					{
 						if (AutoplayTerminal.Instance != null && AutoplayTerminal.Instance.Active)
@@ -492,7 +473,7 @@ namespace Slot.ELNEVIA
 						}
 					}
                     
-                    if (gameTerminal.hardwareControl.ContextOwner != ControlContext.Game)
+                    if (gameTerminal.hardwareControl.ContextOwner != ControlContext.GAME_IDLE)
                         break;
                     if (controlEvent.action == ButtonAction.CASHOUT)
                         gameTerminal.screenController.cashOutScreen.Activate();
@@ -500,10 +481,10 @@ namespace Slot.ELNEVIA
                        controlEvent.action == ButtonAction.SELECT)
                         ButtonBar.ExecutePlaySimulateClick();
                     break;
-                case ControlEventType.CASHOUTSTATE:
+                case ControlEventType.BUTTON_UP:
                     // Doesn't matter for now.
                     break;
-                case ControlEventType.OPERATORBUTTON:
+                case ControlEventType.KEY_ON:
                     
 					if (GameTerminal.Instance.isHacksEnabled)
 					{
@@ -512,12 +493,12 @@ namespace Slot.ELNEVIA
 							break;
 						}
 					}
-                    if (gameTerminal.hardwareControl.ContextOwner != ControlContext.Game)
+                    if (gameTerminal.hardwareControl.ContextOwner != ControlContext.GAME_IDLE)
                         break;
                     
 					// With hacks enabled, the menu only opens when an AutoplayTerminal exists and
 					// is inactive; if none exists, the press does nothing.
-					if (controlEvent.action == ButtonAction.OPERATOR_MENU)
+					if (controlEvent.action == ButtonAction.OPERATOR)
 					{
                         if (GameTerminal.Instance.isHacksEnabled)
 						{
@@ -525,7 +506,7 @@ namespace Slot.ELNEVIA
 							{
 								if (!AutoplayTerminal.Instance.Active)
 								{
-									logger.PLAYER_INFO (GameLogCategory.SERIAL, "AutoplayTerminal is not active, trigger operator menu");
+									logger.PLAYER_INFO (GameLogCategory.OPERATOR_SCREEN, "AutoplayTerminal is not active, trigger operator menu");
 									CabinetHelpers.goToOperatorMenu ();
 								}
 							}

@@ -6,7 +6,6 @@ namespace Slot.ELNEVIA
     using DG.Tweening;
     using QuavoVia.Easing;
     using QuavoVia.Pool;
-    using Pilot.Attributes;
     using TMPro;
     using UnityEngine;
     using UnityEngine.Playables;
@@ -185,9 +184,9 @@ namespace Slot.ELNEVIA
                 // After the winline sequence, the lights return to the idle sequence that matches
                 // the current mode.
                 if (gameController.InBonus)
-                    cabinetLightController.PlaySequence("BaseGame_Winline", "Lumberjack_Idle");
+                    cabinetLightController.PlaySequence("BaseGame_Winline", "Lumberjack_Idle", 2f);
                 else
-                    cabinetLightController.PlaySequence("BaseGame_Winline", "BaseGame_Idle");
+                    cabinetLightController.PlaySequence("BaseGame_Winline", "BaseGame_Idle", 2f);
             }
             else
             {
@@ -327,7 +326,7 @@ namespace Slot.ELNEVIA
 
         private void BaseGameGridOnOnExpectationEndEvent(bool isBonus) {
             // Stops the loop that was stored when the expectation started.
-            SoundManager.StopSourceDelayed(expectationLoopSFX);
+            SoundManager.StopSourceDelayed(expectationLoopSFX, 0f);
             Singleton<SoundManager>.Instance.StopSource(paulExpectationSfxTimeline);
             // On a bonus, the character cue plays in addition to the success sound.
             if(isBonus) {
@@ -337,7 +336,7 @@ namespace Slot.ELNEVIA
         }
 
         private void FadeInSpriteRenderer(System.Action<UpdateResult<Color>> targetCallback, float duration = 0.35f) {
-            StartCoroutine(CoroutineUtility.ColorRoutine(new Color(1, 1, 1, 0), new Color(1, 1, 1, 1), duration, EaseStyle.LINEAR, targetCallback));
+            StartCoroutine(CoroutineUtility.ColorRoutine(new Color(1, 1, 1, 0), new Color(1, 1, 1, 1), duration, EaseStyle.Linear, targetCallback));
         }
 
         private void DE_Grid_OnColumnRevealInEnded(int columnIndex)

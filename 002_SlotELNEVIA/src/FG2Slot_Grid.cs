@@ -4,6 +4,7 @@ using System.Linq;
 using _Core._Scripts.Utility;
 using DG.Tweening;
 using UnityEngine;
+using SlotsGame.SharedResources;
 
 namespace Slot.ELNEVIA
 {
@@ -272,9 +273,9 @@ namespace Slot.ELNEVIA
                 // A Wild expectation is treated as fake once six or more Soaring_Wild symbols have
                 // been revealed. Its slots, except the last index, are queued for
                 // ColumnExpectation_Routine to stop.
-                if (expectation.symbol == SymbolType.Wild && revealedSoaringWildsSlots >= 6)
+                if (expectation.symbol == SymbolType.wild && revealedSoaringWildsSlots >= 6)
                 {
-                    foreach (var slot in this.GetGridSlots<FG2Slot_GridSlot>(expectation.slotIndexes[..^1]))
+                    foreach (var slot in this.GetGridSlots<FG2Slot_GridSlot>(expectation.slotIndexes.Take(expectation.slotIndexes.Length - 1).ToArray()))
                     {
                         slotsToStopExpectation.Add(slot);
                     }
@@ -291,7 +292,7 @@ namespace Slot.ELNEVIA
 
                 // The last slot index of each expectation is excluded, so that slot is never put
                 // into expectation here.
-                foreach (var slot in this.GetGridSlots<FG2Slot_GridSlot>(activeExpectation.slotIndexes[..^1]))
+                foreach (var slot in this.GetGridSlots<FG2Slot_GridSlot>(activeExpectation.slotIndexes.Take(activeExpectation.slotIndexes.Length - 1).ToArray()))
                 {
                     if (slot.isExpecting == false)
                     {
@@ -394,12 +395,12 @@ namespace Slot.ELNEVIA
         protected override void OnRevealInStep(int stepsIndex, int[] steps)
         {
             base.OnRevealInStep(stepsIndex, steps);
-            _ = Singleton<SoundManager>.Instance.PlaySingle("SFX_DE_reveal_in");
+            Singleton<SoundManager>.Instance.PlaySingle("SFX_DE_reveal_in");
         }
 
         private void PlayRevealOutSfx()
         {
-            _ = Singleton<SoundManager>.Instance.PlaySingle("SFX_DE_reveal_out");
+            Singleton<SoundManager>.Instance.PlaySingle("SFX_DE_reveal_out");
         }
 
         public List<SymbolType> startingSymbols = new();

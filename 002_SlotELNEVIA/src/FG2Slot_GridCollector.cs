@@ -4,8 +4,8 @@ using System.Collections.Generic;
 using _Core._Scripts.Utility;
 using QuavoVia;
 using QuavoVia.Easing;
-using UnityEngine;
 using Utility;
+using UnityEngine;
 
 namespace Slot.ELNEVIA
 {
@@ -73,7 +73,7 @@ namespace Slot.ELNEVIA
             statePrefsController = new StatePrefsController<FG2Slot_GridCollectorState>(gameController, $"{StatePrefixName}Collector");
             statePrefsController.OnStateChanged += OnCollectorStateChanged;
 
-            TransformUtility.SaveTransformData(transform, ref defaultTransformData);
+            TransformUtility.SaveTransformData(transform, out defaultTransformData);
         }
 
         /// <summary>

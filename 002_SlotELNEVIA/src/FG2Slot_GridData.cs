@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
 using UnityEngine;
+using SlotsGame.SharedResources;
 using _Core._Scripts.Utility;
 
 namespace Slot.ELNEVIA

@@ -1,5 +1,6 @@
 using System.Collections;
 using DG.Tweening;
+using Ease = DG.Tweening.Ease;
 using QuavoVia.Easing;
 using TMPro;
 using UnityEngine;
@@ -142,7 +143,7 @@ namespace Slot.ELNEVIA
 		{
 			// Rows are staggered. With the defaults, row 2 waits 0.8 + 2 * 0.2 = 1.2s.
 			yield return WaitForSecondsCustom.Get(soaringWildsExpectAnimEndDelay + GetCoords().y * soaringWildsExpectRowDelayMultiplier);
-			transform.ScaleTo(this,AnimRoutineConfigVector3.Get(default, default, 0.25f, default(EAnimTimeType), 0, false, 1f),defaultGridSlotScale,Interpolator.Get(EaseStyle.Back));
+			transform.ScaleTo(this,AnimRoutineConfigVector3.Get(default, default, 0.25f, default(EAnimTimeType), 0, false, 1f),defaultGridSlotScale,Interpolator.Get(EaseStyle.BackEaseOut));
 		}
 	}
 }

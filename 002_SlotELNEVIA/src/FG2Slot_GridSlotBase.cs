@@ -1,7 +1,6 @@
 using System;
 using DG.Tweening;
 using UnityEngine;
-using UnityEngine.Assertions;
 
 namespace Slot.ELNEVIA {
     public class FG2Slot_GridSlotBase : SpriteAbstractGridSlot {

@@ -1,6 +1,5 @@
 using QuavoVia.Easing;
 using QuavoVia.Pool;
-using Pilot.Game;
 using Spine.Unity;
 using System;
 using UnityEngine;
@@ -158,7 +157,7 @@ namespace Slot.ELNEVIA
             lastAnimationState = triggerIDDescriptor.idHash;
             // Forwards only the first item of each progress result to
             // OnSymbolTriggerAnimationUpdate.
-            spriteAnimationController.Play(triggerIDDescriptor.idHash, GetSymbolHash(), loops: loops, onComplete: HookAnimationCompleted, monoBehaviour: Singleton<AbstractGameController>.Instance, onPlaybackProgress: (result) =>
+            spriteAnimationController.Play(triggerIDDescriptor.idHash, GetSymbolHash(), loops: loops, onEnd: HookAnimationCompleted, host: Singleton<AbstractGameController>.Instance, onUpdate: (result) =>
             {
                 OnSymbolTriggerAnimationUpdate?.Invoke(result.Item1);
             });

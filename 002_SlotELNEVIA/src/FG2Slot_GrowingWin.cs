@@ -2,7 +2,6 @@ using System.Collections;
 using _Core._Scripts.Utility;
 using DG.Tweening;
 using QuavoVia.Easing;
-using Slot.ELNEVIA;
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.Rendering;
@@ -85,7 +84,7 @@ namespace Slot.ELNEVIA
             PlayAnimation(inAnimation, false);
             // The loop music starts together with the intro and is kept so that EndPopup can stop
             // it.
-            LoopAudio = Singleton<SoundManager>.Instance.PlayTimeline(loopSfx, EAudioType.Music);
+            LoopAudio = Singleton<SoundManager>.Instance.PlayTimeline(loopSfx, EAudioType.MUSIC);
             
             yield return waitForAnimation;
 
@@ -195,17 +194,17 @@ namespace Slot.ELNEVIA
         
         if (level == 0)
 	    {
-            winSfxTimeline = Singleton<SoundManager>.Instance.PlayTimeline(bigWinSfx, EAudioType.Music);
+            winSfxTimeline = Singleton<SoundManager>.Instance.PlayTimeline(bigWinSfx, EAudioType.MUSIC);
 		    return;
 	    }
 
 	    if (level == 1)
 	    {
-		    winSfxTimeline = Singleton<SoundManager>.Instance.PlayTimeline(superWinSfx, EAudioType.Music);
+		    winSfxTimeline = Singleton<SoundManager>.Instance.PlayTimeline(superWinSfx, EAudioType.MUSIC);
 		    return;
 	    }
 	    
-	    winSfxTimeline = Singleton<SoundManager>.Instance.PlayTimeline(megaWinSfx, EAudioType.Music);
+	    winSfxTimeline = Singleton<SoundManager>.Instance.PlayTimeline(megaWinSfx, EAudioType.MUSIC);
     }
 
     /// <summary>
@@ -227,7 +226,7 @@ namespace Slot.ELNEVIA
 
 		yield return BeforeGrowingWinRollup();
 
-		var coinsLoopPoolObject = Singleton<SoundManager>.Instance.PlayTimeline(coinsLoop, EAudioType.Sfx);
+		var coinsLoopPoolObject = Singleton<SoundManager>.Instance.PlayTimeline(coinsLoop, EAudioType.SFX);
 		
 		rollupRoutine = rollupCoroutineHandler.StartCoroutine(RollupAnimRoutine());
 		yield return endRollupWait;
@@ -241,7 +240,7 @@ namespace Slot.ELNEVIA
 
 		Singleton<SoundManager>.Instance.StopSource(winSfxTimeline);
 		
-		StartCoroutine(CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(1f, 0f, 1f, EAnimTimeType._Delta, 0, false, 1f), Interpolator.Get(EaseStyle.EaseOutQuint), result => skipButtonAlpha = result.value));
+		StartCoroutine(CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(1f, 0f, 1f, EAnimTimeType.DURATION, 0, false, 1f), Interpolator.Get(EaseStyle.QuintEaseOut), result => skipButtonAlpha = result.value));
 		
 		yield return GrowingWinEnd();
     }
@@ -282,7 +281,7 @@ namespace Slot.ELNEVIA
 				rollupRampSpeedCoroutine = rollupCoroutineHandler.StartCoroutine(
 					CoroutineUtility.FloatRoutine(
 						AnimRoutineConfigFloat.Get(startSpeed, 1f, 1f,
-							EAnimTimeType._Delta, 0, false, 1f), Interpolator.Get(EaseStyle.EaseInOutQuart),
+							EAnimTimeType.DURATION, 0, false, 1f), Interpolator.Get(EaseStyle.QuartEaseInOut),
 						onUpdate =>
 						{
 							rollupAnimRoutine.speed = onUpdate.value;
@@ -319,14 +318,14 @@ namespace Slot.ELNEVIA
 	    // before this runs.
 	    StartCoroutine(levelData[currentLevel].StartPopup());
 
-	    coinsSfxTimeline = Singleton<SoundManager>.Instance.PlayTimeline(coinsLoopSfx, EAudioType.Sfx);
+	    coinsSfxTimeline = Singleton<SoundManager>.Instance.PlayTimeline(coinsLoopSfx, EAudioType.SFX);
 	    
 	    prizeText.transform.localScale = Vector3.one;
 	    prizeText.canvasRenderer.SetAlpha(1);
 	    
 	    Singleton<AbstractGameLayout>.Instance.cabinetLightController.Play("GrowingWin");
 	    
-	    yield return CoroutineUtility.FloatRoutine(0f, 1f, 1f, EaseStyle.EaseOutQuint, (onUpdate) =>
+	    yield return CoroutineUtility.FloatRoutine(0f, 1f, 1f, EaseStyle.QuintEaseOut, (onUpdate) =>
 	    {
 		    var lerpValue = onUpdate.value;
 		    foreach (var volume in postEffects)
@@ -346,7 +345,7 @@ namespace Slot.ELNEVIA
         skipButton.GetComponentInChildren<TMPro.TextMeshProUGUI>().color = Color.white;
         
         // The skip button fades in over 0.25 s and is enabled only when the fade ends.
-        StartCoroutine(CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(0f, 1f, 0.25f, EAnimTimeType._Delta, 0, false, 1f), Interpolator.Get(EaseStyle.EaseOutQuint), result => skipButtonAlpha = result.value, (() => skipButton.Disabled = false)));
+        StartCoroutine(CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(0f, 1f, 0.25f, EAnimTimeType.DURATION, 0, false, 1f), Interpolator.Get(EaseStyle.QuintEaseOut), result => skipButtonAlpha = result.value, (() => skipButton.Disabled = false)));
 
         this.ToogleSkipButtonContext(true);
         
@@ -385,7 +384,7 @@ namespace Slot.ELNEVIA
 	    yield return WaitForSecondsCustom.Get(0.5f);
 	    OnGrowingWinEndFadeStarted?.Invoke();
 
-        yield return CoroutineUtility.FloatRoutine(1f, 0f, 0.5f, EaseStyle.EaseOutQuint, (onUpdate) =>
+        yield return CoroutineUtility.FloatRoutine(1f, 0f, 0.5f, EaseStyle.QuintEaseOut, (onUpdate) =>
 	    {
 		    var lerpValue = onUpdate.value;
 		    foreach (var volume in postEffects)
@@ -453,7 +452,7 @@ namespace Slot.ELNEVIA
 	    var levels = BetMultiplierTiers.Length - 1;
 	    AnimRoutine animRoutine = null;
 	    
-	    animRoutine = CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(0f, 1f, time, EAnimTimeType._Delta, 0, false, 1f), null, onupdate =>
+	    animRoutine = CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(0f, 1f, time, EAnimTimeType.DURATION, 0, false, 1f), null, onupdate =>
 	    {
 		    var t = onupdate.value;
 		    var rampedPrize = Mathf.Lerp(0f, prize, t);

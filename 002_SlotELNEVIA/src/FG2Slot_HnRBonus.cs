@@ -2,15 +2,16 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using com.telbeno.cabinet.context;
-using Core._Scripts.Utility;
 using DG.Tweening;
 using Spine;
 using Spine.Unity;
 using TMPro;
 using UnityEngine;
+using SlotsGame.SharedResources;
 using UnityEngine.Events;
 using UnityEngine.Playables;
 using UnityEngine.Video;
+using _Core._Scripts.Utility;
 
 namespace Slot.ELNEVIA
 {
@@ -189,7 +190,7 @@ namespace Slot.ELNEVIA
                 infoPanel.SetCash(currentWinValue);
             }
 
-            yield return WaitForSecondsCustom.Get(startPrizeStageInterval, isRealtime: true);
+            yield return WaitForSecondsCustom.Get(startPrizeStageInterval, realTime: true);
 
             UpdateWinFieldText();
             (endPopup as FG2Slot_EndPopupEagleFishing).SetValue(prize);
@@ -251,7 +252,7 @@ namespace Slot.ELNEVIA
                 m_WinMeters.ForEach(x =>
                     x.Obj.DOLocalMoveX(x.OffScreenPos.x, 1)
                 );
-                grid.slotsList.ForEach(slot => { slot.Darken(); });
+                grid.slotsList.ForEach(slot => { slot.Darken(true, true); });
 
                 yield return StartCoroutine(m_Character.PlayEnterOrExit(FG2Slot_LeprechaunCharacterBehaviour
                     .CharacterEnterState.EXIT));
@@ -511,7 +512,7 @@ namespace Slot.ELNEVIA
                 }
             }
 
-            grid.SetRevealToEndState(lastSymbols);
+            grid.SetRevealToEndState(lastSymbols, null);
             gameController.ChangeWager(0);
             infoPanel.SetPlay(CurrentTotalPlays);
             infoPanel.SetTotalWin(m_GridData.totalPrize);
@@ -521,10 +522,10 @@ namespace Slot.ELNEVIA
 
         protected override IEnumerator EndRoutine()
         {
-            grid.ChangeRevealCurves();
+            grid.ChangeRevealCurves(true);
             yield return WaitForSecondsCustom.Get(0.5f, true);
 
-            logger.PLAYER_DEBUG(GameLogCategory.BONUS, "Start OUT Transition");
+            logger.PLAYER_DEBUG(GameLogCategory.GAME_FEATURE, "Start OUT Transition");
             InvokeOnTransitionOutStartEvent();
             yield return TransitionOutRoutineInternal();
 
@@ -540,7 +541,7 @@ namespace Slot.ELNEVIA
             // The extra 0.05 s lets the fade finish before the grid is restored to the symbols
             // captured in Setup.
             yield return WaitForSecondsCustom.Get(fadeTime + 0.05f, true);
-            grid.SetRevealToEndState(InitialPlaySymbols.ToArray());
+            grid.SetRevealToEndState(InitialPlaySymbols.ToArray(), null);
             grid.SetCurrentData(m_GridData);
             grid.PlayIdleBreakerForAll();
 
@@ -723,8 +724,8 @@ namespace Slot.ELNEVIA
 
         private IEnumerator CollectorPickRoutine()
         {
-            GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.BONUS, OnHardwareControlEvent);
-            GameTerminal.Instance.hardwareControl.contextExit(ControlContext.BONUS);
+            GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.BONUS_SELECT_PLAY_BUTTONS, OnHardwareControlEvent);
+            GameTerminal.Instance.hardwareControl.contextExit(ControlContext.BONUS_SELECT_PLAY_BUTTONS);
 
             if (isSkipping)
             {
@@ -781,7 +782,7 @@ namespace Slot.ELNEVIA
         {
             switch (controlEvent.type)
             {
-                case ControlEventType.BTN_BET:
+                case ControlEventType.BUTTON_DOWN:
                     break;
             }
         }

@@ -1,7 +1,3 @@
-using Inspire.Game.Model.MessageTypes;
-using ScriptableObjectIoC;
-using ScriptableObjectIoC.Callbacks;
-using Slot.LomaDragon;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;

@@ -251,13 +251,13 @@ namespace Slot.ELNEVIA
                 }
                 else
                 {
-                    GameTerminal.Instance.hardwareControl.contextEnter(GameControllerSlot.CONTROL_CONTEXT_FG2SLOT_BONUS_FISH_FISHING, OnHardwareControlEvent);
+                    GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.BONUS_SELECT_PLAY_BUTTONS, OnHardwareControlEvent);
                 }
 
                 yield return waitPick;
                 infoPanel.SetActivePrompt(false);
                 popupOutroSfx.Play();
-                GameTerminal.Instance.hardwareControl.contextExit(GameControllerSlot.CONTROL_CONTEXT_FG2SLOT_BONUS_FISH_FISHING);
+                GameTerminal.Instance.hardwareControl.contextExit(ControlContext.BONUS_SELECT_PLAY_BUTTONS);
 
                 currentPick++;
                 infoPanel.SetPlay(currentPick);
@@ -309,7 +309,7 @@ namespace Slot.ELNEVIA
             isAnticipation = false;
             StopCoroutine(PlayAnticipation());
             yield return WaitForSecondsCustom.Get(0.5f);
-            BonusBase.logger.PLAYER_DEBUG(GameLogCategory.ROUND, "Start OUT Transition");
+            BonusBase.logger.PLAYER_DEBUG(GameLogCategory.GAME_FEATURE, "Start OUT Transition");
             InvokeOnTransitionOutStartEvent();
             yield return TransitionOutRoutineInternal();
             InvokeOnTransitionOutEndEvent();
@@ -449,14 +449,14 @@ namespace Slot.ELNEVIA
         {
             switch (controlEvent.type)
             {
-                case ControlEventType.PAYTABLE_BUTTON_STATE_CHANGED:
+                case ControlEventType.BUTTON_DOWN:
                 {
-                    if (controlEvent.action == ButtonAction.DOWN)
+                    if (controlEvent.action == ButtonAction.SELECT)
                     {
                         SelectNextSpot();
                     }
 
-                    if (controlEvent.action == ButtonAction.UP)
+                    if (controlEvent.action == ButtonAction.PLAY)
                     {
                         // Button release picks the highlighted pot, or a random one if none is
                         // highlighted. In both cases the welcome popup is closed first unless it
@@ -480,7 +480,7 @@ namespace Slot.ELNEVIA
                     }
                     break;
                 }
-                case ControlEventType.AUTOPLAY_BUTTON_STATE_CHANGED:
+                case ControlEventType.STATE_UPDATE:
                 {
                     // Turning autoplay on closes the welcome popup. MainRoutine then makes the
                     // later picks at random.

@@ -1,4 +1,3 @@
-using Jazz.Achievement;
 using QuavoVia.Pool;
 using UnityEngine;
 using UnityEngine.Playables;

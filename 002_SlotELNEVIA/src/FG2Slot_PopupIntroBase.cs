@@ -45,7 +45,7 @@ namespace Slot.ELNEVIA
             EnableCloseButton(false);
             // Leaves the intro input context, so spin presses stop reaching this popup after it
             // closes.
-            GameTerminal.Instance.hardwareControl.contextExit(ControlContext.ELNEVIA_LeprechaunIntro);
+            GameTerminal.Instance.hardwareControl.contextExit(ControlContext.BONUS_SELECT_PLAY_BUTTONS);
         }
 
 
@@ -60,7 +60,7 @@ namespace Slot.ELNEVIA
             // Only enabling enters the input context. Disabling does not exit it; Close does that.
             if (enable)
             {
-                GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.ELNEVIA_LeprechaunIntro, OnHardwareControlEvent);
+                GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.BONUS_SELECT_PLAY_BUTTONS, OnHardwareControlEvent);
             }
         }
 
@@ -68,14 +68,14 @@ namespace Slot.ELNEVIA
         {
             switch (controlEvent.type)
             {
-                case ControlEventType.SPIN:
+                case ControlEventType.BUTTON_UP:
                     // Both a first press and a repeated press close the popup.
-                    if (controlEvent.action == ButtonAction.ON || controlEvent.action == ButtonAction.AGAIN)
+                    if (controlEvent.action == ButtonAction.PLAY || controlEvent.action == ButtonAction.SELECT)
                     {
                         Close();
                     }
                     break;
-                case ControlEventType.STOP_REEL:
+                case ControlEventType.STATE_UPDATE:
                     // Stop-reel closes the popup only when hacks are enabled and autoplay is
                     // active.
                     if (false == GameTerminal.Instance.isHacksEnabled)

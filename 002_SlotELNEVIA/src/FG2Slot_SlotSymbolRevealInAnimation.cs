@@ -48,7 +48,7 @@ namespace Slot.ELNEVIA
                 globalSpeed,
                 speed,
                 amplitude: amplitude,
-                frequency: frequency,
+                frequence: frequency,
                 decay: decay,
                 overshootDuration: overshootDuration,
                 fallEaseStyle, overshootEaseStyle,

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
-using PaytableValues.Logic;
+using static PaytableValues.Logic;
 
 namespace Slot.ELNEVIA
 {
-    public enum COIN_TYPE { PRIZE, LEVELUP }
+    public enum COIN_TYPE { PRIZE, LEVELUP, COIN, JUNK }
 
     /// <summary>
     /// Serializable so Unity and JSON serializers can write the public fields.

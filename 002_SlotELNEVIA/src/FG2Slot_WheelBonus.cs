@@ -4,13 +4,10 @@ using System.Linq;
 using DG.Tweening;
 using QuavoVia.Easing;
 using UnityEngine;
+using SlotsGame.SharedResources;
 using UnityEngine.Video;
-using _Core._DE.Scripts.Slot;
-using _Core._Scripts.Core;
 using _Core._Scripts.Utility;
 using ScriptsSharedByGames.Utils;
-using Slot;
-using UI.Menus;
 
 namespace Slot.ELNEVIA
 {
@@ -25,7 +22,7 @@ namespace Slot.ELNEVIA
 
         [SerializeField] private float soaringChangingSymbolTime = 0.5f;
         [SerializeField] private float soaringDelayBetweenChanges = 0.2f;
-        [SerializeField] private EaseStyle soaringMovementEaseStyle = EaseStyle.BackOut;
+        [SerializeField] private EaseStyle soaringMovementEaseStyle = EaseStyle.BackEaseOut;
 
         [Header("UI")] [SerializeField] private FG2Slot_ExtendedPlaysInfoPanel infoPanel;
         [SerializeField] private FG2Slot_PopupAwardsExtendedPlays awardsPopup;

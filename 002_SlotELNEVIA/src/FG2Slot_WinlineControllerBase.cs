@@ -1,12 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using _Core._Scripts.Extensions;
 using _Core._Scripts.Utility;
-using _Core.Common.Scripts.Logics.PayLines;
-using HAL;
 using QuavoVia.Easing;
-using PaytableValues.Logic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Playables;
@@ -56,7 +52,7 @@ namespace Slot.ELNEVIA
             // recording it as the cached state.
             for (int i = 0; i < AllWinlineSlots.Count; i++)
             {
-                AllWinlineSlots[i].SetFocused(valB: true, cacheFocus: false);
+                AllWinlineSlots[i].SetFocused(true, false);
             }
         }
 
@@ -68,7 +64,7 @@ namespace Slot.ELNEVIA
             // has finished.
             for (int i = 0; i < AllWinlineSlots.Count; i++)
             {
-                AllWinlineSlots[i].SetFocused(valB: true, cacheFocus: false);
+                AllWinlineSlots[i].SetFocused(true, false);
             }
         }
 
@@ -104,7 +100,7 @@ namespace Slot.ELNEVIA
                 // duplicate filtering from the build still holds.
                 winline.slotFrames.ForEach(delegate(FG2Slot_FrameGridSlotBehaviour slotFrame)
                 {
-                    slotFrame.SetVisible(isVisible: false);
+                    slotFrame.SetVisible(false);
                 });
             }
 
@@ -134,7 +130,7 @@ namespace Slot.ELNEVIA
             // cached. AfterShowIntroWinlinesRoutine restores both.
             for (int i = 0; i < NonWinlineSlots.Count; i++)
             {
-                NonWinlineSlots[i].SetFocused(valB: false, cacheFocus: true);
+                NonWinlineSlots[i].SetFocused(false, true);
                 NonWinlineSlots[i].SetLayer(backgroundLayer);
             }
 
@@ -157,14 +153,14 @@ namespace Slot.ELNEVIA
         {
             for (int i = 0; i < NonWinlineSlots.Count; i++)
             {
-                NonWinlineSlots[i].SetFocused(valB: true, cacheFocus: true);
+                NonWinlineSlots[i].SetFocused(true, true);
                 NonWinlineSlots[i].SetLayer(defaultLayer);
             }
 
             yield return null;
         }
 
-        protected override IEnumerator OutroRoutine()
+        protected virtual IEnumerator OutroRoutine()
         {
             yield return null;
         }

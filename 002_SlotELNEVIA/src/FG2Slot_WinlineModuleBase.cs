@@ -2,10 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using _Core._Scripts.Utility;
-using _Core.Common.Scripts.Logics.PayLines;
-using HAL;
 using Newtonsoft.Json;
-using PaytableValues.Logic;
+using static PaytableValues.Logic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Playables;
@@ -140,7 +138,7 @@ namespace Slot.ELNEVIA
                 // its previous points.
                 if(lineSlots.Count != lineMatchPattern.coordsList.Count)
                 {
-                    logger.PLAYER_ERROR(GameLogCategory.PLATFORM_GAME_MECHANICS, "No Winline Match Pattern found for line:", winlineData.line);
+                    logger.PLAYER_ERROR(GameLogCategory.GRID, "No Winline Match Pattern found for line:", winlineData.line);
                     return;
                 }
 
@@ -185,7 +183,7 @@ namespace Slot.ELNEVIA
                 // The index check skips frames beyond the winning slots.
                 if (((Component)slotFrames[j]).gameObject.activeSelf && j < winlineSlots.Count)
                 {
-                    slotFrames[j].SetVisible(isVisible: true);
+                    slotFrames[j].SetVisible(true);
                     ((AbstractGridSlot)winlineSlots[j]).TriggerAnimation();
                 }
             }
@@ -208,7 +206,7 @@ namespace Slot.ELNEVIA
             for (int i = 0; i < winlineSlots.Count; i++)
             {
                 ((Component)slotFrames[i]).gameObject.SetActive(value: true);
-                slotFrames[i].SetVisible(isVisible: true);
+                slotFrames[i].SetVisible(true);
                 ((AbstractGridSlot)winlineSlots[i]).SetFocused(true, true);
                 ((FG2Slot_GridSlotBase)winlineSlots[i]).OffsetSortingOrder(2);
                 ((SpriteAbstractGridSlot)winlineSlots[i]).SetLayer("Default");
@@ -251,7 +249,7 @@ namespace Slot.ELNEVIA
                 // inactive.
                 if (((Component)slotFrames[i]).gameObject.activeSelf)
                 {
-                    slotFrames[i].SetVisible(isVisible: false);
+                    slotFrames[i].SetVisible(false);
                 }
             }
 
@@ -267,7 +265,7 @@ namespace Slot.ELNEVIA
                 ((FG2Slot_GridSlotBase)winlineSlots[i]).OffsetSortingOrder(0);
                 if (((Component)slotFrames[i]).gameObject.activeSelf)
                 {
-                    slotFrames[i].SetVisible(isVisible: false);
+                    slotFrames[i].SetVisible(false);
                 }
             }
 

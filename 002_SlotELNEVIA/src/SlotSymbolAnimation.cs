@@ -1,4 +1,3 @@
-using _Core.Common.Scripts.Environment.Managers._PoolManager.Scripts;
 using UnityEngine;
 
 namespace Slot.ELNEVIA

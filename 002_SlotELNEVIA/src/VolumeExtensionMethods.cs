@@ -17,7 +17,7 @@ public static class VolumeExtensionMethods
             // once.
             float from = volume.weight;
 
-            yield return CoroutineUtility.FloatRoutine(from, to, duration, EaseStyle.InOutSine,
+            yield return CoroutineUtility.FloatRoutine(from, to, duration, EaseStyle.SineEaseInOut,
                 onUpdate => volume.weight = onUpdate.value);
         }
     }
