@@ -252,7 +252,7 @@ namespace Slot.ELNEVIA
         }
 
         /// <summary>
-        /// The cash total is only raised locally without cabinet integration or in Development
+        /// The cash total is only raised locally without cabinet integration or in LocalSamples
         /// mode. Otherwise the balance comes from the server, through balances[1] in
         /// OnServerTicketArrival.
         /// </summary>
@@ -320,7 +320,7 @@ namespace Slot.ELNEVIA
         }
 
         /// <summary>
-        /// Development mode takes the next local ticket first. Without one, it picks a random
+        /// LocalSamples mode takes the next local ticket first. Without one, it picks a random
         /// sample ticket; other modes use ticketDummy. The data is only built here, not refined or
         /// played.
         /// </summary>
@@ -426,7 +426,7 @@ namespace Slot.ELNEVIA
                             {
                                 return;
                             }
-                            // Autoplay only acts while UserInput is among the active contexts.
+                            // Autoplay only acts while the cabinet is enabled.
                             if (!gameTerminal.hardwareControl.containsAny(new[] {ControlContext.CABINET_ENABLED}))
                             {
                                 return;

@@ -48,8 +48,7 @@ namespace Slot.ELNEVIA
         {
             base.OnEndWinlinesStarted();
 
-            // Winning slots are refocused with cacheFocus false, so focus is forced on without
-            // recording it as the cached state.
+            // Winning slots are refocused without a transition, so focus is on at once.
             for (int i = 0; i < AllWinlineSlots.Count; i++)
             {
                 AllWinlineSlots[i].SetFocused(true, false);
@@ -126,8 +125,8 @@ namespace Slot.ELNEVIA
 
         protected override IEnumerator BeforeShowIntroWinlinesRoutine()
         {
-            // Non-winning slots drop to the Background layer and are unfocused with their focus
-            // cached. AfterShowIntroWinlinesRoutine restores both.
+            // Non-winning slots drop to the Background layer and fade out of focus.
+            // AfterShowIntroWinlinesRoutine restores both.
             for (int i = 0; i < NonWinlineSlots.Count; i++)
             {
                 NonWinlineSlots[i].SetFocused(false, true);
