@@ -118,13 +118,13 @@ namespace Slot.ELNEVIA
             {
                 if (SymbolTypeFrom(winlines[j].WinlineSlots, out SymbolType newSym))
                 {
-                    if (newSym == SymbolType.SYMBOL_BONUS)
+                    if (newSym == SymbolType.bonus)
                     {
-                        currSym = SymbolType.SYMBOL_BONUS;
+                        currSym = SymbolType.bonus;
                     }
-                    else if (newSym == SymbolType.SYMBOL_BONUS_EXTENDED)
+                    else if (newSym == SymbolType.freeplays)
                     {
-                        currSym = SymbolType.SYMBOL_BONUS_EXTENDED;
+                        currSym = SymbolType.freeplays;
                     }
 
                     if (newSym < currSym)
@@ -141,7 +141,7 @@ namespace Slot.ELNEVIA
 
                 for(int i = 0; i < winlineSlots.Count; i++) {
                     // Wilds are skipped so that a line is identified by its first non-wild symbol.
-                    if(winlineSlots[i].Symbol != SymbolType.SYMBOL_WILD) {
+                    if(winlineSlots[i].Symbol != SymbolType.wild) {
                         symbol = winlineSlots[i].Symbol;
                         return true;
                     }
@@ -164,11 +164,11 @@ namespace Slot.ELNEVIA
                     if (higherWinline.WinlineSlots != null && higherWinline.WinlineSlots.Count > 0)
                     {
                         // If every slot is wild, the wild symbol's sound is used.
-                        SymbolType winlineSymbol = SymbolType.SYMBOL_WILD;
+                        SymbolType winlineSymbol = SymbolType.wild;
 
                         for (int i = 0; i < higherWinline.WinlineSlots.Count; i++)
                         {
-                            if (higherWinline.WinlineSlots[i].Symbol != SymbolType.SYMBOL_WILD)
+                            if (higherWinline.WinlineSlots[i].Symbol != SymbolType.wild)
                             {
                                 winlineSymbol = higherWinline.WinlineSlots[i].Symbol;
                                 break;
@@ -205,12 +205,12 @@ namespace Slot.ELNEVIA
 
                 if (data.IsScatter)
                 {
-                    if (data.symbol == SymbolType.SYMBOL_BONUS_EXTENDED)
+                    if (data.symbol == SymbolType.freeplays)
                     {
                         Singleton<SoundManager>.Instance.PlaySingle("SFX_DE_extended_play_symbol");
                         return;
                     }
-                    else if (data.symbol == SymbolType.SYMBOL_BONUS)
+                    else if (data.symbol == SymbolType.bonus)
                     {
                         Singleton<SoundManager>.Instance.PlaySingle("SFX_DE_symbol_bunyans_babes");
                         return;
@@ -341,7 +341,7 @@ namespace Slot.ELNEVIA
 
         private void DE_Grid_OnColumnRevealInEnded(int columnIndex)
         {
-            int newExtendedSymbols = baseGameGrid.GetColumnSlots<FG2Slot_GridSlotBase>(columnIndex).Where(slotSymbol => slotSymbol.Symbol == SymbolType.SYMBOL_BONUS).Count();
+            int newExtendedSymbols = baseGameGrid.GetColumnSlots<FG2Slot_GridSlotBase>(columnIndex).Where(slotSymbol => slotSymbol.Symbol == SymbolType.bonus).Count();
 
             if (newExtendedSymbols > 0)
             {

@@ -137,7 +137,7 @@ namespace Slot.ELNEVIA
                     // was started above and has already run its fake-expectation check, because a
                     // coroutine runs synchronously until its first yield. That check therefore
                     // only sees Soaring_Wild symbols from earlier columns.
-                    revealedSoaringWildsSlots += slot.Symbol == SymbolType.Soaring_Wild ? 1 : 0;
+                    revealedSoaringWildsSlots += slot.Symbol == SymbolType.wild4 ? 1 : 0;
                 }
 
                 if (IsExpecting)
@@ -238,7 +238,7 @@ namespace Slot.ELNEVIA
                 var symbol = activeExpectations[expectationIndex].symbol;
                 foreach (var slot in this.GetColumnSlots<FG2Slot_GridSlot>(columnStepIndex))
                 {
-                    if (slot.Symbol == SymbolType.Soaring_Wild)
+                    if (slot.Symbol == SymbolType.wild4)
                     {
                         slot.StopSoaringWildExpectationScale();
                     }

@@ -356,15 +356,11 @@ public enum SymbolType
     T = 47,
     Z = 48,
     SCATTER = 49,
-    Soaring_Wild = 50,
-    Collector = 51,
-    BASE_BG_08 = 52,
-    ELNEVIA_LOMA_1 = 53,
-    SYMBOL_BONUS = 54,
-    SYMBOL_BONUS_EXTENDED = 55,
-    SYMBOL_SPECIAL = 56,
-    SYMBOL_WILD = 57,
-    Symbol_Extended_A0 = 58,
+    Collector = 50,
+    BASE_BG_08 = 51,
+    ELNEVIA_LOMA_1 = 52,
+    SYMBOL_SPECIAL = 53,
+    Symbol_Extended_A0 = 54,
 }
 
 public enum EButtonState
