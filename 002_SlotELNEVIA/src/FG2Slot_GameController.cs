@@ -177,7 +177,7 @@ namespace Slot.ELNEVIA
         IEnumerator BaseGrid_BeforeRevealInStarted()
         {
             if((currentData as FG2Slot_GridData).hasCollectable)
-                basegameGrid.slotsList.Where(slot => currentData.collectablesData.coordsList.Any(coord => coord == slot.GetCoords()) && slot.Symbol != SymbolType.SCATTER).ToList();
+                basegameGrid.slotsList.Where(slot => currentData.collectablesData.coordsList.Any(coord => coord == slot.GetCoords()) && slot.Symbol != SymbolType.COLLECT).ToList();
             yield break;
         }
     

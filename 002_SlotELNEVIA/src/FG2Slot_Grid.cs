@@ -137,7 +137,7 @@ namespace Slot.ELNEVIA
                     // was started above and has already run its fake-expectation check, because a
                     // coroutine runs synchronously until its first yield. That check therefore
                     // only sees Soaring_Wild symbols from earlier columns.
-                    revealedSoaringWildsSlots += slot.Symbol == SymbolType.wild4 ? 1 : 0;
+                    revealedSoaringWildsSlots += slot.Symbol == SymbolType.ES ? 1 : 0;
                 }
 
                 if (IsExpecting)
@@ -238,7 +238,7 @@ namespace Slot.ELNEVIA
                 var symbol = activeExpectations[expectationIndex].symbol;
                 foreach (var slot in this.GetColumnSlots<FG2Slot_GridSlot>(columnStepIndex))
                 {
-                    if (slot.Symbol == SymbolType.wild4)
+                    if (slot.Symbol == SymbolType.ES)
                     {
                         slot.StopSoaringWildExpectationScale();
                     }
@@ -273,7 +273,7 @@ namespace Slot.ELNEVIA
                 // A Wild expectation is treated as fake once six or more Soaring_Wild symbols have
                 // been revealed. Its slots, except the last index, are queued for
                 // ColumnExpectation_Routine to stop.
-                if (expectation.symbol == SymbolType.wild && revealedSoaringWildsSlots >= 6)
+                if (expectation.symbol == SymbolType.SW && revealedSoaringWildsSlots >= 6)
                 {
                     foreach (var slot in this.GetGridSlots<FG2Slot_GridSlot>(expectation.slotIndexes.Take(expectation.slotIndexes.Length - 1).ToArray()))
                     {

@@ -16,8 +16,8 @@ namespace Slot.ELNEVIA
 	{
 		private bool isFreeplays;
 
-		private List<SymbolType> bonus2SymbolList = new List<SymbolType> { SymbolType.S4, SymbolType.S1, SymbolType.S3, SymbolType.S0, SymbolType.S2 };
-		private List<SymbolType> bonus3SymbolList = new List<SymbolType> { SymbolType.S5, SymbolType.S1, SymbolType.S3, SymbolType.S0, SymbolType.S2 };
+		private List<SymbolType> bonus2SymbolList = new List<SymbolType> { SymbolType.pot_collector, SymbolType.pot_1, SymbolType.pot_2, SymbolType.pot_3, SymbolType.pot_4 };
+		private List<SymbolType> bonus3SymbolList = new List<SymbolType> { SymbolType.pot_collector_free, SymbolType.pot_1, SymbolType.pot_2, SymbolType.pot_3, SymbolType.pot_4 };
 
 		public override string ToString()
 		{

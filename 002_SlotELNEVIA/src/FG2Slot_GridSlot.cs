@@ -27,8 +27,8 @@ namespace Slot.ELNEVIA
 		{
 			base.Awake();
 			
-			// Cached so ResetAnimation and the expectation scale routine can restore it after S5
-			// shrinks the cell.
+			// Cached so ResetAnimation and the expectation scale routine can restore it after
+			// pot_collector_free shrinks the cell.
 			defaultGridSlotScale = transform.localScale;
 		}
 		
@@ -43,9 +43,9 @@ namespace Slot.ELNEVIA
 			base.AppearRaw();
 			SlotSymbol.renderEnabled = true;
 
-			if (Symbol == SymbolType.S5)
+			if (Symbol == SymbolType.pot_collector_free)
 			{
-				// S5 appears shrunk, here 0.75; it grows back to the cached scale in
+				// pot_collector_free appears shrunk, here 0.75; it grows back to the cached scale in
 				// ExpectationScaleRoutine or ResetAnimation.
 				transform.localScale = Vector3.one * expectationAppearScale;
 			}

@@ -178,7 +178,7 @@ namespace Slot.ELNEVIA
         private void HookAnimationCompleted()
         {
             // These two symbols stay on their last trigger frame; all others rewind to time 0.
-            if (Symbol != SymbolType.BASE_BG_08 && Symbol != SymbolType.ELNEVIA_LOMA_1)
+            if (Symbol != SymbolType.JackpotTrigger && Symbol != SymbolType.M)
             {
                 // externalControlled is set only around SetNormalizedTime and cleared right after.
                 spriteAnimationController.externalControlled = true;

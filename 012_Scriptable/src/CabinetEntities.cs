@@ -246,7 +246,9 @@ public enum EJazzBezierType
 public enum EAudioType
 {
     SFX,
-    MUSIC
+    MUSIC,
+    GameSession,
+    FEATURE
 }
 
 public enum ELightChannel
@@ -342,25 +344,35 @@ public enum SymbolType
     p22 = 34,
     p23 = 35,
     p24 = 36,
-    // Symbols of the ELNEVIA slot game (002)
-    S0 = 37,
-    S1 = 38,
-    S2 = 39,
-    S3 = 40,
-    S4 = 41,
-    S5 = 42,
-    S6 = 43,
-    S = 44,
-    E = 45,
-    K = 46,
-    T = 47,
-    Z = 48,
-    SCATTER = 49,
-    Collector = 50,
-    BASE_BG_08 = 51,
-    ELNEVIA_LOMA_1 = 52,
-    SYMBOL_SPECIAL = 53,
-    Symbol_Extended_A0 = 54,
+    pot_collector,
+    pot_collector_free,
+    pot_1,
+    pot_2,
+    pot_3,
+    pot_4,
+    ES,
+    SW,
+    tiki_coin,
+    Wheel,
+    HERONS,
+    GIGANTICA,
+    MORPHO,
+    URANIIDAE,
+    GOLD_BIRD,
+    SYMBOL_RECYCLING_110,
+    NONE,
+    M,
+    JackpotTrigger,
+    COLLECT,
+    // Symbols of the ELNEVIA slot game (002) that 014's names above do not cover
+    S,
+    E,
+    K,
+    T,
+    Z,
+    Collector,
+    SYMBOL_SPECIAL,
+    Symbol_Extended_A0,
 }
 
 public enum EButtonState
@@ -398,7 +410,13 @@ public enum GameLogCategory
     TIMELINE,
     INGAME,
     VIDEO_DECK,
-    DISPLAY
+    DISPLAY,
+    GAME_FLOW,
+    SERIALIZATION,
+    GAME,
+    GAME_CONTROLLER,
+    BONUS,
+    HARDWARE
 };
 
 public enum InputMode
@@ -406,7 +424,9 @@ public enum InputMode
     Server,
     LocalSamples,
     DemoMode,
-    TicketDummy
+    TicketDummy,
+    Cheat,
+    UiTouch
 }
 
 #endregion

@@ -8,6 +8,7 @@ using com.telbeno.cabinet.events;
 using com.telbeno.cabinet.context;
 using com.telbeno.common.model;
 using com.telbeno.common.network;
+using SlotsGame.SharedResources;
 
 /// <summary>
 /// Opens and closes the game-information overlay, fills every section from the active game data,
@@ -171,7 +172,7 @@ public class Help_MainController : MonoBehaviour
                 GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.GIS_PROMPT, controlEvent =>
                 {
                     // CANCEL only leads to the operator menu once a fade routine has been started.
-                    if (controlEvent.type == ControlEventType.SELECTION && controlEvent.action == ButtonAction.CANCEL && fadeRoutine != null)
+                    if (controlEvent.type == ControlEventType.BUTTON_DOWN && controlEvent.action == ButtonAction.CANCEL && fadeRoutine != null)
                     {
                         CabinetHelpers.goToOperatorMenu();
                     }
@@ -266,7 +267,7 @@ public class Help_MainController : MonoBehaviour
     /// </summary>
     private IEnumerator FetchAndDisplayInfoRoutine()
     {
-        yield return new WaitUntil(() => Cabinet.network.networkManager.currentStatus == NetworkManager.NetworkStatus.CONNECTED);
+        yield return new WaitUntil(() => Cabinet.network.networkManager.currentStatus == NetworkManager.NetworkStatus.ONLINE);
 
         PulltabsPlayer.Instance.onGameUpdateSuccess = OnActiveGameDataUpdated;
         helpGameInformationRequest = PulltabsPlayer.Instance.UpdateActiveGameData();

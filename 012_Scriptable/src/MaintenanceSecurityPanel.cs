@@ -7,7 +7,6 @@ using com.telbeno.common.io;
 using com.telbeno.common.log;
 using com.telbeno.common.network;
 using com.telbeno.common.ticketprinter;
-using com.telbeno.common.utils;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -251,10 +250,10 @@ public class MaintenanceSecurityPanel : OperatorPanel
     {
         switch (obj.EventType)
         {
-            case IOEventType.PRINT_FINISH:
+            case IOEventType.TICKET_PRINTED:
                 printStatus.text = "TICKET PRINTED";
                 break;
-            case IOEventType.PRINT_ERROR:
+            case IOEventType.TICKET_PRINT_FAILED:
                 printStatus.text = "ERROR ON PRINTING";
                 break;
         }
@@ -392,7 +391,7 @@ public class MaintenanceSecurityPanel : OperatorPanel
                 if (state.result.isAllOK)
                 {
                     ResponseWithAnswer<EnrollAnswer> response = state.result.deserialize<ResponseWithAnswer<EnrollAnswer>>();
-                    if (response.resultStatus == Status.SUCCESS)
+                    if (response.resultStatus == Status.ok)
                     {
                         CabinetHelpers.clearUnenrollData();
                         UnityMainThreadDispatcher.Instance().Enqueue(() =>
