@@ -43,13 +43,20 @@ namespace Program.Tests.SlotELNEVIA
         public void GameComponentsAreTheFrameworksOnAGameObject()
         {
             var go = new GameObject("elnevia");
-            Assert.IsAssignableFrom<AbstractGrid>(go.AddComponent<FG2Slot_Grid>());
-            Assert.IsAssignableFrom<AbstractGridSlot>(new GameObject("slot").AddComponent<FG2Slot_GridSlot>());
-            Assert.IsAssignableFrom<BonusBase>(new GameObject("hnr").AddComponent<FG2Slot_HnRBonus>());
-            Assert.IsAssignableFrom<BonusBase>(new GameObject("pots").AddComponent<FG2Slot_PickPotBonus>());
-            Assert.IsAssignableFrom<BonusBase>(new GameObject("wheel").AddComponent<FG2Slot_WheelBonus>());
-            Assert.IsAssignableFrom<AbstractVideoDeckWindow>(new GameObject("deck").AddComponent<FG2Slot_ExtendedPlaysVideoDeckWindow>());
-            Assert.IsAssignableFrom<AbstractGrowingWin>(new GameObject("win").AddComponent<FG2Slot_GrowingWin>());
+            try
+            {
+                Assert.IsAssignableFrom<AbstractGrid>(go.AddComponent<FG2Slot_Grid>());
+                Assert.IsAssignableFrom<AbstractGridSlot>(go.AddComponent<FG2Slot_GridSlot>());
+                Assert.IsAssignableFrom<BonusBase>(go.AddComponent<FG2Slot_HnRBonus>());
+                Assert.IsAssignableFrom<BonusBase>(go.AddComponent<FG2Slot_PickPotBonus>());
+                Assert.IsAssignableFrom<BonusBase>(go.AddComponent<FG2Slot_WheelBonus>());
+                Assert.IsAssignableFrom<AbstractVideoDeckWindow>(go.AddComponent<FG2Slot_ExtendedPlaysVideoDeckWindow>());
+                Assert.IsAssignableFrom<AbstractGrowingWin>(go.AddComponent<FG2Slot_GrowingWin>());
+            }
+            finally
+            {
+                UnityEngine.Object.DestroyImmediate(go);
+            }
         }
 
         [Fact]
