@@ -6,7 +6,6 @@ namespace Slot.ELNEVIA
     using DG.Tweening;
     using QuavoVia.Easing;
     using QuavoVia.Pool;
-    using Pilot.Attributes;
     using TMPro;
     using UnityEngine;
     using UnityEngine.Playables;
@@ -119,13 +118,13 @@ namespace Slot.ELNEVIA
             {
                 if (SymbolTypeFrom(winlines[j].WinlineSlots, out SymbolType newSym))
                 {
-                    if (newSym == SymbolType.SYMBOL_BONUS)
+                    if (newSym == SymbolType.bonus)
                     {
-                        currSym = SymbolType.SYMBOL_BONUS;
+                        currSym = SymbolType.bonus;
                     }
-                    else if (newSym == SymbolType.SYMBOL_BONUS_EXTENDED)
+                    else if (newSym == SymbolType.freeplays)
                     {
-                        currSym = SymbolType.SYMBOL_BONUS_EXTENDED;
+                        currSym = SymbolType.freeplays;
                     }
 
                     if (newSym < currSym)
@@ -142,7 +141,7 @@ namespace Slot.ELNEVIA
 
                 for(int i = 0; i < winlineSlots.Count; i++) {
                     // Wilds are skipped so that a line is identified by its first non-wild symbol.
-                    if(winlineSlots[i].Symbol != SymbolType.SYMBOL_WILD) {
+                    if(winlineSlots[i].Symbol != SymbolType.wild) {
                         symbol = winlineSlots[i].Symbol;
                         return true;
                     }
@@ -165,11 +164,11 @@ namespace Slot.ELNEVIA
                     if (higherWinline.WinlineSlots != null && higherWinline.WinlineSlots.Count > 0)
                     {
                         // If every slot is wild, the wild symbol's sound is used.
-                        SymbolType winlineSymbol = SymbolType.SYMBOL_WILD;
+                        SymbolType winlineSymbol = SymbolType.wild;
 
                         for (int i = 0; i < higherWinline.WinlineSlots.Count; i++)
                         {
-                            if (higherWinline.WinlineSlots[i].Symbol != SymbolType.SYMBOL_WILD)
+                            if (higherWinline.WinlineSlots[i].Symbol != SymbolType.wild)
                             {
                                 winlineSymbol = higherWinline.WinlineSlots[i].Symbol;
                                 break;
@@ -185,9 +184,9 @@ namespace Slot.ELNEVIA
                 // After the winline sequence, the lights return to the idle sequence that matches
                 // the current mode.
                 if (gameController.InBonus)
-                    cabinetLightController.PlaySequence("BaseGame_Winline", "Lumberjack_Idle");
+                    cabinetLightController.PlaySequence("BaseGame_Winline", "Lumberjack_Idle", 2f);
                 else
-                    cabinetLightController.PlaySequence("BaseGame_Winline", "BaseGame_Idle");
+                    cabinetLightController.PlaySequence("BaseGame_Winline", "BaseGame_Idle", 2f);
             }
             else
             {
@@ -206,12 +205,12 @@ namespace Slot.ELNEVIA
 
                 if (data.IsScatter)
                 {
-                    if (data.symbol == SymbolType.SYMBOL_BONUS_EXTENDED)
+                    if (data.symbol == SymbolType.freeplays)
                     {
                         Singleton<SoundManager>.Instance.PlaySingle("SFX_DE_extended_play_symbol");
                         return;
                     }
-                    else if (data.symbol == SymbolType.SYMBOL_BONUS)
+                    else if (data.symbol == SymbolType.bonus)
                     {
                         Singleton<SoundManager>.Instance.PlaySingle("SFX_DE_symbol_bunyans_babes");
                         return;
@@ -327,7 +326,7 @@ namespace Slot.ELNEVIA
 
         private void BaseGameGridOnOnExpectationEndEvent(bool isBonus) {
             // Stops the loop that was stored when the expectation started.
-            SoundManager.StopSourceDelayed(expectationLoopSFX);
+            SoundManager.StopSourceDelayed(expectationLoopSFX, 0f);
             Singleton<SoundManager>.Instance.StopSource(paulExpectationSfxTimeline);
             // On a bonus, the character cue plays in addition to the success sound.
             if(isBonus) {
@@ -337,12 +336,12 @@ namespace Slot.ELNEVIA
         }
 
         private void FadeInSpriteRenderer(System.Action<UpdateResult<Color>> targetCallback, float duration = 0.35f) {
-            StartCoroutine(CoroutineUtility.ColorRoutine(new Color(1, 1, 1, 0), new Color(1, 1, 1, 1), duration, EaseStyle.LINEAR, targetCallback));
+            StartCoroutine(CoroutineUtility.ColorRoutine(new Color(1, 1, 1, 0), new Color(1, 1, 1, 1), duration, EaseStyle.Linear, targetCallback));
         }
 
         private void DE_Grid_OnColumnRevealInEnded(int columnIndex)
         {
-            int newExtendedSymbols = baseGameGrid.GetColumnSlots<FG2Slot_GridSlotBase>(columnIndex).Where(slotSymbol => slotSymbol.Symbol == SymbolType.SYMBOL_BONUS).Count();
+            int newExtendedSymbols = baseGameGrid.GetColumnSlots<FG2Slot_GridSlotBase>(columnIndex).Where(slotSymbol => slotSymbol.Symbol == SymbolType.bonus).Count();
 
             if (newExtendedSymbols > 0)
             {

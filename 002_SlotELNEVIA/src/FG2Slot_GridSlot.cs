@@ -1,5 +1,6 @@
 using System.Collections;
 using DG.Tweening;
+using Ease = DG.Tweening.Ease;
 using QuavoVia.Easing;
 using TMPro;
 using UnityEngine;
@@ -26,8 +27,8 @@ namespace Slot.ELNEVIA
 		{
 			base.Awake();
 			
-			// Cached so ResetAnimation and the expectation scale routine can restore it after S5
-			// shrinks the cell.
+			// Cached so ResetAnimation and the expectation scale routine can restore it after
+			// pot_collector_free shrinks the cell.
 			defaultGridSlotScale = transform.localScale;
 		}
 		
@@ -42,9 +43,9 @@ namespace Slot.ELNEVIA
 			base.AppearRaw();
 			SlotSymbol.renderEnabled = true;
 
-			if (Symbol == SymbolType.S5)
+			if (Symbol == SymbolType.pot_collector_free)
 			{
-				// S5 appears shrunk, here 0.75; it grows back to the cached scale in
+				// pot_collector_free appears shrunk, here 0.75; it grows back to the cached scale in
 				// ExpectationScaleRoutine or ResetAnimation.
 				transform.localScale = Vector3.one * expectationAppearScale;
 			}
@@ -142,7 +143,7 @@ namespace Slot.ELNEVIA
 		{
 			// Rows are staggered. With the defaults, row 2 waits 0.8 + 2 * 0.2 = 1.2s.
 			yield return WaitForSecondsCustom.Get(soaringWildsExpectAnimEndDelay + GetCoords().y * soaringWildsExpectRowDelayMultiplier);
-			transform.ScaleTo(this,AnimRoutineConfigVector3.Get(default, default, 0.25f, default(EAnimTimeType), 0, false, 1f),defaultGridSlotScale,Interpolator.Get(EaseStyle.Back));
+			transform.ScaleTo(this,AnimRoutineConfigVector3.Get(default, default, 0.25f, default(EAnimTimeType), 0, false, 1f),defaultGridSlotScale,Interpolator.Get(EaseStyle.BackEaseOut));
 		}
 	}
 }

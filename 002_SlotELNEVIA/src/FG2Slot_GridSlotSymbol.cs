@@ -20,13 +20,13 @@ namespace Slot.ELNEVIA
 		protected override void Awake()
 		{
 			base.Awake();
-			// Only S6 plays a landing animation once its appear finishes.
+			// Only tiki_coin plays a landing animation once its appear finishes.
 			OnAppearEndEvent += DE_GridSlotSymbol_OnAppearEndEvent;
 		}
 
 		private void DE_GridSlotSymbol_OnAppearEndEvent()
 		{
-			if (Symbol != SymbolType.S6)
+			if (Symbol != SymbolType.tiki_coin)
 				return;
 
 			spriteAnimationController.Play(landingIDDescriptor.idHash, GetSymbolHash(), 1f, false, 0, default,
@@ -43,8 +43,8 @@ namespace Slot.ELNEVIA
 			expectationAnimation = expectationAnimationBehaviour.GetAnimation() as FG2Slot_ExpectationAnimation;
 			expectationAnimation.Play( this );
 			
-			// S4 additionally plays its own expectation clip on top of the shared animation.
-			if (Symbol != SymbolType.S4)
+			// pot_collector additionally plays its own expectation clip on top of the shared animation.
+			if (Symbol != SymbolType.pot_collector)
 				return;
 
 			spriteAnimationController.Play(expectationIDDescriptor.idHash, GetSymbolHash(), 1f, false, -1,
@@ -67,10 +67,10 @@ namespace Slot.ELNEVIA
 			expectationAnimation?.Release();
 			expectationAnimation = null;
 
-			if (Symbol != SymbolType.S4)
+			if (Symbol != SymbolType.pot_collector)
 				return;
 
-			// S4 is put back on its idle clip, since its expectation clip was started separately.
+			// pot_collector is put back on its idle clip, since its expectation clip was started separately.
 			spriteAnimationController.SetAnimation(idleIDDescriptor.idHash,
 				SymbolTypeMapper.GetHashFromType(Symbol), 0, false, 0, false);
 		}

@@ -1,6 +1,5 @@
 using QuavoVia.Easing;
 using QuavoVia.Pool;
-using Pilot.Game;
 using Spine.Unity;
 using System;
 using UnityEngine;
@@ -158,7 +157,7 @@ namespace Slot.ELNEVIA
             lastAnimationState = triggerIDDescriptor.idHash;
             // Forwards only the first item of each progress result to
             // OnSymbolTriggerAnimationUpdate.
-            spriteAnimationController.Play(triggerIDDescriptor.idHash, GetSymbolHash(), loops: loops, onComplete: HookAnimationCompleted, monoBehaviour: Singleton<AbstractGameController>.Instance, onPlaybackProgress: (result) =>
+            spriteAnimationController.Play(triggerIDDescriptor.idHash, GetSymbolHash(), loops: loops, onEnd: HookAnimationCompleted, host: Singleton<AbstractGameController>.Instance, onUpdate: (result) =>
             {
                 OnSymbolTriggerAnimationUpdate?.Invoke(result.Item1);
             });
@@ -179,7 +178,7 @@ namespace Slot.ELNEVIA
         private void HookAnimationCompleted()
         {
             // These two symbols stay on their last trigger frame; all others rewind to time 0.
-            if (Symbol != SymbolType.BASE_BG_08 && Symbol != SymbolType.ELNEVIA_LOMA_1)
+            if (Symbol != SymbolType.JackpotTrigger && Symbol != SymbolType.M)
             {
                 // externalControlled is set only around SetNormalizedTime and cleared right after.
                 spriteAnimationController.externalControlled = true;

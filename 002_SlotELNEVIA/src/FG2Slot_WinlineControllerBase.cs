@@ -1,12 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using _Core._Scripts.Extensions;
 using _Core._Scripts.Utility;
-using _Core.Common.Scripts.Logics.PayLines;
-using HAL;
 using QuavoVia.Easing;
-using PaytableValues.Logic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Playables;
@@ -52,11 +48,10 @@ namespace Slot.ELNEVIA
         {
             base.OnEndWinlinesStarted();
 
-            // Winning slots are refocused with cacheFocus false, so focus is forced on without
-            // recording it as the cached state.
+            // Winning slots are refocused without a transition, so focus is on at once.
             for (int i = 0; i < AllWinlineSlots.Count; i++)
             {
-                AllWinlineSlots[i].SetFocused(valB: true, cacheFocus: false);
+                AllWinlineSlots[i].SetFocused(true, false);
             }
         }
 
@@ -68,7 +63,7 @@ namespace Slot.ELNEVIA
             // has finished.
             for (int i = 0; i < AllWinlineSlots.Count; i++)
             {
-                AllWinlineSlots[i].SetFocused(valB: true, cacheFocus: false);
+                AllWinlineSlots[i].SetFocused(true, false);
             }
         }
 
@@ -104,7 +99,7 @@ namespace Slot.ELNEVIA
                 // duplicate filtering from the build still holds.
                 winline.slotFrames.ForEach(delegate(FG2Slot_FrameGridSlotBehaviour slotFrame)
                 {
-                    slotFrame.SetVisible(isVisible: false);
+                    slotFrame.SetVisible(false);
                 });
             }
 
@@ -130,11 +125,11 @@ namespace Slot.ELNEVIA
 
         protected override IEnumerator BeforeShowIntroWinlinesRoutine()
         {
-            // Non-winning slots drop to the Background layer and are unfocused with their focus
-            // cached. AfterShowIntroWinlinesRoutine restores both.
+            // Non-winning slots drop to the Background layer and fade out of focus.
+            // AfterShowIntroWinlinesRoutine restores both.
             for (int i = 0; i < NonWinlineSlots.Count; i++)
             {
-                NonWinlineSlots[i].SetFocused(valB: false, cacheFocus: true);
+                NonWinlineSlots[i].SetFocused(false, true);
                 NonWinlineSlots[i].SetLayer(backgroundLayer);
             }
 
@@ -157,14 +152,14 @@ namespace Slot.ELNEVIA
         {
             for (int i = 0; i < NonWinlineSlots.Count; i++)
             {
-                NonWinlineSlots[i].SetFocused(valB: true, cacheFocus: true);
+                NonWinlineSlots[i].SetFocused(true, true);
                 NonWinlineSlots[i].SetLayer(defaultLayer);
             }
 
             yield return null;
         }
 
-        protected override IEnumerator OutroRoutine()
+        protected virtual IEnumerator OutroRoutine()
         {
             yield return null;
         }

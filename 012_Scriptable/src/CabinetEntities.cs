@@ -405,6 +405,15 @@ public enum SymbolType
     WFD_Dragon,
     WFD_Egg,
     RedWild,
+    // Symbols of the ELNEVIA slot game (002) that 014's names above do not cover
+    S,
+    E,
+    K,
+    T,
+    Z,
+    Collector,
+    SYMBOL_SPECIAL,
+    Symbol_Extended_A0,
 }
 
 public enum EButtonState
