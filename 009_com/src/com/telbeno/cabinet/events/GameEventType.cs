@@ -95,7 +95,6 @@ namespace com.telbeno.cabinet.events
         GAME_CREDITS_UPDATED,
         GAME_DROP_FINISHED,
         GAME_DROP_STATUS_UPDATED,
-        GAME_ENABLED_READY_TO_INIT,
         GAME_END,
         GAME_ENROLLMENT_ERROR,
         GAME_ENROLLMENT_REQUEST,
@@ -238,6 +237,9 @@ namespace com.telbeno.cabinet.events
         VOUCHER_FINALIZE,
         VOUCHER_PRINTED,
         VWBET_RESPONSE,
-        cabinet_update_gamerecallevent
+        cabinet_update_gamerecallevent,
+
+        // The game side's start signal (GameTerminal.Start) is the one CabinetMain starts the HAL on.
+        GAME_ENABLED_READY_TO_INIT = CABINET_START_HAL
     }
 }
