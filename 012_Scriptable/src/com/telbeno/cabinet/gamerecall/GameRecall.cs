@@ -41,8 +41,8 @@ namespace com.telbeno.cabinet.gamerecall
         }
         
         /// <summary>
-        /// The file name's text before the first '-' is read as milliseconds. For example,
-        /// ".../123-x.A.B.png" gives 123. A value that does not parse becomes 0, which is the
+        /// The file name's text before the first '-' or '.' is read as milliseconds. For example,
+        /// ".../123-x.A.B.png" and ".../123.0.Spin.jpg" (as GameRecallProcedure names them) give 123. A value that does not parse becomes 0, which is the
         /// epoch.
         /// </summary>
         public static DateTime GetTimeFromPath(string path)
@@ -50,7 +50,7 @@ namespace com.telbeno.cabinet.gamerecall
             var splitted = path.Split('/');
             var withoutPath = splitted[splitted.Length - 1];
             var withoutPng = withoutPath.Split('-');
-            var millisStr = withoutPng[0].Replace(".png", "");
+            var millisStr = withoutPng[0].Split('.')[0];
             var millis = long.TryParse(millisStr, out var textMillis);
             return MillisToDateTime(textMillis);
         }
