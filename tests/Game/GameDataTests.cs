@@ -1,0 +1,147 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using com.telbeno.cabinet;
+using com.telbeno.cabinet.events;
+using com.telbeno.cabinet.gamerecall;
+using com.telbeno.cabinet.network;
+using Lobby;
+using Program.Tests.Cabinet;
+using Scriptable.Events;
+using UnityEngine;
+using Xunit;
+using Cab = com.telbeno.cabinet.Cabinet;
+
+namespace Program.Tests.Game
+{
+    public class GameDataTests
+    {
+        static LobbyGameData Game(string title)
+        {
+            var data = new LobbyGameData();
+            data.gameTitle = title;
+            data.gameTag = title.ToLower();
+            return data;
+        }
+
+        [Fact]
+        public void LobbyKeepsTheServersGamesAllowedInTheBuild()
+        {
+            var terminal = GameSide.Start();
+            var saved = CabinetFixture.Main.gameBuildSettings.allowedGamesInBuild;
+            try
+            {
+                terminal.lobbyInfo = new LobbyInformationAnswer
+                {
+                    lobby_ordering = new[] { "Gold Rush", "Eagle", "Closed" }.Select(t => new LobbyEntry { title = t }).ToArray()
+                };
+                CabinetFixture.Main.gameBuildSettings.allowedGamesInBuild = new[] { "goldrush", "eagle" };
+                Assert.Equal(new[] { "Gold Rush", "Eagle" }, terminal.GetAllowedLobbyGameTitles());
+
+                var handler = new GameObject("Lobby").AddComponent<LobbyGamesHandler>();
+                int updates = 0;
+                handler.onGamesListUpdated = g => updates++;
+                handler.SetupNewGameData(new[] { Game("Eagle"), Game("Other"), Game("Gold Rush") });
+                Assert.Equal(new[] { "Eagle", "Gold Rush" }, handler.games.Select(g => g.gameTitle));
+                // The same games again change nothing.
+                handler.SetupNewGameData(new[] { Game("Eagle"), Game("Gold Rush") });
+                Assert.Equal(1, updates);
+            }
+            finally
+            {
+                CabinetFixture.Main.gameBuildSettings.allowedGamesInBuild = saved;
+                terminal.lobbyInfo = null;
+            }
+        }
+
+        [Fact]
+        public void PaytableAndWinlinesComeFromTheGameDefinition()
+        {
+            var game = new GameDefinition
+            {
+                game_id = "F1", wager = 25, opened_time = 0,
+                input_def = JsonNode.Parse(@"{""version"":""v7"",""payout"":0.9,""prizelist"":[
+                    {""value"":500,""qt"":2,""matches"":[0]},
+                    {""value"":500,""qt"":3,""matches"":[0,1],""multiplier"":2},
+                    {""value"":100,""qt"":4,""bonus"":""b1"",""matches"":[1]}]}"),
+                logic_def = JsonNode.Parse(@"{""paytable"":{""prizes"":[
+                    {""pays"":500,""sequence"":[""p1"",""p1"",""p1""]},
+                    {""pays"":250,""sequence"":[""p2"",""p2"",""p2"",""p2""]},
+                    {""pays"":0,""sequence"":[""p3""]}]},
+                    ""match_pattern"":[[[1,1],[2,2],[3,3]]]}")
+            };
+            var paytable = new PaytableValues(game);
+
+            Assert.Equal(2, paytable.Elements.Length);
+            var p1 = paytable.GetPaytableElement(SymbolType.p1);
+            Assert.Equal((500, 2, 3), (p1.prize, p1.winners, p1.wildWinners));
+            Assert.Equal(4, paytable.GetPaytableElement(SymbolType.p2, true).RequiredSymbols);
+            Assert.Null(paytable.GetPaytableElement(SymbolType.p2));
+            // Flares merge by value; the feature's tickets count apart and in the total.
+            Assert.Equal(5, paytable.Flares.ticketValues.Single().amount);
+            Assert.Equal(9, paytable.TotalFlareTickets);
+            // Winline points are 1-based in the definition.
+            Assert.Equal(new[] { new Vector2Int(0, 0), new Vector2Int(1, 1), new Vector2Int(2, 2) },
+                paytable.MainLogic.lineMatchPatterns.Single().coordsList);
+        }
+
+        [Fact]
+        public void GameRecallStoresAPlaysScreenshotAndReadsItBack()
+        {
+            var terminal = GameSide.Start();
+            string mode = Cab.model.gameRecallMode.Value;
+            var play = Cab.model.currentPlay;
+            try
+            {
+                // Any mode other than disabled, dxgi and camera reads the frame back from the GPU.
+                Cab.model.gameRecallMode.Value = "gpu";
+                Cab.model.currentPlay = new PlayTicketData();
+                var id = Guid.NewGuid();
+                int updates = 0;
+                Action<GameEvent> count = e => { if (e.EventType == GameEventType.cabinet_update_gamerecallevent) updates++; };
+                Cab.gameEvents.registerCallback(count);
+                long before = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+                Assert.Equal(id, terminal.GetComponent<GameRecallProcedure>()
+                    .captureScreenshotOfCurrentPlay(new GameRecallEvent("Rollup Started", 0, id, true)));
+                Assert.True(CabinetFixture.RunUntil(() => updates > 0 && Directory.GetFiles(CabinetEventLog.getGameRecallDirectory(id)).Length == 1));
+                Cab.gameEvents.unregisterCallback(count);
+
+                // Read back as the recall panel reads a play's shots (its folder, caption and time).
+                string shot = Directory.GetFiles(CabinetEventLog.getGameRecallDirectory(id)).Single();
+                Assert.Equal("0. Rollup Started", GameRecall.GetCaptionFromPath(shot));
+                var taken = new DateTimeOffset(GameRecall.GetTimeFromPath(shot)).ToUnixTimeMilliseconds();
+                Assert.InRange(taken, before, DateTimeOffset.UtcNow.ToUnixTimeMilliseconds());
+                Assert.NotNull(GameRecall.LoadSprite(shot));
+            }
+            finally
+            {
+                Cab.model.gameRecallMode.Value = mode;
+                Cab.model.currentPlay = play;
+            }
+        }
+
+        [Fact]
+        public void ScriptableEventReachesItsEnabledListeners()
+        {
+            var channel = new IntEvent();
+            var go = new GameObject("Listener");
+            go.SetActive(false);
+            var listener = go.AddComponent<IntGameEventListener>();
+            listener.GameEvent = channel;
+            var response = new UnityIntEvent();
+            int got = 0;
+            response.AddListener(v => got += v);
+            // The scene's serialized response.
+            typeof(GameEventListener<int, IntEvent>).GetField("unityEventResponse", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .SetValue(listener, response);
+
+            channel.Invoke(1);
+            go.SetActive(true);
+            channel.Invoke(5);
+            go.SetActive(false);
+            channel.Invoke(7);
+            Assert.Equal(5, got);
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using com.telbeno.cabinet.events;
+using com.telbeno.cabinet.fsm;
+using Program.Tests.Cabinet;
+using Xunit;
+using Cab = com.telbeno.cabinet.Cabinet;
+
+namespace Program.Tests.Game
+{
+    public class GameFsmTests : System.IDisposable
+    {
+        public void Dispose() => GameSide.Idle();
+
+        [Fact]
+        public void GameStatesFollowTheirEvents()
+        {
+            GameSide.Start();
+            // The invalid state ignores internal events.
+            Cab.gameFSM.DispatchEventInStates(GameEventType.TRANSITION_TO_BONUS);
+            UnityEngine.PlayerLoopDriver.Step();
+            Assert.Equal(GameState.INVALID, Cab.gameFSM.getCurrentState().getState());
+
+            // A door change ends the cashout: outside the lobby, back to play.
+            Cab.gameFSM.transition(GameState.CASHOUT);
+            Cab.gameEvents.dispatch(GameEventType.DOOR_ACTIVE, null);
+            Assert.True(CabinetFixture.RunUntil(() => Cab.gameFSM.getCurrentState().getState() == GameState.PLAY));
+
+            // In the bonus, a lobby request outside drop mode only marks it.
+            Cab.gameFSM.transition(GameState.BONUS_PLAYING);
+            Cab.gameModel.lobbyRequested = false;
+            Cab.gameFSM.DispatchEventInStates(GameEventType.INSUFFICIENTCREDIT_CLICKED);
+            Cab.gameFSM.ProcessEvents();
+            Assert.True(Cab.gameModel.lobbyRequested);
+            Assert.Equal(GameState.BONUS_PLAYING, Cab.gameFSM.getCurrentState().getState());
+        }
+    }
+}
