@@ -19,10 +19,10 @@ namespace Program.Tests.Game
             UnityEngine.PlayerLoopDriver.Step();
             Assert.Equal(GameState.INVALID, Cab.gameFSM.getCurrentState().getState());
 
-            // A door change ends the cashout: outside the lobby, back to play.
+            // A door change ends the cashout: outside the lobby, back to play (and on to its idle).
             Cab.gameFSM.transition(GameState.CASHOUT);
             Cab.gameEvents.dispatch(GameEventType.DOOR_ACTIVE, null);
-            Assert.True(CabinetFixture.RunUntil(() => Cab.gameFSM.getCurrentState().getState() == GameState.PLAY));
+            Assert.True(CabinetFixture.RunUntil(() => Cab.gameFSM.getCurrentState().getState() == GameState.PLAY || Cab.gameFSM.getCurrentState().getState() == GameState.BASE_GAME_IDLE));
 
             // In the bonus, a lobby request outside drop mode only marks it.
             Cab.gameFSM.transition(GameState.BONUS_PLAYING);

@@ -18,9 +18,10 @@ namespace Program.Tests.Game
             Assert.NotNull(terminal.GetComponent<GameRecallProcedure>());
             Assert.Contains(GameSide.StartErrors, e => e.Contains("GameTerminal.Awake"));
             // Start: the game FSM under the terminal; without cabinet integration its first state is
-            // INGAME_ENABLED (whose entry stops at the scene's touch bar controller once the HAL is up).
+            // INGAME_ENABLED, whose entry goes on to BASE_GAME_IDLE where the cabinet's touch bar
+            // controller stands (and stops at it where it doesn't, once the HAL is up).
             Assert.Same(terminal.transform, Cab.gameFSM.transform.parent);
-            Assert.Equal(GameState.INGAME_ENABLED, GameSide.StateAfterStart);
+            Assert.Contains(GameSide.StateAfterStart, new GameState?[] { GameState.INGAME_ENABLED, GameState.BASE_GAME_IDLE });
             // Update: CabinetMain's frame runs the state's update, which reaches the missing screens;
             // GameTerminal's own Update runs clean.
             Assert.Contains(GameSide.StartErrors, e => e.Contains("InGameEnabledBehavior.onStateUpdate"));
