@@ -9,7 +9,6 @@ using UnityEngine.Playables;
 
 using _Core._Scripts.Utility;
 
-using PaytableValues.Logic;
 
 using QuavoVia.Easing;
 

@@ -7,7 +7,6 @@ using com.telbeno.common.model;
 using DG.Tweening;
 using Games.DE._Scripts;
 using NaughtyAttributes;
-using ScriptsSharedByGames;
 using ScriptsSharedByGames.Utils;
 using _Core._Scripts.Utility;
 using TMPro;

@@ -1,4 +1,3 @@
-using DoubleEagle.Common;
 
 namespace DoubleEagle
 {

@@ -2,7 +2,6 @@ using System.Collections;
 using QuavoVia.Easing;
 using UnityEngine;
 using _Core._Scripts.Utility;
-using DoubleEagle.Common;
 
 
 namespace DoubleEagle

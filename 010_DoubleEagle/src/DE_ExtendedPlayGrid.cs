@@ -1,5 +1,4 @@
 using System.Collections;
-using Cysharp.Threading.Tasks;
 using NaughtyAttributes;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using _Core._Scripts.Utility;
-using DoubleEagle.SharedCode;
 using QuavoVia.Easing;
 using ScriptsSharedByGames.Utils;
 using UnityEngine;

@@ -1,6 +1,6 @@
 using System.Collections;
 using UnityEngine;
-using DE._Core._Scripts.Utility;
+using _Core._Scripts.Utility;
 using UnityEngine.Playables;
 
 namespace DoubleEagle

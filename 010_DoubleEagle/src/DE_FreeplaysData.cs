@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using ScriptsSharedByGames.Utils;
+using SlotsGame.SharedResources;
 
 namespace DoubleEagle
 {

@@ -2,7 +2,6 @@ using System.Collections;
 using _Core._Scripts.Utility;
 using com.telbeno.cabinet;
 using DG.Tweening;
-using PilotGames._Scripts._Games.UnifiedUI;
 using UnityEngine;
 using System.Collections.Generic;
 using com.telbeno.cabinet.context;

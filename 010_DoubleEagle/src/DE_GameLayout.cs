@@ -2,8 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Data;
 using QuavoVia.Easing;
+using QuavoVia.Pool;
 using UnityEngine;
 using Random = System.Random;
 

@@ -8,14 +8,7 @@ using UnityEngine;
 using _Core;
 using _Core._Scripts;
 using _Core._Scripts.Utility;
-using _Core.Grid;
-using _Core.Grid.Spaghetti;
-using _Core.Utility;
-using _Core.Pool;
-using _Core.Pool.Spaghetti;
-using _Core.Reels;
-using DoubleEagle.DE_UI.DE_Soaring_wild;
-using Com.PilotGames.HAL;
+using SlotsGame.SharedResources;
 
 namespace DoubleEagle
 {

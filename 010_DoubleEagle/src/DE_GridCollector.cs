@@ -1,13 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using _Core.SlotXAssets._Scripts.General.Grid;
 using QuavoVia.Easing;
 using UnityEngine;
 using _Core._Scripts.Utility;
-using _Core.SlotXAssets._Scripts.General;
-using DoubleEagle.Common;
-using _Core.SlotXAssets._Scripts.Utility;
 
 namespace DoubleEagle
 {

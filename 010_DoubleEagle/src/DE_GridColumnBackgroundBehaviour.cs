@@ -1,6 +1,5 @@
 using UnityEngine;
 using _Core;
-using _Core.Utility;
 
 namespace DoubleEagle
 {

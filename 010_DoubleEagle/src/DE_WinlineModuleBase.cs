@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-using PaytableValues.Logic;
+using static PaytableValues.Logic;
 
 using UnityEngine;
 using UnityEngine.Playables;
