@@ -1,4 +1,5 @@
 using DG.Tweening;
+using Ease = DG.Tweening.Ease;
 using QuavoVia.Easing;
 using System.Collections;
 using System.Collections.Generic;

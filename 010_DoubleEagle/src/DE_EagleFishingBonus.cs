@@ -8,6 +8,7 @@ using ScriptsSharedByGames.Utils;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Playables;

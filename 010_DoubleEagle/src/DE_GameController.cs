@@ -113,7 +113,7 @@ namespace DoubleEagle
 			}
 			else if (this.idleBreakerRoutine == null)
 			{
-				this.idleBreakerRoutine = this.StartCoroutine(this.IdleBreakerRoutine());
+				this.idleBreakerRoutine = this.StartCoroutine(IdleBreakerRoutine());
 			}
 
 			IEnumerator IdleBreakerRoutine()
@@ -313,7 +313,7 @@ namespace DoubleEagle
 		{
 
 			this.InvokeOnPrizeWinEvent();
-			this.layout.UpdateWinOutput(amount, isAdditive, limitCounter: true, comingFrom, skipBigwin);
+			this.layout.UpdateWinOutput(amount, isAdditive, true, comingFrom, skipBigwin);
 			// Cash is credited locally only off-cabinet or in autoplay. Otherwise the balance
 			// comes from the server's balances on ticket arrival.
 			if (!this.gameTerminal.cabinetIntegration || this.inputMode == InputMode.AutoPlay)

@@ -269,7 +269,7 @@ namespace DoubleEagle
             {
                 SymbolType symbol = activeExpectations[i].symbol;
 
-                foreach (DE_GridSlot slot in GetColumnSlots<DE_GridSlot>(columnStepIndex))
+                foreach (DE_GridSlot slot in this.GetColumnSlots<DE_GridSlot>(columnStepIndex))
                 {
                     // Already expecting slots are skipped so their expectation does not restart.
                     if (!slot.isExpecting && slot.Symbol == symbol)
@@ -294,7 +294,7 @@ namespace DoubleEagle
             {
                 SymbolType symbol = activeExpectations[i].symbol;
 
-                foreach (DE_GridSlot slot in GetColumnSlots<DE_GridSlot>(columnStepIndex))
+                foreach (DE_GridSlot slot in this.GetColumnSlots<DE_GridSlot>(columnStepIndex))
                 {
                     if (slot.Symbol == SymbolType.SW)
                     {
@@ -340,7 +340,7 @@ namespace DoubleEagle
                 if(expectationData.symbol == SymbolType.W && revealedSoaringWildsSlots >= 6)
                 {
                     // [..^1] takes every slot index except the last one.
-                    foreach (DE_GridSlot slot in GetGridSlots<DE_GridSlot>(expectationData.slotIndexes[..^1]))
+                    foreach (DE_GridSlot slot in this.GetGridSlots<DE_GridSlot>(expectationData.slotIndexes[..^1]))
                     {
                         slotsToStopExpectation.Add(slot);
                     }
@@ -355,7 +355,7 @@ namespace DoubleEagle
 
             for (int i = 0; i < activeExpectations.Count; i++)
             {
-                foreach (DE_GridSlot slot in GetGridSlots<DE_GridSlot>(activeExpectations[i].slotIndexes[..^1]))
+                foreach (DE_GridSlot slot in this.GetGridSlots<DE_GridSlot>(activeExpectations[i].slotIndexes[..^1]))
                 {
                     if (!slot.isExpecting)
                     {
@@ -388,7 +388,7 @@ namespace DoubleEagle
             {
                 int index = currentData.expectationsData[i].LastIndex;
 
-                for (int j = GetSlotColumnRow(index).Item1; j < 5; j++)
+                for (int j = this.GetSlotColumnRow(index).Item1; j < 5; j++)
                 {
                     if (!list.Contains(j))
                     {

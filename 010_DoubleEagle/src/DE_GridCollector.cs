@@ -58,7 +58,7 @@ namespace DoubleEagle
             statePrefsController = new StatePrefsController<DE_GridCollectorState>(gameController, StatePrefixName + "Collector");
             statePrefsController.OnStateChanged += OnCollectorStateChanged;
 
-            TransformUtility.SaveTransformData(transform, ref defaultTransformData);
+            TransformUtility.SaveTransformData(transform, out defaultTransformData);
         }
 
         private void OnDestroy()
@@ -127,7 +127,7 @@ namespace DoubleEagle
             
             OnSingleCollectAnimationStartEvent?.Invoke(this);
             
-            slot.SlotSymbol.As<DE_GridSlotSymbol>().PlayAnimation(new _Core._Scripts.Utility.IDDescriptor("fade"));
+            slot.SlotSymbol.As<DE_GridSlotSymbol>().PlayAnimation(new IDDescriptor("fade"));
             coinCollectSfx.Play();
             yield return trailManager.StartTrail(slot.transform.position, collect.slot.position, trail =>
             {
