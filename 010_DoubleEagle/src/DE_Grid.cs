@@ -339,8 +339,8 @@ namespace DoubleEagle
                 // columns.
                 if(expectationData.symbol == SymbolType.W && revealedSoaringWildsSlots >= 6)
                 {
-                    // [..^1] takes every slot index except the last one.
-                    foreach (DE_GridSlot slot in this.GetGridSlots<DE_GridSlot>(expectationData.slotIndexes[..^1]))
+                    // Every slot index except the last one.
+                    foreach (DE_GridSlot slot in this.GetGridSlots<DE_GridSlot>(expectationData.slotIndexes.Take(expectationData.slotIndexes.Length - 1).ToArray()))
                     {
                         slotsToStopExpectation.Add(slot);
                     }
@@ -355,7 +355,7 @@ namespace DoubleEagle
 
             for (int i = 0; i < activeExpectations.Count; i++)
             {
-                foreach (DE_GridSlot slot in this.GetGridSlots<DE_GridSlot>(activeExpectations[i].slotIndexes[..^1]))
+                foreach (DE_GridSlot slot in this.GetGridSlots<DE_GridSlot>(activeExpectations[i].slotIndexes.Take(activeExpectations[i].slotIndexes.Length - 1).ToArray()))
                 {
                     if (!slot.isExpecting)
                     {

@@ -1,0 +1,145 @@
+using System.Collections.Generic;
+using System.Linq;
+using DoubleEagle;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests.DoubleEagle
+{
+    public class DoubleEagleTests
+    {
+        /// <summary>Exposes the grid data's free-play parse, which the ticket constructor runs.</summary>
+        class FreeplaysProbe : DE_GridData
+        {
+            public FreeplaysProbe() : base(false, null) { }
+            public void Parse(Dictionary<string, object> play) => ParseFreeplaysValues(play);
+        }
+
+        static List<object> Grid(System.Func<int, int, object> cell) =>
+            Enumerable.Range(0, 5).Select(x => (object)Enumerable.Range(0, 3).Select(y => cell(x, y)).ToList()).ToList();
+
+        static Dictionary<string, object> FreePlay(int award, params Dictionary<string, object>[] linkedPrizes)
+        {
+            var play = new Dictionary<string, object>
+            {
+                ["symbols"] = Grid((x, y) => "p1"),
+                ["gameplay"] = new Dictionary<string, object> { ["freeplays_award"] = award },
+            };
+            if (linkedPrizes.Length > 0)
+            {
+                play["linked_prizes"] = linkedPrizes.Cast<object>().ToList();
+                play["freeplays_raw_play_prize"] = 70;
+            }
+            return new Dictionary<string, object> { ["play"] = play };
+        }
+
+        static Dictionary<string, object> Linked(int prize, int column, int row) => new Dictionary<string, object>
+        {
+            ["prize"] = prize,
+            ["symbols"] = Grid((x, y) => x == column && y == row),
+        };
+
+        [Fact]
+        public void FreePlaysCarryAwardsAndLinkedPrizeTables()
+        {
+            var data = new FreeplaysProbe();
+            data.Parse(new Dictionary<string, object>
+            {
+                ["gameplay"] = new Dictionary<string, object> { ["freeplays_initial_count"] = 3 },
+                ["freeplays"] = new List<object> { FreePlay(2, Linked(50, 1, 2), Linked(20, 4, 0), Linked(30, 4, 0)), FreePlay(0) },
+            });
+
+            var freeplays = Assert.IsType<DE_FreeplaysData>(data.freeplaysData);
+            Assert.Equal(3, freeplays.initialPlays);
+            Assert.Equal(new[] { 2, 0 }, freeplays.awards);
+            Assert.Equal(70, freeplays.rawPlayPrize);
+            Assert.All(freeplays.plays, play => Assert.IsType<DE_GridData>(play));
+            // [play][column][row]; a later linked prize on the same cell wins.
+            Assert.Equal(50, freeplays.prizes[0][1][2]);
+            Assert.Equal(30, freeplays.prizes[0][4][0]);
+            Assert.Equal(80, freeplays.prizes[0].SelectMany(c => c).Sum());
+            Assert.All(freeplays.prizes[1].SelectMany(c => c), prize => Assert.Equal(0, prize));
+        }
+
+        [Fact]
+        public void FreePlayParseLeavesAPlayWithoutFreePlaysAlone()
+        {
+            var data = new FreeplaysProbe();
+            data.Parse(new Dictionary<string, object> { ["symbols"] = Grid((x, y) => "p1") });
+            Assert.Null(data.freeplaysData);
+        }
+
+        static Dictionary<string, object> InstantWinPlay() => new Dictionary<string, object>
+        {
+            ["symbols"] = Grid((x, y) => "p1"),
+            ["bonus"] = "bonus2",
+            ["gameplay"] = new Dictionary<string, object> { ["bonus"] = "collect" },
+            ["prizes"] = new List<object>
+            {
+                new Dictionary<string, object> { ["kind"] = "instant-win", ["prize"] = 100 },
+                new Dictionary<string, object> { ["kind"] = "line", ["prize"] = 20, ["symbols"] = Grid((x, y) => y == 0) },
+            },
+        };
+
+        [Fact]
+        public void InstantWinKeepsBonusAndPrizesOnTheBaseRoundOnly()
+        {
+            var baseRound = new DE_GridData(false, null);
+            baseRound.SetPlayValues(InstantWinPlay());
+            var freePlay = new DE_GridData(true, null);
+            freePlay.SetPlayValues(InstantWinPlay());
+
+            Assert.True(baseRound.hasInstantWin);
+            Assert.Equal(2, baseRound.bonusIndex);
+            Assert.Equal(20, Assert.Single(baseRound.winlinesData).prize);
+            Assert.True(baseRound.HasCollectorFeature);
+
+            Assert.Equal(0, freePlay.bonusIndex);
+            Assert.Empty(freePlay.winlinesData);
+        }
+
+        [Fact]
+        public void EagleFishingPicksFollowTheFirstWinline()
+        {
+            var data = new DE_GridData(false, null) { winlinesData = new WinlineData[0] };
+            Assert.Equal(0, data.eagleFishingPicks);
+
+            data.winlinesData = new[] { new WinlineData { slotIndexes = new List<int> { 0, 1, 2, 3, 4 } } };
+            Assert.Equal(3, data.eagleFishingPicks);
+
+            data.winlinesData[0].slotIndexes = new List<int> { 0, 1 };
+            Assert.Equal(1, data.eagleFishingPicks);
+        }
+
+        [Fact]
+        public void LevelledCollectorPickDoublesBackToItsTotal()
+        {
+            var pick = new DE_CollectorPickData(40, 2);
+            Assert.Equal(COIN_TYPE.PICK, pick.PickType);
+            Assert.Equal(10, pick.Value);
+            pick.LevelUp();
+            Assert.Equal(20, pick.Value);
+            pick.LevelUp();
+            pick.LevelUp();
+            Assert.Equal(40, pick.Value);
+
+            Assert.Equal(COIN_TYPE.JUKEPOT, new DE_CollectorPickData(0).PickType);
+        }
+
+        [Fact]
+        public void ReelOnAGameObjectSettlesOnItsStopOnceLoopingEnds()
+        {
+            var reel = new GameObject("reel").AddComponent<DE_Reel>();
+            reel.transform.localPosition = new Vector3(0, 3, 0);
+            PlayerLoopDriver.Step();
+
+            bool completed = false;
+            reel.StartSpining(60f, 0f, () => completed = true);
+            for (int frame = 0; frame < 10 && !completed; frame++) PlayerLoopDriver.Step();
+
+            Assert.True(completed);
+            Assert.Equal(0f, reel.transform.localPosition.y);
+            Object.DestroyImmediate(reel.gameObject);
+        }
+    }
+}
