@@ -82,7 +82,7 @@ namespace Program.Tests.DoubleEagle
         };
 
         [Fact]
-        public void InstantWinKeepsBonusAndPrizesOnTheBaseRoundOnly()
+        public void InstantWinKeepsTheBonusOnTheBaseRoundOnly()
         {
             var baseRound = new DE_GridData(false, null);
             baseRound.SetPlayValues(InstantWinPlay());
@@ -91,8 +91,9 @@ namespace Program.Tests.DoubleEagle
 
             Assert.True(baseRound.hasInstantWin);
             Assert.Equal(2, baseRound.bonusIndex);
-            Assert.Equal(20, Assert.Single(baseRound.winlinesData).prize);
             Assert.True(baseRound.HasCollectorFeature);
+            // An instant win leaves no winlines to show.
+            Assert.Empty(baseRound.winlinesData);
 
             Assert.Equal(0, freePlay.bonusIndex);
             Assert.Empty(freePlay.winlinesData);
