@@ -1,4 +1,3 @@
-using _Core._Scripts.Core;
 using com.telbeno.cabinet;
 using UnityEngine;
 
@@ -16,7 +15,7 @@ public class NetworkStatusScreen : MonoBehaviour
 
     private void OnNetworkStatusChanged(com.telbeno.common.network.NetworkManager.NetworkStatus status)
     {
-        var active = status == com.telbeno.common.network.NetworkManager.NetworkStatus.Disconnected;
+        var active = status == com.telbeno.common.network.NetworkManager.NetworkStatus.OFFLINE;
         // Deactivating this object does not unsubscribe, so the next Disconnected status shows it
         // again.
         gameObject.SetActive(active);
