@@ -68,13 +68,13 @@ namespace DoubleEagle
 
         private IEnumerator BonusRoutine()
         {
-            logger.PLAYER_DEBUG(GameLogCategory.BONUS, "Start In Transition");
+            logger.PLAYER_DEBUG(GameLogCategory.GAME_FEATURE, "Start In Transition");
             InvokeOnTransitionInStartEvent();
             yield return TransitionInRoutineInternal();
             InvokeOnTransitionInEndEvent();
             InvokeOnBonusStartedEvent();
 
-            logger.PLAYER_DEBUG(GameLogCategory.BONUS, "Start Main sequence Bonus");
+            logger.PLAYER_DEBUG(GameLogCategory.GAME_FEATURE, "Start Main sequence Bonus");
             bonusMainCoroutine = StartCoroutine(MainRoutine());
             yield return waitWhileBonusRunning;
             yield return EndRoutine();
@@ -85,7 +85,7 @@ namespace DoubleEagle
         protected virtual IEnumerator EndRoutine()
         {
             yield return WaitForSecondsCustom.Get(3f);
-            logger.PLAYER_DEBUG(GameLogCategory.BONUS, "Start OUT Transition");
+            logger.PLAYER_DEBUG(GameLogCategory.GAME_FEATURE, "Start OUT Transition");
             InvokeOnTransitionOutStartEvent();
             yield return TransitionOutRoutineInternal();
             InvokeOnTransitionOutEndEvent();
@@ -134,7 +134,7 @@ namespace DoubleEagle
         /// </summary>
         protected virtual void Skip()
         {
-            logger.PLAYER_DEBUG(GameLogCategory.BONUS, "Bonus Skipped");
+            logger.PLAYER_DEBUG(GameLogCategory.GAME_FEATURE, "Bonus Skipped");
             if (bonusMainCoroutine != null)
             {
                 StopCoroutine(bonusMainCoroutine);

@@ -38,12 +38,12 @@ namespace DoubleEagle
         /// </summary>
         protected virtual void OnCollectorPlayAction()
         {
-            logger.PLAYER_DEBUG(GameLogCategory.GUI, "Processing OnPlayAction");
+            logger.PLAYER_DEBUG(GameLogCategory.BUTTON_BAR, "Processing OnPlayAction");
         }
 
         private void OnGameModeAction()
         {
-            logger.PLAYER_DEBUG(GameLogCategory.GUI, "Processing OnGameModeAction");
+            logger.PLAYER_DEBUG(GameLogCategory.BUTTON_BAR, "Processing OnGameModeAction");
 
             OnGameModeActionEvent?.Invoke();
         }

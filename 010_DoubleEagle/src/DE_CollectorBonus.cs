@@ -262,9 +262,9 @@ namespace DoubleEagle
             int posY = Mathf.FloorToInt(currentCoinItem.index / 5);
             int prize = deFreeplaysData.prizes[j][posX][posY];
 
-            if (gridData.symbols[currentCoinItem.index] == SymbolType.GOLD_COIN)
+            if (gridData.symbols[currentCoinItem.index] == SymbolType.collectable1)
             {
-               gridData.symbols[currentCoinItem.index] = SymbolType.COIN_REEL_WORD;
+               gridData.symbols[currentCoinItem.index] = SymbolType.collectable2;
 
                // Swaps the matching play and its prize table into slot 0, so the picked coin lands
                // on the first play. Both lists must be swapped together or prizes would be read
@@ -303,12 +303,12 @@ namespace DoubleEagle
                int posY = Mathf.FloorToInt(symbolIndex / 5);
                int prize = deFreeplaysData.prizes[0][posX][posY];
                
-               if (gridData.symbols[symbolIndex] == SymbolType.GOLD_COIN)
+               if (gridData.symbols[symbolIndex] == SymbolType.collectable1)
                {
                   // The two symbols are exchanged, so the gold coin's old cell gets whatever was
                   // on the picked cell.
                   gridData.symbols[symbolIndex] = gridData.symbols[currentCoinItem.index];
-                  gridData.symbols[currentCoinItem.index] = SymbolType.COIN_REEL_WORD;
+                  gridData.symbols[currentCoinItem.index] = SymbolType.collectable2;
 
                   int currentPosX = currentCoinItem.index % 5;
                   int currentPosY = Mathf.FloorToInt(currentCoinItem.index / 5);
@@ -321,7 +321,7 @@ namespace DoubleEagle
             }
          }
          
-         // Clears the hardware highlight so a later SELECT_ENTER does not reuse a stale coin.
+         // Clears the hardware highlight so a later PLAY press does not reuse a stale coin.
          currentCoinIndex = -1;
          this.SetWaitingForPick(false);
       }
@@ -357,7 +357,7 @@ namespace DoubleEagle
                skipButton.Disabled = false;
                OnWaitingForPickEvent?.Invoke(true);
 
-               int maxPrize = AbstractGameController.Instance.ServerData.GetCurrentPaytable().GetHighestPrizeForBonus(SymbolType.COIN_BONUS);
+               int maxPrize = AbstractGameController.Instance.ServerData.GetCurrentPaytable().GetHighestPrizeForBonus(SymbolType.bonus1);
                prompterMessage.text = teleprompterMessages[0];
             
                // Autoplay picks a random coin at once, so CollectorPickRoutine finds the pick
@@ -392,12 +392,12 @@ namespace DoubleEagle
                   // Cells already holding a coin are blanked on later plays, so a landed coin is
                   // neither re-landed nor paid twice.
                   if (coinPositions.Contains(i) && playIndex != 0)
-                     currentPlay.symbols[i] = SymbolType.NONE;
+                     currentPlay.symbols[i] = SymbolType.p10;
 
                   // A gold coin only counts when its prize for this play is non-zero.
-                  if (currentPlay.symbols[i] == SymbolType.GOLD_COIN && prize != 0)
+                  if (currentPlay.symbols[i] == SymbolType.collectable1 && prize != 0)
                   {
-                     currentPlay.symbols[i] = SymbolType.COIN_REEL_WORD;
+                     currentPlay.symbols[i] = SymbolType.collectable2;
                      coinPositions.Add(i);
                   }
                   
@@ -433,7 +433,7 @@ namespace DoubleEagle
 
                   int prize = deFreeplaysData.prizes[playIndex][posX][posY];
                   
-                  if (slot.Symbol == SymbolType.COIN_REEL_WORD)
+                  if (slot.Symbol == SymbolType.collectable2)
                   {
                      coinLandSfx.Play();
 
@@ -505,7 +505,7 @@ namespace DoubleEagle
             int prize = deFreeplaysData.prizes[playIndex][posX][posY];
             DE_GridSlot slot = grid.Slots[i] as DE_GridSlot;
 
-            if (slot.Symbol == SymbolType.COIN_REEL_WORD && prize != 0)
+            if (slot.Symbol == SymbolType.collectable2 && prize != 0)
             {
                slot.ShowPrize(prize);
             }
@@ -528,7 +528,7 @@ namespace DoubleEagle
          {
             DE_GridSlot slot = s as DE_GridSlot;
 
-            if (slot.Symbol == SymbolType.COIN_REEL_WORD)
+            if (slot.Symbol == SymbolType.collectable2)
                slot.SetDarkColor(Color.white);
             else
                slot.SetDarkColor(darkenedColorInCollector);
@@ -571,8 +571,8 @@ namespace DoubleEagle
          SymbolType[] data = lastPlay.symbols;
          for (int i = 0; i < data.Length; i++)
          {
-            if (data[i] == SymbolType.GOLD_COIN)
-               data[i] = SymbolType.COIN_REEL_WORD;
+            if (data[i] == SymbolType.collectable1)
+               data[i] = SymbolType.collectable2;
          }
          
          foreach (DE_CollectorCoinItem item in allGridCoinsList)
@@ -582,7 +582,7 @@ namespace DoubleEagle
 
          for (int i = 0; i < data.Length; i++)
          {
-            if (data[i] == SymbolType.COIN_REEL_WORD)
+            if (data[i] == SymbolType.collectable2)
             {
                int currentPosX = i % 5;
                int currentPosY = Mathf.FloorToInt(i / 5);
@@ -628,7 +628,7 @@ namespace DoubleEagle
          grid.OnRevealSymbolsInStartedEvent -= ShowPrizes;
          
          yield return WaitForSecondsCustom.Get(0.5f);
-         logger.PLAYER_DEBUG(GameLogCategory.BONUS, "Start OUT Transition");
+         logger.PLAYER_DEBUG(GameLogCategory.GAME_FEATURE, "Start OUT Transition");
          
          InvokeOnTransitionOutStartEvent();
          StartCoroutine(TransitionOutRoutineInternal());
@@ -851,7 +851,7 @@ namespace DoubleEagle
          }
          
          splitedValueList.Clear();
-         splitedValueList.AddRange(value.SplitByWeight(prizeCount, wager, prizeList, quantityList, PulltabsUtility.StandardWeightTable5));
+         splitedValueList.AddRange(PulltabsUtility.SplitByWeight(value, prizeCount, wager, prizeList, quantityList, PulltabsUtility.StandardWeightTable5));
          List<COIN_TYPE> coinTypeSequence = GenerateCoinTypeSequence(prizeCount, levelUpCount);
          SplitCoinValues(coinTypeSequence, splitedValueList);
       }
@@ -871,7 +871,7 @@ namespace DoubleEagle
       private IEnumerator CollectorPickRoutine()
       {
          OnCollectorPickStartEvent?.Invoke();
-         GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.SELECT_ITEM,
+         GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.BONUS_SELECT_PLAY_BUTTONS,
             this.OnHardwareControlEvent);
 
          foreach (DE_CollectorCoinItem pick in availableCoinItemList)
@@ -882,9 +882,9 @@ namespace DoubleEagle
          while (waitingPick)
             yield return null;
 
-         // Leaves the SELECT_ITEM hardware context as soon as the pick is made, so button presses
+         // Leaves the BONUS_SELECT_PLAY_BUTTONS hardware context as soon as the pick is made, so button presses
          // stop reaching the coin handlers.
-         GameTerminal.Instance.hardwareControl.contextExit(ControlContext.SELECT_ITEM);
+         GameTerminal.Instance.hardwareControl.contextExit(ControlContext.BONUS_SELECT_PLAY_BUTTONS);
          
          if (isSkipping)
             yield break;
@@ -906,14 +906,14 @@ namespace DoubleEagle
 
             int prize = deFreeplaysData.prizes[0][posX][posY];
 
-            // The picked cell was set to a coin symbol by OnCoinSelected. It is cleared to NONE
+            // The picked cell was set to a coin symbol by OnCoinSelected. It is cleared to p10
             // here after its prize is recorded, so MainRoutine does not land and record it again
             // on play 0.
-            if (item == SymbolType.COIN_REEL_WORD)
+            if (item == SymbolType.collectable2)
             {
                coinLandSfx.Play();
 
-               gridData.freeplaysData.plays[0].symbols[idx] = SymbolType.NONE;
+               gridData.freeplaysData.plays[0].symbols[idx] = SymbolType.p10;
                
                currentCoinItem.ShowPrize(prize);
 
@@ -955,16 +955,16 @@ namespace DoubleEagle
       {
          switch (controlEvent.type)
          {
-            case ControlEventType.BUTTON_PRESSED:
+            case ControlEventType.BUTTON_DOWN:
             {
-               if (controlEvent.action == ButtonAction.SELECT_NEXT)
+               if (controlEvent.action == ButtonAction.SELECT)
                {
                   SelectNextCoin();
                }
             
-               if (controlEvent.action == ButtonAction.SELECT_ENTER)
+               if (controlEvent.action == ButtonAction.PLAY)
                {
-                  // An index of -1 means no coin is highlighted, so SELECT_ENTER picks one at
+                  // An index of -1 means no coin is highlighted, so PLAY picks one at
                   // random.
                   if(currentCoinIndex == -1)
                      PickRandomCoin();

@@ -267,7 +267,7 @@ namespace DoubleEagle
                 }
                 else
                 {
-                    GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.BonusEagleFishingBird, OnHardwareControlEvent);
+                    GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.BONUS_SELECT_PLAY_BUTTONS, OnHardwareControlEvent);
                 }
 
                 // Resumes when PickSpot clears waitingPick, whether the pick came from touch, a
@@ -276,7 +276,7 @@ namespace DoubleEagle
                 infoPanel.SetActivePrompt(false);
                 popupOutroSfx.Play();                
 
-                GameTerminal.Instance.hardwareControl.contextExit(ControlContext.BonusEagleFishingBird);
+                GameTerminal.Instance.hardwareControl.contextExit(ControlContext.BONUS_SELECT_PLAY_BUTTONS);
 
                 currentPick++;
                 infoPanel.SetPlay(currentPick);
@@ -335,7 +335,7 @@ namespace DoubleEagle
             StopCoroutine(PlayAnticipation());
             yield return WaitForSecondsCustom.Get(0.5f);
 
-            logger.PLAYER_DEBUG(GameLogCategory.BonusFlow, "Start OUT Transition");
+            logger.PLAYER_DEBUG(GameLogCategory.GAME_FEATURE, "Start OUT Transition");
             InvokeOnTransitionOutStartEvent();
 
             yield return TransitionOutRoutineInternal();
@@ -520,14 +520,14 @@ namespace DoubleEagle
         {
             switch (controlEvent.type)
             {
-                case ControlEventType.ButtonPress:
-                    // Touched moves the highlight and Pressed confirms it. A press with nothing
+                case ControlEventType.BUTTON_DOWN:
+                    // SELECT moves the highlight and PLAY confirms it. A press with nothing
                     // highlighted picks a random spot.
-                    if (controlEvent.action == ButtonAction.LeftATouched)
+                    if (controlEvent.action == ButtonAction.SELECT)
                     {
                         SelectNextSpot();
                     }
-                    if (controlEvent.action == ButtonAction.LeftAPressed)
+                    if (controlEvent.action == ButtonAction.PLAY)
                     {
                         if (currentSpotIndex == -1)
                         {
@@ -543,7 +543,7 @@ namespace DoubleEagle
                     break;
                 // Under autoplay, a failed control select still closes the welcome popup so the
                 // round can go on.
-                case ControlEventType.ControlSelectFailed:
+                case ControlEventType.STATE_UPDATE:
                     if (Singleton<AutoplayTerminal>.Instance != null && Singleton<AutoplayTerminal>.Instance.Active)
                     {
                         if (!welcomePopup.isClosing) welcomePopup.Close();

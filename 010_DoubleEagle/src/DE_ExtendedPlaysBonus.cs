@@ -356,8 +356,8 @@ namespace DoubleEagle
                         {
                             var slotUnderFish = grid.GetGridSlot<DE_GridSlotBase>(step.Value[jump + 1]);
 
-                            if (slotUnderFish.Symbol != SymbolType.WILD)
-                                slotUnderFish.SetSymbol(SymbolType.WILD);
+                            if (slotUnderFish.Symbol != SymbolType.wild)
+                                slotUnderFish.SetSymbol(SymbolType.wild);
 
                             var newFishPosition = fx.FishSpriteRenderer.transform.localPosition;
 
@@ -446,12 +446,12 @@ namespace DoubleEagle
         }
 
         /// <summary>
-        /// Builds a one-off zero-prize scatter line from the ASCARUCHA slots. Two or fewer such
+        /// Builds a one-off zero-prize scatter line from the p12 slots. Two or fewer such
         /// slots show nothing.
         /// </summary>
         private IEnumerator RetriggerSymbolsRoutine()
         {
-            var scatterSymbolSlots = grid.GetSlotsWithSymbol<DE_GridSlotBase>(SymbolType.ASCARUCHA);
+            var scatterSymbolSlots = grid.GetSlotsWithSymbol<DE_GridSlotBase>(SymbolType.p12);
 
             if (scatterSymbolSlots.Count <= 2)
                 yield break;
@@ -463,7 +463,7 @@ namespace DoubleEagle
 
             scatterWinlineData.kind = "scatter";
             scatterWinlineData.prize = 0;
-            scatterWinlineData.symbol = SymbolType.SCATTER1;
+            scatterWinlineData.symbol = SymbolType.p12;
             scatterWinlineData.slotIndexes = new List<int>(scatterSymbolSlots.Count);
 
             for (var i = 0; i < scatterSymbolSlots.Count; i++)

@@ -105,7 +105,7 @@ namespace DoubleEagle
 		/// </summary>
 		void IdleBreakerChecker()
 		{
-			if (Cabinet.hardwareControl.ContextOwner != ControlContext.MAIN_GAME
+			if (Cabinet.hardwareControl.ContextOwner != ControlContext.GAME_IDLE
 				&& this.idleBreakerRoutine != null)
 			{
 				StopCoroutine(this.idleBreakerRoutine);
@@ -124,7 +124,7 @@ namespace DoubleEagle
 					// No idle breaker plays while winlines are looping.
 					if (!this.WinlineController.IsLoopingRunning)
 					{
-						if(Cabinet.hardwareControl.ContextOwner == ControlContext.MAIN_GAME)
+						if(Cabinet.hardwareControl.ContextOwner == ControlContext.GAME_IDLE)
 						{
 							this.basegameGrid.PlayIdleBreaker();
 						}
@@ -192,7 +192,7 @@ namespace DoubleEagle
 
 		public override void PlayLocalGame(int? ticketId = null)
 		{
-			if (this.SelectedInputMode == InputMode.SinglePlay)
+			if (this.SelectedInputMode == InputMode.Server)
 			{
 				this.basegameGrid.RevealRoutine();
 			}
@@ -316,7 +316,7 @@ namespace DoubleEagle
 			this.layout.UpdateWinOutput(amount, isAdditive, true, comingFrom, skipBigwin);
 			// Cash is credited locally only off-cabinet or in autoplay. Otherwise the balance
 			// comes from the server's balances on ticket arrival.
-			if (!this.gameTerminal.cabinetIntegration || this.inputMode == InputMode.AutoPlay)
+			if (!this.gameTerminal.cabinetIntegration || this.inputMode == InputMode.LocalSamples)
 			{
 				this.CashAmount += amount;
 			}
@@ -364,7 +364,7 @@ namespace DoubleEagle
 		protected override GRIDDATA BuildGridData<GRIDDATA>()
 		{
 			string ticket = null;
-			if (this.inputMode == InputMode.AutoPlay)
+			if (this.inputMode == InputMode.LocalSamples)
 			{
 				var localTicketController = this.GetComponent<LocalTicketController>();
 				if (localTicketController != null)
@@ -379,7 +379,7 @@ namespace DoubleEagle
 			if (ticket == null)
 			{
 				TextAsset ticketSample;
-				if (this.inputMode == InputMode.AutoPlay)
+				if (this.inputMode == InputMode.LocalSamples)
 				{
 					Debug.Log("Returned no ticket string, using fallback: [Random Ticket]");
 					ticketSample = ticketSamples[UnityEngine.Random.Range(0, ticketSamples.Length)];
@@ -447,8 +447,8 @@ namespace DoubleEagle
 		{
 			switch (controlEvent.type)
 			{
-				case ControlEventType.CONTEXT_CHANGE:
-					bool inMainGame = base.gameTerminal.hardwareControl.ContextOwner == ControlContext.MAIN_GAME;
+				case ControlEventType.STATE_UPDATE:
+					bool inMainGame = base.gameTerminal.hardwareControl.ContextOwner == ControlContext.GAME_IDLE;
 					bool shouldEnable = !controlEvent.state.buttonBarBlocked && inMainGame;
 
 
@@ -494,7 +494,7 @@ namespace DoubleEagle
 					{
 						if (Cabinet.model.jackpotLocked) return;
 
-						if (!this.gameTerminal.hardwareControl.containsAny(ControlContext.WARNING_OCCURED)) return;
+						if (!this.gameTerminal.hardwareControl.containsAny(ControlContext.CABINET_ENABLED)) return;
 
 						if (this.GetCurrWagerAmount() > this.CashAmount)
 						{
@@ -518,14 +518,14 @@ namespace DoubleEagle
 							Singleton<AutoplayTerminal>.Instance.ExecuteAutoplayCallback(
 								() =>
 								{
-									logger.PLAYER_DEBUG(GameLogCategory.Gameplay, "Playing local game");
+									logger.PLAYER_DEBUG(GameLogCategory.AUTOPLAY, "Playing local game");
 									this.ButtonBar.ExecutePlaySimulateClick();
 								}
 							);
 						}
 					}
 					break;
-				case ControlEventType.HARDWARE_BUTTON_DOWN:
+				case ControlEventType.BUTTON_DOWN:
 					// Hardware buttons are ignored while the autoplay terminal is driving play.
 					if (
 						GameTerminal.Instance.isHacksEnabled &&
@@ -536,7 +536,7 @@ namespace DoubleEagle
 						return;
 					}
 
-					if (this.gameTerminal.hardwareControl.ContextOwner != ControlContext.MAIN_GAME)
+					if (this.gameTerminal.hardwareControl.ContextOwner != ControlContext.GAME_IDLE)
 					{
 						// Ignore hardware button if not in main game context
 						return;
@@ -546,13 +546,13 @@ namespace DoubleEagle
 					{
 						this.gameTerminal.screenController.cashOutScreen.Activate();
 					}
-					if (controlEvent.action == ButtonAction.BET ||
-						controlEvent.action == ButtonAction.AUTOPLAY)
+					if (controlEvent.action == ButtonAction.PLAY ||
+						controlEvent.action == ButtonAction.SELECT)
 					{
 						this.ButtonBar.ExecutePlaySimulateClick();
 					}
 					break;
-				case ControlEventType.HARDWARE_BUTTON_UP:
+				case ControlEventType.KEY_ON:
 					if (
 						GameTerminal.Instance.isHacksEnabled &&
 						Singleton<AutoplayTerminal>.Instance != null &&
@@ -562,7 +562,7 @@ namespace DoubleEagle
 						return;
 					}
 
-					if (this.gameTerminal.hardwareControl.ContextOwner != ControlContext.MAIN_GAME)
+					if (this.gameTerminal.hardwareControl.ContextOwner != ControlContext.GAME_IDLE)
 					{
 						// Ignore hardware button if not in main game context
 						return;
@@ -570,14 +570,14 @@ namespace DoubleEagle
 
 					// Acts on button up. With hacks enabled, the menu opens only if an autoplay
 					// terminal exists and is inactive.
-					if (controlEvent.action == ButtonAction.OPERATOR_MENU)
+					if (controlEvent.action == ButtonAction.OPERATOR)
 					{
 						if (GameTerminal.Instance.isHacksEnabled)
 						{
 							if (Singleton<AutoplayTerminal>.Instance != null
 							&& !Singleton<AutoplayTerminal>.Instance.Active)
 							{
-								logger.PLAYER_INFO(GameLogCategory.Input, "AutoplayTerminal is not active, trigger operator menu");
+								logger.PLAYER_INFO(GameLogCategory.OPERATOR_SCREEN, "AutoplayTerminal is not active, trigger operator menu");
 								CabinetHelpers.goToOperatorMenu();
 							}
 						}

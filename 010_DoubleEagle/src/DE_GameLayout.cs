@@ -123,9 +123,9 @@ namespace DoubleEagle
 			foreach (DE_WinlineModuleBase<DE_GridSlotExtendedPlays, DE_GridSlotSymbol> winlineItem in controller.Winlines )
 			{
 				SymbolSFXDefinition sfxCandidate;
-				// Babe winlines in extended plays reuse the BunyanWild sound.
-				if (winlineItem.WinlineData.symbol == SymbolType.Babe) {
-					sfxCandidate = symbolsSfx.FirstOrDefault((sfxDefinition) => sfxDefinition.type == SymbolType.BunyanWild);
+				// p12 winlines in extended plays reuse the p13 sound.
+				if (winlineItem.WinlineData.symbol == SymbolType.p12) {
+					sfxCandidate = symbolsSfx.FirstOrDefault((sfxDefinition) => sfxDefinition.type == SymbolType.p13);
 				} else {
 					sfxCandidate = symbolsSfx.FirstOrDefault((sfxDefinition) => sfxDefinition.type == winlineItem.WinlineData.symbol);
 				}
@@ -143,7 +143,7 @@ namespace DoubleEagle
 		protected override void GameController_OnGameReadyEvent()
 		{
 			base.GameController_OnGameReadyEvent();
-			Singleton<SoundManager>.Instance.PlayTimeline("BG_DE_forest_loop", EAudioType.Music);
+			Singleton<SoundManager>.Instance.PlayTimeline("BG_DE_forest_loop", EAudioType.MUSIC);
 		}
 
 		public override void PlayDefaultSoundtrack()
@@ -169,23 +169,23 @@ namespace DoubleEagle
 		}
 
 		/// <summary>
-		/// Reports false when no winline has a non-blank slot. BunyanWild and Babe are assigned as
+		/// Reports false when no winline has a non-blank slot. p13 and p12 are assigned as
 		/// found, then any smaller SymbolType value replaces the current one.
 		/// </summary>
 		bool GetHigherWinlineSymbol(List<DE_WinlineModuleBase<DE_GridSlotBase, DE_GridSlotSymbol>> winlines, out SymbolType targetSymbol)
 		{
 			SymbolType tmp = SymbolType.Unknown;
-			SymbolType firstSymbolFoundInFirstPos = SymbolType.None;
+			SymbolType firstSymbolFoundInFirstPos = SymbolType.p10;
 			
 			for (int i = 0; i < winlines.Count; i++)
 			{
 				if (GetWinlineSymbol(out firstSymbolFoundInFirstPos, winlines[i].WinlineSlots)) {
-					if (firstSymbolFoundInFirstPos == SymbolType.BunyanWild) {
-						tmp = SymbolType.BunyanWild;
+					if (firstSymbolFoundInFirstPos == SymbolType.p13) {
+						tmp = SymbolType.p13;
 					}
 
-					if (firstSymbolFoundInFirstPos == SymbolType.Babe) {
-						tmp = SymbolType.Babe;
+					if (firstSymbolFoundInFirstPos == SymbolType.p12) {
+						tmp = SymbolType.p12;
 					}
 					if (firstSymbolFoundInFirstPos < tmp) {
 						tmp = firstSymbolFoundInFirstPos;
@@ -208,12 +208,12 @@ namespace DoubleEagle
 				if (highestPrizeWinline != null) {
 					if (highestPrizeWinline.WinlineSlots != null && highestPrizeWinline.WinlineSlots.Count > 0) {
 						// Takes the first non-blank slot symbol. If every slot is blank it looks
-						// up the Blank entry, so symbolsSfx needs an entry for every symbol that
+						// up the p10 entry, so symbolsSfx needs an entry for every symbol that
 						// can reach this line.
-						SymbolType winlineSymbol = SymbolType.Blank;
+						SymbolType winlineSymbol = SymbolType.p10;
 						for (int i = 0; i < highestPrizeWinline.WinlineSlots.Count; i++)
 						{
-							if (highestPrizeWinline.WinlineSlots[i].Symbol != SymbolType.Blank)
+							if (highestPrizeWinline.WinlineSlots[i].Symbol != SymbolType.p10)
 							{
 								winlineSymbol = highestPrizeWinline.WinlineSlots[i].Symbol;
 								break;
@@ -236,16 +236,16 @@ namespace DoubleEagle
 			}
 			
 			// Only the first scatter winline is voiced. The loop breaks on it even when its symbol
-			// is neither Babe nor BunyanWild.
+			// is neither p12 nor p13.
 			for (int i = 0; i < winlineController.Winlines.Count; i++)
 			{
 				var wlData = winlineController.Winlines[i].WinlineData;
 				if (wlData.IsScatter)
 				{
-					if (wlData.symbol == SymbolType.Babe)
+					if (wlData.symbol == SymbolType.p12)
 					{
 						Singleton<SoundManager>.Instance.PlaySingle("SFX_DE_extended_play_symbol");
-					} else if (wlData.symbol == SymbolType.BunyanWild) {
+					} else if (wlData.symbol == SymbolType.p13) {
 						Singleton<SoundManager>.Instance.PlaySingle("SFX_DE_symbol_bunyans_babes");
 					}
 					break;
@@ -381,27 +381,27 @@ namespace DoubleEagle
 			if (isBonus) {
 				Singleton<SoundManager>.Instance.PlaySingle("SFX_DE_babe_animation_expectation");
 			}
-			// The success or fail sound follows isBonus; on success the Babe expectation sound
+			// The success or fail sound follows isBonus; on success the babe expectation sound
 			// plays first.
 			Singleton<SoundManager>.Instance.PlaySingle(isBonus ? "SFX_DE_expectation_success" : "SFX_DE_expectation_fail");
 		}
 
 		/// <summary>
-		/// Fades white from alpha 0 to 1 with QuadOut easing, handing each step's colour to the
+		/// Fades white from alpha 0 to 1 with QuadEaseOut easing, handing each step's colour to the
 		/// callback.
 		/// </summary>
 		void FadeInSpriteRenderer(Action<UpdateResult<Color>> targetCallback, float duration = 0.35f)
 		{
 			StartCoroutine(
 				CoroutineUtility.ColorRoutine(new Color(1f, 1f, 1f, 0f), new Color(1f, 1f, 1f, 1f), duration,
-					EaseStyle.QuadOut, targetCallback));
+					EaseStyle.QuadEaseOut, targetCallback));
 		}
 
 		private void DE_Grid_OnColumnRevealInEnded(int columnIndex)
 		{
-			// Counts BunyanWild symbols in the column that just landed; each one steps the coin
+			// Counts p13 symbols in the column that just landed; each one steps the coin
 			// sound sequence.
-			var babesCount = baseGameGrid.GetColumnSlots<DE_GridSlotBase>(columnIndex).Where(slotSymbol => slotSymbol.Symbol == SymbolType.BunyanWild).Count();
+			var babesCount = baseGameGrid.GetColumnSlots<DE_GridSlotBase>(columnIndex).Where(slotSymbol => slotSymbol.Symbol == SymbolType.p13).Count();
 			if (babesCount > 0) {
 				// Double babe on same column
 				var sfxIndex = revealedExtendedPlaysSymbols + ((babesCount == 1) ? 0 : 1);
@@ -411,14 +411,14 @@ namespace DoubleEagle
 		}
 
 		/// <summary>
-		/// Gives the first non-blank symbol. An empty or all-blank list returns false with None.
+		/// Gives the first non-blank symbol. An empty or all-blank list returns false with p10.
 		/// </summary>
 		internal static bool GetWinlineSymbol(out SymbolType symbol, List<DE_GridSlotBase> winlineSlots)
 		{
-			symbol = SymbolType.None;
+			symbol = SymbolType.p10;
 			for (int i = 0; i < winlineSlots.Count; i++)
 			{
-				if (winlineSlots[i].Symbol != SymbolType.Blank)
+				if (winlineSlots[i].Symbol != SymbolType.p10)
 				{
 					symbol = winlineSlots[i].Symbol;
 					return true;

@@ -176,7 +176,7 @@ namespace DoubleEagle
                 {
                     int index = currentStep[currentSymbolIndex];
                     DE_GridSlotBase slotBase = slots[index] as DE_GridSlotBase;
-                    revealedSoaringWildsSlots += slotBase.Symbol == SymbolType.SW ? 1 : 0;
+                    revealedSoaringWildsSlots += slotBase.Symbol == SymbolType.wild4 ? 1 : 0;
                 }
 
                 if (IsExpecting)
@@ -296,7 +296,7 @@ namespace DoubleEagle
 
                 foreach (DE_GridSlot slot in this.GetColumnSlots<DE_GridSlot>(columnStepIndex))
                 {
-                    if (slot.Symbol == SymbolType.SW)
+                    if (slot.Symbol == SymbolType.wild4)
                     {
                         slot.StopSoaringWildExpectationScale();
                     }
@@ -337,7 +337,7 @@ namespace DoubleEagle
 
                 // A wild expectation ends once six or more soaring wilds were revealed in earlier
                 // columns.
-                if(expectationData.symbol == SymbolType.W && revealedSoaringWildsSlots >= 6)
+                if(expectationData.symbol == SymbolType.wild && revealedSoaringWildsSlots >= 6)
                 {
                     // Every slot index except the last one.
                     foreach (DE_GridSlot slot in this.GetGridSlots<DE_GridSlot>(expectationData.slotIndexes.Take(expectationData.slotIndexes.Length - 1).ToArray()))

@@ -60,7 +60,7 @@ namespace DoubleEagle
         };
 
         private static bool IsSinglePlay =>
-            Singleton<AbstractGameController>.Instance.SelectedInputMode == InputMode.SinglePlay;
+            Singleton<AbstractGameController>.Instance.SelectedInputMode == InputMode.Server;
 
         protected virtual void Start()
         {

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using QuavoVia.Easing;
 using UnityEngine;
 using _Core._Scripts.Utility;
+using _Core.SlotXAssets._Scripts.Utility;
 
 namespace DoubleEagle
 {

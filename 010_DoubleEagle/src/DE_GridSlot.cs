@@ -43,7 +43,7 @@ namespace DoubleEagle
             base.AppearRaw();
             SlotSymbol.renderEnabled = true;
 
-            if (Symbol == SymbolType.SW)
+            if (Symbol == SymbolType.wild4)
             {
                 transform.localScale = Vector3.one * expectationAppearScale;
             }
@@ -120,7 +120,7 @@ namespace DoubleEagle
         private IEnumerator ExpectationScaleRoutine()
         {
             yield return WaitForSecondsCustom.Get(soaringWildsExpectAnimEndDelay + GetCoords().y * soaringWildsExpectRowDelayMultiplier);
-            transform.ScaleTo(this, AnimRoutineConfigVector3.Get(default, default, 0.25f, default(EAnimTimeType), 0, false, 1f), defaultGridSlotScale, Interpolator.Get(QuavoVia.Easing.EaseStyle.Back));
+            transform.ScaleTo(this, AnimRoutineConfigVector3.Get(default, default, 0.25f, default(EAnimTimeType), 0, false, 1f), defaultGridSlotScale, Interpolator.Get(QuavoVia.Easing.EaseStyle.BackEaseOut));
         }
     }
 }

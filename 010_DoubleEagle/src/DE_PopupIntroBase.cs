@@ -79,7 +79,7 @@ namespace DoubleEagle
 
             EnableCloseButton(false);
             // Leaves the hardware context that EnableCloseButton(true) entered.
-            GameTerminal.Instance.hardwareControl.contextExit(ControlContext.C29_TABLE_INTRO);
+            GameTerminal.Instance.hardwareControl.contextExit(ControlContext.BONUS_FLASH_SELECT_PLAY_BUTTONS);
         }
 
         public void EnableCloseButton(bool enable)
@@ -92,7 +92,7 @@ namespace DoubleEagle
             // Only enabling enters the context. Disabling does not exit it; Close does.
             if (enable)
             {
-                GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.C29_TABLE_INTRO, OnHardwareControlEvent);
+                GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.BONUS_FLASH_SELECT_PLAY_BUTTONS, OnHardwareControlEvent);
             }
         }
 
@@ -100,14 +100,14 @@ namespace DoubleEagle
         {
             switch (controlEvent.type)
             {
-                case ControlEventType.BUTTON:
-                    if (controlEvent.action == com.telbeno.common.model.ButtonAction.PLAY || controlEvent.action == com.telbeno.common.model.ButtonAction.TABLE)
+                case ControlEventType.BUTTON_UP:
+                    if (controlEvent.action == com.telbeno.common.model.ButtonAction.PLAY || controlEvent.action == com.telbeno.common.model.ButtonAction.SELECT)
                     {
                         Close();
                     }
                     break;
 
-                case ControlEventType.AUTOPLAY:
+                case ControlEventType.STATE_UPDATE:
                     // Autoplay closes the popup only when hacks are enabled and an autoplay
                     // terminal exists and is active.
                     if (GameTerminal.Instance.isHacksEnabled)

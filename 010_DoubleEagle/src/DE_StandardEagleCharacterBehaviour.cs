@@ -35,7 +35,7 @@ namespace DoubleEagle
             StopAllCoroutines();
 
             yield return WaitForSecondsCustom.Get(1f);
-            yield return fishingTimeline.PlayDelayed(0, 0);
+            yield return fishingTimeline.PlayDelayed(0);
         }
 
         public void ResetState(bool state)

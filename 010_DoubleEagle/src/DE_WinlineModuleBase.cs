@@ -141,7 +141,7 @@ namespace DoubleEagle
 				// If any pattern coordinate had no slot, this logs and returns before drawing.
 				if (lineSlots.Count != currenWinlineMatchPattern.coordsList.Count)
 				{
-					logger.PLAYER_ERROR( GameLogCategory.DATA, "No Winline Match Pattern found for line:", winlineData.line );
+					logger.PLAYER_ERROR( GameLogCategory.GRID, "No Winline Match Pattern found for line:", winlineData.line );
 					return;
 				}
 

@@ -342,6 +342,13 @@ public enum SymbolType
     p22 = 34,
     p23 = 35,
     p24 = 36,
+    // Symbols of the DoubleEagle game (010) with no framework counterpart. Unknown stays the
+    // greatest DoubleEagle value: the game's winline sound takes the smallest symbol below it.
+    Key = 37,
+    Can = 38,
+    Basic = 39,
+    MegaMoney = 40,
+    Unknown = 41,
 }
 
 public enum EButtonState
