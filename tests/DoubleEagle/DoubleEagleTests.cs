@@ -100,6 +100,31 @@ namespace Program.Tests.DoubleEagle
         }
 
         [Fact]
+        public void PlaySymbolsMapRowByRowAndALineTakesItsFirstNonWildSymbol()
+        {
+            var data = new DE_GridData(false, null);
+            data.SetPlayValues(new Dictionary<string, object>
+            {
+                // [column][row] names as the play sends them: the soaring wild, the extended-play scatter, coins.
+                ["symbols"] = Grid((x, y) => x == 0 ? "wild" : y == 0 ? "p12" : y == 1 ? "wild4" : "collectable1"),
+                ["prizes"] = new List<object>
+                {
+                    new Dictionary<string, object> { ["kind"] = "line", ["line"] = 1, ["prize"] = 40, ["symbols"] = Grid((x, y) => y == 0) },
+                },
+            });
+
+            Assert.Equal(SymbolType.wild, data.symbols[0]);
+            Assert.Equal(SymbolType.p12, data.symbols[1]);
+            Assert.Equal(SymbolType.wild4, data.symbols[6]);
+            Assert.Equal(SymbolType.collectable1, data.symbols[14]);
+            var line = Assert.Single(data.winlinesData);
+            Assert.Equal(new List<int> { 0, 1, 2, 3, 4 }, line.slotIndexes);
+            Assert.Equal(SymbolType.p12, line.symbol);
+            Assert.Equal(40, line.prize);
+            Assert.Equal(3, data.eagleFishingPicks);
+        }
+
+        [Fact]
         public void EagleFishingPicksFollowTheFirstWinline()
         {
             var data = new DE_GridData(false, null) { winlinesData = new WinlineData[0] };
@@ -141,6 +166,41 @@ namespace Program.Tests.DoubleEagle
             Assert.True(completed);
             Assert.Equal(0f, reel.transform.localPosition.y);
             Object.DestroyImmediate(reel.gameObject);
+        }
+
+        [Fact]
+        public void GameComponentsAreTheFrameworksAndRunFramesOnGameObjects()
+        {
+            // The framework types the game's controller, layout, grids, winlines, bonuses and video-deck window join.
+            Assert.True(typeof(AbstractGameController).IsAssignableFrom(typeof(DE_GameController)));
+            Assert.True(typeof(GameLayout).IsAssignableFrom(typeof(DE_GameLayout)));
+            Assert.True(typeof(AbstractGrid).IsAssignableFrom(typeof(DE_Grid)));
+            Assert.True(typeof(AbstractGridSlot).IsAssignableFrom(typeof(DE_GridSlot)));
+            Assert.True(typeof(AbstractGridData).IsAssignableFrom(typeof(DE_GridData)));
+            Assert.True(typeof(AbstractWinlinesController<DE_WinlineModuleBase<DE_GridSlotBase, DE_GridSlotSymbol>, DE_GridSlotBase, DE_WinlineControllerData>)
+                .IsAssignableFrom(typeof(DE_WinlineController)));
+            foreach (var bonus in new[] { typeof(DE_CollectorBonus), typeof(DE_EagleFishingBonus), typeof(DE_ExtendedPlaysBonus) })
+                Assert.True(typeof(BonusBase).IsAssignableFrom(bonus));
+            Assert.True(typeof(GameVideoDeckWindowBase<DE_GameController, DE_GameLayout, MainButtonBar>).IsAssignableFrom(typeof(DE_EagleFishingVideoDeckWindow)));
+
+            // Every concrete component of the game can be added to a GameObject; the player loop then runs
+            // their Awake/Start/Update over some frames (an unset scene reference only logs, as in Unity).
+            var components = typeof(DE_GameController).Assembly.GetTypes()
+                .Where(t => t.Namespace == "DoubleEagle" && typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters)
+                .ToList();
+            Assert.True(components.Count > 40);
+
+            var root = new GameObject("DoubleEagle");
+            var added = new List<Component>();
+            foreach (System.Type type in components)
+                added.Add(new GameObject(type.Name).AddComponent(type));
+            foreach (var c in added) c.transform.SetParent(root.transform);
+            for (int frame = 0; frame < 5; frame++) PlayerLoopDriver.Step();
+
+            Assert.All(added, c => Assert.True(c != null && c.gameObject.activeInHierarchy));
+            Assert.Same(added.OfType<DE_GameController>().Single(), UnityEngine.Object.FindObjectOfType<DE_GameController>());
+            UnityEngine.Object.DestroyImmediate(root);
+            PlayerLoopDriver.Step();
         }
     }
 }
