@@ -246,7 +246,9 @@ public enum EJazzBezierType
 public enum EAudioType
 {
     SFX,
-    MUSIC
+    MUSIC,
+    GameSession,
+    FEATURE
 }
 
 public enum ELightChannel
@@ -342,13 +344,33 @@ public enum SymbolType
     p22 = 34,
     p23 = 35,
     p24 = 36,
+    pot_collector,
+    pot_collector_free,
+    pot_1,
+    pot_2,
+    pot_3,
+    pot_4,
+    ES,
+    SW,
+    tiki_coin,
+    Wheel,
+    HERONS,
+    GIGANTICA,
+    MORPHO,
+    URANIIDAE,
+    GOLD_BIRD,
+    SYMBOL_RECYCLING_110,
+    NONE,
+    M,
+    JackpotTrigger,
+    COLLECT,
     // Symbols of the DoubleEagle game (010) with no framework counterpart. Unknown stays the
     // greatest DoubleEagle value: the game's winline sound takes the smallest symbol below it.
-    Key = 37,
-    Can = 38,
-    Basic = 39,
-    MegaMoney = 40,
-    Unknown = 41,
+    Key,
+    Can,
+    Basic,
+    MegaMoney,
+    Unknown,
 }
 
 public enum EButtonState
@@ -386,7 +408,13 @@ public enum GameLogCategory
     TIMELINE,
     INGAME,
     VIDEO_DECK,
-    DISPLAY
+    DISPLAY,
+    GAME_FLOW,
+    SERIALIZATION,
+    GAME,
+    GAME_CONTROLLER,
+    BONUS,
+    HARDWARE
 };
 
 public enum InputMode
@@ -394,7 +422,9 @@ public enum InputMode
     Server,
     LocalSamples,
     DemoMode,
-    TicketDummy
+    TicketDummy,
+    Cheat,
+    UiTouch
 }
 
 #endregion

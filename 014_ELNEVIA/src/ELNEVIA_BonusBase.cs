@@ -324,9 +324,8 @@ namespace ELNEVIA
             // button exists.
             if (m_TapToContinueBtn == null || featureStarted) return; // skips if there is no continue button
 
-            if (controlEvent.type == com.telbeno.cabinet.context.ControlEventType.BUTTON_ACTION &&
-                (controlEvent.action == com.telbeno.common.model.ButtonAction.SPINSTART ||
-                controlEvent.action == com.telbeno.common.model.ButtonAction.START))
+            if (controlEvent.type == com.telbeno.cabinet.context.ControlEventType.BUTTON_UP &&
+                controlEvent.action == com.telbeno.common.model.ButtonAction.PLAY)
             {
                 OnTapToContinueBtnClick();
             }

@@ -61,10 +61,11 @@ namespace com.telbeno.cabinet {
         public void auditLogEvent (EventLog log) {
             // Logs arriving before initialize are dropped.
             if (!initialized) return;
+            auditLog.auditLogEvent(log);
         }
 
         public List<EventLog> listEventLogs (EventLog.LogType logType) {
-            return null;
+            return auditLog.listEventLogs(logType);
         }
 
         public void auditLogPlay(GameRecallLog log)
@@ -78,19 +79,22 @@ namespace com.telbeno.cabinet {
         }
 
         public void auditLogAuthError(string reason) {
+            auditLog.auditLogAuthError(reason);
         }
 
         public void auditLogVoucher(TicketInfo ticket)
         {
+            auditLog.auditLogVoucher(ticket);
         }
 
         public List<TicketInfo> listVoucherLogs()
         {
-            return null;
+            return auditLog.listVoucherLogs();
         }
 
         public void auditLogInvalidChecksum(InvalidChecksumError error)
         {
+            auditLog.auditLogInvalidChecksum(error);
         }
 
         /// <summary>

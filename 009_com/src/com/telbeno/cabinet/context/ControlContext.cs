@@ -1,7 +1,7 @@
 namespace com.telbeno.cabinet.context
 {
     /// <summary>
-    /// Each value is the previous one plus one, from DEFAULT = 0 to ANY_WITHIN_RUNNING = 73. Inserting
+    /// Each value is the previous one plus one, from DEFAULT = 0 to CONTINUE = 76. Inserting
     /// a value in the middle shifts every later number.
     /// </summary>
     public enum ControlContext : int
@@ -86,6 +86,9 @@ namespace com.telbeno.cabinet.context
         AUTOPLAY = ControlContext.MODE + 1,
         INFO_BUTTON_ONLY = ControlContext.AUTOPLAY + 1,
         BUTTONS_FUNCTIONAL_ONLY = ControlContext.INFO_BUTTON_ONLY + 1,
-        ANY_WITHIN_RUNNING = ControlContext.BUTTONS_FUNCTIONAL_ONLY + 1
+        ANY_WITHIN_RUNNING = ControlContext.BUTTONS_FUNCTIONAL_ONLY + 1,
+        ABSTRACT_PLAYER_MANAGER = ControlContext.ANY_WITHIN_RUNNING + 1,
+        BUTTON_PANEL = ControlContext.ABSTRACT_PLAYER_MANAGER + 1,
+        CONTINUE = ControlContext.BUTTON_PANEL + 1
     }
 }
