@@ -8,14 +8,7 @@ using UnityEngine;
 using _Core;
 using _Core._Scripts;
 using _Core._Scripts.Utility;
-using _Core.Grid;
-using _Core.Grid.Spaghetti;
-using _Core.Utility;
-using _Core.Pool;
-using _Core.Pool.Spaghetti;
-using _Core.Reels;
-using DoubleEagle.DE_UI.DE_Soaring_wild;
-using Com.PilotGames.HAL;
+using SlotsGame.SharedResources;
 
 namespace DoubleEagle
 {
@@ -183,7 +176,7 @@ namespace DoubleEagle
                 {
                     int index = currentStep[currentSymbolIndex];
                     DE_GridSlotBase slotBase = slots[index] as DE_GridSlotBase;
-                    revealedSoaringWildsSlots += slotBase.Symbol == SymbolType.SW ? 1 : 0;
+                    revealedSoaringWildsSlots += slotBase.Symbol == SymbolType.wild4 ? 1 : 0;
                 }
 
                 if (IsExpecting)
@@ -276,7 +269,7 @@ namespace DoubleEagle
             {
                 SymbolType symbol = activeExpectations[i].symbol;
 
-                foreach (DE_GridSlot slot in GetColumnSlots<DE_GridSlot>(columnStepIndex))
+                foreach (DE_GridSlot slot in this.GetColumnSlots<DE_GridSlot>(columnStepIndex))
                 {
                     // Already expecting slots are skipped so their expectation does not restart.
                     if (!slot.isExpecting && slot.Symbol == symbol)
@@ -301,9 +294,9 @@ namespace DoubleEagle
             {
                 SymbolType symbol = activeExpectations[i].symbol;
 
-                foreach (DE_GridSlot slot in GetColumnSlots<DE_GridSlot>(columnStepIndex))
+                foreach (DE_GridSlot slot in this.GetColumnSlots<DE_GridSlot>(columnStepIndex))
                 {
-                    if (slot.Symbol == SymbolType.SW)
+                    if (slot.Symbol == SymbolType.wild4)
                     {
                         slot.StopSoaringWildExpectationScale();
                     }
@@ -344,10 +337,10 @@ namespace DoubleEagle
 
                 // A wild expectation ends once six or more soaring wilds were revealed in earlier
                 // columns.
-                if(expectationData.symbol == SymbolType.W && revealedSoaringWildsSlots >= 6)
+                if(expectationData.symbol == SymbolType.wild && revealedSoaringWildsSlots >= 6)
                 {
-                    // [..^1] takes every slot index except the last one.
-                    foreach (DE_GridSlot slot in GetGridSlots<DE_GridSlot>(expectationData.slotIndexes[..^1]))
+                    // Every slot index except the last one.
+                    foreach (DE_GridSlot slot in this.GetGridSlots<DE_GridSlot>(expectationData.slotIndexes.Take(expectationData.slotIndexes.Length - 1).ToArray()))
                     {
                         slotsToStopExpectation.Add(slot);
                     }
@@ -362,7 +355,7 @@ namespace DoubleEagle
 
             for (int i = 0; i < activeExpectations.Count; i++)
             {
-                foreach (DE_GridSlot slot in GetGridSlots<DE_GridSlot>(activeExpectations[i].slotIndexes[..^1]))
+                foreach (DE_GridSlot slot in this.GetGridSlots<DE_GridSlot>(activeExpectations[i].slotIndexes.Take(activeExpectations[i].slotIndexes.Length - 1).ToArray()))
                 {
                     if (!slot.isExpecting)
                     {
@@ -395,7 +388,7 @@ namespace DoubleEagle
             {
                 int index = currentData.expectationsData[i].LastIndex;
 
-                for (int j = GetSlotColumnRow(index).Item1; j < 5; j++)
+                for (int j = this.GetSlotColumnRow(index).Item1; j < 5; j++)
                 {
                     if (!list.Contains(j))
                     {

@@ -1,12 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using _Core.SlotXAssets._Scripts.General.Grid;
 using QuavoVia.Easing;
 using UnityEngine;
 using _Core._Scripts.Utility;
-using _Core.SlotXAssets._Scripts.General;
-using DoubleEagle.Common;
 using _Core.SlotXAssets._Scripts.Utility;
 
 namespace DoubleEagle
@@ -62,7 +59,7 @@ namespace DoubleEagle
             statePrefsController = new StatePrefsController<DE_GridCollectorState>(gameController, StatePrefixName + "Collector");
             statePrefsController.OnStateChanged += OnCollectorStateChanged;
 
-            TransformUtility.SaveTransformData(transform, ref defaultTransformData);
+            TransformUtility.SaveTransformData(transform, out defaultTransformData);
         }
 
         private void OnDestroy()
@@ -131,7 +128,7 @@ namespace DoubleEagle
             
             OnSingleCollectAnimationStartEvent?.Invoke(this);
             
-            slot.SlotSymbol.As<DE_GridSlotSymbol>().PlayAnimation(new _Core._Scripts.Utility.IDDescriptor("fade"));
+            slot.SlotSymbol.As<DE_GridSlotSymbol>().PlayAnimation(new IDDescriptor("fade"));
             coinCollectSfx.Play();
             yield return trailManager.StartTrail(slot.transform.position, collect.slot.position, trail =>
             {

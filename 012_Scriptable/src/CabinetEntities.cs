@@ -414,6 +414,13 @@ public enum SymbolType
     Collector,
     SYMBOL_SPECIAL,
     Symbol_Extended_A0,
+    // Symbols of the DoubleEagle game (010) with no framework counterpart. Unknown stays the
+    // greatest DoubleEagle value: the game's winline sound takes the smallest symbol below it.
+    Key,
+    Can,
+    Basic,
+    MegaMoney,
+    Unknown,
 }
 
 public enum EButtonState
