@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using DG.Tweening;
-using Helper;
+using Games.RTR2._Scripts;
 
 public class RTR_BlurReel : MonoBehaviour
 {

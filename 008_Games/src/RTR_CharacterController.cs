@@ -117,7 +117,7 @@ public class RTR_CharacterController : MonoBehaviour
 
     private void Grid_OnStateChanged(Grid.OldModularGrid.GridState current, Grid.OldModularGrid.GridState last)
     {
-        if (current == Grid.OldModularGrid.GridState.Idle)
+        if (current == Grid.OldModularGrid.GridState.None)
         {
             ReturnToIdle();
         }

@@ -1,5 +1,4 @@
 using Games.RTR2._Scripts;
-using Games.RTR2._Scripts.Spin;
 using UnityEngine;
 
 /// <summary>

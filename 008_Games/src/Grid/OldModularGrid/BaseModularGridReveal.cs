@@ -335,7 +335,7 @@ namespace Grid.OldModularGrid
                 
                 // rawSlotIndexes must not be empty. If its last slot holds the symbol, that slot
                 // is unfaded when shown; otherwise the expectation plays without completing.
-                var lastRawSlotIndex = expectationData.rawSlotIndexes[^1];
+                var lastRawSlotIndex = expectationData.rawSlotIndexes[expectationData.rawSlotIndexes.Length - 1];
                 if (modularGrid.currentData.symbols[lastRawSlotIndex] == expectationData.symbol)
                 {
                     revealExpectationData.LastSlotToUnFadeIfValid = lastRawSlotIndex;

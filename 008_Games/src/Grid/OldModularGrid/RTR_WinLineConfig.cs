@@ -14,7 +14,9 @@ namespace Grid.OldModularGrid
         Prize,
         WinLineLoop,
         WaitingWinLineLoopFinish,
-        Substitution
+        Substitution,
+        Hide,
+        WinSignal
     }
 
     public enum RevealEventKind

@@ -89,7 +89,7 @@ namespace Games.RTR2._Scripts
             if (gameController == null) return false;
 
 
-            return gameController.gameState == AbstractGameController.GameState.Idle;
+            return gameController.gameState == AbstractGameController.GameState.GAME_IDLE;
         }
 
         private bool CheckGridCurrentState()

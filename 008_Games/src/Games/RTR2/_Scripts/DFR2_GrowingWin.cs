@@ -16,19 +16,19 @@ public class DFR2_GrowingWin : GrowingWinBaseStateController
         Singleton<SoundManager>.Instance.PlaySingle("DFR2_big_win_intro");
         base.StartGrowingWin();
         
-        int bigWinThreshold = GetThreshold(GrowingWinStateKind.BIG_WIN);
-        int hugeWinThreshold = GetThreshold(GrowingWinStateKind.HUGE_WIN);
+        int bigWinThreshold = GetThreshold(GrowingWinStateKind.SuperWin);
+        int hugeWinThreshold = GetThreshold(GrowingWinStateKind.MegaWin);
         
         spineRef.SetActive(true);
         
-        // Each threshold belongs to the higher tier, so a prize equal to the big win threshold is
-        // BIG_WIN.
+        // Each threshold belongs to the higher tier, so a prize equal to the super win threshold
+        // is SuperWin.
         if (targetPrize < bigWinThreshold)
-            CurrentState = GrowingWinStateKind.SHORT_WIN;
+            CurrentState = GrowingWinStateKind.BigWin;
         else if (targetPrize < hugeWinThreshold)
-            CurrentState = GrowingWinStateKind.BIG_WIN;
+            CurrentState = GrowingWinStateKind.SuperWin;
         else
-            CurrentState = GrowingWinStateKind.HUGE_WIN;
+            CurrentState = GrowingWinStateKind.MegaWin;
     }
 
     protected override void ProcessRollup()

@@ -33,7 +33,7 @@ namespace Games.RTR2._Scripts
         List<Vector3> targetPos;
         List<Vector3> targetScale;
         Coroutine refStartSpin = null;
-        int myEasing = (int)EasingType.EaseInBack;
+        int myEasing = (int)BounceEasing.EaseInBack;
         float startTime = 0;
         public LuckyLeaseReelContainer luckyLeaseReelContainer;
         /// <summary>
@@ -113,19 +113,19 @@ namespace Games.RTR2._Scripts
         {
             switch (myEasing)
             {
-                case (int)EasingType.EaseInBack:
+                case (int)BounceEasing.EaseInBack:
                     {
                         return EaseInBack(t);
                     }
-                case (int)EasingType.EaseInBounce:
+                case (int)BounceEasing.EaseInBounce:
                     {
                         return EaseInBounce(t);
                     }
-                case (int)EasingType.EaseInOutBack:
+                case (int)BounceEasing.EaseInOutBack:
                     {
                         return EaseInOutBack(t);
                     }
-                case (int)EasingType.EaseOutBack:
+                case (int)BounceEasing.EaseOutBack:
                     {
                         return EaseOutBack(t);
                     }

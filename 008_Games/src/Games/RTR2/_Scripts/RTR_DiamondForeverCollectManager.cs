@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using MG_Extensions;
 using Spine.Unity;
 using TMPro;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Core._Scripts.Utility;
 using DG.Tweening;
 using System.Collections;
 using TMPro;

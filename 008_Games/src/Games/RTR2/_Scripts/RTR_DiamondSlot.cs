@@ -1,9 +1,6 @@
 using System.Collections;
 using _Core._Scripts.Utility;
-using Core._Scripts.Utility;
-using Core.Utility;
 using DG.Tweening;
-using QuavoVia;
 using Spine.Unity;
 using TMPro;
 using UnityEngine;

@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using _Core._Scripts.Utility;
 using DG.Tweening;
+using Ease = DG.Tweening.Ease;
 using QuavoVia.Easing;
 using TMPro;
 using UnityEngine;

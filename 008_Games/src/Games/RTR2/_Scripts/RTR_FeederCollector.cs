@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
 using Games.RTR2._Scripts.Grid;
+using Games.RTR2._Scripts.Managers;
 using Spine.Unity;
 using TMPro;
 using UnityEngine;

@@ -20,9 +20,9 @@ public class RTR_GridIdleBreakController : MonoBehaviour
 
     private void GridOnEvtStateChanged(global::Grid.OldModularGrid.GridState current, global::Grid.OldModularGrid.GridState last)
     {
-        // Only a change into Idle restarts the countdown. Every other state event, including a
-        // repeated Idle, stops it.
-        if (current != last && current == global::Grid.OldModularGrid.GridState.Idle)
+        // Only a change into None (idle) restarts the countdown. Every other state event, including a
+        // repeated None, stops it.
+        if (current != last && current == global::Grid.OldModularGrid.GridState.None)
         {
             idleBreakTimer = idleBreakInterval;
             isTimerRunning = true;

@@ -40,23 +40,22 @@ public class RTR_GrowingWinAudio : MonoBehaviour
     }
 
     /// <summary>
-    /// Stops the current track first. The names run one tier up: SHORT_WIN plays big, BIG_WIN plays
-    /// super, HUGE_WIN plays mega.
+    /// Stops the current track first. BigWin plays big, SuperWin plays super, MegaWin plays mega.
     /// </summary>
     public void StartStateLoop()
     {
         Singleton<SoundManager>.Instance.StopTrack();
         switch (growingWin.CurrentState)
         {
-            case GrowingWinStateKind.SHORT_WIN:
+            case GrowingWinStateKind.BigWin:
                 Singleton<SoundManager>.Instance.PlayTrack("DFR2_big_win_loop", 0f);
                 break;
             
-            case GrowingWinStateKind.BIG_WIN:
+            case GrowingWinStateKind.SuperWin:
                 Singleton<SoundManager>.Instance.PlayTrack("DFR2_super_win_loop", 0f);
                 break;
             
-            case GrowingWinStateKind.HUGE_WIN:
+            case GrowingWinStateKind.MegaWin:
                 Singleton<SoundManager>.Instance.PlayTrack("DFR2_mega_win_loop", 0f);
                 break;
         }

@@ -254,9 +254,13 @@ namespace Games.RTR2._Scripts
                 if (value == RTR_PickType.Remover || value == PrizePick)
                     continue;
                 
-                if(!pickTypeToAmountMap.TryAdd(value, 1))
+                if(pickTypeToAmountMap.ContainsKey(value))
                 {
                     pickTypeToAmountMap[value]+= 1;
+                }
+                else
+                {
+                    pickTypeToAmountMap.Add(value, 1);
                 }
             }
         }

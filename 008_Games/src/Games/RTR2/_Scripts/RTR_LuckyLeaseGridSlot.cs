@@ -1,6 +1,5 @@
 using System.Collections;
 using _Core._Scripts.Utility;
-using Grid;
 using QuavoVia.Easing;
 using TMPro;
 using UnityEngine;
@@ -9,6 +8,7 @@ using UnityEngine.Timeline;
 using UnityEngine.UI;
 using Games.RTR2._Scripts.Grid;
 using DG.Tweening;
+using Ease = DG.Tweening.Ease;
 using _Core._Scripts;
 
 namespace Games.RTR2._Scripts

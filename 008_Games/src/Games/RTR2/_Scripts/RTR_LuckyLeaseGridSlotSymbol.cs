@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using _Core._Scripts.BaseScripts;
 using Games.RTR2._Scripts.Grid;
 using Grid.OldModularGrid;
+using SlotsGame.SharedResources;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Playables;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using DG.Tweening;
+using Ease = DG.Tweening.Ease;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,10 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Games.RTR2._Scripts.Utility;
-using Games.RTR2._Scripts.VDG;
-using Core._Scripts.UI.Button;
-using Core._Scripts.UI.Controllers;
 using _Core._Scripts.Utility;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using Games.RTR2._Scripts.VDG;
 using Spine.Unity;
 using UnityEngine;
 
@@ -22,7 +21,7 @@ namespace Games.RTR2._Scripts
             strikeItRichController.OnBonusProgressEnded += StrikeItRichController_OnBonusProgressEnded;
             strikeItRichController.OnTransitionOutEndEvent += StrikeItRichControllerOnOnTransitionOutEndEvent;
 
-            PlayAnimation(towerAnimationIdle);
+            PlayAnimation(towerAnimationIdle, true);
         }
 
         private void OnDestroy()
@@ -41,7 +40,7 @@ namespace Games.RTR2._Scripts
 
         private void StrikeItRichControllerOnOnTransitionOutEndEvent()
         {
-            PlayAnimation(towerAnimationIdle);
+            PlayAnimation(towerAnimationIdle, true);
         }
     }
 }

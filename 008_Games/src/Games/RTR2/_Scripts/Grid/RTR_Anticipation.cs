@@ -1,5 +1,4 @@
 using System;
-using _Core._Scripts.Loggers;
 using UnityEngine;
 using Grid.OldModularGrid;
 

@@ -1,9 +1,8 @@
 using System.Collections.Generic;
-using Core._Scripts.Models.Reponse;
-using _Core._Scripts.Loggers;
+using com.telbeno.common.log;
 using UnityEngine;
 using Grid.OldModularGrid;
-using Newtonsoft.Json.Linq;
+using SlotsGame.SharedResources;
 
 #pragma warning disable 618
 namespace Games.RTR2._Scripts.Grid

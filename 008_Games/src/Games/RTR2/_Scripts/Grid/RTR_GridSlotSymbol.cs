@@ -1,8 +1,5 @@
 using _Core._Scripts.BaseScripts;
-using Games.RTR._Scripts.Misc;
-using Grid.API;
 using Grid.OldModularGrid;
-using PaytableValues.Logic;
 using UnityEngine;
 using UnityEngine.Playables;
 using UnityEngine.Timeline;

@@ -1,12 +1,12 @@
 using Grid.OldModularGrid;
-using _Core._Scripts.Loggers;
+using com.telbeno.common.log;
 using UnityEngine;
+using PassKit;
 
 namespace Games.RTR2._Scripts.Grid
 {
     using System.Collections;
     using _Core._Scripts.Utility;
-    using Games.DreamDice2._Scripts;
 
     // Modular Grid collect logic
     public class RTR_ModularCollect : MonoBehaviour

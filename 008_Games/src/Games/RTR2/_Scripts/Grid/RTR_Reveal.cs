@@ -64,7 +64,7 @@ namespace Games.RTR2._Scripts.Grid
 
             // Anticipation state is cleared only when the reveal state returns to None, so
             // slotsToExpect builds up across one whole reveal.
-            if (currentRevealState == GridState.None)
+            if (currentRevealState == RevealEventKind.None)
             {
                 isExpectating = false;
                 initialColumnIdToPlayExpectation = -1;

@@ -1,4 +1,3 @@
-using Common.BetSelector;
 using UnityEngine;
 
 namespace Games.RTR2._Scripts.Managers

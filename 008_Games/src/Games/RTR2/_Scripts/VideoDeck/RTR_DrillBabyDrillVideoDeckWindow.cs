@@ -4,10 +4,7 @@ using System;
 
 namespace Games.RTR2._Scripts.VideoDeck
 {
-    using _Core._Scripts.Loggers;
-    using FENTEDOR;
     using UnityEngine;
-    using Grid.OldModularGrid;
 
     /// <summary>
     /// Second-display window for the Drill Baby Drill bonus. It mirrors the bonus skip button and

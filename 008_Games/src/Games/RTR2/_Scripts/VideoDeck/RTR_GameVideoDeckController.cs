@@ -1,7 +1,4 @@
-using _Core._Scripts.Loggers;
-using FENTEDOR;
 using UnityEngine;
-using com.telbeno.cabinet.instantwin.ModularGrid;
 using Grid.OldModularGrid;
 
 #pragma warning disable 618

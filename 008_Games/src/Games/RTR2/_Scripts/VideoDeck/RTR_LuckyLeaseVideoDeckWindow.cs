@@ -1,6 +1,4 @@
 using System;
-using _Core._Scripts.Loggers;
-using FENTEDOR;
 using TMPro;
 using UnityEngine;
 using Grid.OldModularGrid;

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using _Core._Scripts.Loggers;
-using FENTEDOR;
 using TMPro;
 using UnityEngine;
 using Grid.OldModularGrid;
