@@ -6,6 +6,7 @@ using Games.RTR2._Scripts;
 using Games.RTR2._Scripts.Grid;
 using UnityEngine;
 using UnityEngine.Events;
+using SlotsGame.SharedResources;
 
  /// <summary>
  /// Runs the bonus: transition in, free plays replaying the ticket's stored results, collection of
@@ -139,7 +140,7 @@ using UnityEngine.Events;
         {
             base.StartBonus(prize);
 
-            logger.PLAYER_DEBUG(GameLogCategory.FEATURE, "Received 'Start Bonus' event");
+            logger.PLAYER_DEBUG(GameLogCategory.GAME_FEATURE, "Received 'Start Bonus' event");
             StartCoroutine(StartTransitionInRoutine());
         }
 
@@ -183,7 +184,7 @@ using UnityEngine.Events;
         {
             InvokeOnTransitionInStartEvent();
 
-            logger.PLAYER_DEBUG(GameLogCategory.FEATURE, "Start IN Transition");
+            logger.PLAYER_DEBUG(GameLogCategory.GAME_FEATURE, "Start IN Transition");
             yield return PlayTransitionVideo(true);
 
             InvokeOnTransitionInEndEvent();
@@ -202,7 +203,7 @@ using UnityEngine.Events;
         private IEnumerator MainRoutine()
         {
             Singleton<AbstractGameLayout>.Instance.cabinetLightController.Play("Babes_Idle");
-            logger.PLAYER_DEBUG(GameLogCategory.FEATURE, "Start Main sequence Bonus");
+            logger.PLAYER_DEBUG(GameLogCategory.GAME_FEATURE, "Start Main sequence Bonus");
 
             yield return _Core._Scripts.Utility.WaitForSecondsCustom.Get(DelayBeforeFirstReveal);
             layout.ActivateSkipButton(true);
@@ -369,7 +370,7 @@ using UnityEngine.Events;
             }
 
             yield return transitionVideo.waitUntilPrepared;
-            logger.PLAYER_DEBUG(GameLogCategory.FEATURE, "Start OUT Transition");
+            logger.PLAYER_DEBUG(GameLogCategory.GAME_FEATURE, "Start OUT Transition");
 
             InvokeOnTransitionOutStartEvent();
             

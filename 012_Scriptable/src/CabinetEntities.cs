@@ -342,6 +342,33 @@ public enum SymbolType
     p22 = 34,
     p23 = 35,
     p24 = 36,
+    p0 = 37,
+    p25 = 38,
+    p26 = 39,
+    Coin = 40,
+    Feeder = 41,
+    FeederCollectionSymbol = 42,
+    Jackpot1_IGT = 43,
+    Jackpot2_IGT = 44,
+    Jackpot3_IGT = 45,
+    Jackpot4_IGT = 46,
+    Filler1 = 47,
+    Filler2 = 48,
+    Filler3 = 49,
+    Filler4 = 50,
+    EMERALD = 51,
+    CITRINE = 52,
+    AMETHYST = 53,
+    RUBY = 54,
+    SUPERSYMBOL = 55,
+    CHEST = 56,
+    MOON = 57,
+    BARREL = 58,
+    DIAMOND = 59,
+    TNT = 60,
+    GOLD_BAG = 61,
+    GOLD = 62,
+    TIER_CHEST = 63,
 }
 
 public enum EButtonState
@@ -379,7 +406,12 @@ public enum GameLogCategory
     TIMELINE,
     INGAME,
     VIDEO_DECK,
-    DISPLAY
+    DISPLAY,
+    COLLECT,
+    GAME,
+    SLOT_MACHINE,
+    Gameplay,
+    Debug
 };
 
 public enum InputMode

@@ -5,6 +5,7 @@ using _Core._Scripts;
 using Games.RTR2._Scripts;
 using Games.RTR2._Scripts.Grid;
 using UnityEngine;
+using SlotsGame.SharedResources;
 
 namespace Grid.OldModularGrid
 {

@@ -105,7 +105,7 @@ namespace Games.RTR2._Scripts
             // The move runs as its own coroutine and is not awaited here.
             StartCoroutine(CoroutineUtility.EaseRoutine(
                 0.8f,
-                QuavoVia.Easing.EaseStyle.EaseOutQuad,
+                QuavoVia.Easing.EaseStyle.QuadEaseOut,
                 delegate (float t, float v)
                 {
                     dynamicTextToAnimate.transform.position = Vector3.Lerp(startPos, destination, v);

@@ -250,7 +250,7 @@ namespace Games.RTR2._Scripts
             // The target is cumulative. Each call eases from the value currently shown to the new
             // running total over 90% of the duration.
             targetRollUpValue += targetValue;
-            rollUpRoutine = StartCoroutine(CoroutineUtility.FloatRoutine(currentRollUpValue, targetRollUpValue, duration * 0.9f, EaseStyle.SineOut, (UpdateResult<float> result) =>
+            rollUpRoutine = StartCoroutine(CoroutineUtility.FloatRoutine(currentRollUpValue, targetRollUpValue, duration * 0.9f, EaseStyle.SineEaseOut, (UpdateResult<float> result) =>
             {
                 currentRollUpValue = result.value;
                 prize.text = PulltabsUtility.FormatCash((int)currentRollUpValue);
@@ -267,7 +267,7 @@ namespace Games.RTR2._Scripts
             targetHeatRatio = ratio;
             // The gauge eases from wherever it currently sits, so back-to-back calls continue
             // smoothly instead of restarting from zero.
-            heatRoutine = StartCoroutine(CoroutineUtility.FloatRoutine(currentHeatRatio, targetHeatRatio, duration, EaseStyle.SineInOut,
+            heatRoutine = StartCoroutine(CoroutineUtility.FloatRoutine(currentHeatRatio, targetHeatRatio, duration, EaseStyle.SineEaseInOut,
             (UpdateResult<float> result) =>
             {
                 currentHeatRatio = result.value;

@@ -184,7 +184,7 @@ namespace Games.RTR2._Scripts
         {
             // Zoom-in always starts from the initial FOV, not the current one. It holds at
             // targetFOV for zoomedDuration, then eases back.
-            zoomRoutine = StartCoroutine(CoroutineUtility.FloatRoutine(camInitialFOV, targetFOV, zoomInDuration, EaseStyle.SineInOut, (UpdateResult<float> update) =>
+            zoomRoutine = StartCoroutine(CoroutineUtility.FloatRoutine(camInitialFOV, targetFOV, zoomInDuration, EaseStyle.SineEaseInOut, (UpdateResult<float> update) =>
             {
                 featureCam.fieldOfView = update.value;
             },
@@ -193,7 +193,7 @@ namespace Games.RTR2._Scripts
                 featureCam.fieldOfView = targetFOV;
                 this.Invoke(zoomedDuration, () =>
                 {
-                    zoomRoutine = StartCoroutine(CoroutineUtility.FloatRoutine(targetFOV, camInitialFOV, zoomOutDuration, EaseStyle.SineInOut, (UpdateResult<float> update) =>
+                    zoomRoutine = StartCoroutine(CoroutineUtility.FloatRoutine(targetFOV, camInitialFOV, zoomOutDuration, EaseStyle.SineEaseInOut, (UpdateResult<float> update) =>
                     {
                         featureCam.fieldOfView = update.value;
                     }));

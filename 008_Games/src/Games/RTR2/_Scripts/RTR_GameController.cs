@@ -122,7 +122,7 @@ namespace Games.RTR2._Scripts
             var t = JObject.Parse(JObject.Parse(GameTerminal.Instance.currentTicket)["ticket"]?.ToString());
             var ticketID = t["id"]?.ToString();
 
-            ticketIDTxt.text = TICKET + Cabinet.model.pixCurrentTicketID;
+            ticketIDTxt.text = TICKET + com.telbeno.cabinet.Cabinet.model.pixCurrentTicketID;
         }
 
         private void SetCurrentLocalTicketId()
@@ -204,7 +204,7 @@ namespace Games.RTR2._Scripts
 
         /// <summary>
         /// The prize event fires before the win display updates. CashAmount grows here only without
-        /// cabinet integration or in BONUS input mode; otherwise only the display changes.
+        /// cabinet integration or in LocalSamples input mode; otherwise only the display changes.
         /// </summary>
         public override void AddToWinOutputs(int amount, bool isAdditive, int comingFrom = 1, bool skipBigwin = false)
         {
@@ -212,7 +212,7 @@ namespace Games.RTR2._Scripts
 
             layout.UpdateWinOutput(amount, isAdditive, true, comingFrom, skipBigwin);
 
-            if (!gameTerminal.cabinetIntegration || inputMode == InputMode.BONUS)
+            if (!gameTerminal.cabinetIntegration || inputMode == InputMode.LocalSamples)
             {
                 CashAmount += amount;
             }
@@ -242,6 +242,24 @@ namespace Games.RTR2._Scripts
         {
             StartTargetBonus(BonusIndex);
             InvokeOnStartBonusScene();
+        }
+
+        /// <summary>
+        /// Starts the bonus at index with the bonus prize. The bonus plays its transition in after
+        /// this, so only the started-event hook is removed (the bonus raises it again from its
+        /// transition) and the transition handlers stay attached.
+        /// </summary>
+        private void StartTargetBonus(int index)
+        {
+            var bonus = GetBonus(index);
+            if (bonus == null)
+            {
+                return;
+            }
+
+            bonus.OnBonusStartedEvent -= StartBonusScene;
+            InBonusScene = true;
+            bonus.StartBonus(BonusPrize);
         }
 
         /// <summary>
@@ -322,7 +340,7 @@ namespace Games.RTR2._Scripts
             gridData = UpdateSymbolList(gridData);
 
             // The same event is also raised in OnServerTicketArrival.
-            if (SelectedInputMode == InputMode.TICKET)
+            if (SelectedInputMode == InputMode.Server)
             {
                 OnServerTicketRecived?.Invoke();
             }
@@ -628,7 +646,7 @@ namespace Games.RTR2._Scripts
         /// </summary>
         public override void OnServerTicketArrival(string rawTicket, int[] balances)
         {
-            if (SelectedInputMode == InputMode.TICKET)
+            if (SelectedInputMode == InputMode.Server)
             {
                 OnServerTicketRecived?.Invoke();
             }
@@ -641,7 +659,7 @@ namespace Games.RTR2._Scripts
         /// </summary>
         public override void OnServerTicketFailed()
         {
-            if (SelectedInputMode == InputMode.TICKET)
+            if (SelectedInputMode == InputMode.Server)
             {
                 OnServerTicketFail?.Invoke();
             }
@@ -649,7 +667,7 @@ namespace Games.RTR2._Scripts
 
         public override void PlayLocalGame(int? ticketId = null)
         {
-            if (SelectedInputMode == InputMode.TICKET)
+            if (SelectedInputMode == InputMode.Server)
             {
                 Debug.Log("...PLAY LOCAL GAME...");
             }

@@ -169,7 +169,7 @@ namespace Games.RTR2._Scripts
             // element.
             var startPos = dynamicTextToAnimate.transform.position = camera.WorldToScreenPoint(prizeValueText.transform.position);
 
-            StartCoroutine(CoroutineUtility.EaseRoutine(0.8f, EaseStyle.QuadraticInOut,
+            StartCoroutine(CoroutineUtility.EaseRoutine(0.8f, EaseStyle.QuadEaseInOut,
                 (t, v) =>
                 {
                     dynamicTextToAnimate.transform.position = Vector3.Lerp(startPos, destination, v);
@@ -197,12 +197,12 @@ namespace Games.RTR2._Scripts
 
         IEnumerator PopAnimation()
         {
-            yield return CoroutineUtility.ScaleTo(popInStartConfig, SlotSymbol.transform, new Interpolator(EaseStyle.QuadraticOut), null, UpdateResult);
+            yield return CoroutineUtility.ScaleTo(popInStartConfig, SlotSymbol.transform, new Interpolator(EaseStyle.QuadEaseOut), null, UpdateResult);
 
             while (true)
             {
-                yield return CoroutineUtility.ScaleTo(popOutConfig, SlotSymbol.transform, new Interpolator(EaseStyle.QuadraticInOut), null, UpdateResult);
-                yield return CoroutineUtility.ScaleTo(popInConfig, SlotSymbol.transform, new Interpolator(EaseStyle.QuadraticOut), null, UpdateResult);
+                yield return CoroutineUtility.ScaleTo(popOutConfig, SlotSymbol.transform, new Interpolator(EaseStyle.QuadEaseInOut), null, UpdateResult);
+                yield return CoroutineUtility.ScaleTo(popInConfig, SlotSymbol.transform, new Interpolator(EaseStyle.QuadEaseOut), null, UpdateResult);
             }
         }
 

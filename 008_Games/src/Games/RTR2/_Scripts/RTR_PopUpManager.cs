@@ -128,7 +128,7 @@ namespace Games.RTR2._Scripts
         {
 
             // The button fades in over 0.3 s and becomes clickable only after the fade.
-            yield return tapButtonRender.CrossFadeAlpha(this, AnimRoutineConfigFloat.Get(0, 1, 0.3f), Interpolator.Get(EaseStyle.linear));
+            yield return tapButtonRender.CrossFadeAlpha(this, AnimRoutineConfigFloat.Get(0, 1, 0.3f), Interpolator.Get(EaseStyle.Linear));
             tapButton.Disabled = false;
 
             // The touch context is entered only once the button is enabled. Hide exits it only in
@@ -210,7 +210,7 @@ namespace Games.RTR2._Scripts
 
             // Animates 0 to 1 over 0.35 s in scale mode, or over 0.3 s in alpha mode.
             StartCoroutine(CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(0, 1, enableScaleAnimation ? 0.35f : 0.3f),
-                Interpolator.Get(EaseStyle.linear),
+                Interpolator.Get(EaseStyle.Linear),
                 ShowAnimation, enableTapToButtonNow ? EnableTapButton : (Action)null));
         }
 
@@ -225,7 +225,7 @@ namespace Games.RTR2._Scripts
             tapButton.Disabled = true;
             
             // Clearing isActive at the end of the fade releases WaitForPopupEndRoutine.
-            StartCoroutine(CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(1, 0, enableScaleAnimation ? 0.35f : 0.3f), Interpolator.Get(EaseStyle.sineIn),
+            StartCoroutine(CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(1, 0, enableScaleAnimation ? 0.35f : 0.3f), Interpolator.Get(EaseStyle.SineEaseIn),
                 ShowAnimation, (() =>
                 {
                     isActive = false;

@@ -49,13 +49,13 @@ namespace Games.RTR2._Scripts.Grid
 
         private IEnumerator PopAnimation()
         {
-            yield return CoroutineUtility.ScaleTo(popInStartConfig, SlotSymbol.transform, new Interpolator(QuavoVia.Easing.EaseStyle.Quartic_Out), null, UpdateResult);
+            yield return CoroutineUtility.ScaleTo(popInStartConfig, SlotSymbol.transform, new Interpolator(QuavoVia.Easing.EaseStyle.QuartEaseOut), null, UpdateResult);
 
             // Runs until StopPopAnimation stops it or the slot's coroutines are stopped.
             while (true)
             {
-                yield return CoroutineUtility.ScaleTo(popOutConfig, SlotSymbol.transform, new Interpolator(QuavoVia.Easing.EaseStyle.Quartic_InOut), null, UpdateResult);
-                yield return CoroutineUtility.ScaleTo(popInConfig, SlotSymbol.transform, new Interpolator(QuavoVia.Easing.EaseStyle.Quartic_Out), null, UpdateResult);
+                yield return CoroutineUtility.ScaleTo(popOutConfig, SlotSymbol.transform, new Interpolator(QuavoVia.Easing.EaseStyle.QuartEaseInOut), null, UpdateResult);
+                yield return CoroutineUtility.ScaleTo(popInConfig, SlotSymbol.transform, new Interpolator(QuavoVia.Easing.EaseStyle.QuartEaseOut), null, UpdateResult);
             }
         }
         

@@ -125,7 +125,7 @@ namespace Games.RTR2._Scripts.Grid
                 {
                     SoundManager.Instance.PlaySingle("DFR2_h1_win");
                 }
-                else if (slot.Symbol == SymbolType.Wild)
+                else if (slot.Symbol == SymbolType.wild)
                 {
                     SoundManager.Instance.PlaySingle("DFR2_wild_win");
                 }
