@@ -342,6 +342,7 @@ public enum SymbolType
     p22 = 34,
     p23 = 35,
     p24 = 36,
+    // Symbols of the RTR game (008)
     p0 = 37,
     p25 = 38,
     p26 = 39,
@@ -407,6 +408,7 @@ public enum GameLogCategory
     INGAME,
     VIDEO_DECK,
     DISPLAY,
+    // Categories of the RTR game (008)
     COLLECT,
     GAME,
     SLOT_MACHINE,
