@@ -25,7 +25,7 @@ namespace Games.RTR2._Scripts
 
         private void Start()
         {
-            GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.Layout, OnHardwareControlEvent);
+            GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.BONUS_SELECT_PLAY_BUTTONS, OnHardwareControlEvent);
 
             tapToContinueBtn.onClick.AddListener(OnBtnClick);
             revealBonusBtn.onClick.AddListener(OnRevealBonusClick);
@@ -54,7 +54,7 @@ namespace Games.RTR2._Scripts
         /// </summary>
         private IEnumerator ShowIntroAnimation(string introAnimationName, string loopAnimationName)
         {
-            GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.Layout, OnHardwareControlEvent);
+            GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.BONUS_SELECT_PLAY_BUTTONS, OnHardwareControlEvent);
             sklAnim.gameObject.SetActive(true);
             sklAnim.AnimationState.SetAnimation(0, introAnimationName, false);
             // The track entry is read after SetAnimation, so the wait targets the intro and not
@@ -92,9 +92,9 @@ namespace Games.RTR2._Scripts
         /// </summary>
         private void OnHardwareControlEvent(ControlEvent controlEvent)
         {
-            if (controlEvent.type == ControlEventType.ButtonPressed &&
-                (controlEvent.action == ButtonAction.GameButton0 ||
-                 controlEvent.action == ButtonAction.GameButton1))
+            if (controlEvent.type == ControlEventType.BUTTON_DOWN &&
+                (controlEvent.action == ButtonAction.SELECT ||
+                 controlEvent.action == ButtonAction.PLAY))
             {
                 OnBtnClick();
             }
@@ -109,7 +109,7 @@ namespace Games.RTR2._Scripts
             btnAction?.Invoke();
 
             HidePopup();
-            GameTerminal.Instance.hardwareControl.contextExit(ControlContext.Layout);
+            GameTerminal.Instance.hardwareControl.contextExit(ControlContext.BONUS_SELECT_PLAY_BUTTONS);
         }
 
         /// <summary>
@@ -119,7 +119,7 @@ namespace Games.RTR2._Scripts
         {
             HidePopup();
             revealBonusAction?.Invoke();
-            GameTerminal.Instance.hardwareControl.contextExit(ControlContext.Layout);
+            GameTerminal.Instance.hardwareControl.contextExit(ControlContext.BONUS_SELECT_PLAY_BUTTONS);
         }
     }
 }

@@ -133,7 +133,7 @@ namespace Games.RTR2._Scripts
 
             // The touch context is entered only once the button is enabled. Hide exits it only in
             // that case, which keeps enter and exit paired.
-            GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.CONTEXT_TOUCH_BUTTON, OnHardwareControlEvent);
+            GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.BONUS_SELECT_PLAY_BUTTONS, OnHardwareControlEvent);
             
             popAnimationAtButtonRoutine = StartCoroutine(PopAnimationAtButton());
 
@@ -220,7 +220,7 @@ namespace Games.RTR2._Scripts
             // context.
             if (tapButton.Disabled == false)
             {
-                GameTerminal.Instance.hardwareControl.contextExit(ControlContext.CONTEXT_TOUCH_BUTTON);
+                GameTerminal.Instance.hardwareControl.contextExit(ControlContext.BONUS_SELECT_PLAY_BUTTONS);
             }
             tapButton.Disabled = true;
             
@@ -266,21 +266,20 @@ namespace Games.RTR2._Scripts
 
         /**
          * The touch screen only needs to be pressed.
-         * The slot buttons do not work on this context.
-         * The tap button is activated by touch release event.
+         * On the cabinet buttons, a release of SELECT or PLAY activates the tap button.
          */
         private void OnHardwareControlEvent(ControlEvent controlEvent)
         {
             switch (controlEvent.type)
             {
-                case ControlEventType.BUTTON:
-                    // Both a button release and a touch release count as a tap.
-                    if (controlEvent.action == ButtonAction.Release || controlEvent.action == ButtonAction.TouchRelease)
+                case ControlEventType.BUTTON_UP:
+                    // A release of SELECT or PLAY counts as a tap.
+                    if (controlEvent.action == ButtonAction.SELECT || controlEvent.action == ButtonAction.PLAY)
                     {
                         tapButton.DoSimulateClick();
                     }
                     break;
-                case ControlEventType.HACKS_MENU:
+                case ControlEventType.KEY_ON:
                     if (!GameTerminal.Instance.isHacksEnabled)
                     {
                         break;

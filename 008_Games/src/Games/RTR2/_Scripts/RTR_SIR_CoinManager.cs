@@ -95,8 +95,8 @@ namespace Games.RTR2._Scripts
         {
             if (GameTerminal.Instance != null)
             {
-                // The wheel/autoplay context is entered when selection begins and exited in OnEnd.
-                GameTerminal.Instance.hardwareControl.contextEnter(com.telbeno.cabinet.context.ControlContext.CTX_WHEEL_AUTO_PLAY, OnButtonsActivated);
+                // The select/play buttons context is entered when selection begins and exited in OnEnd.
+                GameTerminal.Instance.hardwareControl.contextEnter(com.telbeno.cabinet.context.ControlContext.BONUS_SELECT_PLAY_BUTTONS, OnButtonsActivated);
             }
         }
 
@@ -104,7 +104,7 @@ namespace Games.RTR2._Scripts
         {
             if (GameTerminal.Instance != null)
             {
-                GameTerminal.Instance.hardwareControl.contextExit(com.telbeno.cabinet.context.ControlContext.CTX_WHEEL_AUTO_PLAY);
+                GameTerminal.Instance.hardwareControl.contextExit(com.telbeno.cabinet.context.ControlContext.BONUS_SELECT_PLAY_BUTTONS);
             }
         }
 
@@ -113,7 +113,7 @@ namespace Games.RTR2._Scripts
             logger.DEBUG(com.telbeno.common.log.LogCategory.GAME, $"OnButtonsActivated {controlEvent.type}");
             switch (controlEvent.type)
             {
-                case com.telbeno.cabinet.context.ControlEventType.BUTTON:
+                case com.telbeno.cabinet.context.ControlEventType.BUTTON_DOWN:
                     if (controlEvent.action == com.telbeno.common.model.ButtonAction.PLAY)
                     {
                         // PLAY moves focus to the next coin; SELECT picks the focused one.
@@ -124,7 +124,7 @@ namespace Games.RTR2._Scripts
                         SelectFocusedItem();
                     }
                     break;
-                case com.telbeno.cabinet.context.ControlEventType.HOTKEY:
+                case com.telbeno.cabinet.context.ControlEventType.KEY_ON:
                     // The autoplay hotkey only acts while hacks are enabled and the autoplay
                     // terminal is active.
                     if (GameTerminal.Instance.isHacksEnabled && AutoplayTerminal.Instance != null && AutoplayTerminal.Instance.Active)
