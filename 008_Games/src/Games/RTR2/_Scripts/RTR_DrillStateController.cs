@@ -256,7 +256,7 @@ namespace Games.RTR2._Scripts
                 prize.text = PulltabsUtility.FormatCash((int)currentRollUpValue);
             }));
 
-            this.Invoke(duration * 0.95f, () =>
+            InvokeAlternatives.Invoke(this, duration * 0.95f, () =>
             {
                 PulltabsUtility.FormatCash((int)targetRollUpValue);
             });

@@ -115,7 +115,7 @@ namespace Games.RTR2._Scripts
         {
             // No handle is kept for the delayed call, so an earlier call with a longer delay can
             // land after a later one.
-            gameController.Invoke(delay, () =>
+            InvokeAlternatives.Invoke(gameController, delay, () =>
             {
                 engineSmokeHolder.SetActive(value);
             });
@@ -191,7 +191,7 @@ namespace Games.RTR2._Scripts
             () =>
             {
                 featureCam.fieldOfView = targetFOV;
-                this.Invoke(zoomedDuration, () =>
+                InvokeAlternatives.Invoke(this, zoomedDuration, () =>
                 {
                     zoomRoutine = StartCoroutine(CoroutineUtility.FloatRoutine(targetFOV, camInitialFOV, zoomOutDuration, EaseStyle.SineEaseInOut, (UpdateResult<float> update) =>
                     {

@@ -58,7 +58,7 @@ namespace Games.RTR2._Scripts.VideoDeck
             {
                 // The Strike It Rich window opens 3.5 seconds after the transition ends, not at
                 // once like the other bonus windows.
-                this.Invoke(3.5f, () =>
+                InvokeAlternatives.Invoke(this, 3.5f, () =>
                 {
                     strikeWindow = ChangeWindow("StrikeItRichWindow", true) as RTR_StrikeItRichVideoDeckWindow;
                     // The callbacks are assigned with `=`, not added. Reopening a window replaces

@@ -61,7 +61,7 @@ namespace Games.RTR2._Scripts.VideoDeck
         {
             base.OnWindowOpenEnd();
             // The lookup turns off 3 seconds after the window finishes opening.
-            this.Invoke(3, () =>
+            InvokeAlternatives.Invoke(this, 3, () =>
             {
                 OnRequestTurnOffLookUp?.Invoke();
             

@@ -130,7 +130,7 @@ namespace Games.RTR2._Scripts.Grid.Collect
             collectorTrajectorySFX?.Play();
 
             // Realtime wait, so the 0.8 s gap holds whatever Time.timeScale is.
-            yield return YieldInstructionUtility.RequestWaitForSeconds(DelayBetweenTriggerAndFly, realtime: true);
+            yield return YieldInstructionUtility.RequestWaitForSeconds(DelayBetweenTriggerAndFly, realTime: true);
 
             collectorVisualController.MoveCollectable(slot);
             if (animateCharacter)
