@@ -53,12 +53,12 @@ public class TicketJSONViewerController : MonoBehaviour
     }
 
     /// <summary>
-    /// Sockets reads the terminal's current ticket, TicketDummy reads the dummy text asset, and
+    /// Server reads the terminal's current ticket, TicketDummy reads the dummy text asset, and
     /// every other mode asks the local ticket controller.
     /// </summary>
     private string GetCurrentTicketJSON()
     {
-        if (gameController.SelectedInputMode == InputMode.Sockets)
+        if (gameController.SelectedInputMode == InputMode.Server)
         {
             return GameTerminal.Instance.currentTicket;
         }else  if(gameController.SelectedInputMode == InputMode.TicketDummy)

@@ -3,14 +3,11 @@ using System.Collections.Generic;
 using _Core._Scripts.Utility;
 using com.telbeno.cabinet;
 using com.telbeno.cabinet.context;
-using Core.Scripts.Audio;
-using QuavoVia.Models;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Playables;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
-using BigWinCallOutState = com.telbeno.cabinet.events.BigWinCallOutState;
 using GameEventType = com.telbeno.cabinet.events.GameEventType;
 
 namespace _Core._Scripts.Entities
@@ -126,7 +123,7 @@ namespace _Core._Scripts.Entities
             ResetState();
             targetPrize = prize;
 
-            GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.Autoplay, null); //the reason for disabling autoplay is growing win fade does not work with free spin and autoplay
+            GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.AUTOPLAY, null); //the reason for disabling autoplay is growing win fade does not work with free spin and autoplay
             storedOnEndAction = onEnd;
             
             Cabinet.gameFSM.DispatchEventInStates(GameEventType.Game_GrowingWin, null);
@@ -249,7 +246,7 @@ namespace _Core._Scripts.Entities
             // Restore default background music
             var gameLayout = Singleton<AbstractGameLayout>.InstanceAs<GameLayout>();
             gameLayout.PlayDefaultSoundtrack();
-            GameTerminal.Instance.hardwareControl.contextExit(ControlContext.Autoplay); //the reason for re-arming autoplay is after growing win fade's ending
+            GameTerminal.Instance.hardwareControl.contextExit(ControlContext.AUTOPLAY); //the reason for re-arming autoplay is after growing win fade's ending
 
             storedOnEndAction?.Invoke();
             InvokeOnBigWinEnd();

@@ -1,7 +1,5 @@
 using com.telbeno.cabinet.compliance;
-using com.telbeno.cabinet.Core;
 using com.telbeno.cabinet.events;
-using com.telbeno.cabinet.Model;
 using com.telbeno.cabinet.network;
 using com.telbeno.common.io;
 using com.telbeno.common.log;
@@ -11,7 +9,6 @@ using com.telbeno.common.fsm;
 
 namespace com.telbeno.cabinet.fsm
 {
-	using Utils;
 
 	/// <summary>
 	/// Runs in CASHOUT. It checks the session with the server, then prints a cashout ticket. If the
@@ -42,12 +39,12 @@ namespace com.telbeno.cabinet.fsm
 			
 			switch (ioEvent.EventType)
 			{
-				case IOEventType.PRINT_TICKET_SUCCESS:
+				case IOEventType.TICKET_PRINTED:
 					Cabinet.FSM.Go(CabinetState.PENDING_TICKET_CONFIRMATION);
 					break;
 				// A print error also goes to PENDING_TICKET_CONFIRMATION, and the ticket is
 				// additionally shown on screen.
-				case IOEventType.PRINT_TICKET_ERROR:
+				case IOEventType.TICKET_PRINT_FAILED:
 					Cabinet.FSM.Go(CabinetState.PENDING_TICKET_CONFIRMATION);
 					PrinterHelper.showTicketPrintInScreen();
 					break;
