@@ -421,6 +421,32 @@ public enum SymbolType
     Basic,
     MegaMoney,
     Unknown,
+    // Symbols of the RTR game (008)
+    p0,
+    p25,
+    p26,
+    Feeder,
+    FeederCollectionSymbol,
+    Jackpot1_IGT,
+    Jackpot2_IGT,
+    Jackpot3_IGT,
+    Jackpot4_IGT,
+    Filler1,
+    Filler2,
+    Filler3,
+    Filler4,
+    EMERALD,
+    CITRINE,
+    AMETHYST,
+    RUBY,
+    SUPERSYMBOL,
+    CHEST,
+    MOON,
+    BARREL,
+    DIAMOND,
+    TNT,
+    GOLD_BAG,
+    TIER_CHEST,
 }
 
 public enum EButtonState
@@ -470,7 +496,12 @@ public enum GameLogCategory
     Core,
     EVENT_DATA,
     UI,
-    WFD
+    WFD,
+    // Categories of the RTR game (008)
+    COLLECT,
+    SLOT_MACHINE,
+    Gameplay,
+    Debug
 };
 
 public enum InputMode

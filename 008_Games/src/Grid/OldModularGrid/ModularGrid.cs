@@ -76,7 +76,7 @@ namespace Grid.OldModularGrid
             for (var i = 0; i < gridSlots.Count; i++)
             {
                 var slot = gridSlots[i];
-                slot.SetCoords(bounds.OneToBiDimensionalIterator(i));
+                slot.SetCoords(GridExtensions.OneToBiDimensionalIterator(bounds, i));
                 slots.Add(slot);
                 
                 // Slots past the end of startingSymbols keep whatever symbol they already had.

@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using _Core._Scripts.Utility;
 using DG.Tweening;
+using Ease = DG.Tweening.Ease;
 using QuavoVia.Easing;
 using TMPro;
 using UnityEngine;
@@ -249,13 +250,13 @@ namespace Games.RTR2._Scripts
             // The target is cumulative. Each call eases from the value currently shown to the new
             // running total over 90% of the duration.
             targetRollUpValue += targetValue;
-            rollUpRoutine = StartCoroutine(CoroutineUtility.FloatRoutine(currentRollUpValue, targetRollUpValue, duration * 0.9f, EaseStyle.SineOut, (UpdateResult<float> result) =>
+            rollUpRoutine = StartCoroutine(CoroutineUtility.FloatRoutine(currentRollUpValue, targetRollUpValue, duration * 0.9f, EaseStyle.SineEaseOut, (UpdateResult<float> result) =>
             {
                 currentRollUpValue = result.value;
                 prize.text = PulltabsUtility.FormatCash((int)currentRollUpValue);
             }));
 
-            this.Invoke(duration * 0.95f, () =>
+            InvokeAlternatives.Invoke(this, duration * 0.95f, () =>
             {
                 PulltabsUtility.FormatCash((int)targetRollUpValue);
             });
@@ -266,7 +267,7 @@ namespace Games.RTR2._Scripts
             targetHeatRatio = ratio;
             // The gauge eases from wherever it currently sits, so back-to-back calls continue
             // smoothly instead of restarting from zero.
-            heatRoutine = StartCoroutine(CoroutineUtility.FloatRoutine(currentHeatRatio, targetHeatRatio, duration, EaseStyle.SineInOut,
+            heatRoutine = StartCoroutine(CoroutineUtility.FloatRoutine(currentHeatRatio, targetHeatRatio, duration, EaseStyle.SineEaseInOut,
             (UpdateResult<float> result) =>
             {
                 currentHeatRatio = result.value;

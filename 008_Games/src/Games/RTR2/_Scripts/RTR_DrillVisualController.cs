@@ -115,7 +115,7 @@ namespace Games.RTR2._Scripts
         {
             // No handle is kept for the delayed call, so an earlier call with a longer delay can
             // land after a later one.
-            gameController.Invoke(delay, () =>
+            InvokeAlternatives.Invoke(gameController, delay, () =>
             {
                 engineSmokeHolder.SetActive(value);
             });
@@ -184,16 +184,16 @@ namespace Games.RTR2._Scripts
         {
             // Zoom-in always starts from the initial FOV, not the current one. It holds at
             // targetFOV for zoomedDuration, then eases back.
-            zoomRoutine = StartCoroutine(CoroutineUtility.FloatRoutine(camInitialFOV, targetFOV, zoomInDuration, EaseStyle.SineInOut, (UpdateResult<float> update) =>
+            zoomRoutine = StartCoroutine(CoroutineUtility.FloatRoutine(camInitialFOV, targetFOV, zoomInDuration, EaseStyle.SineEaseInOut, (UpdateResult<float> update) =>
             {
                 featureCam.fieldOfView = update.value;
             },
             () =>
             {
                 featureCam.fieldOfView = targetFOV;
-                this.Invoke(zoomedDuration, () =>
+                InvokeAlternatives.Invoke(this, zoomedDuration, () =>
                 {
-                    zoomRoutine = StartCoroutine(CoroutineUtility.FloatRoutine(targetFOV, camInitialFOV, zoomOutDuration, EaseStyle.SineInOut, (UpdateResult<float> update) =>
+                    zoomRoutine = StartCoroutine(CoroutineUtility.FloatRoutine(targetFOV, camInitialFOV, zoomOutDuration, EaseStyle.SineEaseInOut, (UpdateResult<float> update) =>
                     {
                         featureCam.fieldOfView = update.value;
                     }));

@@ -1,6 +1,5 @@
 using System.Collections;
 using _Core._Scripts.Utility;
-using Grid;
 using QuavoVia.Easing;
 using TMPro;
 using UnityEngine;
@@ -9,6 +8,7 @@ using UnityEngine.Timeline;
 using UnityEngine.UI;
 using Games.RTR2._Scripts.Grid;
 using DG.Tweening;
+using Ease = DG.Tweening.Ease;
 using _Core._Scripts;
 
 namespace Games.RTR2._Scripts
@@ -169,7 +169,7 @@ namespace Games.RTR2._Scripts
             // element.
             var startPos = dynamicTextToAnimate.transform.position = camera.WorldToScreenPoint(prizeValueText.transform.position);
 
-            StartCoroutine(CoroutineUtility.EaseRoutine(0.8f, EaseStyle.QuadraticInOut,
+            StartCoroutine(CoroutineUtility.EaseRoutine(0.8f, EaseStyle.QuadEaseInOut,
                 (t, v) =>
                 {
                     dynamicTextToAnimate.transform.position = Vector3.Lerp(startPos, destination, v);
@@ -197,12 +197,12 @@ namespace Games.RTR2._Scripts
 
         IEnumerator PopAnimation()
         {
-            yield return CoroutineUtility.ScaleTo(popInStartConfig, SlotSymbol.transform, new Interpolator(EaseStyle.QuadraticOut), null, UpdateResult);
+            yield return CoroutineUtility.ScaleTo(popInStartConfig, SlotSymbol.transform, new Interpolator(EaseStyle.QuadEaseOut), null, UpdateResult);
 
             while (true)
             {
-                yield return CoroutineUtility.ScaleTo(popOutConfig, SlotSymbol.transform, new Interpolator(EaseStyle.QuadraticInOut), null, UpdateResult);
-                yield return CoroutineUtility.ScaleTo(popInConfig, SlotSymbol.transform, new Interpolator(EaseStyle.QuadraticOut), null, UpdateResult);
+                yield return CoroutineUtility.ScaleTo(popOutConfig, SlotSymbol.transform, new Interpolator(EaseStyle.QuadEaseInOut), null, UpdateResult);
+                yield return CoroutineUtility.ScaleTo(popInConfig, SlotSymbol.transform, new Interpolator(EaseStyle.QuadEaseOut), null, UpdateResult);
             }
         }
 

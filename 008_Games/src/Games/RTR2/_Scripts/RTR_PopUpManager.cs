@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using DG.Tweening;
+using Ease = DG.Tweening.Ease;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -127,12 +128,12 @@ namespace Games.RTR2._Scripts
         {
 
             // The button fades in over 0.3 s and becomes clickable only after the fade.
-            yield return tapButtonRender.CrossFadeAlpha(this, AnimRoutineConfigFloat.Get(0, 1, 0.3f), Interpolator.Get(EaseStyle.linear));
+            yield return tapButtonRender.CrossFadeAlpha(this, AnimRoutineConfigFloat.Get(0, 1, 0.3f), Interpolator.Get(EaseStyle.Linear));
             tapButton.Disabled = false;
 
             // The touch context is entered only once the button is enabled. Hide exits it only in
             // that case, which keeps enter and exit paired.
-            GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.CONTEXT_TOUCH_BUTTON, OnHardwareControlEvent);
+            GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.BONUS_SELECT_PLAY_BUTTONS, OnHardwareControlEvent);
             
             popAnimationAtButtonRoutine = StartCoroutine(PopAnimationAtButton());
 
@@ -209,7 +210,7 @@ namespace Games.RTR2._Scripts
 
             // Animates 0 to 1 over 0.35 s in scale mode, or over 0.3 s in alpha mode.
             StartCoroutine(CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(0, 1, enableScaleAnimation ? 0.35f : 0.3f),
-                Interpolator.Get(EaseStyle.linear),
+                Interpolator.Get(EaseStyle.Linear),
                 ShowAnimation, enableTapToButtonNow ? EnableTapButton : (Action)null));
         }
 
@@ -219,12 +220,12 @@ namespace Games.RTR2._Scripts
             // context.
             if (tapButton.Disabled == false)
             {
-                GameTerminal.Instance.hardwareControl.contextExit(ControlContext.CONTEXT_TOUCH_BUTTON);
+                GameTerminal.Instance.hardwareControl.contextExit(ControlContext.BONUS_SELECT_PLAY_BUTTONS);
             }
             tapButton.Disabled = true;
             
             // Clearing isActive at the end of the fade releases WaitForPopupEndRoutine.
-            StartCoroutine(CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(1, 0, enableScaleAnimation ? 0.35f : 0.3f), Interpolator.Get(EaseStyle.sineIn),
+            StartCoroutine(CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(1, 0, enableScaleAnimation ? 0.35f : 0.3f), Interpolator.Get(EaseStyle.SineEaseIn),
                 ShowAnimation, (() =>
                 {
                     isActive = false;
@@ -265,21 +266,20 @@ namespace Games.RTR2._Scripts
 
         /**
          * The touch screen only needs to be pressed.
-         * The slot buttons do not work on this context.
-         * The tap button is activated by touch release event.
+         * On the cabinet buttons, a release of SELECT or PLAY activates the tap button.
          */
         private void OnHardwareControlEvent(ControlEvent controlEvent)
         {
             switch (controlEvent.type)
             {
-                case ControlEventType.BUTTON:
-                    // Both a button release and a touch release count as a tap.
-                    if (controlEvent.action == ButtonAction.Release || controlEvent.action == ButtonAction.TouchRelease)
+                case ControlEventType.BUTTON_UP:
+                    // A release of SELECT or PLAY counts as a tap.
+                    if (controlEvent.action == ButtonAction.SELECT || controlEvent.action == ButtonAction.PLAY)
                     {
                         tapButton.DoSimulateClick();
                     }
                     break;
-                case ControlEventType.HACKS_MENU:
+                case ControlEventType.KEY_ON:
                     if (!GameTerminal.Instance.isHacksEnabled)
                     {
                         break;
