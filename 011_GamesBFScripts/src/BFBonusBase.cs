@@ -188,7 +188,7 @@ namespace Games.BF._Scripts
         {
             yield return BeginRoutine();
 
-            logger.PLAYER_DEBUG(GameLogCategory.BONUS, "Start Main sequence Bonus");
+            logger.PLAYER_DEBUG(GameLogCategory.GAME_FEATURE, "Start Main sequence Bonus");
             // With no tap button there is nothing to wait for, so the main routine starts straight
             // after the transition in.
             if (m_TapToContinueBtn == null)
@@ -205,11 +205,11 @@ namespace Games.BF._Scripts
             // background video. Cabinet buttons are routed here only after the transition
             // finishes. The end event then starts the soundtrack.
             yield return WaitForSecondsCustom.Get(transitionInWaitTime);
-            logger.PLAYER_DEBUG(GameLogCategory.BONUS, "Start In Transition");
+            logger.PLAYER_DEBUG(GameLogCategory.GAME_FEATURE, "Start In Transition");
             InvokeOnTransitionInStartEvent();
 
             yield return TransitionInRoutineInternal();
-            GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.Game, OnHardwareControlEvent);
+            GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.BONUS_SELECT_PLAY_BUTTONS, OnHardwareControlEvent);
             yield return WaitForSecondsCustom.Get(transitionInEndWaitTime);
             InvokeOnTransitionInEndEvent();
             InvokeOnBonusStartedEvent();
@@ -224,7 +224,7 @@ namespace Games.BF._Scripts
         protected virtual IEnumerator EndRoutine()
         {
             yield return WaitForSecondsCustom.Get(transitionOutWaitTime);
-            logger.PLAYER_DEBUG(GameLogCategory.BONUS, "Start OUT Transition");
+            logger.PLAYER_DEBUG(GameLogCategory.GAME_FEATURE, "Start OUT Transition");
             InvokeOnTransitionOutStartEvent();
             yield return TransitionOutRoutineInternal();
             InvokeOnTransitionOutEndEvent();
@@ -274,7 +274,7 @@ namespace Games.BF._Scripts
 
         protected virtual void Skip()
         {
-            logger.PLAYER_DEBUG(GameLogCategory.BONUS, "Bonus Skipped");
+            logger.PLAYER_DEBUG(GameLogCategory.GAME_FEATURE, "Bonus Skipped");
             if (bonusMainCoroutine != null)
             {
                 StopCoroutine(bonusMainCoroutine);
@@ -294,8 +294,8 @@ namespace Games.BF._Scripts
             }
 
             // Only BTN1 and BTN2 key-down device events count.
-            if (controlEvent.type == ControlEventType.DEVICE_EVENT &&
-                controlEvent.action is (ButtonAction.BTN1_DOWN or ButtonAction.BTN2_DOWN))
+            if (controlEvent.type == ControlEventType.BUTTON_DOWN &&
+                controlEvent.action is (ButtonAction.SELECT or ButtonAction.PLAY))
             {
                 Debug.Log("Tap To Continue Pressed!");
                 OnTapToContinueBtnClick();
@@ -305,7 +305,7 @@ namespace Games.BF._Scripts
         private void OnTapToContinueBtnClick()
         {
             StartMainRoutine();
-            GameTerminal.Instance.hardwareControl.contextExit(ControlContext.BonusPlayerChoice);
+            GameTerminal.Instance.hardwareControl.contextExit(ControlContext.BONUS_SELECT_PLAY_BUTTONS);
         }
     }
 }

@@ -1,4 +1,3 @@
-using Common.Logging;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -24,7 +23,7 @@ namespace Games.BF._Scripts
 
 		protected virtual void OnCollectorPlayAction()
 		{
-			logger.PLAYER_DEBUG(GameLogCategory.INIT, "Processing OnPlayAction");
+			logger.PLAYER_DEBUG(GameLogCategory.BUTTON_BAR, "Processing OnPlayAction");
 			collectorPlayButton?.GetComponent<WorldButtonBase>().PlaySfx();
 		}
 	}

@@ -2,8 +2,6 @@ using DG.Tweening;
 using UnityEngine;
 using TMPro;
 using System;
-using Games.BF._Scripts.HnR.Behaviour;
-using Games.BF._Scripts.HnR.DoubleEagle;
 
 namespace Games.BF._Scripts
 {

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using _Core._Scripts.Utility;
-using CabinetAPI;
 using DG.Tweening;
 using Games.BF._Scripts;
 using UnityEngine;

@@ -220,7 +220,7 @@ namespace Games.BF._Scripts
             grid.gameObject.SetActive(true);
             // Leaves the shortcut context that TransitionInRoutineInternal entered after the intro
             // video.
-            GameTerminal.Instance.hardwareControl.contextExit(ControlContext.SHORTCUT_BONUS);
+            GameTerminal.Instance.hardwareControl.contextExit(ControlContext.BONUS_PLAY_BUTTON);
 
             yield return YieldInstructionUtility.RequestWaitForSeconds(0.25f, true);
 
@@ -453,7 +453,7 @@ namespace Games.BF._Scripts
             SkipButton.Disabled = true;
             // On outro, we apply the stuff to main grid and transition out
             yield return m_WaitForUserRegisterSkip;
-            logger.PLAYER_DEBUG(GameLogCategory.BONUS, "Start OUT Transition");
+            logger.PLAYER_DEBUG(GameLogCategory.GAME_FEATURE, "Start OUT Transition");
             InvokeOnTransitionOutStartEvent();
             yield return TransitionOutRoutineInternal();
             baseGridMask.gameObject.SetActive(true);
@@ -515,7 +515,7 @@ namespace Games.BF._Scripts
             SetBonusRendering(true);
             InvokeOnBonusTransitionInPointReach();
             yield return m_TransitionVideoPlayer.waitWhilePlaying;
-            GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.SHORTCUT_BONUS,
+            GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.BONUS_PLAY_BUTTON,
                 OnHardwareControlEvent);
             
             yield return welcomePopup.WaitWhileOpen;
@@ -560,12 +560,12 @@ namespace Games.BF._Scripts
             {
                 case ControlEventType.BUTTON_UP:
                     // START closes the popup only when it is not already closing.
-                    if (controlEvent.action == com.telbeno.common.model.ButtonAction.START && !welcomePopup.isClosing)
+                    if (controlEvent.action == com.telbeno.common.model.ButtonAction.PLAY && !welcomePopup.isClosing)
                     {
                         welcomePopup.CloseImmediate();
                     }
                     break;
-                case ControlEventType.BANKNOTE:
+                case ControlEventType.STATE_UPDATE:
                     // Under autoplay, inserting a banknote closes the popup and starts the main
                     // routine directly.
                     if (Singleton<AutoplayTerminal>.Instance != null && Singleton<AutoplayTerminal>.Instance.Active && !welcomePopup.isClosing)

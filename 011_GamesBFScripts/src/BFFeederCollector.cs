@@ -215,7 +215,7 @@ namespace Games.BF._Scripts
             m_AnticipationSkeleton.state.AddEmptyAnimation(0, 0, 0);
             AudioPoolObject audioPool = null;
             if (bgData.ambientAudioSfx)
-                audioPool = Singleton<SoundManager>.Instance.PlayTimeline(bgData.ambientAudioSfx, EAudioType.LOOP);
+                audioPool = Singleton<SoundManager>.Instance.PlayTimeline(bgData.ambientAudioSfx, EAudioType.SFX);
 
             m_AnticipationSkeleton.state.SetAnimation(0, bgData.SpineAnimation, false);
             bgData.buffaloLevelUpgradeSfx.Play();

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using SlotsGame.SharedResources;
+using ScriptsSharedByGames.Utils;
 using UnityEngine;
 
 namespace Games.BF._Scripts

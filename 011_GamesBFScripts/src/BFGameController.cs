@@ -5,11 +5,7 @@ using System.Linq;
 using _Core._Scripts.Utility;
 using com.telbeno.cabinet;
 using com.telbeno.cabinet.context;
-using Games._Core._Scripts.Evolutions;
-using _Core._Scripts.Sounds;
 using com.telbeno.common.model;
-using com.telbeno.common.output;
-using pilotgames.cabinet.core.models;
 using UnityEngine;
 
 namespace Games.BF._Scripts
@@ -24,14 +20,14 @@ namespace Games.BF._Scripts
 
 		public BFBonusBase[] bonuses = new BFBonusBase[3];
 
-		public SymbolType BuffaloUnlockColumnSymbol = SymbolType.ExePipWild_27;
+		public SymbolType BuffaloUnlockColumnSymbol = SymbolType.bonus4;
 
-		public SymbolType BuffaloMultiplierHornSymbol = SymbolType.BuffaloHornWild_28;
-		public SymbolType BuffaloMultiplierBodySymbol = SymbolType.BuffaloBodyWild_29;
-		public SymbolType BuffaloMultiplierFeetSymbol = SymbolType.BuffaloFeetWild_30;
+		public SymbolType BuffaloMultiplierHornSymbol = SymbolType.wild1;
+		public SymbolType BuffaloMultiplierBodySymbol = SymbolType.wild2;
+		public SymbolType BuffaloMultiplierFeetSymbol = SymbolType.wild3;
 		public BFLockedRowHnRBonus LockedRowsHnRController;
 		[UnityEngine.SerializeField]
-		public SymbolType BlankCoinSymbol = SymbolType.NoneDisplayed_20;
+		public SymbolType BlankCoinSymbol = SymbolType.p10;
 
 		private BFWinlineControllerData winlineControllerData;
 		private BFGrid basegameGrid;
@@ -132,7 +128,7 @@ namespace Games.BF._Scripts
 		/// </summary>
 		private void IdleBreakerChecker()
 		{
-			if (Cabinet.hardwareControl.ContextOwner != ControlContext.GameScene_6 &&
+			if (Cabinet.hardwareControl.ContextOwner != ControlContext.GAME_IDLE &&
 			    this.idleBreakerRoutine != null)
 			{
 				this.StopCoroutine(this.idleBreakerRoutine);
@@ -154,7 +150,7 @@ namespace Games.BF._Scripts
 				// when no winline loop is running.
 				yield return WaitForSecondsCustom.Get(this.idlebreakerInterval);
 				if (!this.WinlineController.IsLoopingRunning &&
-				    Cabinet.hardwareControl.ContextOwner == ControlContext.GameScene_6)
+				    Cabinet.hardwareControl.ContextOwner == ControlContext.GAME_IDLE)
 				{
 					this.basegameGrid.PlayIdleBreaker();
 				}
@@ -192,7 +188,7 @@ namespace Games.BF._Scripts
 			{
 				List<BFGridSlotBase> slots = this.basegameGrid.slotsList.Where(slot =>
 							this.currentData.collectablesData.coordsList.Any(coord => coord == slot.GetCoords())
-							&& slot.Symbol != SymbolType.BuffaloHornWild_28)
+							&& slot.Symbol != SymbolType.wild1)
 					.ToList();
 			}
 
@@ -278,7 +274,7 @@ namespace Games.BF._Scripts
 			this.layout.UpdateWinOutput(amount, isAdditive, true, comingFrom, skipBigwin);
 			// Cash changes locally only without cabinet integration or in local input mode.
 			// Otherwise the balance comes from the server ticket.
-			if (!this.gameTerminal.cabinetIntegration || this.inputMode == InputMode.Local)
+			if (!this.gameTerminal.cabinetIntegration || this.inputMode == InputMode.LocalSamples)
 			{
 				this.CashAmount += amount;
 			}
@@ -345,7 +341,7 @@ namespace Games.BF._Scripts
 		protected override GRIDDATA BuildGridData<GRIDDATA>()
 		{
 			string ticket = null;
-			if (this.inputMode == InputMode.Local)
+			if (this.inputMode == InputMode.LocalSamples)
 			{
 				var ticketController = GetComponent<LocalTicketController>();
 				if (ticketController != null)
@@ -359,7 +355,7 @@ namespace Games.BF._Scripts
 			{
 				var samples = this.ticketSamples;
 				TextAsset sample;
-				if (this.inputMode == InputMode.Local)
+				if (this.inputMode == InputMode.LocalSamples)
 				{
 					Debug.Log("Returned no ticket string, using fallback: [Random Ticket]");
 					// Random.Range with ints excludes the upper bound, so any sample index can be
@@ -427,8 +423,8 @@ namespace Games.BF._Scripts
 			bool enableButtonBarButtons;
 			switch (controlEvent.type)
 			{
-				case ControlEventType.State:
-					isContextOwner = this.gameTerminal.hardwareControl.ContextOwner == ControlContext.GameScene_6;
+				case ControlEventType.STATE_UPDATE:
+					isContextOwner = this.gameTerminal.hardwareControl.ContextOwner == ControlContext.GAME_IDLE;
 					// The button bar is enabled only when it is not blocked and the game scene
 					// owns control. Its buttons also need play or select to be active.
 					enableButtonBar = (!controlEvent.state.buttonBarBlocked && isContextOwner);
@@ -456,7 +452,7 @@ namespace Games.BF._Scripts
 					    AutoplayTerminal.Instance.Active)
 					{
 						if (Cabinet.model.jackpotLocked ||
-						    !this.gameTerminal.hardwareControl.containsAny(ControlContext.Autoplay_8))
+						    !this.gameTerminal.hardwareControl.containsAny(ControlContext.CABINET_ENABLED))
 						{
 							return;
 						}
@@ -486,14 +482,14 @@ namespace Games.BF._Scripts
 						{
 							AutoplayTerminal.Instance.ExecuteAutoplayCallback(() =>
 							{
-								logger.PLAYER_DEBUG(GameLogCategory.ODD, "Playing local game");
+								logger.PLAYER_DEBUG(GameLogCategory.AUTOPLAY, "Playing local game");
 								ButtonBar.ExecutePlaySimulateClick();
 							});
 						}
 					}
 
 					break;
-				case ControlEventType.Start:
+				case ControlEventType.BUTTON_DOWN:
 					// Start and End button events are ignored while the autoplay terminal is
 					// active.
 					if (GameTerminal.Instance.isHacksEnabled && AutoplayTerminal.Instance != null &&
@@ -502,44 +498,44 @@ namespace Games.BF._Scripts
 						return;
 					}
 
-					if (this.gameTerminal.hardwareControl.ContextOwner != ControlContext.GameScene_6)
+					if (this.gameTerminal.hardwareControl.ContextOwner != ControlContext.GAME_IDLE)
 					{
 						return;
 					}
 
-					if (controlEvent.action == ButtonAction.select_cashout)
+					if (controlEvent.action == ButtonAction.CASHOUT)
 					{
 						this.gameTerminal.screenController.cashOutScreen.Activate();
 					}
 
-					if (controlEvent.action == ButtonAction.play ||
-					    controlEvent.action == ButtonAction.playSimulateStop)
+					if (controlEvent.action == ButtonAction.PLAY ||
+					    controlEvent.action == ButtonAction.SELECT)
 					{
 						this.ButtonBar.ExecutePlaySimulateClick();
 					}
 
 					break;
-				case ControlEventType.End:
+				case ControlEventType.KEY_ON:
 					if (GameTerminal.Instance.isHacksEnabled && AutoplayTerminal.Instance != null &&
 					    AutoplayTerminal.Instance.Active)
 					{
 						return;
 					}
 
-					if (this.gameTerminal.hardwareControl.ContextOwner != ControlContext.GameScene_6)
+					if (this.gameTerminal.hardwareControl.ContextOwner != ControlContext.GAME_IDLE)
 					{
 						return;
 					}
 
 					// With hacks enabled, press_3 opens the operator menu only when the autoplay
 					// terminal exists and is inactive.
-					if (controlEvent.action == ButtonAction.press_3)
+					if (controlEvent.action == ButtonAction.OPERATOR)
 					{
 						if (GameTerminal.Instance.isHacksEnabled)
 						{
 							if (AutoplayTerminal.Instance != null && !AutoplayTerminal.Instance.Active)
 							{
-								logger.PLAYER_INFO(GameLogCategory.URE, "AutoplayTerminal is not active, trigger operator menu");
+								logger.PLAYER_INFO(GameLogCategory.OPERATOR_SCREEN, "AutoplayTerminal is not active, trigger operator menu");
 								CabinetHelpers.goToOperatorMenu();
 							}
 						}

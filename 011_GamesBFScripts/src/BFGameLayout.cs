@@ -1,9 +1,6 @@
-using Games.BF;
 using Games.CommonAssets.InvokeAlternatives;
-using QuavoVia.DevelopmentConsole;
 using QuavoVia.Easing;
 using QuavoVia.Pool;
-using QuavoVia.Timeline;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -171,10 +168,10 @@ namespace Games.BF._Scripts
 					{
 						// Uses the first non-Wild slot's symbol, so a line made only of Wilds
 						// plays the Wild sound.
-						SymbolType winlineSymbol = SymbolType.Wild;
+						SymbolType winlineSymbol = SymbolType.wild;
 						for (int i = 0; i < winline.WinlineSlots.Count; i++)
 						{
-							if (winline.WinlineSlots[i].Symbol != SymbolType.Wild)
+							if (winline.WinlineSlots[i].Symbol != SymbolType.wild)
 							{
 								winlineSymbol = winline.WinlineSlots[i].Symbol;
 								break;
@@ -212,12 +209,12 @@ namespace Games.BF._Scripts
 				WinlineData data = winlineController.Winlines[i].WinlineData;
 				if (data.IsScatter)
 				{
-					if (data.symbol == SymbolType.R12)
+					if (data.symbol == SymbolType.p12)
 					{
 						Singleton<SoundManager>.Instance.PlaySingle("SFX_DE_extended_play_symbol");
 						break;
 					}
-					else if (data.symbol == SymbolType.R13)
+					else if (data.symbol == SymbolType.p13)
 					{
 						Singleton<SoundManager>.Instance.PlaySingle("SFX_DE_symbol_bunyans_babes");
 						break;
@@ -322,7 +319,7 @@ namespace Games.BF._Scripts
 
 		private void DE_Grid_OnColumnRevealInEnded(int columnIndex)
 		{
-			var extendedPlaySymbolsCount = baseGameGrid.GetColumnSlots<BFGridSlotBase>(columnIndex).Count(slotSymbol => slotSymbol.Symbol == SymbolType.R13);
+			var extendedPlaySymbolsCount = baseGameGrid.GetColumnSlots<BFGridSlotBase>(columnIndex).Count(slotSymbol => slotSymbol.Symbol == SymbolType.p13);
 			if (extendedPlaySymbolsCount > 0)
 			{
 				// Adds one extra when a column holds several R13. Start 1: a column with one gives

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using _Core._Scripts.Utility;
+using SlotsGame.SharedResources;
 using ScriptsSharedByGames.Utils;
 using UnityEngine;
 
@@ -245,7 +246,7 @@ namespace Games.BF._Scripts
                     var slot = slots[slotIndex] as BFGridSlotBase;
                     // This count builds up across steps and is read by UpdateExpectationStatus
                     // against its threshold of six.
-                    revealedSoaringWildsSlots += slot.Symbol == SymbolType.SoaringWild ? 1 : 0;
+                    revealedSoaringWildsSlots += slot.Symbol == SymbolType.wild4 ? 1 : 0;
                 }
 
                 if (IsExpecting)
@@ -319,7 +320,7 @@ namespace Games.BF._Scripts
                 var expectationSymbol = activeExpectations[i].symbol;
                 // Only slots in this column that are not yet expecting and carry an active
                 // expectation's symbol start expecting.
-                var columnSlots = GetColumnSlots<BFGridSlot>(columnStepIndex);
+                var columnSlots = this.GetColumnSlots<BFGridSlot>(columnStepIndex);
 
                 foreach (BFGridSlot slot in columnSlots)
                 {
@@ -342,11 +343,11 @@ namespace Games.BF._Scripts
 
             for (int i = 0; i < activeExpectations.Count; i++)
             {
-                var columnSlots = GetColumnSlots<BFGridSlot>(columnStepIndex);
+                var columnSlots = this.GetColumnSlots<BFGridSlot>(columnStepIndex);
 
                 foreach (BFGridSlot slot in columnSlots)
                 {
-                    if (slot.Symbol == SymbolType.SoaringWild)
+                    if (slot.Symbol == SymbolType.wild4)
                     {
                         slot.StopSoaringWildExpectationScale();
                     }
@@ -383,9 +384,9 @@ namespace Games.BF._Scripts
                 // A Wild expectation is dropped once six or more SoaringWild slots have been
                 // revealed. Its slots, all but the last index, are queued to stop expecting. For
                 // example, slotIndexes {2, 7, 12} queues slots 2 and 7.
-                if (expectationData.symbol == SymbolType.Wild && revealedSoaringWildsSlots >= 6)
+                if (expectationData.symbol == SymbolType.wild && revealedSoaringWildsSlots >= 6)
                 {
-                    var expectedSlots = GetGridSlots<BFGridSlot>(expectationData.slotIndexes[..^1]);
+                    var expectedSlots = this.GetGridSlots<BFGridSlot>(expectationData.slotIndexes[..^1]);
                     foreach (var currentSlot in expectedSlots)
                     {
                         slotsToStopExpectation.Add(currentSlot);
@@ -402,7 +403,7 @@ namespace Games.BF._Scripts
 
             for (int i = 0; i < activeExpectations.Count; i++)
             {
-                var expectedSlots = GetGridSlots<BFGridSlot>(activeExpectations[i].slotIndexes[..^1]);
+                var expectedSlots = this.GetGridSlots<BFGridSlot>(activeExpectations[i].slotIndexes[..^1]);
                 foreach (var currentSlot in expectedSlots)
                 {
                     if (!currentSlot.isExpecting)
@@ -428,7 +429,7 @@ namespace Games.BF._Scripts
                 // The column of each expectation's last slot through column 4 is valid. Last slots
                 // in columns 2 and 3 give [2, 3, 4]. No expectations give an empty list.
                 var lastIndex = expectationData.LastIndex;
-                var columnSlot = GetSlotColumnRow(lastIndex).x;
+                var columnSlot = this.GetSlotColumnRow(lastIndex).column;
 
                 // Fills out valid columns for expectation
                 for (int j = columnSlot; j < 5; j++)

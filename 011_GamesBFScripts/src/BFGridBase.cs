@@ -5,7 +5,6 @@ using _Core._Scripts.Utility;
 using com.telbeno.cabinet;
 using com.telbeno.cabinet.model;
 using QuavoVia.Pool;
-using ScriptsSharedByGames.Inputs;
 using ScriptsSharedByGames.Utils;
 using UnityEngine;
 using UnityEngine.Events;
@@ -51,11 +50,11 @@ namespace Games.BF._Scripts
         
         #endregion
         
-        private readonly List<SymbolType> removedSymbolsForScatterExpectations = new List<SymbolType>(){SymbolType.BONUS, SymbolType.FEATURE,
-            SymbolType.MULT2X, SymbolType.RND_1, SymbolType.RND_10, SymbolType.RND_100, SymbolType.PAYER_COIN, SymbolType.PAYER_GOLD};
+        private readonly List<SymbolType> removedSymbolsForScatterExpectations = new List<SymbolType>(){SymbolType.bonus, SymbolType.freeplays,
+            SymbolType.bonus1, SymbolType.collectable1, SymbolType.collectable2, SymbolType.collectable3, SymbolType.collectable4, SymbolType.collectable5};
         
-        private readonly List<SymbolType> expectationSymbols = new List<SymbolType>{SymbolType.LARGE_BAG, SymbolType.SMALL_BAG, SymbolType.MULT2X,
-            SymbolType.BONUS, SymbolType.FEATURE, SymbolType.TWO_CLUB, SymbolType.THREE_CLUB, SymbolType.FOUR_CLUB, SymbolType.FIVE_CLUB};
+        private readonly List<SymbolType> expectationSymbols = new List<SymbolType>{SymbolType.bonus2, SymbolType.bonus3, SymbolType.bonus1,
+            SymbolType.bonus, SymbolType.freeplays, SymbolType.collectable2, SymbolType.collectable3, SymbolType.collectable4, SymbolType.collectable5};
         
         protected WaitWhile waitSymbolsAppearing;
         protected WaitWhile waitSymbolsTriggering;
@@ -141,17 +140,17 @@ namespace Games.BF._Scripts
 
             // Only the row-0 slot of each of five columns is subscribed, so each column event
             // fires once per column with the column's x coordinate.
-            GetGridSlot<GRIDSLOT>(0, 0).OnSymbolAppearEndsEvent += onSymbolColumnRevealInEnded;
-            GetGridSlot<GRIDSLOT>(1, 0).OnSymbolAppearEndsEvent += onSymbolColumnRevealInEnded;
-            GetGridSlot<GRIDSLOT>(2, 0).OnSymbolAppearEndsEvent += onSymbolColumnRevealInEnded;
-            GetGridSlot<GRIDSLOT>(3, 0).OnSymbolAppearEndsEvent += onSymbolColumnRevealInEnded;
-            GetGridSlot<GRIDSLOT>(4, 0).OnSymbolAppearEndsEvent += onSymbolColumnRevealInEnded;
+            this.GetGridSlot<GRIDSLOT>(0, 0).OnSymbolAppearEndsEvent += onSymbolColumnRevealInEnded;
+            this.GetGridSlot<GRIDSLOT>(1, 0).OnSymbolAppearEndsEvent += onSymbolColumnRevealInEnded;
+            this.GetGridSlot<GRIDSLOT>(2, 0).OnSymbolAppearEndsEvent += onSymbolColumnRevealInEnded;
+            this.GetGridSlot<GRIDSLOT>(3, 0).OnSymbolAppearEndsEvent += onSymbolColumnRevealInEnded;
+            this.GetGridSlot<GRIDSLOT>(4, 0).OnSymbolAppearEndsEvent += onSymbolColumnRevealInEnded;
             
-            GetGridSlot<GRIDSLOT>(0, 0).OnSymbolAppearBeginsEvent += onSymbolColumnRevealInBegin;
-            GetGridSlot<GRIDSLOT>(1, 0).OnSymbolAppearBeginsEvent += onSymbolColumnRevealInBegin;
-            GetGridSlot<GRIDSLOT>(2, 0).OnSymbolAppearBeginsEvent += onSymbolColumnRevealInBegin;
-            GetGridSlot<GRIDSLOT>(3, 0).OnSymbolAppearBeginsEvent += onSymbolColumnRevealInBegin;
-            GetGridSlot<GRIDSLOT>(4, 0).OnSymbolAppearBeginsEvent += onSymbolColumnRevealInBegin;
+            this.GetGridSlot<GRIDSLOT>(0, 0).OnSymbolAppearBeginsEvent += onSymbolColumnRevealInBegin;
+            this.GetGridSlot<GRIDSLOT>(1, 0).OnSymbolAppearBeginsEvent += onSymbolColumnRevealInBegin;
+            this.GetGridSlot<GRIDSLOT>(2, 0).OnSymbolAppearBeginsEvent += onSymbolColumnRevealInBegin;
+            this.GetGridSlot<GRIDSLOT>(3, 0).OnSymbolAppearBeginsEvent += onSymbolColumnRevealInBegin;
+            this.GetGridSlot<GRIDSLOT>(4, 0).OnSymbolAppearBeginsEvent += onSymbolColumnRevealInBegin;
            
         }
 
@@ -202,7 +201,7 @@ namespace Games.BF._Scripts
         {
             // In Replay the spin and hide phase is skipped, and the grid goes straight to
             // substitution and reveal-in.
-            if((Singleton<AbstractGameController>.Instance as BFGameController)!.SelectedInputMode == InputMode.Replay)
+            if((Singleton<AbstractGameController>.Instance as BFGameController)!.SelectedInputMode == InputMode.Server)
             {
                 StartCoroutine(RevealEndRoutineForServer());
                 return;
@@ -252,7 +251,7 @@ namespace Games.BF._Scripts
             yield return RevealOut_Routine();
             // In Replay this routine only hides. The reveal-in comes from
             // RevealEndRoutineForServer.
-            if((Singleton<AbstractGameController>.Instance as BFGameController)!.SelectedInputMode != InputMode.Replay)
+            if((Singleton<AbstractGameController>.Instance as BFGameController)!.SelectedInputMode != InputMode.Server)
             {
                 // Substitution edits currentData.symbols in place, so it must run before
                 // SetSymbols for the slots to show the result.

@@ -5,7 +5,7 @@ using System.Linq;
 using _Core._Scripts.Utility;
 using Games.BF._Scripts;
 using Newtonsoft.Json;
-using ScriptsSharedByGames;
+using SlotsGame.SharedResources;
 using TMPro;
 using UnityEngine;
 
@@ -496,7 +496,7 @@ namespace Games.BF._Scripts
             
             // Wilds appear shrunk and are restored later by ResetAnimation or
             // StopSoaringWildExpectationScale.
-            if(Symbol == SymbolType.Wild)
+            if(Symbol == SymbolType.wild)
             {
                 transform.localScale = Vector3.one * expectationAppearScale;
             }
@@ -611,7 +611,7 @@ namespace Games.BF._Scripts
             // seconds before scaling back.
             yield return WaitForSecondsCustom.Get(soaringWildsExpectAnimEndDelay + (GetCoords().y * soaringWildsExpectRowDelayMultiplier));
             transform.ScaleTo(this, AnimRoutineConfigVector3.Get(), defaultGridSlotScale,
-                Interpolator.Get(QuavoVia.Easing.EaseStyle.OutQuart), null);
+                Interpolator.Get(QuavoVia.Easing.EaseStyle.QuartEaseOut), null);
         }
     }
     
@@ -634,7 +634,7 @@ namespace Games.BF._Scripts
             
             // Scatters also play their own expectation sprite animation, which StopExpect swaps
             // back to idle.
-            if(Symbol == SymbolType.Scatter)
+            if(Symbol == SymbolType.p12)
             {
                 spriteAnimationController.Play(
                     expectationIDDescriptor.idHash,
@@ -658,7 +658,7 @@ namespace Games.BF._Scripts
             expectationAnimation?.Release();
             expectationAnimation = null;
             
-            if(Symbol == SymbolType.Scatter)
+            if(Symbol == SymbolType.p12)
             {
                 spriteAnimationController.SetAnimation(
                     idleIDDescriptor.idHash,

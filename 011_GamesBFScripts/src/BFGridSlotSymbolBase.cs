@@ -141,8 +141,8 @@ namespace Games.BF._Scripts
             // time 0, with externalControlled set only during the rewind.
             switch (Symbol)
             {
-                case SymbolType.BONUS:
-                case SymbolType.MULT2X:
+                case SymbolType.bonus:
+                case SymbolType.bonus1:
                     break;
                 default:
                     spriteAnimationController.externalControlled = true;

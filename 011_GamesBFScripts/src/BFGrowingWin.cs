@@ -48,7 +48,7 @@ namespace Games.BF._Scripts
                 SetEnable(true);
                 introSfx.Play();
                 PlayAnimation(inAnimation, false);
-                LoopAudio = Singleton<SoundManager>.Instance.PlayTimeline(loopSfx, EAudioType.Music);
+                LoopAudio = Singleton<SoundManager>.Instance.PlayTimeline(loopSfx, EAudioType.MUSIC);
                 // PlayAnimation has just replaced this waiter, so this waits for the intro entry.
                 yield return waitForAnimation;
                 onLoopAnimationStarted?.Invoke();
@@ -170,15 +170,15 @@ namespace Games.BF._Scripts
             
             if (level == 0)
             {
-                winSfxTimeline = Singleton<SoundManager>.Instance.PlayTimeline(bigWinSfx, EAudioType.Music);
+                winSfxTimeline = Singleton<SoundManager>.Instance.PlayTimeline(bigWinSfx, EAudioType.MUSIC);
                 return;
             }
             if (level == 1)
             {
-                winSfxTimeline = Singleton<SoundManager>.Instance.PlayTimeline(superWinSfx, EAudioType.Music);
+                winSfxTimeline = Singleton<SoundManager>.Instance.PlayTimeline(superWinSfx, EAudioType.MUSIC);
                 return;
             }
-            winSfxTimeline = Singleton<SoundManager>.Instance.PlayTimeline(megaWinSfx, EAudioType.Music);
+            winSfxTimeline = Singleton<SoundManager>.Instance.PlayTimeline(megaWinSfx, EAudioType.MUSIC);
         }
         
         /// <summary>
@@ -214,7 +214,7 @@ namespace Games.BF._Scripts
             Singleton<SoundManager>.Instance.StopSource(winSfxTimeline);
 
             // Not awaited, so the skip button's 1 s fade-out overlaps GrowingWinEnd.
-            StartCoroutine(CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(1f, 0f, 1f), Interpolator.Get(EaseStyle.OutBack),
+            StartCoroutine(CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(1f, 0f, 1f), Interpolator.Get(EaseStyle.BackEaseOut),
                 t =>
                 {
                     skipButtonAlpha = t.value;
@@ -295,7 +295,7 @@ namespace Games.BF._Scripts
 
             Singleton<AbstractGameLayout>.Instance.cabinetLightController.Play("BaseGame_Win");
             
-            yield return CoroutineUtility.FloatRoutine(0f, 1f, 1f, EaseStyle.OutBack, t =>
+            yield return CoroutineUtility.FloatRoutine(0f, 1f, 1f, EaseStyle.BackEaseOut, t =>
             {
                 var value = t.value;
                 foreach (Volume effect in postEffects)
@@ -319,7 +319,7 @@ namespace Games.BF._Scripts
         {
             skipButton.GetComponentInChildren<TMPro.TextMeshProUGUI>().color = Color.white;
             
-            StartCoroutine(CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(0f, 1f, 0.25f), Interpolator.Get(EaseStyle.OutBack),
+            StartCoroutine(CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(0f, 1f, 0.25f), Interpolator.Get(EaseStyle.BackEaseOut),
                 t =>
                 {
                     skipButtonAlpha = t.value;
@@ -368,7 +368,7 @@ namespace Games.BF._Scripts
             // their own transitions alongside it.
             OnGrowingWinEndFadeStarted?.Invoke();
 
-            yield return CoroutineUtility.FloatRoutine(1f, 0f, 0.5f, EaseStyle.OutBack, t =>
+            yield return CoroutineUtility.FloatRoutine(1f, 0f, 0.5f, EaseStyle.BackEaseOut, t =>
             {
                 var value = t.value;
                 foreach (Volume effect in postEffects)

@@ -1,4 +1,3 @@
-using Games.Cabinets.BF.Scripts;
 using ScriptsSharedByGames.Utils;
 using UnityEngine;
 

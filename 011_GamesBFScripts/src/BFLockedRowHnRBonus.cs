@@ -147,11 +147,11 @@ namespace Games.BF._Scripts
                                 // remain, the value is stacked as in the normal case.
                                 if(instantGrand && unlockCoinIndices.Count > 0)
                                 {
-                                    freeplaysData.plays[playIndex].symbols[unlockCoinIndices[0]] = SymbolType.LockedWildNineHots;
+                                    freeplaysData.plays[playIndex].symbols[unlockCoinIndices[0]] = SymbolType.collectable1;
                                     freeplaysData.plays[playIndex].symbolValues[unlockCoinIndices[0]] = freeplaysData.plays[j].symbolValues[symbolIndex];
 
                                     freeplaysData.plays[j].symbolValues[symbolIndex] = 0;
-                                    freeplaysData.plays[j].symbols[symbolIndex] = SymbolType.Blank;
+                                    freeplaysData.plays[j].symbols[symbolIndex] = SymbolType.p10;
                                     unlockCoinIndices.RemoveAt(0);
                                 }
                                 else
@@ -161,7 +161,7 @@ namespace Games.BF._Scripts
                                     // with its own value plus 70.
                                     s += freeplaysData.plays[j].symbolValues[symbolIndex];
                                     freeplaysData.plays[j].symbolValues[symbolIndex] = 0;
-                                    freeplaysData.plays[j].symbols[symbolIndex] = SymbolType.Blank;
+                                    freeplaysData.plays[j].symbols[symbolIndex] = SymbolType.p10;
                                     freeplaysData.plays[playIndex].symbolValues[symbolIndex] = s;
                                 }
                             }
@@ -253,7 +253,7 @@ namespace Games.BF._Scripts
                 {
                     // Wild is replaced with the enum's zero value before ManipulateFreeplays runs,
                     // which reads these same play arrays.
-                    if (gridData.freeplaysData.plays[index].symbols[i] == SymbolType.Wild)
+                    if (gridData.freeplaysData.plays[index].symbols[i] == SymbolType.wild)
                         gridData.freeplaysData.plays[index].symbols[i] = 0;
                 }
             }
@@ -319,7 +319,7 @@ namespace Games.BF._Scripts
 
             // Hardware buttons are routed to this bonus only after the transition video finishes.
             // MainRoutine exits the same context.
-            GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.BF_Metadata_Bonus,
+            GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.BONUS_PLAY_BUTTON,
                                                                OnHardwareControlEvent);
             yield return welcomePopup.WaitWhileOpen;
         }
@@ -357,7 +357,7 @@ namespace Games.BF._Scripts
 
         protected override IEnumerator MainRoutine()
         {
-            GameTerminal.Instance.hardwareControl.contextExit(ControlContext.BF_Metadata_Bonus);
+            GameTerminal.Instance.hardwareControl.contextExit(ControlContext.BONUS_PLAY_BUTTON);
             
             yield return YieldInstructionUtility.RequestWaitForSeconds(0.25f);
             welcomePopup.CloseImmediate();
@@ -624,7 +624,7 @@ namespace Games.BF._Scripts
             }
             
             yield return WaitForSecondsCustom.Get(0.5f);
-            logger.PLAYER_DEBUG(GameLogCategory.BONUS, "Start OUT Transition");
+            logger.PLAYER_DEBUG(GameLogCategory.GAME_FEATURE, "Start OUT Transition");
             InvokeOnTransitionOutStartEvent();
 
             //transition out 
@@ -729,15 +729,15 @@ namespace Games.BF._Scripts
 
             switch (controlEvent.type)
             {
-                case ControlEventType.Button:
+                case ControlEventType.BUTTON_UP:
                     // Bet closes the welcome popup unless it is already closing.
-                    if (controlEvent.action == ButtonAction.Bet && !welcomePopup.isClosing)
+                    if (controlEvent.action == ButtonAction.PLAY && !welcomePopup.isClosing)
                     {
                         welcomePopup.CloseImmediate();
                     }
 
                     break;
-                case ControlEventType.Autoplay:
+                case ControlEventType.STATE_UPDATE:
                     // Under active autoplay the popup is closed and the main routine is started
                     // directly.
                     if (Singleton<AutoplayTerminal>.Instance != null &&

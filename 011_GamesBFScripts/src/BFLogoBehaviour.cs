@@ -1,5 +1,4 @@
 using UnityEngine;
-using static UnityEngine.Rendering.HableCurve;
 using _Core._Scripts.Utility;
 using DG.Tweening;
 using QuavoVia.Easing;

@@ -1,5 +1,3 @@
-using Games.BF._Scripts.HnR.Behaviour;
-using Games.BF._Scripts.HnR.DoubleEagle;
 using System.Collections.Generic;
 using UnityEngine;
 

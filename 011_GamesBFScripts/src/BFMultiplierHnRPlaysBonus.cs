@@ -276,7 +276,7 @@ namespace Games.BF._Scripts
                     var symbol = play.symbols[j];
                     // Every SU_BLANK in every play becomes BLANK, so later code reading these
                     // symbol arrays never meets SU_BLANK.
-                    if (symbol == SymbolType.SU_BLANK) freeplaysData.plays[i].symbols[j] = SymbolType.BLANK;
+                    if (symbol == SymbolType.p11) freeplaysData.plays[i].symbols[j] = SymbolType.p10;
                 }
             }
 
@@ -498,7 +498,7 @@ namespace Games.BF._Scripts
             Singleton<SoundManager>.Instance?.StopSource(m_AudioPool);
             SkipButton.Disabled = true;
             yield return WaitForSecondsCustom.Get(0.5f, true, false);
-            BonusBase.logger.PLAYER_DEBUG(GameLogCategory.BONUS, "Start OUT Transition");
+            BonusBase.logger.PLAYER_DEBUG(GameLogCategory.GAME_FEATURE, "Start OUT Transition");
             InvokeOnTransitionOutStartEvent();
             yield return TransitionOutRoutineInternal();
             bangUpText.gameObject.SetActive(false);
@@ -662,14 +662,14 @@ namespace Games.BF._Scripts
 
             switch (controlEvent.type)
             {
-                case ControlEventType.BUTTON:
+                case ControlEventType.BUTTON_UP:
                     // COLLECT closes the popup only if it isn't already closing.
-                    if (controlEvent.action != null && controlEvent.action == ButtonAction.COLLECT && !welcomePopup.isClosing)
+                    if (controlEvent.action != null && controlEvent.action == ButtonAction.PLAY && !welcomePopup.isClosing)
                     {
                         welcomePopup.CloseImmediate();
                     }
                     break;
-                case ControlEventType.AUTOPILOT_CHANGED:
+                case ControlEventType.STATE_UPDATE:
                     // The isClosing check keeps a repeated autopilot event from starting the main
                     // routine twice.
                     if (AutoplayTerminal.Instance != null && AutoplayTerminal.Instance.Active && welcomePopup.isClosing == false)

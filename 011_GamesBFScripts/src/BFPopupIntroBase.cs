@@ -2,9 +2,7 @@ using System.Collections;
 using com.telbeno.cabinet;
 using com.telbeno.cabinet.context;
 using com.telbeno.cabinet.events;
-using com.telbeno.PilotHAL.typesdict;
 using QuavoVia.Pool;
-using ScriptsSharedByGames.Extensions;
 using ScriptsSharedByGames.Utils;
 using TMPro;
 using UnityEngine;
@@ -65,7 +63,7 @@ namespace Games.BF._Scripts
             // isOpen is set only after the appear timeline. A Close during the appear is acted on
             // once it finishes.
             isOpen = true;
-            var popupLoop = Singleton<SoundManager>.Instance.PlayTimeline(PopUpLoopSfx, EAudioType.SFX_LOOP);
+            var popupLoop = Singleton<SoundManager>.Instance.PlayTimeline(PopUpLoopSfx, EAudioType.SFX);
             yield return WaitUntilClose;
             EnableCloseButton(false);
             

@@ -2,7 +2,6 @@ using System.Collections;
 using F = System.Func<System.Collections.IEnumerator>;
 using UnityEngine;
 using QuavoVia.Easing;
-using QuavoVia.Easing.Tweens;
 using System;
 
 namespace Games.BF._Scripts

@@ -1,12 +1,10 @@
-using PaytableValues.Logic;
+using static PaytableValues.Logic;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using com.telbeno.common.log;
-using QuavoVia.Generic;
 using QuavoVia.Pool;
 using TMPro;
-using telbeno.core.business;
 using UnityEngine;
 using UnityEngine.Playables;
 using Utility = _Core._Scripts.Utility;
@@ -127,7 +125,7 @@ namespace Games.BF._Scripts
                 // Every pattern coordinate must map to a slot, or the renderer is left untouched.
                 if (lineSlots.Count != lineMatchPattern.coordsList.Count)
                 {
-                    logger.PLAYER_ERROR(GameLogCategory.ANIMATION, "No Winline Match Pattern found for line:", winlineData.line);
+                    logger.PLAYER_ERROR(GameLogCategory.GRID, "No Winline Match Pattern found for line:", winlineData.line);
                     return;
                 }
                 

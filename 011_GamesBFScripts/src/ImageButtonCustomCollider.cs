@@ -1,4 +1,3 @@
-using QuavoVia.Generic;
 using UnityEngine;
 
 namespace Games.BF._Scripts

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
 using UnityEngine;
-using UnityEngine.Sprites;
 
 namespace ScriptsSharedByGames.Utils
 {

@@ -186,14 +186,14 @@ namespace ScriptsSharedByGames.Utils
 						{
 							var symbol = Singleton<AbstractGameController>.Instance.Grid.currentData.symbols[threesholdSurpassed[i].IndexInReelStrip + m_Slots.Count * m_ReelIndex];
 							((AbstractGridSlot)threesholdSurpassed[i]).SetSymbol(symbol);
-							threesholdSurpassed[i].SetCoinText(symbol == SymbolType.SYM12 ? 15 : -1);
+							threesholdSurpassed[i].SetCoinText(symbol == SymbolType.p12 ? 15 : -1);
 						}
 						else
 						{
 							// Before the last pass, wrapped slots show the strip symbol at
 							// m_CurrentReelStripSymIndexTop.
 							threesholdSurpassed[i].EnableDimSymbol(m_ReelStripSymbols[m_CurrentReelStripSymIndexTop], false);
-							threesholdSurpassed[i].SetCoinText(m_ReelStripSymbols[m_CurrentReelStripSymIndexTop] == SymbolType.SYM12 ? 15 : -1);
+							threesholdSurpassed[i].SetCoinText(m_ReelStripSymbols[m_CurrentReelStripSymIndexTop] == SymbolType.p12 ? 15 : -1);
 						}
 					}
 				}
