@@ -426,7 +426,7 @@ namespace Games.BF._Scripts
             extendingColumns[1].ExtendStatic(extendSteps[2]);
             extendingColumns[2].ExtendStatic(extendSteps[3]);
 
-            grid.SetHnRToLastPlay(lastPlaySymbols, lastPlaySymbolValues);
+            grid.SetHnRToLastPlay(lastPlaySymbols, lastPlaySymbolValues, null);
             // On skip, the counter shows all plays used, for example "3 OF 3".
             currentPlayCount = CurrentTotalPlays;
             SetPlayCount();

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using _Core._Scripts.Utility;
 using com.telbeno.cabinet;
-using com.telbeno.cabinet.model;
 using QuavoVia.Pool;
 using ScriptsSharedByGames.Utils;
 using UnityEngine;

@@ -29,6 +29,24 @@ namespace Games.BF._Scripts
 
         public core.models.SampleTicketModel currentTicket { get; private set; }
 
+        /// <summary>
+        /// Used for the plays of a free-plays block, which get their values from SetFreePlaysValues.
+        /// </summary>
+        public BFGridData(bool isFreeplays, PaytableValues paytableValues)
+        {
+            this.isFreeplays = isFreeplays;
+            this.paytableValues = paytableValues;
+        }
+
+        public BFGridData(string json, Vector2Int revealDirection, bool includeTopSymbols, bool useScatter, bool columnReveal,
+            List<SymbolType> expectationSymbols, List<SymbolType> removedSymbolsForScatterExpectations = null, PaytableValues paytableValues = null)
+            : base(json, revealDirection, includeTopSymbols, useScatter, columnReveal, expectationSymbols, removedSymbolsForScatterExpectations, paytableValues)
+        {
+            currentTicket = PulltabsUtility.Deserialize<core.models.SampleTicketModel>(json);
+            // False when there is no raw gameplay data or no "anticipation" key.
+            hasAnticipation = gameplayRawData != null && gameplayRawData.ContainsKey("anticipation") && ParseToBool(gameplayRawData["anticipation"]);
+        }
+
         protected override void ConfigGridData(string json, Vector2Int revealDirection, bool includeTopSymbols, bool useScatter,
             bool columnReveal, List<SymbolType> expectationSymbols, List<SymbolType> removedSymbolsForScatterExpectations, PaytableValues paytableValues)
         {
@@ -290,18 +308,14 @@ namespace Games.BF._Scripts
                     }
                 }
 
-                // Default linked-prize grid: one entry holding 5 lists of 3 zeros. Cells with no
-                // linked prize stay 0.
-                var prizesList = new List<List<List<int>>>()
+                // Default linked-prize grid: 5 lists of 3 zeros. Cells with no linked prize stay 0.
+                var prizesList = new List<List<int>>()
                 {
-                    new List<List<int>>()
-                    {
-                        new List<int>() {0, 0, 0},
-                        new List<int>() {0, 0, 0},
-                        new List<int>() {0, 0, 0},
-                        new List<int>() {0, 0, 0},
-                        new List<int>() {0, 0, 0}
-                    }
+                    new List<int>() {0, 0, 0},
+                    new List<int>() {0, 0, 0},
+                    new List<int>() {0, 0, 0},
+                    new List<int>() {0, 0, 0},
+                    new List<int>() {0, 0, 0}
                 };
 
                 if (currentPlay.ContainsKey("linked_prizes"))

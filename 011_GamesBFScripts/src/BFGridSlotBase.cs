@@ -52,7 +52,7 @@ namespace Games.BF._Scripts
             SlotSymbol.SetSortingOrder(defaultSortingOrder + offsetAmount);
         }
 
-        public void Darken(bool darken, bool tweenColor)
+        public void Darken(bool darken, bool tweenColor = false)
         {
             Color baseColor = darken ? darkenColor : Color.white;
             if (tweenColor)

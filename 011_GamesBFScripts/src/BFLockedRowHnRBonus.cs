@@ -696,7 +696,7 @@ namespace Games.BF._Scripts
                 m_ColumnCollectorTexts[index].text = isUnlocked ? string.Empty : PulltabsUtility.FormatCash(finalValues[index]);
             }
 
-            m_Grid.SetRevealToEndState(lastRow);
+            m_Grid.SetRevealToEndState(lastRow, null);
 
             // Same as in MainRoutine: a running EndRoutine is stopped before a new one starts.
             if (endRoutine != null) StopCoroutine(endRoutine);
@@ -796,7 +796,7 @@ namespace Games.BF._Scripts
 
         int playIdx;
 
-        protected override IEnumerator AutoplayCoroutine()
+        protected IEnumerator AutoplayCoroutine()
         {
             StartMainRoutine();
             yield break;

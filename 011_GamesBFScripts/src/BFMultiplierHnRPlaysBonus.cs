@@ -481,7 +481,7 @@ namespace Games.BF._Scripts
                 }
             }
 
-            grid.SetHnRToLastPlay(lastSymbols, lastPlaySymbolValues);
+            grid.SetHnRToLastPlay(lastSymbols, lastPlaySymbolValues, null);
             // On skip the counter jumps straight to the total, e.g. "3 OF 3".
             currentPlayCount = m_TotalPlays;
             SetPlayCount();

@@ -1,7 +1,6 @@
 using System.Collections;
 using com.telbeno.cabinet;
 using com.telbeno.cabinet.context;
-using com.telbeno.cabinet.events;
 using QuavoVia.Pool;
 using ScriptsSharedByGames.Utils;
 using TMPro;
