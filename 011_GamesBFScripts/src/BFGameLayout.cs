@@ -62,7 +62,7 @@ namespace Games.BF._Scripts
 		readonly int EXPECTATION_OUTRO_HASH = Animator.StringToHash("Lightning_Outro");
 
 		/// <summary>
-		/// Running count of R13 symbols used to pick the coin sound index; reset to 1 at each
+		/// Running count of p13 symbols used to pick the coin sound index; reset to 1 at each
 		/// reveal start.
 		/// </summary>
 		private int revealedExtendedPlaysSymbols = 1;
@@ -322,7 +322,7 @@ namespace Games.BF._Scripts
 			var extendedPlaySymbolsCount = baseGameGrid.GetColumnSlots<BFGridSlotBase>(columnIndex).Count(slotSymbol => slotSymbol.Symbol == SymbolType.p13);
 			if (extendedPlaySymbolsCount > 0)
 			{
-				// Adds one extra when a column holds several R13. Start 1: a column with one gives
+				// Adds one extra when a column holds several p13. Start 1: a column with one gives
 				// coin_1 (count becomes 2); a next column with two gives coin_3 (count becomes 4).
 				var count = revealedExtendedPlaysSymbols + (extendedPlaySymbolsCount == 1 ? 0 : 1);
 				

@@ -381,7 +381,7 @@ namespace Games.BF._Scripts
             {
                 ExpectationData expectationData = activeExpectations[i];
 
-                // A Wild expectation is dropped once six or more SoaringWild slots have been
+                // A wild expectation is dropped once six or more wild4 slots have been
                 // revealed. Its slots, all but the last index, are queued to stop expecting. For
                 // example, slotIndexes {2, 7, 12} queues slots 2 and 7.
                 if (expectationData.symbol == SymbolType.wild && revealedSoaringWildsSlots >= 6)

@@ -137,7 +137,7 @@ namespace Games.BF._Scripts
 
         private void StopTriggerAnimation()
         {
-            // BONUS and MULT2X keep their last trigger frame. Every other symbol is rewound to
+            // bonus and bonus1 keep their last trigger frame. Every other symbol is rewound to
             // time 0, with externalControlled set only during the rewind.
             switch (Symbol)
             {

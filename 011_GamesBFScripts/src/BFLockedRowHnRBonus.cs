@@ -142,7 +142,7 @@ namespace Games.BF._Scripts
                                 symbols[symbolIndex] = freeplaysData.plays[j].symbols[symbolIndex];
                                 symbolValues[symbolIndex] += freeplaysData.plays[j].symbolValues[symbolIndex];
                                 // In an instant grand the pulled value goes to the next free slot
-                                // of the earlier play as a LockedWildNineHots coin, which spreads
+                                // of the earlier play as a collectable1 coin, which spreads
                                 // coins over the grid instead of stacking them. Once no free slots
                                 // remain, the value is stacked as in the normal case.
                                 if(instantGrand && unlockCoinIndices.Count > 0)
