@@ -1,4 +1,3 @@
-using Games.CommonAssets.InvokeAlternatives;
 using QuavoVia.Easing;
 using QuavoVia.Pool;
 using System;
