@@ -305,7 +305,7 @@ namespace Games.BF._Scripts
 		{
 			// The loop stops with a delay while the timeline stops at once; the bonus-only sound
 			// is queued before the result sound.
-			SoundManager.StopSourceDelayed(expectationLoopSFX);
+			SoundManager.StopSourceDelayed(expectationLoopSFX, 0f);
 			Singleton<SoundManager>.Instance.StopSource(paulExpectationSfxTimeline);
 			if (isBonus) Singleton<SoundManager>.Instance.PlaySingle("SFX_DE_babe_animation_expectation");
 			Singleton<SoundManager>.Instance.PlaySingle(isBonus ? "SFX_DE_expectation_success" : "SFX_DE_expectation_fail");
