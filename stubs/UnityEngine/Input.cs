@@ -27,6 +27,8 @@ namespace UnityEngine
 
         /// <summary>Mouse buttons are the keys from Mouse0 on; the pointer stays where the player last put it.</summary>
         public static bool GetMouseButton(int button) { return held.Contains(KeyCode.Mouse0 + button); }
+        public static bool GetMouseButtonDown(int button) { return down.Contains(KeyCode.Mouse0 + button); }
+        public static bool GetMouseButtonUp(int button) { return up.Contains(KeyCode.Mouse0 + button); }
         public static Vector3 mousePosition { get; set; }
 
         public static void PressKey(KeyCode key) { lock (gate) queued.Add(new KeyValuePair<KeyCode, bool>(key, true)); }
