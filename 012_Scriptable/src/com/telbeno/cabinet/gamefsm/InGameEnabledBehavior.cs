@@ -7,7 +7,6 @@ using com.telbeno.common.log;
 using com.telbeno.common.model;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Timer = com.telbeno.common.utils.Timer;
 
 namespace com.telbeno.cabinet.gamefsm
 {
@@ -204,7 +203,7 @@ namespace com.telbeno.cabinet.gamefsm
         {
             // The timers run only while the game owns hardware input. In any other context both
             // are reset.
-            if (hardwareControl.ContextOwner == ControlContext.GAME_PLAY)
+            if (hardwareControl.ContextOwner == ControlContext.GAME_IDLE)
             {
                         //Ultimo jogo habilitado fechado
                         if (Cabinet.model.currentGamesAllowed.Value.Count == 0)
