@@ -257,8 +257,8 @@ namespace Games.BF._Scripts
                         // A jackpot coin is paid from the last play's value at the same index, not
                         // from its own SlotPrize. The slot then shows a blank coin.
                         bangUpText.text = PulltabsUtility.FormatCash(
-                            gridData.freeplaysData.plays[^1].symbolValues[i]);
-                        slotPrize = gridData.freeplaysData.plays[^1].symbolValues[i];
+                            gridData.freeplaysData.plays[gridData.freeplaysData.plays.Length - 1].symbolValues[i]);
+                        slotPrize = gridData.freeplaysData.plays[gridData.freeplaysData.plays.Length - 1].symbolValues[i];
                         bfGridSlot.SetSymbol(gameController.BlankCoinSymbol);
                     }
 

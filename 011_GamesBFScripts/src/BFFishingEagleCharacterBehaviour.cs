@@ -26,7 +26,7 @@ namespace Games.BF._Scripts
             // now hidden eagle.
             StopAllCoroutines();
             yield return WaitForSecondsCustom.Get(1f, true, false);
-            yield return fishingTimeline.PlayDelayed(0,0);
+            yield return fishingTimeline.PlayDelayed(0);
         }
 
         public void ResetState(bool state)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using _Core._Scripts.Utility;
 using SlotsGame.SharedResources;
 using ScriptsSharedByGames.Utils;
@@ -386,7 +387,7 @@ namespace Games.BF._Scripts
                 // example, slotIndexes {2, 7, 12} queues slots 2 and 7.
                 if (expectationData.symbol == SymbolType.wild && revealedSoaringWildsSlots >= 6)
                 {
-                    var expectedSlots = this.GetGridSlots<BFGridSlot>(expectationData.slotIndexes[..^1]);
+                    var expectedSlots = this.GetGridSlots<BFGridSlot>(expectationData.slotIndexes.Take(expectationData.slotIndexes.Length - 1).ToArray());
                     foreach (var currentSlot in expectedSlots)
                     {
                         slotsToStopExpectation.Add(currentSlot);
@@ -403,7 +404,7 @@ namespace Games.BF._Scripts
 
             for (int i = 0; i < activeExpectations.Count; i++)
             {
-                var expectedSlots = this.GetGridSlots<BFGridSlot>(activeExpectations[i].slotIndexes[..^1]);
+                var expectedSlots = this.GetGridSlots<BFGridSlot>(activeExpectations[i].slotIndexes.Take(activeExpectations[i].slotIndexes.Length - 1).ToArray());
                 foreach (var currentSlot in expectedSlots)
                 {
                     if (!currentSlot.isExpecting)

@@ -264,8 +264,8 @@ namespace Games.BF._Scripts
                     
                     rollupRampSpeedCoroutine = rollupCoroutineHandler.StartCoroutine(
                         CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(startSpeed, 1f, 1f), Interpolator.Get(EaseStyle.Linear),
-                            onUpdate: ur => rollupAnimRoutine.speed = ur.value,
-                            onFinished: () => isLevelChanging = false));
+                            onupdate: ur => rollupAnimRoutine.speed = ur.value,
+                            onEnd: () => isLevelChanging = false));
                 }));
             }, setActive: false));
         }
@@ -445,7 +445,7 @@ namespace Games.BF._Scripts
             // Declared first so the update lambda can pass its own routine to LevelWillChange.
             AnimRoutine rollupAnimRoutine = null;
             
-            rollupAnimRoutine = CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(0f, 1f, useRollupTime), onUpdate: (onupdate) =>
+            rollupAnimRoutine = CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(0f, 1f, useRollupTime), onupdate: (onupdate) =>
             {
                 float rollupNormalizedLerpTime = onupdate.value;
                 float valueLerp = Mathf.Lerp(0f, prize, rollupNormalizedLerpTime);

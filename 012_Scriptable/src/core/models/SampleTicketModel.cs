@@ -27,6 +27,11 @@ namespace core.models
             /// </summary>
             public string bonus;
             public GameplayData gameplay;
+
+            /// <summary>
+            /// The play's winning lines; null when the play has none.
+            /// </summary>
+            public TicketPrizeModel[] prizes;
         }
 
         public class GameplayData
