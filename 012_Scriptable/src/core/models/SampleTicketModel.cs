@@ -29,9 +29,16 @@ namespace core.models
             public GameplayData gameplay;
 
             /// <summary>
-            /// The play's winning lines; null when the play has none.
+            /// The grid's symbol names, one array per reel.
             /// </summary>
+            public string[][] symbols;
             public TicketPrizeModel[] prizes;
+            public TicketPrizeModel[] linked_prizes;
+
+            /// <summary>
+            /// The free plays the play awards, each with its own play.
+            /// </summary>
+            public TicketFreePlayEntryModel[] freeplays;
         }
 
         public class GameplayData
