@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using _Core._Scripts.Utility;
 using QuavoVia;
 using QuavoVia.Easing;
-using Utility;
 using UnityEngine;
 
 namespace Slot.ELNEVIA

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using QuavoVia.Easing;
 using UnityEngine;
 using _Core._Scripts.Utility;
-using _Core.SlotXAssets._Scripts.Utility;
 
 namespace DoubleEagle
 {

@@ -1,9 +1,5 @@
-using Games.BF;
-using Games.CommonAssets.InvokeAlternatives;
-using QuavoVia.DevelopmentConsole;
 using QuavoVia.Easing;
 using QuavoVia.Pool;
-using QuavoVia.Timeline;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -65,7 +61,7 @@ namespace Games.BF._Scripts
 		readonly int EXPECTATION_OUTRO_HASH = Animator.StringToHash("Lightning_Outro");
 
 		/// <summary>
-		/// Running count of R13 symbols used to pick the coin sound index; reset to 1 at each
+		/// Running count of p13 symbols used to pick the coin sound index; reset to 1 at each
 		/// reveal start.
 		/// </summary>
 		private int revealedExtendedPlaysSymbols = 1;
@@ -171,10 +167,10 @@ namespace Games.BF._Scripts
 					{
 						// Uses the first non-Wild slot's symbol, so a line made only of Wilds
 						// plays the Wild sound.
-						SymbolType winlineSymbol = SymbolType.Wild;
+						SymbolType winlineSymbol = SymbolType.wild;
 						for (int i = 0; i < winline.WinlineSlots.Count; i++)
 						{
-							if (winline.WinlineSlots[i].Symbol != SymbolType.Wild)
+							if (winline.WinlineSlots[i].Symbol != SymbolType.wild)
 							{
 								winlineSymbol = winline.WinlineSlots[i].Symbol;
 								break;
@@ -212,12 +208,12 @@ namespace Games.BF._Scripts
 				WinlineData data = winlineController.Winlines[i].WinlineData;
 				if (data.IsScatter)
 				{
-					if (data.symbol == SymbolType.R12)
+					if (data.symbol == SymbolType.p12)
 					{
 						Singleton<SoundManager>.Instance.PlaySingle("SFX_DE_extended_play_symbol");
 						break;
 					}
-					else if (data.symbol == SymbolType.R13)
+					else if (data.symbol == SymbolType.p13)
 					{
 						Singleton<SoundManager>.Instance.PlaySingle("SFX_DE_symbol_bunyans_babes");
 						break;
@@ -309,7 +305,7 @@ namespace Games.BF._Scripts
 		{
 			// The loop stops with a delay while the timeline stops at once; the bonus-only sound
 			// is queued before the result sound.
-			SoundManager.StopSourceDelayed(expectationLoopSFX);
+			SoundManager.StopSourceDelayed(expectationLoopSFX, 0f);
 			Singleton<SoundManager>.Instance.StopSource(paulExpectationSfxTimeline);
 			if (isBonus) Singleton<SoundManager>.Instance.PlaySingle("SFX_DE_babe_animation_expectation");
 			Singleton<SoundManager>.Instance.PlaySingle(isBonus ? "SFX_DE_expectation_success" : "SFX_DE_expectation_fail");
@@ -322,10 +318,10 @@ namespace Games.BF._Scripts
 
 		private void DE_Grid_OnColumnRevealInEnded(int columnIndex)
 		{
-			var extendedPlaySymbolsCount = baseGameGrid.GetColumnSlots<BFGridSlotBase>(columnIndex).Count(slotSymbol => slotSymbol.Symbol == SymbolType.R13);
+			var extendedPlaySymbolsCount = baseGameGrid.GetColumnSlots<BFGridSlotBase>(columnIndex).Count(slotSymbol => slotSymbol.Symbol == SymbolType.p13);
 			if (extendedPlaySymbolsCount > 0)
 			{
-				// Adds one extra when a column holds several R13. Start 1: a column with one gives
+				// Adds one extra when a column holds several p13. Start 1: a column with one gives
 				// coin_1 (count becomes 2); a next column with two gives coin_3 (count becomes 4).
 				var count = revealedExtendedPlaysSymbols + (extendedPlaySymbolsCount == 1 ? 0 : 1);
 				

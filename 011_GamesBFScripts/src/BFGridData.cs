@@ -5,7 +5,7 @@ using System.Linq;
 using _Core._Scripts.Utility;
 using Games.BF._Scripts;
 using Newtonsoft.Json;
-using ScriptsSharedByGames;
+using SlotsGame.SharedResources;
 using TMPro;
 using UnityEngine;
 
@@ -28,6 +28,24 @@ namespace Games.BF._Scripts
         public int FreeplayMultiplier { get; private set; }
 
         public core.models.SampleTicketModel currentTicket { get; private set; }
+
+        /// <summary>
+        /// Used for the plays of a free-plays block, which get their values from SetFreePlaysValues.
+        /// </summary>
+        public BFGridData(bool isFreeplays, PaytableValues paytableValues)
+        {
+            this.isFreeplays = isFreeplays;
+            this.paytableValues = paytableValues;
+        }
+
+        public BFGridData(string json, Vector2Int revealDirection, bool includeTopSymbols, bool useScatter, bool columnReveal,
+            List<SymbolType> expectationSymbols, List<SymbolType> removedSymbolsForScatterExpectations = null, PaytableValues paytableValues = null)
+            : base(json, revealDirection, includeTopSymbols, useScatter, columnReveal, expectationSymbols, removedSymbolsForScatterExpectations, paytableValues)
+        {
+            currentTicket = PulltabsUtility.Deserialize<core.models.SampleTicketModel>(json);
+            // False when there is no raw gameplay data or no "anticipation" key.
+            hasAnticipation = gameplayRawData != null && gameplayRawData.ContainsKey("anticipation") && ParseToBool(gameplayRawData["anticipation"]);
+        }
 
         protected override void ConfigGridData(string json, Vector2Int revealDirection, bool includeTopSymbols, bool useScatter,
             bool columnReveal, List<SymbolType> expectationSymbols, List<SymbolType> removedSymbolsForScatterExpectations, PaytableValues paytableValues)
@@ -290,18 +308,14 @@ namespace Games.BF._Scripts
                     }
                 }
 
-                // Default linked-prize grid: one entry holding 5 lists of 3 zeros. Cells with no
-                // linked prize stay 0.
-                var prizesList = new List<List<List<int>>>()
+                // Default linked-prize grid: 5 lists of 3 zeros. Cells with no linked prize stay 0.
+                var prizesList = new List<List<int>>()
                 {
-                    new List<List<int>>()
-                    {
-                        new List<int>() {0, 0, 0},
-                        new List<int>() {0, 0, 0},
-                        new List<int>() {0, 0, 0},
-                        new List<int>() {0, 0, 0},
-                        new List<int>() {0, 0, 0}
-                    }
+                    new List<int>() {0, 0, 0},
+                    new List<int>() {0, 0, 0},
+                    new List<int>() {0, 0, 0},
+                    new List<int>() {0, 0, 0},
+                    new List<int>() {0, 0, 0}
                 };
 
                 if (currentPlay.ContainsKey("linked_prizes"))
@@ -496,7 +510,7 @@ namespace Games.BF._Scripts
             
             // Wilds appear shrunk and are restored later by ResetAnimation or
             // StopSoaringWildExpectationScale.
-            if(Symbol == SymbolType.Wild)
+            if(Symbol == SymbolType.wild)
             {
                 transform.localScale = Vector3.one * expectationAppearScale;
             }
@@ -611,7 +625,7 @@ namespace Games.BF._Scripts
             // seconds before scaling back.
             yield return WaitForSecondsCustom.Get(soaringWildsExpectAnimEndDelay + (GetCoords().y * soaringWildsExpectRowDelayMultiplier));
             transform.ScaleTo(this, AnimRoutineConfigVector3.Get(), defaultGridSlotScale,
-                Interpolator.Get(QuavoVia.Easing.EaseStyle.OutQuart), null);
+                Interpolator.Get(QuavoVia.Easing.EaseStyle.QuartEaseOut), null);
         }
     }
     
@@ -634,7 +648,7 @@ namespace Games.BF._Scripts
             
             // Scatters also play their own expectation sprite animation, which StopExpect swaps
             // back to idle.
-            if(Symbol == SymbolType.Scatter)
+            if(Symbol == SymbolType.p12)
             {
                 spriteAnimationController.Play(
                     expectationIDDescriptor.idHash,
@@ -658,7 +672,7 @@ namespace Games.BF._Scripts
             expectationAnimation?.Release();
             expectationAnimation = null;
             
-            if(Symbol == SymbolType.Scatter)
+            if(Symbol == SymbolType.p12)
             {
                 spriteAnimationController.SetAnimation(
                     idleIDDescriptor.idHash,

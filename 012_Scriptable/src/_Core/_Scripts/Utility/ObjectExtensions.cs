@@ -1,4 +1,4 @@
-namespace Utility
+namespace _Core._Scripts.Utility
 {
     public static class ObjectExtensions
     {
