@@ -56,6 +56,8 @@ namespace Program.Tests.Cabinet
                 File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "StreamingAssets", "profiles", "hal_devel.json"),
                     Path.Combine(profiles, "hal_devel.json"), true);
                 StartServer();
+                // A fresh cabinet: the HAL file's secure storage folder (under the working folder) of an earlier run is not carried over.
+                if (Directory.Exists("SecureStorage")) Directory.Delete("SecureStorage", true);
 
                 // The scene's touch bar, which the HAL's touch bar lights and configures.
                 var bar = new GameObject("TouchBar").AddComponent<CabinetTouchBarController>();
