@@ -52,5 +52,15 @@ namespace Program.Tests.Hardware
             Assert.Null(hal.billacceptor);
             Assert.NotNull(hal.clock);
         }
+
+        [Fact]
+        public void OneDeviceOfTheHalFileIsBuiltOnItsOwn()
+        {
+            // As the compliance checks read the storage before the HAL starts.
+            Assert.NotNull(TestSupport.LogFolder);
+            string file = Path.Combine(TestSupport.NewFolder(), "hal.json");
+            File.WriteAllText(file, "{ \"clock\": { \"class\": \"com.telbeno.common.clock.MockClock\", \"parameters\": {} } }");
+            Assert.IsType<com.telbeno.common.clock.MockClock>(com.telbeno.common.hal.HAL.instantiateHalInterfaceFor("clock", file, new IOEventManager()));
+        }
     }
 }

@@ -196,7 +196,7 @@ namespace com.telbeno.common.hal
                         string key = child.Name;
                         if (targetName.Equals(key))
                         {
-                            HALInterfaceConfig halConfig = child.Value.ToObject<HALInterfaceConfig>();
+                            HALInterfaceConfig halConfig = System.Text.Json.JsonSerializer.Deserialize<HALInterfaceConfig>(child.Value.ToString(), JsonUtils.COMMON_SERIALIZER_OPTIONS);
                             // Type.GetType looks only in the calling assembly and the core
                             // library, unless the class name includes its assembly.
                             Type type = Type.GetType(halConfig.clazz);
