@@ -34,6 +34,26 @@ namespace Program.Tests
             return path;
         }
 
+        /// <summary>
+        /// A game's component added to a GameObject is the framework type it stands for there. The
+        /// object is inactive, as a scene object before its game loads, and destroyed after.
+        /// </summary>
+        public static void AssertGameObjectTakesAs(Type component, Type frameworkBase)
+        {
+            var go = new UnityEngine.GameObject(component.Name);
+            go.SetActive(false);
+            try
+            {
+                UnityEngine.Component added = go.AddComponent(component);
+                Xunit.Assert.IsAssignableFrom(frameworkBase, added);
+                Xunit.Assert.Same(added, go.GetComponent(frameworkBase));
+            }
+            finally
+            {
+                UnityEngine.Object.DestroyImmediate(go);
+            }
+        }
+
         /// <summary>Waits up to the timeout for the condition, polling it.</summary>
         public static bool WaitFor(Func<bool> condition, int timeoutMs = 5000)
         {

@@ -73,18 +73,7 @@ namespace Program.Tests.BF
         [InlineData(typeof(BFGrowingWin), typeof(GrowingWinBase))]
         public void Components_are_framework_types_a_GameObject_takes(Type component, Type frameworkBase)
         {
-            var go = new GameObject(component.Name);
-            go.SetActive(false);
-            try
-            {
-                Component added = go.AddComponent(component);
-                Assert.IsAssignableFrom(frameworkBase, added);
-                Assert.Same(added, go.GetComponent(frameworkBase));
-            }
-            finally
-            {
-                UnityEngine.Object.DestroyImmediate(go);
-            }
+            TestSupport.AssertGameObjectTakesAs(component, frameworkBase);
         }
 
         [Fact]

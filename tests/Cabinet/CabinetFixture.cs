@@ -114,6 +114,19 @@ namespace Program.Tests.Cabinet
         }
 
         /// <summary>
+        /// The cabinet with its network set up against the loopback server (an empty stored URL takes
+        /// the build settings' one) and a session token.
+        /// </summary>
+        public static void StartOnline()
+        {
+            Start();
+            Cab.model.serverUrl.Value = "";
+            Cab.network.configure();
+            Cab.networkCallbacks.configure();
+            Cab.model.session_token = "tok";
+        }
+
+        /// <summary>
         /// Runs frames for half a second, so the cabinet takes the answers still on their way: the
         /// network managers share one queue of answers, and other tests run theirs.
         /// </summary>

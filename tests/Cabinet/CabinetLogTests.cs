@@ -12,19 +12,10 @@ namespace Program.Tests.Cabinet
     {
         public void Dispose() => CabinetFixture.Settle();
 
-        static void Configure()
-        {
-            CabinetFixture.Start();
-            Cab.model.serverUrl.Value = "";
-            Cab.network.configure();
-            Cab.networkCallbacks.configure();
-            Cab.model.session_token = "tok";
-        }
-
         [Fact]
         public void AnAuditEventIsKeptInStorageAndSentToTheServerOnTheSendersThread()
         {
-            Configure();
+            CabinetFixture.StartOnline();
             CabinetFixture.Replies["/send_logs/"] = "{\"status\":\"ok\"}";
             // The network counts as available once a request has gone through.
             CabinetFixture.Replies["/get_site_status/"] = "{\"status\":\"ok\",\"answer\":[{}]}";
@@ -53,7 +44,7 @@ namespace Program.Tests.Cabinet
         [Fact]
         public void BillAcceptorFlowConfirmsAnEscrowedBillOnItsThreadAndStopsOnRequest()
         {
-            Configure();
+            CabinetFixture.StartOnline();
             CabinetFixture.Replies["/bill_inserted/"] = "{\"status\":\"ok\"}";
             var bill = new BillState { status = BillState.BillStateStatus.ESCROW, type = BillState.BillStateType.BILL, amount = 5 };
             try

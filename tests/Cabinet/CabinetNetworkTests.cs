@@ -9,19 +9,10 @@ namespace Program.Tests.Cabinet
     {
         public void Dispose() => CabinetFixture.Settle();
 
-        static void Configure()
-        {
-            CabinetFixture.Start();
-            Cab.model.serverUrl.Value = "";
-            Cab.network.configure();
-            Cab.networkCallbacks.configure();
-            Cab.model.session_token = "tok";
-        }
-
         [Fact]
         public void SiteStatusIsAskedOfTheSettingsServerAndItsAnswerKeptInTheModel()
         {
-            Configure();
+            CabinetFixture.StartOnline();
             // An empty stored URL takes the build settings' one, which is then stored.
             Assert.Equal(CabinetFixture.ServerUrl, Cab.model.serverUrl.Value);
             CabinetFixture.Replies["/get_site_status/"] =
@@ -38,7 +29,7 @@ namespace Program.Tests.Cabinet
         [Fact]
         public void AnErrorAnswerLeavesTheModelAsItWas()
         {
-            Configure();
+            CabinetFixture.StartOnline();
             CabinetFixture.Replies["/get_site_status/"] = "{\"status\":\"error\",\"message\":\"Location not found\",\"answer\":[]}";
             Cab.model.siteStatus = new SiteStatusMsgAnswer();
             int requests = CabinetFixture.Requests.Count;
@@ -53,7 +44,7 @@ namespace Program.Tests.Cabinet
         [Fact]
         public void LongPollAsksForNotificationsUnderTheSessionToken()
         {
-            Configure();
+            CabinetFixture.StartOnline();
             CabinetFixture.Replies["/async_poll/"] = "{\"status\":\"ok\",\"answer\":[]}";
             Cab.networkPoll.configure();
             Cab.networkPoll.StartPolling("session_token", Cab.model.session_token);

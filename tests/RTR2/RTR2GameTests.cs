@@ -91,18 +91,7 @@ namespace Program.Tests.RTR2
         [InlineData(typeof(DFR2_GrowingWin), typeof(AbstractGrowingWin))]
         public void Components_are_framework_types_a_GameObject_takes(Type component, Type frameworkBase)
         {
-            var go = new GameObject(component.Name);
-            go.SetActive(false);
-            try
-            {
-                Component added = go.AddComponent(component);
-                Assert.IsAssignableFrom(frameworkBase, added);
-                Assert.Same(added, go.GetComponent(frameworkBase));
-            }
-            finally
-            {
-                UnityEngine.Object.DestroyImmediate(go);
-            }
+            TestSupport.AssertGameObjectTakesAs(component, frameworkBase);
         }
 
         [Fact]
