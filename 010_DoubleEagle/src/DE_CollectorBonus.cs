@@ -392,7 +392,7 @@ namespace DoubleEagle
                   // Cells already holding a coin are blanked on later plays, so a landed coin is
                   // neither re-landed nor paid twice.
                   if (coinPositions.Contains(i) && playIndex != 0)
-                     currentPlay.symbols[i] = SymbolType.p10;
+                     currentPlay.symbols[i] = SymbolType.NONE;
 
                   // A gold coin only counts when its prize for this play is non-zero.
                   if (currentPlay.symbols[i] == SymbolType.collectable1 && prize != 0)
@@ -906,14 +906,14 @@ namespace DoubleEagle
 
             int prize = deFreeplaysData.prizes[0][posX][posY];
 
-            // The picked cell was set to a coin symbol by OnCoinSelected. It is cleared to p10
+            // The picked cell was set to a coin symbol by OnCoinSelected. It is cleared to NONE
             // here after its prize is recorded, so MainRoutine does not land and record it again
             // on play 0.
             if (item == SymbolType.collectable2)
             {
                coinLandSfx.Play();
 
-               gridData.freeplaysData.plays[0].symbols[idx] = SymbolType.p10;
+               gridData.freeplaysData.plays[0].symbols[idx] = SymbolType.NONE;
                
                currentCoinItem.ShowPrize(prize);
 

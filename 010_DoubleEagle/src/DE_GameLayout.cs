@@ -175,7 +175,7 @@ namespace DoubleEagle
 		bool GetHigherWinlineSymbol(List<DE_WinlineModuleBase<DE_GridSlotBase, DE_GridSlotSymbol>> winlines, out SymbolType targetSymbol)
 		{
 			SymbolType tmp = SymbolType.Unknown;
-			SymbolType firstSymbolFoundInFirstPos = SymbolType.p10;
+			SymbolType firstSymbolFoundInFirstPos = SymbolType.NONE;
 			
 			for (int i = 0; i < winlines.Count; i++)
 			{
@@ -208,12 +208,12 @@ namespace DoubleEagle
 				if (highestPrizeWinline != null) {
 					if (highestPrizeWinline.WinlineSlots != null && highestPrizeWinline.WinlineSlots.Count > 0) {
 						// Takes the first non-blank slot symbol. If every slot is blank it looks
-						// up the p10 entry, so symbolsSfx needs an entry for every symbol that
+						// up the BLANK entry, so symbolsSfx needs an entry for every symbol that
 						// can reach this line.
-						SymbolType winlineSymbol = SymbolType.p10;
+						SymbolType winlineSymbol = SymbolType.BLANK;
 						for (int i = 0; i < highestPrizeWinline.WinlineSlots.Count; i++)
 						{
-							if (highestPrizeWinline.WinlineSlots[i].Symbol != SymbolType.p10)
+							if (highestPrizeWinline.WinlineSlots[i].Symbol != SymbolType.BLANK)
 							{
 								winlineSymbol = highestPrizeWinline.WinlineSlots[i].Symbol;
 								break;
@@ -411,14 +411,14 @@ namespace DoubleEagle
 		}
 
 		/// <summary>
-		/// Gives the first non-blank symbol. An empty or all-blank list returns false with p10.
+		/// Gives the first non-blank symbol. An empty or all-blank list returns false with NONE.
 		/// </summary>
 		internal static bool GetWinlineSymbol(out SymbolType symbol, List<DE_GridSlotBase> winlineSlots)
 		{
-			symbol = SymbolType.p10;
+			symbol = SymbolType.NONE;
 			for (int i = 0; i < winlineSlots.Count; i++)
 			{
-				if (winlineSlots[i].Symbol != SymbolType.p10)
+				if (winlineSlots[i].Symbol != SymbolType.BLANK)
 				{
 					symbol = winlineSlots[i].Symbol;
 					return true;

@@ -49,11 +49,11 @@ namespace Games.BF._Scripts
         
         #endregion
         
-        private readonly List<SymbolType> removedSymbolsForScatterExpectations = new List<SymbolType>(){SymbolType.bonus, SymbolType.freeplays,
-            SymbolType.bonus1, SymbolType.collectable1, SymbolType.collectable2, SymbolType.collectable3, SymbolType.collectable4, SymbolType.collectable5};
+        private readonly List<SymbolType> removedSymbolsForScatterExpectations = new List<SymbolType>(){SymbolType.bonus, SymbolType.FEATURE,
+            SymbolType.MULT2X, SymbolType.RND_1, SymbolType.RND_10, SymbolType.RND_100, SymbolType.PAYER_COIN, SymbolType.PAYER_GOLD};
         
-        private readonly List<SymbolType> expectationSymbols = new List<SymbolType>{SymbolType.bonus2, SymbolType.bonus3, SymbolType.bonus1,
-            SymbolType.bonus, SymbolType.freeplays, SymbolType.collectable2, SymbolType.collectable3, SymbolType.collectable4, SymbolType.collectable5};
+        private readonly List<SymbolType> expectationSymbols = new List<SymbolType>{SymbolType.LARGE_BAG, SymbolType.SMALL_BAG, SymbolType.MULT2X,
+            SymbolType.bonus, SymbolType.FEATURE, SymbolType.TWO_CLUB, SymbolType.THREE_CLUB, SymbolType.FOUR_CLUB, SymbolType.FIVE_CLUB};
         
         protected WaitWhile waitSymbolsAppearing;
         protected WaitWhile waitSymbolsTriggering;

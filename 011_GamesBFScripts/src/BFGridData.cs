@@ -648,7 +648,7 @@ namespace Games.BF._Scripts
             
             // Scatters also play their own expectation sprite animation, which StopExpect swaps
             // back to idle.
-            if(Symbol == SymbolType.p12)
+            if(Symbol == SymbolType.Scatter)
             {
                 spriteAnimationController.Play(
                     expectationIDDescriptor.idHash,
@@ -672,7 +672,7 @@ namespace Games.BF._Scripts
             expectationAnimation?.Release();
             expectationAnimation = null;
             
-            if(Symbol == SymbolType.p12)
+            if(Symbol == SymbolType.Scatter)
             {
                 spriteAnimationController.SetAnimation(
                     idleIDDescriptor.idHash,

@@ -137,12 +137,12 @@ namespace Games.BF._Scripts
 
         private void StopTriggerAnimation()
         {
-            // bonus and bonus1 keep their last trigger frame. Every other symbol is rewound to
+            // bonus and MULT2X keep their last trigger frame. Every other symbol is rewound to
             // time 0, with externalControlled set only during the rewind.
             switch (Symbol)
             {
                 case SymbolType.bonus:
-                case SymbolType.bonus1:
+                case SymbolType.MULT2X:
                     break;
                 default:
                     spriteAnimationController.externalControlled = true;

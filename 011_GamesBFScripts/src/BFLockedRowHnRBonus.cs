@@ -142,16 +142,16 @@ namespace Games.BF._Scripts
                                 symbols[symbolIndex] = freeplaysData.plays[j].symbols[symbolIndex];
                                 symbolValues[symbolIndex] += freeplaysData.plays[j].symbolValues[symbolIndex];
                                 // In an instant grand the pulled value goes to the next free slot
-                                // of the earlier play as a collectable1 coin, which spreads
+                                // of the earlier play as a LockedWildNineHots coin, which spreads
                                 // coins over the grid instead of stacking them. Once no free slots
                                 // remain, the value is stacked as in the normal case.
                                 if(instantGrand && unlockCoinIndices.Count > 0)
                                 {
-                                    freeplaysData.plays[playIndex].symbols[unlockCoinIndices[0]] = SymbolType.collectable1;
+                                    freeplaysData.plays[playIndex].symbols[unlockCoinIndices[0]] = SymbolType.LockedWildNineHots;
                                     freeplaysData.plays[playIndex].symbolValues[unlockCoinIndices[0]] = freeplaysData.plays[j].symbolValues[symbolIndex];
 
                                     freeplaysData.plays[j].symbolValues[symbolIndex] = 0;
-                                    freeplaysData.plays[j].symbols[symbolIndex] = SymbolType.p10;
+                                    freeplaysData.plays[j].symbols[symbolIndex] = SymbolType.BLANK;
                                     unlockCoinIndices.RemoveAt(0);
                                 }
                                 else
@@ -161,7 +161,7 @@ namespace Games.BF._Scripts
                                     // with its own value plus 70.
                                     s += freeplaysData.plays[j].symbolValues[symbolIndex];
                                     freeplaysData.plays[j].symbolValues[symbolIndex] = 0;
-                                    freeplaysData.plays[j].symbols[symbolIndex] = SymbolType.p10;
+                                    freeplaysData.plays[j].symbols[symbolIndex] = SymbolType.BLANK;
                                     freeplaysData.plays[playIndex].symbolValues[symbolIndex] = s;
                                 }
                             }

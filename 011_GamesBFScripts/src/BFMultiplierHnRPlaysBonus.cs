@@ -274,9 +274,9 @@ namespace Games.BF._Scripts
                 var play = freeplaysData.plays[i];
                 for (int j = 0; j < play.symbols.Length; j++) {
                     var symbol = play.symbols[j];
-                    // Every p11 in every play becomes p10, so later code reading these
-                    // symbol arrays never meets p11.
-                    if (symbol == SymbolType.p11) freeplaysData.plays[i].symbols[j] = SymbolType.p10;
+                    // Every SU_BLANK in every play becomes BLANK, so later code reading these
+                    // symbol arrays never meets SU_BLANK.
+                    if (symbol == SymbolType.SU_BLANK) freeplaysData.plays[i].symbols[j] = SymbolType.BLANK;
                 }
             }
 

@@ -372,9 +372,7 @@ public enum SymbolType
     apsymbol3,
     apsymbol4,
     Scatter,
-    SCATTER,
     SuperWild,
-    SUPER_WILD,
     IdolRed,
     Coin,
     Random5x3,
@@ -447,6 +445,22 @@ public enum SymbolType
     TNT,
     GOLD_BAG,
     TIER_CHEST,
+    // Symbols of the BF game (011) with no framework counterpart
+    MULT2X,
+    FEATURE,
+    LARGE_BAG,
+    SMALL_BAG,
+    RND_1,
+    RND_10,
+    RND_100,
+    PAYER_COIN,
+    PAYER_GOLD,
+    TWO_CLUB,
+    THREE_CLUB,
+    FOUR_CLUB,
+    FIVE_CLUB,
+    LockedWildNineHots,
+    SU_BLANK,
 }
 
 public enum EButtonState

@@ -18,7 +18,10 @@ public class SymbolTypeMapper
         var names = Enum.GetNames(typeof(SymbolType));
         int count = names.Length;
 
-        stringToTypeDictionary = new Dictionary<string, SymbolType>(count);
+        // Names match in any case: AbstractGridData lowercases the names a play sends, and the
+        // games name their symbols in upper case too (RND_1, SU_BLANK), so no two names may
+        // differ by case alone.
+        stringToTypeDictionary = new Dictionary<string, SymbolType>(count, StringComparer.OrdinalIgnoreCase);
         typeToStringDictionary = new Dictionary<SymbolType, string>(count);
         typeToHashDicitionary = new Dictionary<SymbolType, int>(count);
 

@@ -37,7 +37,7 @@ namespace Program.Tests.BF
         public void Dispose() => UnityEngine.Object.DestroyImmediate(controllerObject);
 
         // Columns of rows, as the ticket lists them; a winline's "symbols" flags its cells.
-        const string Symbols = "[[\"p1\",\"wild\",\"p3\"],[\"p1\",\"p2\",\"p3\"],[\"p1\",\"p4\",\"p5\"],[\"p6\",\"p2\",\"p8\"],[\"p9\",\"p2\",\"p4\"]]";
+        const string Symbols = "[[\"p1\",\"wild\",\"p3\"],[\"p1\",\"p2\",\"p3\"],[\"p1\",\"p4\",\"p5\"],[\"p6\",\"p2\",\"scatter\"],[\"p9\",\"p2\",\"rnd_10\"]]";
         const string TopRow = "[[true,false,false],[true,false,false],[true,false,false],[false,false,false],[false,false,false]]";
         const string MiddleRow = "[[false,true,false],[false,true,false],[false,true,false],[false,true,false],[false,true,false]]";
 
@@ -86,6 +86,8 @@ namespace Program.Tests.BF
             // Row-major: the top row first, then the middle row starting with the wild.
             Assert.Equal(new[] { SymbolType.p1, SymbolType.p1, SymbolType.p1, SymbolType.p6, SymbolType.p9, SymbolType.wild },
                 data.symbols.Take(6).ToArray());
+            // The game's own upper-case symbols, which the ticket's lowercased names reach.
+            Assert.Equal(new[] { SymbolType.Scatter, SymbolType.RND_10 }, data.symbols.Skip(13).ToArray());
             Assert.Equal(40, data.totalPrize);
             var line = Assert.Single(data.winlinesData);
             Assert.Equal(new List<int> { 0, 1, 2 }, line.slotIndexes);

@@ -149,7 +149,7 @@ namespace Games.WFD2._Scripts
                 for (int i = 0; i < fireDragonGrid.Slots.Count; i++)
                 {
                     var slot = fireDragonGrid.Slots[i];
-                    if (slot.SlotSymbol.Symbol != SymbolType.SCATTER)
+                    if (slot.SlotSymbol.Symbol != SymbolType.Scatter)
                     {
                         FadeTargetSlot(slot);
                     }

@@ -41,12 +41,12 @@ namespace Games.WFD2._Scripts
 
         protected override void FadeTargetSlot(AbstractGridSlot slot)
         {
-            fadeController.FadeTargetObject(slot.transform, slot.Symbol == SymbolType.wild || slot.Symbol == SymbolType.SUPER_WILD);
+            fadeController.FadeTargetObject(slot.transform, slot.Symbol == SymbolType.wild || slot.Symbol == SymbolType.SuperWild);
         }
 
         protected override void UnFadeTargetSlot(AbstractGridSlot slot)
         {
-            fadeController.UnFadeTargetObject(slot.transform, slot.Symbol == SymbolType.wild || slot.Symbol == SymbolType.SUPER_WILD);
+            fadeController.UnFadeTargetObject(slot.transform, slot.Symbol == SymbolType.wild || slot.Symbol == SymbolType.SuperWild);
         }
 
         /// <summary>
@@ -135,9 +135,9 @@ namespace Games.WFD2._Scripts
                     var slot = modularGrid.Slots[index];
                     // Scatter slots stay faded and are not triggered when lines are shown
                     // together.
-                    if (slot.Symbol != SymbolType.SCATTER)
+                    if (slot.Symbol != SymbolType.Scatter)
                     {
-                        fadeController.UnFadeTargetObject(slot.transform, slot.Symbol == SymbolType.wild || slot.Symbol == SymbolType.SUPER_WILD);
+                        fadeController.UnFadeTargetObject(slot.transform, slot.Symbol == SymbolType.wild || slot.Symbol == SymbolType.SuperWild);
                         slot.Trigger();
                     }
                     
@@ -241,12 +241,12 @@ namespace Games.WFD2._Scripts
             {
                 var slotIndex = winlineConfig.slotIndexes[j];
                 var index = fireDragonGrid.StartIndex + slotIndex;
-                if (modularGrid.Slots[index].SlotSymbol.Symbol == SymbolType.SCATTER)
+                if (modularGrid.Slots[index].SlotSymbol.Symbol == SymbolType.Scatter)
                 {
                     localCounter++;
                 }
             }
-            // The line counts as a scatter win when enough of its slots hold SCATTER. For example,
+            // The line counts as a scatter win when enough of its slots hold Scatter. For example,
             // a threshold of 3 and 3 scatters on the line returns true.
             return localCounter >= fireDragonGrid.MinimunScatterToTrigger;
         }
