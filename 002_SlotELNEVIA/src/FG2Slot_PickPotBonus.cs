@@ -458,7 +458,7 @@ namespace Slot.ELNEVIA
 
                     if (controlEvent.action == ButtonAction.PLAY)
                     {
-                        // Button release picks the highlighted pot, or a random one if none is
+                        // Pressing PLAY picks the highlighted pot, or a random one if none is
                         // highlighted. In both cases the welcome popup is closed first unless it
                         // is already closing.
                         if (currentSpotIndex == -1)

@@ -76,8 +76,8 @@ namespace Slot.ELNEVIA
                     }
                     break;
                 case ControlEventType.STATE_UPDATE:
-                    // Stop-reel closes the popup only when hacks are enabled and autoplay is
-                    // active.
+                    // A state update closes the popup only when hacks are enabled and autoplay
+                    // is active.
                     if (false == GameTerminal.Instance.isHacksEnabled)
                     {
                         return;

@@ -314,7 +314,7 @@ namespace DoubleEagle
 
 			this.InvokeOnPrizeWinEvent();
 			this.layout.UpdateWinOutput(amount, isAdditive, true, comingFrom, skipBigwin);
-			// Cash is credited locally only off-cabinet or in autoplay. Otherwise the balance
+			// Cash is credited locally only off-cabinet or on local samples. Otherwise the balance
 			// comes from the server's balances on ticket arrival.
 			if (!this.gameTerminal.cabinetIntegration || this.inputMode == InputMode.LocalSamples)
 			{
@@ -568,7 +568,7 @@ namespace DoubleEagle
 						return;
 					}
 
-					// Acts on button up. With hacks enabled, the menu opens only if an autoplay
+					// Acts on a key turned on. With hacks enabled, the menu opens only if an autoplay
 					// terminal exists and is inactive.
 					if (controlEvent.action == ButtonAction.OPERATOR)
 					{

@@ -566,7 +566,7 @@ namespace Games.BF._Scripts
                     }
                     break;
                 case ControlEventType.STATE_UPDATE:
-                    // Under autoplay, inserting a banknote closes the popup and starts the main
+                    // Under autoplay, a state update closes the popup and starts the main
                     // routine directly.
                     if (Singleton<AutoplayTerminal>.Instance != null && Singleton<AutoplayTerminal>.Instance.Active && !welcomePopup.isClosing)
                     {

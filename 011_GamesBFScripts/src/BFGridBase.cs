@@ -198,8 +198,8 @@ namespace Games.BF._Scripts
 
         protected override void PlayReveal()
         {
-            // In Replay the spin and hide phase is skipped, and the grid goes straight to
-            // substitution and reveal-in.
+            // In Server input mode the spin and hide phase is skipped, and the grid goes
+            // straight to substitution and reveal-in.
             if((Singleton<AbstractGameController>.Instance as BFGameController)!.SelectedInputMode == InputMode.Server)
             {
                 StartCoroutine(RevealEndRoutineForServer());
@@ -210,7 +210,7 @@ namespace Games.BF._Scripts
         }
 
         /// <summary>
-        /// Same tail as the non-Replay branch of Reveal_Routine. Keep the two in step.
+        /// Same tail as the non-Server branch of Reveal_Routine. Keep the two in step.
         /// </summary>
         protected IEnumerator RevealEndRoutineForServer()
         {
@@ -248,7 +248,7 @@ namespace Games.BF._Scripts
             // reveal out reveal in system
             m_AudioPool = Singleton<SoundManager>.Instance.PlayTimeline(m_ReelSpinSFX, EAudioType.SFX);
             yield return RevealOut_Routine();
-            // In Replay this routine only hides. The reveal-in comes from
+            // In Server input mode this routine only hides. The reveal-in comes from
             // RevealEndRoutineForServer.
             if((Singleton<AbstractGameController>.Instance as BFGameController)!.SelectedInputMode != InputMode.Server)
             {
