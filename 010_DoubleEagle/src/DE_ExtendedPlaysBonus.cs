@@ -446,12 +446,12 @@ namespace DoubleEagle
         }
 
         /// <summary>
-        /// Builds a one-off zero-prize scatter line from the p12 slots. Two or fewer such
+        /// Builds a one-off zero-prize scatter line from the ASCARUCHA slots. Two or fewer such
         /// slots show nothing.
         /// </summary>
         private IEnumerator RetriggerSymbolsRoutine()
         {
-            var scatterSymbolSlots = grid.GetSlotsWithSymbol<DE_GridSlotBase>(SymbolType.p12);
+            var scatterSymbolSlots = grid.GetSlotsWithSymbol<DE_GridSlotBase>(SymbolType.ASCARUCHA);
 
             if (scatterSymbolSlots.Count <= 2)
                 yield break;
@@ -463,7 +463,7 @@ namespace DoubleEagle
 
             scatterWinlineData.kind = "scatter";
             scatterWinlineData.prize = 0;
-            scatterWinlineData.symbol = SymbolType.p12;
+            scatterWinlineData.symbol = SymbolType.SCATTER1;
             scatterWinlineData.slotIndexes = new List<int>(scatterSymbolSlots.Count);
 
             for (var i = 0; i < scatterSymbolSlots.Count; i++)

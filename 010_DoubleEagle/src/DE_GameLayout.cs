@@ -123,9 +123,9 @@ namespace DoubleEagle
 			foreach (DE_WinlineModuleBase<DE_GridSlotExtendedPlays, DE_GridSlotSymbol> winlineItem in controller.Winlines )
 			{
 				SymbolSFXDefinition sfxCandidate;
-				// p12 winlines in extended plays reuse the p13 sound.
-				if (winlineItem.WinlineData.symbol == SymbolType.p12) {
-					sfxCandidate = symbolsSfx.FirstOrDefault((sfxDefinition) => sfxDefinition.type == SymbolType.p13);
+				// Babe winlines in extended plays reuse the BunyanWild sound.
+				if (winlineItem.WinlineData.symbol == SymbolType.Babe) {
+					sfxCandidate = symbolsSfx.FirstOrDefault((sfxDefinition) => sfxDefinition.type == SymbolType.BunyanWild);
 				} else {
 					sfxCandidate = symbolsSfx.FirstOrDefault((sfxDefinition) => sfxDefinition.type == winlineItem.WinlineData.symbol);
 				}
@@ -169,7 +169,7 @@ namespace DoubleEagle
 		}
 
 		/// <summary>
-		/// Reports false when no winline has a non-blank slot. p13 and p12 are assigned as
+		/// Reports false when no winline has a non-blank slot. BunyanWild and Babe are assigned as
 		/// found, then any smaller SymbolType value replaces the current one.
 		/// </summary>
 		bool GetHigherWinlineSymbol(List<DE_WinlineModuleBase<DE_GridSlotBase, DE_GridSlotSymbol>> winlines, out SymbolType targetSymbol)
@@ -180,12 +180,12 @@ namespace DoubleEagle
 			for (int i = 0; i < winlines.Count; i++)
 			{
 				if (GetWinlineSymbol(out firstSymbolFoundInFirstPos, winlines[i].WinlineSlots)) {
-					if (firstSymbolFoundInFirstPos == SymbolType.p13) {
-						tmp = SymbolType.p13;
+					if (firstSymbolFoundInFirstPos == SymbolType.BunyanWild) {
+						tmp = SymbolType.BunyanWild;
 					}
 
-					if (firstSymbolFoundInFirstPos == SymbolType.p12) {
-						tmp = SymbolType.p12;
+					if (firstSymbolFoundInFirstPos == SymbolType.Babe) {
+						tmp = SymbolType.Babe;
 					}
 					if (firstSymbolFoundInFirstPos < tmp) {
 						tmp = firstSymbolFoundInFirstPos;
@@ -236,16 +236,16 @@ namespace DoubleEagle
 			}
 			
 			// Only the first scatter winline is voiced. The loop breaks on it even when its symbol
-			// is neither p12 nor p13.
+			// is neither Babe nor BunyanWild.
 			for (int i = 0; i < winlineController.Winlines.Count; i++)
 			{
 				var wlData = winlineController.Winlines[i].WinlineData;
 				if (wlData.IsScatter)
 				{
-					if (wlData.symbol == SymbolType.p12)
+					if (wlData.symbol == SymbolType.Babe)
 					{
 						Singleton<SoundManager>.Instance.PlaySingle("SFX_DE_extended_play_symbol");
-					} else if (wlData.symbol == SymbolType.p13) {
+					} else if (wlData.symbol == SymbolType.BunyanWild) {
 						Singleton<SoundManager>.Instance.PlaySingle("SFX_DE_symbol_bunyans_babes");
 					}
 					break;
@@ -399,9 +399,9 @@ namespace DoubleEagle
 
 		private void DE_Grid_OnColumnRevealInEnded(int columnIndex)
 		{
-			// Counts p13 symbols in the column that just landed; each one steps the coin
+			// Counts BunyanWild symbols in the column that just landed; each one steps the coin
 			// sound sequence.
-			var babesCount = baseGameGrid.GetColumnSlots<DE_GridSlotBase>(columnIndex).Where(slotSymbol => slotSymbol.Symbol == SymbolType.p13).Count();
+			var babesCount = baseGameGrid.GetColumnSlots<DE_GridSlotBase>(columnIndex).Where(slotSymbol => slotSymbol.Symbol == SymbolType.BunyanWild).Count();
 			if (babesCount > 0) {
 				// Double babe on same column
 				var sfxIndex = revealedExtendedPlaysSymbols + ((babesCount == 1) ? 0 : 1);

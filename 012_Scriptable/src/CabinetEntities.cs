@@ -418,6 +418,10 @@ public enum SymbolType
     Can,
     Basic,
     MegaMoney,
+    Babe,
+    BunyanWild,
+    ASCARUCHA,
+    SCATTER1,
     Unknown,
     // Symbols of the RTR game (008)
     p0,

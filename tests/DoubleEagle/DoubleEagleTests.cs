@@ -106,7 +106,7 @@ namespace Program.Tests.DoubleEagle
             data.SetPlayValues(new Dictionary<string, object>
             {
                 // [column][row] names as the play sends them: the soaring wild, the extended-play scatter, coins.
-                ["symbols"] = Grid((x, y) => x == 0 ? "wild" : y == 0 ? "p12" : y == 1 ? "wild4" : "collectable1"),
+                ["symbols"] = Grid((x, y) => x == 0 ? "wild" : y == 0 ? "ascarucha" : y == 1 ? "wild4" : "collectable1"),
                 ["prizes"] = new List<object>
                 {
                     new Dictionary<string, object> { ["kind"] = "line", ["line"] = 1, ["prize"] = 40, ["symbols"] = Grid((x, y) => y == 0) },
@@ -114,12 +114,12 @@ namespace Program.Tests.DoubleEagle
             });
 
             Assert.Equal(SymbolType.wild, data.symbols[0]);
-            Assert.Equal(SymbolType.p12, data.symbols[1]);
+            Assert.Equal(SymbolType.ASCARUCHA, data.symbols[1]);
             Assert.Equal(SymbolType.wild4, data.symbols[6]);
             Assert.Equal(SymbolType.collectable1, data.symbols[14]);
             var line = Assert.Single(data.winlinesData);
             Assert.Equal(new List<int> { 0, 1, 2, 3, 4 }, line.slotIndexes);
-            Assert.Equal(SymbolType.p12, line.symbol);
+            Assert.Equal(SymbolType.ASCARUCHA, line.symbol);
             Assert.Equal(40, line.prize);
             Assert.Equal(3, data.eagleFishingPicks);
         }
