@@ -146,6 +146,8 @@ namespace ELNEVIA {
         private ELNEVIA_PickPot selectedSpot;
         private bool cloverSelection;
         private bool isPotsMerged;
+        // Set once Skip has run, as the other games' bonuses keep isSkipped.
+        private bool et;
         private List<ELNEVIA_PickPot> availablePots;
         private List<ELNEVIA_PickPot> selectedPots;
 
@@ -632,6 +634,7 @@ namespace ELNEVIA {
             m_CombinedCashPot.ClearState();
 
             GameTerminal.Instance.hardwareControl.contextExit(ControlContext.BUTTON_PANEL);
+            et = true;
 
             welcomePopup.gameObject.SetActive(false);
             m_SkipButton.Disabled = true;
