@@ -564,7 +564,8 @@ namespace ELNEVIA
                     if (controlEvent.action == ButtonAction.CASHOUT) {
                         gameTerminal.screenController.cashOutScreen.Activate();
                     }
-                    if (controlEvent.action == ButtonAction.PLAY) {
+                    if (controlEvent.action == ButtonAction.SPIN ||
+                        controlEvent.action == ButtonAction.PLAY) {
                         ButtonBar.ExecutePlaySimulateClick();
                     }
                     return;
