@@ -1,4 +1,3 @@
-using _Core._Scripts.GameData;
 using UnityEngine;
 using UnityEngine.UI;
 

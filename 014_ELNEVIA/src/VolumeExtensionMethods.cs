@@ -13,7 +13,7 @@ public static class VolumeExtensionMethods
 			// current weight.
 			float from = volume.weight;
 			
-			yield return CoroutineUtility.FloatRoutine(from, to, duration, EaseStyle.QuadraticEaseInOut, (UpdateResult<float> onUpdate) => {
+			yield return CoroutineUtility.FloatRoutine(from, to, duration, EaseStyle.QuadEaseInOut, (UpdateResult<float> onUpdate) => {
 				volume.weight = onUpdate.value;
 			});
 		}
