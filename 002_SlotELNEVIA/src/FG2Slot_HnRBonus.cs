@@ -724,8 +724,8 @@ namespace Slot.ELNEVIA
 
         private IEnumerator CollectorPickRoutine()
         {
-            GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.BONUS_SELECT_PLAY_BUTTONS, OnHardwareControlEvent);
-            GameTerminal.Instance.hardwareControl.contextExit(ControlContext.BONUS_SELECT_PLAY_BUTTONS);
+            GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.BONUS, OnHardwareControlEvent);
+            GameTerminal.Instance.hardwareControl.contextExit(ControlContext.BONUS);
 
             if (isSkipping)
             {

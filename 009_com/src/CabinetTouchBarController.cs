@@ -75,8 +75,8 @@ public class CabinetTouchBarController : MonoBehaviour {
   }
 
   public void OnSelectMouseUp() {
-    sendButtonEvent(IOEventType.BUTTON_DOWN, "BUTTON3", ButtonAction.PLAY);
-    sendButtonEvent(IOEventType.BUTTON_UP, "BUTTON3", ButtonAction.PLAY);
+    sendButtonEvent(IOEventType.BUTTON_DOWN, "BUTTON3", ButtonAction.SPIN);
+    sendButtonEvent(IOEventType.BUTTON_UP, "BUTTON3", ButtonAction.SPIN);
   }
 
   public void OnChangeWagerMouseDown() {
@@ -127,8 +127,8 @@ public class CabinetTouchBarController : MonoBehaviour {
       cashoutButton.interactable = on;
     }
 
-    // The SPIN light also gates the menu, wager and info buttons; actions other than CASH_OUT and
-    // SPIN change nothing.
+    // HardwareControl lights PLAY for the SPIN button, which also gates the menu, wager and info
+    // buttons; actions other than CASHOUT and PLAY change nothing.
     if (action == ButtonAction.PLAY) {
       selectButton.interactable = on;
       menuButton.interactable = on;

@@ -664,7 +664,7 @@ namespace Games.BF._Scripts
             {
                 case ControlEventType.BUTTON_UP:
                     // COLLECT closes the popup only if it isn't already closing.
-                    if (controlEvent.action != null && controlEvent.action == ButtonAction.PLAY && !welcomePopup.isClosing)
+                    if (controlEvent.action != null && controlEvent.action == ButtonAction.COLLECT && !welcomePopup.isClosing)
                     {
                         welcomePopup.CloseImmediate();
                     }
