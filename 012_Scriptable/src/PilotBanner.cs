@@ -29,7 +29,7 @@ public class PilotBanner : MonoBehaviour
         if (currentState == true
             && holdRoutine == null
             && GameTerminal.Instance != null
-            && GameTerminal.Instance.hardwareControl.ContextOwner == com.telbeno.cabinet.context.ControlContext.LOBBY_IDLE)
+            && GameTerminal.Instance.hardwareControl.ContextOwner == com.telbeno.cabinet.context.ControlContext.ATTRACT_MODE)
         {
             if (holdRoutine != null)
                 StopCoroutine(holdRoutine);

@@ -55,7 +55,7 @@ public class PixButton : MonoBehaviour
         HardwareControl control = GameTerminal.Instance.hardwareControl;
         // Pix actions are allowed only while attract mode or the operator screen owns the
         // hardware; otherwise clicks are ignored.
-        if (control.ContextOwner == ControlContext.LOBBY_IDLE || control.ContextOwner == ControlContext.OPERATOR)
+        if (control.ContextOwner == ControlContext.ATTRACT_MODE || control.ContextOwner == ControlContext.OPERATOR)
         {
             return true;
         }

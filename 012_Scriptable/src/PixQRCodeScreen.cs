@@ -46,7 +46,7 @@ public class PixQRCodeScreen : GameTerminalScreen<PixQRCodeScreen>
     public override void Activate()
     {
         base.Activate();
-        gameTerminal.hardwareControl.contextEnter(ControlContext.PIX_QRCODE, null);
+        gameTerminal.hardwareControl.contextEnter(ControlContext.PIX, null);
 
         // Integer Random.Range excludes the maximum, so this is 0 to 99. The same value is sent
         // with every request of this session.
@@ -84,7 +84,7 @@ public class PixQRCodeScreen : GameTerminalScreen<PixQRCodeScreen>
         finishedPix = true;
         cancelRequested = false;
         targetImage.gameObject.SetActive(false);
-        gameTerminal.hardwareControl.contextExit(ControlContext.PIX_QRCODE);
+        gameTerminal.hardwareControl.contextExit(ControlContext.PIX);
         Cabinet.FSM.Go(CabinetState.LOBBY);
     }
 
