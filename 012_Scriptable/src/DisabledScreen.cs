@@ -140,9 +140,9 @@ public class DisabledScreen : GameTerminalScreen<DisabledScreen>
             return;
 
         
-        // The guard keeps repeated activations from entering TILT twice.
-        if (!hardwareControl.containsAny(ControlContext.TILT))
-            hardwareControl.contextEnter(ControlContext.TILT, OnControlEvent);
+        // The guard keeps repeated activations from entering BUTTON_SELECT_ACCESS twice.
+        if (!hardwareControl.containsAny(ControlContext.BUTTON_SELECT_ACCESS))
+            hardwareControl.contextEnter(ControlContext.BUTTON_SELECT_ACCESS, OnControlEvent);
 
         if (isServerUnreachableOrNotAcceptingPlays)
         {
@@ -239,11 +239,11 @@ public class DisabledScreen : GameTerminalScreen<DisabledScreen>
         if (!gameObject.activeSelf)
             return;
 
-        if (hardwareControl.containsAny(ControlContext.TILT_CONFIRMATION))
-            hardwareControl.contextExit(ControlContext.TILT_CONFIRMATION);
+        if (hardwareControl.containsAny(ControlContext.MAIN_CABINET_ACCESS))
+            hardwareControl.contextExit(ControlContext.MAIN_CABINET_ACCESS);
 
-        if (hardwareControl.containsAny(ControlContext.TILT))
-            hardwareControl.contextExit(ControlContext.TILT);
+        if (hardwareControl.containsAny(ControlContext.BUTTON_SELECT_ACCESS))
+            hardwareControl.contextExit(ControlContext.BUTTON_SELECT_ACCESS);
         
         if (expandCashoutRoutine != null)
         {
@@ -280,10 +280,10 @@ public class DisabledScreen : GameTerminalScreen<DisabledScreen>
         cashoutBtn.interactable = true;
         anim.SetBool("open", true);
 
-        // TILT_CONFIRMATION is held only while the button is expanded; RetreatCashout exits it.
+        // MAIN_CABINET_ACCESS is held only while the button is expanded; RetreatCashout exits it.
         // A knob movement in this context opens the cashout screen.
-        if (!hardwareControl.containsAny(ControlContext.TILT_CONFIRMATION))
-            hardwareControl.contextEnter(ControlContext.TILT_CONFIRMATION, OntTiltConfirmationControlEvent);
+        if (!hardwareControl.containsAny(ControlContext.MAIN_CABINET_ACCESS))
+            hardwareControl.contextEnter(ControlContext.MAIN_CABINET_ACCESS, OntTiltConfirmationControlEvent);
     }
 
     private void OntTiltConfirmationControlEvent(ControlEvent evt)
@@ -322,8 +322,8 @@ public class DisabledScreen : GameTerminalScreen<DisabledScreen>
     
     public void RetreatCashout()
     {
-        if (hardwareControl.containsAny(ControlContext.TILT_CONFIRMATION))
-            hardwareControl.contextExit(ControlContext.TILT_CONFIRMATION);
+        if (hardwareControl.containsAny(ControlContext.MAIN_CABINET_ACCESS))
+            hardwareControl.contextExit(ControlContext.MAIN_CABINET_ACCESS);
         
         cashoutBtn.gameObject.SetActive(false);
         cashoutBtn.interactable = false;

@@ -95,6 +95,13 @@ namespace com.telbeno.cabinet.context
         /// </summary>
         POPUP = ControlContext.CONTINUE + 1,
         FIRE_DRAGON_INTERACT = ControlContext.POPUP + 1,
-        ATTRACT_MODE = ControlContext.FIRE_DRAGON_INTERACT + 1
+        ATTRACT_MODE = ControlContext.FIRE_DRAGON_INTERACT + 1,
+        /// <summary>
+        /// Contexts the tilt screen (012's DisabledScreen) and the bundle download state
+        /// (GamePrepareBundlesBehavior) enter; HardwareControl never makes them the owner.
+        /// </summary>
+        BUTTON_SELECT_ACCESS = ControlContext.ATTRACT_MODE + 1,
+        MAIN_CABINET_ACCESS = ControlContext.BUTTON_SELECT_ACCESS + 1,
+        CUP_HOLDER = ControlContext.MAIN_CABINET_ACCESS + 1
     }
 }

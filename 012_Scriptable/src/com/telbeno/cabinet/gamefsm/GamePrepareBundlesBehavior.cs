@@ -92,7 +92,7 @@ namespace com.telbeno.cabinet.gamefsm
             base.onStateEnter();
             _callingLobbyInfo = false;
             // Entered here, left in onStateExit.
-            GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.DOWNLOADING, OnHardwareButtonCallback);
+            GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.CUP_HOLDER, OnHardwareButtonCallback);
             logger.DEBUG(LogCategory.LOADING, "Current bundle download mode: " + CurrentDownloadMode);
             // WaitForSeconds uses scaled time, so every retry delay in this state would stall at a
             // time scale of 0.
@@ -704,7 +704,7 @@ namespace com.telbeno.cabinet.gamefsm
         /// </summary>
         public override void onStateExit()
         {
-            GameTerminal.Instance.hardwareControl.contextExit(ControlContext.DOWNLOADING);
+            GameTerminal.Instance.hardwareControl.contextExit(ControlContext.CUP_HOLDER);
             _callingLobbyInfo = false;
             StopPendingCoroutines();
             Cabinet.gameEvents.unregisterCallback(OnGameEvent);
