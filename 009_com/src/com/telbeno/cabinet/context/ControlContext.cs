@@ -1,7 +1,7 @@
 namespace com.telbeno.cabinet.context
 {
     /// <summary>
-    /// Each value is the previous one plus one, from DEFAULT = 0 to CONTINUE = 76. Inserting
+    /// Each value is the previous one plus one, from DEFAULT = 0 to CUP_HOLDER = 82. Inserting
     /// a value in the middle shifts every later number.
     /// </summary>
     public enum ControlContext : int
