@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Application: the player's paths (folders under one data folder), identity, log events and quit.
+// Stand-in for Unity's UnityEngine.Application: the player's paths (folders under one data folder, the persistent data in a per-user folder), identity, log events and quit.
 using System;
 using System.IO;
 
@@ -23,9 +23,26 @@ namespace UnityEngine
             }
         }
 
+        // What the player writes, outside the install as in Unity: the environment variable
+        // UNITY_PERSISTENT_DATA_DIR, or unity3d/<productName> under the user's application data folder.
+        static string PersistentRoot
+        {
+            get
+            {
+                string dir = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_DIR");
+                if (string.IsNullOrEmpty(dir))
+                    dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "unity3d", productName);
+                return dir;
+            }
+        }
+
         static string Folder(params string[] parts)
         {
-            string dir = Path.Combine(DataRoot, Path.Combine(parts));
+            return Created(Path.Combine(DataRoot, Path.Combine(parts)));
+        }
+
+        static string Created(string dir)
+        {
             Directory.CreateDirectory(dir);
             return dir;
         }
@@ -34,7 +51,7 @@ namespace UnityEngine
 
         public static string streamingAssetsPath => Folder("Data", "StreamingAssets");
 
-        public static string persistentDataPath => Folder("PersistentData");
+        public static string persistentDataPath => Created(PersistentRoot);
 
         public static bool isEditor => false;
 

@@ -49,8 +49,9 @@ namespace Program.Tests.Cabinet
                 started = true;
                 if (Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH") == null)
                     Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", TestSupport.NewFolder());
-                // CabinetMain moves the log under the data folder: kept inside the run's log folder.
-                Environment.SetEnvironmentVariable("UNITY_DATA_DIR", TestSupport.LogFolder);
+                // The install folder apart; CabinetMain moves the log under the persistent data: kept inside the run's log folder.
+                Environment.SetEnvironmentVariable("UNITY_DATA_DIR", TestSupport.NewFolder());
+                Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_DIR", TestSupport.LogFolder);
                 string profiles = Path.Combine(Application.streamingAssetsPath, "profiles");
                 Directory.CreateDirectory(profiles);
                 File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "StreamingAssets", "profiles", "hal_devel.json"),
