@@ -1,7 +1,8 @@
 // Stand-in for the Unity player's part, no more: creates the start objects on GameObjects, as the
 // first scene would (with the serialized field values Data/Scene/<Type>.json gives them), runs the
 // player loop frame after frame, turns keys typed on standard input into Input key presses, and on
-// end of input (or Application.Quit) calls OnApplicationQuit.
+// end of input (or Application.Quit) calls OnApplicationQuit. With --checksum <folder> it writes the
+// install's checksum file instead, as the build process does.
 using System;
 using System.Collections.Concurrent;
 using System.Threading;
@@ -19,6 +20,12 @@ namespace Player
 
         public static int Main(string[] args)
         {
+            // The build's last step (Player.csproj): the install's checksum file over the given folder.
+            if (args.Length == 2 && args[0] == "--checksum")
+            {
+                com.telbeno.common.utils.HashUtils.createChecksumFile(args[1], null);
+                return 0;
+            }
             var assembly = System.Reflection.Assembly.Load("Assembly-CSharp");
             foreach (var name in startObjects)
             {
