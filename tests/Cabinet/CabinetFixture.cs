@@ -60,14 +60,6 @@ namespace Program.Tests.Cabinet
                 // A fresh cabinet: the HAL file's secure storage folder (under the working folder) of an earlier run is not carried over.
                 if (Directory.Exists("SecureStorage")) Directory.Delete("SecureStorage", true);
 
-                // The scene's touch bar, which the HAL's touch bar lights and configures.
-                var bar = new GameObject("TouchBar").AddComponent<CabinetTouchBarController>();
-                bar.cashoutButton = new GameObject("Cashout").AddComponent<UnityEngine.UI.Button>();
-                bar.selectButton = new GameObject("Select").AddComponent<UnityEngine.UI.Button>();
-                bar.changeWagerButton = new GameObject("Wager").AddComponent<UnityEngine.UI.Button>();
-                bar.menuButton = new GameObject("Menu").AddComponent<UnityEngine.UI.Button>();
-                bar.gameInfoButton = new GameObject("Info").AddComponent<UnityEngine.UI.Button>();
-
                 var go = new GameObject("Cabinet");
                 go.SetActive(false);
                 Main = go.AddComponent<CabinetMain>();

@@ -31,8 +31,6 @@ namespace Program.Tests.Game
             for (int i = 0; i < 3; i++) PlayerLoopDriver.Step();
             Application.logMessageReceivedThreaded -= log;
             StateAfterStart = Cab.gameFSM.getCurrentState()?.getState();
-            // The cabinet scene's touch bar controller, which the game contexts light once the HAL is up.
-            new GameObject("TouchBar").AddComponent<CabinetTouchBarController>();
             // Parked in the state that needs no screens, so the cabinet's frames run whole.
             Idle();
             return Terminal;
