@@ -1,7 +1,11 @@
+using System.IO;
 using System.Linq;
+using com.telbeno.cabinet.compliance;
 using com.telbeno.cabinet.events;
 using com.telbeno.cabinet.fsm;
+using com.telbeno.common.utils;
 using com.telbeno.hardware.storage;
+using UnityEngine;
 using Xunit;
 using Cab = com.telbeno.cabinet.Cabinet;
 
@@ -32,6 +36,37 @@ namespace Program.Tests.Cabinet
             Assert.True(Cab.HAL.isHardwareInitialized);
             Assert.IsType<ByteSecureStorage>(Cab.HAL.storage);
             Assert.NotNull(Cab.HAL.billacceptor);
+        }
+
+        [Fact]
+        public void DiagnosticChecksumPassesOnTheInstallTheBuildWroteAndFailsOnceAFileChanges()
+        {
+            CabinetFixture.Start();
+            // The player's build step over the install folder, the data folder's parent.
+            HashUtils.createChecksumFile(Path.GetDirectoryName(Application.dataPath), null);
+            string hal = Path.Combine(Application.streamingAssetsPath, "profiles", "hal_devel.json");
+            string shipped = File.ReadAllText(hal);
+            // Off, the hacks build's audio check setting no longer skips the check.
+            Cab.model.audioCheck.Value = false;
+            try
+            {
+                Assert.True(ChecksumPasses());
+                File.AppendAllText(hal, " ");
+                Assert.False(ChecksumPasses());
+            }
+            finally
+            {
+                File.WriteAllText(hal, shipped);
+                Cab.model.audioCheck.Value = true;
+            }
+        }
+
+        static bool ChecksumPasses()
+        {
+            bool? passed = null;
+            ComplianceChecks.performeChecksumCheck(result => passed = true, result => passed = false);
+            Assert.True(TestSupport.WaitFor(() => passed != null));
+            return passed.Value;
         }
 
         [Fact]
