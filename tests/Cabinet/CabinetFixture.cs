@@ -49,8 +49,9 @@ namespace Program.Tests.Cabinet
                 started = true;
                 if (Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH") == null)
                     Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", TestSupport.NewFolder());
-                // CabinetMain moves the log under the data folder: kept inside the run's log folder.
-                Environment.SetEnvironmentVariable("UNITY_DATA_DIR", TestSupport.LogFolder);
+                // The install folder apart; CabinetMain moves the log under the persistent data: kept inside the run's log folder.
+                Environment.SetEnvironmentVariable("UNITY_DATA_DIR", TestSupport.NewFolder());
+                Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_DIR", TestSupport.LogFolder);
                 string profiles = Path.Combine(Application.streamingAssetsPath, "profiles");
                 Directory.CreateDirectory(profiles);
                 File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "StreamingAssets", "profiles", "hal_devel.json"),
@@ -58,14 +59,6 @@ namespace Program.Tests.Cabinet
                 StartServer();
                 // A fresh cabinet: the HAL file's secure storage folder (under the working folder) of an earlier run is not carried over.
                 if (Directory.Exists("SecureStorage")) Directory.Delete("SecureStorage", true);
-
-                // The scene's touch bar, which the HAL's touch bar lights and configures.
-                var bar = new GameObject("TouchBar").AddComponent<CabinetTouchBarController>();
-                bar.cashoutButton = new GameObject("Cashout").AddComponent<UnityEngine.UI.Button>();
-                bar.selectButton = new GameObject("Select").AddComponent<UnityEngine.UI.Button>();
-                bar.changeWagerButton = new GameObject("Wager").AddComponent<UnityEngine.UI.Button>();
-                bar.menuButton = new GameObject("Menu").AddComponent<UnityEngine.UI.Button>();
-                bar.gameInfoButton = new GameObject("Info").AddComponent<UnityEngine.UI.Button>();
 
                 var go = new GameObject("Cabinet");
                 go.SetActive(false);
