@@ -124,7 +124,7 @@ namespace com.telbeno.cabinet {
                 return false;
             }
 
-            TicketLayout layout = (TicketLayout)ticketType;
+            TicketLayout layout = TicketLayout.FULL_PAPER;
 
             var print = createTicket (ticketType, layout, barcode, amount);
             // creditsToAdd is added after createTicket, so the stored amount includes it, e.g.
