@@ -75,7 +75,7 @@ namespace com.telbeno.hardware.battery
 
         public BatteryStatus getBatteryStatus(int batteryNumber)
         {
-            // 0 maps to GOOD, any positive value to BAD, and a negative value throws.
+            // 0 maps to CORRECT, any positive value to LOW, and a negative value throws.
             int status = dpci_bat_get_status(batteryNumber);
             if (status == 0)
                 return BatteryStatus.CORRECT;

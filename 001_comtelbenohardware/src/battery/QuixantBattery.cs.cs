@@ -63,7 +63,7 @@ namespace com.telbeno.hardware.battery
                 break;
             }
 
-            // Two-bit codes: 1 is GOOD, 3 is BAD, and 0 or 2 is NOT_FOUND.
+            // Two-bit codes: 1 (good) is CORRECT, 3 (bad) is LOW, and 0 or 2 is NOT_FOUND.
             switch (status)
             {
             case 1:
@@ -71,7 +71,7 @@ namespace com.telbeno.hardware.battery
             case 3:
                 return BatteryStatus.LOW;
             default:
-                return BatteryStatus.LOW;
+                return BatteryStatus.NOT_FOUND;
             }
         }
 

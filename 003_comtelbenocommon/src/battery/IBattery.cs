@@ -9,7 +9,8 @@ namespace com.telbeno.common.battery
     {
         CORRECT,
         LOW,
-        ERROR
+        ERROR,
+        NOT_FOUND
     }
 
     public interface IBattery : HALInterface
