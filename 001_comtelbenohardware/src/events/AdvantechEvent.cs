@@ -135,7 +135,7 @@ namespace com.telbeno.hardware.events
                 case IDLP_EVENT_CODE_INTRUSION:
                 {
                     var hardwareEvent = new HardwareEvent(HardwareEvent.HardwareEventType.TAMPER_DETECTED, eventsDateTime);
-                    _ioEvents.dispatch(IOEventType.HARDWARE_RESET, hardwareEvent);
+                    _ioEvents.dispatch(IOEventType.HARDWARE_EVENT, hardwareEvent);
 
                     break;
                 }
@@ -238,21 +238,21 @@ namespace com.telbeno.hardware.events
                 {
                     var cabinetGenericDoorDetected =
                         new HardwareEvent(HardwareEvent.HardwareEventType.TAMPER_DETECTED, eventsDateTime);
-                    _ioEvents.dispatch(IOEventType.HARDWARE_RESET, cabinetGenericDoorDetected);
+                    _ioEvents.dispatch(IOEventType.HARDWARE_EVENT, cabinetGenericDoorDetected);
 
                     break;
                 }
                 case IDLP_EVENT_CODE_INTRUSION_CABINET_SIDE_DOOR_TAMPERED:
                 {
                     var hardwareEvent = new HardwareEvent(HardwareEvent.HardwareEventType.TAMPER_DETECTED, eventsDateTime);
-                    _ioEvents.dispatch(IOEventType.HARDWARE_RESET, hardwareEvent);
+                    _ioEvents.dispatch(IOEventType.HARDWARE_EVENT, hardwareEvent);
 
                     break;
                 }
                 case IDLP_EVENT_CODE_INTRUSION_OPERATOR_MENU_DOOR_TAMPERED:
                 {
                     var operatorMenuDoorTampered = new HardwareEvent(HardwareEvent.HardwareEventType.TAMPER_DETECTED, eventsDateTime);
-                    _ioEvents.dispatch(IOEventType.HARDWARE_RESET, operatorMenuDoorTampered);
+                    _ioEvents.dispatch(IOEventType.HARDWARE_EVENT, operatorMenuDoorTampered);
 
                     break;
                 }
@@ -260,14 +260,14 @@ namespace com.telbeno.hardware.events
                 {
                     var cabinetGenericDoorDetected =
                         new HardwareEvent(HardwareEvent.HardwareEventType.TAMPER_DETECTED, eventsDateTime);
-                    _ioEvents.dispatch(IOEventType.HARDWARE_RESET, cabinetGenericDoorDetected);
+                    _ioEvents.dispatch(IOEventType.HARDWARE_EVENT, cabinetGenericDoorDetected);
 
                     break;
                 }
                 case IDLP_EVENT_CODE_INTRUSION_LOGIC_MENU_DOOR_TAMPERED:
                 {
                     var cabinetGenericDoorDetectedNow = new HardwareEvent(HardwareEvent.HardwareEventType.TAMPER_DETECTED, eventsDateTime);
-                    _ioEvents.dispatch(IOEventType.HARDWARE_RESET, cabinetGenericDoorDetectedNow);
+                    _ioEvents.dispatch(IOEventType.HARDWARE_EVENT, cabinetGenericDoorDetectedNow);
 
                     break;
                 }

@@ -327,7 +327,7 @@ namespace com.telbeno.hardware.events
                     {
                         var hardwareEvent = new HardwareEvent(HardwareEvent.HardwareEventType.TAMPER_DETECTED, now);
 
-                        eventManager.dispatch(IOEventType.HARDWARE_RESET, hardwareEvent);
+                        eventManager.dispatch(IOEventType.HARDWARE_EVENT, hardwareEvent);
                         break;
                     }
                 }

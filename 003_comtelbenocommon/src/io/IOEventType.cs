@@ -81,7 +81,12 @@ namespace com.telbeno.common.io {
 
         IO_ROM_ERROR_TILT_ERASED,
 
-        MEDIALAB
+        MEDIALAB,
+
+        /// <summary>
+        /// A HardwareEvent that is no reset: a tamper the cabinet's board reports.
+        /// </summary>
+        HARDWARE_EVENT
     }
 
 }
