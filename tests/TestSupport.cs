@@ -8,21 +8,21 @@ namespace Program.Tests
     public static class TestSupport
     {
         static readonly object gate = new object();
-        static string logFolder;
 
-        /// <summary>HydraLogger is configured once per process, as the cabinet does at its start.</summary>
+        /// <summary>
+        /// The folder HydraLogger writes to. It is configured once per process, as the cabinet does
+        /// at its start: by the cabinet's start where a run holds the cabinet's tests (they run
+        /// first), else here.
+        /// </summary>
         public static string LogFolder
         {
             get
             {
                 lock (gate)
                 {
-                    if (logFolder == null)
-                    {
-                        logFolder = NewFolder();
-                        HydraLogger.configure(logFolder, "test");
-                    }
-                    return logFolder;
+                    if (LoggerFactory.logDirectory == null)
+                        HydraLogger.configure(NewFolder(), "test");
+                    return LoggerFactory.logDirectory;
                 }
             }
         }

@@ -10,6 +10,7 @@ using com.telbeno.cabinet;
 using System.IO;
 using com.telbeno.cabinet.events;
 using com.telbeno.cabinet.fsm;
+using com.telbeno.common.log;
 using com.telbeno.common.persistence;
 using UnityEngine;
 using Cab = com.telbeno.cabinet.Cabinet;
@@ -49,8 +50,10 @@ namespace Program.Tests.Cabinet
                 started = true;
                 if (Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH") == null)
                     Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", TestSupport.NewFolder());
-                // CabinetMain moves the log under the data folder: kept inside the run's log folder.
-                Environment.SetEnvironmentVariable("UNITY_DATA_DIR", TestSupport.LogFolder);
+                // CabinetMain configures the log under the data folder, the one configure of the run.
+                if (LoggerFactory.logDirectory != null)
+                    throw new InvalidOperationException("The log is configured before the cabinet starts: the cabinet's tests run first.");
+                Environment.SetEnvironmentVariable("UNITY_DATA_DIR", TestSupport.NewFolder());
                 string profiles = Path.Combine(Application.streamingAssetsPath, "profiles");
                 Directory.CreateDirectory(profiles);
                 File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "StreamingAssets", "profiles", "hal_devel.json"),

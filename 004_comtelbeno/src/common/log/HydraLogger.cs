@@ -167,19 +167,14 @@ namespace com.telbeno.common.log
             basename = Path.Combine(directory, prefix);
             LoggerFactory.logDirectory = directory;
 
-            // A second configure only moves the files: the pool and its one flusher stay.
-            if (!isConfigured)
-                for(int i = 0; i < MAX_LOGS_BEFORE_BLOCKING; i++)
-                    logDataCircularPool[i] = new LogData();
+            for(int i = 0; i < MAX_LOGS_BEFORE_BLOCKING; i++)
+                logDataCircularPool[i] = new LogData();
 
             createLogFile();
 
-            if (!isConfigured)
-            {
-                flusher = new Thread(FlushLoop);
-                flusher.IsBackground = true;
-                flusher.Start();
-            }
+            flusher = new Thread(FlushLoop);            
+            flusher.IsBackground = true;
+            flusher.Start();
 
             isConfigured = true;
         }
