@@ -58,7 +58,7 @@ namespace com.telbeno.cabinet.fsm
             // avoided.
             if (!Cabinet.networkPoll.PoolingEnabled)
             {
-                Cabinet.networkPoll.StartPolling();
+                Cabinet.networkPoll.StartPolling("session_token", Cabinet.model.session_token);
             }
 
 
