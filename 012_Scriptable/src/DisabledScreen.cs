@@ -281,7 +281,7 @@ public class DisabledScreen : GameTerminalScreen<DisabledScreen>
         anim.SetBool("open", true);
 
         // TILT_CONFIRMATION is held only while the button is expanded; RetreatCashout exits it.
-        // A knob movement in this context opens the cashout screen.
+        // A button press in this context opens the cashout screen.
         if (!hardwareControl.containsAny(ControlContext.TILT_CONFIRMATION))
             hardwareControl.contextEnter(ControlContext.TILT_CONFIRMATION, OntTiltConfirmationControlEvent);
     }
@@ -511,7 +511,7 @@ public class DisabledScreen : GameTerminalScreen<DisabledScreen>
         }
         else
         {
-            // With nothing to show, DEVICE_DISABLED entries are removed from the set.
+            // With nothing to show, TERMINAL_DISABLED entries are removed from the set.
             disableReasons.RemoveWhere(r => r.type == CabinetDisableReasonType.TERMINAL_DISABLED);
         }
 

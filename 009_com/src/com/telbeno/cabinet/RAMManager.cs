@@ -7,7 +7,8 @@ using System.Collections.Generic;
 
 namespace com.telbeno.cabinet {
     /// <summary>
-    /// Front for secure storage: meters go to the meter API and play recall goes to the audit log.
+    /// Front for secure storage: meters go to the meter API; events, plays, auth errors, vouchers
+    /// and invalid checksums go to the audit log.
     /// </summary>
     public class RAMManager {
         private static readonly ILog logger = LoggerFactory.getLogger (typeof (RAMManager));
