@@ -10,6 +10,7 @@ using com.telbeno.cabinet;
 using System.IO;
 using com.telbeno.cabinet.events;
 using com.telbeno.cabinet.fsm;
+using com.telbeno.common.log;
 using com.telbeno.common.persistence;
 using UnityEngine;
 using Cab = com.telbeno.cabinet.Cabinet;
@@ -49,9 +50,12 @@ namespace Program.Tests.Cabinet
                 started = true;
                 if (Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH") == null)
                     Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", TestSupport.NewFolder());
-                // The install folder apart; CabinetMain moves the log under the persistent data: kept inside the run's log folder.
+                // CabinetMain configures the log under the persistent data, the one configure of the run.
+                if (LoggerFactory.logDirectory != null)
+                    throw new InvalidOperationException("The log is configured before the cabinet starts: the cabinet's tests run first.");
+                // The install folder and the persistent data apart, as in a player.
                 Environment.SetEnvironmentVariable("UNITY_DATA_DIR", TestSupport.NewFolder());
-                Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_DIR", TestSupport.LogFolder);
+                Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_DIR", TestSupport.NewFolder());
                 string profiles = Path.Combine(Application.streamingAssetsPath, "profiles");
                 Directory.CreateDirectory(profiles);
                 File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "StreamingAssets", "profiles", "hal_devel.json"),
