@@ -56,6 +56,8 @@ namespace Program.Tests.Cabinet
                 File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "StreamingAssets", "profiles", "hal_devel.json"),
                     Path.Combine(profiles, "hal_devel.json"), true);
                 StartServer();
+                // The hardware simulator the HAL file's simulator devices talk to.
+                _ = Common.FakeSimulator.Shared;
                 // A fresh cabinet: the HAL file's secure storage folder (under the working folder) of an earlier run is not carried over.
                 if (Directory.Exists("SecureStorage")) Directory.Delete("SecureStorage", true);
 

@@ -16,14 +16,17 @@ namespace Program.Tests.Common
 {
     /// <summary>
     /// The hardware simulator's side of the bridge on loopback: it receives on 6969 what the
-    /// bridge sends and replies to the bridge on 6970.
+    /// bridge sends and replies to the bridge on 6970. One for the run, as the cabinet's devices
+    /// (the HAL file names the simulators) talk to it too.
     /// </summary>
-    sealed class FakeSimulator : IDisposable
+    sealed class FakeSimulator
     {
+        public static readonly FakeSimulator Shared = new FakeSimulator();
+
         readonly UdpClient socket = new UdpClient(new IPEndPoint(IPAddress.Loopback, 6969));
         public readonly ConcurrentQueue<string> received = new ConcurrentQueue<string>();
 
-        public FakeSimulator()
+        FakeSimulator()
         {
             socket.Client.ReceiveTimeout = 100;
             new System.Threading.Thread(() =>
@@ -54,10 +57,13 @@ namespace Program.Tests.Common
 
         public bool got(string message) => TestSupport.WaitFor(() => received.Contains(message), 3000);
 
-        public void Dispose() => socket.Close();
+        public void clear()
+        {
+            while (received.TryDequeue(out _)) { }
+        }
     }
 
-    public class SimulatorTests : IDisposable
+    public class SimulatorTests
     {
         readonly FakeSimulator simulator;
         readonly IOEventManager manager = new IOEventManager();
@@ -66,11 +72,10 @@ namespace Program.Tests.Common
         public SimulatorTests()
         {
             Assert.NotNull(TestSupport.LogFolder);
-            simulator = new FakeSimulator();
+            simulator = FakeSimulator.Shared;
+            simulator.clear();
             manager.registerCallback(e => events.Add(e));
         }
-
-        public void Dispose() => simulator.Dispose();
 
         /// <summary>Initializes the device with this test's event manager, and attaches it when asked.</summary>
         static T device<T>(T device, IOEventManager manager, object config = null, bool attach = true) where T : com.telbeno.common.hal.HALInterface

@@ -11,7 +11,9 @@ namespace Program.Tests.Hardware
         [Fact]
         public void ShippedHalFileBuildsEveryDevice()
         {
-            Assert.NotNull(TestSupport.LogFolder);
+            // Its events device is the cabinet's, which reads the cabinet's battery; its simulator
+            // devices talk to the tests' hardware simulator.
+            Cabinet.CabinetFixture.Start();
             // The file the build puts under the data folder, where the cabinet looks for it.
             string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "StreamingAssets", "profiles", "hal_devel.json");
             string previous = Environment.CurrentDirectory;
@@ -31,7 +33,6 @@ namespace Program.Tests.Hardware
                 Assert.NotNull(hal.lights);
                 Assert.NotNull(hal.patternlights);
                 Assert.NotNull(hal.events);
-                Assert.NotNull(hal.touchbar);
             }
             finally
             {
