@@ -153,7 +153,7 @@ namespace com.telbeno.cabinet.fsm
             { 
                 // Escrow opens cash-in. cashinStartTime marks it as in progress until one of the
                 // exit paths clears it.
-                case IOEventType.BILL_ESCROW_EVENT: 
+                case IOEventType.BILLACCEPTOR_ESCROWED: 
                     Cabinet.model.cashinStartTime = DateTime.Now;
                     Cabinet.hardwareControl.contextEnter (ControlContext.CASHIN);
                     Cabinet.gameFSM.DispatchEventInStates (GameEventType.GAME_STARTED_PROCESSING_BILL);
@@ -166,7 +166,7 @@ namespace com.telbeno.cabinet.fsm
                 case IOEventType.PROGRESSIVE_JACKPOT_TILT_UPDATED:
                     GameTiltStatusSender.instance.sendTiltStatus ();
                     break;
-                case IOEventType.BILL_STATUS_CHANGED: 
+                case IOEventType.BILLACCEPTOR_STATUS: 
                     // Data must be a BillAcceptorStatus, because the cast throws on any other
                     // type.
                     var billAcceptorStatus = (BillAcceptorStatus)ioEvent.Data;
@@ -217,24 +217,25 @@ namespace com.telbeno.cabinet.fsm
                     }
                     lastBillAcceptorEnabledState = Cabinet.FSM.currentStateName;
                     break;
-                case IOEventType.BILL_STACKED_EVENT:
+                case IOEventType.BILLACCEPTOR_STACKED:
                     this.stackedBillState ();    
                     break;
                 // Items reported as stacked at power-up mark the current bill state Stacked, like
                 // a normal stack.
-                case IOEventType.BILL_STACKED_DURING_POWERUP: 
-                case IOEventType.VOUCHER_STACKED_DURING_POWERUP:
+                case IOEventType.BILLACCEPTOR_BILL_IN_STACKER: 
+                case IOEventType.BILLACCEPTOR_VOUCHER_IN_STACKER:
                     logger.DEBUG (LogCategory.HAL, "Bill or voucher was stacked during power up");
                     this.stackedBillState ();
                     break;
-                case IOEventType.BILL_RETURNED_EVENT:
-                    int amount = (int)ioEvent.Data;
+                // The drivers report a returned bill with no data (only the simulator sends its
+                // amount, which nothing here uses).
+                case IOEventType.BILLACCEPTOR_BILL_IN_RETURN:
                     this.stackedBillState ();    
                     break;
-                case IOEventType.TICKET_PRINTED: 
+                case IOEventType.TICKETPRINTER_SUCCESS: 
                     PrinterHelper.updateSuccessPrintStats ();
                     break;
-                case IOEventType.TICKET_PRINT_FAILED:
+                case IOEventType.TICKETPRINTER_ERROR:
                     PrinterHelper.updateFailedPrintStats((TicketPrinterStatus)ioEvent.Data, offline: false);
                     // Only failed reprints are written to the historical log. Failed first prints
                     // are only counted in the print stats above.
@@ -270,7 +271,7 @@ namespace com.telbeno.cabinet.fsm
                 case IOEventType.BILLACCEPTOR_RETURN_ESCROWED_BILL:
                     Cabinet.HAL.billacceptor.returnBill ();
                     break;
-                case IOEventType.BILL_RETURNED_EVENT: 
+                case IOEventType.BILLACCEPTOR_BILL_IN_RETURN: 
                     getOutCashinBecauseOfRejection();
                     break; 
                 case IOEventType.BILLACCEPTOR_CASHBOX_OPEN:

@@ -256,22 +256,22 @@ namespace com.telbeno.cabinet.fsm
             handleCommonIOEvents(ioEvent);
             switch (ioEvent.EventType)
             {
-                case IOEventType.TICKET_PRINTED:
+                case IOEventType.TICKET_PRINTER_CONFIRM_TICKET_PRINTED:
                     PrinterHelper.confirmToServerTicketWasPrinted();
                     break;
-                case IOEventType.TICKET_PRINT_FAILED:
+                case IOEventType.TICKET_PRINTER_TICKET_PRINTING_FAILED:
                     var status = (TicketPrinterStatus)ioEvent.Data;
                     updateStatus($"Failed to print: {status}");
                     // A failed print is still confirmed to the server so the workflow does not
                     // stall waiting on it.
                     PrinterHelper.confirmToServerTicketWasPrinted();
                     break;
-                case IOEventType.BILL_ESCROW_EVENT:
-                case IOEventType.VOUCHER_ESCROW_EVENT:
+                case IOEventType.ASSET_DATA_BILL_INSERTED:
+                case IOEventType.ASSET_DATA_TICKET_INSERTED:
                     // A bill or ticket inserted jumps straight to WAIT_DROP_END from any phase.
                     processNextState(DropPhase.WAIT_DROP_END);
                     break;
-                case IOEventType.BILL_STATUS_CHANGED:
+                case IOEventType.BILL_ACCEPTOR_EVENT_STATE_CHANGE:
                     // Failure is read as "stacker out". Both flags latch: opened becomes true on
                     // the first Failure, and closed on the first non-Failure after that.
                     var state = (BillAcceptorStatus)ioEvent.Data;

@@ -59,7 +59,7 @@ namespace com.telbeno.cabinet.fsm
 
             switch (ioEvent.EventType)
             {
-                case IOEventType.BILL_ESCROW_EVENT:
+                case IOEventType.BILLVALIDATOR_CASHIN:
                     TicketPrinterStatus printerSts = Cabinet.HAL.ticketprinter.status();
                     // A bill is returned if a cashout context is active. This is checked before
                     // any printer status.
@@ -100,7 +100,7 @@ namespace com.telbeno.cabinet.fsm
                         Cabinet.HAL.billacceptor.holdBill();
                     }
                     break;
-                case IOEventType.VOUCHER_ESCROW_EVENT:
+                case IOEventType.TICKET_IN:
 
                     // Vouchers are taken only when tito is exactly 1. Any other value shows an
                     // alert and returns the voucher.
