@@ -76,7 +76,8 @@ namespace Program.Tests.Cabinet
                 Cab.model.audioCheck.Value = true;
                 Cab.gameFSM = GameFSM.AddToScene(go.transform);
                 Cab.gameEvents.registerCallback(e => GameEvents.Enqueue(e.EventType));
-                Cab.gameEvents.dispatch(GameEventType.CABINET_START_HAL);
+                // GameTerminal.Start's signal, which starts the diagnostic.
+                Cab.gameEvents.dispatch(GameEventType.GAME_ENABLED_READY_TO_INIT);
                 RunUntil(() => GameEvents.Contains(GameEventType.GAME_START_HAL_SUCCEEDED) || GameEvents.Contains(GameEventType.GAME_START_HAL_ERROR));
             }
         }

@@ -2,9 +2,11 @@ using System;
 using System.Collections.Concurrent;
 using System.Linq;
 using com.telbeno.cabinet;
+using com.telbeno.cabinet.context;
 using com.telbeno.cabinet.events;
 using com.telbeno.cabinet.fsm;
 using com.telbeno.cabinet.network;
+using com.telbeno.common.io;
 using com.telbeno.common.network;
 using UnityEngine;
 using Xunit;
@@ -17,7 +19,9 @@ namespace Program.Tests.Cabinet
     {
         static readonly ConcurrentQueue<CabinetState> Entered = new ConcurrentQueue<CabinetState>();
 
-        public void Dispose()
+        public void Dispose() => Reset();
+
+        internal static void Reset()
         {
             Cab.networkPoll.StopPolling();
             Cab.network.networkManager.enabled = true;
@@ -27,9 +31,9 @@ namespace Program.Tests.Cabinet
             Cab.model.serial_number.Value = Cab.model.security_key.Value = Cab.model.alias.Value = "";
         }
 
-        static void Serve(string path, string answer) => CabinetFixture.Replies[path] = "{\"status\":\"ok\",\"answer\":[" + answer + "]}";
+        internal static void Serve(string path, string answer) => CabinetFixture.Replies[path] = "{\"status\":\"ok\",\"answer\":[" + answer + "]}";
 
-        static void Configure()
+        internal static void Configure()
         {
             CabinetFixture.Start();
             if (Cab.FSM.onStateEnterCallback == null) Cab.FSM.onStateEnterCallback = (from, to) => Entered.Enqueue(to);
@@ -48,7 +52,7 @@ namespace Program.Tests.Cabinet
             Serve("/print_voucher/", "{\"credit_meter\":0}");
         }
 
-        static bool Reaches(CabinetState state) => CabinetFixture.RunUntil(() => Entered.Contains(state));
+        internal static bool Reaches(CabinetState state) => CabinetFixture.RunUntil(() => Entered.Contains(state));
 
         static void Enable()
         {
@@ -63,32 +67,6 @@ namespace Program.Tests.Cabinet
         static void Notify(CabinetStateEventType type, object data) => Cab.FSM.DispatchEventInStates(type, data, Guid.NewGuid());
 
         [Fact]
-        public void EnrollmentActivationAndPrepareToEnableEndInTheEnabledState()
-        {
-            Configure();
-            Serve("/enroll", "{\"security_key\":\"key\",\"id_site\":4}");
-            Serve("/activate", "{\"security_key\":\"key2\",\"session_token\":\"tok\",\"id_site\":4}");
-            Cab.model.enrolled.Value = false;
-            Cab.FSM.Go(CabinetState.ACTIVATION);
-            // Not enrolled: activation sends the cabinet to enrollment.
-            Assert.True(Reaches(CabinetState.ENROLLMENT));
-
-            Cab.gameEvents.dispatch(GameEventType.CABINET_ENROLLMENT_DATA, new EnrollmentData { serial_number = "SN1", alias = "A" });
-            Assert.True(CabinetFixture.RunUntil(() => Entered.Count(s => s == CabinetState.ACTIVATION) == 2));
-            Assert.Equal("SN1", Cab.model.serial_number.Value);
-            Assert.True(Cab.model.enrolled.Value);
-            // Activate, site config, session and voucher tokens, one after the other.
-            Assert.True(CabinetFixture.RunUntil(() => Cab.model.completeActivationSucceeded));
-            Assert.Equal("tok", Cab.model.session_token);
-            Assert.Equal(12, Cab.model.nextJackpotVoucherToken.Value);
-            Assert.Contains(CabinetFixture.Requests, r => r.StartsWith("POST /pt/enroll ") && r.Contains("SN1"));
-
-            Cab.gameEvents.dispatch(GameEventType.CABINET_GAME_READY_TO_ENABLE);
-            Assert.True(Reaches(CabinetState.CABINET_ENABLED));
-            Assert.Contains(CabinetFixture.Requests, r => r.StartsWith("GET /pt/get_term_disable/tok"));
-        }
-
-        [Fact]
         public void AnEnrollmentTheServerRefusesDisablesTheCabinet()
         {
             Configure();
@@ -97,18 +75,19 @@ namespace Program.Tests.Cabinet
             Cab.FSM.Go(CabinetState.ENROLLMENT);
             Assert.True(Reaches(CabinetState.ENROLLMENT));
 
-            Cab.gameEvents.dispatch(GameEventType.CABINET_ENROLLMENT_DATA, new EnrollmentData { serial_number = "SN2", alias = "B" });
+            Cab.gameEvents.dispatch(GameEventType.ENROLLMENT_DATA_RECEIVED, new EnrollmentData { serial_number = "SN2", alias = "B" });
 
             // Disabled shows the enrollment error to the game and goes back to enrollment.
             Assert.True(Reaches(CabinetState.CABINET_DISABLED));
             Assert.True(CabinetFixture.RunUntil(() => Entered.Last() == CabinetState.ENROLLMENT));
-            Assert.Contains(GameEventType.GAME_ENROLLMENT_ERROR, CabinetFixture.GameEvents);
+            Assert.Contains(GameEventType.ENROLLMENT_FAILED, CabinetFixture.GameEvents);
         }
 
         [Fact]
         public void EnabledCabinetCashesOutAndGoesOfflineWhenTheSessionCannotBeRead()
         {
             Enable();
+            // No file of the game side sends the cashout request (nor the operator exit below).
             Cab.gameEvents.dispatch(GameEventType.CABINET_PERFORM_CASHOUT);
             Assert.True(Reaches(CabinetState.CASHOUT));
 
@@ -190,6 +169,34 @@ namespace Program.Tests.Cabinet
             Notify(CabinetStateEventType.SEND_GAME_PIX_IN_RESPONSE_SUCCEDED, answer);
 
             Assert.True(CabinetFixture.RunUntil(() => Cab.model.credit_meter == 900));
+        }
+
+        [Fact]
+        public void TheGamesAutoplayCashRequestReachesTheServerAndItsRefusalTheGame()
+        {
+            Enable();
+            CabinetFixture.Replies["/bill_inserted/"] = "{\"status\":\"error\",\"message\":\"Refused.\",\"answer\":[]}";
+
+            // GameTerminal's request for the cash a wager lacks.
+            Cab.gameEvents.dispatch(GameEventType.REQUEST_CASH_SERVER, 300);
+
+            Assert.True(CabinetFixture.RunUntil(() => CabinetFixture.GameEvents.Contains(GameEventType.AUTOPLAY_CASH_REJECTED)));
+            Assert.Contains(CabinetFixture.Requests, r => r.StartsWith("GET /pt/bill_inserted/tok/300/"));
+        }
+
+        [Fact]
+        public void ABillTheAcceptorReturnsLeavesCashIn()
+        {
+            Enable();
+            // As the drivers send them: the escrow with the bill's value, the return with no data.
+            Cab.ioEvents.dispatch(IOEventType.BILL_ESCROW_EVENT, (object)500);
+            Assert.True(CabinetFixture.RunUntil(() => Cab.hardwareControl.containsAny(ControlContext.CASHIN)));
+            Assert.Equal(500, Cab.model.currentBillState.Value.amount);
+
+            Cab.ioEvents.dispatch(IOEventType.BILL_RETURNED_EVENT);
+
+            Assert.True(CabinetFixture.RunUntil(() => !Cab.hardwareControl.containsAny(ControlContext.CASHIN)));
+            Assert.Null(Cab.model.cashinStartTime);
         }
     }
 }

@@ -19,9 +19,9 @@ namespace Program.Tests.Game
             UnityEngine.PlayerLoopDriver.Step();
             Assert.Equal(GameState.INVALID, Cab.gameFSM.getCurrentState().getState());
 
-            // A door change ends the cashout: outside the lobby, back to play (and on to its idle).
+            // The cabinet's disable ends the cashout: outside the lobby, back to play (and on to its idle).
             Cab.gameFSM.transition(GameState.CASHOUT);
-            Cab.gameEvents.dispatch(GameEventType.DOOR_ACTIVE, null);
+            Cab.gameEvents.dispatch(GameEventType.GAME_CABINET_DISABLED, null);
             Assert.True(CabinetFixture.RunUntil(() => Cab.gameFSM.getCurrentState().getState() == GameState.PLAY || Cab.gameFSM.getCurrentState().getState() == GameState.BASE_GAME_IDLE));
 
             // In the bonus, a lobby request outside drop mode only marks it.
@@ -31,6 +31,10 @@ namespace Program.Tests.Game
             Cab.gameFSM.ProcessEvents();
             Assert.True(Cab.gameModel.lobbyRequested);
             Assert.Equal(GameState.BONUS_PLAYING, Cab.gameFSM.getCurrentState().getState());
+
+            // The controller's bonus end returns the bonus to base playing.
+            Cab.gameFSM.DispatchEventInStates(GameEventType.BONUS_END);
+            Assert.True(CabinetFixture.RunUntil(() => Cab.gameFSM.getCurrentState().getState() == GameState.BASE_GAME_PLAYING));
         }
     }
 }

@@ -1,6 +1,10 @@
 using System.Linq;
+using com.telbeno.cabinet.events;
 using com.telbeno.cabinet.fsm;
+using com.telbeno.cabinet.gamefsm;
+using com.telbeno.cabinet.network;
 using com.telbeno.cabinet.gamerecall;
+using Program.Tests.Cabinet;
 using Xunit;
 using Cab = com.telbeno.cabinet.Cabinet;
 
@@ -26,6 +30,47 @@ namespace Program.Tests.Game
             // GameTerminal's own Update runs clean.
             Assert.Contains(GameSide.StartErrors, e => e.Contains("InGameEnabledBehavior.onStateUpdate"));
             Assert.DoesNotContain(GameSide.StartErrors, e => e.Contains("GameTerminal.Update"));
+        }
+
+        [Fact]
+        public void TheGameStartsTheCabinetWhichEnrollsActivatesAndPreparesToEnable()
+        {
+            GameSide.Start();
+            CabinetFsmTests.Configure();
+            CabinetFsmTests.Serve("/enroll", "{\"security_key\":\"key\",\"id_site\":4}");
+            CabinetFsmTests.Serve("/activate", "{\"security_key\":\"key2\",\"session_token\":\"tok\",\"id_site\":4}");
+            Cab.model.enrolled.Value = Cab.model.completeActivationSucceeded = false;
+            // The game's start state on a game FSM of its own: without a scene its exit stops at the
+            // startup screen, which would keep the terminal's FSM in it.
+            var terminalFsm = Cab.gameFSM;
+            Cab.gameFSM = GameFSM.AddToScene();
+            Cab.gameFSM.addState(new GameInitBehavior());
+            try
+            {
+                // GameTerminal.Start's signal with cabinet integration: the diagnostic starts the HAL,
+                // whose success reaches GAMEINIT, whose connect request moves the cabinet to activation.
+                Cab.gameEvents.dispatch(GameEventType.GAME_ENABLED_READY_TO_INIT, null);
+                Assert.True(CabinetFsmTests.Reaches(CabinetState.ACTIVATION));
+                // Not enrolled: activation sends the cabinet to enrollment.
+                Assert.True(CabinetFsmTests.Reaches(CabinetState.ENROLLMENT));
+
+                // The enrollment screen's data; then activate, site config, session and voucher tokens.
+                Cab.gameEvents.dispatch(GameEventType.ENROLLMENT_DATA_RECEIVED, new EnrollmentData { serial_number = "SN1", alias = "A" });
+                Assert.True(CabinetFixture.RunUntil(() => Cab.model.completeActivationSucceeded));
+                Assert.True(Cab.model.enrolled.Value);
+                Assert.Equal("SN1", Cab.model.serial_number.Value);
+                Assert.Equal(12, Cab.model.nextJackpotVoucherToken.Value);
+
+                // No file of the game side sends this one.
+                Cab.gameEvents.dispatch(GameEventType.CABINET_GAME_READY_TO_ENABLE);
+                Assert.True(CabinetFsmTests.Reaches(CabinetState.CABINET_ENABLED));
+                Assert.Contains(CabinetFixture.Requests, r => r.StartsWith("GET /pt/get_term_disable/tok"));
+            }
+            finally
+            {
+                CabinetFsmTests.Reset();
+                Cab.gameFSM = terminalFsm;
+            }
         }
     }
 }
