@@ -86,7 +86,25 @@ namespace com.telbeno.common.io {
         /// <summary>
         /// A HardwareEvent that is no reset: a tamper the cabinet's board reports.
         /// </summary>
-        HARDWARE_EVENT
+        HARDWARE_EVENT,
+
+        // The names the cabinet's states (009) read the bill acceptor's and the printer's events
+        // under: the same events the drivers send, with the same data.
+        BILLACCEPTOR_ESCROWED = BILL_ESCROW_EVENT,
+        BILLVALIDATOR_CASHIN = BILL_ESCROW_EVENT,
+        ASSET_DATA_BILL_INSERTED = BILL_ESCROW_EVENT,
+        TICKET_IN = VOUCHER_ESCROW_EVENT,
+        ASSET_DATA_TICKET_INSERTED = VOUCHER_ESCROW_EVENT,
+        BILL_ACCEPTOR_EVENT_STATE_CHANGE = BILL_STATUS_CHANGED,
+        BILLACCEPTOR_STATUS = BILL_STATUS_CHANGED,
+        BILLACCEPTOR_STACKED = BILL_STACKED_EVENT,
+        BILLACCEPTOR_BILL_IN_STACKER = BILL_STACKED_DURING_POWERUP,
+        BILLACCEPTOR_VOUCHER_IN_STACKER = VOUCHER_STACKED_DURING_POWERUP,
+        BILLACCEPTOR_BILL_IN_RETURN = BILL_RETURNED_EVENT,
+        TICKETPRINTER_SUCCESS = TICKET_PRINTED,
+        TICKETPRINTER_ERROR = TICKET_PRINT_FAILED,
+        TICKET_PRINTER_CONFIRM_TICKET_PRINTED = TICKET_PRINTED,
+        TICKET_PRINTER_TICKET_PRINTING_FAILED = TICKET_PRINT_FAILED
     }
 
 }
