@@ -136,7 +136,7 @@ namespace com.telbeno.hardware
         protected void goToRecoveryMode(BillAcceptorStatus errorStatus)
         {
             currentStatus = errorStatus;
-            _eventManager.dispatch(IOEventType.BILL_STATUS_CHANGED, currentStatus);
+            _eventManager.dispatch(IOEventType.BILLACCEPTOR_STATUS, currentStatus);
 
             isRecoveryMode = true;
         }
@@ -189,7 +189,7 @@ namespace com.telbeno.hardware
                             returnBillRequested = false;
                             if (!internalReturnBill())
                             {
-                                _eventManager.dispatch(IOEventType.BILL_RETURNED_EVENT);
+                                _eventManager.dispatch(IOEventType.BILLACCEPTOR_BILL_RETURNED);
                             }
                         }
 
@@ -204,11 +204,11 @@ namespace com.telbeno.hardware
                             acceptBillInEscrowRequested = false;
                             if (internalAcceptEscrow())
                             {
-                                _eventManager.dispatch(IOEventType.BILL_ACCEPT_ESCROW_EVENT);
+                                _eventManager.dispatch(IOEventType.BILLACCEPTOR_BILL_ACCEPTED);
                             }
                             else
                             {
-                                _eventManager.dispatch(IOEventType.BILL_REJECTED_EVENT);
+                                _eventManager.dispatch(IOEventType.BILLACCEPTOR_BILL_REJECTED);
                             }
                         }
 
@@ -217,11 +217,11 @@ namespace com.telbeno.hardware
                             acceptBarcodeInEscrowRequested = false;
                             if (internalAcceptBarcodeEscrow())
                             {
-                                _eventManager.dispatch(IOEventType.BILL_ACCEPT_ESCROW_EVENT);
+                                _eventManager.dispatch(IOEventType.BILLACCEPTOR_BILL_ACCEPTED);
                             }
                             else
                             {
-                                _eventManager.dispatch(IOEventType.BILL_REJECTED_EVENT);
+                                _eventManager.dispatch(IOEventType.BILLACCEPTOR_BILL_REJECTED);
                             }
                         }
                         

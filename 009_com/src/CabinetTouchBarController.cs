@@ -53,7 +53,7 @@ public class CabinetTouchBarController : MonoBehaviour {
     ButtonInfo buttonInfo = new ButtonInfo();
     buttonInfo.name = name;
     buttonInfo.buttonAction = action;
-    buttonInfo.isPressed = (type == IOEventType.BUTTON_DOWN);
+    buttonInfo.isPressed = (type == IOEventType.MOUSE_BUTTON_DOWN);
 
     // configure must have run before the first tap, because dispatch goes through eventManager.
     eventManager.dispatch(new IOEvent(type, buttonInfo));
@@ -67,34 +67,34 @@ public class CabinetTouchBarController : MonoBehaviour {
   /// send nothing.
   /// </summary>
   public void OnCashoutMouseUp() {
-    sendButtonEvent(IOEventType.BUTTON_DOWN, "BUTTON1", ButtonAction.CASHOUT);
-    sendButtonEvent(IOEventType.BUTTON_UP, "BUTTON1", ButtonAction.CASHOUT);
+    sendButtonEvent(IOEventType.MOUSE_BUTTON_DOWN, "BUTTON1", ButtonAction.CASHOUT);
+    sendButtonEvent(IOEventType.MOUSE_BUTTON_UP, "BUTTON1", ButtonAction.CASHOUT);
   }
 
   public void OnSelectMouseDown() {
   }
 
   public void OnSelectMouseUp() {
-    sendButtonEvent(IOEventType.BUTTON_DOWN, "BUTTON3", ButtonAction.SPIN);
-    sendButtonEvent(IOEventType.BUTTON_UP, "BUTTON3", ButtonAction.SPIN);
+    sendButtonEvent(IOEventType.MOUSE_BUTTON_DOWN, "BUTTON3", ButtonAction.SPIN);
+    sendButtonEvent(IOEventType.MOUSE_BUTTON_UP, "BUTTON3", ButtonAction.SPIN);
   }
 
   public void OnChangeWagerMouseDown() {
   }
 
   public void OnChangeWagerMouseUp() {
-    sendButtonEvent(IOEventType.BUTTON_DOWN, "BUTTON4", ButtonAction.WAGER_CHANGE);
-    sendButtonEvent(IOEventType.BUTTON_UP, "BUTTON4", ButtonAction.WAGER_CHANGE);
+    sendButtonEvent(IOEventType.MOUSE_BUTTON_DOWN, "BUTTON4", ButtonAction.WAGER_CHANGE);
+    sendButtonEvent(IOEventType.MOUSE_BUTTON_UP, "BUTTON4", ButtonAction.WAGER_CHANGE);
   }
 
   public void OnMenuMouseUp() {
-    sendButtonEvent(IOEventType.BUTTON_DOWN, "BUTTON5", ButtonAction.MENU);
-    sendButtonEvent(IOEventType.BUTTON_UP, "BUTTON5", ButtonAction.MENU);
+    sendButtonEvent(IOEventType.MOUSE_BUTTON_DOWN, "BUTTON5", ButtonAction.MENU);
+    sendButtonEvent(IOEventType.MOUSE_BUTTON_UP, "BUTTON5", ButtonAction.MENU);
   }
 
   public void OnGameInfoMouseUp() {
-    sendButtonEvent(IOEventType.BUTTON_DOWN, "BUTTON6", ButtonAction.GAMEINFO);
-    sendButtonEvent(IOEventType.BUTTON_UP, "BUTTON6", ButtonAction.GAMEINFO);
+    sendButtonEvent(IOEventType.MOUSE_BUTTON_DOWN, "BUTTON6", ButtonAction.GAMEINFO);
+    sendButtonEvent(IOEventType.MOUSE_BUTTON_UP, "BUTTON6", ButtonAction.GAMEINFO);
   }
 
   public void hideMode() {

@@ -129,29 +129,29 @@ public class DiagnosticsPanel : OperatorPanel
     {
         switch (obj.EventType)
         {
-            case IOEventType.BUTTON_DOWN:
+            case IOEventType.Button_Pressed:
                 // Each cast assumes the payload type for that event; any other payload throws
                 // InvalidCastException.
                 var buttonInfoLogicElevator = (com.telbeno.common.button.ButtonInfo)obj.Data;
                 UpdateButton(buttonInfoLogicElevator.name, true);
                 break;
-            case IOEventType.BUTTON_UP:
+            case IOEventType.Button_Released:
                 var buttonInfo = (com.telbeno.common.button.ButtonInfo)obj.Data;
                 UpdateButton(buttonInfo.name, false);
                 break;
-            case IOEventType.DOOR_CLOSED_EVENT:
+            case IOEventType.Door_Closed:
                 var doorType = (com.telbeno.common.model.DoorType)obj.Data;
                 UpdateDoor(doorType, true);
                 break;
-            case IOEventType.DOOR_OPENED_EVENT:
+            case IOEventType.Door_Opened:
                 doorType = (com.telbeno.common.model.DoorType)obj.Data;
                 UpdateDoor(doorType, false);
                 break;
-            case IOEventType.BILL_STATUS_CHANGED:
+            case IOEventType.BillAcceptor_Status:
                 var bvStatus = (BillAcceptorStatus)obj.Data;
                 UpdateBillAcceptorText(bvStatus);
                 break;
-            case IOEventType.BATTERY_STATUS_CHANGED:
+            case IOEventType.BatteryStatusChange:
                 var batteryStatusEvent = (com.telbeno.common.model.BatteryStatusChangeEvent)obj.Data;
                 UpdateBatteryText(batteryStatusEvent.batteryNumber, batteryStatusEvent.status);
                 break;

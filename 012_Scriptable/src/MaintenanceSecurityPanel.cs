@@ -250,10 +250,10 @@ public class MaintenanceSecurityPanel : OperatorPanel
     {
         switch (obj.EventType)
         {
-            case IOEventType.TICKET_PRINTED:
+            case IOEventType.PRINT_FINISH:
                 printStatus.text = "TICKET PRINTED";
                 break;
-            case IOEventType.TICKET_PRINT_FAILED:
+            case IOEventType.PRINT_ERROR:
                 printStatus.text = "ERROR ON PRINTING";
                 break;
         }

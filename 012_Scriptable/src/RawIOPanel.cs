@@ -59,7 +59,7 @@ public class RawIOPanel : OperatorPanel
 
     private void OnIOEvent(IOEvent obj)
     {
-        if (obj.EventType == IOEventType.PORT_STATE_CHANGED)
+        if (obj.EventType == IOEventType.PORT_CHANGED)
         {
             PortInfo newPortInfo = (PortInfo)obj.Data;
             updatePort(newPortInfo);

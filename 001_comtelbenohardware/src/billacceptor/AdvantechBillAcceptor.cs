@@ -196,7 +196,7 @@ namespace com.telbeno.hardware.billacceptor
                     // once, so it is not lost across a reconnect.
                     if (statusCode == ID003Constants.DGI003_STATUS.STATUS_VEND_VALID || statusCode == ID003Constants.DGI003_STATUS.POWER_BILL_IN_STACKER)
                     {
-                        _eventManager.dispatch(IOEventType.BILL_STACKED_DURING_POWERUP, currentStatus.Data);
+                        _eventManager.dispatch(IOEventType.BILLACCEPTOR_BILLINSTACKER, currentStatus.Data);
                     }
 
                     return true;
@@ -318,7 +318,7 @@ namespace com.telbeno.hardware.billacceptor
                     }
                     if (!isSuccess(result, answectBytes))
                     {
-                        _eventManager.dispatch(IOEventType.BILL_RETURN_FAILED);
+                        _eventManager.dispatch(IOEventType.BILLACCEPTOR_ERROR_RETURNING);
                     }
                 }
                 if (acceptEscrowRequested)
@@ -332,11 +332,11 @@ namespace com.telbeno.hardware.billacceptor
                     }
                     if (isSuccess(result, answectBytes))
                     {
-                        _eventManager.dispatch(IOEventType.BILL_ACCEPT_ESCROW_EVENT);
+                        _eventManager.dispatch(IOEventType.BILLACCEPTOR_ESCROW_ACCEPTED);
                     }
                     else
                     {
-                        _eventManager.dispatch(IOEventType.BILL_ACCEPT_ESCROW_FAILED);
+                        _eventManager.dispatch(IOEventType.BILLACCEPTOR_ERROR_ESCROW_ACCEPT);
                     }
                 }
                 if (holdBillRequested)
@@ -409,7 +409,7 @@ namespace com.telbeno.hardware.billacceptor
                                 rejectingStartTime = DateTime.Now;
                                 break;
                             case ID003Constants.DGI003_STATUS.POWER_BILL_IN_STACKER:
-                                _eventManager.dispatch(IOEventType.BILL_STACKED_DURING_POWERUP, tmpStatus.Data);
+                                _eventManager.dispatch(IOEventType.BILLACCEPTOR_BILLINSTACKER, tmpStatus.Data);
                                 enabledConsistentState = false;
                                 newStatus = BillAcceptorStatus.NONE;
                                 break;
@@ -434,7 +434,7 @@ namespace com.telbeno.hardware.billacceptor
                             case ID003Constants.DGI003_STATUS.STATUS_ACCEPTING:
                                 enabledConsistentState = true;
                                 newStatus = BillAcceptorStatus.ACCEPTING;
-                                _eventManager.dispatch(IOEventType.BILL_ACCEPTING_EVENT);
+                                _eventManager.dispatch(IOEventType.BILLACCEPTOR_ACCEPTING);
                                 break;
 
                             case ID003Constants.DGI003_STATUS.STATUS_HOLDING:
@@ -449,7 +449,7 @@ namespace com.telbeno.hardware.billacceptor
                                 // as stacked. It stays at the last escrow value until the next
                                 // escrow.
                                 currentBillValue = toBillValue(tmpStatus.Data);
-                                _eventManager.dispatch(IOEventType.BILL_ESCROW_EVENT, currentBillValue);
+                                _eventManager.dispatch(IOEventType.BILLACCEPTOR_BILLINESCROW, currentBillValue);
                                 enabledConsistentState = true;
                                 break;
 
@@ -465,7 +465,7 @@ namespace com.telbeno.hardware.billacceptor
                                 // consistent flag lets a pending enable be sent again.
                                 if (isSuccess(ackResult))
                                 {
-                                    _eventManager.dispatch(IOEventType.BILL_STACKED_EVENT, currentBillValue);
+                                    _eventManager.dispatch(IOEventType.BILLACCEPTOR_BILLSTACKED, currentBillValue);
                                     enabledConsistentState = true;
                                 }
                                 else
@@ -491,9 +491,9 @@ namespace com.telbeno.hardware.billacceptor
                         // value.
                         if (newStatus != currentStatus)
                         {
-                            if(currentStatus == BillAcceptorStatus.REJECTING)_eventManager.dispatch(IOEventType.BILL_REJECTED_EVENT);
-                            else if(currentStatus == BillAcceptorStatus.RETURNING)_eventManager.dispatch(IOEventType.BILL_RETURNED_EVENT);
-                            else _eventManager.dispatch(IOEventType.BILL_STATUS_CHANGED, newStatus);
+                            if(currentStatus == BillAcceptorStatus.REJECTING)_eventManager.dispatch(IOEventType.BILLACCEPTOR_VEND_REJECT);
+                            else if(currentStatus == BillAcceptorStatus.RETURNING)_eventManager.dispatch(IOEventType.BILLACCEPTOR_VEND_RETURN);
+                            else _eventManager.dispatch(IOEventType.BILLACCEPTOR_STATUS, newStatus);
                             currentStatus = newStatus;
                         }
                     }
@@ -606,7 +606,7 @@ namespace com.telbeno.hardware.billacceptor
         private void goToRecoveryMode(BillAcceptorStatus errorStatus)
         {
             currentStatus = errorStatus;
-            _eventManager.dispatch(IOEventType.BILL_STATUS_CHANGED, currentStatus);
+            _eventManager.dispatch(IOEventType.BILLACCEPTOR_STATUS, currentStatus);
             enabledConsistentState = false;
             // Clearing the last status makes the first successful read after reconnect count as a
             // change, unless the device reports the default code.

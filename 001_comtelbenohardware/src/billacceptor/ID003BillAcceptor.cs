@@ -207,7 +207,7 @@ namespace com.telbeno.hardware.billacceptor
                     // on reconnect. The raw status Data byte is passed with the event.
                     if (statusEnum == ID003Constants.DGI003_STATUS.STATUS_VEND_VALID || statusEnum == ID003Constants.DGI003_STATUS.POWER_BILL_IN_STACKER)
                     {
-                        _eventManager.dispatch(com.telbeno.common.io.IOEventType.BILL_STACKED_DURING_POWERUP, status.Data);
+                        _eventManager.dispatch(com.telbeno.common.io.IOEventType.IO_BA_BILL_CURRENT, status.Data);
                     }
 
                     found = true;
@@ -354,7 +354,7 @@ namespace com.telbeno.hardware.billacceptor
                             // the RETURNING status change.
                             if (!isSuccess(code, data))
                             {
-                                _eventManager.dispatch(com.telbeno.common.io.IOEventType.BILL_RETURN_FAILED, null);
+                                _eventManager.dispatch(com.telbeno.common.io.IOEventType.IO_BA_RETURN_CURRENT_FAIL, null);
                             }
                         }
 
@@ -366,11 +366,11 @@ namespace com.telbeno.hardware.billacceptor
                             code = ID003Wrapper.id003_stack_1(handle, ref data);
                             if (isSuccess(code, data))
                             {
-                                _eventManager.dispatch(com.telbeno.common.io.IOEventType.BILL_ACCEPT_ESCROW_EVENT, null);
+                                _eventManager.dispatch(com.telbeno.common.io.IOEventType.IO_BA_ACCEPT_CURRENT_SUCCESS, null);
                             }
                             else
                             {
-                                _eventManager.dispatch(com.telbeno.common.io.IOEventType.BILL_ACCEPT_ESCROW_FAILED, null);
+                                _eventManager.dispatch(com.telbeno.common.io.IOEventType.IO_BA_ACCEPT_CURRENT_FAIL, null);
                             }
                         }
 
@@ -440,7 +440,7 @@ namespace com.telbeno.hardware.billacceptor
                                         break;
 
                                     case (int)ID003Constants.DGI003_STATUS.POWER_BILL_IN_STACKER:
-                                        _eventManager.dispatch(com.telbeno.common.io.IOEventType.BILL_STACKED_DURING_POWERUP, tmpStatus.Data);
+                                        _eventManager.dispatch(com.telbeno.common.io.IOEventType.IO_BA_BILL_CURRENT, tmpStatus.Data);
                                         notifyStatus = com.telbeno.common.io.BillAcceptorStatus.INITIALIZING;
                                         break;
 
@@ -460,7 +460,7 @@ namespace com.telbeno.hardware.billacceptor
 
                                     case (int)ID003Constants.DGI003_STATUS.STATUS_ACCEPTING:
                                         notifyStatus = com.telbeno.common.io.BillAcceptorStatus.ACCEPTING;
-                                        _eventManager.dispatch(com.telbeno.common.io.IOEventType.BILL_ACCEPTING_EVENT, null);
+                                        _eventManager.dispatch(com.telbeno.common.io.IOEventType.IO_BA_ACCEPTING, null);
                                         break;
 
                                     case (int)ID003Constants.DGI003_STATUS.STATUS_HOLDING:
@@ -480,14 +480,14 @@ namespace com.telbeno.hardware.billacceptor
                                             // number. An 18-digit value fits in a long, which
                                             // holds up to about 9.2e18.
                                             currentBarcode = Convert.ToInt64(System.Text.Encoding.UTF8.GetString(tmpStatus.x_data, 0, tmpStatus.x_data_len).Trim());
-                                            _eventManager.dispatch(com.telbeno.common.io.IOEventType.VOUCHER_ESCROW_EVENT, currentBarcode);
+                                            _eventManager.dispatch(com.telbeno.common.io.IOEventType.IO_BA_BARCODE_ESCROW, currentBarcode);
                                         }
                                         else
                                         {
                                             // The escrow value is kept so VEND_VALID can confirm
                                             // the same amount without reading it again.
                                             currentBillValue = toBillValue(tmpStatus.Data);
-                                            _eventManager.dispatch(com.telbeno.common.io.IOEventType.BILL_ESCROW_EVENT, currentBillValue);
+                                            _eventManager.dispatch(com.telbeno.common.io.IOEventType.IO_BA_BILL_ESCROW, currentBillValue);
                                         }
 
                                         break;
@@ -504,11 +504,11 @@ namespace com.telbeno.hardware.billacceptor
                                         {
                                             if (isProcessingBarcode)
                                             {
-                                                _eventManager.dispatch(com.telbeno.common.io.IOEventType.VOUCHER_STACKED_EVENT, currentBarcode);
+                                                _eventManager.dispatch(com.telbeno.common.io.IOEventType.IO_BA_BARCODE_CONFIRMED_ONCE, currentBarcode);
                                             }
                                             else
                                             {
-                                                _eventManager.dispatch(com.telbeno.common.io.IOEventType.BILL_STACKED_EVENT, currentBillValue);
+                                                _eventManager.dispatch(com.telbeno.common.io.IOEventType.IO_BA_BILL_CONFIRMED, currentBillValue);
                                             }
                                         }
                                         else
@@ -537,15 +537,15 @@ namespace com.telbeno.hardware.billacceptor
 
                                     if (currentStatus == com.telbeno.common.io.BillAcceptorStatus.REJECTING)
                                     {
-                                        _eventManager.dispatch(com.telbeno.common.io.IOEventType.BILL_REJECTED_EVENT, null);
+                                        _eventManager.dispatch(com.telbeno.common.io.IOEventType.IO_BA_BILL_REJECTED, null);
                                     }
                                     else if (currentStatus == com.telbeno.common.io.BillAcceptorStatus.RETURNING)
                                     {
-                                        _eventManager.dispatch(com.telbeno.common.io.IOEventType.BILL_RETURNED_EVENT, null);
+                                        _eventManager.dispatch(com.telbeno.common.io.IOEventType.IO_BA_BILL_RETURNED, null);
                                     }
                                     else
                                     {
-                                        _eventManager.dispatch(com.telbeno.common.io.IOEventType.BILL_STATUS_CHANGED, notifyStatus);
+                                        _eventManager.dispatch(com.telbeno.common.io.IOEventType.IO_BA_STATUS_CHANGED, notifyStatus);
                                     }
 
                                     currentStatus = notifyStatus;
@@ -680,7 +680,7 @@ namespace com.telbeno.hardware.billacceptor
         private void goToRecoveryMode(com.telbeno.common.io.BillAcceptorStatus errorStatus)
         {
             currentStatus = errorStatus;
-            _eventManager.dispatch(com.telbeno.common.io.IOEventType.BILL_STATUS_CHANGED, currentStatus);
+            _eventManager.dispatch(com.telbeno.common.io.IOEventType.IO_BA_STATUS_CHANGED, currentStatus);
             lastInternalStatus = new ID003Enums.DG_ID003_STATUS();
             isRecoveryMode = true;
         }

@@ -89,7 +89,7 @@ namespace com.telbeno.hardware.billacceptor {
 			// While _holdingBill is set, polls send HoldBill. Clearing it and polling here is what
 			// lets the held note go on. If that poll fails, the note is returned.
 			if ( !_validator.DoPoll() ) {
-				_eventManager.dispatch( IOEventType.BILL_ACCEPT_ESCROW_FAILED );
+				_eventManager.dispatch( IOEventType.BAR_ACCEPTOR_ESCROW_ERROR );
 				internalReturnBill();
 				return false;
 			}
@@ -124,7 +124,7 @@ namespace com.telbeno.hardware.billacceptor {
 			// BAR_ACCEPTOR_BILL_RETURNED is not dispatched as it is in internalReturnBill.
 			if ( !_validator.DoPoll() ) {
 				_holdingBill = false;
-				_eventManager.dispatch( IOEventType.BILL_ACCEPT_ESCROW_FAILED );
+				_eventManager.dispatch( IOEventType.BAR_ACCEPTOR_ESCROW_ERROR );
 				_validator.ReturnNote();
 				return false;
 			}
@@ -141,7 +141,7 @@ namespace com.telbeno.hardware.billacceptor {
 					_holdingBill = false;
 					logger.DEBUG( LogCategory.HARDWARE, "Bill hold timeout" );
 					if ( _validator.ReturnNote() ) {
-						_eventManager.dispatch( IOEventType.BILL_RETURNED_EVENT );
+						_eventManager.dispatch( IOEventType.BAR_ACCEPTOR_BILL_HELD_TO_ESCROW_TIMEOUT );
 					}
 					// The timeout counts as a handled poll even if ReturnNote failed. The timeout
 					// event is dispatched only when the return succeeded.
@@ -209,7 +209,7 @@ namespace com.telbeno.hardware.billacceptor {
 
 							internalHoldBill();
 							currentBillValue = value;
-							_eventManager.dispatch( IOEventType.BILL_ESCROW_EVENT, currentBillValue );
+							_eventManager.dispatch( IOEventType.BAR_ACCEPTOR_ESCROWED, currentBillValue );
 						} else {
 							pollStatus = BillAcceptorStatus.ACCEPTING;
 						}
@@ -233,14 +233,14 @@ namespace com.telbeno.hardware.billacceptor {
 						_holdingBill = false;
 						_validator.QueryRejection();
 						pollStatus = BillAcceptorStatus.REJECTING;
-						_eventManager.dispatch( IOEventType.BILL_REJECTED_EVENT, null );
+						_eventManager.dispatch( IOEventType.BAR_ACCEPTOR_BILL_REJECTED, null );
 						break;
 					case EVT_STACKING:
 						_holdingBill = false;
 						break;
 					case EVT_STACKED_SUCCESS:
 						_holdingBill = false;
-						_eventManager.dispatch( IOEventType.BILL_STACKED_EVENT, currentBillValue );
+						_eventManager.dispatch( IOEventType.BAR_ACCEPTOR_STACKED, currentBillValue );
 						logger.INFO( LogCategory.HARDWARE, "Note stacked" );
 						break;
 					case EVT_NOTE_HELD_IN_BEZEL:
@@ -277,11 +277,11 @@ namespace com.telbeno.hardware.billacceptor {
 							//Bill
 							var val = _validator.GetChannelValue(ch4);
 							logger.INFO( LogCategory.HARDWARE, val  + " note cleared to stacker at reset." );
-							_eventManager.dispatch( IOEventType.BILL_STACKED_DURING_POWERUP, val );
+							_eventManager.dispatch( IOEventType.BAR_ACCEPTOR_BILL_CLEARED, val );
 						} else {
 							//Barcode Voucher
 							logger.INFO( LogCategory.HARDWARE,  "Previous barcode voucher cleared to stacker at reset" );
-							_eventManager.dispatch( IOEventType.VOUCHER_STACKED_DURING_POWERUP, null );
+							_eventManager.dispatch( IOEventType.BAR_ACCEPTOR_BARCODE_VOUCHER_CLEARED, null );
 							pollStatus = BillAcceptorStatus.ACCEPTING;
 						}
 						i++;
@@ -312,17 +312,17 @@ namespace com.telbeno.hardware.billacceptor {
 					case EVT_BARCODE_READ:
 						internalHoldBill(); // Prevents bill from being stacked.
 						pollStatus = BillAcceptorStatus.ACCEPTING;
-						_eventManager.dispatch( IOEventType.BILL_ACCEPTING_EVENT, null );
+						_eventManager.dispatch( IOEventType.BAR_ACCEPTOR_BILL_INSERTED, null );
 						System.Threading.Thread.Sleep( 50 ); //Give time for the device to give us the barcode.
 						pollStatus = BillAcceptorStatus.ESCROW;
 						currentBarcode = _validator.GetBarcodeData();
-						_eventManager.dispatch( IOEventType.VOUCHER_ESCROW_EVENT, currentBarcode );
+						_eventManager.dispatch( IOEventType.BAR_ACCEPTOR_BARCODE_VOUCHER_DETECTED, currentBarcode );
 						logger.INFO(LogCategory.HARDWARE, "Barcode voucher inserted, validating");
 						break;
 					case EVT_BARCODE_STACKED:
 						_holdingBill = false;
 						logger.INFO( LogCategory.HARDWARE, string.Format( "Barcode voucher stacked with number: {0}", currentBarcode ) );
-						_eventManager.dispatch( IOEventType.VOUCHER_STACKED_EVENT, currentBarcode );
+						_eventManager.dispatch( IOEventType.BAR_ACCEPTOR_BARCODE_VOUCHER_STACKED, currentBarcode );
 						break;
 					default:
 						logger.INFO( LogCategory.HARDWARE,
@@ -337,16 +337,16 @@ namespace com.telbeno.hardware.billacceptor {
 					_debugStatusCallback?.Invoke($"{pollStatus} - {hex}");
 					switch ( currentStatus ) {
 						case BillAcceptorStatus.ACCEPTING: {
-							_eventManager.dispatch( IOEventType.BILL_ACCEPTING_EVENT, null );
+							_eventManager.dispatch( IOEventType.BAR_ACCEPTOR_BILL_INSERTED, null );
 							break;
 						}
 						case BillAcceptorStatus.REJECTING: {
-							_eventManager.dispatch( IOEventType.BILL_REJECTING_EVENT, null );
+							_eventManager.dispatch( IOEventType.BAR_ACCEPTOR_BILL_REJECTING, null );
 							break;
 						}
 					}
 
-					_eventManager.dispatch( IOEventType.BILL_STATUS_CHANGED, pollStatus );
+					_eventManager.dispatch( IOEventType.BAR_ACCEPTOR_BILLACCEPTOR_STATUS_CHANGED, pollStatus );
 					logger.DEBUG( LogCategory.HARDWARE, "Billacceptor status " + Enum.GetName( typeof( BillAcceptorStatus ), pollStatus ) );
 
 					// This timeout is only checked inside the status-change block, not on every
@@ -393,7 +393,7 @@ namespace com.telbeno.hardware.billacceptor {
 
 		protected override bool internalReturnBill() {
 			_holdingBill = false;
-			_eventManager.dispatch( IOEventType.BILL_RETURNED_EVENT );
+			_eventManager.dispatch( IOEventType.BAR_ACCEPTOR_BILL_RETURNED );
 			return _validator.ReturnNote();
 		}
 

@@ -69,7 +69,7 @@ namespace com.telbeno.hardware.button
 
         private void OnIOEvent(IOEvent obj)
         {
-            if (obj.EventType == IOEventType.PORT_STATE_CHANGED)
+            if (obj.EventType == IOEventType.HAL_CHECK_BUTTONS)
             {
                 PortInfo b = (PortInfo)obj.Data;
                 changeChecker(b);
@@ -148,12 +148,12 @@ namespace com.telbeno.hardware.button
                     if (!isOn(portinfo.currentState, button) && isOn(portinfo.previousState, button))
                     {
                         button.isPressed = false;
-                        eventManager.dispatch(new IOEvent(IOEventType.BUTTON_UP, button));
+                        eventManager.dispatch(new IOEvent(IOEventType.BUTTON_OFF, button));
                     }
                     else if (isOn(portinfo.currentState, button) && !isOn(portinfo.previousState, button))
                     {
                         button.isPressed = true;
-                        eventManager.dispatch(new IOEvent(IOEventType.BUTTON_DOWN, button));
+                        eventManager.dispatch(new IOEvent(IOEventType.BUTTON_PRESS, button));
                     }
                 }
             }

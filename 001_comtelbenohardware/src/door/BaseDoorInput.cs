@@ -155,7 +155,7 @@ namespace com.telbeno.hardware.door
                     if (wasOpen != isOpen)
                     {
                         doorInfo.open = isOpen;
-                        eventManager.dispatch(doorInfo.open ? IOEventType.DOOR_OPENED_EVENT : IOEventType.DOOR_CLOSED_EVENT, doorInfo.type);
+                        eventManager.dispatch(doorInfo.open ? IOEventType.EVENT_DOOR_OPEN : IOEventType.EVENT_DOOR_CLOSED, doorInfo.type);
                     }
                 }
             }            
@@ -169,7 +169,7 @@ namespace com.telbeno.hardware.door
         {
             switch (obj.EventType)
             {
-                case IOEventType.INTRUSION_OPEN_EVENT:
+                case IOEventType.EVENT_INTRUSION_OPEN:
                 {
                     int port = (int)obj.Data;
                     // The first door with a matching intrusion is used. An index with no
@@ -177,20 +177,20 @@ namespace com.telbeno.hardware.door
                     var x = _config.doors.FirstOrDefault(it => it.intrusion == port);
                     if (x != null)
                     {
-                        eventManager.dispatch(IOEventType.DOOR_OPENED_NOW, x.type);
+                        eventManager.dispatch(IOEventType.EVENT_SIMULATE_DOOR_OPEN, x.type);
                     }
 
                     readCurrentStateAndUpdate();
                     break;
                 }
 
-                case IOEventType.INTRUSION_CLOSED_EVENT:
+                case IOEventType.EVENT_INTRUSION_CLOSED:
                 {
                     int port = (int)obj.Data;
                     var x = _config.doors.FirstOrDefault(it => it.intrusion == port);
                     if (x != null)
                     {
-                        eventManager.dispatch(IOEventType.DOOR_CLOSED_NOW, x.type);
+                        eventManager.dispatch(IOEventType.EVENT_SIMULATE_DOOR_CLOSE, x.type);
                     }
 
                     readCurrentStateAndUpdate();

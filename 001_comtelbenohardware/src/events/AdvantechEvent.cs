@@ -145,90 +145,90 @@ namespace com.telbeno.hardware.events
                 // DoorInfo.intrusion.
                 case IDLP_EVENT_CODE_INTRUSION_CABINET_GENERIC_DOOR_OPEN:
                 {
-                    _ioEvents.dispatch(IOEventType.INTRUSION_OPEN_EVENT, (object) 0);
+                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_OPEN, (object) 0);
                     break;
                 }
                 case IDLP_EVENT_CODE_INTRUSION_CABINET_DROP_DOOR_OPEN:
                 {
-                    _ioEvents.dispatch(IOEventType.INTRUSION_OPEN_EVENT, (object) 1);
+                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_OPEN, (object) 1);
                     break;
                 }
                 case IDLP_EVENT_CODE_INTRUSION_CABINET_SIDE_DOOR_OPEN:
                 {
-                    _ioEvents.dispatch(IOEventType.INTRUSION_OPEN_EVENT, (object) 2);
+                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_OPEN, (object) 2);
                     break;
                 }
                 case IDLP_EVENT_CODE_INTRUSION_CABINET_BILL_DOOR_OPEN:
                 {
-                    _ioEvents.dispatch(IOEventType.INTRUSION_OPEN_EVENT, (object) 3);
+                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_OPEN, (object) 3);
                     break;
                 }
                 case IDLP_EVENT_CODE_INTRUSION_CABINET_AUX_DOOR_OPEN:
                 {
-                    _ioEvents.dispatch(IOEventType.INTRUSION_OPEN_EVENT, (object) 4);
+                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_OPEN, (object) 4);
                     break;
                 }
                 case IDLP_EVENT_CODE_INTRUSION_OPERATOR_MENU_DOOR_OPEN:
                 {
-                    _ioEvents.dispatch(IOEventType.INTRUSION_OPEN_EVENT, (object) 5);
+                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_OPEN, (object) 5);
                     break;
                 }
                 case IDLP_EVENT_CODE_INTRUSION_CABINET_CASH_DOOR_OPEN:
                 {
-                    _ioEvents.dispatch(IOEventType.INTRUSION_OPEN_EVENT, (object) 6);
+                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_OPEN, (object) 6);
                     break;
                 }
                 case IDLP_EVENT_CODE_INTRUSION_LOGIC_MENU_DOOR_OPEN:
                 {
-                    _ioEvents.dispatch(IOEventType.INTRUSION_OPEN_EVENT, (object) 7);
+                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_OPEN, (object) 7);
                     break;
                 }
                 // The closed indices must stay equal to the open indices above so that listeners
                 // can pair the two events.
                 case IDLP_EVENT_CODE_INTRUSION_CABINET_GENERIC_DOOR_CLOSED:
                 {
-                    _ioEvents.dispatch(IOEventType.INTRUSION_CLOSED_EVENT, (object) 0);
+                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, (object) 0);
                     break;
                 }
                 case IDLP_EVENT_CODE_INTRUSION_CABINET_DROP_DOOR_CLOSED:
                 {
-                    _ioEvents.dispatch(IOEventType.INTRUSION_CLOSED_EVENT, (object) 1);
+                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, (object) 1);
                     break;
                 }
                 case IDLP_EVENT_CODE_INTRUSION_CABINET_SIDE_DOOR_CLOSED:
                 {
-                    _ioEvents.dispatch(IOEventType.INTRUSION_CLOSED_EVENT, (object) 2);
+                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, (object) 2);
                     break;
                 }
                 case IDLP_EVENT_CODE_INTRUSION_CABINET_BILL_DOOR_CLOSED:
                 {
-                    _ioEvents.dispatch(IOEventType.INTRUSION_CLOSED_EVENT, (object) 3);
+                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, (object) 3);
                     break;
                 }
                 case IDLP_EVENT_CODE_INTRUSION_CABINET_AUX_DOOR_CLOSED:
                 {
-                    _ioEvents.dispatch(IOEventType.INTRUSION_CLOSED_EVENT, (object) 4);
+                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, (object) 4);
                     break;
                 }
                 case IDLP_EVENT_CODE_INTRUSION_OPERATOR_MENU_DOOR_CLOSED:
                 {
-                    _ioEvents.dispatch(IOEventType.INTRUSION_CLOSED_EVENT, (object) 5);
+                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, (object) 5);
                     break;
                 }
                 case IDLP_EVENT_CODE_INTRUSION_CABINET_CASH_DOOR_CLOSED:
                 {
-                    _ioEvents.dispatch(IOEventType.INTRUSION_CLOSED_EVENT, (object) 6);
+                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, (object) 6);
                     break;
                 }
                 case IDLP_EVENT_CODE_INTRUSION_LOGIC_MENU_DOOR_CLOSED:
                 {
-                    _ioEvents.dispatch(IOEventType.INTRUSION_CLOSED_EVENT, (object) 7);
+                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, (object) 7);
                     break;
                 }
 
                 case IDLP_EVENT_CODE_INTRUSION_OPERATOR_MENU_DOOR_ACCESSED:
                 {
-                    _ioEvents.dispatch(IOEventType.TIME_UPDATED, (object) HardwareUtils.convertToDateTime(idlpEvent));
+                    _ioEvents.dispatch(IOEventType.EVENT_DATE_TIME_CHANGED, (object) HardwareUtils.convertToDateTime(idlpEvent));
                     break;
                 }
 
@@ -288,37 +288,37 @@ namespace com.telbeno.hardware.events
                 // THREE.
                 case IDLP_EVENT_CODE_BATTERY_BATTERY_NUMBER_ONE_LOW:
                 {
-                    _ioEvents.dispatch<BatteryStatusChangeEvent>(IOEventType.BATTERY_STATUS_CHANGED,
+                    _ioEvents.dispatch<BatteryStatusChangeEvent>(IOEventType.EVENT_BATTERY_STATUS_CHANGE,
                         new BatteryStatusChangeEvent() {batteryNumber = 1, status = BatteryStatus.CORRECT});
                     break;
                 }
                 case IDLP_EVENT_CODE_BATTERY_BATTERY_NUMBER_ONE_CHANGED_TO_NORMAL:
                 {
-                    _ioEvents.dispatch<BatteryStatusChangeEvent>(IOEventType.BATTERY_STATUS_CHANGED,
+                    _ioEvents.dispatch<BatteryStatusChangeEvent>(IOEventType.EVENT_BATTERY_STATUS_CHANGE,
                         new BatteryStatusChangeEvent() {batteryNumber = 1, status = BatteryStatus.LOW});
                     break;
                 }
                 case IDLP_EVENT_CODE_BATTERY_BATTERY_NUMBER_TWO_LOW:
                 {
-                    _ioEvents.dispatch<BatteryStatusChangeEvent>(IOEventType.BATTERY_STATUS_CHANGED,
+                    _ioEvents.dispatch<BatteryStatusChangeEvent>(IOEventType.EVENT_BATTERY_STATUS_CHANGE,
                         new BatteryStatusChangeEvent() {batteryNumber = 2, status = BatteryStatus.CORRECT});
                     break;
                 }
                 case IDLP_EVENT_CODE_BATTERY_BATTERY_NUMBER_TWO_CHANGED_TO_NORMAL:
                 {
-                    _ioEvents.dispatch<BatteryStatusChangeEvent>(IOEventType.BATTERY_STATUS_CHANGED,
+                    _ioEvents.dispatch<BatteryStatusChangeEvent>(IOEventType.EVENT_BATTERY_STATUS_CHANGE,
                         new BatteryStatusChangeEvent() {batteryNumber = 2, status = BatteryStatus.LOW});
                     break;
                 }
                 case IDLP_EVENT_CODE_BATTERY_BATTERY_NUMBER_THREE_LOW:
                 {
-                    _ioEvents.dispatch<BatteryStatusChangeEvent>(IOEventType.BATTERY_STATUS_CHANGED,
+                    _ioEvents.dispatch<BatteryStatusChangeEvent>(IOEventType.EVENT_BATTERY_STATUS_CHANGE,
                         new BatteryStatusChangeEvent() {batteryNumber = 3, status = BatteryStatus.CORRECT});
                     break;
                 }
                 case IDLP_EVENT_CODE_BATTERY_BATTERY_NUMBER_THREE_CHANGED_TO_NORMAL:
                 {
-                    _ioEvents.dispatch<BatteryStatusChangeEvent>(IOEventType.BATTERY_STATUS_CHANGED,
+                    _ioEvents.dispatch<BatteryStatusChangeEvent>(IOEventType.EVENT_BATTERY_STATUS_CHANGE,
                         new BatteryStatusChangeEvent() {batteryNumber = 3, status = BatteryStatus.LOW});
                     break;
                 }

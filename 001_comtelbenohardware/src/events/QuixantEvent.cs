@@ -191,48 +191,48 @@ namespace com.telbeno.hardware.events
                     // DOOR_0 and DOOR_9 to DOOR_15 fall through without a dispatch.
                     case (int)QuixantEventCode.INTRUSION_DOOR_1_OPEN:
                     {
-                        eventManager.dispatch(IOEventType.INTRUSION_OPEN_EVENT, (object) 0);
+                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_OPEN, (object) 0);
                         break;
                     }
 
                     case (int)QuixantEventCode.INTRUSION_DOOR_2_OPEN:
                     {
-                        eventManager.dispatch(IOEventType.INTRUSION_OPEN_EVENT, (object) 1);
+                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_OPEN, (object) 1);
                         break;
                     }
 
                     case (int)QuixantEventCode.INTRUSION_DOOR_3_OPEN:
                     {
-                        eventManager.dispatch(IOEventType.INTRUSION_OPEN_EVENT, (object) 2);
+                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_OPEN, (object) 2);
                         break;
                     }
 
                     case (int)QuixantEventCode.INTRUSION_DOOR_4_OPEN:
                     {
-                        eventManager.dispatch(IOEventType.INTRUSION_OPEN_EVENT, (object) 3);
+                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_OPEN, (object) 3);
                         break;
                     }
 
                     case (int)QuixantEventCode.INTRUSION_DOOR_5_OPEN:
                     {
-                        eventManager.dispatch(IOEventType.INTRUSION_OPEN_EVENT, (object) 4);
+                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_OPEN, (object) 4);
                         break;
                     }
 
                     case (int)QuixantEventCode.INTRUSION_DOOR_6_OPEN:
                     {
-                        eventManager.dispatch(IOEventType.INTRUSION_OPEN_EVENT, (object) 5);
+                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_OPEN, (object) 5);
                         break;
                     }
 
                     case (int)QuixantEventCode.INTRUSION_DOOR_7_OPEN:
                     {
-                        eventManager.dispatch(IOEventType.INTRUSION_OPEN_EVENT, (object) 6);
+                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_OPEN, (object) 6);
                         break;
                     }
                     case (int) QuixantEventCode.INTRUSION_DOOR_8_OPEN:
                     {
-                        eventManager.dispatch(IOEventType.INTRUSION_OPEN_EVENT, (object) 7);
+                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_OPEN, (object) 7);
                         break;
                     }
 
@@ -240,49 +240,49 @@ namespace com.telbeno.hardware.events
                     // events for a door carry equal payloads.
                     case (int)QuixantEventCode.INTRUSION_DOOR_1_CLOSED:
                     {
-                        eventManager.dispatch(IOEventType.INTRUSION_CLOSED_EVENT, (object) 0);
+                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, (object) 0);
                         break;
                     }
 
                     case (int)QuixantEventCode.INTRUSION_DOOR_2_CLOSED:
                     {
-                        eventManager.dispatch(IOEventType.INTRUSION_CLOSED_EVENT, (object) 1);
+                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, (object) 1);
                         break;
                     }
 
                     case (int)QuixantEventCode.INTRUSION_DOOR_3_CLOSED:
                     {
-                        eventManager.dispatch(IOEventType.INTRUSION_CLOSED_EVENT, (object) 2);
+                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, (object) 2);
                         break;
                     }
 
                     case (int)QuixantEventCode.INTRUSION_DOOR_4_CLOSED:
                     {
-                        eventManager.dispatch(IOEventType.INTRUSION_CLOSED_EVENT, (object) 3);
+                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, (object) 3);
                         break;
                     }
 
                     case (int)QuixantEventCode.INTRUSION_DOOR_5_CLOSED:
                     {
-                        eventManager.dispatch(IOEventType.INTRUSION_CLOSED_EVENT, (object) 4);
+                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, (object) 4);
                         break;
                     }
 
                     case (int)QuixantEventCode.INTRUSION_DOOR_6_CLOSED:
                     {
-                        eventManager.dispatch(IOEventType.INTRUSION_CLOSED_EVENT, (object) 5);
+                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, (object) 5);
                         break;
                     }
 
                     case (int)QuixantEventCode.INTRUSION_DOOR_7_CLOSED:
                     {
-                        eventManager.dispatch(IOEventType.INTRUSION_CLOSED_EVENT, (object) 6);
+                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, (object) 6);
                         break;
                     }
 
                     case (int) QuixantEventCode.INTRUSION_DOOR_8_CLOSED:
                     {
-                        eventManager.dispatch(IOEventType.INTRUSION_CLOSED_EVENT, (object) 7);
+                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, (object) 7);
                         break;
                     }
 
@@ -307,19 +307,19 @@ namespace com.telbeno.hardware.events
                     case (int) QuixantEventCode.BATTERY_0_WARNING:
                     case (int) QuixantEventCode.BATTERY_0_ALARM:
                     {
-                        eventManager.dispatch<BatteryStatusChangeEvent>(IOEventType.BATTERY_STATUS_CHANGED, new BatteryStatusChangeEvent {batteryNumber = 1, status = BatteryStatus.CORRECT});
+                        eventManager.dispatch<BatteryStatusChangeEvent>(IOEventType.EVENT_BATTERY_STATUS_CHANGE, new BatteryStatusChangeEvent {batteryNumber = 1, status = BatteryStatus.CORRECT});
                         break;
                     }
                     case (int) QuixantEventCode.BATTERY_1_WARNING:
                     case (int) QuixantEventCode.BATTERY_1_ALARM:
                     {
-                        eventManager.dispatch<BatteryStatusChangeEvent>(IOEventType.BATTERY_STATUS_CHANGED, new BatteryStatusChangeEvent {batteryNumber = 2, status = BatteryStatus.CORRECT});
+                        eventManager.dispatch<BatteryStatusChangeEvent>(IOEventType.EVENT_BATTERY_STATUS_CHANGE, new BatteryStatusChangeEvent {batteryNumber = 2, status = BatteryStatus.CORRECT});
                         break;
                     }
                     case (int) QuixantEventCode.BATTERY_2_WARNING:
                     case (int) QuixantEventCode.BATTERY_2_ALARM:
                     {
-                        eventManager.dispatch<BatteryStatusChangeEvent>(IOEventType.BATTERY_STATUS_CHANGED, new BatteryStatusChangeEvent {batteryNumber = 3, status = BatteryStatus.CORRECT});
+                        eventManager.dispatch<BatteryStatusChangeEvent>(IOEventType.EVENT_BATTERY_STATUS_CHANGE, new BatteryStatusChangeEvent {batteryNumber = 3, status = BatteryStatus.CORRECT});
                         break;
                     }
                     // A micro restart is reported as a tamper with no door identity.

@@ -75,7 +75,7 @@ namespace com.telbeno.hardware.port
                         PortInfo sent = new PortInfo(i);
                         sent.currentState = current.currentState;
                         sent.previousState = current.previousState;
-                        eventManager.dispatch(new IOEvent(IOEventType.PORT_STATE_CHANGED, sent));
+                        eventManager.dispatch(new IOEvent(IOEventType.INPUT_CHANGED, sent));
                     }
                 }
 

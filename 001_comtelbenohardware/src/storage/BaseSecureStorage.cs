@@ -567,7 +567,7 @@ namespace com.telbeno.hardware.storage
                 {
                     if (e.lockup)
                     {
-                        eventManager.dispatch (IOEventType.SECURE_STORAGE_CORRUPTED, e.corruptedPath);
+                        eventManager.dispatch (IOEventType.CorruptedStorageData, e.corruptedPath);
                     }
                     throw e;
                 }
@@ -649,7 +649,7 @@ namespace com.telbeno.hardware.storage
                 {
                     if (e.lockup)
                     {
-                        eventManager.dispatch (IOEventType.SECURE_STORAGE_CORRUPTED, e.corruptedPath);
+                        eventManager.dispatch (IOEventType.CorruptedStorageData, e.corruptedPath);
                     }
                     throw e;
                 }
@@ -673,7 +673,7 @@ namespace com.telbeno.hardware.storage
                 {
                     if (e.lockup)
                     {
-                        eventManager.dispatch (IOEventType.SECURE_STORAGE_CORRUPTED, e.corruptedPath);
+                        eventManager.dispatch (IOEventType.CorruptedStorageData, e.corruptedPath);
                     }
                     throw e;
                 }
@@ -814,7 +814,7 @@ namespace com.telbeno.hardware.storage
                 {
                     if (e.lockup)
                     {
-                        eventManager.dispatch (IOEventType.SECURE_STORAGE_CORRUPTED, e.corruptedPath);
+                        eventManager.dispatch (IOEventType.CorruptedStorageData, e.corruptedPath);
                     }
                     throw e;
                 }
@@ -845,7 +845,7 @@ namespace com.telbeno.hardware.storage
                 {
                     if (e.lockup)
                     {
-                        eventManager.dispatch (IOEventType.SECURE_STORAGE_CORRUPTED, e.corruptedPath);
+                        eventManager.dispatch (IOEventType.CorruptedStorageData, e.corruptedPath);
                     }
                     throw e;
                 }
@@ -883,7 +883,7 @@ namespace com.telbeno.hardware.storage
                 {
                     if (e.lockup)
                     {
-                        eventManager.dispatch (IOEventType.SECURE_STORAGE_CORRUPTED, e.corruptedPath);
+                        eventManager.dispatch (IOEventType.CorruptedStorageData, e.corruptedPath);
                     }
                     throw e;
                 }
@@ -907,7 +907,7 @@ namespace com.telbeno.hardware.storage
                 {
                     if (e.lockup)
                     {
-                        eventManager.dispatch (IOEventType.SECURE_STORAGE_CORRUPTED, e.corruptedPath);
+                        eventManager.dispatch (IOEventType.CorruptedStorageData, e.corruptedPath);
                     }
                     throw e;
                 }
@@ -958,7 +958,7 @@ namespace com.telbeno.hardware.storage
                 {
                     if (e.lockup)
                     {
-                        eventManager.dispatch (IOEventType.SECURE_STORAGE_CORRUPTED, e.corruptedPath);
+                        eventManager.dispatch (IOEventType.CorruptedStorageData, e.corruptedPath);
                     }
                     throw e;
                 }
@@ -1003,7 +1003,7 @@ namespace com.telbeno.hardware.storage
                 {
                     if (e.lockup)
                     {
-                        eventManager.dispatch (IOEventType.SECURE_STORAGE_CORRUPTED, e.corruptedPath);
+                        eventManager.dispatch (IOEventType.CorruptedStorageData, e.corruptedPath);
                     }
                     throw e;
                 }
@@ -1066,7 +1066,7 @@ namespace com.telbeno.hardware.storage
                 {
                     if (e.lockup)
                     {
-                        eventManager.dispatch (IOEventType.SECURE_STORAGE_CORRUPTED, e.corruptedPath);
+                        eventManager.dispatch (IOEventType.CorruptedStorageData, e.corruptedPath);
                     }
                     throw e;
                 }
@@ -1114,7 +1114,7 @@ namespace com.telbeno.hardware.storage
                 {
                     if (e.lockup)
                     {
-                        eventManager.dispatch (IOEventType.SECURE_STORAGE_CORRUPTED, e.corruptedPath);
+                        eventManager.dispatch (IOEventType.CorruptedStorageData, e.corruptedPath);
                     }
                     throw e;
                 }

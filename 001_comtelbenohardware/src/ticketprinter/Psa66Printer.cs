@@ -283,7 +283,7 @@ namespace com.telbeno.hardware.ticketprinter
         {
             logger.ERROR(LogCategory.Psa66, "PRINT CANCEL TIMEOUT");
             printTimer.Stop();
-            _eventManager.dispatch(IOEventType.TICKET_PRINT_FAILED,
+            _eventManager.dispatch(IOEventType.TICKET_PRINT,
                 new TicketPrinterStatus(TicketPrinterStatusType.ERROR_GENERIC, -5L, null));
         }
 
@@ -295,7 +295,7 @@ namespace com.telbeno.hardware.ticketprinter
         {
             if(printerIsNotReadyToPrint()) return;
 
-            ExceptionProtection(options, IOEventType.RECEIPT_PRINT_FAILED, () =>
+            ExceptionProtection(options, IOEventType.PRINT_RECEIPT, () =>
             {
                 IntPtr ptr;
                    
@@ -314,7 +314,7 @@ namespace com.telbeno.hardware.ticketprinter
                 {
                     var errStatus = status();
                     printTimer.Stop();
-                    _eventManager.dispatch(IOEventType.RECEIPT_PRINT_FAILED, errStatus);
+                    _eventManager.dispatch(IOEventType.PRINT_RECEIPT, errStatus);
                     return;
                 }
 
@@ -323,12 +323,12 @@ namespace com.telbeno.hardware.ticketprinter
                 {
                     var status = updateStatus();
                     printTimer.Stop();
-                    _eventManager.dispatch(IOEventType.RECEIPT_PRINT_FAILED, status);
+                    _eventManager.dispatch(IOEventType.PRINT_RECEIPT, status);
                     return;
                 }
 
                 printTimer.Stop();
-                _eventManager.dispatch(IOEventType.RECEIPT_PRINTED, null);
+                _eventManager.dispatch(IOEventType.PRINT_RECEIPT_SUCCESS, null);
             });
         }
 
@@ -336,7 +336,7 @@ namespace com.telbeno.hardware.ticketprinter
         {
             if(printerIsNotReadyToPrint()) return;
 
-            ExceptionProtection(options, IOEventType.TICKET_PRINT_FAILED, () =>
+            ExceptionProtection(options, IOEventType.TICKET_PRINT, () =>
             {
                 // The barcode is padded to 18 digits and grouped 2-4-4-4-4. For example, 123456789
                 // becomes 000000000123456789, which is formatted as 00-0000-0001-2345-6789. Digits
@@ -410,7 +410,7 @@ namespace com.telbeno.hardware.ticketprinter
                     TicketPrinterStatus errStatus = updateStatus();
                     printTimer.Stop();
                     logger.DEBUG(LogCategory.Psa66, "Print and free array failed: ", errStatus);
-                    _eventManager.dispatch(IOEventType.TICKET_PRINT_FAILED, errStatus);
+                    _eventManager.dispatch(IOEventType.TICKET_PRINT, errStatus);
                     return;
                 }
 
@@ -420,12 +420,12 @@ namespace com.telbeno.hardware.ticketprinter
                     TicketPrinterStatus status2 = updateStatus();
                     logger.DEBUG(LogCategory.Psa66, "Print psa66line_cmd_simple failed: ", status2);
                     printTimer.Stop();
-                    _eventManager.dispatch(IOEventType.TICKET_PRINT_FAILED, status2);
+                    _eventManager.dispatch(IOEventType.TICKET_PRINT, status2);
                     return;
                 }
 
                 logger.DEBUG(LogCategory.Psa66, "Print ticket sucess: ");
-                _eventManager.dispatch(IOEventType.TICKET_PRINTED, null);
+                _eventManager.dispatch(IOEventType.TICKET_PRINT_SUCCESS, null);
             });
         }
 
@@ -629,7 +629,7 @@ namespace com.telbeno.hardware.ticketprinter
                 var status2 = updateStatus();
                 logger.DEBUG(LogCategory.Psa66, "Printer not ready: ", status2);
                 printTimer.Stop();
-                _eventManager.dispatch(IOEventType.TICKET_PRINT_FAILED, status2);
+                _eventManager.dispatch(IOEventType.TICKET_PRINT, status2);
                 return true;
             }
 
@@ -643,7 +643,7 @@ namespace com.telbeno.hardware.ticketprinter
         {
             if(printerIsNotReadyToPrint()) return;
 
-            ExceptionProtection(options, IOEventType.RECEIPT_PRINT_FAILED, () =>
+            ExceptionProtection(options, IOEventType.PRINT_RECEIPT, () =>
             {
                 IntPtr ptr;
                 int arraySize = lines.Length;
@@ -661,7 +661,7 @@ namespace com.telbeno.hardware.ticketprinter
                 {
                     var errStatus = status();
                     printTimer.Stop();
-                    _eventManager.dispatch(IOEventType.RECEIPT_PRINT_FAILED, errStatus);
+                    _eventManager.dispatch(IOEventType.PRINT_RECEIPT, errStatus);
                     return;
                 }
 
@@ -670,11 +670,11 @@ namespace com.telbeno.hardware.ticketprinter
                 {
                     var status = updateStatus();
                     printTimer.Stop();
-                    _eventManager.dispatch(IOEventType.RECEIPT_PRINT_FAILED, status);
+                    _eventManager.dispatch(IOEventType.PRINT_RECEIPT, status);
                     return;
                 }
 
-                _eventManager.dispatch(IOEventType.RECEIPT_PRINTED, null);
+                _eventManager.dispatch(IOEventType.PRINT_RECEIPT_SUCCESS, null);
             });
         }
 
@@ -713,7 +713,7 @@ namespace com.telbeno.hardware.ticketprinter
         /// </summary>
         public void printTest(TicketPrinterOptions options)
         {
-            ExceptionProtection(options, IOEventType.TEST_TICKET_PRINT_FAILED, () =>
+            ExceptionProtection(options, IOEventType.PRINT_TEST, () =>
             {
                 // An all-zero barcode is formatted as 00-0000-0000-0000-0000. The date and time
                 // slots print the format patterns themselves, not a timestamp.
@@ -759,7 +759,7 @@ namespace com.telbeno.hardware.ticketprinter
                 {
                     TicketPrinterStatus errStatus = updateStatus();
                     printTimer.Stop();
-                    _eventManager.dispatch(IOEventType.TEST_TICKET_PRINT_FAILED, errStatus);
+                    _eventManager.dispatch(IOEventType.PRINT_TEST, errStatus);
                     return;
                 }
 
@@ -768,11 +768,11 @@ namespace com.telbeno.hardware.ticketprinter
                 {
                     TicketPrinterStatus status2 = updateStatus();
                     printTimer.Stop();
-                    _eventManager.dispatch(IOEventType.TEST_TICKET_PRINT_FAILED, status2);
+                    _eventManager.dispatch(IOEventType.PRINT_TEST, status2);
                     return;
                 }
 
-                _eventManager.dispatch(IOEventType.TEST_TICKET_PRINTED, null);
+                _eventManager.dispatch(IOEventType.PRINT_TEST_SUCCESS, null);
             });
         }
 

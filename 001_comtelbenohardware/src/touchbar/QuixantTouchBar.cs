@@ -30,7 +30,7 @@ namespace com.telbeno.hardware.touchbar {
             _config = (TouchBarConfig) config;
             this.eventManager = eventManager;
             enable(_config.enabled);
-            eventManager.dispatch(IOEventType.TOUCHBAR_ACTIVATE_DISPLAY, _config.display);
+            eventManager.dispatch(IOEventType.DISPLAY_SELECTED_DISPLAY, _config.display);
         }
 
 		public void reset()

@@ -34,7 +34,7 @@ namespace com.telbeno.hardware.touchbar {
 		/// </summary>
 		public void attach() {
             enable(_config.enabled);
-            eventManager.dispatch(IOEventType.TOUCHBAR_ACTIVATE_DISPLAY, _config.display);
+            eventManager.dispatch(IOEventType.DISPLAY_SELECTED_DISPLAY, _config.display);
 		}
 
 		public void reset()

@@ -37,7 +37,7 @@ namespace com.telbeno.common.io
                     // message inverts the button from then on.
                     button.isPressed = !button.isPressed;
 
-                    eventManager.dispatch<ButtonInfo>(button.isPressed ? IOEventType.BUTTON_DOWN : IOEventType.BUTTON_UP, button);
+                    eventManager.dispatch<ButtonInfo>(button.isPressed ? IOEventType.BUTTON_PRESS_EVENT : IOEventType.BUTTON_RELEASE_EVENT, button);
                     break;
             }
         }

@@ -340,22 +340,22 @@ namespace com.telbeno.cabinet
             LogHelper.processHardwareEventLogs(ioEvent);
             switch (ioEvent.EventType)
             {
-                case IOEventType.TOUCHBAR_ACTIVATE_DISPLAY:
+                case IOEventType.IO_ACTIVATE_SECONDARY_DISPLAY:
                     if (Display.displays.Length > 1)
                     {
                         // The display index is carried in the event Data.
                         Display.displays[(int) ioEvent.Data].Activate();
                     }
                     break;
-                case IOEventType.TOUCHBAR_ENABLED:
+                case IOEventType.IO_ACTIVATE_TOUCHBAR:
                     CabinetTouchBarController.Instance.gameObject.SetActive(true);
                     break;
-                case IOEventType.TOUCHBAR_DISABLED:
+                case IOEventType.IO_DEACTIVATE_TOUCHBAR:
                     CabinetTouchBarController.Instance.gameObject.SetActive(false);
                     break;
             }
 
-            if (ioEvent.EventType == IOEventType.DOOR_OPENED_EVENT)
+            if (ioEvent.EventType == IOEventType.IO_HID_CABINET_DOOR_OPEN)
             {
                 // The volume is read again at every door opening, so a change to alarmVolume takes
                 // effect on the next opening.
@@ -364,8 +364,8 @@ namespace com.telbeno.cabinet
             }
             // Tilt status is re-sent on door open, on door close and when the ROM tilt error is
             // erased.
-            if( ioEvent.EventType == IOEventType.DOOR_OPENED_EVENT || 
-                ioEvent.EventType == IOEventType.DOOR_CLOSED_EVENT ||
+            if( ioEvent.EventType == IOEventType.IO_HID_CABINET_DOOR_OPEN || 
+                ioEvent.EventType == IOEventType.IO_HID_CABINET_DOOR_CLOSED ||
                 ioEvent.EventType == IOEventType.IO_ROM_ERROR_TILT_ERASED )
             {
                 GameTiltStatusSender.instance.sendTiltStatus();

@@ -79,26 +79,26 @@ namespace com.telbeno.cabinet
         {
             switch (ioEvent.EventType)
             {
-                case IOEventType.DOOR_OPENED_EVENT:
+                case IOEventType.DOOR_OPEN:
                     logDoorStatusChange(getDoorType(ioEvent.Data.ToString()), true);
                     break;
 
-                case IOEventType.DOOR_CLOSED_EVENT:
+                case IOEventType.DOOR_CLOSED:
                     logDoorStatusChange(getDoorType(ioEvent.Data.ToString()), false);
                     break;
 
 
-                case IOEventType.POWERFAIL_DETECTED:
+                case IOEventType.POWER_FAIL:
                     saveAuditLogEvent(EventLog.LogType.HARDWARE, EventLog.LogCode.HARDWARE_MISC, " A POWERFAIL CONDITION WAS MET");
                     saveHistoricalLog("POWERFAIL CONDITION HAPPENED");
                     break;
 
-                case IOEventType.TEMPERATURE_WARNING:
+                case IOEventType.OVER_UNDER_TEMPERATURE:
                     saveAuditLogEvent(EventLog.LogType.HARDWARE, EventLog.LogCode.OVER_UNDER_TEMPERATURE, "IT WAS DETECTED AN ABNORMAL TEMPERATURE IN THE HARDWARE");
                     saveHistoricalLog("IT WAS DETECTED AN ABNORMAL TEMPERATURE IN THE HARDWARE");
                     break;
 
-                case IOEventType.HARDWARE_RESET:
+                case IOEventType.RESET:
                     HardwareEvent evet = (HardwareEvent)ioEvent.Data;
                     saveAuditLogEvent(EventLog.LogType.HARDWARE, EventLog.LogCode.RESET, "THE HARDWARE WAS RESET: " + evet.ToString());
                     // Historical lines here use the event's own time, not the current time.
@@ -118,13 +118,13 @@ namespace com.telbeno.cabinet
 
                     break;
 
-                case IOEventType.TIME_UPDATED:
+                case IOEventType.TIME_CHANGED:
                     // A time change is written to the audit log only, with no historical line.
                     DateTime newTime = (DateTime)ioEvent.Data;
                     saveAuditLogEvent(EventLog.LogType.SECURITY, EventLog.LogCode.TIME_CHANGED, "TIME CHANGED TO " + newTime.ToString());
                     break;
 
-                case IOEventType.BATTERY_STATUS_CHANGED:
+                case IOEventType.BATTERY_CHANGED:
                     BatteryStatusChangeEvent evt = (BatteryStatusChangeEvent)ioEvent.Data;
                     string statusMessage = "BATTERY " + evt.batteryNumber + " IS " + evt.status.ToString().ToUpper();
                     EventLog.LogCode logCode = evt.status == BatteryStatus.CORRECT ? EventLog.LogCode.BATTERY_CORRECT : EventLog.LogCode.BATTERY_LOW;

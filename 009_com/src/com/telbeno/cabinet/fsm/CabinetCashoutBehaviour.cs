@@ -39,12 +39,12 @@ namespace com.telbeno.cabinet.fsm
 			
 			switch (ioEvent.EventType)
 			{
-				case IOEventType.TICKET_PRINTED:
+				case IOEventType.PRINT_TICKET_SUCCESS:
 					Cabinet.FSM.Go(CabinetState.PENDING_TICKET_CONFIRMATION);
 					break;
 				// A print error also goes to PENDING_TICKET_CONFIRMATION, and the ticket is
 				// additionally shown on screen.
-				case IOEventType.TICKET_PRINT_FAILED:
+				case IOEventType.PRINT_TICKET_ERROR:
 					Cabinet.FSM.Go(CabinetState.PENDING_TICKET_CONFIRMATION);
 					PrinterHelper.showTicketPrintInScreen();
 					break;

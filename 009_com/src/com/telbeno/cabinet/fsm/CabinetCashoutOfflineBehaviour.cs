@@ -50,7 +50,7 @@ namespace com.telbeno.cabinet.fsm
 			
 			switch (ioEvent.EventType)
 			{
-				case IOEventType.TICKET_PRINTED:
+				case IOEventType.PRINT_TICKET_SUCCESS:
 					// The credits meter is reset on both success and error, because the cabinet is
 					// disabled after either.
 					resetCreditsMeter();
@@ -60,7 +60,7 @@ namespace com.telbeno.cabinet.fsm
 					Cabinet.gameEvents.dispatch(GameEventType.GAME_CASHOUT_SUCCEEDED, null);
 					Cabinet.FSM.Go(CabinetState.CABINET_DISABLED);
 					break;
-				case IOEventType.TICKET_PRINT_FAILED:
+				case IOEventType.PRINT_TICKET_ERROR:
 					PrinterHelper.showTicketPrintInScreen();
 					logger.ERROR(LogCategory.CASH_OUT,
 						"Ticket printer FAILED, dispatch and Go to state disabled ");

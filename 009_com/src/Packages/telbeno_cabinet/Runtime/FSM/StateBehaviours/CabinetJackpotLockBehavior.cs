@@ -86,14 +86,14 @@ namespace Packages.telbeno_cabinet.Runtime.FSM.StateBehaviours
 
             switch (ioEvent.EventType)
             {
-                case IOEventType.TICKET_PRINTED:
+                case IOEventType.PRINT:
                     {
                         // Both print outcomes end the jackpot. On failure the ticket is also shown
                         // on screen.
                         endJackpot();
                         break;
                     }
-                case IOEventType.TICKET_PRINT_FAILED:
+                case IOEventType.PRINT_FAILED:
                     {
                         endJackpot();
                         PrinterHelper.showTicketPrintInScreen();
