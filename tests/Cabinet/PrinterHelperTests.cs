@@ -1,5 +1,8 @@
+using System;
 using com.telbeno.cabinet;
+using com.telbeno.cabinet.fsm;
 using com.telbeno.cabinet.network;
+using com.telbeno.common.io;
 using com.telbeno.common.model;
 using Xunit;
 using Cab = com.telbeno.cabinet.Cabinet;
@@ -31,6 +34,30 @@ namespace Program.Tests.Cabinet
                 Cab.model.currentSiteConfig.Value = site;
                 Cab.model.lastPlaySummary.Value = null;
                 Cab.model.lastTicketPrinted.Value = Cab.model.lastJackpotTicketPrinted.Value = null;
+            }
+        }
+
+        [Fact]
+        public void ATicketOfNoAmountIsRefusedWithAnEventTheStatesTakeWithoutAPrinterStatus()
+        {
+            CabinetFixture.Start();
+            IOEvent? refused = null;
+            Action<IOEvent> take = e => { if (e.EventType == IOEventType.TICKET_PRINT_FAIL) refused = e; };
+            Cab.ioEvents.registerCallback(take);
+            try
+            {
+                Cab.model.lastTicketPrinted.Value = new TicketInfo { type = TicketType.CASHOUT, amountInCents = 0 };
+                PrinterHelper.printLastTicket();
+                Assert.True(CabinetFixture.RunUntil(() => refused != null));
+                Assert.Null(refused.Value.Data);
+
+                // The states' common handler casts a failed print's data to the printer's status.
+                Cab.FSM.GetComponent<CabinetCashoutBehaviour>().handleCommonIOEvents(refused.Value);
+            }
+            finally
+            {
+                Cab.ioEvents.unregisterCallback(take);
+                Cab.model.lastTicketPrinted.Value = null;
             }
         }
     }

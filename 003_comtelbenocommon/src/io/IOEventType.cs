@@ -88,6 +88,12 @@ namespace com.telbeno.common.io {
         /// </summary>
         HARDWARE_EVENT,
 
+        /// <summary>
+        /// PrinterHelper refuses a ticket of no amount with this event and no data: no print failed,
+        /// and there is no printer status for TICKET_PRINT_FAILED's readers.
+        /// </summary>
+        TICKET_PRINT_FAIL,
+
         // The names the cabinet's states (009) read the bill acceptor's and the printer's events
         // under: the same events the drivers send, with the same data.
         BILLACCEPTOR_ESCROWED = BILL_ESCROW_EVENT,

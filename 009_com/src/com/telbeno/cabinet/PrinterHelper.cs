@@ -81,7 +81,7 @@ namespace com.telbeno.cabinet {
             if (ticket.amountInCents == 0) {
                 //we should NEVER allow same amount to be printed
                 logger.ERROR (LogCategory.TICKET, "TRIED TO PRINT A 0 DOLAR TICKET! ", ticket);
-                Cabinet.ioEvents.dispatch (IOEventType.TICKET_PRINT_FAILED);
+                Cabinet.ioEvents.dispatch (IOEventType.TICKET_PRINT_FAIL);
                 return;
             }
             // The audit entry and the scheduled-to-print event come before the print call, so they
