@@ -54,7 +54,7 @@ namespace Program.Tests.Cabinet
 
         internal static bool Reaches(CabinetState state) => CabinetFixture.RunUntil(() => Entered.Contains(state));
 
-        static void Enable()
+        internal static void Enable()
         {
             Configure();
             Cab.model.session_token = "tok";

@@ -1,5 +1,9 @@
+using System;
+using System.Linq;
 using com.telbeno.cabinet.events;
 using com.telbeno.cabinet.fsm;
+using com.telbeno.cabinet.gamefsm;
+using com.telbeno.cabinet.network;
 using Program.Tests.Cabinet;
 using Xunit;
 using Cab = com.telbeno.cabinet.Cabinet;
@@ -35,6 +39,43 @@ namespace Program.Tests.Game
             // The controller's bonus end returns the bonus to base playing.
             Cab.gameFSM.DispatchEventInStates(GameEventType.BONUS_END);
             Assert.True(CabinetFixture.RunUntil(() => Cab.gameFSM.getCurrentState().getState() == GameState.BASE_GAME_PLAYING));
+        }
+
+        /// <summary>The idle state with its events only: its entry and update stop at the missing scene.</summary>
+        class IdleEvents : BaseGameIdleBehavior
+        {
+            public override void onStateEnter() { }
+            public override void onStateUpdate(float deltaTime) { }
+            public override void onStateExit() { }
+        }
+
+        [Fact]
+        public void APlayTheGameRequestsIsRecordedByTheCabinetOnce()
+        {
+            var terminal = GameSide.Start();
+            CabinetFsmTests.Enable();
+            var terminalFsm = Cab.gameFSM;
+            Cab.gameFSM = GameFSM.AddToScene();
+            Cab.gameFSM.addState(new IdleEvents());
+            Cab.gameFSM.transition(GameState.BASE_GAME_IDLE);
+            try
+            {
+                // No game definitions: the game's wager is the default one. A local play is logged at once.
+                Cab.model.gamesDefinitions = new GameDefinition[0];
+                Cab.status.inGame = false;
+                var play = Cab.model.currentPlay = new PlayTicketData { game = "game", gameId = "g1", wager = 50, guid = Guid.NewGuid(), local = true };
+
+                // The cabinet forwards the play to the game's idle state, which must not send it back.
+                terminal.ConsumeTicket(false);
+                for (int i = 0; i < 10; i++) UnityEngine.PlayerLoopDriver.Step();
+
+                Assert.Single(Cab.ramManager.listPlayLogs(), l => l.gameplayId == play.guid);
+            }
+            finally
+            {
+                Cab.gameFSM = terminalFsm;
+                CabinetFsmTests.Reset();
+            }
         }
     }
 }

@@ -213,6 +213,10 @@ namespace com.telbeno.cabinet.gamefsm
             case GameEventType.TRANSITION_TO_BONUS:
                 Cabinet.gameFSM.transition(GameState.BONUS_PLAYING);
                 break;
+
+            // The play the cabinet has recorded and forwarded here; sent back, it would start again.
+            case GameEventType.CABINET_CONSUME_TICKET:
+                break;
             
             default:
                 base.processInternalEvents(eventObj);
