@@ -33,6 +33,7 @@ namespace Program.Tests.Hardware
                 Assert.NotNull(hal.lights);
                 Assert.NotNull(hal.patternlights);
                 Assert.NotNull(hal.events);
+                Assert.NotNull(hal.touchbar);
             }
             finally
             {
