@@ -87,13 +87,14 @@ namespace Program.Tests.Cabinet
         public void EnabledCabinetCashesOutAndGoesOfflineWhenTheSessionCannotBeRead()
         {
             Enable();
-            // No file of the game side sends the cashout request (nor the operator exit below).
-            Cab.gameEvents.dispatch(GameEventType.CABINET_PERFORM_CASHOUT);
+            // The error screen's cashout button.
+            var errorScreen = new GameObject("ErrorScreen").AddComponent<ErrorScreen>();
+            errorScreen.OnPerformCashout();
             Assert.True(Reaches(CabinetState.CASHOUT));
 
             Enable();
             CabinetFixture.Replies["/get_current_session/"] = "{\"status\":\"error\",\"message\":\"Not found.\",\"answer\":[]}";
-            Cab.gameEvents.dispatch(GameEventType.CABINET_PERFORM_CASHOUT);
+            errorScreen.OnPerformOfflineCashout();
             Assert.True(Reaches(CabinetState.CASHOUT_OFFLINE));
         }
 
@@ -119,7 +120,8 @@ namespace Program.Tests.Cabinet
             Assert.True(CabinetFixture.RunUntil(() => { Cab.hardwareControl.Update(); return Entered.Contains(CabinetState.OPERATOR); }));
             Input.ReleaseKey(KeyCode.A);
 
-            Cab.gameEvents.dispatch(GameEventType.CABINET_EXIT_OPERATOR, false);
+            // The operator menu's logout, which sends no data.
+            Cab.gameEvents.dispatch(GameEventType.OperatorBackToActiveJackpot);
             Assert.True(Reaches(CabinetState.PREPARE_TO_ENABLE));
         }
 

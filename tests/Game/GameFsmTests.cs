@@ -53,12 +53,7 @@ namespace Program.Tests.Game
         public void APlayTheGameRequestsIsRecordedByTheCabinetOnce()
         {
             var terminal = GameSide.Start();
-            CabinetFsmTests.Enable();
-            var terminalFsm = Cab.gameFSM;
-            Cab.gameFSM = GameFSM.AddToScene();
-            Cab.gameFSM.addState(new IdleEvents());
-            Cab.gameFSM.transition(GameState.BASE_GAME_IDLE);
-            try
+            InStateAlone(new IdleEvents(), () =>
             {
                 // No game definitions: the game's wager is the default one. A local play is logged at once.
                 Cab.model.gamesDefinitions = new GameDefinition[0];
@@ -70,12 +65,47 @@ namespace Program.Tests.Game
                 for (int i = 0; i < 10; i++) UnityEngine.PlayerLoopDriver.Step();
 
                 Assert.Single(Cab.ramManager.listPlayLogs(), l => l.gameplayId == play.guid);
+            });
+        }
+
+        /// <summary>Runs the body beside the enabled cabinet with the given state alone on a game FSM of its own.</summary>
+        static void InStateAlone(BaseGameBehavior state, Action body)
+        {
+            CabinetFsmTests.Enable();
+            var terminalFsm = Cab.gameFSM;
+            Cab.gameFSM = GameFSM.AddToScene();
+            Cab.gameFSM.addState(state);
+            Cab.gameFSM.transition(state.getState());
+            try
+            {
+                body();
             }
             finally
             {
+                state.onStateExit();
                 Cab.gameFSM = terminalFsm;
                 CabinetFsmTests.Reset();
             }
+        }
+
+        /// <summary>The lobby with its events only: its entry registers them, then stops at the missing screens.</summary>
+        class LobbyEvents : GameLobbyBehavior
+        {
+            public override void onStateEnter() { try { base.onStateEnter(); } catch (NullReferenceException) { } }
+            public override void onStateUpdate(float deltaTime) { }
+            public override void onStateExit() { try { base.onStateExit(); } catch (NullReferenceException) { } }
+        }
+
+        [Fact]
+        public void TheServersLobbyAnswerReachesTheLobbyThroughTheCabinetsCallback()
+        {
+            var terminal = GameSide.Start();
+            InStateAlone(new LobbyEvents(), () =>
+            {
+                CabinetFsmTests.Serve("/lobby_information/", "{\"lobby_ordering\":[{\"title\":\"Game A\"}]}");
+                Cab.network.lobbyInformation();
+                Assert.True(CabinetFixture.RunUntil(() => terminal.lobbyInfo?.lobby_ordering?[0].title == "Game A"));
+            });
         }
     }
 }

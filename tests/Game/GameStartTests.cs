@@ -61,8 +61,7 @@ namespace Program.Tests.Game
                 Assert.Equal("SN1", Cab.model.serial_number.Value);
                 Assert.Equal(12, Cab.model.nextJackpotVoucherToken.Value);
 
-                // No file of the game side sends this one.
-                Cab.gameEvents.dispatch(GameEventType.CABINET_GAME_READY_TO_ENABLE);
+                // Activation's last step moves the cabinet on by itself.
                 Assert.True(CabinetFsmTests.Reaches(CabinetState.CABINET_ENABLED));
                 Assert.Contains(CabinetFixture.Requests, r => r.StartsWith("GET /pt/get_term_disable/tok"));
             }

@@ -7,23 +7,15 @@ namespace com.telbeno.cabinet.events
     public enum GameEventType
     {
         ALERT_OPERATOR,
-        ActiveJackpot,
         AttractCurrentGameChanged,
         BEZEL_LIGHTS_SCHEMA_CHANGED,
-        BILLCASHIN_FINALIZED_SERVER_SYNC,
         BILLCASHIN_FINALIZED_SERVER_SYNC_OFFLINE,
         BONUS,
         BONUS_END,
-        CABINET_EXIT_CASHOUT,
-        CABINET_EXIT_OPERATOR,
-        CABINET_GAME_READY_TO_ENABLE,
         CABINET_JACKPOT_CONFIRMED_BY_USER,
-        CABINET_PERFORM_CASHOUT,
         CABINET_REQUEST_EXIT_OPERATOR,
         CABINET_START_HAL,
         CABINET_UP,
-        CALL_FAIL,
-        CALL_SUCCESS,
         CLOSE_EGM_SESSION,
         CLOSE_EGM_SESSION_SUCCEDED,
         CONFIGURE_GAME_TO_PLAY,
@@ -86,7 +78,6 @@ namespace com.telbeno.cabinet.events
         GAME_GO_TO_DROP,
         GAME_GO_TO_ENROLLMENT,
         GAME_GO_TO_OPERATOR_SCREEN,
-        GAME_INFO_ANSWER,
         GAME_INIT,
         GAME_INVALID_STATE,
         GAME_JACKPOT_FINISHED,
@@ -132,12 +123,9 @@ namespace com.telbeno.cabinet.events
         HARDWARE_TRY_AUTO_RECOVER,
         HISTORICAL_LOG,
         INSUFFICIENTCREDIT_CLICKED,
-        LOBBY_INFORMATION,
-        LOBBY_INFORMATION_FAILED,
         LOBBY_INFORMATION_READY,
         MESSAGE_RETRIEVED,
         MUTE_MUSIC,
-        OPERATOR_EXIT_BUT_STAY,
         OPERATOR_EXIT_CONFIRMATION,
         OPERATOR_EXIT_REJECTED,
         OPERATOR_MENU_WARNING,
@@ -188,6 +176,8 @@ namespace com.telbeno.cabinet.events
         GAME_ON_INIT_PERIPHERALS = GAME_START_HAL_SUCCEEDED,
         GAME_INIT_PERIPHERALS_FAILED = GAME_START_HAL_ERROR,
         CABINET_START_ACTIVATION = GAME_CONNECT_SERVER,
+        // Activation's last step is the signal that moves the cabinet on to PREPARE_TO_ENABLE.
+        CABINET_GAME_READY_TO_ENABLE = GAME_CABINET_ACTIVATED,
 
         // The cabinet's states and answers as the game side reads them.
         DOOR_ACTIVE = GAME_CABINET_DISABLED,
@@ -230,6 +220,18 @@ namespace com.telbeno.cabinet.events
         CASHOUT_LOAD_COMPLETE = PIX_SYNC_CREDITS_SUCCEDED,
         CASHOUT_LOAD_FAILED = PIX_SYNC_CREDITS_FAILED,
         GAMEPLAY_RESULT_ARRIVED = GAME_CONSUME_TICKET_SUCCEEDED,
+        // The server's lobby answer (read by id in PREPARE_BUNDLES, as the poll's answer in LOBBY)
+        // and game answer.
+        CALL_SUCCESS = GAME_GET_LOBBY_INFORMATION_RESPONSE,
+        LOBBY_INFORMATION = GAME_GET_LOBBY_INFORMATION_RESPONSE,
+        CALL_FAIL = GAME_GET_LOBBY_INFORMATION_FAILED,
+        LOBBY_INFORMATION_FAILED = GAME_GET_LOBBY_INFORMATION_FAILED,
+        GAME_INFO_ANSWER = GAME_GET_GAME_INFORMATION_RESPONSE,
+        BILLCASHIN_FINALIZED_SERVER_SYNC = GAME_CASHIN_SUCCESSFULLY,
+        // The server forces the operator out: the menu closes unless a panel blocks it.
+        ActiveJackpot = CABINET_REQUEST_EXIT_OPERATOR,
+        // After the operator's logout the operator menu state goes back to where it was opened.
+        OPERATOR_EXIT_BUT_STAY = GAME_EXIT_OPERATOR,
 
         // The game side's requests as the cabinet reads them.
         CABINET_ENROLLMENT_DATA = ENROLLMENT_DATA_RECEIVED,
@@ -239,6 +241,10 @@ namespace com.telbeno.cabinet.events
         CABINET_AUTOPLAY_ADD_CASH = REQUEST_CASH_SERVER,
         CABINET_GO_TO_ENROLL = OPERATOR_OPEN_ENROLLMENT,
         ASK_JACKPOT_PRINTING = CABINET_JACKPOT_CONFIRMED_BY_USER,
+        // The error screen's cashout buttons, the cashout screen's cancel and the operator menu's logout.
+        CABINET_PERFORM_CASHOUT = TICKET_PRINT_REQUESTED,
+        CABINET_EXIT_CASHOUT = SERVER_CASHOUT_FAILED,
+        CABINET_EXIT_OPERATOR = OperatorBackToActiveJackpot,
 
         // The game controller's play steps as the game states read them.
         PLAY_BUTTON_PRESSED = PLAY,

@@ -59,7 +59,7 @@ namespace com.telbeno.cabinet.fsm
 
         private void OnGameEvent(GameEvent gameEvent)
         {
-            // The game reports it is ready, so the cabinet moves on to PREPARE_TO_ENABLE.
+            // Activation's last step reports the cabinet ready, so it moves on to PREPARE_TO_ENABLE.
             if (gameEvent.EventType == GameEventType.CABINET_GAME_READY_TO_ENABLE)
             {
                 Cabinet.FSM.Go(CabinetState.PREPARE_TO_ENABLE);
