@@ -31,7 +31,7 @@ namespace Program.Tests.Game
             // In the bonus, a lobby request outside drop mode only marks it.
             Cab.gameFSM.transition(GameState.BONUS_PLAYING);
             Cab.gameModel.lobbyRequested = false;
-            Cab.gameFSM.DispatchEventInStates(GameEventType.INSUFFICIENTCREDIT_CLICKED);
+            Cab.gameFSM.DispatchEventInStates(GameEventType.GAME_REQUEST_LOBBY);
             Cab.gameFSM.ProcessEvents();
             Assert.True(Cab.gameModel.lobbyRequested);
             Assert.Equal(GameState.BONUS_PLAYING, Cab.gameFSM.getCurrentState().getState());
@@ -65,6 +65,26 @@ namespace Program.Tests.Game
                 for (int i = 0; i < 10; i++) UnityEngine.PlayerLoopDriver.Step();
 
                 Assert.Single(Cab.ramManager.listPlayLogs(), l => l.gameplayId == play.guid);
+            });
+        }
+
+        [Fact]
+        public void APlayTheServerRefusesEndsTheIdleStatesPendingPlay()
+        {
+            var terminal = GameSide.Start();
+            InStateAlone(new IdleEvents(), () =>
+            {
+                CabinetFixture.Replies["/consume_ticket"] = "{\"status\":\"error\",\"message\":\"Refused.\",\"answer\":[]}";
+                Cab.model.gamesDefinitions = new GameDefinition[0];
+                Cab.status.inGame = false;
+                Cab.status.playStarted = Cab.model.playLocked = true;
+                Cab.model.credit_meter = 100;
+                Cab.model.currentPlay = new PlayTicketData { game = "game", gameId = "g1", wager = 50, guid = Guid.NewGuid() };
+
+                terminal.ConsumeTicket(true);
+                Assert.True(CabinetFixture.RunUntil(() => !Cab.status.playStarted));
+                Assert.False(Cab.model.playLocked);
+                Assert.Contains(CabinetFixture.Requests, r => r.Contains("/consume_ticket"));
             });
         }
 
