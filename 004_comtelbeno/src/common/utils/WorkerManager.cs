@@ -19,6 +19,7 @@ namespace com.telbeno.common.utils
         private Func<bool> interruptCondition;
         readonly ManualResetEvent addSignal = new ManualResetEvent(false);
         private float total;
+        private int pending;
         public bool wasInterrupted;
 
         public class Worker
@@ -55,6 +56,7 @@ namespace com.telbeno.common.utils
                         {
                             logger.EXCEPTION(LogCategory.WORKER, e);
                         }
+                        Interlocked.Decrement(ref manager.pending);
                     }
                     processing = false;
                 }
@@ -92,6 +94,7 @@ namespace com.telbeno.common.utils
         public void addJob(IWorkerJob job)
         {
             total++;
+            Interlocked.Increment(ref pending);
             jobQueue.Enqueue(job);
             addSignal.Set();
         }
@@ -107,7 +110,7 @@ namespace com.telbeno.common.utils
         public void waitForJobsEnd()
         {
             var processing = workers.Count(x => x.processing);
-            while (jobQueue.Count > 0 || processing > 0)
+            while (Volatile.Read(ref pending) > 0 && !wasInterrupted)
             {
                 Thread.Sleep(250);
                 
