@@ -187,7 +187,7 @@ namespace com.telbeno.hardware
                         if (returnBillRequested)
                         {
                             returnBillRequested = false;
-                            if (!internalReturnBill())
+                            if (internalReturnBill())
                             {
                                 _eventManager.dispatch(IOEventType.BILLACCEPTOR_BILL_RETURNED);
                             }
