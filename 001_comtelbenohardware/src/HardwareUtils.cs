@@ -289,13 +289,23 @@ namespace com.telbeno.hardware
 	public static class AdvantechEnvironmentInfo
 	{
 		/// <summary>
-		/// Both entry points return ANSI strings that are marshalled directly into managed strings.
+		/// Both entry points return ANSI strings owned by the native library, which are copied into managed strings.
 		/// </summary>
-		[DllImport("libdpci.dll", CharSet = CharSet.Ansi)]
-		public static extern string dpci_api_version_string();
+		[DllImport("libdpci.dll", EntryPoint = "dpci_api_version_string", CharSet = CharSet.Ansi)]
+		private static extern IntPtr dpci_api_version_string_native();
 
-		[DllImport("libdpci.dll", CharSet = CharSet.Ansi)]
-		public static extern string dpci_drv_version_string();
+		[DllImport("libdpci.dll", EntryPoint = "dpci_drv_version_string", CharSet = CharSet.Ansi)]
+		private static extern IntPtr dpci_drv_version_string_native();
+
+		public static string dpci_api_version_string()
+		{
+			return Marshal.PtrToStringAnsi(dpci_api_version_string_native());
+		}
+
+		public static string dpci_drv_version_string()
+		{
+			return Marshal.PtrToStringAnsi(dpci_drv_version_string_native());
+		}
 
 		public static string getAPIVersion()
 		{
