@@ -83,7 +83,7 @@ namespace com.telbeno.hardware
             string json = System.IO.File.ReadAllText(halFile);
             JsonNode node = System.Text.Json.JsonSerializer.Deserialize<JsonNode>(json, JsonUtils.COMMON_SERIALIZER_OPTIONS);
 
-            halDefault = System.Text.Json.JsonSerializer.Deserialize<HALOverride>(node);
+            halDefault = System.Text.Json.JsonSerializer.Deserialize<HALOverride>(node, JsonUtils.COMMON_SERIALIZER_OPTIONS);
 
             JsonNode nodeOverride = System.Text.Json.JsonSerializer.SerializeToNode(halOverride );
 
