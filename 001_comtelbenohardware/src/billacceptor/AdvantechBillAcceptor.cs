@@ -280,6 +280,8 @@ namespace com.telbeno.hardware.billacceptor
         void OnHandle()
         {
             var profile = CustomSampler.Create("Advantech Bill Acceptor");
+            try
+            {
             while (running)
             {
                 // The link is retried and reset every round, then the loop waits about 3 s. If
@@ -527,6 +529,11 @@ namespace com.telbeno.hardware.billacceptor
                 Thread.Sleep(50);
 
             }
+            }
+            catch (ThreadInterruptedException)
+            {
+                // Detach interrupts the thread to end the loop.
+            }
             Profiler.EndThreadProfiling();
         }
 
@@ -691,9 +698,13 @@ namespace com.telbeno.hardware.billacceptor
             isRecoveryMode = false;
             // Interrupt wakes the thread if it is blocked in Sleep.
             if (thread !=null) thread.Interrupt();
+            if (thread != null && thread != Thread.CurrentThread) thread.Join();
             thread = null;
 
-            ID003Wrapper.id003_close_link(handle);
+            lock (this)
+            {
+                ID003Wrapper.id003_close_link(handle);
+            }
         }
 
         public void enable(bool value)
@@ -710,8 +721,8 @@ namespace com.telbeno.hardware.billacceptor
         bool warnLogged = false;
         public void CheckIfShouldBeEnabledOrDisabled()
         {
-            // Inhibit is re-sent at most once every 1000 ms. Only an exception stops the state
-            // from being marked consistent; the call result is not checked.
+            // Inhibit is re-sent at most once every 1000 ms. An exception or a failed call result
+            // stops the state from being marked consistent.
             if (enabledConsistentState != shouldBeEnabled)
             {
                 var now = DateTime.Now;
@@ -721,10 +732,10 @@ namespace com.telbeno.hardware.billacceptor
                     {
                         // The device is enabled with 0x01 and inhibited with 0x00. isEnabled reads
                         // any nonzero byte as enabled.
-                        ID003Wrapper.id003_set_inhibit_settings(handle, shouldBeEnabled ? (byte)0x01 : (byte)0x00);
+                        int inhibitResult = ID003Wrapper.id003_set_inhibit_settings(handle, shouldBeEnabled ? (byte)0x01 : (byte)0x00);
                         // Barcode setup runs again on every enable or disable change.
                         tryToEnableBarcodeSupport();
-                        enabledConsistentState = shouldBeEnabled;
+                        if (isSuccess(inhibitResult)) enabledConsistentState = shouldBeEnabled;
                         warnLogged = false;
                     }
                     catch (Exception e)
