@@ -50,7 +50,7 @@ namespace com.telbeno.hardware.clock
         public void setCurrentDateTime(DateTime dt)
         {
             // Writes only near a second boundary. Above 30 ms, it waits out the rest of the second
-            // and then writes the current system time rather than dt. For example, 400 ms waits
+            // and then writes dt advanced to that next second boundary. For example, 400 ms waits
             // 600 ms.
             if (dt.Millisecond > 30)
             {
@@ -58,8 +58,8 @@ namespace com.telbeno.hardware.clock
                 timer.Elapsed += (sender, e) =>
                 {
                     (sender as System.Timers.Timer).Stop();
-                    DateTime now = DateTime.Now;
-                    setCurrentDateTime(now);
+                    DateTime target = dt.AddMilliseconds(1000 - dt.Millisecond);
+                    setCurrentDateTime(target);
                 };
                 timer.AutoReset = false;
                 timer.Enabled = true;
