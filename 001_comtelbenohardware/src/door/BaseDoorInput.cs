@@ -80,7 +80,7 @@ namespace com.telbeno.hardware.door
         private DoorConfig _config;
 
         /// <summary>
-        /// Starts at 0, so a first read of 0 counts as unchanged and dispatches nothing.
+        /// Starts at 0, so a first read of 0 counts as unchanged; attach computes the doors anyway.
         /// </summary>
         public int currentIntrusionState = 0;
         private bool _changed;
@@ -109,10 +109,16 @@ namespace com.telbeno.hardware.door
             // Profiler sampler for this thread. The matching EndThreadProfiling runs when the loop
             // exits.
             CustomSampler.Create($"Base Door Input");
-            while (running)
+            try
             {
-                readCurrentStateAndUpdate();
-                Thread.Sleep(500);
+                while (running)
+                {
+                    readCurrentStateAndUpdate();
+                    Thread.Sleep(500);
+                }
+            }
+            catch (ThreadInterruptedException)
+            {
             }
             Profiler.EndThreadProfiling();
         }
@@ -247,6 +253,7 @@ namespace com.telbeno.hardware.door
         {
             eventManager.registerCallback(OnIOEvent);
             readCurrentStateAndUpdate();
+            updateDoorStates();
             doorChecker = new Thread(OnHandle);
             doorChecker.IsBackground = true;
             doorChecker.Start();
