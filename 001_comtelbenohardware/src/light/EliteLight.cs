@@ -67,9 +67,9 @@ namespace com.telbeno.hardware.light {
             try {
                 logger.PLAYER_DEBUG(LogCategory.LIGHT, "Setting light to enabled state " + enabled);
 
-                // Only a change of state acts. Disabling writes one all-zero frame, and enabling
-                // writes nothing. writeFrame is not gated by lightEnabled, so later frames still
-                // go out while disabled.
+                // Only a change of state acts. Disabling writes one all-zero frame, waiting out a
+                // write in progress so it is not dropped, and enabling writes nothing. writeFrame
+                // is not gated by lightEnabled, so later frames still go out while disabled.
                 if (lightEnabled != enabled) {
                     lightEnabled = enabled;
 
@@ -83,7 +83,7 @@ namespace com.telbeno.hardware.light {
                             this.emptyLightArray[3] = new byte[_config.maxLights * 3];
                         }
 
-                        this.writeFrame(ref emptyLightArray);
+                        directAccess.writeFrame(ref emptyLightArray, true);
                     }
                 }
             } catch (Exception) {

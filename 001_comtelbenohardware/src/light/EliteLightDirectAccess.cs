@@ -27,7 +27,7 @@ namespace com.telbeno.hardware.light
         /// <summary>
         /// 1 means the buffers are free to fill. writeFrame takes it to 0 and the background thread
         /// returns it to 1 after writing, so frames arriving during a write are dropped rather than
-        /// queued or mixed into the buffers being sent.
+        /// queued or mixed into the buffers being sent, unless the caller asks to wait.
         /// </summary>
         private int writeEnabled = 1;
         private AutoResetEvent writeLightEvent = new AutoResetEvent(false);
@@ -62,9 +62,12 @@ namespace com.telbeno.hardware.light
             }
         }
 
-        public void writeFrame(ref byte[][] rgbValues)
+        public void writeFrame(ref byte[][] rgbValues, bool waitForWrite = false)
         {
             if (!initialized) return;
+
+            // Waits up to about 100 ms for a write in progress to finish.
+            for (int i = 0; waitForWrite && i < 100 && Volatile.Read(ref writeEnabled) == 0; i++) Thread.Sleep(1);
 
             if (Interlocked.CompareExchange(ref writeEnabled, 0, 1) == 1)
             {
