@@ -129,6 +129,10 @@ namespace com.telbeno.hardware.light
             running = false;
             // Wakes the waiting thread so it leaves the loop without waiting out the timeout.
             writeLightEvent.Set();
+            if (thread != null)
+            {
+                thread.Join();
+            }
 
             for (var i = 0; i < 4; i++)
             {
