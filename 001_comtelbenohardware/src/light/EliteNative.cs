@@ -115,7 +115,7 @@ namespace com.telbeno.hardware.light
         public static extern int qlcWaitPattern(IntPtr hPattern, Int64 timeout_ms);
 
         [DllImport(LIB_NAME, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern int qlcPlayPattern([MarshalAs(UnmanagedType.LPStruct)] IntPtr hPattern, [MarshalAs(UnmanagedType.LPArray)] byte[] deviceList);
+        public static extern int qlcPlayPattern(IntPtr hPattern, [MarshalAs(UnmanagedType.LPArray)] byte[] deviceList);
 
         [DllImport(LIB_NAME, CharSet = CharSet.Ansi, SetLastError = true)]
         public static extern void qlcReleasePattern(IntPtr hPattern);
