@@ -108,6 +108,11 @@ namespace com.telbeno.hardware.port
 
         public void attach()
         {
+            if (thread != null && thread.IsAlive)
+            {
+                running = false;
+                thread.Join();
+            }
             running = true;
             inputPorts = createInputPortInfos();
             thread = new Thread(InputChecker);
