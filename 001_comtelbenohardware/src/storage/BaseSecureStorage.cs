@@ -749,7 +749,7 @@ namespace com.telbeno.hardware.storage
         }
 
         /// <summary>
-        /// Double and Decimal both come back as a double. Type codes not listed, such as Boolean or
+        /// Double comes back as a double and Decimal as a decimal. Type codes not listed, such as Boolean or
         /// DateTime, throw.
         /// </summary>
         protected object convertFromStorageFormat(Type t, string value)
@@ -774,8 +774,9 @@ namespace com.telbeno.hardware.storage
                 case TypeCode.Int64:
                     return Convert.ToInt64 (value);
                 case TypeCode.Double:
-                case TypeCode.Decimal:
                     return Convert.ToDouble (value);
+                case TypeCode.Decimal:
+                    return Convert.ToDecimal (value);
                 case TypeCode.Single:
                     return Convert.ToSingle (value);
                 case TypeCode.String:
@@ -976,16 +977,19 @@ namespace com.telbeno.hardware.storage
         /// </summary>
         public int countCircular(string path, SecureStorageKey key, int limit)
         {
-            int count = 0;
-            for (int i = 1; i <= limit; i++)
+            lock (this)
             {
-                string val = innerGet<string> (path, key, Convert.ToString (i));
-                if (!string.IsNullOrEmpty(val))
+                int count = 0;
+                for (int i = 1; i <= limit; i++)
                 {
-                    count++;
+                    string val = innerGet<string> (path, key, Convert.ToString (i));
+                    if (!string.IsNullOrEmpty(val))
+                    {
+                        count++;
+                    }
                 }
+                return count;
             }
-            return count;
         }
 
         /// <summary>
