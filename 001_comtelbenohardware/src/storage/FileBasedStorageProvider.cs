@@ -104,7 +104,13 @@ namespace com.telbeno.hardware.storage
                 }
 
                 fileStream.Seek(offset, SeekOrigin.Begin);
-                fileStream.Read(data, 0, count);
+                int total = 0, n;
+                while (total < count && (n = fileStream.Read(data, total, count - total)) > 0)
+                {
+                    total += n;
+                }
+                // Bytes beyond the end of the file read as zero.
+                Array.Clear(data, total, count - total);
                 return data;
             }
             catch (Exception e)
