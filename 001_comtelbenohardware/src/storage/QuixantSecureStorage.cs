@@ -106,11 +106,11 @@ namespace com.telbeno.hardware.storage
                 uint offset = (uint) (slotIndex * 256);
                 // The block is built in the same 32 + 2 + payload layout that innerReadSlot
                 // parses.
-                byte[] blockData = new byte[34 + rawData.Length];
+                byte[] blockData = new byte[34 + count];
                 Array.Copy(hash, 0, blockData, 0, 32);
                 Array.Copy(BitConverter.GetBytes((short) (count)), 0, blockData, 32, 2);
-                Array.Copy(rawData, 0, blockData, 34, rawData.Length);
-                int result = NVRAM.qxt_nvram_writeblock(offset, (uint) count, blockData);
+                Array.Copy(rawData, 0, blockData, 34, count);
+                int result = NVRAM.qxt_nvram_writeblock(offset, (uint) blockData.Length, blockData);
                 if (NVRAMResult.IsError(result))
                 {
                     string name = Enum.GetName(typeof(NVRAMResultCode), result);
