@@ -56,10 +56,9 @@ namespace com.telbeno.hardware.ticketprinter {
                             logger.DEBUG(LogCategory.PRINTER, "trying init check:" + currentConfig.statuscheck + " init:" + currentConfig.init);
                             if (Psa66PrinterUtils.isSuccess(Psa66Wrapper.psa66_open_link(currentConfig.init, out candidateHandle))) {
                                 if (Psa66PrinterUtils.isSuccess(Psa66Wrapper.psa66_req_status(candidateHandle, ref status))) {
-                                    // Split runs before the empty check below, so statuscheck must
-                                    // not be null. If it is, the exception goes to the catch,
-                                    // which closes the link and moves on to the next entry.
-                                    string[] requiredStatuses = currentConfig.statuscheck.Split(",".ToCharArray(), System.StringSplitOptions.RemoveEmptyEntries);
+                                    // Split runs before the empty check below, so a null
+                                    // statuscheck is split as an empty string.
+                                    string[] requiredStatuses = (currentConfig.statuscheck ?? "").Split(",".ToCharArray(), System.StringSplitOptions.RemoveEmptyEntries);
 
                                     // With no statuscheck, any printer that answers a status
                                     // request is accepted.
