@@ -58,7 +58,7 @@ public class Psa66Structs {
     /// <summary>Structure of the field bound to data from a host counter.</summary>
     public struct DG_PSA66_COUNTER_PARAMS {
         /// <summary>Value base.</summary>
-        public ulong dwBase;
+        public uint dwBase;
 
         /// <summary>The total size of the object.</summary>
         public uint uiSize;
