@@ -44,6 +44,11 @@ namespace Slot.ELNEVIA
         public virtual IEnumerator StartTrail(Vector3 startPosition, Vector3 endPosition, Action<CollectorTrail> onEndAction)
         {
             CollectorTrail availableTrail = GetAvailableTrail();
+            while (availableTrail == null)
+            {
+                yield return null;
+                availableTrail = GetAvailableTrail();
+            }
             yield return MoveTrail(availableTrail, startPosition, endPosition, onEndAction);
         }
 
