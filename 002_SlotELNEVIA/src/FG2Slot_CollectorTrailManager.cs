@@ -9,9 +9,6 @@ namespace Slot.ELNEVIA
 {
     public class FG2Slot_CollectorTrailManager : CollectorTrailManager
     {
-        private bool collectEnded;
-
-
         /// <summary>
         /// Starts the move as a separate coroutine and waits collectDuration. If MoveRoutine has
         /// not finished the trail by then, this method finishes it.
@@ -26,17 +23,20 @@ namespace Slot.ELNEVIA
 
             trail.playableDirector.Play();
 
-            // This flag is one field shared by every trail the manager runs.
-            collectEnded = false;
-
-            StartCoroutine(MoveRoutine(trail, startPosition, endPosition, onEndAction));
+            bool moveEnded = false;
+            Coroutine move = StartCoroutine(MoveRoutine(trail, startPosition, endPosition, t =>
+            {
+                moveEnded = true;
+                onEndAction?.Invoke(t);
+            }));
 
             yield return YieldInstructionUtility.RequestWaitForSeconds(collectDuration);
 
             // Fallback for when the move has not ended on time: runs the end action, resets the
             // trail and returns it to the pool.
-            if (!collectEnded)
+            if (!moveEnded)
             {
+                StopCoroutine(move);
                 trail.spriteRenderer.transform.localPosition = Vector3.zero;
 
                 onEndAction?.Invoke(trail);
@@ -67,8 +67,6 @@ namespace Slot.ELNEVIA
             // returned.
             if (!availableTrails.Contains(trail))
                 availableTrails.Add(trail);
-
-            collectEnded = true;
         }
     }
 }
