@@ -43,7 +43,7 @@ namespace Slot.ELNEVIA {
                 slotsymbol.InvokeOnExpectationEndEvent();
             }
             expectationCoroutine = null;
-            slotsymbol.scale = Vector3.one;
+            slotsymbol.scale = slotsymbol.defaultRenderScale;
         }
 
         public override void Release() {
