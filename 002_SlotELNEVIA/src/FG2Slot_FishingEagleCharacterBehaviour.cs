@@ -20,6 +20,7 @@ namespace Slot.ELNEVIA
         private float maxScale = 56f;
         private float minTimeToIdleBreaker = 3f;
         private float maxTimeToIdleBreaker = 8f;
+        private Coroutine idleBreakerRoutine;
 
         /// <summary>
         /// Plays the take-off, hides the perched eagle, then starts the fishing timeline after a
@@ -42,12 +43,17 @@ namespace Slot.ELNEVIA
         /// </summary>
         public void ResetState(bool state)
         {
+            if (idleBreakerRoutine != null)
+            {
+                StopCoroutine(idleBreakerRoutine);
+                idleBreakerRoutine = null;
+            }
             treeEagleAnimation.gameObject.SetActive(state);
             if (state)
             {
                 treeEagleAnimation.Play(idleAnimationId);
                 ResizeEagle();
-                StartCoroutine(RandomIdleBreaker());
+                idleBreakerRoutine = StartCoroutine(RandomIdleBreaker());
             }
         }
 
@@ -69,7 +75,7 @@ namespace Slot.ELNEVIA
             yield return WaitForSecondsCustom.Get(treeEagleAnimation.GetCurrentAnimatorClipInfo(0)[0].clip.length);
             // Restarts itself, so breakers repeat every 3 to 8 seconds plus the clip length until
             // StopAllCoroutines runs.
-            StartCoroutine(RandomIdleBreaker());
+            idleBreakerRoutine = StartCoroutine(RandomIdleBreaker());
         }
 
         private IEnumerator TriggerAndWaitAnimation(Animator animator, int animationTrigger)
