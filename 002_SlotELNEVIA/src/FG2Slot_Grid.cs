@@ -281,6 +281,7 @@ namespace Slot.ELNEVIA
                     }
 
                     activeExpectations.Remove(expectation);
+                    i--;
                 }
             }
 
