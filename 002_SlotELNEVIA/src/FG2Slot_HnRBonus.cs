@@ -110,6 +110,7 @@ namespace Slot.ELNEVIA
         public override void Setup()
         {
             base.Setup();
+            picks.Clear();
             GeneratePicks();
             totalPrizeValue = 0;
             totalPrizeValueText.text = string.Empty;
@@ -469,7 +470,10 @@ namespace Slot.ELNEVIA
         {
             skipButton.Disabled = true;
             isSkipped = true;
-            StopCoroutine(MainRoutine());
+            if (bonusMainCoroutine != null)
+            {
+                StopCoroutine(bonusMainCoroutine);
+            }
             StopCoroutine(CollectorPickRoutine());
 
             // Skip jumps straight to the last play. Its T symbols are turned into Z in place, and
