@@ -376,7 +376,7 @@ namespace Slot.ELNEVIA
                 currentSpot.Splash();
                 // Anticipation starts from the second pick onward. currentPick still holds the
                 // count from before this pick.
-                if (isAnticipation && currentPick >= 1)
+                if (isAnticipation && currentPick == 1)
                 {
                     StartCoroutine(PlayAnticipation());
                 }
