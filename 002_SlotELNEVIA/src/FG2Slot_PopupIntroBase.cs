@@ -14,6 +14,8 @@ namespace Slot.ELNEVIA
         [SerializeField]
         private GenericButton closeButton;
 
+        private System.Action stopPopupLoop;
+
         protected override void Awake()
         {
             base.Awake();
@@ -33,6 +35,8 @@ namespace Slot.ELNEVIA
             {
                 IsOpen = false;
                 IsClosing = false;
+                stopPopupLoop?.Invoke();
+                stopPopupLoop = null;
                 appearTimeline.Stop();
                 disappearTimeline.time = disappearTimeline.duration;
                 disappearTimeline.Evaluate();
@@ -101,9 +105,11 @@ namespace Slot.ELNEVIA
 
             IsOpen = true;
             var popupLoop = SoundManager.Instance.PlayTimeline(PopUpLoopSfx);
+            stopPopupLoop = () => SoundManager.Instance.StopSource(popupLoop);
             yield return WaitUntilClose;
             // The loop sound stops before the outro sound, so the two never overlap.
             SoundManager.Instance.StopSource(popupLoop);
+            stopPopupLoop = null;
             PopUpOutroSfx.Play();
 
             yield return disappearTimeline.PlayDelayed();
