@@ -41,7 +41,8 @@ namespace Slot.ELNEVIA
         [SerializeField] private CustomAudioClip spinCountIncrementSfx;
         [SerializeField] private CustomAudioClip totalSpinsCountIncrementSfx;
 
-        [Header("Hack")] [SerializeField] private int lockPlayIndex = 2;
+        [Header("Hack")] [SerializeField] private bool lockPlay;
+        [SerializeField] private int lockPlayIndex = 2;
 
         private FG2Slot_FreeplaysData freeplaysData;
 
@@ -156,7 +157,7 @@ namespace Slot.ELNEVIA
 
                     yield return WaitForSecondsCustom.Get(waitAmount);
 
-                    if (currentPlayIndex >= lockPlayIndex) currentPlayIndex = lockPlayIndex;
+                    if (lockPlay && currentPlayIndex >= lockPlayIndex) currentPlayIndex = lockPlayIndex;
 
                     currentPlayIndex++;
                 }
