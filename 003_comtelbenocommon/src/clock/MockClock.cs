@@ -30,7 +30,7 @@ namespace com.telbeno.common.clock {
 
         public void setCurrentDateTime(DateTime dt)
         {
-            span = DateTime.Now - dt;
+            span = dt - DateTime.Now;
             // A time more than 30 ms past a second is set again at the next whole second, and
             // TIME_UPDATED is sent only then. Example: .400 waits 600 ms.
             if (dt.Millisecond > 30)
@@ -39,7 +39,7 @@ namespace com.telbeno.common.clock {
                 timer.Elapsed += delegate(object sender, ElapsedEventArgs e)
                 {
                     (sender as Timer).Stop();
-                    DateTime now = DateTime.Now;
+                    DateTime now = dt.AddMilliseconds(1000 - dt.Millisecond);
                     setCurrentDateTime(now);
 
                 };
