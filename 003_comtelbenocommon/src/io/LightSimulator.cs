@@ -114,14 +114,14 @@ namespace com.telbeno.common.io {
         public void setEnabled(bool enabled) {
             // light_enabled is sent only when the state actually changes.
             if (lightEnabled != enabled) {
-                lightEnabled = enabled;
-                HardwareSimulatorBridge.instance.sendCommand(deviceName, "light_enabled", "" + enabled);
-                if (!lightEnabled)
+                if (!enabled)
                 {
                     internalButtonLight(0, false);
                     internalButtonLight(1, false);
                     internalButtonLight(2, false);
                 }
+                lightEnabled = enabled;
+                HardwareSimulatorBridge.instance.sendCommand(deviceName, "light_enabled", "" + enabled);
             }
         }
         #endregion
