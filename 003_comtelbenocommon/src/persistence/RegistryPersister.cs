@@ -132,6 +132,11 @@ namespace com.telbeno.common.persistence
             {
                 Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(gameRegistryKey);
                 key.Close();
+                if (cachedKey != null)
+                {
+                    cachedKey.Close();
+                    cachedKey = null;
+                }
             }
         }
     }
