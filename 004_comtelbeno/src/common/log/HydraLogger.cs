@@ -312,11 +312,18 @@ namespace com.telbeno.common.log
                 catch( Exception e)
                 {
                     gonext(logdata);
-                    stream.Write(CRLF, 0, 2);
-                    byte[] bytes = Encoding.UTF8.GetBytes("FAILED TO LOG " + e.Message + " " + e.StackTrace);
-                    stream.Write(bytes, 0, bytes.Length);
-                    stream.Write(CRLF, 0, 2);
-                    stream.Flush();
+                    try
+                    {
+                        stream.Write(CRLF, 0, 2);
+                        byte[] bytes = Encoding.UTF8.GetBytes("FAILED TO LOG " + e.Message + " " + e.StackTrace);
+                        stream.Write(bytes, 0, bytes.Length);
+                        stream.Write(CRLF, 0, 2);
+                        stream.Flush();
+                    }
+                    catch (Exception)
+                    {
+                        // The stream itself is failing; keep the flusher thread alive.
+                    }
                 }
             }
             // Reached only after Dispose. Entries queued after the last drain are not written.
