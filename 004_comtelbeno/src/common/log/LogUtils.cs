@@ -42,7 +42,7 @@ namespace com.telbeno.common.log
                 string enumObj = Enum.GetName(obj.GetType(), obj);
                 // An enum value without a name is written as its number.
                 if (enumObj == null)
-                    enumObj = ((int)obj).ToString();
+                    enumObj = ((Enum)obj).ToString("D");
                 stringToStream(stream, enumObj, int.MaxValue);
                 return;
             }
@@ -241,8 +241,7 @@ namespace com.telbeno.common.log
                     break;
                 case TypeCode.SByte:
                 case TypeCode.Byte:
-                    stream.WriteByte((byte)(obj));
-                    count = 1;
+                    count = BufferUtils.numberToBuffer(Convert.ToInt32(obj), buffer, 0);
                     break;
                 case TypeCode.Double:
                 case TypeCode.Decimal:
