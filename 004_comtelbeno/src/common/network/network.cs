@@ -379,7 +379,10 @@ namespace com.telbeno.common.network
                 logger.EXCEPTION(LogCategory.NETWORK, e, "Request to url: " + url + " thrown an exception:");
                 HttpWebResponse resp = e.Response as HttpWebResponse; //not every WebException has an HTTP response
                 if (resp != null)
+                {
                     res.httpStatus = resp.StatusCode;
+                    resp.Close();
+                }
                 res.networkStatus = e.Status;
             }
             catch (System.Exception e)
@@ -443,7 +446,10 @@ namespace com.telbeno.common.network
                 logger.EXCEPTION(LogCategory.NETWORK, e, "Request to url: " + url + " thrown an exception:");
                 HttpWebResponse resp = e.Response as HttpWebResponse; //not every WebException has an HTTP response
                 if (resp != null)
+                {
                     res.httpStatus = resp.StatusCode;
+                    resp.Close();
+                }
                 res.networkStatus = e.Status;
             }
             catch (System.Exception e)
@@ -554,7 +560,10 @@ namespace com.telbeno.common.network
                 logger.EXCEPTION(LogCategory.NETWORK, e, "Request to url: " + url + " thrown an exception:");
                 HttpWebResponse resp = e.Response as HttpWebResponse; //not every WebException has an HTTP response
                 if (resp != null)
+                {
                     res.httpStatus = resp.StatusCode;
+                    resp.Close();
+                }
                 res.networkStatus = e.Status;
             }
             catch (System.Exception e)
