@@ -192,7 +192,7 @@ namespace com.telbeno.common.utils
             wm.waitForJobsEnd();
             wm.stop();
             
-            lines.Sort();
+            lines.Sort(StringComparer.Ordinal);
 
             var globalChecksum = computeStringChecksum(string.Join("", lines));
             lines.Add("CHECKSUM|" + globalChecksum);
