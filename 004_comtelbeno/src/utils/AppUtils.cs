@@ -29,9 +29,17 @@ namespace com.telbeno.utils
             return Environment.GetCommandLineArgs().Contains(arg);
         }
 
+        private static SynchronizationContext capturedMainContext;
+
+        [RuntimeInitializeOnLoadMethod]
+        private static void captureMainContext()
+        {
+            capturedMainContext = SynchronizationContext.Current;
+        }
+
         public static void ExecuteInMainContext(Action action)
         {
-            var mainThreadContext = SynchronizationContext.Current;
+            var mainThreadContext = capturedMainContext ?? SynchronizationContext.Current;
             if (mainThreadContext != null) 
             {
                 mainThreadContext.Send(_ => 
