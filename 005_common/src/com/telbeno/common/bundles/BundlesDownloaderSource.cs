@@ -598,6 +598,7 @@ namespace com.telbeno.common.bundles
             locs.Completed -= locsHandler;
 
             HashSet<string> bundleIds = new HashSet<string>();
+            if (locs.Status == AsyncOperationStatus.Succeeded && locs.Result != null)
             foreach (var loc in locs.Result)
             {
                 foreach (var dep in loc.Dependencies.Where(x => x.InternalId.EndsWith(BUNDLE_FILE_SUFFIX) && (x.InternalId.StartsWith(LOCAL_BUNDLE_PREFIX) || x.InternalId.StartsWith(REMOTE_BUNDLE_PREFIX))))
