@@ -204,11 +204,11 @@ namespace com.telbeno.common.fsm
         public void Update()
         {
             toremove.Clear();
-            // Actions must not call schedule or Clear on this scheduler, because the list cannot
-            // change during this foreach.
-            foreach (Schedule schedule in schedules)
+            // Actions may call schedule or Clear on this scheduler. The loop runs over a copy, and
+            // schedules removed by Clear are skipped.
+            foreach (Schedule schedule in schedules.ToArray())
             {
-                if (DateTime.Now >= schedule.time)
+                if (DateTime.Now >= schedule.time && schedules.Contains(schedule))
                 {
                     // A throwing action is only logged. It is still rescheduled or removed, and
                     // the other schedules keep running.
