@@ -108,6 +108,7 @@ namespace com.telbeno.common.network
                     status = PollStatus.POLL_REQUEST_NETWORK_ERROR;
                     int RETRY_IN_SECONDS = 5;
                     logger.ERROR(LogCategory.UNIT, "[networkerror: ", state.result.networkStatus, " - httpCode: ", state.result.httpStatus, "] Will retry in ", RETRY_IN_SECONDS, " seconds.");
+                    checkNetworkError();
                 }
                 else
                 {
