@@ -125,8 +125,12 @@ namespace com.telbeno.common.network
                 }
                 catch (Exception e)
                 {
-                    // A failed deserialization is only logged, and its callback never runs.
+                    // A failed deserialization is logged, and its callback runs as for a request
+                    // with no reply, with data set to null.
                     logger.EXCEPTION(LogCategory.NETWORK, e, "FAILED DESERIALING");
+                    rr.data = null;
+                    rr.wasReceived = false;
+                    callbackQueue.Enqueue(rr);
                 }
             }
         }
@@ -162,7 +166,14 @@ namespace com.telbeno.common.network
                 // enumerated.
                 foreach (Request r in requests)
                 {
-                    this.scheduleRequestToExecuteNow(r);
+                    try
+                    {
+                        this.scheduleRequestToExecuteNow(r);
+                    }
+                    catch (Exception e)
+                    {
+                        logger.EXCEPTION(LogCategory.NETWORK, e);
+                    }
                     requestsToRemove.Add(r);
                 }
 
@@ -179,10 +190,11 @@ namespace com.telbeno.common.network
 
             if (operations.Count > 0)
             {
-                foreach (Operation o in operations)
+                foreach (Operation o in operations.ToList())
                 {
                     NetworkRequestState state = o.operation;
-                    if (state.result != null && state.result.isDone)
+                    // An operation cancelled by an earlier callback of this loop is skipped.
+                    if (state.result != null && state.result.isDone && operations.Contains(o))
                     {
                         RequestResponse response = new RequestResponse();
 
