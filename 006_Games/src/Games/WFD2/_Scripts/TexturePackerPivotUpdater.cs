@@ -52,13 +52,14 @@ namespace Games.WFD2._Scripts
                     // that gives 150/200 = 0.75. Commas become dots so the written number uses a
                     // dot whatever the culture.
                     string valueToReplace =  ((imgY - maxHeight * 0.5f) / imgY).ToString().Replace(",", ".");
-                    // string.Replace swaps every occurrence of the old posY text in the line.
-                    line = line.Replace(posY, valueToReplace);
+                    // Only the posY field is swapped; the line is rebuilt from its fields below.
+                    lineData[6] = valueToReplace;
                     
                     
                     double imgX = Convert.ToDouble(sizeX);
                     string valueToReplaceX =  ((imgX - maxWidth * 0.5f) / imgX).ToString().Replace(",", ".");
-                    line = line.Replace(posX, valueToReplaceX);
+                    lineData[5] = valueToReplaceX;
+                    line = string.Join(";", lineData);
                     
                     allLines[i] = line;
                 }
