@@ -63,6 +63,8 @@ namespace Games.WFD2._Scripts
         #endregion
         
         private static readonly com.telbeno.common.log.ILog log = com.telbeno.common.log.LoggerFactory.getLogger(typeof(WFD_CharacterAnimation));
+
+        private int videoRequestId;
         
         void Start()
         {
@@ -118,7 +120,7 @@ namespace Games.WFD2._Scripts
         
         public void PlayDragonQuickCash(System.Action onComplete = null)
         {
-            StartCoroutine(PlayVideo(dragonQuickCashClip, onComplete : () => PlayTreasureIdle()));
+            StartCoroutine(PlayVideo(dragonQuickCashClip, onComplete : () => { PlayTreasureIdle(); onComplete?.Invoke(); }));
         }
 
         /// <summary>
@@ -158,7 +160,7 @@ namespace Games.WFD2._Scripts
                 dragonCharCanvas.sortingOrder = DRAGON_HIDDEN_SORTING_ORDER;
             }
             
-            StartCoroutine(PlayVideo(clip, audioClip, onComplete: () => PlayIdle()));
+            StartCoroutine(PlayVideo(clip, audioClip, onComplete: () => { dragonCharCanvas.sortingOrder = DRAGON_DEFAULT_SORTING_ORDER; PlayIdle(); }));
         }
 
         /// <summary>
@@ -168,6 +170,7 @@ namespace Games.WFD2._Scripts
         private IEnumerator PlayVideo(VideoClip clip, CustomAudioClip audioClip = null, bool loop = false, float delay = 0, System.Action onComplete = null)
         {
             yield return YieldInstructionUtility.RequestWaitForSeconds(delay);
+            int requestId = ++videoRequestId;
             dragonVideoPlayer.clip = clip;
             dragonVideoPlayer.isLooping = loop;
             dragonVideoPlayer.Play();
@@ -176,8 +179,9 @@ namespace Games.WFD2._Scripts
             {
                 // Waits for the player to report that it stopped, then runs the follow-up, which
                 // is usually a return to idle.
-                yield return new WaitWhile(() => dragonVideoPlayer.isPlaying);
-                onComplete?.Invoke();
+                yield return new WaitWhile(() => dragonVideoPlayer.isPlaying && requestId == videoRequestId);
+                if (requestId == videoRequestId)
+                    onComplete?.Invoke();
             }
         }
     }
