@@ -62,7 +62,7 @@ namespace Games.WFD2._Scripts
                 var config = winLines[i];
                 for (int i2 = 0; i2 < config.slotIndexes.Count; i2++)
                 {
-                    var slotIndex = config.slotIndexes[i2];
+                    var slotIndex = ((WFD_FireDragonGrid)modularGrid).StartIndex + config.slotIndexes[i2];
                     if (slotIndex < modularGrid.Slots.Count)
                     {
                         modularGrid.Slots[slotIndex].ResetAnimation();
