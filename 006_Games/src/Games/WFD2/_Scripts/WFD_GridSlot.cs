@@ -483,7 +483,7 @@ namespace Games.WFD2._Scripts
             alreadyRevealed = false;
             iconRender.color = blankSymbolColor;
             animSlot.enabled = false;
-            currentPrize = 0;
+            HidePrizeText();
         }
 
         public override void Appear()
