@@ -169,6 +169,7 @@ namespace Games.WFD2._Scripts
             var SYMBOL_TOP_BOTTOM_ANCHOR_MAX = Vector2.one;
             SYMBOL_TOP_BOTTOM_ANCHOR_MAX.x += symbolConfig.SymbolScale.width;
             SYMBOL_TOP_BOTTOM_ANCHOR_MAX.y += symbolConfig.SymbolScale.height;
+            SetAnchors(SYMBOL_TOP_BOTTOM_ANCHOR_MIN, SYMBOL_TOP_BOTTOM_ANCHOR_MAX);
 
             image.preserveAspect = symbolConfig.PreserveAspectRatio;
             if (sprite)
