@@ -91,6 +91,8 @@ namespace Games.WFD2._Scripts
         {
             base.Start();
 
+            waitWhileLevelChanging = new WaitWhile(() => isLevelChanging);
+
             trackSequence = new SoundManager.TrackSequencePlayer(new[] { growingWinLvl1Loop, growingWinLv2Loop, growingWinLv3Loop });
 
             for (int i = 0; i < levelData.Length; i++)
