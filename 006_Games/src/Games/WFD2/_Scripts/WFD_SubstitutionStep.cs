@@ -143,6 +143,8 @@ namespace Games.WFD2._Scripts
             else
             {
                 log.WARNING(GameLogCategory.EVENT_DATA, $"Could not find target bonus. name:{gridData.bonusName}");
+                MoveToNextState();
+                return;
             }
 
             if (substData != null)
@@ -236,7 +238,7 @@ namespace Games.WFD2._Scripts
                     modularGrid.currentData.symbols[index] = substData.prizeSymbols[index];
 
                     if (modularGrid.currentData.hasSymbolValues &&
-                        slot.Symbol == wfdGrid.SymbolForSubstitutionValues)
+                        substData.prizeSymbols[index] == wfdGrid.SymbolForSubstitutionValues)
                     {
                         WFD_FreeplaysData fData = modularGrid.currentData.freeplaysData as WFD_FreeplaysData;
                         int reelIndex = index % 5;
