@@ -114,6 +114,8 @@ public class WFD_QuickCashController : BonusBase
             introTimelineObjectsCanvasGrp.alpha = 0f;
             introTimelineObjectsCanvasGrp.blocksRaycasts = false;
             introTimelineObjects.SetActive(false);
+            // Stops the intro popup from receiving hardware taps once the feature is skipped.
+            GameTerminal.Instance.hardwareControl.contextExit(ControlContext.ATTRACT_MODE);
             Skip();
             // Disabled after Skip so a second press on the intro button cannot run Skip again.
             skipFeatureInIntroButton.Disabled = true;
