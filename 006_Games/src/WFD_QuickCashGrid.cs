@@ -245,7 +245,7 @@ public class WFD_QuickCashGrid : WFD_Grid
                     // Only coins with a positive amount count toward the win.
                     if (amount > 0)
                     {
-                        valuedSymbols.Add(symbol);
+                        if (!valuedSymbols.Contains(symbol)) valuedSymbols.Add(symbol);
                         hiddenRowsPerColumn[c].Add(r);
                     }
                    
