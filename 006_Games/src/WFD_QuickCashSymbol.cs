@@ -100,6 +100,11 @@ public class WFD_QuickCashSymbol : MonoBehaviour
         // The coin is parked far above the grid with no value. Its hidden flag tells the grid to
         // drop it back in on the next reveal.
         symbolRectTransform.anchoredPosition = new Vector2(symbolRectTransform.anchoredPosition.x, 1000);
+        if (setSymbolDataRoutine != null)
+        {
+            StopCoroutine(setSymbolDataRoutine);
+            setSymbolDataRoutine = null;
+        }
         canStick = false;
         SetHiddenStatus(true);
         SetText(0);
@@ -114,7 +119,13 @@ public class WFD_QuickCashSymbol : MonoBehaviour
     /// later.
     /// </summary>
     public void SetSymbolData(SymbolType symbolType = SymbolType.GOLD, int amount = 0, bool canReveal = false, bool isMultiplier = false,  float delay = 0f)
-        => StartCoroutine(ISetSymbolData(symbolType, amount, canReveal, isMultiplier));
+    {
+        if (setSymbolDataRoutine != null)
+            StopCoroutine(setSymbolDataRoutine);
+        setSymbolDataRoutine = StartCoroutine(ISetSymbolData(symbolType, amount, canReveal, isMultiplier));
+    }
+
+    private Coroutine setSymbolDataRoutine;
     
     private bool canStick = true;
     private IEnumerator ISetSymbolData(SymbolType symbolType = SymbolType.GOLD, int amount = 0, bool canReveal = false, bool isMultiplier = false,  float delay = 0f)
