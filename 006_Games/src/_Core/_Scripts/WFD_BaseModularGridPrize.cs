@@ -73,6 +73,10 @@ namespace _Core._Scripts
                 prizeDirector.Play();
                 win_collectionCustomAudioClip.Play();
             }
+            else
+            {
+                MoveToNextState();
+            }
         }
         
         protected void PrizeAnimationFinished(PlayableDirector director)
