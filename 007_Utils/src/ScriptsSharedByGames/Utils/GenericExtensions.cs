@@ -196,14 +196,13 @@ namespace ScriptsSharedByGames.Utils
 		public static IEnumerator DOFade(this SpriteRenderer spriteRenderer, float endAlphaVal, float time)
 		{
 			Color col = spriteRenderer.color;
-			// Alpha changes by endAlphaVal / time every frame, not by Time.deltaTime. Example: 1
-			// and 10 gives 0.1 per frame.
-			float step = endAlphaVal / time;
-			int mul = col.a < endAlphaVal ? 1 : -1;
+			// Alpha changes by (distance to endAlphaVal) / time every frame, not by Time.deltaTime.
+			// Example: from 0 to 1 over 10 gives 0.1 per frame.
+			float step = Mathf.Abs(endAlphaVal - col.a) / time;
 
 			while (col.a != endAlphaVal)
 			{
-				col.a += mul * step;
+				col.a = Mathf.MoveTowards(col.a, endAlphaVal, step);
 				spriteRenderer.color = col;
 				yield return null;
 			}
