@@ -80,18 +80,6 @@ namespace Games.RTR2._Scripts
             else StopAction();
         }
 
-        /// <summary>
-        /// A missing game controller counts as not idle.
-        /// </summary>
-        private bool CheckGameControllerGameState()
-        {
-            var gameController = Singleton<AbstractGameController>.Instance;
-            if (gameController == null) return false;
-
-
-            return gameController.gameState == AbstractGameController.GameState.GAME_IDLE;
-        }
-
         private bool CheckGridCurrentState()
         {
             return currentGridState == GridState.Collect || currentGridState == GridState.WinLine;
@@ -105,9 +93,9 @@ namespace Games.RTR2._Scripts
             // simulated now.
             Singleton<AbstractGameController>.Instance.IsAutoPlayActive = true;
             
-            // Clicks only while reels are stopped, the controller is not Idle, and the grid is not
-            // in Collect or WinLine. StopAllCoroutines cancels any pending CheckForFix retry.
-            if (!reelContainer.IsReelsSpinningStatus && !CheckGameControllerGameState() && !CheckGridCurrentState())
+            // Clicks only while reels are stopped and the grid is not in Collect or WinLine.
+            // StopAllCoroutines cancels any pending CheckForFix retry.
+            if (!reelContainer.IsReelsSpinningStatus && !CheckGridCurrentState())
             {
                 Debug.Log("START THE AUTO PLAY....");
                 playBtn.DoSimulateClick();
