@@ -69,7 +69,7 @@ namespace Games.RTR2._Scripts.Grid
         
         /// <summary>
         /// Timeline: the anticipation animation plays. After delayToFinishAnticipation (2.8 s by
-        /// default) the finished event fires, and 5 s later symbols are shown.
+        /// default) the finished event fires, and after delayToRevealAfterAnticipation symbols are shown.
         /// </summary>
         protected void PlayAnticipation()
         {
@@ -82,7 +82,7 @@ namespace Games.RTR2._Scripts.Grid
         private void EndAnticipation()
         {
             EvtAnticipationFinished?.Invoke();
-            _timedEvents.AddTimedEvent("ShowSymbols", 5f, StartShowState);
+            _timedEvents.AddTimedEvent("ShowSymbols", delayToRevealAfterAnticipation, StartShowState);
         }
         
         protected override void MoveToNextState()
