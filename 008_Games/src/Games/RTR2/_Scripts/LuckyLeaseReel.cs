@@ -387,6 +387,11 @@ namespace Games.RTR2._Scripts
         /// </summary>
         internal void Skip()
         {
+            if (refStartSpin != null)
+            {
+                StopCoroutine(refStartSpin);
+                refStartSpin = null;
+            }
             startFlag = false;
             StartCoroutine(SetFinalValuesAndPositions());
         }
