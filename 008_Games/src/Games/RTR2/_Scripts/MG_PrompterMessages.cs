@@ -28,7 +28,7 @@ namespace Games.RTR2._Scripts
 
             // Draws again while the pick equals the text on screen, so with two or more distinct
             // messages the same one is not shown twice in a row.
-            while (m_PrompterMessages.Count > 1 && m_TMP.text == _message)
+            while (m_PrompterMessages.Count > 1 && m_TMP.text == _message && m_PrompterMessages.Exists(m => m != _message))
             {
                 _message = m_PrompterMessages.Random();
             }
