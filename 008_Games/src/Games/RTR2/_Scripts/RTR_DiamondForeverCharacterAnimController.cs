@@ -29,7 +29,8 @@ namespace Games.RTR2._Scripts
             videoPlayer.isLooping = false;
             videoPlayer.Play();
             Singleton<SoundManager>.Instance.PlaySingle("DFR2_character_cart1");
-            // The handler removes itself on the first end of the intro. This keeps the looping
+            // The handler removes itself on the first clip end and hands over only if that clip is
+            // the intro. This keeps the looping
             // clip that follows, which reaches its loop point on every pass, from restarting the
             // loop.
             videoPlayer.loopPointReached += VideoPlayer_loopPointReached;
@@ -37,7 +38,8 @@ namespace Games.RTR2._Scripts
             void VideoPlayer_loopPointReached(VideoPlayer source)
             {
                 videoPlayer.loopPointReached -= VideoPlayer_loopPointReached;
-                PlayNearMissLoopAnim();
+                if (source.clip == m_NearMissIntro)
+                    PlayNearMissLoopAnim();
             }
         }
 
