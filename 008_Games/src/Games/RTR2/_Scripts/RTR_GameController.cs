@@ -156,6 +156,10 @@ namespace Games.RTR2._Scripts
             logger.BOTH_DEBUG(GameLogCategory.Gameplay,
                 "FENTEDOR - 3D SkinWeights reverted to project default");
 
+            GameTerminal.Instance.OnServerTicketIdRecieved -= SetCurrentTicketId;
+            GameTerminal.Instance.OnLocalTicketIdRecieved -= SetCurrentLocalTicketId;
+            GameTerminal.Instance.OnLocalServerTicketRecieved -= SetLocalServerTicketId;
+
             base.OnDestroy();
         }
 
