@@ -90,6 +90,7 @@ namespace Games.RTR2._Scripts.VideoDeck
         {
             base.OnWindowOpenStart();
             volumeButton.Disabled = false;
+            SetupPicks();
         }
 
         private void EndAndHide()
