@@ -81,12 +81,16 @@ namespace Grid.OldModularGrid
             if (prizeText)
                 prizeText.text = PulltabsUtility.FormatCash(totalPrize);
 
-            // Advancing to the next state then depends on the director's stopped event.
+            // With a director, advancing to the next state depends on its stopped event.
             if (prizeDirector) 
             {
                 // The handler removes itself on stop, so each Play gets exactly one callback.
                 prizeDirector.stopped += PrizeAnimationFinished;
                 prizeDirector.Play();
+            }
+            else
+            {
+                MoveToNextState();
             }
         }
 
