@@ -195,8 +195,11 @@ namespace Grid.OldModularGrid
                     _timedEvents.AddTimedEvent("HideStateFinished", hideAnimationTime + delayAfterHide, StartShowState, false);
                     break;
                 case RevealEventKind.Show when _timedEvents.IsEmpty:
-                    GetDelayAfterShowEventFinished();
-                    return;
+                    // A reel reveal ends when the reels stop, through StopTheReel.
+                    if (gameSpinType.RevealSpinType == RevealSpinType.Reel)
+                        return;
+                    _timedEvents.AddTimedEvent("EndRevealShowState", GetDelayAfterShowEventFinished(), EndRevealShowState, false);
+                    break;
                 case RevealEventKind.Hide:
                 case RevealEventKind.Show:
                     break;
