@@ -42,7 +42,7 @@ public class RTR_CameraShake : MonoBehaviour
 			{
 				// The offset is scaled twice. With shakeMultiplier 2 and a camera factor of 0.5,
 				// that camera moves by exactly shakeResult.
-				shakeRoot[i].transform.localPosition = shakeRootInitialPos[i] + (shakeResult * shakeMultiplier * shakeMultiplierPerCamera[i]) + shakeRoot[i].transform.localPosition.z * Vector3.forward;
+				shakeRoot[i].transform.localPosition = shakeRootInitialPos[i] + (shakeResult * shakeMultiplier * shakeMultiplierPerCamera[i]) + (shakeRoot[i].transform.localPosition.z - shakeRootInitialPos[i].z) * Vector3.forward;
 			}
 		}, ResetCameraPositions);
 	}
