@@ -162,8 +162,11 @@ using SlotsGame.SharedResources;
 
             // The last play's symbols are the final board, so skipping ends on the same grid as
             // playing through.
-            grid.modularGrid.SetSymbols(freeplaysData.plays[freeplaysData.plays.Length - 1].symbols);
-            SetFirelinkSymbolValueOnSkip();
+            if (freeplaysData != null)
+            {
+                grid.modularGrid.SetSymbols(freeplaysData.plays[freeplaysData.plays.Length - 1].symbols);
+                SetFirelinkSymbolValueOnSkip();
+            }
             layout.Skip(prize);
             // collect.Collect runs as a coroutine of this controller, not of the manager, so
             // collect.Skip alone would not stop it.
