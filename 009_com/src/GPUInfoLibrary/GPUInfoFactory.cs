@@ -71,6 +71,7 @@ namespace GPUInfoLibrary {
             private static extern IntPtr getStatusCodeMessage(int code);
 
             private bool finalized = false;
+            private bool initialized = false;
 
             /// <summary>
             /// A nonzero code from initialize aborts construction, and the library's own
@@ -81,6 +82,7 @@ namespace GPUInfoLibrary {
                 if (code != 0) {
                     throw new GPUException(getErrorMessage(code));
                 }
+                initialized = true;
             }
 
             /// <summary>
@@ -151,7 +153,7 @@ namespace GPUInfoLibrary {
             /// Sets finalized so that the finalizer does not call destroy a second time.
             /// </summary>
             public void Dispose() {
-                destroy();
+                if (!finalized && initialized) destroy();
                 finalized = true;
             }
         }
