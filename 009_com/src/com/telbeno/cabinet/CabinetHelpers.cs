@@ -73,9 +73,15 @@ namespace com.telbeno.cabinet
                 // it during the delete. It restarts afterwards so later entries go to a new file,
                 // which begins with the header.
                 LoggerFactory.stopLogging();
-                FileUtils.removeDirectory(LoggerFactory.logDirectory);
-                CabinetMain.startUnityLog();
-                CabinetMain.logHeader();
+                try
+                {
+                    FileUtils.removeDirectory(LoggerFactory.logDirectory);
+                }
+                finally
+                {
+                    CabinetMain.startUnityLog();
+                    CabinetMain.logHeader();
+                }
             }
             catch (Exception e)
             {
@@ -179,7 +185,7 @@ namespace com.telbeno.cabinet
         /// </summary>
         public static void clearUnenrollData()
         {
-            Cabinet.status.session_active = true;
+            Cabinet.status.session_active = false;
             Cabinet.status.inGame = false;
             Cabinet.status.playStarted = false;
             Cabinet.network.networkManager.cancellAllOperations();
