@@ -75,6 +75,7 @@ namespace com.telbeno.cabinet {
                     {
                         logger.ERROR(LogCategory.CONNECTION, "Failed to send ", logs.Count, " eventlogs, will retry in 5 seconds");
                         logger.EXCEPTION(LogCategory.CONNECTION, e);
+                        logsToSend.Enqueue(log);
                         // Waits 5 s before the loop takes the next queued log.
                         Thread.Sleep(5000);
                     }
