@@ -119,7 +119,7 @@ namespace com.telbeno.cabinet {
                 return false;
             }
 
-            if (Cabinet.model.siteConfig == null && Cabinet.model.currentSiteConfig.Value == null) {
+            if (Cabinet.model.siteConfig == null || Cabinet.model.currentSiteConfig.Value == null) {
                 logger.ERROR (LogCategory.PRINTER, "No Site config information");
                 return false;
             }
