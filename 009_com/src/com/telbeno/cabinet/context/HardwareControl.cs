@@ -257,6 +257,12 @@ namespace com.telbeno.cabinet.context {
             }
         }
 
+        private void notifyKeyListeners(ControlEvent controlEvent) {
+            foreach (var keyListener in keyListeners.ToArray()) {
+                this.trycatchlog(delegate { keyListener(controlEvent); });
+            }
+        }
+
         private void trycatchlog(System.Action action) {
             try {
                 action();
@@ -372,6 +378,7 @@ namespace com.telbeno.cabinet.context {
                     // owner nothing is sent, yet the press is still recorded. Its release then
                     // goes to whoever owns input at that time, unless that is DEFAULT too.
                     if (currentPressed != null) {
+                        notifyKeyListeners(new ControlEvent(ControlEventType.BUTTON_DOWN, currentPressed.Value, state));
                         lock (this) {
                             if (contextOwner != ControlContext.DEFAULT) {
                                 if (callbacksMap.ContainsKey(contextOwner)) {
@@ -407,6 +414,7 @@ namespace com.telbeno.cabinet.context {
                         }
                     }
 
+                    notifyKeyListeners(new ControlEvent(ControlEventType.BUTTON_UP, currentPressed.Value, state));
                     currentPressed = null;
                 }
 
@@ -419,6 +427,7 @@ namespace com.telbeno.cabinet.context {
                     }
 
                     if (currentKey != null) {
+                        notifyKeyListeners(new ControlEvent(ControlEventType.KEY_ON, currentKey.Value, state));
                         lock (this) {
                             if (contextOwner != ControlContext.DEFAULT) {
                                 if (callbacksMap.ContainsKey(contextOwner)) {
@@ -451,6 +460,7 @@ namespace com.telbeno.cabinet.context {
                         }
                     }
 
+                    notifyKeyListeners(new ControlEvent(ControlEventType.KEY_OFF, currentKey.Value, state));
                     currentKey = null;
                 }
             }
