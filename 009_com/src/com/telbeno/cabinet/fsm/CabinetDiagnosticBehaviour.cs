@@ -129,11 +129,12 @@ namespace com.telbeno.cabinet.fsm
 				}
 
 
-				// Any remaining failed device stops start-up before storage is opened. This is
-				// only logged; no event is dispatched.
+				// Any remaining failed device stops start-up before storage is opened. The device
+				// error list is passed to the game.
 				if (errors.Count > 0)
 				{
 					logger.ERROR(LogCategory.SYSTEM, "HAL FAILED: some devices could not be initialized");
+					Cabinet.gameEvents.dispatch(GameEventType.GAME_START_HAL_ERROR, errors);
 					return;
 				}
 				
