@@ -108,7 +108,7 @@ namespace com.telbeno.cabinet.fsm
                     {
                         updateStatus("REMOVE THE STACKER");
                     }
-                    else if (!requestedReceiptPrint && stackerWasOpened && !stackerWasClosed)
+                    else if (!requestedReceiptPrint && stackerWasOpened)
                     {
                         updateStatus("STACKER REMOVED");
                         sendStackerStatusToServer(true);
