@@ -103,6 +103,16 @@ namespace com.telbeno.cabinet.io
                     cachedHydraKey.SetValue(name, JsonUtils.toJson(value));
                 }
             }
+
+            public override void remove()
+            {
+                if (cachedHydraKey == null)
+                    cachedHydraKey = RegistryUtils.getTelbeNoHardwareSettings();
+
+                cachedHydraKey.DeleteValue(name, false);
+                cachedHydraKey = null;
+                _value = null;
+            }
         }
 
         /// <summary>
@@ -154,6 +164,7 @@ namespace com.telbeno.cabinet.io
                 // makes the next access reopen it.
                 cachedHydraKey.DeleteValue(name, false);
                 cachedHydraKey = null;
+                _value = null;
             }
         }
 
