@@ -562,7 +562,14 @@ namespace DoubleEagle
          skipButton.Disabled = true;
 
          isSkipped = true;
-         StopCoroutine(MainRoutine());
+         isSkipping = true;
+         this.SetWaitingForPick(false);
+         spinFinished = true;
+         if (bonusMainCoroutine != null)
+         {
+            StopCoroutine(bonusMainCoroutine);
+            bonusMainCoroutine = null;
+         }
          StopCoroutine(MoveCoinsToInitialPosition());
          StopCoroutine(CollectorPickRoutine());
 
