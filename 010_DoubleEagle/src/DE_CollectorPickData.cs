@@ -19,7 +19,7 @@ namespace DoubleEagle
         {
             // Doubles toward the total and clamps there, which ends the split. For example, total
             // 10 with two halvings gives 2, then 4, 8 and 10.
-            splitedValue = splitedValue < totalPickValue ? splitedValue * 2 : totalPickValue;
+            splitedValue = splitedValue < totalPickValue ? (splitedValue > 0 ? splitedValue * 2 : 1) : totalPickValue;
 
             if (splitedValue >= totalPickValue)
             {
