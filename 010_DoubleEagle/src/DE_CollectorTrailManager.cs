@@ -22,10 +22,12 @@ namespace DoubleEagle
             trail.spriteRenderer.sortingOrder = 50;
             trail.playableDirector.Play();
             collectEnded = false;
-            StartCoroutine(MoveRoutine(trail, startPosition, endPosition, onEndAction));
+            bool trailEnded = false;
+            Coroutine move = StartCoroutine(MoveRoutine(trail, startPosition, endPosition, t => { trailEnded = true; onEndAction?.Invoke(t); }));
             yield return YieldInstructionUtility.RequestWaitForSeconds(collectDuration);
-            if (!collectEnded)
+            if (!trailEnded)
             {
+                StopCoroutine(move);
                 trail.spriteRenderer.transform.localPosition = Vector3.zero;
                 onEndAction?.Invoke(trail);
                 trail.Reset();
