@@ -68,6 +68,9 @@ namespace DoubleEagle
 
         [Header("Hack")]
         [SerializeField]
+        bool lockPlay;
+
+        [SerializeField]
         int lockPlayIndex = 2;
         #region Sfx
 
@@ -249,7 +252,7 @@ namespace DoubleEagle
                     var waitTime = playPrize == 0 && currentPlayIndex < freeplaysData.PlaysCount - 1 ? 1f : 0.5f;
                     yield return WaitForSecondsCustom.Get(waitTime);
 
-                    if (currentPlayIndex >= lockPlayIndex)
+                    if (lockPlay && currentPlayIndex >= lockPlayIndex)
                         currentPlayIndex = lockPlayIndex;
 
                     currentPlayIndex++;
