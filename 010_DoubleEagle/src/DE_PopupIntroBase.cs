@@ -14,6 +14,9 @@ namespace DoubleEagle
         [SerializeField]
         private GenericButton closeButton;
 
+        // Stops the loop sound started by the running show, if any.
+        private System.Action stopLoopSfx;
+
         protected override void Awake()
         {
             base.Awake();
@@ -38,6 +41,7 @@ namespace DoubleEagle
             isOpen = true;
 
             var loopSfx = Singleton<SoundManager>.Instance.PlayTimeline(PopUpLoopSfx);
+            stopLoopSfx = () => Singleton<SoundManager>.Instance.StopSource(loopSfx);
 
             // The loop sound keeps playing until Close sets isClosing.
             yield return WaitUntilClose;
@@ -45,6 +49,7 @@ namespace DoubleEagle
             //Sound loop stop
 
             Singleton<SoundManager>.Instance.StopSource(loopSfx);
+            stopLoopSfx = null;
 
             //Disappear sfx
 
@@ -67,6 +72,13 @@ namespace DoubleEagle
             {
                 isOpen = false;
                 isClosing = false;
+                if (stopLoopSfx != null)
+                {
+                    stopLoopSfx();
+                    stopLoopSfx = null;
+                }
+                EnableCloseButton(false);
+                GameTerminal.Instance.hardwareControl.contextExit(ControlContext.BONUS_FLASH_SELECT_PLAY_BUTTONS);
                 appearTimeline.Stop();
                 disappearTimeline.time = disappearTimeline.duration;
                 disappearTimeline.Evaluate();
