@@ -21,7 +21,7 @@ namespace DoubleEagle
         /// Stops both timelines before zeroing alpha, so neither keeps playing after the instant
         /// hide.
         /// </summary>
-        public virtual void CloseImmediate()
+        public override void CloseImmediate()
         {
             appearTimeline.Stop();
             disappearTimeline.Stop();
