@@ -46,6 +46,7 @@ namespace Games.BF._Scripts
         private int extendIdx = 0;
         private const int MAX_EXTEND_COUNT = 3;
         private const float c_RelevantDelay = 1f;
+        private int m_ResetVersion;
         
         public void Setup()
         {
@@ -63,6 +64,7 @@ namespace Games.BF._Scripts
         /// </summary>
         public IEnumerator Extend()
         {
+            int version = m_ResetVersion;
             m_reelSkeleton.meshRenderer.sortingOrder = frontLayer;
             m_BuffaloSkeleton.transform.localPosition = m_BuffaloSkeletonPosition;
             m_BuffaloSkeleton.ClearState();
@@ -78,6 +80,9 @@ namespace Games.BF._Scripts
             Invoke(nameof(ExtendMask), m_BuffaloRun.Animation.Duration - m_TimingConfigDelay[extendIdx]);
             
             yield return WaitForSecondsCustom.Get(m_reelLevelUpAnimation[extendIdx].Animation.Duration);
+            
+            if (version != m_ResetVersion)
+                yield break;
             
             m_reelSkeleton.state.AddEmptyAnimation(0, 0, 0);
             m_reelSkeleton.state.SetAnimation(0, m_reelStaticAnimation[extendIdx], true);
@@ -115,6 +120,8 @@ namespace Games.BF._Scripts
         public IEnumerator ResetColumn()
         {
             StopCoroutine(Extend());
+            m_ResetVersion++;
+            CancelInvoke(nameof(ExtendMask));
             
             tweener?.Kill(false);
             
