@@ -248,11 +248,11 @@ namespace Games.BF._Scripts
 
         public static void ResetSunBGVideoLevel()
         {
-            ResetBGVideoLevel(1);
+            ResetBGVideoLevel(Singleton<BFFeederCollector>.Instance.m_SunBGIndex);
         }
         public static void ResetSnowBGVideoLevel()
         {
-            ResetBGVideoLevel(2);
+            ResetBGVideoLevel(Singleton<BFFeederCollector>.Instance.m_SnowBGIndex);
         }
 
         public static void ResetRainBGVideoLevel()
