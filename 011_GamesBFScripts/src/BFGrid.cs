@@ -193,13 +193,13 @@ namespace Games.BF._Scripts
             var coroutine = base.RevealOut_Routine();
             StartCoroutine(coroutine);
             
-            // This counts the locked coins per column that are still shown.
-            OnRevealInStartedStep();
-
             for (int i = 0; i < collected.Length; i++)
             {
                 collected[i] = 0;
             }
+
+            // This counts the locked coins per column that are still shown.
+            OnRevealInStartedStep();
 
             return coroutine;
         }
@@ -313,8 +313,9 @@ namespace Games.BF._Scripts
                 var s = slots[slotIndex] as BFGridSlotBase;
                 s.AppearRaw();
                 s.SetFocused(false, false);
-                OnRevealInStep(i, columnSteps);
             }
+
+            OnRevealInStep(columnStepIndex, columnSteps);
 
             for (int i = 0; i < activeExpectations.Count; i++)
             {
