@@ -12,6 +12,7 @@ namespace Games.BF._Scripts
         public event Action<BFGridSlotBase, bool> OnSetFocusedEvent;
 
         private int defaultSortingOrder;
+        private Tween colorTween;
 
 
         /// <summary>
@@ -24,6 +25,7 @@ namespace Games.BF._Scripts
             isHiding = false;
             isExpecting = false;
             SlotSymbol?.AppearRaw();
+            colorTween?.Kill();
             SlotSymbol.color = Color.white;
         }
 
@@ -55,12 +57,13 @@ namespace Games.BF._Scripts
         public void Darken(bool darken, bool tweenColor = false)
         {
             Color baseColor = darken ? darkenColor : Color.white;
+            colorTween?.Kill();
             if (tweenColor)
             {
                 Color currentColor = SlotSymbol.color;
                 // Tweens a local copy over 1 second and applies its red channel to all three
                 // channels, with alpha fixed at 1.
-                DOTween.To(()=> currentColor, y=> currentColor = y, baseColor, 1f).OnUpdate(() => SetMultiplierColor(currentColor.r) );
+                colorTween = DOTween.To(()=> currentColor, y=> currentColor = y, baseColor, 1f).OnUpdate(() => SetMultiplierColor(currentColor.r) );
                 return;
             }
 
