@@ -315,6 +315,8 @@ namespace Games.BF._Scripts
                 slot.AppearRaw();
                 slot.Darken(!symbol.In(GameController.BuffaloSymbols));
             }
+
+            onEndReveal?.Invoke();
         }
     }
 }
