@@ -70,14 +70,18 @@ namespace Games.BF._Scripts
         protected override void Start()
         {
             base.Start();
-            OnBonusTransitionInPointReachEvent += OnBonusTransitionInPointReach;
-            OnBonusTransitionOutPointReachEvent += OnBonusTransitionOutPointReach;
             var welcomePopupStanard = (welcomePopup as BFPopupIntroStandard);
             m_VideoDeckSkipButton.SetSlaveMode(welcomePopupStanard.TapToStartButton);
             welcomePopupStanard.OnClose += () =>
             {
                 m_VideoDeckObjectsToDisable.ForEach(x => x.SetActive(false));
             };
+        }
+
+        private void OnEnable()
+        {
+            OnBonusTransitionInPointReachEvent += OnBonusTransitionInPointReach;
+            OnBonusTransitionOutPointReachEvent += OnBonusTransitionOutPointReach;
         }
 
         private void OnDisable()
@@ -686,7 +690,7 @@ namespace Games.BF._Scripts
             int rowSum = 0;
             for (int index = 0; index < m_ColumnCollectorAnimators.Length; index++)
             {
-                bool isUnlocked = lastRow[index] == gameController.BuffaloUnlockColumnSymbol;
+                bool isUnlocked = data.symbols[index + m_Grid.Bounds.x * (m_Grid.Bounds.y - 1)] == gameController.BuffaloUnlockColumnSymbol;
                 m_ColumnCollectorAnimators[index].SetTrigger(isUnlocked
                                                                  ? m_CollectorUnlockedAnimHash
                                                                  : m_CollectorIdleAnimHash);
