@@ -198,6 +198,8 @@ namespace Games.BF._Scripts
                 }
 
             }
+
+            onEndReveal?.Invoke();
         }
 
         #endregion
