@@ -69,7 +69,7 @@ namespace Games.BF._Scripts
             WaitWhilePlaying = new WaitWhile(PlayingCheck);
         }
 
-        protected virtual bool PlayingCheck() => pDirector.state == PlayState.Playing;
+        protected virtual bool PlayingCheck() => pDirector.state == PlayState.Playing && pDirector.time < pDirector.duration;
 
         /// <summary>
         /// Assumes slotFrames has at least as many entries as winlineSlots; all frames are
