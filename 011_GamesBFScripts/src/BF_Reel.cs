@@ -42,6 +42,7 @@ namespace Games.BF._Scripts
             reelSpinCoroutine = StartCoroutine(SpinCO(speed,delay,()=>
             {
                 transform.localPosition = new Vector3(defaultPosition.x, maxY);
+                onComplete?.Invoke();
             }));
 
         }
