@@ -253,9 +253,6 @@ public abstract class AbstractGameController : Singleton<AbstractGameController>
                 // When another context owns input, nothing below runs.
                 if (!buttonBarTarget) return;
 
-                if (MainButtonBar.instance.IsAutoPlayOn)
-                    ButtonBar.ExecutePlaySimulateClick();
-
                 // The confirm popup takes the input, and the return keeps autoplay from playing
                 // through it.
                 if (gameTerminal.screenController.pixConfirmBetPopup.WillTrigger)
@@ -263,6 +260,9 @@ public abstract class AbstractGameController : Singleton<AbstractGameController>
                     gameTerminal.screenController.pixConfirmBetPopup.Activate();
                     return;
                 }
+
+                if (MainButtonBar.instance.IsAutoPlayOn)
+                    ButtonBar.ExecutePlaySimulateClick();
 
                 // Hack autoplay never plays while the jackpot is locked, and only in the SELECT
                 // context.
@@ -852,10 +852,10 @@ public abstract class AbstractGameController : Singleton<AbstractGameController>
             int comemorationIndex;
             for (int i = 0; i < data.winlinesData.Length; i++)
             {
-                comemorationIndex = PulltabsUtility.IsBonusSymbol(data.winlinesData[i].symbol) ? 2 - ((int)data.winlinesData[i].symbol / 3) : 2;
+                comemorationIndex = GetComemorationIndex(data.winlinesData[i].symbol);
                 if (comemorationIndex > prizeIndex)
                 {
-                    prizeIndex = (int)data.winlinesData[i].symbol;  
+                    prizeIndex = comemorationIndex;
                 }
             }
         }
