@@ -75,14 +75,15 @@ where DATA : struct
     {
         IsRunning = true;
 
-        yield return InternalIntroAnimation();
+        // Run on this module, so that Interrupt can stop it.
+        yield return StartCoroutine(InternalIntroAnimation());
         
         IntroAnimationEnd();
     }
 
     public IEnumerator LoopAnimation()
     {
-        yield return InternalLoopAnimation();
+        yield return StartCoroutine(InternalLoopAnimation());
         FirstLoopAnimationIsEnded = true;
         // Loops counts completed passes. Listeners get the new count, 1 after the first pass.
         OnLoopEnded?.Invoke(++Loops);
@@ -101,8 +102,8 @@ where DATA : struct
     /// </summary>
     public void Interrupt(bool animated = true, bool kill = true)
     {
-        StopCoroutine(InternalIntroAnimation());
-        StopCoroutine(InternalLoopAnimation());
+        coroutineHandler.StopAndClearAllCoroutines();
+        StopAllCoroutines();
 
         if (animated)
         {
