@@ -54,6 +54,7 @@ public abstract class AbstractWinlinesController<WINLINE, GRIDSLOT, DATA> :
     protected bool isPaused;
     protected bool isIntroRunning;
     protected bool isLoopingRunning;
+    protected bool isEnding;
 
     protected override void Awake()
     {
@@ -102,6 +103,7 @@ public abstract class AbstractWinlinesController<WINLINE, GRIDSLOT, DATA> :
         AllWinlineSlots.Clear();
         introWinlinesCoroutines.Clear();
         isEnded = false;
+        isEnding = false;
         isPaused = false;
         isIntroRunning = true;
         Loops = 0;
@@ -147,7 +149,7 @@ public abstract class AbstractWinlinesController<WINLINE, GRIDSLOT, DATA> :
             TotalPrize = 0;
 
             // If the winlines were ended during the intro, no loop starts.
-            if (isEnded)
+            if (isEnded || isEnding)
                 yield break;
             
             if (LoopCoroutine != null)
@@ -192,6 +194,7 @@ public abstract class AbstractWinlinesController<WINLINE, GRIDSLOT, DATA> :
 
         OnEndWinlinesStarted();
 
+        isEnding = true;
         isIntroRunning = false;
         isLoopingRunning = false;
 
@@ -294,6 +297,9 @@ public abstract class AbstractWinlinesController<WINLINE, GRIDSLOT, DATA> :
     /// </summary>
     protected virtual bool IntroIsRunning()
     {
+        if (spawnedClonesList.Count == 0)
+            isIntroRunning = false;
+
         for (int i = 0; i < spawnedClonesList.Count; i++)
         {
             if (!spawnedClonesList[i].IntroAnimationIsEnded)
