@@ -58,9 +58,8 @@ public class AlertPopupEditor : Singleton<AlertPopupEditor>
         canvasGroup.alpha = 1F;
         canvasGroup.blocksRaycasts = true;
         canvasGroup.interactable = true;
-        // This is overwritten on each call, so a non-pausing Show after a pausing one leaves Hide
-        // unable to unpause.
-        gameIsPausedByAlertPopup = pauseGame;
+        // A pausing Show stays in effect until Hide, even if a non-pausing Show follows it.
+        gameIsPausedByAlertPopup = gameIsPausedByAlertPopup || pauseGame;
 
         switch (type)
         {
@@ -95,6 +94,7 @@ public class AlertPopupEditor : Singleton<AlertPopupEditor>
         {
             // This restores 1, not whatever time scale was in effect before the pause.
             Time.timeScale = 1F;
+            gameIsPausedByAlertPopup = false;
         }
     }
 
