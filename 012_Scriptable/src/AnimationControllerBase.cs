@@ -209,8 +209,8 @@ public abstract class AnimationController<RENDERER, FRAME, ID, LIBRARY> : Animat
         int frameIndex = Mathf.RoundToInt(normalizedTime * (CurrentAnimation.TotalFrames - 1));
         SetFrame(CurrentAnimation.GetFrame(frameIndex));
         processModifierFrame = frameIndex;
-        ProcessModifiersLateUpdate();
         ProcessModifiersImmediate();
+        ProcessModifiersLateUpdate();
     }
 
     /// <summary>
@@ -285,7 +285,11 @@ public abstract class AnimationController<RENDERER, FRAME, ID, LIBRARY> : Animat
 
         playingAnimationRoutine = this.host.StartCoroutine(PlayRoutine(descriptor.speed, descriptor.reverse, descriptor.loops, 
             Interpolator.Get(descriptor.ease),
-            onLoop, onUpdate, onEnd));
+            onLoop, onUpdate, () =>
+            {
+                playingAnimationRoutine = null;
+                onEnd?.Invoke();
+            }));
     }
     
     public void PlaySequence(PlaySequenceDescriptor sequenceDescriptor, Action<PlayDescriptor> onAnimationStart = null, 
@@ -408,8 +412,8 @@ public abstract class AnimationController<RENDERER, FRAME, ID, LIBRARY> : Animat
                     float d = CurrentAnimation.FrameDuration / speed / GlobalSpeed;
                     yield return WaitForSecondsCustom.Get(d, true);
                     SetFrame(CurrentAnimation.GetFrame(0));
-                    ProcessModifiersImmediate();
                     processModifierFrame = 0;
+                    ProcessModifiersImmediate();
                     yield return PlayRoutine(speed, reverse, interpolator, onUpdate);
                     onLoop?.Invoke();
                 }
@@ -419,8 +423,8 @@ public abstract class AnimationController<RENDERER, FRAME, ID, LIBRARY> : Animat
                 float d = CurrentAnimation.FrameDuration / speed / GlobalSpeed;
                 yield return WaitForSecondsCustom.Get(d, true);
                 SetFrame(CurrentAnimation.GetFrame(0));
-                ProcessModifiersImmediate();
                 processModifierFrame = 0;
+                ProcessModifiersImmediate();
                 yield return PlayRoutine(speed, reverse, interpolator, onUpdate);
                 onLoop?.Invoke();
             }
@@ -455,8 +459,8 @@ public abstract class AnimationController<RENDERER, FRAME, ID, LIBRARY> : Animat
                     float d = CurrentAnimation.FrameDuration / speed / GlobalSpeed;
                     yield return WaitForSecondsCustom.Get(d, true);
                     SetFrame(CurrentAnimation.GetFrame(0));
-                    ProcessModifiersImmediate();
                     processModifierFrame = 0;
+                    ProcessModifiersImmediate();
                     yield return PlayRoutine(speed, reverse, interpolator, onUpdate);
                 }
             }
@@ -467,8 +471,8 @@ public abstract class AnimationController<RENDERER, FRAME, ID, LIBRARY> : Animat
                 float d = CurrentAnimation.FrameDuration / speed / GlobalSpeed;
                 yield return WaitForSecondsCustom.Get(d, true);
                 SetFrame(CurrentAnimation.GetFrame(0));
-                ProcessModifiersImmediate();
                 processModifierFrame = 0;
+                ProcessModifiersImmediate();
                 yield return PlayRoutine(speed, reverse, interpolator, onUpdate);
             }
         }
@@ -507,7 +511,7 @@ public abstract class AnimationController<RENDERER, FRAME, ID, LIBRARY> : Animat
             {
                 time += UnityEngine.Time.deltaTime * speed * GlobalSpeed;
 
-                Time += time;
+                Time += UnityEngine.Time.deltaTime * speed * GlobalSpeed;
                 NormalizedTime = Time / totalDuration;
 
                 // Large deltas skip frames instead of slowing down. With frameDuration 0.05 and
