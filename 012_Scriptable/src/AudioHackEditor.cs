@@ -92,10 +92,16 @@ public class AudioHackEditor : MonoBehaviour
         }
 
         Singleton<AbstractGameController>.Instance.OnWillDestroy -= GameController_OnWillDestroy;
-        Singleton<SoundManager>.Instance.OnWillDestroy -= SoundManager_OnWillDestroy;
+        Singleton<SoundManager>.IfInstanceNotNull(soundManager =>
+        {
+            soundManager.OnWillDestroy -= SoundManager_OnWillDestroy;
+        });
 
         Singleton<AbstractGameController>.Instance.OnWillDestroy += GameController_OnWillDestroy;
-        Singleton<SoundManager>.Instance.OnWillDestroy += SoundManager_OnWillDestroy;
+        Singleton<SoundManager>.IfInstanceNotNull(soundManager =>
+        {
+            soundManager.OnWillDestroy += SoundManager_OnWillDestroy;
+        });
     }
 
     void UnregisterEvents()
