@@ -129,9 +129,9 @@ public abstract class BaseGrid  : AbstractGrid
         get
         {
             Vector2Int dir = revealData.InDirection;
-            // For InDirection (1, 1) on a 5x3 grid the corner is (4, 0), and for (-1, -1) it is
-            // (0, 2).
-            Vector2Int slotCoord = new Vector2Int(dir.x > 0 ? bounds.x - 1 : 0, dir.y > 0 ? 0 : bounds.y - 1);
+            // For InDirection (1, 1) on a 5x3 grid the corner is (4, 2), and for (-1, -1) it is
+            // (0, 0).
+            Vector2Int slotCoord = new Vector2Int(dir.x > 0 ? bounds.x - 1 : 0, dir.y > 0 ? bounds.y - 1 : 0);
             return this.GetIndex(slotCoord);
         }
     }
@@ -241,7 +241,7 @@ public abstract class BaseGrid  : AbstractGrid
             //Second quadrant
             int xIndexToSet = expansion.x - 1;
 
-            for (int y = 0; y < expansion.y; y++)
+            for (int y = 0; y < (addRow ? expansion.y - 1 : expansion.y); y++)
             {
                 CreateBlankSlot(startPivott, indexToAdd, y, xIndexToSet);
                 indexToAdd++;
@@ -1166,9 +1166,9 @@ public abstract class BaseGrid  : AbstractGrid
 
     public virtual void AddCurrentPrize(int comingFrom, bool skipBigWin = false)
     {
-        // Collective grids add the whole total; others add the prize of the line at winlineIndex.
-        // The controller singleton must be a GameController.
-        int prize = collectiveWinline ? currentData.totalPrize : currentData.winlinesData[winlineIndex].prize;
+        // Collective grids add the whole total; others add the prize of the line at winlineIndex
+        // in ComparisonIndex order. The controller singleton must be a GameController.
+        int prize = collectiveWinline ? currentData.totalPrize : currentData.winlinesData.OrderBy(winline => winline.ComparisonIndex).ToArray()[winlineIndex].prize;
 
         (Singleton<AbstractGameController>.Instance as GameController).AddToWinOutputs(prize, true, comingFrom, skipBigWin);
     }
