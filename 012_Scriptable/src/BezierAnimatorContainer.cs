@@ -27,6 +27,7 @@ public sealed class BezierAnimatorContainer : BezierAnimator
             else
             {
                 pos = bezierPath.GetPoint(time);
+                rot = targetObject.rotation;
             }
             targetObject.SetPositionAndRotation(pos, rot);
         }
