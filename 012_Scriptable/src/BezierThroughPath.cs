@@ -72,6 +72,7 @@ public class BezierThroughPath : BezierPathBase
             }
 
             length += diff;
+            prevPt = m_Nodes[i];
         }
 
         // Without constant interpolation no lookup table is built, and GetPoint evaluates the
