@@ -45,8 +45,7 @@ public class BlendableCamera : MonoBehaviour
     
     private void OnDestroy()
     {
-        // Destroying any one BlendableCamera empties the whole shared list, including cameras that
-        // are still alive.
-        blendableCameras.Clear();
+        // Destroying a BlendableCamera removes only its own camera from the shared list.
+        blendableCameras.Remove(GetComponent<Camera>());
     }
 }
