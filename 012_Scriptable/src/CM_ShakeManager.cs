@@ -15,6 +15,7 @@ public sealed class CM_ShakeManager : Singleton<CM_ShakeManager>
     private bool cShaking = false;
     private CinemachineBasicMultiChannelPerlin cShakeNoise;
     private CinemachineImpulseDefinition cDefinition;
+    private Coroutine cAttackRoutine;
 
 
     [Header("Editor Test Only")]
@@ -87,8 +88,8 @@ public sealed class CM_ShakeManager : Singleton<CM_ShakeManager>
     {
         CinemachineImpulseSource impulse;
 
-        // cShaking becomes true only when the attack ramp finishes. Until then, another start
-        // passes this check and StopContinuousShake does nothing.
+        // cShaking becomes true when the attack ramp starts, so another start fails this check
+        // and StopContinuousShake can cut the attack short.
         if (impulses.TryGetValue(shakeName, out impulse) && !cShaking)
         {
             var vcam = brain.ActiveVirtualCamera as CinemachineVirtualCamera;
@@ -105,12 +106,13 @@ public sealed class CM_ShakeManager : Singleton<CM_ShakeManager>
             var envelope = cDefinition.m_TimeEnvelope;
             // The amplitude rises as the attack curve value times the preset gain, then settles at
             // the full gain.
-            StartCoroutine(CoroutineUtility.CurveRoutine(envelope.m_AttackTime, envelope.m_AttackShape,
+            cShaking = true;
+            cAttackRoutine = StartCoroutine(CoroutineUtility.CurveRoutine(envelope.m_AttackTime, envelope.m_AttackShape,
                 (t, v) => cShakeNoise.m_AmplitudeGain = v * cDefinition.m_AmplitudeGain,
                 () =>
                 {
                     cShakeNoise.m_AmplitudeGain = cDefinition.m_AmplitudeGain;
-                    cShaking = true;
+                    cAttackRoutine = null;
                 }));
 
             logger.PLAYER_DEBUG(GameLogCategory.INGAME, "Shaking camera with preset: ", shakeName,
@@ -125,6 +127,11 @@ public sealed class CM_ShakeManager : Singleton<CM_ShakeManager>
     {
         if (cShaking)
         {
+            if (cAttackRoutine != null)
+            {
+                StopCoroutine(cAttackRoutine);
+                cAttackRoutine = null;
+            }
             var envelope = cDefinition.m_TimeEnvelope;
             // The decay curve scales the gain on the way down. The amplitude ends at exactly zero.
             StartCoroutine(CoroutineUtility.CurveRoutine(envelope.m_DecayTime, envelope.m_DecayShape,
