@@ -166,7 +166,7 @@ public class CabinetLightBehaviour : PlayableBehaviour
                 {
                     PlayableTweenUtils.IntercalatedIndex(index, (int)Each, (int)EachOffset, (int)EachSpaceBetween, (i) =>
                     {
-                        idsColor[i + startRangeInt] = ColorGradient.Evaluate(ColorCurve.Evaluate(delayedTime * colorCurveTimeMultiplier));
+                        idsColor[i + startRangeInt] = ColorGradient.Evaluate(ColorCurve.Evaluate(delayedTime * ColorCurveTimeMultiplier));
                     },
                         (i) =>
                         {
@@ -179,7 +179,7 @@ public class CabinetLightBehaviour : PlayableBehaviour
                     // 5, 8 and blacks the others.
                     if ((index + EachOffset) % Each == 0)
                     {
-                        idsColor[index + startRangeInt] = ColorGradient.Evaluate(ColorCurve.Evaluate(delayedTime * colorCurveTimeMultiplier));
+                        idsColor[index + startRangeInt] = ColorGradient.Evaluate(ColorCurve.Evaluate(delayedTime * ColorCurveTimeMultiplier));
                     }
                     else
                     {
