@@ -119,7 +119,7 @@ public class CabinetLightTimelineSetup
                     onEndedFire = true;
                     OnEnded?.Invoke();
                 }
-                else
+                else if (wrapMode != DirectorWrapMode.Hold)
                 {
                     OnEnded?.Invoke();
                 }
