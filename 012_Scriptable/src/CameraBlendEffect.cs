@@ -468,8 +468,8 @@ public class CameraBlendEffect : MonoBehaviour
     /// </summary>
     public void UpdateCandidates(bool avoidRepeatedCameraDepth = true)
     {
-        // Rebuilt from the shared BlendableCamera list. Two cameras with the same name make
-        // Dictionary.Add throw.
+        // Rebuilt from the shared BlendableCamera list. With two cameras of the same name the
+        // dictionary keeps the last one.
         m_CandidatesCamerasDict.Clear();
         List<Camera> blendableCamerasList = BlendableCamera.blendableCameras;
 
@@ -480,7 +480,7 @@ public class CameraBlendEffect : MonoBehaviour
         {
             var camera = blendableCamerasList[i];
 
-            m_CandidatesCamerasDict.Add(camera.name, camera);
+            m_CandidatesCamerasDict[camera.name] = camera;
             m_AdditionalCameraData.Add(camera, camera.GetUniversalAdditionalCameraData());
             m_OrderedCandidateCameras.Add(camera);
         }
