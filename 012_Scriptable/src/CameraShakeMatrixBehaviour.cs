@@ -109,4 +109,9 @@ public class CameraShakeMatrixBehaviour : MonoBehaviour
     {
         cameraShakeMatrix.StopShake();
     }
+    private void OnDestroy()
+    {
+        RenderPipelineManager.beginFrameRendering -= BeginFrameRendering;
+        RenderPipelineManager.endFrameRendering -= EndFrameRendering;
+    }
 }
