@@ -54,7 +54,15 @@ public class CameraTransitionManager : MonoBehaviour
         }
 
         // Saved here so EndTransition can restore it after a custom material was used.
-        defaultTransitionMaterial = m_CameraBlendEffect.material;
+        if (transitionCoroutine != null)
+        {
+            StopCoroutine(transitionCoroutine);
+            transitionCoroutine = null;
+        }
+        else
+        {
+            defaultTransitionMaterial = m_CameraBlendEffect.material;
+        }
 
         if (customTransitionMaterial != null)
         {
@@ -110,6 +118,7 @@ public class CameraTransitionManager : MonoBehaviour
         if (transitionCoroutine != null)
         {
             StopCoroutine(transitionCoroutine);
+            transitionCoroutine = null;
         }
 
         if (undercam != null && topcam != null)
