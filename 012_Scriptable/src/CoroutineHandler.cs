@@ -27,8 +27,8 @@ public class CoroutineHandler
     public Coroutine StartCoroutineWithID(IEnumerator routine, string ID)
     {
         Coroutine coroutine = StartCoroutine(routine);
-        // Dictionary.Add throws on a duplicate ID, and the coroutine is already running by then.
-        coroutineDictionary.Add(ID, coroutine);
+        // A reused ID refers to the most recently started coroutine.
+        coroutineDictionary[ID] = coroutine;
         return coroutine;
     }
 
