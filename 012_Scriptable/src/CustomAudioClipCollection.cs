@@ -36,6 +36,8 @@ public class CustomAudioClipCollection : SavableScriptableObjectData<CustomAudio
             customAudioClipsDict = new Dictionary<string, CustomAudioClip>(customAudioClips.Length);
             for (int i = 0; i < customAudioClips.Length; i++)
             {
+                if (customAudioClips[i] == null)
+                    continue;
                 customAudioClipsDict.Add(customAudioClips[i].name, customAudioClips[i]);
             }
         }
@@ -94,14 +96,17 @@ public class CustomAudioClipCollection : SavableScriptableObjectData<CustomAudio
     }
 
     /// <summary>
-    /// Writes one settings entry per clip, in array order, replacing the previous settings array.
+    /// Writes one settings entry per non-null clip, in array order, replacing the previous settings array.
     /// </summary>
     protected override void PrepareDataForSaving(ref CustomAudioClipSettingsCollection newData)
     {
-        newData.settings = new CustomAudioClipSettings[customAudioClips.Length];
+        List<CustomAudioClipSettings> settings = new List<CustomAudioClipSettings>(customAudioClips.Length);
         for (int i = 0; i < customAudioClips.Length; i++)
         {
-            newData.settings[i] = customAudioClips[i].GetSettings();
+            if (customAudioClips[i] == null)
+                continue;
+            settings.Add(customAudioClips[i].GetSettings());
         }
+        newData.settings = settings.ToArray();
     }
 }
