@@ -74,7 +74,7 @@ public class CustomEventBehaviour : StateMachineBehaviour
         if (nLoopedTime >= 0 && ended && (nTime > lastNTime))
         {
             ended = false;
-            ProcessStartAnimEvents(nTime);
+            ProcessStartAnimEvents(0f);
         }
 
         ProcessCustomTimeAnimEvents(nTime);
