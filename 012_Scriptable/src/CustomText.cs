@@ -95,7 +95,7 @@ public class CustomText : Text
     {
         // sizeDelta equals the rect size only when anchors meet. With stretched anchors it is
         // relative to the parent.
-        return new Rect(rTransform.anchoredPosition, rTransform.sizeDelta);
+        return new Rect(rTransform.anchoredPosition, rTransform.rect.size);
     }
 
     private void GetTextDimensions(out float width, out float height)
