@@ -130,6 +130,7 @@ public class DisabledScreen : GameTerminalScreen<DisabledScreen>
         jackpotScreen.onJackpotScreenOpen -= DoWhenTiltsUpdated;
         cashoutScreen.onCashoutScreenClose -= DoWhenTiltsUpdated;
         cashoutScreen.onCashoutScreenOpen -= DoWhenTiltsUpdated;
+        checkOperatorMenuRoutine = null;
     }
 
     public override void ActivateOverlay()
