@@ -99,8 +99,9 @@ public class DxCapture
 
     private void ProcessRequest()
     {
-        if(requestWait.WaitOne(20) && requestQueue.TryDequeue(out Request request))
+        if(requestQueue.TryDequeue(out Request request) || (requestWait.WaitOne(20) && requestQueue.TryDequeue(out request)))
         {
+            bool queued = false;
             try
             {
                 int result = HydraCapture.HydraCaptureWrapper.capture(ref request.bitmapPtr, true, false, request.monitor, request.width, request.height);
@@ -112,6 +113,7 @@ public class DxCapture
                     // The request is queued for saving before onCaptured runs, so the save thread
                     // may already be working on it while the callback executes.
                     saveQueue.Enqueue(request);
+                    queued = true;
                     saveWait.Set();
                     request.onCaptured?.Invoke();
                 }
@@ -122,7 +124,7 @@ public class DxCapture
             }
             catch(Exception e)
             {
-                if (request.captured)
+                if (request.captured && !queued)
                 {
                     disposeRequest(request);
                 }
