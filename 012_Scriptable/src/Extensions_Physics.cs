@@ -15,8 +15,8 @@ public static class Extensions_Physics
             explosionDir.Normalize ();
         }
 
-        // Mathf.Lerp clamps t, so force falls off linearly over one unit: 0.25 away gives 75% of
-        // explosionForce, and 1 or more gives none.
-        rb.AddForce (Mathf.Lerp (0, explosionForce, 1f - explosionDistance) * explosionDir, mode);
+        // Mathf.Lerp clamps t, so force falls off linearly over explosionRadius: a quarter of the radius away gives 75% of
+        // explosionForce, and the radius or more gives none.
+        rb.AddForce (Mathf.Lerp (0, explosionForce, 1f - (explosionDistance / explosionRadius)) * explosionDir, mode);
     }
 }
