@@ -409,13 +409,13 @@ public abstract class FreeplaysGrid : GameGrid
     
     protected override IEnumerator HideSlots_Routine()
     {
-        // On the first play, the counter shows the plays left after this one (5 plays shows 4),
-        // and the hide is skipped.
+        // On every play, the counter shows the plays left after this one (5 plays shows 4).
+        // On the first play the hide is skipped.
         var playsAmount = GetPlaysAmount(playIndex) - 1;
+        SetPlaysOutput(playsAmount);
         
         if (playIndex == 0)
         {
-            SetPlaysOutput(playsAmount);
             yield break;
         }
         
@@ -483,7 +483,10 @@ public abstract class FreeplaysGrid : GameGrid
     
     public int GeneratePlays(int prize)
     {
-        currentPlays = GetPlays(prize);
+        var plays = GetPlays(prize);
+        if (compressPlays)
+            OptimizePlays(ref plays, maxPlays);
+        currentPlays = plays;
         return currentPlays.Length;
     }
 
