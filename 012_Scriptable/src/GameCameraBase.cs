@@ -31,6 +31,7 @@ public class GameCameraBase : Singleton<GameCameraBase>
     private int bonusPrize;
 
     private Coroutine shakeRoutine;
+    private System.Action shakeRestore;
 
     public virtual bool bypassDefaultGameRecall { get { return false; } }
     UniversalAdditionalCameraData mainCameraData;
@@ -129,6 +130,7 @@ public class GameCameraBase : Singleton<GameCameraBase>
         if (shakeRoutine != null)
         {
             StopCoroutine(shakeRoutine);
+            shakeRestore?.Invoke();
         }
 
         // Disabled so the animator cannot overwrite the camera transform during the shake. The
@@ -138,6 +140,7 @@ public class GameCameraBase : Singleton<GameCameraBase>
         Transform motionHost = mainCamera.transform;
 
         Vector3 defaultPos = motionHost.localPosition;
+        shakeRestore = () => { motionHost.localPosition = defaultPos; anim.enabled = true; };
 
         shakeRoutine = StartCoroutine(CoroutineUtility.CurveRoutine(duration, curve, null, (t, v) =>
         {
@@ -158,6 +161,7 @@ public class GameCameraBase : Singleton<GameCameraBase>
         {
             motionHost.localPosition = defaultPos;
             anim.enabled = true;
+            shakeRestore = null;
         }));
     }
 
@@ -175,6 +179,7 @@ public class GameCameraBase : Singleton<GameCameraBase>
         if (shakeRoutine != null)
         {
             StopCoroutine(shakeRoutine);
+            shakeRestore?.Invoke();
         }
 
         if (curve == null) curve = shakeCurve;
@@ -182,6 +187,7 @@ public class GameCameraBase : Singleton<GameCameraBase>
         Transform motionHost = mainCamera.transform;
 
         Vector3 defaultPos = motionHost.localPosition;
+        shakeRestore = () => { motionHost.localPosition = defaultPos; };
 
         shakeRoutine = StartCoroutine(CoroutineUtility.CurveRoutine(duration, curve, null, (t, v) =>
         {
@@ -198,6 +204,7 @@ public class GameCameraBase : Singleton<GameCameraBase>
         }, () =>
         {
             motionHost.localPosition = defaultPos;
+            shakeRestore = null;
         }));
     }
 
@@ -206,6 +213,7 @@ public class GameCameraBase : Singleton<GameCameraBase>
         if (shakeRoutine != null)
         {
             StopCoroutine(shakeRoutine);
+            shakeRestore?.Invoke();
         }
 
         anim.enabled = false;
@@ -214,6 +222,7 @@ public class GameCameraBase : Singleton<GameCameraBase>
 
         // Uses the world position rather than the local one.
         Vector3 defaultPos = motionHost.position;
+        shakeRestore = () => { motionHost.position = defaultPos; anim.enabled = true; };
 
         shakeRoutine = StartCoroutine(CoroutineUtility.CurveRoutine(duration, shakeCurve, null, (t, v) =>
         {
@@ -233,6 +242,7 @@ public class GameCameraBase : Singleton<GameCameraBase>
         {
             motionHost.position = defaultPos;
             anim.enabled = true;
+            shakeRestore = null;
         }));
     }
 
@@ -259,7 +269,7 @@ public class GameCameraBase : Singleton<GameCameraBase>
             mainCamera.fieldOfView = value;
         }));
 
-        seq.Append(DOVirtual.Float(mainCamera.fieldOfView, defaultFoV, duration * 0.75f, (value) =>
+        seq.Append(DOVirtual.Float(defaultFoV + offset, defaultFoV, duration * 0.75f, (value) =>
         {
             mainCamera.fieldOfView = value;
         }));
