@@ -273,7 +273,7 @@ public class GameLayout : AbstractGameLayout
         Action onRollupNextValueRequested = () =>
         {
             // Run later by the big-win sequence, with the louder and longer sounds.
-            rollupRoutine = StartCoroutine(WinAmountRollup_Routine(new LayoutRollupData(startCash, targetCashValue, nextValue, true, Cabinet.model.currentPlay.guid)));
+            rollupRoutine = StartCoroutine(WinAmountRollup_Routine(new LayoutRollupData(startCash, targetCashValue, nextValue, true, Cabinet.model.currentPlay?.guid ?? new Guid())));
         };
 
         bool hasGrowingWinSequence = false;
