@@ -57,5 +57,9 @@ public class GameMasterSubpanel : OperatorPanel
         {
             gameMasterMeters[i].SetMeterLabel(meterApi);
         }
+        for (int i = 0; i < gameMasterDropMeters.Length; i++)
+        {
+            gameMasterDropMeters[i].SetMeterLabel(meterApi);
+        }
     }
 }
