@@ -760,7 +760,7 @@ public class GameTerminal : MonoBehaviour
 
                                     if (formWager != controllerWager)
                                     {
-                                        GameController.SetWagerIndex(controllerWager);
+                                        GameController.SetWagerIndex(formWager);
                                     }
                                 }
                             }
@@ -1409,7 +1409,7 @@ public class GameTerminal : MonoBehaviour
 
         if (serverInput || formDict.ContainsKey(wager))
         {
-            selectedForm = formDict[wager];
+            selectedForm = formDict.TryGetValue(wager, out string form) ? form : formID;
             if (wager > Cabinet.model.credit_meter && serverInput)
             {
                 screenController.tiltScreen.InsufficientFundsTilt();
