@@ -183,7 +183,7 @@ public abstract class GenericButton : MonoBehaviour,
     }
     protected virtual void OnInputUpInternal()
     {
-        if (pressed)
+        if (pressed && inputValid)
         {
             pressed = false;
 
