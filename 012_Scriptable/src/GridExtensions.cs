@@ -477,9 +477,9 @@ public static class GridExtensions
 
     /// <summary>
     /// When called with a single bool, C# prefers this overload over the (value, useTransition)
-    /// one, so SetSymbolsFocused(false) focuses every slot without transition.
+    /// one, so the bool is passed on as the focus value, with transition on.
     /// </summary>
-    public static void SetSymbolsFocused(this AbstractGrid grid, bool useTransition = true) => grid.SetSymbolsFocused (grid.GetSlotIndexes(), useTransition);
+    public static void SetSymbolsFocused(this AbstractGrid grid, bool useTransition = true) => grid.SetSymbolsFocused (useTransition, true);
 
     public static void SortWinlineDataSlotIndexes (this AbstractGrid grid, ref WinlineData[] winlinesData)
     {
