@@ -66,7 +66,7 @@ public class GroupOfEvents : Sender_Generic, IParallelTask, ISpeedScalable
 
         // Zero means no limit.
         if (maximumAmountOfCallbacks != 0
-        && currentCallbacksCount > maximumAmountOfCallbacks) return;
+        && currentCallbacksCount >= maximumAmountOfCallbacks) return;
 
         var timeNow = Time.time;
         // Zero means no window; otherwise, calls after the end time set by Reset are dropped.
