@@ -37,7 +37,8 @@ public class HackCustomEntryItem : PoolObjectBehaviour
 		intField.SetTextWithoutNotify(startValue.ToString());
 		intField.onValueChanged.AddListener((value) =>
 		{
-			onValueChanged?.Invoke(int.Parse(value));
+			if (int.TryParse(value, out int parsed))
+				onValueChanged?.Invoke(parsed);
 		});
 	}
 
@@ -46,12 +47,13 @@ public class HackCustomEntryItem : PoolObjectBehaviour
 		ResetReferences();
 		floatField.gameObject.SetActive(true);
 		entryNameText.text = entryName;
-		// ToString here and float.Parse below both use the current culture, so the shown start
+		// ToString here and float.TryParse below both use the current culture, so the shown start
 		// value parses back the same way.
 		floatField.SetTextWithoutNotify(startValue.ToString());
 		floatField.onValueChanged.AddListener((value) =>
 		{
-			onValueChanged?.Invoke(float.Parse(value));
+			if (float.TryParse(value, out float parsed))
+				onValueChanged?.Invoke(parsed);
 		});
 	}
 
