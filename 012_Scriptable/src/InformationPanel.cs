@@ -59,7 +59,7 @@ public class InformationPanel : OperatorPanel
     private string GetAlias()
     {
         string alias = Cabinet.model.alias.Value;
-        string terminalID = Cabinet.model.pixTerminalID.Value;
+        string terminalID = Cabinet.model.pixTerminalID.Value ?? string.Empty;
 
         if (alias.ToUpper().Equals(terminalID.ToUpper()))
         {
