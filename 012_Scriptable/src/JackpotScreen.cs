@@ -32,7 +32,10 @@ public class JackpotScreen : GameTerminalScreen<JackpotScreen>
         bool wasActiveInBeggining = !(IsActive);
         base.ActivateOverlay();
         // Time is frozen before any flags change and stays frozen until Unpause.
-        Pause();
+        if (wasActiveInBeggining)
+        {
+            Pause();
+        }
         Cabinet.status.jackpotScreenOpened = true;
         Cabinet.model.isJackpotConfirmedByUser = false;
 
