@@ -19,7 +19,7 @@ public sealed class LerpScaleNew : LerpStartEndBase<Vector3>
 
     protected override void GetDefaultValues()
     {
-        start = end = transform.localScale;
+        start = end = (target != null ? target : transform).localScale;
     }
 
     protected override void OnLerp(float t)
