@@ -77,7 +77,7 @@ public sealed class LerpTransform : LerpBetweenValues<LerpTransform.TransformDat
 
         if (data.Count == 0)
         {
-            data.Add(new TransformData(target));
+            data.Add(new TransformData(target, localPosition, localRotation));
         }
 
         base.Initialize(update);
