@@ -71,6 +71,7 @@ namespace Lobby
                 executePaginationRoutine = null;
 
                 FinishAnimationAssertions();
+                UpdateInteractableGroups();
                 onPaginationEnded?.Invoke();
             }
         }
