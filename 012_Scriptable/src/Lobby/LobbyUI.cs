@@ -170,11 +170,10 @@ namespace Lobby
             // Cleared so the next ResetLobbyUI starts a fresh loop.
             videoRoutine = null;
             videoFadeCanvasGroup.alpha = 1;
-            // releaseVideoclips only changes handleDictionary, so iterating
-            // gameVideoClipDictionary here stays valid.
-            foreach (var item in gameVideoClipDictionary)
+            // releaseVideoclips changes handleDictionary, so a copy of its keys is iterated here.
+            foreach (var key in handleDictionary.Keys.ToList())
             {
-                releaseVideoclips(item.Key);
+                releaseVideoclips(key);
             }
             gameVideoClipDictionary.Clear();
             videosInitialized = false;
@@ -530,15 +529,21 @@ namespace Lobby
                     {
                         locations.Add(settingsFiltered.Games[i].LobbyVideoPath);
                     }
+                    // A handle left by a load that was stopped midway is released first.
+                    releaseVideoclips(gameTitle);
                     // Union merges the clips found under all listed keys into one result.
                     var videoHandle = Addressables.LoadAssetsAsync<VideoClip>(locations, a => { }, Addressables.MergeMode.Union, true);
+                    // Add this asset to the dictionary for future deletion/addition requests as well
+                    handleDictionary.Add(gameTitle, videoHandle);
                     yield return videoHandle;
-                    // On failure nothing is stored, so the title is retried on the next loop pass.
+                    // On failure the handle is released, so the title is retried on the next loop pass.
                     if (videoHandle.Status == AsyncOperationStatus.Succeeded)
                     {
-                        // Add this asset to the dictionary for future deletion/addition requests as well
-                        handleDictionary.Add(gameTitle, videoHandle);
                         gameVideoClipDictionary.Add(gameTitle, videoHandle.Result.ToArray());
+                    }
+                    else
+                    {
+                        releaseVideoclips(gameTitle);
                     }
                 }
             }
@@ -625,7 +630,11 @@ namespace Lobby
             if (clickableDemoVideo && videosInitialized)
             {
                 // Maps the clip now playing back to the game whose clip array holds it.
-                var gameVideoClip = gameVideoClipDictionary.First(e => e.Value.Contains(demoVideo.videoPlayer.clip));
+                var gameVideoClip = gameVideoClipDictionary.FirstOrDefault(e => e.Value.Contains(demoVideo.videoPlayer.clip));
+                if (gameVideoClip.Key == null)
+                {
+                    return;
+                }
 
                 LobbyGameData gameData = settingsFiltered.Games.First(g => g.gameTitle == gameVideoClip.Key);
                 logger.PLAYER_DEBUG(GameLogCategory.LOBBY, "Clicked on Demo Video, currently playing: " + gameData.gameTitle);
