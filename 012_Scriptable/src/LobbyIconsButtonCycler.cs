@@ -97,7 +97,7 @@ public class LobbyIconsButtonCycler : MonoBehaviour
         icons = GetIconsList();
         for (int i = 0; i < icons.Count; i++)
         {
-            icons[i].SetSelected();
+            icons[i].SetUnselected();
         }
 
         cycleIndex = -1; // 1 less than 0, which is not highlighted
