@@ -97,8 +97,8 @@ public class LocalSampleController : MonoBehaviour
             if (gameController.SelectedInputMode == InputMode.LocalSamples)
             {
                 localSamplesBalance = PulltabsPlayer.Instance.CashAmount;
-                gameController.OnWagerChangeEvent -= OnGameControllerWagerChanged;
             }
+            gameController.OnWagerChangeEvent -= OnGameControllerWagerChanged;
         });
     }
 
@@ -149,7 +149,7 @@ public class LocalSampleController : MonoBehaviour
 		this.gameObject.SetActive(state);
 		if (state)
 		{
-			if (!_ticketController.Active)
+			if (_ticketController != null && !_ticketController.Active)
 			{
                 _ticketController.SetActive(true);
             }
