@@ -775,14 +775,15 @@ public class LocalTicketController : MonoBehaviour
             }
             else if (demoModeIndexes[i] == -1)
             {
-                // countSkips grows on every visit to an exhausted group and is not reset between
-                // passes.
+                // countSkips grows on every visit to an exhausted group and is reset at the start
+                // of each pass.
                 countSkips++;
             }
             // Setting i to -1 restarts at the first group after the loop's increment; the loop
             // ends once countSkips has reached the group count at the end of a pass.
             if (i == demoModeIndexes.Count - 1 && countSkips < demoModeIndexes.Count)
             {
+                countSkips = 0;
                 i = -1;
             }
         }
