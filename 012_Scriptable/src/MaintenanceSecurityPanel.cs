@@ -119,13 +119,13 @@ public class MaintenanceSecurityPanel : OperatorPanel
             else
             {
                 // A percentage is appended only during UPLOADING and CLEANING.
-                bool hasProgress = progress.phase == UploadLogProgress.UploadLogPhase.UPLOADING || progress.phase == UploadLogProgress.UploadLogPhase.CLEANING;
+                bool hasProgress = (progress.phase == UploadLogProgress.UploadLogPhase.UPLOADING || progress.phase == UploadLogProgress.UploadLogPhase.CLEANING) && progress.ProgressReport != null;
                 if (progress.ProgressMessage != null)
                 {
                     btntxt.text = progress.ProgressMessage.ToUpper() + " " + (hasProgress ? progress.ProgressReport.progress + "%" : "");
                     Debug.LogWarning(progress.ProgressMessage.ToUpper());
                 }
-                if (progress.ProgressReport != null)
+                if (progress.ProgressReport != null && progress.ProgressMessage != null)
                 {
                     btntxt.text = progress.ProgressMessage.ToUpper() + " " + (hasProgress ? progress.ProgressReport.progress + "%" : "");
                     Debug.LogWarning(progress.ProgressMessage.ToUpper() + " " + (hasProgress ? progress.ProgressReport.progress + "%" : ""));
@@ -155,6 +155,7 @@ public class MaintenanceSecurityPanel : OperatorPanel
         }
         else
         {
+            Cabinet.model.isSendingLogs = false;
             buttonText.text = label;
             btn.interactable = true;
         }
