@@ -51,6 +51,7 @@ public sealed class MeshRendererGroupMember : AlphaMemberBase
 
 	void UpdatePropertyBlock()
     {
+		colorPropertyId = Shader.PropertyToID(colorPropertyName);
 		if (materialPropertyBlock == null)
 		{
 			materialPropertyBlock = new MaterialPropertyBlock();
@@ -68,6 +69,7 @@ public sealed class MeshRendererGroupMember : AlphaMemberBase
 		get { return m_MemberColor; }
 		set
 		{
+			UpdatePropertyBlock();
 			m_MemberColor = value;
 			OnAlphaChange();
 		}
@@ -78,6 +80,7 @@ public sealed class MeshRendererGroupMember : AlphaMemberBase
 		get { return m_MemberColor.a; }
 		set
 		{
+			UpdatePropertyBlock();
 			m_MemberColor.a = value;
 			color = m_MemberColor;
 			OnAlphaChange();
