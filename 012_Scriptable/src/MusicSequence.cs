@@ -69,7 +69,7 @@ public class MusicSequence : MonoBehaviour
     {
         isExecuting = false;
         currentIndex = 0;
-        if(onStopSequenceAudio != null)
+        if(onStopSequenceAudio != null && onStopSequenceAudio.customAudioClip != null)
             Singleton<SoundManager>.Instance.PlayTrack(onStopSequenceAudio.customAudioClip, 0f);
         else
             Singleton<SoundManager>.Instance.StopTrack();
