@@ -84,14 +84,14 @@ public class NetworkPanel : OperatorPanel
         NetworkUtils.Ping.ping(hostname(), delegate (string text)
             {
                 logger.DEBUG(LogCategory.NETWORK, text);
-                invokeLaterInMainThread.Enqueue(delegate ()
+                lock (invokeLaterInMainThread) invokeLaterInMainThread.Enqueue(delegate ()
                 {
                     textField.text += text + "\r\n";
                 });
             },
             delegate ()
             {
-                invokeLaterInMainThread.Enqueue(delegate ()
+                lock (invokeLaterInMainThread) invokeLaterInMainThread.Enqueue(delegate ()
                 {
                     enableButtons(true);
                 });
@@ -107,14 +107,14 @@ public class NetworkPanel : OperatorPanel
         NetworkUtils.Trace.trace(hostname(), delegate (string text)
             {
                 logger.DEBUG(LogCategory.NETWORK, text);
-                invokeLaterInMainThread.Enqueue(delegate ()
+                lock (invokeLaterInMainThread) invokeLaterInMainThread.Enqueue(delegate ()
                 {
                     textField.text += text + "\r\n";
                 });
             },
             delegate ()
             {
-                invokeLaterInMainThread.Enqueue(delegate ()
+                lock (invokeLaterInMainThread) invokeLaterInMainThread.Enqueue(delegate ()
                 {
                     enableButtons(true);
                 });
@@ -133,9 +133,17 @@ public class NetworkPanel : OperatorPanel
 	public void Update()
 	{
 	   // Only one queued action runs per frame, so long output appears one line per frame.
-	   if (invokeLaterInMainThread.Count > 0)
+	   System.Action action = null;
+	   lock (invokeLaterInMainThread)
+	   {
+	       if (invokeLaterInMainThread.Count > 0)
+	       {
+	           action = invokeLaterInMainThread.Dequeue();
+	       }
+	   }
+	   if (action != null)
         {
-            invokeLaterInMainThread.Dequeue().Invoke();
+            action.Invoke();
         }
 	}
 	public void OnInfoClick()
@@ -146,7 +154,7 @@ public class NetworkPanel : OperatorPanel
         NetworkUtils.NetworkInfo.info((text) =>
         {
             logger.DEBUG(LogCategory.NETWORK, text);
-            invokeLaterInMainThread.Enqueue(() =>
+            lock (invokeLaterInMainThread) invokeLaterInMainThread.Enqueue(() =>
             {
                 textField.text += text + "\r\n";
 				
