@@ -119,7 +119,7 @@ public class PSRRelation : MonoBehaviour
         else
         {
             // The position offset is applied only when writing in global space.
-            transform.position = toLocalPosition + m_PositionOffset;
+            transform.position = toLocalPosition + Vector3.Scale(m_PositionOffset, new Vector3(m_PositionX ? 1f : 0f, m_PositionY ? 1f : 0f, m_PositionZ ? 1f : 0f));
         }
 
 
@@ -143,7 +143,7 @@ public class PSRRelation : MonoBehaviour
         if (m_ScaleX) toLocalScale.x = fromLocalScale.x;
         if (m_ScaleY) toLocalScale.y = fromLocalScale.y;
         if (m_ScaleZ) toLocalScale.z = fromLocalScale.z;
-        transform.localScale = toLocalScale + m_ScaleOffset;
+        transform.localScale = toLocalScale + Vector3.Scale(m_ScaleOffset, new Vector3(m_ScaleX ? 1f : 0f, m_ScaleY ? 1f : 0f, m_ScaleZ ? 1f : 0f));
     }
 
     private Vector3 ConvertPosition(Vector3 position)
