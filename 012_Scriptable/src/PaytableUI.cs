@@ -156,7 +156,7 @@ public class PaytableUI : MonoBehaviour
                             if (flareValues.featureKey.Contains("bonus"))
                             {
                                 output[i].SetText(flareValues.ticketValues[0].value);
-                                return;
+                                continue;
                             }
                         }
                         else
