@@ -146,6 +146,12 @@ namespace UnityEngine
             return parent_ == null ? p : parent_.TransformPoint(p);
         }
 
+        public Vector3 TransformVector(Vector3 vector)
+        {
+            Vector3 v = localRot * Vector3.Scale(localScl, vector);
+            return parent_ == null ? v : parent_.TransformVector(v);
+        }
+
         public Vector3 InverseTransformPoint(Vector3 point)
         {
             Vector3 p = parent_ == null ? point : parent_.InverseTransformPoint(point);
