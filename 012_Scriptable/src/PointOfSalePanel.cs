@@ -46,6 +46,7 @@ public class PointOfSalePanel : OperatorPanel
     private void ActivateRefreshButton()
     {
         countdownRoutine = null;
+        refreshButton.SetActive(true);
     }
 
     public void Refresh()
