@@ -117,7 +117,7 @@ public class PopupBase : AbstractPopup
     #region Helper Methods
     protected virtual void SetBlurActive(bool active)
     {
-        Singleton<GameCameraBase>.Instance?.SetBlurActive(false);
+        Singleton<GameCameraBase>.Instance?.SetBlurActive(active);
     }
 
     protected override void SetCashValue(string cash)
