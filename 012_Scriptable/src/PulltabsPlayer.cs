@@ -153,7 +153,7 @@ public class PulltabsPlayer : MonoBehaviour
     /// Returns the first definition whose wager equals the current wager, or null when none match.
     /// </summary>
     public GameDefinition ActiveGameDefinition =>
-        GameDefinitions
+        GameDefinitions?
             .FirstOrDefault(g => g.wager == Singleton<AbstractGameController>.Instance.CurrentWager);
 
     private GameDefinition[] serverGameDefinitions;
