@@ -140,7 +140,7 @@ public static class PulltabsUtility
 
 	public static Vector2Int GetCoordsInGrid(int gridSlotIndex, Vector2Int gridBounds)
 	{
-		return new Vector2Int(gridSlotIndex % gridBounds.x, gridSlotIndex / gridBounds.y);
+		return new Vector2Int(gridSlotIndex % gridBounds.x, gridSlotIndex / gridBounds.x);
 	}
 
 	public static int GetIndexInGrid(Vector2Int coords, Vector2Int gridBounds)
