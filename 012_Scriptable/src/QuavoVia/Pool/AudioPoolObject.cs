@@ -283,6 +283,7 @@ namespace QuavoVia.Pool
                 playingAudioSource.Stop();
                 playingAudioSource.enabled = false;
                 auxAudioSource.volume = targetVolume;
+                fadeVolume = 1f;
                 crossFadeCancellationToken = null;
                 name = clip.name;
                 crossfadeRoutine = null;
