@@ -129,6 +129,12 @@ public class QuixantLightController : MonoBehaviour
             return;
         }
 
+        if (setup.fadeRoutine != null)
+        {
+            StopCoroutine(setup.fadeRoutine);
+            setup.fadeRoutine = null;
+        }
+
         setup.LightIntensity = brightness;
         // A null colour is passed through as is.
         setup.DataSender.ColorOverride = color;
@@ -290,9 +296,15 @@ public class QuixantLightController : MonoBehaviour
         // Fades from the intensity at the moment of the stop call. For example, 0.8 at t 0.5 gives
         // 0.4.
         var lightIntensity = setup.LightIntensity;
+        var routine = setup.fadeRoutine;
 
         StartCoroutine(CoroutineUtility.CurveRoutine(fadeDuration, (t, v) => 
         {
+            if (setup.fadeRoutine != routine)
+            {
+                return;
+            }
+
             setup.LightIntensity = Mathf.Lerp(lightIntensity, 0f, t);
         }));
 
