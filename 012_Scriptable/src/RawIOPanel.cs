@@ -31,6 +31,11 @@ public class RawIOPanel : OperatorPanel
         Cabinet.ioEvents.registerCallback(OnIOEvent);
     }
 
+    private void OnDestroy()
+    {
+        Cabinet.ioEvents.unregisterCallback(OnIOEvent);
+    }
+
     public void updatePortInputs()
     {
         // The cast throws if Cabinet.HAL is not a SimpleCabinetHAL. The loop expects the HAL to
