@@ -13,7 +13,8 @@ public class ReferenceCamera : MonoBehaviour
 
     void Start()
     {
-        cam.enabled = false;
+        if (!stayActive)
+            cam.enabled = false;
     }
 
 }
