@@ -38,7 +38,7 @@ public class SceneLoader : MonoBehaviour
         // Stays empty when the game has no custom loading-screen prefab.
         LoadingScreenModule[] loadingScreenModules = new LoadingScreenModule[0];
 
-        if (gameData.loadingScreenPrefab != null)
+        if (gameData.loadingScreenPrefab != null && loadingScreen)
         {
             // Parented under the loading screen, so it is destroyed along with it further down.
             GameObject loadingScreenLoaded = Instantiate(gameData.loadingScreenPrefab, loadingScreen.transform);
