@@ -26,6 +26,10 @@ public class Shake_Camera : MonoBehaviour
 
     public void Shake()
     {
+        if (cameraShakeMaxtrix == null)
+        {
+            cameraShakeMaxtrix = FindObjectOfType<CameraShakeMatrixBehaviour>();
+        }
         // If no CameraShakeMatrixBehaviour was found, Shake does nothing.
         cameraShakeMaxtrix?.Shake(strength, duration, ignorePrevious);
     }
@@ -38,7 +42,7 @@ public class Shake_Camera : MonoBehaviour
 
     private void OnDestroy()
     {
-        // Destroying any instance clears the shared reference, so the next Awake searches again.
+        // Destroying any instance clears the shared reference, so the next Awake or Shake searches again.
         cameraShakeMaxtrix = null;
     }
 }
