@@ -71,6 +71,7 @@ public class Shake_Transform : AnimationComponent
 
         // Any running shake is cut short and restarted from zero.
         StopAllCoroutines();
+        _isRunning = false;
         StartCoroutine(AnimateValue());
     }
 
@@ -133,5 +134,6 @@ public class Shake_Transform : AnimationComponent
 
         // Returns the target to rest after a normal finish.
         target.localPosition = Vector3.zero;
+        _isRunning = false;
     }
 }
