@@ -87,7 +87,7 @@ public class SimpleDropdown : MonoBehaviour
     {
         // Removes every option except the template. DestroyImmediate makes sure the old buttons
         // are gone before the new ones are added in the same call.
-        foreach (Button button in dropdownPanel.gameObject.GetComponentsInChildren<Button>())
+        foreach (Button button in dropdownPanel.gameObject.GetComponentsInChildren<Button>(true))
         {
             if (button.gameObject != templateButton.gameObject)
             {
