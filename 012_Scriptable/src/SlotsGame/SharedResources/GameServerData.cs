@@ -216,8 +216,8 @@ namespace SlotsGame.SharedResources
         public PaytableValues GetCurrentPaytable()
         {
             PaytableValues[] paytableSource = GetPaytables(AbstractGameController.Instance.SelectedInputMode == InputMode.LocalSamples);
-            // Only null is handled here. The index is then clamped to the filtered list.
-            if (paytableSource == null) return null;
+            // Null or empty returns null. The index is then clamped to the filtered list.
+            if (paytableSource == null || paytableSource.Length == 0) return null;
 
             int index = AbstractGameController.Instance.WagerIndex;
             index = Mathf.Clamp(index, 0, paytableSource.Length - 1);
