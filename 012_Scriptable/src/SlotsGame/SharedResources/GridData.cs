@@ -190,6 +190,7 @@ namespace SlotsGame.SharedResources
                 // Grid positions are compared directly with winline slotIndexes.
                 if (newSymbols[i] == SymbolType.wild)
                 {
+                    relatedWinlines.Clear();
                     //SET WINLINES RELATED
                     for (int j = 0; j < newWinlines.Length; j++)
                     {
