@@ -20,6 +20,7 @@ namespace SlotsGame.Utility
             time_Duration = duration;
             time_Ellapsed = 0;
             progress = 0;
+            progress_speed = speed;
         }
 
         public float Animate(Data_Frame frame)
