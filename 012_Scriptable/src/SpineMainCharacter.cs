@@ -21,6 +21,8 @@ public class SpineMainCharacter : SpineCharacter
 
 	protected bool expectingValid;
 
+	private int queuedComemorationID;
+
 	#endregion
 
 	#region PROPERTIES
@@ -67,6 +69,7 @@ public class SpineMainCharacter : SpineCharacter
 			currentClip == appearKey || currentClip == hideKey)
 		{
 			queuedAction = true;
+			queuedComemorationID = ID;
 			return;
 		}
 
@@ -88,9 +91,9 @@ public class SpineMainCharacter : SpineCharacter
 			AnimatorStateInfo info = animator.GetCurrentAnimatorStateInfo(0);
 			// This requires a clip playing on layer 0; an empty clip info array throws here.
 			string clipName = animator.GetCurrentAnimatorClipInfo(0)[0].clip.name;
-			// normalizedTime is compared with 0.65 times the state length in seconds. For a 1 s
-			// state that is 65% through.
-			if(comemorationClips.Contains(clipName) && info.normalizedTime > 0.65f * info.length)
+			// normalizedTime is compared with 0.65, so the repeat is allowed once the state is
+			// 65% through.
+			if(comemorationClips.Contains(clipName) && info.normalizedTime > 0.65f)
 			{
 				animator.SetTrigger("Repeat");
 				animator.SetInteger("LoopID", Mathf.Clamp(ID, 0, comemorationClips.Length) + 1);
@@ -167,6 +170,7 @@ public class SpineMainCharacter : SpineCharacter
 		if(queuedAction && key != comemorationKey && key != appearKey && key != hideKey)
 		{
 			queuedAction = false;
+			animator.SetInteger("LoopID", Mathf.Clamp(queuedComemorationID, 0, comemorationClips.Length) + 1);
 			currentState = State.Comemorate;
 			animator.SetBool("Comemorating", true);
 			animator.SetTrigger("Comemorate");
