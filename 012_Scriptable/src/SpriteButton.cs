@@ -219,6 +219,11 @@ public class SpriteButton : WorldButtonBase
             {
                 SetTextColor(toggleButtonColor.fadedColor);
             }
+
+            if (toggleButtonColor && !stayPressed)
+            {
+                SetTextColor(toggleButtonColor.brightColor);
+            }
         }
     }
     protected override void OnCancel()
