@@ -85,7 +85,7 @@ namespace com.telbeno.hardware
 
             halDefault = System.Text.Json.JsonSerializer.Deserialize<HALOverride>(node, JsonUtils.COMMON_SERIALIZER_OPTIONS);
 
-            JsonNode nodeOverride = System.Text.Json.JsonSerializer.SerializeToNode(halOverride );
+            JsonNode nodeOverride = System.Text.Json.JsonSerializer.SerializeToNode(halOverride, JsonUtils.COMMON_SERIALIZER_OPTIONS);
 
             // AsObject throws InvalidOperationException unless the file's root is a JSON object. A
             // file holding only null leaves node null.
