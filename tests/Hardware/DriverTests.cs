@@ -1,7 +1,11 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using com.telbeno.common.io;
+using com.telbeno.common.model;
+using com.telbeno.hardware;
 using com.telbeno.hardware.billacceptor;
+using com.telbeno.hardware.door;
 using com.telbeno.hardware.light;
 using com.telbeno.hardware.ticketprinter;
 using Xunit;
@@ -78,6 +82,76 @@ namespace Program.Tests.Hardware
             Assert.Equal(new byte[] { 255, 1 }, sequence.channels[0].lights[0].r);
             Assert.Equal(new byte[] { 255, 9 }, sequence.channels[1].lights[1].b);
             Assert.Equal(new byte[] { 255, 5 }, sequence.channels[1].lights[0].g);
+        }
+
+        /// <summary>A driver whose device does whatever it is asked.</summary>
+        sealed class WorkingBillAcceptor : CommonBillacceptor
+        {
+            protected override void hardwareDisconnect() { }
+            protected override bool tryConnection() => true;
+            protected override bool internalReset() => true;
+            protected override bool internalReturnBill() => true;
+            protected override bool internalAcceptEscrow() => true;
+            protected override bool internalAcceptBarcodeEscrow() => true;
+            protected override bool internalHoldBill() => true;
+            protected override bool internalIsEnabled() => false;
+            protected override void internalSetEnabled(bool enabled) { }
+            protected override bool internalDoPoll() => true;
+            public override string getBootVersion() => "";
+            public override string getVersion() => "";
+        }
+
+        [Fact]
+        public void ReturnedBillIsReported()
+        {
+            Assert.NotNull(TestSupport.LogFolder);
+            var manager = new IOEventManager();
+            var events = new List<IOEventType>();
+            manager.registerCallback(e => events.Add(e.EventType));
+            var acceptor = new WorkingBillAcceptor();
+            acceptor.initialize(manager, new CommonBillacceptor.BillAcceptorConfig { acceptors = new CommonBillacceptor.BillAcceptorConfigItem[0] });
+            acceptor.attach();
+            try
+            {
+                acceptor.returnBill();
+                Assert.True(TestSupport.WaitFor(() => { manager.ProcessEvents(); return events.Contains(IOEventType.BILLACCEPTOR_BILL_RETURNED); }, 3000));
+            }
+            finally
+            {
+                acceptor.detach(true);
+            }
+        }
+
+        /// <summary>Doors read from a port byte that stays as set.</summary>
+        sealed class FixedDoorInput : BaseDoorInput
+        {
+            public byte port;
+            public override byte readIntrusionPorts() => port;
+        }
+
+        [Fact]
+        public void InvertedDoorWhoseBitIsClearReadsOpenOnceAttached()
+        {
+            Assert.NotNull(TestSupport.LogFolder);
+            var manager = new IOEventManager();
+            var events = new List<IOEventType>();
+            manager.registerCallback(e => events.Add(e.EventType));
+            var doors = new FixedDoorInput();
+            doors.initialize(manager, new BaseDoorInput.DoorConfig
+            {
+                doors = new[] { new BaseDoorInput.DoorConfig.DoorInfo { type = "main", intrusion = 0, invert = true } }
+            });
+            doors.attach();
+            try
+            {
+                Assert.True(doors.isOpen(DoorType.MAIN));
+                manager.ProcessEvents();
+                Assert.Contains(IOEventType.EVENT_DOOR_OPEN, events);
+            }
+            finally
+            {
+                doors.detach();
+            }
         }
     }
 }
