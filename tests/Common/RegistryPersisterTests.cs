@@ -32,6 +32,9 @@ namespace Program.Tests.Common
 
             persister.clear();
             Assert.Empty(new RegistryPersister().list());
+            // The same persister keeps working after a clear.
+            persister.save("volume", "5");
+            Assert.Equal("5", new RegistryPersister().load("volume", "3"));
         }
     }
 }

@@ -219,6 +219,32 @@ namespace Program.Tests.Common
         }
 
         [Fact]
+        public void DisablingTheLightsTurnsLitButtonLampsOff()
+        {
+            var lights = device(new LightSimulator(), manager);
+            lights.buttonLight(0, true);
+            Assert.True(simulator.got("lights|button1_light|True"));
+            lights.setEnabled(false);
+            Assert.True(simulator.got("lights|button1_light|False"));
+            Assert.True(simulator.got("buttons|button1_light|False"));
+            Assert.True(simulator.got("lights|light_enabled|False"));
+            lights.detach();
+        }
+
+        [Fact]
+        public void MockClockRunsOnFromTheTimeItWasSet()
+        {
+            var clock = device(new com.telbeno.common.clock.MockClock(), manager, attach: false);
+            var set = DateTime.Now.Date.AddDays(-1).AddHours(10).AddMilliseconds(400);
+            clock.setCurrentDateTime(set);
+            Assert.InRange((clock.getCurrentDatetime() - set).TotalSeconds, 0, 2);
+            // 400 ms past the second: set again, and announced, at the next whole second.
+            Assert.Equal(IOEventType.TIME_UPDATED, waitEvents(1)[0].EventType);
+            Assert.Equal(set.AddMilliseconds(600), (DateTime)events[0].Data);
+            Assert.InRange((clock.getCurrentDatetime() - set).TotalSeconds, 0, 4);
+        }
+
+        [Fact]
         public void EventSimulatorRaisesBatteryAndResetEvents()
         {
             var simulated = new EventSimulator();
