@@ -153,6 +153,15 @@ namespace Program.Tests.DoubleEagle
         }
 
         [Fact]
+        public void CollectorPickHalvedToZeroLevelsBackUpToItsTotal()
+        {
+            var pick = new DE_CollectorPickData(1, 1);
+            Assert.Equal(0, pick.Value);
+            pick.LevelUp();
+            Assert.Equal(1, pick.Value);
+        }
+
+        [Fact]
         public void ReelOnAGameObjectSettlesOnItsStopOnceLoopingEnds()
         {
             var reel = new GameObject("reel").AddComponent<DE_Reel>();
