@@ -74,7 +74,8 @@ namespace Games.RTR2._Scripts
             void VideoPlayer_loopPointReached(VideoPlayer source)
             {
                 videoPlayer.loopPointReached -= VideoPlayer_loopPointReached;
-                PlayJumpLoopAnim();
+                if (source.clip == m_JumpIntro)
+                    PlayJumpLoopAnim();
             }
         }
 
