@@ -191,6 +191,8 @@ namespace Games.BF._Scripts
                     slotsList[id].AppearRaw();
                 }
             }
+
+            onEndReveal?.Invoke();
         }
 
         /// <summary>
