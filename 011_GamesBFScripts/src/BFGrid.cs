@@ -634,6 +634,8 @@ namespace Games.BF._Scripts
                     s.AppearRaw();
                 }
             }
+
+            onEndReveal?.Invoke();
         }
     }
 }
