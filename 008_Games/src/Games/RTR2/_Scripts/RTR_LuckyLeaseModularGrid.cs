@@ -63,6 +63,7 @@ namespace Games.RTR2._Scripts
 
             // The symbols are applied after the base end-state handling.
             SetSymbols(symbols);
+            onEndReveal?.Invoke();
         }
 
         public  void SetInitialSymbols() {
