@@ -162,5 +162,38 @@ namespace Program.Tests.BF
             // A free play's total is the sum of its winlines.
             Assert.Equal(new[] { 0, 12 }, freeplays.plays.Select(p => p.totalPrize).ToArray());
         }
+
+        [Fact]
+        public void Sun_and_snow_resets_clear_the_feeders_at_their_configured_indexes()
+        {
+            var go = new GameObject("feeders");
+            go.SetActive(false);
+            var collector = go.AddComponent<BFFeederCollector>();
+            var player = go.AddComponent<UnityEngine.Video.VideoPlayer>();
+            // Rain, snow and sun, in the order of the collector's default indexes.
+            var feeders = new[] { SymbolType.p10, SymbolType.p11, SymbolType.p12 }.Select(symbol => new BFFeederCollector.FeederData
+            {
+                SlotSymbol = symbol, CollectedCount = 3,
+                BackgroundVideoData = new BFFeederCollector.BFBackgroundVideoData { VideoPlayer = player, LoopClips = new UnityEngine.Video.VideoClip[5] },
+            }).ToList();
+            const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic;
+            typeof(BFFeederCollector).GetField("m_FeederData", Any).SetValue(collector, feeders);
+            typeof(BFFeederCollector).GetField("m_PersistenceManager", Any).SetValue(collector, go.AddComponent<BFPersistenceManager>());
+            var instance = typeof(Singleton<BFFeederCollector>).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic);
+            instance.SetValue(null, collector);
+            try
+            {
+                BFFeederCollector.ResetSunBGVideoLevel();
+                Assert.Equal(new[] { 3, 3, 0 }, feeders.Select(f => f.CollectedCount).ToArray());
+
+                BFFeederCollector.ResetSnowBGVideoLevel();
+                Assert.Equal(new[] { 3, 0, 0 }, feeders.Select(f => f.CollectedCount).ToArray());
+            }
+            finally
+            {
+                instance.SetValue(null, null);
+                UnityEngine.Object.DestroyImmediate(go);
+            }
+        }
     }
 }

@@ -236,6 +236,35 @@ namespace Program.Tests.RTR2
         }
 
         [Fact]
+        public void Positive_prize_without_a_director_moves_the_grid_on_to_win_line_loop()
+        {
+            var prize = controllerObject.AddComponent<RTR_BaseModularGridPrize>();
+            Set(prize, "modularGrid", controller.Grid);
+
+            Call(prize, "ShowPrize", 40);
+
+            Assert.Equal(GridState.WinLineLoop, ((RTR_Grid)controller.Grid).CurrentState);
+        }
+
+        [Fact]
+        public void Prompter_whose_messages_are_all_the_same_shows_that_message_again()
+        {
+            var go = new GameObject("prompter");
+            go.SetActive(false);
+            var prompter = go.AddComponent<MG_PrompterMessages>();
+            var text = go.AddComponent<TMPro.TextMeshPro>();
+            text.text = "PLAY NOW";
+            Set(prompter, "m_TMP", text);
+            Set(prompter, "m_PrompterMessages", new List<string> { "PLAY NOW", "PLAY NOW" });
+
+            var update = System.Threading.Tasks.Task.Run(() => Call(prompter, "UpdatePrompterMessage"));
+
+            Assert.True(update.Wait(5000), "the next message was never picked");
+            Assert.Equal("PLAY NOW", text.text);
+            UnityEngine.Object.DestroyImmediate(go);
+        }
+
+        [Fact]
         public void Collector_counts_are_kept_per_input_mode()
         {
             var persistence = controllerObject.AddComponent<MG_PersistenceManager>();
