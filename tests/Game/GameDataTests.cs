@@ -121,6 +121,38 @@ namespace Program.Tests.Game
             }
         }
 
+        /// <summary>A button the UI's pointer events drive, as a scene sets it.</summary>
+        class PointerButton : GenericButton
+        {
+            protected override void Awake() { useUIEventHandler = true; base.Awake(); }
+        }
+
+        [Fact]
+        public void AButtonPressDraggedOffBeforeItsReleaseDoesNotClick()
+        {
+            var go = new GameObject("Button");
+            var button = go.AddComponent<PointerButton>();
+            int clicks = 0;
+            button.onClick = new UnityEngine.Events.UnityEvent();
+            button.onClick.AddListener(() => clicks++);
+            try
+            {
+                button.OnPointerDown(null);
+                button.OnPointerUp(null);
+                Assert.Equal(1, clicks);
+
+                // Unity sends the release to the pressed object, wherever the pointer is.
+                button.OnPointerDown(null);
+                button.OnPointerExit(null);
+                button.OnPointerUp(null);
+                Assert.Equal(1, clicks);
+            }
+            finally
+            {
+                UnityEngine.Object.DestroyImmediate(go);
+            }
+        }
+
         [Fact]
         public void ScriptableEventReachesItsEnabledListeners()
         {

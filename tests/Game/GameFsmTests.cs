@@ -88,6 +88,37 @@ namespace Program.Tests.Game
             });
         }
 
+        [Fact]
+        public void AServerPlayOfAWagerWithoutItsOwnFormTakesTheGivenForm()
+        {
+            var terminal = GameSide.Start();
+            // The game's controller, with the server data a scene gives it before it wakes.
+            var controllerObject = new UnityEngine.GameObject("GameController");
+            controllerObject.SetActive(false);
+            var serverData = new SlotsGame.SharedResources.GameServerData();
+            typeof(SlotsGame.SharedResources.GameServerData).GetField("expectationDefinitions", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(serverData, new SlotsGame.SharedResources.ExpectationDefinition[0]);
+            controllerObject.AddComponent<GameController>().fallbackServerData = serverData;
+            controllerObject.SetActive(true);
+            var play = Cab.model.currentPlay;
+            int credit = Cab.model.credit_meter;
+            try
+            {
+                terminal.formDict[25] = "F1";
+                Cab.model.credit_meter = 100;
+
+                Assert.True(terminal.RequestTicket(50, true, null, "F2"));
+                Assert.Equal(("F2", 50, false), (Cab.model.currentPlay.gameId, Cab.model.currentPlay.wager, Cab.model.currentPlay.local));
+            }
+            finally
+            {
+                terminal.formDict.Remove(25);
+                Cab.model.credit_meter = credit;
+                Cab.model.currentPlay = play;
+                UnityEngine.Object.DestroyImmediate(controllerObject);
+            }
+        }
+
         /// <summary>Runs the body beside the enabled cabinet with the given state alone on a game FSM of its own.</summary>
         static void InStateAlone(BaseGameBehavior state, Action body)
         {
