@@ -135,7 +135,7 @@ public class PSRRelation : MonoBehaviour
         {
             // Likewise, the rotation offset applies only in global space. Angles are copied as
             // Euler values, one axis at a time.
-            transform.eulerAngles = toLocalEuler + m_RotationOffset;
+            transform.eulerAngles = toLocalEuler + Vector3.Scale(m_RotationOffset, new Vector3(m_RotationX ? 1f : 0f, m_RotationY ? 1f : 0f, m_RotationZ ? 1f : 0f));
         }
 
 
