@@ -278,5 +278,13 @@ namespace Program.Tests.RTR2
             persistence.HandleInputUpdate(InputMode.Server);
             Assert.Equal(3, persistence.GetCollector(SymbolType.DIAMOND));
         }
+
+        [Fact]
+        public void No_paytables_for_the_input_mode_give_no_current_paytable()
+        {
+            controller.ServerData.UpdateValues(new com.telbeno.cabinet.network.GameDefinition[0]);
+            controller.ServerData.UpdateLocalValues(new com.telbeno.cabinet.network.GameDefinition[0]);
+            Assert.Null(controller.ServerData.GetCurrentPaytable());
+        }
     }
 }
