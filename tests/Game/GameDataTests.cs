@@ -87,6 +87,40 @@ namespace Program.Tests.Game
         }
 
         [Fact]
+        public void PaytableScreenSetsThePrizesListedAfterABonusSymbol()
+        {
+            var game = new GameDefinition
+            {
+                game_id = "F1", wager = 25, opened_time = 0,
+                input_def = JsonNode.Parse(@"{""version"":""v7"",""payout"":0.9,""prizelist"":[
+                    {""value"":500,""qt"":2,""matches"":[0]},
+                    {""value"":100,""qt"":4,""bonus"":""bonus1""}]}"),
+                logic_def = JsonNode.Parse(@"{""paytable"":{""prizes"":[{""pays"":500,""sequence"":[""p1"",""p1"",""p1""]}]},
+                    ""match_pattern"":[[[1,1],[2,2],[3,3]]]}")
+            };
+            var go = new GameObject("Paytable");
+            go.SetActive(false);
+            var ui = go.AddComponent<PaytableUI>();
+            const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            var outputField = typeof(PaytableUI).GetField("output", Private);
+            var symbolOutput = outputField.FieldType.GetElementType();
+            // The scene's rows: the bonus symbol, then a regular one.
+            var outputs = Array.CreateInstance(symbolOutput, 2);
+            var symbols = new[] { SymbolType.bonus1, SymbolType.p1 };
+            for (int i = 0; i < symbols.Length; i++)
+            {
+                object row = outputs.GetValue(i);
+                symbolOutput.GetField("type").SetValue(row, symbols[i]);
+                outputs.SetValue(row, i);
+            }
+            outputField.SetValue(ui, outputs);
+
+            typeof(PaytableUI).GetMethod("UpdatePrizes", Private).Invoke(ui, new object[] { new PaytableValues(game) });
+            Assert.Equal(new[] { 100, 500 }, symbols.Select((_, i) => (int)symbolOutput.GetField("value").GetValue(outputs.GetValue(i))));
+            UnityEngine.Object.DestroyImmediate(go);
+        }
+
+        [Fact]
         public void GameRecallStoresAPlaysScreenshotAndReadsItBack()
         {
             var terminal = GameSide.Start();
