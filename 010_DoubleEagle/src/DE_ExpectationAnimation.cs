@@ -51,7 +51,7 @@ namespace DoubleEagle
                 slotsymbol.InvokeOnExpectationEndEvent();
             }
             expectationCoroutine = null;
-            slotsymbol.scale = Vector3.one;
+            slotsymbol.scale = slotsymbol.defaultRenderScale;
         }
 
         public override void Release()

@@ -61,7 +61,7 @@ namespace ELNEVIA
                 slotsymbol.InvokeOnExpectationEndEvent();
             }
             expectationCoroutine = null;
-            slotsymbol.scale = Vector3.one;
+            slotsymbol.scale = slotsymbol.defaultRenderScale;
         }
 
         public override void Release()
