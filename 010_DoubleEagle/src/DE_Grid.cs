@@ -346,6 +346,7 @@ namespace DoubleEagle
                     }
 
                     activeExpectations.Remove(expectationData);
+                    i--;
                 }
             }
 

@@ -380,6 +380,7 @@ namespace ELNEVIA
 
                     // Remove the last SoaringWILD from the expectation list
                     activeExpectations.Remove(currentExpectation);
+                    i--;
                 }
             }
 
