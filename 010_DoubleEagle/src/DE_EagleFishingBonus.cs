@@ -405,7 +405,7 @@ namespace DoubleEagle
 
                 // currentPick is still 0 during the first pick, so anticipation starts on the
                 // second pick.
-                if (isAnticipation && currentPick >= 1)
+                if (isAnticipation && currentPick == 1)
                 {
                     StartCoroutine(PlayAnticipation());
                 }
