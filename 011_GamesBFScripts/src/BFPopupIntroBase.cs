@@ -17,6 +17,8 @@ namespace Games.BF._Scripts
         [SerializeField] 
         protected GenericButton closeButton;
 
+        private System.Action stopPopupLoop;
+
         protected override void Awake()
         {
             base.Awake();
@@ -32,6 +34,8 @@ namespace Games.BF._Scripts
             {
                 isOpen = false;
                 isClosing = false;
+                stopPopupLoop?.Invoke();
+                stopPopupLoop = null;
                 appearTimeline.Stop();
                 disappearTimeline.time = disappearTimeline.duration;
                 disappearTimeline.Evaluate();
@@ -63,10 +67,12 @@ namespace Games.BF._Scripts
             // once it finishes.
             isOpen = true;
             var popupLoop = Singleton<SoundManager>.Instance.PlayTimeline(PopUpLoopSfx, EAudioType.SFX);
+            stopPopupLoop = () => Singleton<SoundManager>.Instance.StopSource(popupLoop);
             yield return WaitUntilClose;
             EnableCloseButton(false);
             
             Singleton<SoundManager>.Instance.StopSource(popupLoop);
+            stopPopupLoop = null;
 
             yield return disappearTimeline.PlayDelayed();
             // Both flags are cleared only after the disappear timeline has played.
