@@ -23,7 +23,7 @@ namespace Slot.ELNEVIA
 		{
 			// Doubling stops at the total. Once it is reached, the split flag clears and Value
 			// reports the total.
-			this.splitedValue = this.splitedValue < this.totalPickValue ? this.splitedValue * 2 : this.totalPickValue;
+			this.splitedValue = this.splitedValue < this.totalPickValue ? (this.splitedValue > 0 ? this.splitedValue * 2 : 1) : this.totalPickValue;
 			
 			if (this.splitedValue >= this.totalPickValue)
 			{
