@@ -60,7 +60,13 @@ namespace DoubleEagle
 
 		public virtual IEnumerator StartTrail( Vector3 startPosition, Vector3 endPosition, Action<CollectorTrail> onEndAction )
 		{
-			yield return MoveTrail( GetAvailableTrail(  ), startPosition, endPosition, onEndAction );
+			CollectorTrail availableTrail = GetAvailableTrail(  );
+			while ( availableTrail == null )
+			{
+				yield return null;
+				availableTrail = GetAvailableTrail(  );
+			}
+			yield return MoveTrail( availableTrail, startPosition, endPosition, onEndAction );
 		}
 
 		#endregion
