@@ -96,6 +96,11 @@ public class DiagnosticsPanel : OperatorPanel
 
     }
 
+    private void OnDestroy()
+    {
+        Cabinet.ioEvents.unregisterCallback(OnIOEvent);
+    }
+
     private void OnEnable()
     {
         GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.OPERATOR_DIAGNNOSTICS, null);

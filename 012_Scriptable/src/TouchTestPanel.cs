@@ -30,6 +30,11 @@ public class TouchTestPanel : OperatorPanel, IDragHandler, IPointerDownHandler, 
         Cabinet.ioEvents.registerCallback(OnIOEvent);
     }
 
+    private void OnDestroy()
+    {
+        Cabinet.ioEvents.unregisterCallback(OnIOEvent);
+    }
+
     public override void Activate()
     {
         base.Activate();
