@@ -154,7 +154,7 @@ public class DxCapture
     /// </summary>
     private void ProcessSave()
     {
-        if (saveWait.WaitOne(20) && saveQueue.TryDequeue(out Request request))
+        if (saveQueue.TryDequeue(out Request request) || (saveWait.WaitOne(20) && saveQueue.TryDequeue(out request)))
         {
             try
             {
