@@ -209,5 +209,52 @@ namespace Program.Tests.Game
             channel.Invoke(7);
             Assert.Equal(5, got);
         }
+
+        class LineModule : AbstractWinlineModule<LineModule, AbstractGridSlot, int>
+        {
+            public int introFrames;
+            protected override System.Collections.IEnumerator InternalIntroAnimation()
+            {
+                while (true) { introFrames++; yield return null; }
+            }
+            protected override System.Collections.IEnumerator InternalLoopAnimation() { yield break; }
+            protected override System.Collections.IEnumerator InternalEndAnimation() { yield break; }
+            protected override void InternalKill() { }
+        }
+
+        class Lines : AbstractWinlinesController<LineModule, AbstractGridSlot, int> { }
+
+        [Fact]
+        public void WinlinesWithNoLinesEndTheirIntro()
+        {
+            var lines = new GameObject("Lines").AddComponent<Lines>();
+            int introEnded = 0;
+            lines.OnWinlinesIntroEndedEvent += _ => introEnded++;
+
+            lines.ShowWinlines(new System.Collections.Generic.List<AbstractGridSlot>(), new WinlineData[0]);
+            for (int i = 0; i < 3; i++) PlayerLoopDriver.Step();
+
+            Assert.Equal(1, introEnded);
+            Assert.False(lines.IsIntroRunning);
+            UnityEngine.Object.DestroyImmediate(lines.gameObject);
+        }
+
+        [Fact]
+        public void AnInterruptedWinlineStopsItsIntro()
+        {
+            // The intro runs on the lines' controller, as the controller starts it.
+            var host = new GameObject("Lines").AddComponent<Lines>();
+            var line = new GameObject("Line").AddComponent<LineModule>();
+            host.StartCoroutine(line.IntroAnimation());
+            PlayerLoopDriver.Step();
+
+            line.Interrupt(false, false);
+            int frames = line.introFrames;
+            for (int i = 0; i < 3; i++) PlayerLoopDriver.Step();
+
+            Assert.Equal(frames, line.introFrames);
+            UnityEngine.Object.DestroyImmediate(host.gameObject);
+            UnityEngine.Object.DestroyImmediate(line.gameObject);
+        }
     }
 }
