@@ -467,7 +467,8 @@ namespace DoubleEagle
 						return;
 					}
 
-					if (MainButtonBar.instance.IsAutoPlayOn)
+					// The confirm popup below takes the input, so autoplay does not play through it.
+					if (MainButtonBar.instance.IsAutoPlayOn && !this.gameTerminal.screenController.pixConfirmBetPopup.WillTrigger)
 					{
 						this.ButtonBar.ExecutePlaySimulateClick();
 					}
