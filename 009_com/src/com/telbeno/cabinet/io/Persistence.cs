@@ -218,6 +218,7 @@ namespace com.telbeno.cabinet.io
 
                 cachedHydraKey.DeleteValue(name, false);
                 cachedHydraKey = null;
+                _value = null;
             }
         }
 
@@ -304,6 +305,7 @@ namespace com.telbeno.cabinet.io
 
                 cachedHydraKey.DeleteValue(name, false);
                 cachedHydraKey = null;
+                cached = false;
             }
         }
 
