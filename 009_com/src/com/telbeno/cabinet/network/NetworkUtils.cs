@@ -232,6 +232,7 @@ namespace com.telbeno.cabinet.network
             catch (Exception ex)
             {
                 logger.ERROR(LogCategory.GAMETERMINAL|LogCategory.CABINET, ex, "Error on upload file");
+                (ex as WebException)?.Response?.Close();
 
                 return null;
             }
