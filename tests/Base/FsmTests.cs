@@ -75,5 +75,23 @@ namespace Program.Tests.Base
             Assert.Equal(new[] { "enter IDLE", "exit IDLE", "enter RUNNING" }, seen);
             Assert.ThrowsAny<System.Exception>(() => fsm.transition(TestState.UNREGISTERED));
         }
+
+        [Fact]
+        public void ScheduledActionMayScheduleAFollowUpThatRunsOnceOnALaterUpdate()
+        {
+            var seen = new List<string>();
+            var scheduler = new FSMScheduler();
+            scheduler.schedule(System.TimeSpan.Zero, () =>
+            {
+                seen.Add("first");
+                scheduler.schedule(System.TimeSpan.Zero, () => seen.Add("follow-up"));
+            });
+
+            scheduler.Update();
+            scheduler.Update();
+            scheduler.Update();
+
+            Assert.Equal(new[] { "first", "follow-up" }, seen);
+        }
     }
 }

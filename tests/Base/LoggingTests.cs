@@ -29,6 +29,21 @@ namespace Program.Tests.Base
             Assert.Contains("|ERROR|LoggingTests     |", Read(LoggerFactory.currentPlayerLogFilename));
         }
 
+        enum Flags : byte { A = 1, B = 2 }
+
+        [Fact]
+        public void ByteValuesAndUnnamedByteEnumValuesAreWrittenAsDigits()
+        {
+            Assert.NotNull(TestSupport.LogFolder);
+            var logger = LoggerFactory.getLogger(typeof(LoggingTests));
+            var marker = Guid.NewGuid().ToString("N");
+
+            logger.INFO(LogCategory.CABINET, "bytes ", marker, " ", (byte)200, " ", Flags.A | Flags.B, " end");
+
+            Assert.True(TestSupport.WaitFor(() => Read(LoggerFactory.currentLogFileName).Contains("bytes " + marker)));
+            Assert.Contains("bytes " + marker + " 200 3 end", Read(LoggerFactory.currentLogFileName));
+        }
+
         static string Read(string path)
         {
             using (var stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))

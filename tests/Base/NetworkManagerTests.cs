@@ -83,6 +83,19 @@ namespace Program.Tests.Base
             Assert.Equal(NetworkManager.NetworkStatus.OFFLINE, changed);
         }
 
+        [Fact]
+        public void ReplyThatDoesNotDeserializeReachesTheCallbackAsAFailure()
+        {
+            var manager = NetworkManager.AddToScene();
+            manager.configureEndpoint("server", baseUrl);
+            manager.configureRoute("ok", RequestMethod.GET, "/ok/{id}");
+
+            var response = Call<int>(manager, "ok", null);
+
+            Assert.False(response.wasReceived);
+            Assert.Null(response.data);
+        }
+
         public void Dispose()
         {
             listener.Close();
