@@ -242,7 +242,7 @@ namespace com.telbeno.cabinet.fsm
                     GamePlayResultsAnswer gamePlayResult = (GamePlayResultsAnswer)stateEvent.Data;
 
                     // balance must hold at least three entries: index 0 is the pre-balance, 1 the
-                    // wager and 2 the post-balance.
+                    // balance after the wager and 2 the post-balance.
                     int preBalance = gamePlayResult.balance[0];
                     int wager = gamePlayResult.balance[1];
                     int postBalance = gamePlayResult.balance[2];
