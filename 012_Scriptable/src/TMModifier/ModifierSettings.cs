@@ -99,7 +99,7 @@ namespace TMModifier
             length = source.length;
         }
 
-        public override bool InsideRange(int index) => index >= this.index && index <= this.index + length;
+        public override bool InsideRange(int index) => index >= this.index && index < this.index + length;
     }
 
     [Serializable]
