@@ -204,7 +204,7 @@ namespace TMModifier
 
             // Text modifiers are matched against the text, so they are validated again whenever
             // the text changes.
-            if (!lastTextValue.Equals(text))
+            if (!string.Equals(lastTextValue, text))
             {
                 InternalValidateTextModifierSettings();
                 lastTextValue = text;
@@ -504,6 +504,8 @@ namespace TMModifier
             m_GlobalAmount = m_GlobalSettings.globalAmount;
             m_GlobalPosition = m_GlobalSettings.globalPosition;
             m_GlobalScale = m_GlobalSettings.globalScale;
+            m_GlobalSkew = m_GlobalSettings.globalSkew;
+            m_BaseFontSize = m_GlobalSettings.baseFontSize;
 
             InternalValidateTextModifierSettings();
             SetVerticesDirty();
@@ -519,9 +521,9 @@ namespace TMModifier
         {
             if (overrideGlobalSettings)
             {
-                m_GlobalSettings.globalAmount = source.globalAmount;
-                m_GlobalSettings.globalPosition = source.globalPosition;
-                m_GlobalSettings.globalScale = source.globalScale;
+                m_GlobalAmount = source.globalAmount;
+                m_GlobalPosition = source.globalPosition;
+                m_GlobalScale = source.globalScale;
             }
 
             List<TextModifierSettings> copyTextSettings = new List<TextModifierSettings>();
