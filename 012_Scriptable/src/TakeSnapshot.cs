@@ -315,6 +315,7 @@ public class TakeSnapshot : MonoBehaviour, ISetReference<Camera>
         // disabled in Awake or after an earlier snapshot.
         m_TargetCam.enabled = true;
 
+        RenderPipelineManager.beginCameraRendering -= beginCameraRendering;
         RenderPipelineManager.beginCameraRendering += beginCameraRendering;
 
         // Lets pending render handlers be removed when the game controller is about to be
