@@ -115,7 +115,7 @@ public class TimeScaleManager : Service<TimeScaleManager>
         float valueCorrection = unscaledTime_Delta * updatingSpeed;
 
         float resultingAnimations_Timescales = timescale_Default;
-        float downscaleValue = timescale_Default;
+        float downscaleValue = 1f;
         float upscaleValue = timescale_Default;
 
 
