@@ -113,7 +113,7 @@ public class TimelineAnimatorPlayer : MonoBehaviour
             // In Timeline mode the time argument is unused; only the end check below runs.
             if (updateMode == TimelinePlayerStateBehaviour.EUpdateMode.Animator)
             {
-                director.time = time;
+                director.time = time - currentLoop * director.duration;
                 director.Evaluate();
             }
 

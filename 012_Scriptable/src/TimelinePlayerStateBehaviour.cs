@@ -45,9 +45,10 @@ public class TimelinePlayerStateBehaviour : StateMachineBehaviour
 
     public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex, UnityEngine.Animations.AnimatorControllerPlayable controller)
     {
-        // Passing the full duration forces the end check, so exit events fire even if the state is
-        // left early in Animator mode.
-        tPlayer.UpdateTimeline(timeline.duration);
+        // Passing the end of the current pass forces the end check, so exit events fire even if the
+        // state is left early in Animator mode. The whole part of the normalized time counts the
+        // passes already played.
+        tPlayer.UpdateTimeline((Mathf.Floor(lastNormalizedTime) + 1) * timeline.duration);
         animator.SetFloat("StateSpeed", previousSpeed);
     }
 
