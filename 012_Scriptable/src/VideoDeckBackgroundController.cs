@@ -83,6 +83,7 @@ public class VideoDeckBackgroundController : MonoBehaviour
         // camera.
         if (backgroundVideoDeckWindow.videoClip != null)
         {
+            videoSpriteRenderer.gameObject.SetActive(value: true);
             // When a clip is already playing, it pauses, the window's image fades in over 0.25s,
             // and only then is the clip swapped and prepared, so the change is covered.
             if (backgroundVideoPlayer.isPlaying && backgroundVideoPlayer.clip != null)
@@ -98,6 +99,11 @@ public class VideoDeckBackgroundController : MonoBehaviour
                         backgroundVideoPlayer.clip = backgroundVideoDeckWindow.videoClip;
                         backgroundVideoPlayer.Prepare();
                     });
+                }
+                else
+                {
+                    backgroundVideoPlayer.clip = backgroundVideoDeckWindow.videoClip;
+                    backgroundVideoPlayer.Prepare();
                 }
             }
             else
