@@ -121,7 +121,7 @@ public class VolumeControl : MonoBehaviour
 
     private void OnBonusEnd(BonusBase bonus)
     {
-        FadeOutVolumeControl();
+        FadeInVolumeControl();
     }
 
     private void FadeInVolumeControl()
