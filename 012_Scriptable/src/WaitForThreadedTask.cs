@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// The coroutine waits until the task returns on a background thread. If the task throws,
-/// keepWaiting stays true.
+/// keepWaiting still becomes false.
 /// </summary>
 internal class WaitForThreadedTask : CustomYieldInstruction
 {
@@ -16,8 +16,14 @@ internal class WaitForThreadedTask : CustomYieldInstruction
         isRunning = true;
         thread = new Thread(delegate ()
         {
-            task.Invoke();
-            isRunning = false;
+            try
+            {
+                task.Invoke();
+            }
+            finally
+            {
+                isRunning = false;
+            }
         });
         thread.IsBackground = true;
         thread.Priority = priority;
