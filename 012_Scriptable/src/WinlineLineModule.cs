@@ -54,7 +54,7 @@ public class WinlineLineModule : WinlineModuleBase
         var lastPos = slots[slots.Length - 1].transform.position;
 
         //rotate start and end
-        var angle = Vector2.Angle(Vector2.right, (lastPos - firstPos).normalized);
+        var angle = -Vector2.SignedAngle(Vector2.right, (lastPos - firstPos).normalized);
         transform.localEulerAngles = new Vector3(0f, 0f, angle * -1f);
         transform.position = firstPos;
 
