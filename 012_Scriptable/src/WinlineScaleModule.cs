@@ -46,16 +46,20 @@ public class WinlineScaleModule : WinlineModuleBase
     public override void Animate(GridSlot[] slots, WinlineData winline)
     {
         activeSlots = slots;
+        subRoutines = null;
         coroutine = StartCoroutine(ScaleAnimation(slots));
     }
 
     public override void Interrupt()
     {
-        // Nothing is restored if no run has reached the slot loop yet.
-        if (coroutine == null || subRoutines == null)
+        if (coroutine == null)
             return;
 
         StopCoroutine(coroutine);
+
+        // Nothing is restored if no run has reached the slot loop yet.
+        if (subRoutines == null)
+            return;
 
         Vector3[] currentScales = new Vector3[activeSlots.Length];
 
