@@ -197,7 +197,7 @@ namespace _Core._Scripts.Entities
         {
             if (newPrize <= 0)
             {
-                newPrize = 100;
+                newPrize = 0;
             }
             
             prizeText.text = PulltabsUtility.FormatCash(newPrize);
