@@ -126,6 +126,11 @@ namespace _Core._Scripts
                     continue;
 
                 @event.Action?.Invoke();
+                // The action may have changed the list, so the entry is looked up again.
+                int index = i < timedEvents.Count && timedEvents[i].Equals(@event) ? i : timedEvents.IndexOf(@event);
+                if (index < 0)
+                    continue;
+                i = index;
                 if (@event.Repeat)
                 {
                     @event.StartedTime = Time.time;
@@ -133,15 +138,11 @@ namespace _Core._Scripts
                 }
                 else
                 {
-                    // The action may have called Cleanup, and this guard avoids removing from an
-                    // emptied list.
-                    if (timedEvents.Count > 0)
-                    {
-                        timedEvents.RemoveAt(i);
-                        // Steps back so the element shifted into slot i is still processed in this
-                        // pass.
-                        i--;
-                    }
+                    // The entry is still in the list at slot i.
+                    timedEvents.RemoveAt(i);
+                    // Steps back so the element shifted into slot i is still processed in this
+                    // pass.
+                    i--;
                 }
             }
         }
