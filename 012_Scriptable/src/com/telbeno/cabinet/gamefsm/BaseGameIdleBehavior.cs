@@ -121,7 +121,7 @@ namespace com.telbeno.cabinet.gamefsm
                 Cabinet.model.playLocked = false;
                 if (Cabinet.status.playStarted)
                 {
-                    if(eventObj.EventType == GameEventType.GAMEPLAY_NO_CONNECTION_OFFLINE)
+                    if(eventObj.Data is Response)
                     {
                         Response responseData = (Response) eventObj.Data;
                         if (responseData.message == "Transaction has already been processed")
