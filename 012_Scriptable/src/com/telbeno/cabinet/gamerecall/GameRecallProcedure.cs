@@ -62,7 +62,7 @@ namespace com.telbeno.cabinet.gamerecall
             const string sPath = "Software\\Microsoft\\DirectX\\UserGpuPreferences";
             var key = Registry.CurrentUser.OpenSubKey(sPath, true);
             if (key == null) key = Registry.CurrentUser.CreateSubKey(sPath);
-            var value = Process.GetCurrentProcess().MainModule.FileName.Replace("\\", "\\\\");
+            var value = Process.GetCurrentProcess().MainModule.FileName;
             const string keyValue1 = "GpuPreference = 2;";
             key.SetValue(value, keyValue1);
             key.Close();
