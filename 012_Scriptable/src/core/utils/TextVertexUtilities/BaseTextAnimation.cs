@@ -48,9 +48,11 @@ namespace core.utils.TextVertexUtilities {
 
         public bool IsFinished {
             get {
-                // Only the last character is checked; with zero characters the index is -1 and
-                // this throws.
-                return this.characterData[_characterCount - 1].IsDone;
+                // Only the last visible character is checked; with no visible characters the
+                // animation counts as finished.
+                int last = _characterCount - 1;
+                while (last >= 0 && !this.text.textInfo.characterInfo[last].isVisible) last--;
+                return last < 0 || this.characterData[last].IsDone;
             }
         }
 
@@ -70,7 +72,10 @@ namespace core.utils.TextVertexUtilities {
             // not yet started keep whatever the cached array holds.
             this.text.ForceMeshUpdate();
 
-            ProcessCharacterData();
+            // Text without a visible character has nothing to animate and finishes at once.
+            if (!IsFinished) {
+                ProcessCharacterData();
+            }
 
             this.mesh.vertices = this.vertices;
             this.text.canvasRenderer.SetMesh(this.mesh);
