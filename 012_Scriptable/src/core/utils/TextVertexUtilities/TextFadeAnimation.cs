@@ -79,13 +79,13 @@ namespace core.utils.TextVertexUtilities {
 
                     animatingCharacterCount++;
 
-                    int nextCharIndex = i + 1;
+                    int nextCharIndex = animatingCharacterCount - 1;
 
                     if (nextCharIndex < this.text.textInfo.characterCount) {
                         charInfo = this.text.textInfo.characterInfo[nextCharIndex];
 
                         // An invisible next character is skipped by a second increment.
-                        if (!charInfo.isVisible) {
+                        if (!charInfo.isVisible && animatingCharacterCount < this.text.textInfo.characterCount) {
                             animatingCharacterCount++;
                         }
                     }
@@ -104,10 +104,13 @@ namespace core.utils.TextVertexUtilities {
                 return;
             }
 
-            ProcessCharacterData();
+            // Text without a visible character has nothing to fade and finishes at once.
+            if (!IsFinished) {
+                ProcessCharacterData();
+            }
 
             this.text.UpdateVertexData(TMP_VertexDataUpdateFlags.All);
-            if (characterData[characterData.Length - 1].IsDone) {
+            if (IsFinished) {
                 this.onFinished?.Invoke();
                 ResetEffectData();
                 this.enabled = false;
