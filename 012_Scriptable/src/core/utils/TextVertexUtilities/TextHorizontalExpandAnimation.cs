@@ -80,7 +80,7 @@ namespace core.utils.TextVertexUtilities {
 
                     animatingCharacterCount++;
 
-                    int nextCharIndex = i + 1;
+                    int nextCharIndex = animatingCharacterCount - 1;
 
                     if (nextCharIndex < this.text.textInfo.characterCount) {
                         charInfo = this.text.textInfo.characterInfo[nextCharIndex];
