@@ -73,7 +73,7 @@ namespace core.utils.TextVertexUtilities
                     {
                         animatingCharacterCount++;
         
-                        var nextIndex = charIndex + 1;
+                        var nextIndex = animatingCharacterCount - 1;
                         if (nextIndex < text.textInfo.characterCount)
                         {
                             b = text.textInfo.characterInfo[nextIndex];
