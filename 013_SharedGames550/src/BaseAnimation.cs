@@ -82,6 +82,7 @@ namespace SharedGames_5_50
                 {
                     if (clip.name == animName)
                     {
+                        m_SpriteSheet.enabled = true;
                         m_SpriteSheet.Play(animName);
                         return;
                     }
@@ -94,6 +95,7 @@ namespace SharedGames_5_50
                 {
                     if (clip.name == animName)
                     {
+                        m_ShaderAnimation.enabled = true;
                         m_ShaderAnimation.Play(animName);
                         return;
                     }
@@ -119,8 +121,9 @@ namespace SharedGames_5_50
 
             if (m_Spine != null)
             {
-                Debug.Log("********Play Spine Animation");
-                PlaySpineAnimation(animName, loop);
+                Debug.Log("********Stop Spine Animation");
+                StopAllCoroutines();
+                m_Spine.transform.gameObject.SetActive(false);
             }
 
             if (m_SpriteSheet != null)
@@ -129,7 +132,7 @@ namespace SharedGames_5_50
                 {
                     if (clip.name == animName)
                     {
-                        m_SpriteSheet.StopPlayback();
+                        m_SpriteSheet.enabled = false;
                         return;
                     }
                 }
@@ -142,7 +145,7 @@ namespace SharedGames_5_50
                 {
                     if (clip.name == animName)
                     {
-                        m_ShaderAnimation.StopPlayback();
+                        m_ShaderAnimation.enabled = false;
                         return;
                     }
                 }
