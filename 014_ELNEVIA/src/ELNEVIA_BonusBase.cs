@@ -335,7 +335,7 @@ namespace ELNEVIA
         private void OnTapToContinueBtnClick()
         {
             StartMainRoutine();
-            GameTerminal.Instance.hardwareControl.contextExit(com.telbeno.cabinet.context.ControlContext.BONUS);
+            GameTerminal.Instance.hardwareControl.contextExit(com.telbeno.cabinet.context.ControlContext.CONTINUE);
         }
         #endregion
     }
