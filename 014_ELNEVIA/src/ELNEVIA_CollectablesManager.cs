@@ -91,7 +91,7 @@ namespace ELNEVIA
 
 		public bool HasCollectables(SymbolType[] symbols)
 		{
-			if (symbols.Contains(greenSymbolType) || symbols.Contains(redSymbolType))
+			if (symbols.Contains(greenSymbolType) || symbols.Contains(redSymbolType) || symbols.Contains(blueSymbolType))
 			{
 				return true;
 			}
