@@ -7,6 +7,7 @@ namespace ELNEVIA
 	public class ELNEVIA_GridSlotBase : SpriteAbstractGridSlot
 	{
 		private int defaultSortingOrder;
+		private Tween darkenTween;
 		public event System.Action<ELNEVIA_GridSlotBase, bool> OnSetFocusedEvent;
 
 		/// <summary>
@@ -19,6 +20,7 @@ namespace ELNEVIA
 			isTriggering = false;
 			isHiding = false;
 			isExpecting = false;
+			darkenTween?.Kill();
 
 			if (SlotSymbol != null)
 			{
@@ -56,13 +58,15 @@ namespace ELNEVIA
 		public void Darken(bool darken, bool tweenColor)
 		{
 			Color endColor = darken ? darkenColor : Color.white;
+			darkenTween?.Kill();
+			darkenTween = null;
 
 			if (tweenColor)
 			{
 				var tempColor = SlotSymbol.color;
 				// Tweens a copy of the colour and applies only its red channel as a grey level,
 				// with alpha forced to 1.
-				DOTween.To(() => tempColor, y => tempColor = y, endColor, 1f).OnUpdate(() => { UpdateRendererColor(tempColor.r); });
+				darkenTween = DOTween.To(() => tempColor, y => tempColor = y, endColor, 1f).OnUpdate(() => { UpdateRendererColor(tempColor.r); });
 			}
 			else
 			{
