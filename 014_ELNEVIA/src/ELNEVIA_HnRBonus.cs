@@ -107,6 +107,9 @@ namespace ELNEVIA
 
         private WaitUntil m_WaitUntilLogoVideoPlayFinishes;
 
+        private Coroutine spinsCoroutine;
+        private Coroutine unlockRowCoroutine;
+
         private TransitionStates m_currentTransitionState;
 
         private SkeletonAnimation GridSkeleton => gameController.ReelsBG;
@@ -239,7 +242,8 @@ namespace ELNEVIA
             
            
             SkipButton.Disabled = false;
-            yield return StartCoroutine(StartSpins());
+            spinsCoroutine = StartCoroutine(StartSpins());
+            yield return spinsCoroutine;
             SkipButton.Disabled = true;
             
             int winPrize = 0;
@@ -424,8 +428,9 @@ namespace ELNEVIA
                 // labels, at most two rows can unlock.
                 if ((m_currentRequiredCoinsToUnlock <= 0)&&requiredCoinsTexts.Length>rowUnlockIndex+1)
                 {
-                    yield return StartCoroutine(UnlockRow(requiredCoinsTexts[rowUnlockIndex+1]));
-                    m_currentRequiredCoinsToUnlock = REQUIRED_COINS_TO_UNLOCK;
+                    unlockRowCoroutine = StartCoroutine(UnlockRow(requiredCoinsTexts[rowUnlockIndex+1]));
+                    yield return unlockRowCoroutine;
+                    m_currentRequiredCoinsToUnlock += REQUIRED_COINS_TO_UNLOCK;
                 }
 
                 // Waits longer when a coin landed so its trigger animation can play out.
@@ -501,6 +506,14 @@ namespace ELNEVIA
             // Skip stops the main routine mid-spin and jumps straight to the state of the final
             // play.
             StopCoroutine(bonusMainCoroutine);
+            if (spinsCoroutine != null)
+            {
+                StopCoroutine(spinsCoroutine);
+            }
+            if (unlockRowCoroutine != null)
+            {
+                StopCoroutine(unlockRowCoroutine);
+            }
             SymbolType[] symbols = m_GridData.freeplaysData.plays[m_GridData.freeplaysData.PlaysCount-1].symbols;
             // Sized for a 25-slot grid. It is replaced by the values of the last play that has
             // symbol values.
