@@ -33,25 +33,25 @@ namespace ELNEVIA
                 if (animName == "Multipler")
                 {
                     coinAnim.AnimationState.SetAnimation(0, "Coin_win_intro", false);
-                    coinAnim.AnimationState.SetAnimation(0, "Coin_win_loop", true);
+                    coinAnim.AnimationState.AddAnimation(0, "Coin_win_loop", true, 0);
                     prizeText.text = $"X{prize}";
                 }
                 else if (animName == "Multiplier_")
                 {
                     coinAnim.AnimationState.SetAnimation(0, animName + "intro", false);
-                    coinAnim.AnimationState.SetAnimation(0, animName + "Static", true);
+                    coinAnim.AnimationState.AddAnimation(0, animName + "Static", true, 0);
                     prizeText.text = $"X{prize}";
                 }
                 else if (animName == "finnegan_")
                 {
                     coinAnim.AnimationState.SetAnimation(0, animName + "intro", false);
-                    coinAnim.AnimationState.SetAnimation(0, animName + "loop", true);
+                    coinAnim.AnimationState.AddAnimation(0, animName + "loop", true, 0);
                     prizeText.text = prize > 0 ? $"X{prize}" : "";
                 }
                 else
                 {
                     coinAnim.AnimationState.SetAnimation(0, animName + "intro", false);
-                    coinAnim.AnimationState.SetAnimation(0, animName + "loop", true);
+                    coinAnim.AnimationState.AddAnimation(0, animName + "loop", true, 0);
                     var animNameLow = animName.ToLower();
                     if (animNameLow.Contains("grand") || animNameLow.Contains("major") || animNameLow.Contains("minor") || animNameLow.Contains("mini")) {
                         prizeText.text = "";
