@@ -47,6 +47,7 @@ namespace ELNEVIA
                 // The last descent step can overshoot below maxY, so the strip snaps exactly onto
                 // it.
                 transform.localPosition = new Vector3(defaultPosition.x, maxY);
+                onComplete?.Invoke();
             }));
         }
 
