@@ -397,7 +397,7 @@ namespace ELNEVIA
 
         protected override BonusBase GetBonus(int index)
         {
-            return bonuses[index];
+            return bonuses[Mathf.Clamp(index, 0, bonuses.Length - 1)];
         }
 
         /// <summary>
