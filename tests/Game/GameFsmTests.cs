@@ -85,6 +85,16 @@ namespace Program.Tests.Game
                 Assert.True(CabinetFixture.RunUntil(() => !Cab.status.playStarted));
                 Assert.False(Cab.model.playLocked);
                 Assert.Contains(CabinetFixture.Requests, r => r.Contains("/consume_ticket"));
+
+                // A game instance the server no longer holds open sends the player to the lobby.
+                CabinetFixture.Replies["/consumeticket"] = "{\"status\":\"error\",\"message\":\"Game Instance is not open.\",\"answer\":[]}";
+                Cab.gameModel.lobbyRequested = false;
+                Cab.status.playStarted = true;
+                Cab.model.currentPlay = new PlayTicketData { game = "game", gameId = "g1", wager = 50, guid = Guid.NewGuid() };
+                terminal.ConsumeTicket(true);
+                Assert.True(CabinetFixture.RunUntil(() => !Cab.status.playStarted));
+                Assert.True(Cab.gameModel.lobbyRequested);
+                CabinetFixture.Replies.TryRemove("/consumeticket", out _);
             });
         }
 
