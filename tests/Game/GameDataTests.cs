@@ -256,5 +256,116 @@ namespace Program.Tests.Game
             UnityEngine.Object.DestroyImmediate(host.gameObject);
             UnityEngine.Object.DestroyImmediate(line.gameObject);
         }
+
+        [Fact]
+        public void TimedEventsWhoseActionsChangeTheListKeepTheOtherEvents()
+        {
+            var events = new _Core._Scripts.TimedEvents();
+            int others = 0;
+            // A one-shot action that removes itself by id.
+            events.AddTimedEvent("Self", 0f, () => events.RemoveTimedEventById("Self"));
+            events.AddTimedEvent("Other", 0f, () => others++);
+            events.ProcessEvents();
+            events.ProcessEvents();
+            Assert.Equal(1, others);
+
+            // A repeating action that clears the list, as a step that its own event disables.
+            events.AddTimedEvent("Repeat", 0f, events.Cleanup, true);
+            events.ProcessEvents();
+            Assert.True(events.IsEmpty);
+        }
+
+        [Fact]
+        public void AWinlineScaleOnFewerSlotsInterruptedInItsStartDelayRestoresNothing()
+        {
+            const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            var module = new GameObject("Scale").AddComponent<WinlineScaleModule>();
+            typeof(WinlineScaleModule).GetField("scaleCurve", Private).SetValue(module, AnimationCurve.Linear(0f, 1f, 1f, 1f));
+            var slots = Enumerable.Range(0, 5).Select(i => new GameObject("Slot").AddComponent<GridSlot>()).ToArray();
+            // With no delays and no duration the run on five slots ends at once.
+            module.Animate(slots, default);
+            typeof(WinlineScaleModule).GetField("startDelay", Private).SetValue(module, 1f);
+            module.Animate(slots.Take(3).ToArray(), default);
+
+            module.Interrupt();
+
+            UnityEngine.Object.DestroyImmediate(module.gameObject);
+            foreach (var slot in slots) UnityEngine.Object.DestroyImmediate(slot.gameObject);
+        }
+
+        [Fact]
+        public void AWinlineRisingToTheRightIsDrawnRisingToTheRight()
+        {
+            var line = new GameObject("Line").AddComponent<WinlineLineModule>();
+            var rect = new GameObject("Rect", typeof(RectTransform)).GetComponent<RectTransform>();
+            typeof(WinlineLineModule).GetField("rect", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(line, rect);
+            var slots = new[] { Vector3.zero, new Vector3(1f, 1f, 0f) }.Select(position =>
+            {
+                var slot = new GameObject("Slot").AddComponent<GridSlot>();
+                slot.transform.position = position;
+                return slot;
+            }).ToArray();
+
+            line.Animate(slots, default);
+
+            Assert.Equal(45f, line.transform.localEulerAngles.z, 3);
+            foreach (var component in new Component[] { line, rect, slots[0], slots[1] })
+                UnityEngine.Object.DestroyImmediate(component.gameObject);
+        }
+
+        [Fact]
+        public void ASnapshotAskedForTwiceBeforeItsCameraRendersIsTakenOnce()
+        {
+            var camera = new GameObject("Camera").AddComponent<Camera>();
+            var snapshot = new GameObject("Snapshot").AddComponent<TakeSnapshot>();
+            int taken = 0;
+            snapshot.OnSnapshotTaken = new UnityEngine.Events.UnityEvent();
+            snapshot.OnSnapshotTaken.AddListener(() => taken++);
+            var texture = new RenderTexture(new RenderTextureDescriptor(4, 4));
+
+            snapshot.Take(camera, texture);
+            snapshot.Take(camera, texture);
+            PlayerLoopDriver.Step();
+
+            Assert.Equal(1, taken);
+            UnityEngine.Object.DestroyImmediate(snapshot.gameObject);
+            UnityEngine.Object.DestroyImmediate(camera.gameObject);
+        }
+
+        [Fact]
+        public void TheDeckBackgroundShowsEachWindowsVideo()
+        {
+            const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            var go = new GameObject("Background");
+            go.SetActive(false);
+            var background = go.AddComponent<VideoDeckBackgroundController>();
+            string[] names = { "videoSpriteRenderer", "imageSpriteRenderer", "materialSpriteRenderer" };
+            var renderers = names.Select(name => new GameObject(name).AddComponent<SpriteRenderer>()).ToArray();
+            for (int i = 0; i < names.Length; i++)
+                typeof(VideoDeckBackgroundController).GetField(names[i], Private).SetValue(background, renderers[i]);
+            go.SetActive(true);
+            var player = go.GetComponent<UnityEngine.Video.VideoPlayer>();
+            var windows = new[] { new GameObject("First"), new GameObject("Second") }.Select(w =>
+            {
+                var window = w.AddComponent<BackgroundVideoDeckWindow>();
+                typeof(BackgroundVideoDeckWindow).GetProperty("videoClip").SetValue(window, new UnityEngine.Video.VideoClip { length = 10d });
+                return window;
+            }).ToArray();
+
+            background.OnWindowChanged(windows[0]);
+            for (int i = 0; i < 3; i++) PlayerLoopDriver.Step();
+            Assert.True(renderers[0].gameObject.activeSelf);
+            Assert.True(player.isPlaying);
+
+            // The next window's clip replaces the playing one.
+            background.OnWindowChanged(windows[1]);
+            for (int i = 0; i < 3; i++) PlayerLoopDriver.Step();
+            Assert.True(renderers[0].gameObject.activeSelf);
+            Assert.Same(windows[1].videoClip, player.clip);
+            Assert.True(player.isPlaying);
+
+            foreach (var component in new Component[] { background, windows[0], windows[1] }.Concat(renderers))
+                UnityEngine.Object.DestroyImmediate(component.gameObject);
+        }
     }
 }
