@@ -85,7 +85,7 @@ namespace core.utils.TextVertexUtilities {
                     if (nextCharIndex < this.text.textInfo.characterCount) {
                         charInfo = this.text.textInfo.characterInfo[nextCharIndex];
 
-                        if (!charInfo.isVisible) {
+                        if (!charInfo.isVisible && animatingCharacterCount < this.text.textInfo.characterCount) {
                             animatingCharacterCount++;
                         }
                     }
