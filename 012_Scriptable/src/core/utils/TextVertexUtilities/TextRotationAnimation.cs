@@ -121,7 +121,7 @@ namespace core.utils.TextVertexUtilities
                             b = text.textInfo.characterInfo[nextIndex];
                             // An invisible following character is skipped so it does not hold back
                             // the next visible letter.
-                            if (!b.isVisible) animatingCharacterCount++;
+                            if (!b.isVisible && animatingCharacterCount < text.textInfo.characterCount) animatingCharacterCount++;
                         }
                     }
 
