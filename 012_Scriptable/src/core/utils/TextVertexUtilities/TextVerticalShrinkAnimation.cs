@@ -77,7 +77,7 @@ namespace core.utils.TextVertexUtilities
                         if (nextIndex < text.textInfo.characterCount)
                         {
                             b = text.textInfo.characterInfo[nextIndex];
-                            if (!b.isVisible) animatingCharacterCount++;
+                            if (!b.isVisible && animatingCharacterCount < text.textInfo.characterCount) animatingCharacterCount++;
                         }
                     }
             
