@@ -85,12 +85,12 @@ namespace core.utils.TextVertexUtilities {
 
                     animatingCharacterCount++;
 
-                    int nextCharIndex = i + 1;
+                    int nextCharIndex = animatingCharacterCount - 1;
 
                     if (nextCharIndex < this.text.textInfo.characterCount) {
                         charInfo = this.text.textInfo.characterInfo[nextCharIndex];
 
-                        if (!charInfo.isVisible) {
+                        if (!charInfo.isVisible && animatingCharacterCount < this.text.textInfo.characterCount) {
                             animatingCharacterCount++;
                         }
                     }
