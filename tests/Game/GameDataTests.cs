@@ -6,9 +6,12 @@ using com.telbeno.cabinet;
 using com.telbeno.cabinet.events;
 using com.telbeno.cabinet.gamerecall;
 using com.telbeno.cabinet.network;
+using core.utils.TextVertexUtilities;
 using Lobby;
 using Program.Tests.Cabinet;
 using Scriptable.Events;
+using TMModifier;
+using TMPro;
 using UnityEngine;
 using Xunit;
 using Cab = com.telbeno.cabinet.Cabinet;
@@ -366,6 +369,48 @@ namespace Program.Tests.Game
 
             foreach (var component in new Component[] { background, windows[0], windows[1] }.Concat(renderers))
                 UnityEngine.Object.DestroyImmediate(component.gameObject);
+        }
+
+        [Fact]
+        public void AFadeOfTextEndingInASpaceFinishesAndCallsBack()
+        {
+            var label = new GameObject("Label").AddComponent<TextMeshProUGUI>();
+            label.text = "ab ";
+            label.ForceMeshUpdate();
+            var fade = label.gameObject.AddComponent<TextFadeAnimation>();
+            // The scene's serialized curve.
+            typeof(BaseTextAnimation).GetField("easePattern", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .SetValue(fade, AnimationCurve.Linear(0f, 0f, 1f, 1f));
+            fade.Init();
+            int finished = 0;
+            fade.SetCallback(() => finished++);
+
+            int errors = 0;
+            Application.LogCallback log = (message, stack, type) => { if (type == LogType.Exception && stack.Contains(nameof(TextFadeAnimation))) errors++; };
+            Application.logMessageReceivedThreaded += log;
+            fade.PlayAnimation();
+            for (int i = 0; i < 120; i++) PlayerLoopDriver.Step();
+            Application.logMessageReceivedThreaded -= log;
+
+            Assert.Equal(0, errors);
+            Assert.Equal(1, finished);
+            Assert.Equal(0, label.textInfo.meshInfo[0].colors32[4].a);
+            UnityEngine.Object.DestroyImmediate(label.gameObject);
+        }
+
+        [Fact]
+        public void ARangeModifierOfOneCharacterMovesOnlyThatCharacter()
+        {
+            var label = new GameObject("Label").AddComponent<TextMeshProUGUI>();
+            label.text = "abc";
+            var modifier = label.gameObject.AddComponent<TMP_TextMeshModifier>();
+            modifier.AddRangeModifier(0, 1, new Vector2(0f, 10f), Vector2.zero, Vector2.zero, Vector2.zero, Vector2.zero, 1f);
+            label.ForceMeshUpdate();
+
+            Vector3[] vertices = label.mesh.vertices;
+            Assert.NotEqual(label.textInfo.characterInfo[0].bottomLeft, vertices[0]);
+            Assert.Equal(label.textInfo.characterInfo[1].bottomLeft, vertices[4]);
+            UnityEngine.Object.DestroyImmediate(label.gameObject);
         }
     }
 }
