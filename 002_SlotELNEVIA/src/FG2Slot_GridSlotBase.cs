@@ -6,6 +6,7 @@ namespace Slot.ELNEVIA {
     public class FG2Slot_GridSlotBase : SpriteAbstractGridSlot {
         public event Action<FG2Slot_GridSlotBase, bool> OnSetFocusedEvent;
         private int defaultSortingOrder;
+        private Tween darkenTween;
         private const float m_DarkenedCol = 0.19607843f;
 
         public override void AppearRaw() {
@@ -15,6 +16,7 @@ namespace Slot.ELNEVIA {
             isTriggering = false;
             isHiding = false;
             isExpecting = false;
+            darkenTween?.Kill();
 
             if (SlotSymbol != null) {
                 SlotSymbol.AppearRaw();
@@ -45,12 +47,13 @@ namespace Slot.ELNEVIA {
 
         public void Darken(bool darken, bool tweenColor) {
             var val = darken ? new Color(m_DarkenedCol, m_DarkenedCol, m_DarkenedCol, 1f) : Color.white;
+            darkenTween?.Kill();
             if (tweenColor) {
                 var currentCol = SlotSymbol.color;
 
                 // The tween animates a local copy and only its red channel is applied, so the
                 // symbol stays gray with alpha 1 throughout.
-                DOTween.To(getter: () => currentCol,
+                darkenTween = DOTween.To(getter: () => currentCol,
                     setter: x => currentCol = x,
                     endValue: val, duration: 1f).OnUpdate(() => SetValue(currentCol.r));
             }
