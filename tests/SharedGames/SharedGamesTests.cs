@@ -3,6 +3,7 @@ using System.Linq;
 using System.Reflection;
 using ScriptsSharedByGames.Utils;
 using SharedGames_5_50;
+using Spine.Unity;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Video;
@@ -88,6 +89,29 @@ namespace Program.Tests.SharedGames
             Object.DestroyImmediate(bearObject);
             Object.DestroyImmediate(highlight.gameObject);
             Object.DestroyImmediate(Object.FindObjectOfType<SoundManager>().gameObject);
+        }
+
+        [Fact]
+        public void StopAllHidesTheSpinePopupAndStopsTheSpriteSheetClip()
+        {
+            var animation = new GameObject("animation").AddComponent<BaseAnimation>();
+            animation.Spine = new GameObject("spine").AddComponent<SkeletonGraphic>();
+            animation.Spine.gameObject.SetActive(false);
+            animation.SpriteSheet = animation.gameObject.AddComponent<Animator>();
+            animation.SpriteSheet.runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { new AnimationClip { name = "glow" } } };
+
+            animation.StopAll("glow");
+            PlayerLoopDriver.Step();
+            Assert.False(animation.Spine.gameObject.activeSelf);
+            Assert.False(animation.SpriteSheet.enabled);
+
+            // Playing the clip again starts the stopped animator.
+            var spine = animation.Spine;
+            animation.Spine = null;
+            animation.Play("glow");
+            Assert.True(animation.SpriteSheet.enabled);
+            Object.DestroyImmediate(spine.gameObject);
+            Object.DestroyImmediate(animation.gameObject);
         }
     }
 }
