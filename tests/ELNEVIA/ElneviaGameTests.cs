@@ -4,6 +4,8 @@ using System.Reflection;
 using System.Text.Json.Nodes;
 using ELNEVIA;
 using Newtonsoft.Json.Linq;
+using Spine.Unity;
+using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -150,6 +152,67 @@ namespace Program.Tests.Elnevia
                 Object.DestroyImmediate(go);
                 Object.DestroyImmediate(grid);
                 Object.DestroyImmediate(popup);
+            }
+        }
+
+        [Fact]
+        public void CoinPlaysItsIntroBeforeItsLoop()
+        {
+            var slot = new GameObject("coin").AddComponent<ELNEVIA_LeprechaunsGoldSlot>();
+            slot.prizeText = slot.gameObject.AddComponent<TextMeshPro>();
+            slot.coinAnim = new GameObject("coin anim").AddComponent<SkeletonAnimation>();
+            slot.coinAnim.skeletonDataAsset = new SkeletonDataAsset();
+            var animations = slot.coinAnim.skeletonDataAsset.GetSkeletonData(false).Animations;
+            animations.Add(new Spine.Animation("Coin_win_intro", 1f));
+            animations.Add(new Spine.Animation("Coin_win_loop", 1f));
+
+            slot.ShowCoin("Coin_win_", 500);
+            Assert.Equal("Coin_win_intro", slot.coinAnim.AnimationState.GetCurrent(0).Animation.Name);
+            slot.coinAnim.Update(1.1f);
+            Assert.Equal("Coin_win_loop", slot.coinAnim.AnimationState.GetCurrent(0).Animation.Name);
+            Object.DestroyImmediate(slot.coinAnim.gameObject);
+            Object.DestroyImmediate(slot.gameObject);
+        }
+
+        [Fact]
+        public void ReelTellsItsCallerOnceItSettles()
+        {
+            var reel = new GameObject("reel").AddComponent<ELNEVIA_Reel>();
+            reel.transform.localPosition = new Vector3(0, 3, 0);
+            PlayerLoopDriver.Step();
+
+            bool completed = false;
+            reel.StartSpining(60f, 0f, () => completed = true);
+            for (int frame = 0; frame < 10 && !completed; frame++) PlayerLoopDriver.Step();
+
+            Assert.True(completed);
+            Assert.Equal(0f, reel.transform.localPosition.y);
+            Object.DestroyImmediate(reel.gameObject);
+        }
+
+        [Fact]
+        public void TicketOfTheLastBonusIndexFetchesABonus()
+        {
+            var go = new GameObject("game");
+            go.SetActive(false);
+            var gridObject = new GameObject("grid");
+            gridObject.SetActive(false);
+            try
+            {
+                var controller = go.AddComponent<FG2GameController>();
+                var grid = gridObject.AddComponent<ELNEVIA_Grid>();
+                var hnr = go.AddComponent<ELNEVIA_HnRBonus>();
+                controller.bonuses = new ELNEVIA_BonusBase[] { null, null, hnr };
+                typeof(AbstractGameController).GetField("grid", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(controller, grid);
+                // A ticket's bonus index is clamped to BonusCount before the bonus is fetched.
+                typeof(AbstractGrid).GetProperty("currentData").SetValue(grid, new ELNEVIA_GridData(true, null) { bonusIndex = controller.BonusCount });
+
+                Assert.Same(hnr, controller.CurrentBonus);
+            }
+            finally
+            {
+                Object.DestroyImmediate(go);
+                Object.DestroyImmediate(gridObject);
             }
         }
     }
