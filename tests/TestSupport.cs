@@ -54,6 +54,25 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>
+        /// A game's reel, started 3 above its stop, spins to the stop and calls its caller back
+        /// within a few frames.
+        /// </summary>
+        public static void AssertReelSettlesOnItsStop<TReel>(Action<TReel, Action> startSpinning) where TReel : UnityEngine.Component
+        {
+            var reel = new UnityEngine.GameObject("reel").AddComponent<TReel>();
+            reel.transform.localPosition = new UnityEngine.Vector3(0, 3, 0);
+            UnityEngine.PlayerLoopDriver.Step();
+
+            bool completed = false;
+            startSpinning(reel, () => completed = true);
+            for (int frame = 0; frame < 10 && !completed; frame++) UnityEngine.PlayerLoopDriver.Step();
+
+            Xunit.Assert.True(completed);
+            Xunit.Assert.Equal(0f, reel.transform.localPosition.y);
+            UnityEngine.Object.DestroyImmediate(reel.gameObject);
+        }
+
         /// <summary>Waits up to the timeout for the condition, polling it.</summary>
         public static bool WaitFor(Func<bool> condition, int timeoutMs = 5000)
         {

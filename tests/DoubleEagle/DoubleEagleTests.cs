@@ -164,17 +164,7 @@ namespace Program.Tests.DoubleEagle
         [Fact]
         public void ReelOnAGameObjectSettlesOnItsStopOnceLoopingEnds()
         {
-            var reel = new GameObject("reel").AddComponent<DE_Reel>();
-            reel.transform.localPosition = new Vector3(0, 3, 0);
-            PlayerLoopDriver.Step();
-
-            bool completed = false;
-            reel.StartSpining(60f, 0f, () => completed = true);
-            for (int frame = 0; frame < 10 && !completed; frame++) PlayerLoopDriver.Step();
-
-            Assert.True(completed);
-            Assert.Equal(0f, reel.transform.localPosition.y);
-            Object.DestroyImmediate(reel.gameObject);
+            TestSupport.AssertReelSettlesOnItsStop<DE_Reel>((reel, done) => reel.StartSpining(60f, 0f, done));
         }
 
         [Fact]
