@@ -112,7 +112,7 @@ namespace Grid.OldModularGrid
             //To make sure that we are not setting the data to start symbols of next round.
             if(gridResetRoutine != null)
                 StopCoroutine(gridResetRoutine);
-            gridResetRoutine = StartCoroutine(cr());
+            gridResetRoutine = StartCoroutine(RestoreStartingSymbolsRoutine());
         }
 
         /// <summary>
@@ -120,7 +120,7 @@ namespace Grid.OldModularGrid
         /// Every slot must be an RTR_GridSlot with an RTR_GridSlotSymbol, and StartingSymbols needs
         /// at least one entry per slot.
         /// </summary>
-        IEnumerator cr()
+        IEnumerator RestoreStartingSymbolsRoutine()
         {
             for (int i = 0; i < modularGrid.Slots.Count; i++)
             {
@@ -311,14 +311,14 @@ namespace Grid.OldModularGrid
             for (int i = 0; i < currentExpectationData.Length; i++)
             {
                 var expectationData = currentExpectationData[i];
-                bool expectationData1 = false;
+                bool anySlotMismatch = false;
                 for (var j = 0; j < minimumSymbolsForExpectation; j++)
                 {
                     // Becomes true if any required slot holds a different symbol.
-                    expectationData1 |= modularGrid.currentData.symbols[expectationData.slotIndexes[j]] != expectationData.symbol;
+                    anySlotMismatch |= modularGrid.currentData.symbols[expectationData.slotIndexes[j]] != expectationData.symbol;
                 }
 
-                if (expectationData1)
+                if (anySlotMismatch)
                     continue;
                 
                 var revealExpectationData = new RevealExpectationData
