@@ -119,8 +119,8 @@ namespace Games.RTR2._Scripts
 
         private void SetCurrentTicketId()
         {
-            var t = JObject.Parse(JObject.Parse(GameTerminal.Instance.currentTicket)["ticket"]?.ToString());
-            var ticketID = t["id"]?.ToString();
+            var ticketJson = JObject.Parse(JObject.Parse(GameTerminal.Instance.currentTicket)["ticket"]?.ToString());
+            var ticketID = ticketJson["id"]?.ToString();
 
             ticketIDTxt.text = TICKET + com.telbeno.cabinet.Cabinet.model.pixCurrentTicketID;
         }
@@ -136,9 +136,9 @@ namespace Games.RTR2._Scripts
             OnInputModeChanged?.Invoke(currentInputMode);
         }
 
-        private void OnWagerChanged(int obj)
+        private void OnWagerChanged(int wager)
         {
-            CurrentWager = obj;
+            CurrentWager = wager;
         }
 
         /// <summary>

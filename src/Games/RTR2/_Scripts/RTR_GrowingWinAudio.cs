@@ -64,7 +64,7 @@ public class RTR_GrowingWinAudio : MonoBehaviour
     /// <summary>
     /// Every state change stops both the state loop and the coin loop.
     /// </summary>
-    private void OnGrowingWinStateChanged(GrowingWinStateKind obj)
+    private void OnGrowingWinStateChanged(GrowingWinStateKind state)
     {
         StopStateLoop();
         StopCoinLoop();

@@ -88,7 +88,7 @@ namespace Games.RTR2._Scripts
             }
         }
 
-        private void DirectorOnstopped(PlayableDirector obj)
+        private void DirectorOnstopped(PlayableDirector director)
         {
             StopCoroutine(syncSpriteCoroutine);
             isSyncing = false;
