@@ -125,37 +125,37 @@ namespace Games.RTR2._Scripts
             for (int i = 0; i < drillObjects.Count; i++)
             {
 
-                RTR_DrillBabyDrill_Object obj = drillObjects[i];
-                SetDrillVFX(obj);
-                obj.StartDrillingInteraction();
+                RTR_DrillBabyDrill_Object drillObject = drillObjects[i];
+                SetDrillVFX(drillObject);
+                drillObject.StartDrillingInteraction();
 
                 bool completed = false;
                 // Only the last object in the list can be the jackpot. This has an effect only
                 // when that object is OIL.
                 bool isJackpot = i == drillObjects.Count - 1;
-                if (obj.type == RTR_DrillBabyDrill_Object.DrillObjectType.ROCK)
+                if (drillObject.type == RTR_DrillBabyDrill_Object.DrillObjectType.ROCK)
                 {
                     drill.SetCameraShakeIntensity(1);
-                    drill.PlayCameraZoomInOut(40, obj.duration, 1.5f, 0.75f);
+                    drill.PlayCameraZoomInOut(40, drillObject.duration, 1.5f, 0.75f);
                 }
                 else
                 {
                     drill.SetCameraShakeIntensity(0.5f);
                 }
 
-                if (obj.willBreakDrill)
+                if (drillObject.willBreakDrill)
                 {
                     // A breaking object stops the drill at 96.5% of its depth and time. For
                     // example, targetY 20 and duration 4 move the drill to 9.3 in 3.86s, so it
                     // never reaches the object.
-                    drill.DrillMovementTransform.DOLocalMoveY(obj.targetY * 0.965f - 10, obj.duration * 0.965f).SetEase(Ease.Linear).onComplete += (() =>
+                    drill.DrillMovementTransform.DOLocalMoveY(drillObject.targetY * 0.965f - 10, drillObject.duration * 0.965f).SetEase(Ease.Linear).onComplete += (() =>
                     {
                         completed = true;
                     });
-                    drill.SceneMovementPivot.DOLocalMoveY(-obj.targetY * 0.965f, obj.duration * 0.965f).SetEase(Ease.Linear);
+                    drill.SceneMovementPivot.DOLocalMoveY(-drillObject.targetY * 0.965f, drillObject.duration * 0.965f).SetEase(Ease.Linear);
                     // Heat reaches full over 95% of the duration, so the gauge tops out just
                     // before the drill stops.
-                    SetHeat(1, obj.duration * 0.95f);
+                    SetHeat(1, drillObject.duration * 0.95f);
                     // The completed flag is set only by the tween's onComplete. If the tween is
                     // killed, this wait only ends when the coroutine itself is stopped.
                     yield return new WaitWhile(() => !completed);
@@ -172,30 +172,30 @@ namespace Games.RTR2._Scripts
                 }
                 else
                 {
-                    drill.DrillMovementTransform.DOLocalMoveY(obj.targetY - 10, obj.duration).SetEase(Ease.Linear).onComplete += (() =>
+                    drill.DrillMovementTransform.DOLocalMoveY(drillObject.targetY - 10, drillObject.duration).SetEase(Ease.Linear).onComplete += (() =>
                     {
                         completed = true;
                     });
-                    drill.SceneMovementPivot.DOLocalMoveY(-obj.targetY, obj.duration).SetEase(Ease.Linear);
+                    drill.SceneMovementPivot.DOLocalMoveY(-drillObject.targetY, drillObject.duration).SetEase(Ease.Linear);
                 }
 
                 // Oil prizes are held back during the descent and added after the celebration
                 // further down.
-                if (obj.type != RTR_DrillBabyDrill_Object.DrillObjectType.OIL)
+                if (drillObject.type != RTR_DrillBabyDrill_Object.DrillObjectType.OIL)
                 {
-                    RollUp(obj.prize, obj.duration);
+                    RollUp(drillObject.prize, drillObject.duration);
                 }
                 // Heat always takes at least 2s. A 1s object still eases the gauge over 2s.
-                SetHeat(obj.maxHeat, Mathf.Clamp(obj.duration * 0.95f, 2, float.PositiveInfinity));
+                SetHeat(drillObject.maxHeat, Mathf.Clamp(drillObject.duration * 0.95f, 2, float.PositiveInfinity));
 
                 yield return new WaitWhile(() => !completed);
 
-                if (obj.stopDelay > 0)
+                if (drillObject.stopDelay > 0)
                 {
-                    yield return YieldInstructionUtility.RequestWaitForSeconds(obj.stopDelay);
+                    yield return YieldInstructionUtility.RequestWaitForSeconds(drillObject.stopDelay);
                 }
 
-                if (obj.type == RTR_DrillBabyDrill_Object.DrillObjectType.OIL)
+                if (drillObject.type == RTR_DrillBabyDrill_Object.DrillObjectType.OIL)
                 {
                     if (isJackpot)
                     {
@@ -206,11 +206,11 @@ namespace Games.RTR2._Scripts
                         drill.PlayPrizeCelebration(RTR_DrillVisualController.CelebrationType.PRIZE);
                     }
 
-                    obj.EndDrillingInteraction();
+                    drillObject.EndDrillingInteraction();
 
 
                     yield return YieldInstructionUtility.RequestWaitForSeconds(1f);
-                    RollUp(obj.prize, 0.25f);
+                    RollUp(drillObject.prize, 0.25f);
                     yield return YieldInstructionUtility.RequestWaitForSeconds(0.5f);
 
                 }
@@ -300,18 +300,18 @@ namespace Games.RTR2._Scripts
             // A larger share of the top prize means more rock layers. For example, 300 of 1000
             // gives 0.3, which means 1 or 2 passes. With maxPrize 0 the float division gives
             // infinity or NaN, and both fall through to 3 passes.
-            float coords = (float)prize / (float)maxPrize;
+            float prizeRatio = (float)prize / (float)maxPrize;
 
-            if (coords <= 0.1f)
+            if (prizeRatio <= 0.1f)
             {
                 rockLayersDrillPasses = 0;
             }
-            else if (coords <= 0.55f)
+            else if (prizeRatio <= 0.55f)
             {
                 // The upper bound of the integer Random.Range is exclusive.
                 rockLayersDrillPasses = UnityEngine.Random.Range(1, 3); // 1 or 2
             }
-            else if (coords <= 0.85f)
+            else if (prizeRatio <= 0.85f)
             {
                 rockLayersDrillPasses = UnityEngine.Random.Range(2, 4); // 2 or 3
             }
