@@ -98,16 +98,16 @@ namespace Games.RTR2._Scripts
         /// <summary>
         /// Duplicates are not filtered, so adding the same slot twice collects it twice.
         /// </summary>
-        public void AddSlotToCollect(int slotIndex, RTR_GridSlot symbol)
+        public void AddSlotToCollect(int slotIndex, RTR_GridSlot gridSlot)
         {
-            SlotData newSlot = new SlotData() { slotIndex = slotIndex, symbolType = symbol };
+            SlotData newSlot = new SlotData() { slotIndex = slotIndex, gridSlot = gridSlot };
             currentSlotsToCollect.Add(newSlot);
         }
 
         struct SlotData
         {
             public int         slotIndex;
-            public RTR_GridSlot symbolType;
+            public RTR_GridSlot gridSlot;
         }
 
         /// <summary>
@@ -118,9 +118,9 @@ namespace Games.RTR2._Scripts
         {
             foreach (SlotData slot in currentSlotsToCollect)
             {
-                slot.symbolType.TriggerAnimation();
+                slot.gridSlot.TriggerAnimation();
 
-                if (slot.symbolType.Symbol == SymbolType.DIAMOND)
+                if (slot.gridSlot.Symbol == SymbolType.DIAMOND)
                 {
                     ResetZapAnimation();
                     // Spine animation names are 1-based, so slot index 0 plays "Zap_Blue_1".
@@ -146,11 +146,11 @@ namespace Games.RTR2._Scripts
                     yield return new WaitForSeconds(BOUNCE_DURATION);
                 }
 
-                if (slot.symbolType.Symbol == SymbolType.TNT)
+                if (slot.gridSlot.Symbol == SymbolType.TNT)
                 {
                     ResetZapAnimation();
-                    string diamondAnimName = $"Zap_yellow_{slot.slotIndex + 1}";
-                    zapAnimations.state.SetAnimation(0, diamondAnimName, false);
+                    string tntAnimName = $"Zap_yellow_{slot.slotIndex + 1}";
+                    zapAnimations.state.SetAnimation(0, tntAnimName, false);
                     
                     // we need to await this so we don't play the sfx wit the users voice accent, we play the level up sfx with
                     // the spine animation end 
@@ -165,7 +165,7 @@ namespace Games.RTR2._Scripts
                     yield return new WaitForSeconds(BOUNCE_DURATION);
                 }
 
-                if (slot.symbolType.Symbol == SymbolType.GOLD_BAG)
+                if (slot.gridSlot.Symbol == SymbolType.GOLD_BAG)
                 {
                     ResetZapAnimation();
                     string goldAnimName = $"Zap_purple_{slot.slotIndex + 1}";
