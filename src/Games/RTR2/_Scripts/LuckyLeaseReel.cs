@@ -340,11 +340,11 @@ namespace Games.RTR2._Scripts
         /// </summary>
         private Sprite GetCurrentSymbolSprite(int symbolIndex)
         {
-            Sprite s = currentReelData.GetNonBonusSprite((SlotSymbols)symbolIndex);
+            Sprite sprite = currentReelData.GetNonBonusSprite((SlotSymbols)symbolIndex);
       
 
-            if (s != null)
-                return s;
+            if (sprite != null)
+                return sprite;
             return defaultSprite;
         }
 

@@ -196,8 +196,8 @@ namespace Games.RTR2._Scripts
         /// </summary>
         public void SetSpawnPoints()
         {
-            int rowId = 4;
-            for (int row = 0; row < rowId; row++)
+            int rowCount = 4;
+            for (int row = 0; row < rowCount; row++)
             {
                 for (int col = 0; col < reels.Length ; col++)
                 {

@@ -207,12 +207,12 @@ namespace Games.RTR2._Scripts
         /// Kills the running scale tween first so two tweens never drive the spine at once. SMALL
         /// is 0.4, LARGE is 1.
         /// </summary>
-        private void DoScale(ScaleType scaleDown)
+        private void DoScale(ScaleType scaleType)
         {
             m_ScaleTweener?.Kill();
             m_ScaleTweener = m_DiamondSpine.transform
                 .DOScale(
-                    scaleDown == ScaleType.SMALL ? 
+                    scaleType == ScaleType.SMALL ? 
                     m_DiamondSmallSize : Vector2.one,
                     0.5f);
         }

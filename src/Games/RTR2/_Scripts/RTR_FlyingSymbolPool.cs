@@ -25,11 +25,11 @@ namespace Games.RTR2._Scripts
         {
             for (int i = 0; i < poolSize; i++)
             {
-                GameObject temp = Instantiate(flyingSymbolPrefab, transform);
-                temp.transform.position = Vector3.zero;
+                GameObject symbolObject = Instantiate(flyingSymbolPrefab, transform);
+                symbolObject.transform.position = Vector3.zero;
                 
-                coinQ.Enqueue(temp.GetComponent<RTR_FlyingSymbol>());
-                temp.SetActive(false);
+                coinQ.Enqueue(symbolObject.GetComponent<RTR_FlyingSymbol>());
+                symbolObject.SetActive(false);
             }
         }
 
@@ -37,11 +37,11 @@ namespace Games.RTR2._Scripts
         {
             // Queue.Dequeue throws when empty, so no more than poolSize symbols can be out at
             // once.
-            RTR_FlyingSymbol temp = coinQ.Dequeue();
-            temp.gameObject.SetActive(true);
+            RTR_FlyingSymbol flyingSymbol = coinQ.Dequeue();
+            flyingSymbol.gameObject.SetActive(true);
             // Resets the scale on every take. Fly then applies its own start scale.
-            temp.transform.localScale = initLocalScl;
-            return temp;
+            flyingSymbol.transform.localScale = initLocalScl;
+            return flyingSymbol;
         }
 
         public void ReturnFlyableSymbol(RTR_FlyingSymbol coin)

@@ -114,9 +114,9 @@ namespace Games.RTR2._Scripts.Grid
                 lastEvtTime = GetShowEventTime(columnId, columnShowDelay, rowShowDelay, symbolShowDelay, expectationTimeDelayToStart);
                 // The for variable is shared by all iterations, so each closure needs its own copy
                 // or every event would play the last column.
-                var lambda = columnId;
+                var capturedColumnId = columnId;
                 _timedEvents.AddTimedEvent($"ExpectationColumn{columnId}-Start", lastEvtTime,
-                    () => PlayExpectationColumn(lambda-firstPossibleColumnToExpectation));
+                    () => PlayExpectationColumn(capturedColumnId-firstPossibleColumnToExpectation));
             }
         }
         /// <summary>
