@@ -151,16 +151,16 @@ namespace Games.RTR2._Scripts
             const float c1 = 1.70158f;
             const float c2 = c1 * 1.525f;
 
-            return (float)(t < 0.5
+            return t < 0.5
             ? (Mathf.Pow(2 * t, 2) * ((c2 + 1) * 2 * t - c2)) / 2
-            : (Mathf.Pow(2 * t - 2, 2) * ((c2 + 1) * (t * 2 - 2) + c2) + 2) / 2);
+            : (Mathf.Pow(2 * t - 2, 2) * ((c2 + 1) * (t * 2 - 2) + c2) + 2) / 2;
         }
         private float EaseOutBack(float t)
         {
             const float c1 = 1.70158f;
             const float c3 = c1 + 1f;
 
-            return (float)(1 + c3 * Mathf.Pow(t - 1f, 3) + c1 * Mathf.Pow(t - 1f, 2));
+            return 1 + c3 * Mathf.Pow(t - 1f, 3) + c1 * Mathf.Pow(t - 1f, 2);
         }
         private float EaseInBounce(float t)
         {

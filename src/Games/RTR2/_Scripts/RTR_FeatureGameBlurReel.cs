@@ -18,7 +18,7 @@ namespace Games.RTR2._Scripts
 			{
 				StopCoroutine(reelSpinCoroutine);
 			}
-			reelSpinCoroutine = StartCoroutine((IEnumerator) SpinCO());
+			reelSpinCoroutine = StartCoroutine(SpinCO());
 
 			IEnumerator SpinCO()
 			{

@@ -78,7 +78,7 @@ namespace Games.RTR2._Scripts.VideoDeck
             {
                 var pick = picks[i];
                 pick.onClick.RemoveAllListeners();
-                pick.SetSlaveMode(coinManager.Coins[i] as GenericButton);
+                pick.SetSlaveMode(coinManager.Coins[i]);
                 // Each pick disables itself after one click. The lambda captures the per-iteration
                 // local, not the loop index.
                 pick.onClick.AddListener(() => pick.Disabled = true);
