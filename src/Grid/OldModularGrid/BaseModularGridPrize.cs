@@ -64,8 +64,7 @@ namespace Grid.OldModularGrid
         
         private void ShowThePrize()
         {
-            int totalPrize = GetPrize();
-            ShowPrize(totalPrize);
+            ShowPrize(GetPrize());
         }
 
         protected void ShowPrize(int totalPrize)

@@ -332,9 +332,7 @@ namespace Grid.OldModularGrid
                 }
 
                 var targetSlotIndex = revealExpectationData.TargetSlotIndex;
-                var id = targetSlotIndex.Count - 1;
-                    
-                revealExpectationData.LastSlotIndexBeforeItStarts = targetSlotIndex[id];
+                revealExpectationData.LastSlotIndexBeforeItStarts = targetSlotIndex[targetSlotIndex.Count - 1];
                 revealExpectationData.LastSlotToUnFadeIfValid = -1;
                 
                 // rawSlotIndexes must not be empty. If its last slot holds the symbol, that slot

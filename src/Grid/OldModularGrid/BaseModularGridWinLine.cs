@@ -200,9 +200,7 @@ namespace Grid.OldModularGrid
             var row = slotIndex / modularGrid.Bounds.x;
             var x = column * (1f / modularGrid.Bounds.x);
             var y = row * (1f / modularGrid.Bounds.y);
-            var newVector = new Vector3(horizontalBorderSize + x, 1f - (verticalBorderSize + y));
-
-            return newVector;
+            return new Vector3(horizontalBorderSize + x, 1f - (verticalBorderSize + y));
         }
 
         /// <summary>

@@ -216,10 +216,9 @@ namespace Games.RTR2._Scripts
                 return;
             }
 
-            int focusedIndex = coinsEnabled.IndexOf(button as RTR_SIR_Coin);
             // The clicked coin becomes the focused item, so a click takes the same path as the
             // SELECT button.
-            this.focusedIndex = focusedIndex;
+            this.focusedIndex = coinsEnabled.IndexOf(button as RTR_SIR_Coin);
             SelectFocusedItem();
         }
 

@@ -123,8 +123,7 @@ namespace Games.RTR2._Scripts
             // Removing from the highest index down keeps the lower stored indexes valid.
             for (int i = indexesToRemove.Count - 1; i >= 0; i--)
             {
-                int indexToRemove = indexesToRemove[i];
-                picks.RemoveAt(indexToRemove);
+                picks.RemoveAt(indexesToRemove[i]);
             }
             isFirstRemover = false;
             // The indexes are positions before removal.

@@ -56,8 +56,7 @@ namespace Games.RTR2._Scripts.Grid
                 case RevealEventKind.Show:
                     if (_timedEvents.IsEmpty)
                     {
-                        float delay = GetDelayAfterShowEventFinished();
-                        _timedEvents.AddTimedEvent("EndRevealShowState", delay, EndRevealShowState);
+                        _timedEvents.AddTimedEvent("EndRevealShowState", GetDelayAfterShowEventFinished(), EndRevealShowState);
                     }
 
                     break;
