@@ -174,7 +174,7 @@ namespace Games.RTR2._Scripts
                 {
                     dynamicTextToAnimate.transform.position = Vector3.Lerp(startPos, destination, v);
                 }));
-            yield return dynamicTextToAnimate.transform.DOScale(1.6f, 0.5f).SetEase(Ease.InQuad).WaitForCompletion();
+            yield return dynamicTextToAnimate.transform.DOScale(1.6f, collectScaleDuration).SetEase(Ease.InQuad).WaitForCompletion();
             yield return WaitForSecondsCustom.Get(collectDelayDuration);
 
             dynamicTextToAnimate.transform.DOScale(.6f, 0.2f).SetEase(Ease.OutQuad);

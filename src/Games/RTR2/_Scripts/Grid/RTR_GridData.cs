@@ -64,25 +64,25 @@ namespace Games.RTR2._Scripts.Grid
             
             if (lowerSymbolName.Equals("p20"))
             {
-                mappedSymbol = (SymbolType)20;
+                mappedSymbol = RTR_GameController.PinkBag;
                 return true;
             }
 
             if (lowerSymbolName.Equals("p21"))
             {
-                mappedSymbol = (SymbolType)21;
+                mappedSymbol = RTR_GameController.RedBag;
                 return true;
             }
             
             if (lowerSymbolName.Equals("p22"))
             {
-                mappedSymbol = (SymbolType)22;
+                mappedSymbol = RTR_GameController.BlueBag;
                 return true;
             }
 
             if (lowerSymbolName.Equals("p23"))
             {
-                mappedSymbol = (SymbolType)23;
+                mappedSymbol = RTR_GameController.GreenBag;
                 return true;
             }
             
