@@ -65,7 +65,7 @@ namespace Games.RTR2._Scripts
         void Start()
         {
             DisableAutoPlayButton(true, Color.gray);
-            IsNonInteractable(true);
+            SetNonInteractable(true);
             toggleBtnText.text = "AUTO PLAY";
             
             isToggledAutoPlay = false;
@@ -139,7 +139,7 @@ namespace Games.RTR2._Scripts
             }
         }
 
-        private void IsNonInteractable(bool status)
+        private void SetNonInteractable(bool status)
         {
             if(status) autoPlayButton.Interactable = false;
             else autoPlayButton.Interactable = true;
@@ -150,7 +150,7 @@ namespace Games.RTR2._Scripts
             if(PulltabsPlayer.Instance.CashAmount <= 0)
             {
                 DisableAutoPlayButton(true, Color.gray);
-                IsNonInteractable(true);
+                SetNonInteractable(true);
                 return;
             }
             
@@ -159,7 +159,7 @@ namespace Games.RTR2._Scripts
             // relock the button here.
             PulltabsPlayer.Instance.OnCashUpdated -= CheckTheBalance;
             DisableAutoPlayButton(false, Color.white);
-            IsNonInteractable(false);
+            SetNonInteractable(false);
             autoPlayButton.Interactable = true;
         }
 
@@ -178,7 +178,7 @@ namespace Games.RTR2._Scripts
         private void DisableAutoPlayBtn(bool status)
         {
             DisableAutoPlayButton(status, status ? Color.gray : Color.white);
-            IsNonInteractable(status);
+            SetNonInteractable(status);
 
             if (status)
             {

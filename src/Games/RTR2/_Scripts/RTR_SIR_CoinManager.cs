@@ -65,7 +65,7 @@ namespace Games.RTR2._Scripts
             bonusController.OnBonusStartedEvent += BonusController_OnBonusStartedEvent;
             bonusController.OnStartEndBonusRoutine += BonusController_OnStartEndBonusRoutine;
             bonusController.OnSkipEvent += BonusController_OnSkipEvent;
-            picksController.OnChangeState += BonusController_OnChangeState;
+            picksController.OnChangeState += PicksController_OnChangeState;
         }
 
         private void OnDestroy()
@@ -77,7 +77,7 @@ namespace Games.RTR2._Scripts
         /// <summary>
         /// A new selection opens each time the picks state reaches WaitingPick.
         /// </summary>
-        private void BonusController_OnChangeState(RTR_SIR_State state)
+        private void PicksController_OnChangeState(RTR_SIR_State state)
         {
             if(state == RTR_SIR_State.WaitingPick)
             {
