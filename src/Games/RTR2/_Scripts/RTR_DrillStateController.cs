@@ -351,10 +351,10 @@ namespace Games.RTR2._Scripts
             }
 
             // The real prize is split over the objects that are drilled, assigned in list order.
-            List<int> breakDrillObjectWeigts = PulltabsUtility.SplitValue(prize, objectsWillBeDrilled, false, customWeights);
-            for (int i = 0; i < breakDrillObjectWeigts.Count; i++)
+            List<int> drilledObjectPrizes = PulltabsUtility.SplitValue(prize, objectsWillBeDrilled, false, customWeights);
+            for (int i = 0; i < drilledObjectPrizes.Count; i++)
             {
-                drillObjects[i].prize = breakDrillObjectWeigts[i];
+                drillObjects[i].prize = drilledObjectPrizes[i];
             }
 
 
@@ -364,11 +364,11 @@ namespace Games.RTR2._Scripts
             {
                 //setup drill with extra prizes
                 drillObjects[objectsWillBeDrilled].willBreakDrill = true;
-                List<int> fakeWeights = PulltabsUtility.SplitValue(maxPrize - prize, maxDrillableObjects - objectsWillBeDrilled, false, customFakeWeights);
+                List<int> fakePrizes = PulltabsUtility.SplitValue(maxPrize - prize, maxDrillableObjects - objectsWillBeDrilled, false, customFakeWeights);
 
-                for (int i = 0; i < fakeWeights.Count; i++)
+                for (int i = 0; i < fakePrizes.Count; i++)
                 {
-                    drillObjects[i + objectsWillBeDrilled].prize = fakeWeights[i];
+                    drillObjects[i + objectsWillBeDrilled].prize = fakePrizes[i];
                 }
             }
 

@@ -609,19 +609,19 @@ namespace Games.RTR2._Scripts
         /// </summary>
         string getRandomSymbol(string[][] symbols)
         {
-            Dictionary<string, int> symList = new Dictionary<string, int>();
+            Dictionary<string, int> symbolCounts = new Dictionary<string, int>();
 
             for (int i = 0; i < symbols.Length; i++)
             {
                 for (int j = 0; j < symbols[i].Length; j++)
                 {
-                    if (!symList.ContainsKey(symbols[i][j]))
+                    if (!symbolCounts.ContainsKey(symbols[i][j]))
                     {
-                        symList.Add(symbols[i][j], 1);
+                        symbolCounts.Add(symbols[i][j], 1);
                     }
                     else
                     {
-                        symList[symbols[i][j]]++;
+                        symbolCounts[symbols[i][j]]++;
                     }
                 }
             }
@@ -632,11 +632,11 @@ namespace Games.RTR2._Scripts
                  i < payingSymbols.Length;
                  i++)
             {
-                if (symList.ContainsKey(payingSymbols[i]) && symList[payingSymbols[i]] == 1)
+                if (symbolCounts.ContainsKey(payingSymbols[i]) && symbolCounts[payingSymbols[i]] == 1)
                 {
                     newSymList.Add(payingSymbols[i]);
                 }
-                else if (!symList.ContainsKey(payingSymbols[i]))
+                else if (!symbolCounts.ContainsKey(payingSymbols[i]))
                 {
                     newSymList.Add(payingSymbols[i]);
                 }
