@@ -17,8 +17,8 @@ namespace Slot.ELNEVIA {
                 var components = aObj.GetComponents(typeof(Component));
 
                 foreach (var component in components) {
-                    var methods = component.GetType().GetProperties();
-                    var parentMethods = typeof(Component).GetProperties();
+                    var properties = component.GetType().GetProperties();
+                    var parentProperties = typeof(Component).GetProperties();
                 }
             }
         }

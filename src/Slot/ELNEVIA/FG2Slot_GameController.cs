@@ -199,7 +199,7 @@ namespace Slot.ELNEVIA
         /// <summary>
         /// A wager change also clears the lines shown for the last result.
         /// </summary>
-        void OnWagerChanged(int obj)
+        void OnWagerChanged(int wager)
         {
             WinlineController.EndWinlines();
         }

@@ -424,10 +424,10 @@ namespace Slot.ELNEVIA
             var isValid = slot.SymbolHasIdleAnimationBreaker();
             // Retries at most 50 times to find a slot with an idle breaker that differs from the
             // previous one. After that, the last pick plays regardless.
-            var n = 50;
-            while ((!isValid || lastIdleBreakerPlayedSymbol == slot) && n > 0)
+            var retriesLeft = 50;
+            while ((!isValid || lastIdleBreakerPlayedSymbol == slot) && retriesLeft > 0)
             {
-                n--;
+                retriesLeft--;
                 slot = slots.GetRandom() as FG2Slot_GridSlot;
                 isValid = slot.SymbolHasIdleAnimationBreaker();
             }

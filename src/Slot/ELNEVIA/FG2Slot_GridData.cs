@@ -308,13 +308,13 @@ namespace Slot.ELNEVIA
 		/// </summary>
 		public List<List<int>> ParseBoolArray(object serialized, List<List<int>> originalList, int prize)
 		{
-			var processedObj = (List<object>) serialized;
-			for (var x = 0; x < processedObj.Count; x++)
+			var columns = (List<object>) serialized;
+			for (var x = 0; x < columns.Count; x++)
 			{
-				var processedObj2 = (List<object>) processedObj[x];
-				for (var y = 0; y < processedObj2.Count; y++)
+				var column = (List<object>) columns[x];
+				for (var y = 0; y < column.Count; y++)
 				{
-					if (ParseToBool(processedObj2[y]))
+					if (ParseToBool(column[y]))
 					{
 						originalList[x][y] = prize;
 					}
@@ -379,24 +379,24 @@ namespace Slot.ELNEVIA
 		{
 			var outerList = ((List<object>) serialized);
 			var symbolIndexes = new List<int>();
-			List<object>[] processedObj = new List<object>[ outerList.Count ];
+			List<object>[] columns = new List<object>[ outerList.Count ];
 			
 			for (int i = 0; i < outerList.Count; i++)
 			{
-				processedObj[ i ] = (List<object>) outerList[ i ];
+				columns[ i ] = (List<object>) outerList[ i ];
 			}
 
 			symbolIndexes = new List<int>();
 
-			int h = processedObj.Length != 0 ? processedObj[ 0 ].Count : 0;
+			int h = columns.Length != 0 ? columns[ 0 ].Count : 0;
 			
-			for (int w = 0; w < processedObj.Length; w++)
+			for (int w = 0; w < columns.Length; w++)
 			{
 				for (int i = 0; i < h; i++)
 				{
-					if (ParseToBool(processedObj[ w ][ i ]))
+					if (ParseToBool(columns[ w ][ i ]))
 					{
-						symbolIndexes.Add(w + i * processedObj.Length);
+						symbolIndexes.Add(w + i * columns.Length);
 					}
 				}
 			}

@@ -46,7 +46,7 @@ namespace Slot.ELNEVIA {
         }
 
         public void Darken(bool darken, bool tweenColor) {
-            var val = darken ? new Color(m_DarkenedCol, m_DarkenedCol, m_DarkenedCol, 1f) : Color.white;
+            var targetColor = darken ? new Color(m_DarkenedCol, m_DarkenedCol, m_DarkenedCol, 1f) : Color.white;
             darkenTween?.Kill();
             if (tweenColor) {
                 var currentCol = SlotSymbol.color;
@@ -55,10 +55,10 @@ namespace Slot.ELNEVIA {
                 // symbol stays gray with alpha 1 throughout.
                 darkenTween = DOTween.To(getter: () => currentCol,
                     setter: x => currentCol = x,
-                    endValue: val, duration: 1f).OnUpdate(() => SetValue(currentCol.r));
+                    endValue: targetColor, duration: 1f).OnUpdate(() => SetValue(currentCol.r));
             }
             else {
-                SetValue(val.r);
+                SetValue(targetColor.r);
             }
         }
 

@@ -253,9 +253,9 @@ namespace Slot.ELNEVIA
     {
 	    base.OnRollupUpdate(rollupNormalizedLerpTime, relativePrizeLerpTime);
 	    
-	    var small = Vector3.LerpUnclamped(Vector3.one, Vector3.one * 1.3f, relativePrizeLerpTime);
+	    var baseScale = Vector3.LerpUnclamped(Vector3.one, Vector3.one * 1.3f, relativePrizeLerpTime);
 	    
-	    prizeText.transform.localScale = small + (Vector3.one * Mathf.PingPong(relativePrizeLerpTime, 0.025f));
+	    prizeText.transform.localScale = baseScale + (Vector3.one * Mathf.PingPong(relativePrizeLerpTime, 0.025f));
     }
 
     /// <summary>

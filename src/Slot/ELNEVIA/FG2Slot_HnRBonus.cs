@@ -575,9 +575,9 @@ namespace Slot.ELNEVIA
             SetBonusRendering(true);
         }
 
-        private void ep(PlayableDirector director)
+        private void OnDirectorStopped(PlayableDirector director)
         {
-            director.stopped -= ep;
+            director.stopped -= OnDirectorStopped;
             SetBonusRendering(false);
         }
 

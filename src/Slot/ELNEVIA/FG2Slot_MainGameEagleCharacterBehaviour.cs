@@ -73,7 +73,7 @@ namespace Slot.ELNEVIA
             TriggerAnimation(idleHash);
         }
 
-        protected override void OnExpectationStartEvent(List<int> obj)
+        protected override void OnExpectationStartEvent(List<int> columns)
         {
             TriggerAnimation(expectationHash);
         }
