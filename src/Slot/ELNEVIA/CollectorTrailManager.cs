@@ -65,11 +65,11 @@ namespace Slot.ELNEVIA
             // gives half scale.
             yield return CoroutineUtility.FloatRoutine(0f, 1f, collectDuration, EaseStyle.Linear, delegate(UpdateResult<float> onUpdate)
             {
-                ((Component)trail.spriteRenderer).transform.position = Vector3.LerpUnclamped(startPosition, endPosition, positionCollectCurve.Evaluate(onUpdate.value));
-                ((Component)trail.spriteRenderer).transform.localScale = Vector3.LerpUnclamped(Vector3.zero, Vector3.one, scaleCollectCurve.Evaluate(onUpdate.value));
+                trail.spriteRenderer.transform.position = Vector3.LerpUnclamped(startPosition, endPosition, positionCollectCurve.Evaluate(onUpdate.value));
+                trail.spriteRenderer.transform.localScale = Vector3.LerpUnclamped(Vector3.zero, Vector3.one, scaleCollectCurve.Evaluate(onUpdate.value));
             });
             
-            ((Component)trail.spriteRenderer).transform.localPosition = Vector3.zero;
+            trail.spriteRenderer.transform.localPosition = Vector3.zero;
             // The sprite is recentred before the callback runs. Reset then deactivates the trail
             // and it rejoins the pool.
             onEndAction?.Invoke(trail);

@@ -114,7 +114,7 @@ namespace Slot.ELNEVIA
 
         public void GoToPrizeStagePosition()
         {
-            ((Component)this).transform.DOMove(prizeStageTransform.position, prizeStageMoveDuration);
+            transform.DOMove(prizeStageTransform.position, prizeStageMoveDuration);
         }
 
         public void GoToInitialPosition()
@@ -123,15 +123,15 @@ namespace Slot.ELNEVIA
             // completes.
             revealDirector.playableAsset = flipAnimationAsset;
             revealDirector.Play();
-            Vector3 endValue = ((Component)this).transform.position;
+            Vector3 endValue = transform.position;
             endValue.y += coinUpMovementAmount;
-            ((Component)this).transform.DOScale(initialTransformPivot.localScale, coinUpMovementDuration + coinDownMovementDuration);
+            transform.DOScale(initialTransformPivot.localScale, coinUpMovementDuration + coinDownMovementDuration);
             // The coin rises coinUpMovementAmount on y (3 units by default) from where it is, then
             // moves down to the pivot's position.
-            TweenSettingsExtensions.OnComplete(((Component)this).transform.DOMove(endValue, coinUpMovementDuration), delegate
+            TweenSettingsExtensions.OnComplete(transform.DOMove(endValue, coinUpMovementDuration), delegate
             {
                 revealDirector.Play();
-                ((Component)this).transform.DOMove(initialTransformPivot.position, coinDownMovementDuration);
+                transform.DOMove(initialTransformPivot.position, coinDownMovementDuration);
             });
         }
 
@@ -140,9 +140,9 @@ namespace Slot.ELNEVIA
             TMP_Text actualCoinText = prizeText;
             // The callback hides the text and passes PickData.Value, so a pick must have been set
             // first.
-            yield return TweenSettingsExtensions.OnComplete(((Component)actualCoinText).gameObject.transform.DOMove(endPosition, moveCoinTextDuration), delegate
+            yield return TweenSettingsExtensions.OnComplete(actualCoinText.gameObject.transform.DOMove(endPosition, moveCoinTextDuration), delegate
             {
-                ((Component)actualCoinText).gameObject.SetActive(false);
+                actualCoinText.gameObject.SetActive(false);
                 onCoinTextMovementFinish?.Invoke(PickData.Value);
             }).WaitForCompletion();
         }
@@ -166,8 +166,8 @@ namespace Slot.ELNEVIA
             grayedPrizeText.text = PulltabsUtility.FormatCash(value);
             // The prize group shows with only the grey text. The coloured text is hidden.
             prizeGroup.gameObject.SetActive(value: true);
-            ((Component)grayedPrizeText).gameObject.SetActive(true);
-            ((Component)prizeText).gameObject.SetActive(false);
+            grayedPrizeText.gameObject.SetActive(true);
+            prizeText.gameObject.SetActive(false);
         }
 
         public IEnumerator RevealCoin(FG2Slot_CollectorPickData pickData, Action onSelected = null)
@@ -176,8 +176,8 @@ namespace Slot.ELNEVIA
             revealDirector.playableAsset = valueAnimationAsset;
             // The jump target is relative to the current position: one jump of height airFlipPower
             // lasting airFlipDuration.
-            Vector3 airFlipPosition = ((Component)this).transform.position + airFlipDistance;
-            ((Component)this).transform.DOJump(airFlipPosition, airFlipPower, 1, airFlipDuration);
+            Vector3 airFlipPosition = transform.position + airFlipDistance;
+            transform.DOJump(airFlipPosition, airFlipPower, 1, airFlipDuration);
             revealDirector.Play();
             // Returns after one frame. The jump and the timeline keep running without the caller
             // waiting.
@@ -188,8 +188,8 @@ namespace Slot.ELNEVIA
         {
             UpdatePrizeText(value);
             prizeGroup.gameObject.SetActive(value: true);
-            ((Component)prizeText).gameObject.SetActive(true);
-            ((Component)grayedPrizeText).gameObject.SetActive(true);
+            prizeText.gameObject.SetActive(true);
+            grayedPrizeText.gameObject.SetActive(true);
         }
 
         private void TriggerTossCoinVFX()
@@ -207,8 +207,8 @@ namespace Slot.ELNEVIA
         {
             if (initialPosAndScale)
             {
-                ((Component)this).transform.position = initialPosition;
-                ((Component)this).transform.localScale = initialLocalScale;
+                transform.position = initialPosition;
+                transform.localScale = initialLocalScale;
             }
 
             if (price)

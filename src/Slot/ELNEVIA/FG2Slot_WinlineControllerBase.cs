@@ -36,7 +36,7 @@ namespace Slot.ELNEVIA
             // Built once and reused as a yield instruction. It blocks while the prize timeline is
             // in the Playing state.
             waitPrizeDirector = new WaitWhile(() => prizeDirector.state == PlayState.Playing);
-            ((Component)prizeText).gameObject.SetActive(false);
+            prizeText.gameObject.SetActive(false);
         }
 
         protected override IEnumerator BeforeLoopRoutine()
@@ -82,7 +82,7 @@ namespace Slot.ELNEVIA
                     FG2Slot_FrameGridSlotBehaviour slotFrame = slotFrames[j];
                     if (framesSlotList.Contains(slotFrame.slotRef))
                     {
-                        ((Component)slotFrame).gameObject.SetActive(value: false);
+                        slotFrame.gameObject.SetActive(value: false);
                         continue;
                     }
 
@@ -112,9 +112,9 @@ namespace Slot.ELNEVIA
 
             // While a bonus is triggering, the total prize is hidden and the prize timeline does
             // not start.
-            if (((FG2Slot_WinlineControllerData)this.Data).bonusTriggering)
+            if (this.Data.bonusTriggering)
             {
-                ((Component)this.prizeText).gameObject.SetActive(false);
+                this.prizeText.gameObject.SetActive(false);
                 return;
             }
             

@@ -69,7 +69,7 @@ namespace Slot.ELNEVIA
 
                 return false;
             });
-            ((Component)prizeText).gameObject.SetActive(false);
+            prizeText.gameObject.SetActive(false);
             pDirector = GetComponent<PlayableDirector>();
             // GameTime makes the line timeline follow Unity's scaled time.
             pDirector.timeUpdateMode = DirectorUpdateMode.GameTime;
@@ -96,7 +96,7 @@ namespace Slot.ELNEVIA
             // stay on before the current slots are set up.
             for (int i = 0; i < slotFrames.Count; i++)
             {
-                ((Component)slotFrames[i]).gameObject.SetActive(false);
+                slotFrames[i].gameObject.SetActive(false);
             }
 
             for (int j = 0; j < winlineSlots.Count; j++)
@@ -147,12 +147,12 @@ namespace Slot.ELNEVIA
                 // and point 6 is the first slot minus the offset.
                 int positionCount = lineSlots.Count + 2;
                 lineRender.positionCount = positionCount;
-                lineRender.SetPosition(0, ((AbstractGridSlot)lineSlots[lineSlots.Count - 1]).SlotSymbol.position + lineEndCapOffset);
-                lineRender.SetPosition(positionCount - 1, ((AbstractGridSlot)lineSlots[0]).SlotSymbol.position - lineEndCapOffset);
+                lineRender.SetPosition(0, lineSlots[lineSlots.Count - 1].SlotSymbol.position + lineEndCapOffset);
+                lineRender.SetPosition(positionCount - 1, lineSlots[0].SlotSymbol.position - lineEndCapOffset);
                 for (int slotCount = lineSlots.Count, j = 0; j < slotCount; j++)
                 {
                     GRIDSLOT lineSlot = lineSlots[slotCount - 1 - j];
-                    lineRender.SetPosition(j + 1, ((AbstractGridSlot)lineSlot).SlotSymbol.position);
+                    lineRender.SetPosition(j + 1, lineSlot.SlotSymbol.position);
                 }
                 return;
             }
@@ -167,9 +167,9 @@ namespace Slot.ELNEVIA
             // the slots moved to Background.
             for (int i = 0; i < winlineSlots.Count; i++)
             {
-                ((AbstractGridSlot)winlineSlots[i]).SetFocused(true, false);
-                ((FG2Slot_GridSlotBase)winlineSlots[i]).OffsetSortingOrder(2);
-                ((SpriteAbstractGridSlot)winlineSlots[i]).SetLayer("Default");
+                winlineSlots[i].SetFocused(true, false);
+                winlineSlots[i].OffsetSortingOrder(2);
+                winlineSlots[i].SetLayer("Default");
             }
 
             if (!winlineData.IsScatter)
@@ -181,10 +181,10 @@ namespace Slot.ELNEVIA
             {
                 // Only frames still active after deduplication are shown and trigger their symbol.
                 // The index check skips frames beyond the winning slots.
-                if (((Component)slotFrames[j]).gameObject.activeSelf && j < winlineSlots.Count)
+                if (slotFrames[j].gameObject.activeSelf && j < winlineSlots.Count)
                 {
                     slotFrames[j].SetVisible(true);
-                    ((AbstractGridSlot)winlineSlots[j]).TriggerAnimation();
+                    winlineSlots[j].TriggerAnimation();
                 }
             }
 
@@ -194,7 +194,7 @@ namespace Slot.ELNEVIA
             yield return WaitWhilePlaying;
             for (int i = 0; i < winlineSlots.Count; i++)
             {
-                ((FG2Slot_GridSlotBase)winlineSlots[i]).OffsetSortingOrder(0);
+                winlineSlots[i].OffsetSortingOrder(0);
             }
             yield return WaitForSecondsCustom.Get(introAnimationEndDelay);
         }
@@ -205,11 +205,11 @@ namespace Slot.ELNEVIA
             // as duplicates, and refocuses with caching.
             for (int i = 0; i < winlineSlots.Count; i++)
             {
-                ((Component)slotFrames[i]).gameObject.SetActive(value: true);
+                slotFrames[i].gameObject.SetActive(value: true);
                 slotFrames[i].SetVisible(true);
-                ((AbstractGridSlot)winlineSlots[i]).SetFocused(true, true);
-                ((FG2Slot_GridSlotBase)winlineSlots[i]).OffsetSortingOrder(2);
-                ((SpriteAbstractGridSlot)winlineSlots[i]).SetLayer("Default");
+                winlineSlots[i].SetFocused(true, true);
+                winlineSlots[i].OffsetSortingOrder(2);
+                winlineSlots[i].SetLayer("Default");
             }
 
             if (!winlineData.IsScatter)
@@ -219,22 +219,22 @@ namespace Slot.ELNEVIA
             
             for (int i = 0; i < winlineSlots.Count; i++)
             {
-                ((AbstractGridSlot)winlineSlots[i]).TriggerAnimation();
+                winlineSlots[i].TriggerAnimation();
             }
             
-            ((Component)prizeText).gameObject.SetActive(true);
+            prizeText.gameObject.SetActive(true);
 
             // The prize text enabled above is visible only while symbols trigger. It hides before
             // the line timeline is waited on.
             yield return waitSymbolsTriggering;
-            ((Component)prizeText).gameObject.SetActive(false);
+            prizeText.gameObject.SetActive(false);
             yield return WaitWhilePlaying;
 
             // The loop restores the sorting order with ResetSortingOrder rather than an offset of
             // 0.
             for (int i = 0; i < winlineSlots.Count; i++)
             {
-                ((FG2Slot_GridSlotBase)winlineSlots[i]).ResetSortingOrder();
+                winlineSlots[i].ResetSortingOrder();
             }
             yield return WaitForSecondsCustom.Get(loopAnimationEndDelay);
         }
@@ -243,17 +243,17 @@ namespace Slot.ELNEVIA
         {
             for (int i = 0; i < winlineSlots.Count; i++)
             {
-                ((AbstractGridSlot)winlineSlots[i]).ResetAnimation();
-                ((FG2Slot_GridSlotBase)winlineSlots[i]).OffsetSortingOrder(0);
+                winlineSlots[i].ResetAnimation();
+                winlineSlots[i].OffsetSortingOrder(0);
                 // Only active frames are hidden, so frames deactivated as duplicates stay
                 // inactive.
-                if (((Component)slotFrames[i]).gameObject.activeSelf)
+                if (slotFrames[i].gameObject.activeSelf)
                 {
                     slotFrames[i].SetVisible(false);
                 }
             }
 
-            ((Component)prizeText).gameObject.SetActive(false);
+            prizeText.gameObject.SetActive(false);
             yield break;
         }
 
@@ -261,15 +261,15 @@ namespace Slot.ELNEVIA
         {
             for (int i = 0; i < winlineSlots.Count; i++)
             {
-                ((AbstractGridSlot)winlineSlots[i]).ResetAnimation();
-                ((FG2Slot_GridSlotBase)winlineSlots[i]).OffsetSortingOrder(0);
-                if (((Component)slotFrames[i]).gameObject.activeSelf)
+                winlineSlots[i].ResetAnimation();
+                winlineSlots[i].OffsetSortingOrder(0);
+                if (slotFrames[i].gameObject.activeSelf)
                 {
                     slotFrames[i].SetVisible(false);
                 }
             }
 
-            ((Component)prizeText).gameObject.SetActive(false);
+            prizeText.gameObject.SetActive(false);
             // Unlike the end animation, killing also rewinds and stops the line timeline.
             StopAnimation();
         }
