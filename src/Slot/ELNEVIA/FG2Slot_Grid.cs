@@ -119,9 +119,8 @@ namespace Slot.ELNEVIA
 
                     // Holds the reveal at the first expectation column so the expectation effects
                     // can start before its symbols appear.
-                    var firstExpectationEndDelayTask = WaitForSecondsCustom.Get(
+                    yield return WaitForSecondsCustom.Get(
                         (float)AbstractGameController.GetFloatSetting("Grid", "FirstExpectationEndDelay"), true);
-                    yield return firstExpectationEndDelayTask;
                 }
                 else if (i > expectationValidColumns[0])
                 {
@@ -149,8 +148,7 @@ namespace Slot.ELNEVIA
 
                     if (currentData.IsBonus)
                     {
-                        var columnInterval = (float)AbstractGameController.GetFloatSetting("Grid", "ExpectationColumnInterval");
-                        yield return WaitForSecondsCustom.Get(columnInterval, true);
+                        yield return WaitForSecondsCustom.Get((float)AbstractGameController.GetFloatSetting("Grid", "ExpectationColumnInterval"), true);
                     }
                 }
                 else
@@ -377,8 +375,7 @@ namespace Slot.ELNEVIA
 
                 if (WaitForRevealStep(i, defaultRevealSlotSteps))
                 {
-                    var columnInterval = (float)AbstractGameController.GetFloatSetting("Grid", "RevealInColumnInterval");
-                    yield return WaitForSecondsCustom.Get(columnInterval, true);
+                    yield return WaitForSecondsCustom.Get((float)AbstractGameController.GetFloatSetting("Grid", "RevealInColumnInterval"), true);
                 }
             }
 

@@ -124,9 +124,8 @@ namespace Slot.ELNEVIA
 				if (symbolsAppearCounter >= expectedSymbolsCount)
 				{
 					ManageExpectationIndexes(ref symbolsIndex, expectedSymbolsCount, symbolsForExpectation[i]);
-					var ed = CreateScatterExpectationData(symbolsIndex, symbolsForExpectation[ i ],
-						symbolsAppearCounter > expectedSymbolsCount);
-					expectationsData.Add(ed);
+					expectationsData.Add(CreateScatterExpectationData(symbolsIndex, symbolsForExpectation[ i ],
+						symbolsAppearCounter > expectedSymbolsCount));
 				}
 			}
 
