@@ -23,7 +23,7 @@ namespace Slot.ELNEVIA
     {
         public List<FG2Slot_GridSlotBase> SlotsToCollect => slotsToCollect;
         
-        public override int CollectorAmount => 5;
+        public override int CollectorAmount => FG2Slot_GridCollectorState.AMOUNT;
         
         public override float CollectIntevalTime => collectInterval;
 
