@@ -15,9 +15,9 @@ namespace ELNEVIA
 
         void Start() 
         {
-            foreach (GameObject OBJEcT in allObjects)
+            foreach (GameObject go in allObjects)
             {
-                Component[] components = OBJEcT.GetComponents(typeof(Component));
+                Component[] components = go.GetComponents(typeof(Component));
                 foreach (Component c in components)
                 {
                     c.GetType().GetProperties();

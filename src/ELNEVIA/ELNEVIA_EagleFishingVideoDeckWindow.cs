@@ -110,8 +110,8 @@ namespace ELNEVIA
         /// hides it.
         /// </summary>
         public void EnableClovers(bool state) {
-            foreach (ImageButton pick in clovers) {
-                pick.Interactable = state;
+            foreach (ImageButton clover in clovers) {
+                clover.Interactable = state;
             }
 
             if (state) {

@@ -62,11 +62,11 @@ namespace ELNEVIA
             base.SetRevealToEndState(symbols, onEndReveal);
             for (int a = 0; a < defaultRevealSlotSteps .Length; a++)
             {
-                foreach (int step in defaultRevealSlotSteps[a])
+                foreach (int slotIndex in defaultRevealSlotSteps[a])
                 {
-                    SymbolType symbol = symbols[step];
-                    slotsList[step].SetSymbol(symbol);
-                    slotsList[step].AppearRaw();
+                    SymbolType symbol = symbols[slotIndex];
+                    slotsList[slotIndex].SetSymbol(symbol);
+                    slotsList[slotIndex].AppearRaw();
                 }
             }
         }

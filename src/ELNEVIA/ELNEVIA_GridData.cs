@@ -90,27 +90,27 @@ namespace ELNEVIA
 				}
 			}
 
-			int i = 0;
+			int slotIndex = 0;
 			int expectationScatterCount = 2;
 			for (int sym_index = 0; sym_index < scatterSymbols.Count; sym_index++)
 			{
-				int c = 0;
+				int symbolColumnCount = 0;
 				List<int> slotIndexes = new List<int>();
 				for (int x = 0; x < bounds.x; x++)
 				{
 					// On the last column with fewer than 2 hits the scan stops. So both required
 					// hits must come from the earlier columns, and a last-column hit can only push
 					// the count past 2.
-					if (x + 1 == bounds.x && c < expectationScatterCount) //stop checking slots if less than previous scatter count
+					if (x + 1 == bounds.x && symbolColumnCount < expectationScatterCount) //stop checking slots if less than previous scatter count
 						break;
 
 					for (int y = 0; y < bounds.y; y++)
 					{
-						i = GetIndex(new Vector2Int(x, y));
-						if (symbols[i] == scatterSymbols[sym_index])
+						slotIndex = GetIndex(new Vector2Int(x, y));
+						if (symbols[slotIndex] == scatterSymbols[sym_index])
 						{
-							slotIndexes.Add(i);
-							c++;
+							slotIndexes.Add(slotIndex);
+							symbolColumnCount++;
 							// Only the topmost match in each column is counted, so one column adds
 							// at most 1.
 							break;
@@ -118,10 +118,10 @@ namespace ELNEVIA
 					}
 				}
 
-				if (c >= expectationScatterCount)
+				if (symbolColumnCount >= expectationScatterCount)
 				{
 					ManageExpectationIndexes(ref slotIndexes, expectationScatterCount, scatterSymbols[sym_index]);
-					ExpectationData expec = CreateScatterExpectationData(slotIndexes, scatterSymbols[sym_index], c > expectationScatterCount);
+					ExpectationData expec = CreateScatterExpectationData(slotIndexes, scatterSymbols[sym_index], symbolColumnCount > expectationScatterCount);
 					output.Add(expec);
 				}
 			}
@@ -302,7 +302,7 @@ namespace ELNEVIA
 					}
 
 					// Linked symbols
-					var booleansPerLine = new List<List<int>>()
+					var linkedPrizeGrid = new List<List<int>>()
 					{
 						new List<int>() { 0,0,0,0,0 },
 						new List<int>() { 0,0,0,0,0 },
@@ -315,14 +315,14 @@ namespace ELNEVIA
 					// the same cell.
 					if (fpPlay.ContainsKey("linked_prizes"))
 					{
-						var fgPlay2 = freeplaysData as ELNEVIA_FreeplaysData;
+						var elneviaFreeplaysData = freeplaysData as ELNEVIA_FreeplaysData;
 						// rawPlayPrize is a single field shared by all plays, so the last play
 						// that sends it wins.
 						if (fpPlay.ContainsKey("freeplays_raw_play_prize"))
 						{
 							// The value must be boxed as a double; the int cast drops any
 							// fraction.
-							fgPlay2.rawPlayPrize = (int)((double)fpPlay["freeplays_raw_play_prize"]);
+							elneviaFreeplaysData.rawPlayPrize = (int)((double)fpPlay["freeplays_raw_play_prize"]);
 						}
 						var linkedPrizes = fpPlay["linked_prizes"] as List<object>;
 						for (int k = 0; k < linkedPrizes.Count; k++)
@@ -335,11 +335,11 @@ namespace ELNEVIA
 							}
 							if (linkedPrizesListPart.ContainsKey("symbols"))
 							{
-								booleansPerLine = ParseBoolArray(linkedPrizesListPart["symbols"], booleansPerLine, prize);
+								linkedPrizeGrid = ParseBoolArray(linkedPrizesListPart["symbols"], linkedPrizeGrid, prize);
 							}
 						}
 					}
-					(freeplaysData as ELNEVIA_FreeplaysData).prizes.Add(booleansPerLine);
+					(freeplaysData as ELNEVIA_FreeplaysData).prizes.Add(linkedPrizeGrid);
 				}
 			}
 		}
@@ -379,14 +379,14 @@ namespace ELNEVIA
 
 			for (int i = 0; i < x; i++)
 			{
-				List<T> aux = new List<T>();
+				List<T> row = new List<T>();
 				for (int j = 0; j < y; j++)
 				{
 					// Row-major: with x = 4 and y = 4, flat index 6 lands at [1][2]. flatList
 					// needs at least x * y items.
-					aux.Add(flatList[i * y + j]);
+					row.Add(flatList[i * y + j]);
 				}
-				output.Add(aux);
+				output.Add(row);
 			}
 
 			return output;

@@ -92,12 +92,12 @@ namespace ELNEVIA
 			var objects = spriteAnimationController.Library.GetObjects(GetSymbolHash());
 			if (objects.Count > 0)
 			{
-				var obj = objects[0];
-				if (obj != null)
+				var animationsDefinition = objects[0];
+				if (animationsDefinition != null)
 				{
-					for (int a = 0; a < obj.Animations.Count; ++a)
+					for (int a = 0; a < animationsDefinition.Animations.Count; ++a)
 					{
-						if (obj.Animations[a].HashID.Equals(idleBreakerIDDescriptor.idHash))
+						if (animationsDefinition.Animations[a].HashID.Equals(idleBreakerIDDescriptor.idHash))
 						{
 							return true;
 						}

@@ -539,26 +539,26 @@ namespace ELNEVIA
             // division by 5 gives whole rows unlocked. For example, 17 coins with 4 from the base
             // grid gives 13, so 2 rows.
             count = count - baseCoinsLanded;
-            int value = count / 5;
+            int unlockedRows = count / 5;
             
-            // Capped at the last static animation, so the value also indexes
+            // Capped at the last static animation, so unlockedRows also indexes
             // rowUnlockedStaticAnims, the mask offset and the transition state safely.
-            if (value >= rowUnlockedStaticAnims.Count)
+            if (unlockedRows >= rowUnlockedStaticAnims.Count)
             {
-                value = rowUnlockedStaticAnims.Count - 1;
+                unlockedRows = rowUnlockedStaticAnims.Count - 1;
             }
-            GridSkeleton.state.SetAnimation(0,rowUnlockedStaticAnims[value],false);
+            GridSkeleton.state.SetAnimation(0,rowUnlockedStaticAnims[unlockedRows],false);
             
             // Brings forward only the slots of the rows worked out above.
-            for (int i = 0; i < 5*value; i++)
+            for (int i = 0; i < 5*unlockedRows; i++)
             {
                 extraRowSlots[i].SetSortingOrder(DEFAULT_LAYER_ORDER);
                 extraRowSlots[i].SetLayer(DEFAULT_LAYER_NAME);
             }
             
             // The cast relies on the enum values 0 to 2 matching the number of unlocked rows.
-            m_currentTransitionState = (TransitionStates)value;
-            maskParent.DOScale(maskResetScale + maskSizesOffset * value, 0.15f);
+            m_currentTransitionState = (TransitionStates)unlockedRows;
+            maskParent.DOScale(maskResetScale + maskSizesOffset * unlockedRows, 0.15f);
             grid.SetHnRToLastPlay(symbols,prizes, null);
             
             gameController.ChangeWager(0);

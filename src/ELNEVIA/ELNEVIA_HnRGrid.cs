@@ -127,13 +127,13 @@ namespace ELNEVIA
 
             for (var step = 0; step < defaultRevealSlotSteps.Length; step++)
             {
-                foreach (var signletonIndex in defaultRevealSlotSteps[step])
+                foreach (var slotIndex in defaultRevealSlotSteps[step])
                 {
                     // symbols and values need at least 25 entries, for indices up to 24.
-                    var value = values[signletonIndex];
-                    var symbol = symbols[signletonIndex];
+                    var value = values[slotIndex];
+                    var symbol = symbols[slotIndex];
 
-                    slotsList[signletonIndex].SetSymbol(symbol);
+                    slotsList[slotIndex].SetSymbol(symbol);
 
                     if (HnRController.JackpotSymbols.Contains(symbol))
                     {
@@ -141,8 +141,8 @@ namespace ELNEVIA
                         value = 0;
                     }
 
-                    (slotsList[signletonIndex] as ELNEVIA_GridSlot).HighlightSlot(value); //Hack for sticky appearing animation glitch
-                    slotsList[signletonIndex].AppearRaw();
+                    (slotsList[slotIndex] as ELNEVIA_GridSlot).HighlightSlot(value); //Hack for sticky appearing animation glitch
+                    slotsList[slotIndex].AppearRaw();
                 }
             }
         }

@@ -114,10 +114,10 @@ namespace ELNEVIA
 			{
 				// jackpotTexts is matched to jackpotSymbols by index. A missing paytable element
 				// leaves the old text in place.
-				PaytableElement tempElement = Singleton<AbstractGameController>.Instance.ServerData.GetCurrentPaytable().GetPaytableElement(jackpotSymbols[i], true);
-				if (tempElement != null)
+				PaytableElement paytableElement = Singleton<AbstractGameController>.Instance.ServerData.GetCurrentPaytable().GetPaytableElement(jackpotSymbols[i], true);
+				if (paytableElement != null)
 				{
-					jackpotTexts[i].text = PulltabsUtility.FormatCash(tempElement.prize);
+					jackpotTexts[i].text = PulltabsUtility.FormatCash(paytableElement.prize);
 				}
 			}
 			
@@ -421,20 +421,20 @@ namespace ELNEVIA
 					}
 					if(playIndexToSlotIndex.TryGetValue(i, out int multiSlotIndex)) {
 						var multiplierSlot = slots[multiSlotIndex];
-						var usedSlots = new List<Coroutine>();
+						var zapCoroutines = new List<Coroutine>();
 						var coinRevealData = new List<(ELNEVIA_LeprechaunsGoldSlot slot, int prizeWithMultiplier)>();
 						int particleIndex = 0; 
 						for(var j = 0; j < m_GridData.freeplaysData.PlaysCount; j++) {
 							AbstractGridData coinGridData = m_GridData.freeplaysData.plays[j];
 							if(coinGridData.gameplayRawData.ContainsKey("bonus") && 
 							   coinGridData.gameplayRawData["bonus"].ToString() == "Coin") {
-								int pp = 0;
+								int coinPrize = 0;
 								if(coinGridData.gameplayRawData.ContainsKey("prize")) {
-									int.TryParse(coinGridData.gameplayRawData["prize"].ToString(), out pp);
+									int.TryParse(coinGridData.gameplayRawData["prize"].ToString(), out coinPrize);
 								}
 								// For example, a coin prize of 20 with a multiplier of 3 becomes
 								// 60.
-								var prize = pp * multiplier;
+								var prize = coinPrize * multiplier;
 								
 								if(playIndexToSlotIndex.TryGetValue(j, out int slotIndex)) {
 									var coinSlot = slots[slotIndex];
@@ -442,7 +442,7 @@ namespace ELNEVIA
 									// multiplied value; later coins keep their revealed prize.
 									if (particleIndex < m_particlesZaps.Length) {
 										var particle = m_particlesZaps[particleIndex++];
-										usedSlots.Add(StartCoroutine(AnimateZapToCoin(particle,multiplierSlot.transform, coinSlot.transform , 0.5f)));
+										zapCoroutines.Add(StartCoroutine(AnimateZapToCoin(particle,multiplierSlot.transform, coinSlot.transform , 0.5f)));
 										coinRevealData.Add((coinSlot, prize));
 									}
 								}
@@ -450,9 +450,9 @@ namespace ELNEVIA
 						}
 						// Waits for all zaps before any coin changes, so the coins update
 						// together.
-						foreach (var slot in usedSlots)
+						foreach (var zapCoroutine in zapCoroutines)
 						{
-							yield return slot;
+							yield return zapCoroutine;
 						}
 						foreach (var data in coinRevealData)
 						{

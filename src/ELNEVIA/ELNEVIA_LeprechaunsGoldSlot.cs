@@ -28,7 +28,7 @@ namespace ELNEVIA
         /// </summary>
         public void ShowCoin(string animName, int prize = 0)
         {
-            void Routine()
+            void PlayCoinAnimation()
             {
                 if (animName == "Multipler")
                 {
@@ -72,7 +72,7 @@ namespace ELNEVIA
             // IsPooper is true only for "finnegan_" and "Multiplier_".
             IsPooper = (animName == "finnegan_" || animName == "Multiplier_");
 
-            Routine();
+            PlayCoinAnimation();
         }
         internal void SetPrizeValue(int currentPrize)
         {

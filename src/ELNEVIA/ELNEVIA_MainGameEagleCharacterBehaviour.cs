@@ -63,7 +63,7 @@ namespace ELNEVIA
             TriggerAnimation(idleHash);
         }
 
-        protected override void OnExpectationStartEvent(List<int> obj)
+        protected override void OnExpectationStartEvent(List<int> columns)
         {
             TriggerAnimation(expectationHash);
         }

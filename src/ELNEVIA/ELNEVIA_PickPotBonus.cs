@@ -147,7 +147,7 @@ namespace ELNEVIA {
         private bool cloverSelection;
         private bool isPotsMerged;
         // Set once Skip has run, as the other games' bonuses keep isSkipped.
-        private bool et;
+        private bool isSkipped;
         private List<ELNEVIA_PickPot> availablePots;
         private List<ELNEVIA_PickPot> selectedPots;
 
@@ -634,7 +634,7 @@ namespace ELNEVIA {
             m_CombinedCashPot.ClearState();
 
             GameTerminal.Instance.hardwareControl.contextExit(ControlContext.BUTTON_PANEL);
-            et = true;
+            isSkipped = true;
 
             welcomePopup.gameObject.SetActive(false);
             m_SkipButton.Disabled = true;

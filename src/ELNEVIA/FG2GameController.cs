@@ -241,7 +241,7 @@ namespace ELNEVIA
         /// <summary>
         /// Any wager change clears winlines still on screen.
         /// </summary>
-        private void OnWagerChanged(int obj)
+        private void OnWagerChanged(int wager)
         {
             WinlineController.EndWinlines();
         }

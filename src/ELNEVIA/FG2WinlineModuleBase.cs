@@ -120,9 +120,9 @@ namespace ELNEVIA
                     Vector2Int coord = lMatchPattern.coordsList[i];
                     // This is a linear search. The first slot whose coords match the pattern
                     // coordinate is used.
-                    for (int y = 0; y < allSlots.Count; y++)
+                    for (int j = 0; j < allSlots.Count; j++)
                     {
-                        GRIDSLOT slot = allSlots[y];
+                        GRIDSLOT slot = allSlots[j];
                         if (slot.GetCoords() == coord)
                         {
                             slot.ResetAnimation();
