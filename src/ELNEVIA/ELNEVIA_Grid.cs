@@ -86,7 +86,7 @@ namespace ELNEVIA
         {
             for (int i = 0; i < slotsList.Count; i++)
             {
-                ((slotsList[i] as ELNEVIA_GridSlot) as AbstractGridSlot).SetFocused(true, false);
+                (slotsList[i] as ELNEVIA_GridSlot).SetFocused(true, false);
             }
         }
 

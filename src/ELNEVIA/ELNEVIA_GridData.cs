@@ -234,10 +234,10 @@ namespace ELNEVIA
 				// Every per-play array has one entry per free play. Entries whose keys are missing
 				// stay 0.
 				freeplaysData = new ELNEVIA_FreeplaysData();
-				(freeplaysData as ELNEVIA_FreeplaysData).plays = CreateFreeplaysPlaysGridData(len);
-				(freeplaysData as ELNEVIA_FreeplaysData).resetValues = new int[len];
-				(freeplaysData as ELNEVIA_FreeplaysData).bounds = new Vector2Int[len];
-				(freeplaysData as ELNEVIA_FreeplaysData).multipliers = new int[len];
+				freeplaysData.plays = CreateFreeplaysPlaysGridData(len);
+				freeplaysData.resetValues = new int[len];
+				freeplaysData.bounds = new Vector2Int[len];
+				freeplaysData.multipliers = new int[len];
 				(freeplaysData as ELNEVIA_FreeplaysData).awards = new int[len];
 				// -1 marks that no initial free-play count was sent.
 				freeplaysData.initialPlays = -1;
