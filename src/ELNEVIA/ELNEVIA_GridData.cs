@@ -121,8 +121,7 @@ namespace ELNEVIA
 				if (symbolColumnCount >= expectationScatterCount)
 				{
 					ManageExpectationIndexes(ref slotIndexes, expectationScatterCount, scatterSymbols[sym_index]);
-					ExpectationData expec = CreateScatterExpectationData(slotIndexes, scatterSymbols[sym_index], symbolColumnCount > expectationScatterCount);
-					output.Add(expec);
+					output.Add(CreateScatterExpectationData(slotIndexes, scatterSymbols[sym_index], symbolColumnCount > expectationScatterCount));
 				}
 			}
 

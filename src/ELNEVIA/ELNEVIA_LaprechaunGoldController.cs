@@ -351,8 +351,7 @@ namespace ELNEVIA
 		{
 			totalWinning += winning;
 			totalWinText.gameObject.SetActive(totalWinning > 0);
-			string text = totalWinning.FormatCash();
-			totalWinText.SetText(text);
+			totalWinText.SetText(totalWinning.FormatCash());
 		}
 		private void EndBonus()
 		{
@@ -456,9 +455,7 @@ namespace ELNEVIA
 						}
 						foreach (var data in coinRevealData)
 						{
-							var slot = data.slot;
-							int prize = data.prizeWithMultiplier;
-							slot.ShowCoin(GetAnimName("Coin"), prize);
+							data.slot.ShowCoin(GetAnimName("Coin"), data.prizeWithMultiplier);
 						}
 						multiplierSlot.ShowCoin(GetAnimName("Multiplier_Ended"), multiplier);
 						yield return new WaitForSeconds(2f);

@@ -476,9 +476,7 @@ namespace ELNEVIA
         /// </summary>
         public override void OnHardwareControl(ControlEvent controlEvent)
         {
-            ControlEventType type = controlEvent.type; 
-           
-            switch (type) {
+            switch (controlEvent.type) {
                 default: return;
                 case ControlEventType.STATE_UPDATE: {
                     // Buttons are enabled only when this controller owns the context and the bar
@@ -517,8 +515,7 @@ namespace ELNEVIA
                             return;
                         }
 
-                        int wager = GetCurrWagerAmount();
-                        if (wager > CashAmount)
+                        if (GetCurrWagerAmount() > CashAmount)
                         {
                             // A pending cash request blocks a second one.
                             if (GameTerminal.Instance.autoplayCashRequested)
