@@ -398,7 +398,7 @@ namespace ELNEVIA
                         if (currentRow == 0)
                         {
                             requiredCoinsTexts[0].text = m_currentRequiredCoinsToUnlock.ToString();
-                            requiredCoinsTexts[1].text = (m_currentRequiredCoinsToUnlock+5).ToString();
+                            requiredCoinsTexts[1].text = (m_currentRequiredCoinsToUnlock+REQUIRED_COINS_TO_UNLOCK).ToString();
                         }else if (currentRow == 1)
                         {
                             requiredCoinsTexts[0].text = string.Empty;
@@ -539,7 +539,7 @@ namespace ELNEVIA
             // division by 5 gives whole rows unlocked. For example, 17 coins with 4 from the base
             // grid gives 13, so 2 rows.
             count = count - baseCoinsLanded;
-            int unlockedRows = count / 5;
+            int unlockedRows = count / REQUIRED_COINS_TO_UNLOCK;
             
             // Capped at the last static animation, so unlockedRows also indexes
             // rowUnlockedStaticAnims, the mask offset and the transition state safely.
