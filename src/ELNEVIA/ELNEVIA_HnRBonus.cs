@@ -450,9 +450,9 @@ namespace ELNEVIA
         {
             infoPanel.SetPlay(currentPlayCount);
              // For example "2 OF 3".
-             string str = currentPlayCount.ToString() + " OF " + CurrentTotalPlays.ToString();
+             string playsText = currentPlayCount.ToString() + " OF " + CurrentTotalPlays.ToString();
             
-            OnPlaysUpdated?.Invoke(str);
+            OnPlaysUpdated?.Invoke(playsText);
         }
 
         IEnumerator UnlockRow(TextMeshPro currentRowRequiredCoinsText)
