@@ -599,7 +599,7 @@ namespace ELNEVIA
                 slot.SetSortingOrder( BACK_LAYER_ORDER);
                 slot.ShowPrize(0);
             }
-            maskParent.transform.localScale = new Vector3(1, 1, 1);
+            maskParent.transform.localScale = Vector3.one;
             
             // The base idle animation starts only after the level transition has finished.
             yield return new WaitForSpineAnimationComplete(GridSkeleton.state.GetCurrent(0));

@@ -47,7 +47,7 @@ namespace ELNEVIA
 					yield return WaitForSecondsCustom.Get(0.3f, true);
 					
 					// A zero scale hides the coin after its prize flies off.
-					slot.coinImg.transform.localScale=new Vector3(0,0,0);
+					slot.coinImg.transform.localScale=Vector3.zero;
 					OnCollectPrize?.Invoke(slot.CurrentPrize);
 					// Alternates the two dynamic texts for ResetDynamicText.
 					useFirstDynamic = !useFirstDynamic;
