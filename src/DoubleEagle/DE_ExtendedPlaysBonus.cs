@@ -129,8 +129,8 @@ namespace DoubleEagle
 
             // Trails start hidden. WildRoutine turns on only columns with more than one
             // substitution.
-            foreach (var wt in soaringWildsVfxList)
-                wt.gameObject.SetActive(false);
+            foreach (var wildTrail in soaringWildsVfxList)
+                wildTrail.gameObject.SetActive(false);
         }
 
         public override void Setup()
@@ -175,8 +175,8 @@ namespace DoubleEagle
                 {
                     winlineControllerData.bonusTriggering = false;
 
-                    foreach (var wt in soaringWildsVfxList)
-                        wt.gameObject.SetActive(false);
+                    foreach (var wildTrail in soaringWildsVfxList)
+                        wildTrail.gameObject.SetActive(false);
 
                     Singleton<AbstractGameLayout>.Instance.cabinetLightController.Play("Lumberjack_Idle");
 
@@ -272,9 +272,9 @@ namespace DoubleEagle
             columnWildsSteps.Clear();
 
             // Pass1: aggregating columnns substituting movements data
-            for (int a = grid.currentData.substitutionData.substitutionCoord.Count - 1; a >= 0; a--)
+            for (int coordIndex = grid.currentData.substitutionData.substitutionCoord.Count - 1; coordIndex >= 0; coordIndex--)
             {
-                var coord = grid.currentData.substitutionData.substitutionCoord[a];
+                var coord = grid.currentData.substitutionData.substitutionCoord[coordIndex];
                 var col = coord.Item1;
                 var row = coord.Item2;
 

@@ -242,7 +242,7 @@ namespace DoubleEagle
 		}
 
 
-		void OnWagerChanged(int obj)
+		void OnWagerChanged(int wager)
 		{
 			this.WinlineController.EndWinlines(false);
 		}

@@ -174,27 +174,27 @@ namespace DoubleEagle
 		/// </summary>
 		bool GetHigherWinlineSymbol(List<DE_WinlineModuleBase<DE_GridSlotBase, DE_GridSlotSymbol>> winlines, out SymbolType targetSymbol)
 		{
-			SymbolType tmp = SymbolType.Unknown;
+			SymbolType higherSymbol = SymbolType.Unknown;
 			SymbolType firstSymbolFoundInFirstPos = SymbolType.NONE;
 			
 			for (int i = 0; i < winlines.Count; i++)
 			{
 				if (GetWinlineSymbol(out firstSymbolFoundInFirstPos, winlines[i].WinlineSlots)) {
 					if (firstSymbolFoundInFirstPos == SymbolType.BunyanWild) {
-						tmp = SymbolType.BunyanWild;
+						higherSymbol = SymbolType.BunyanWild;
 					}
 
 					if (firstSymbolFoundInFirstPos == SymbolType.Babe) {
-						tmp = SymbolType.Babe;
+						higherSymbol = SymbolType.Babe;
 					}
-					if (firstSymbolFoundInFirstPos < tmp) {
-						tmp = firstSymbolFoundInFirstPos;
+					if (firstSymbolFoundInFirstPos < higherSymbol) {
+						higherSymbol = firstSymbolFoundInFirstPos;
 					}
 				}
 			}
 
-			targetSymbol = tmp;
-			return (tmp != SymbolType.Unknown);
+			targetSymbol = higherSymbol;
+			return (higherSymbol != SymbolType.Unknown);
 		}
 
 		private void WlC_OnWinlinesIntroStartedEvent(AbstractWinlinesController<DE_WinlineModuleBase<DE_GridSlotBase,DE_GridSlotSymbol>,DE_GridSlotBase,DE_WinlineControllerData> winlineController)

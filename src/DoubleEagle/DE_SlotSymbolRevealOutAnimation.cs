@@ -24,9 +24,9 @@ namespace DoubleEagle
             {
                 // Change in v per second drives the blur. For example, v moving from 0.40 to 0.45
                 // in 0.0167 s gives 3 times the multiplier.
-                float a = (v - lastV) / Time.smoothDeltaTime;
+                float velocity = (v - lastV) / Time.smoothDeltaTime;
 
-                ((DE_GridSlotSymbolBase)((object)slotsymbol)).SetMotionBlurAmount(a * motionBlurAmountMultiplier);
+                ((DE_GridSlotSymbolBase)((object)slotsymbol)).SetMotionBlurAmount(velocity * motionBlurAmountMultiplier);
 
                 lastV = v;
             }

@@ -184,31 +184,31 @@ namespace Games.BF._Scripts
             // prize counts as grand.
             var hasGrand = gridData.totalPrize == grandAmount;
 
-            var fData = gridData.freeplaysData as BFFreeplaysData;
+            var freeplaysData = gridData.freeplaysData as BFFreeplaysData;
             if (hasGrand)
             {
-                var tempPlays = fData.plays.ToList();
+                var tempPlays = freeplaysData.plays.ToList();
                 // Removes the three plays that sit just before the final play, so the final play
                 // always survives. With 10 plays, indices 6, 7 and 8 go and 0–5 plus 9 stay. The
                 // list needs at least four plays, or RemoveRange throws.
                 tempPlays.RemoveRange(tempPlays.Count - c_TOTALPLAYSCOUNT - 1, c_TOTALPLAYSCOUNT);
-                fData.plays = tempPlays.ToArray();
+                freeplaysData.plays = tempPlays.ToArray();
             }
 
-            for (int i = 0; i < fData.PlaysCount; i++)
+            for (int i = 0; i < freeplaysData.PlaysCount; i++)
             {
-                for (int s = 0; s < fData.plays[i].symbols.Length; s++)
+                for (int symbolIndex = 0; symbolIndex < freeplaysData.plays[i].symbols.Length; symbolIndex++)
                 {
                     // Every symbol equal to 6, in every remaining play, is replaced with symbol 0
                     // before playback.
-                    if (fData.plays[i].symbols[s] == (SymbolType)6)
+                    if (freeplaysData.plays[i].symbols[symbolIndex] == (SymbolType)6)
                     {
-                        fData.plays[i].symbols[s] = 0;
+                        freeplaysData.plays[i].symbols[symbolIndex] = 0;
                     }
                 }
             }
 
-            gridData.freeplaysData = fData;
+            gridData.freeplaysData = freeplaysData;
         }
         
         /// <summary>
@@ -301,16 +301,16 @@ namespace Games.BF._Scripts
 
             baseGridMask.gameObject.SetActive(false);
 
-            for (int c = 0; c < gridData.freeplaysData.PlaysCount; c++)
+            for (int playIndex = 0; playIndex < gridData.freeplaysData.PlaysCount; playIndex++)
             {
                 // Once every visible slot holds a sticky coin, the remaining plays are not played.
                 if (CheckIfGridIsFull()) yield break;
-                grid.PlayWithData(gridData.freeplaysData.plays[c]);
+                grid.PlayWithData(gridData.freeplaysData.plays[playIndex]);
                 spinning = true;
 
                 // The first play does not advance the counter, so it shows 0 while the first
                 // reveal runs.
-                if (c != 0)
+                if (playIndex != 0)
                 {
                     currentPlayCount++;
                     SetPlayCount();

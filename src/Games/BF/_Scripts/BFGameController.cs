@@ -206,7 +206,7 @@ namespace Games.BF._Scripts
 			this.WinlineController.EndWinlines();
 		}
 
-		private void OnWagerChanged(int obj)
+		private void OnWagerChanged(int wager)
 		{
 			this.WinlineController.EndWinlines();
 		}

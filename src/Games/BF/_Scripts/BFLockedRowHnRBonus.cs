@@ -93,8 +93,8 @@ namespace Games.BF._Scripts
         private void ManipulateFreeplays()
         {
             int maxPaytableValue = 0;
-            var p = Singleton<AbstractGameController>.Instance.ServerData.GetCurrentPaytable().GetPaytableElement(grandSymbol, true, c_TOTALPLAYSCOUNT);
-            if (p != null) maxPaytableValue = p.prize;
+            var paytableElement = Singleton<AbstractGameController>.Instance.ServerData.GetCurrentPaytable().GetPaytableElement(grandSymbol, true, c_TOTALPLAYSCOUNT);
+            if (paytableElement != null) maxPaytableValue = paytableElement.prize;
             // The round counts as an instant grand only when the server total equals the grand
             // symbol's paytable prize for c_TOTALPLAYSCOUNT plays. With no paytable entry the
             // comparison is against 0.
@@ -111,10 +111,10 @@ namespace Games.BF._Scripts
                 //can we force grand?? sure!
                 for (int i = 0; i < freeplaysData.PlaysCount; i++)
                 {
-                    var d = freeplaysData.plays[i];
-                    for (int j = 0; j < d.symbols.Length; j++)
+                    var play = freeplaysData.plays[i];
+                    for (int j = 0; j < play.symbols.Length; j++)
                     {
-                        if (j.In(unlockCoinIndices) && d.symbols[j].In(gameController.LockedCoinSymbols)) 
+                        if (j.In(unlockCoinIndices) && play.symbols[j].In(gameController.LockedCoinSymbols)) 
                             unlockCoinIndices.Remove(j);
                     }
                 }
@@ -132,7 +132,7 @@ namespace Games.BF._Scripts
             {
                 for (int symbolIndex = 0; symbolIndex < freeplaysData.plays[playIndex].symbols.Length; symbolIndex++)
                 {
-                    int s = freeplaysData.plays[playIndex].symbolValues[symbolIndex];
+                    int symbolValue = freeplaysData.plays[playIndex].symbolValues[symbolIndex];
                     // When a play has a locked coin on a slot, every later play's positive value
                     // on that same slot is pulled forward. It is added to the skip state and then
                     // blanked in the later play, so each value is shown and counted once, at the
@@ -160,13 +160,13 @@ namespace Games.BF._Scripts
                                 }
                                 else
                                 {
-                                    // s carries the running total for this slot. For example, with
+                                    // symbolValue carries the running total for this slot. For example, with
                                     // values 50 and 20 in two later plays, the earlier play ends
                                     // with its own value plus 70.
-                                    s += freeplaysData.plays[j].symbolValues[symbolIndex];
+                                    symbolValue += freeplaysData.plays[j].symbolValues[symbolIndex];
                                     freeplaysData.plays[j].symbolValues[symbolIndex] = 0;
                                     freeplaysData.plays[j].symbols[symbolIndex] = SymbolType.BLANK;
-                                    freeplaysData.plays[playIndex].symbolValues[symbolIndex] = s;
+                                    freeplaysData.plays[playIndex].symbolValues[symbolIndex] = symbolValue;
                                 }
                             }
                         }
@@ -202,9 +202,9 @@ namespace Games.BF._Scripts
                     {
                         // This is the index of column i in the bottom row. With Bounds of (5, 3),
                         // column 2 maps to slot 12.
-                        int index1 = i + m_Grid.Bounds.x * (m_Grid.Bounds.y - 1);
-                        bool hadSun = freeplaysData.plays[prevPlayIndex].symbols[index1] == gameController.BuffaloUnlockColumnSymbol;
-                        bool hasSun = freeplaysData.plays[playIndex].symbols[index1] == gameController.BuffaloUnlockColumnSymbol;
+                        int bottomRowIndex = i + m_Grid.Bounds.x * (m_Grid.Bounds.y - 1);
+                        bool hadSun = freeplaysData.plays[prevPlayIndex].symbols[bottomRowIndex] == gameController.BuffaloUnlockColumnSymbol;
+                        bool hasSun = freeplaysData.plays[playIndex].symbols[bottomRowIndex] == gameController.BuffaloUnlockColumnSymbol;
                         if (!hadSun && hasSun)
                         {
                             nextSunAdded = true;
@@ -291,11 +291,11 @@ namespace Games.BF._Scripts
 
             for (int i = 0; i < jackpotTexts.Count; i++)
             {
-                var p = Singleton<AbstractGameController>.Instance.ServerData.GetCurrentPaytable().GetPaytableElement(jackpotSymbols[i], true, c_TOTALPLAYSCOUNT);
+                var paytableElement = Singleton<AbstractGameController>.Instance.ServerData.GetCurrentPaytable().GetPaytableElement(jackpotSymbols[i], true, c_TOTALPLAYSCOUNT);
 
-                if (p != null)
+                if (paytableElement != null)
                 {
-                    jackpotTexts[i].text = PulltabsUtility.FormatCash(p.prize);
+                    jackpotTexts[i].text = PulltabsUtility.FormatCash(paytableElement.prize);
                 }
             }
         }

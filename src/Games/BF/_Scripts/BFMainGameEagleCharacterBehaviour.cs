@@ -78,7 +78,7 @@ namespace Games.BF._Scripts
             TriggerAnimation(idleHash);
         }
 
-        protected override void OnExpectationStartEvent(List<int> obj) {
+        protected override void OnExpectationStartEvent(List<int> columns) {
             TriggerAnimation(expectationHash);
         }
 

@@ -13,11 +13,11 @@ namespace Games.BF._Scripts
 
         public override RoutineCancelToken Show()
         {
-            var c = StartCoroutine(PopupCoroutine());
+            var popupRoutine = StartCoroutine(PopupCoroutine());
             // Cancelling jumps straight to the closed state: flags are cleared, the appear
             // timeline is stopped and the disappear timeline is evaluated at its final frame, as
             // if it had played out.
-            return new RoutineCancelToken(this, c, () =>
+            return new RoutineCancelToken(this, popupRoutine, () =>
             {
                 isOpen = false;
                 isClosing = false;

@@ -25,18 +25,18 @@ namespace Games.BF._Scripts
         /// </summary>
         protected override ANIMATION UpdateAnimationParameters<ANIMATION>(ANIMATION revealAnimation)
         {
-            var revealAnimation1 = revealAnimation as BFSlotSymbolRevealInAnimation;
-            revealAnimation1.startPosOffset = this.revealAnimation.startPosOffset;
-            revealAnimation1.globalSpeed = this.revealAnimation.globalSpeed;
-            revealAnimation1.speed = this.revealAnimation.speed;
-            revealAnimation1.decay = this.revealAnimation.decay;
-            revealAnimation1.frequency = this.revealAnimation.frequency;
-            revealAnimation1.amplitude = this.revealAnimation.amplitude;
-            revealAnimation1.overshootDuration = this.revealAnimation.overshootDuration;
-            revealAnimation1.motionBlurAmount = this.revealAnimation.motionBlurAmount;
-            revealAnimation1.fallEaseStyle = this.revealAnimation.fallEaseStyle;
-            revealAnimation1.overshootEaseStyle = this.revealAnimation.overshootEaseStyle;
-            return revealAnimation1 as ANIMATION;
+            var pooledAnimation = revealAnimation as BFSlotSymbolRevealInAnimation;
+            pooledAnimation.startPosOffset = this.revealAnimation.startPosOffset;
+            pooledAnimation.globalSpeed = this.revealAnimation.globalSpeed;
+            pooledAnimation.speed = this.revealAnimation.speed;
+            pooledAnimation.decay = this.revealAnimation.decay;
+            pooledAnimation.frequency = this.revealAnimation.frequency;
+            pooledAnimation.amplitude = this.revealAnimation.amplitude;
+            pooledAnimation.overshootDuration = this.revealAnimation.overshootDuration;
+            pooledAnimation.motionBlurAmount = this.revealAnimation.motionBlurAmount;
+            pooledAnimation.fallEaseStyle = this.revealAnimation.fallEaseStyle;
+            pooledAnimation.overshootEaseStyle = this.revealAnimation.overshootEaseStyle;
+            return pooledAnimation as ANIMATION;
         }
     }
 }

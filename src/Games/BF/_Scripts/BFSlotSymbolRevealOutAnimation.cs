@@ -25,8 +25,8 @@ namespace Games.BF._Scripts
             {
                 // Blur follows the change in v since the previous frame per smoothed frame time;
                 // e.g. v from 0.40 to 0.42 in 0.02 s gives 1.0 before the multiplier.
-                var v1 = (v - lastV) / Time.smoothDeltaTime;
-                (slotsymbol as BFGridSlotSymbolBase).SetMotionBlurAmount(v1 * motionBlurAmountMultiplier);
+                var velocity = (v - lastV) / Time.smoothDeltaTime;
+                (slotsymbol as BFGridSlotSymbolBase).SetMotionBlurAmount(velocity * motionBlurAmountMultiplier);
                 lastV = v;
             }, () =>
             {
