@@ -377,7 +377,7 @@ namespace DoubleEagle
             }
 
             // Pass3: Waiting for all the animations to end
-            yield return WaitForSecondsCustom.Get(1f + (0.33f * (float) maxFishJumps));
+            yield return WaitForSecondsCustom.Get(1f + (0.33f * maxFishJumps));
 
             // Water is made transparent at once and fish are hidden. Trail objects stay active
             // until the next play resets them.

@@ -437,7 +437,7 @@ namespace Games.BF._Scripts
         {
             float currentWager = Singleton<AbstractGameController>.Instance.CurrentWager / 100f;
             
-            float useRollupTime = Mathf.Lerp(minTime, maxTime, Mathf.InverseLerp(BetMultiplierTiers[0] * currentWager, m_MaxPrize / 100f, (float)(prize / 100f)));
+            float useRollupTime = Mathf.Lerp(minTime, maxTime, Mathf.InverseLerp(BetMultiplierTiers[0] * currentWager, m_MaxPrize / 100f, prize / 100f));
             
             // Index of the top tier, 2.
             int levels = BetMultiplierTiers.Length - 1;

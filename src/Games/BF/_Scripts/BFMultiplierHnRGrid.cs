@@ -115,7 +115,7 @@ namespace Games.BF._Scripts
 
             // An extra pause read from settings, 0 when the setting is absent, before the end
             // event.
-            yield return WaitForSecondsCustom.Get((float)AbstractGameController.GetFloatSetting("Grid", "RevealOutEndDelay", 0), true, false);
+            yield return WaitForSecondsCustom.Get(AbstractGameController.GetFloatSetting("Grid", "RevealOutEndDelay", 0), true, false);
 
             InvokeRevealSymbolsOutEndedEvent();
             OnRevealInStartedStep();
