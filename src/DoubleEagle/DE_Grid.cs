@@ -473,14 +473,12 @@ namespace DoubleEagle
         {
             base.OnRevealInStep(stepsIndex, steps);
 
-            SoundManager soundManager = Singleton<SoundManager>.Instance;
-            soundManager.PlaySingle("SFX_DE_reveal_in");
+            Singleton<SoundManager>.Instance.PlaySingle("SFX_DE_reveal_in");
         }
 
         private void PlayRevealOutSfx()
         {
-            SoundManager soundManager = Singleton<SoundManager>.Instance;
-            soundManager.PlaySingle("SFX_DE_reveal_out");
+            Singleton<SoundManager>.Instance.PlaySingle("SFX_DE_reveal_out");
         }
 
         /// <summary>
@@ -536,8 +534,7 @@ namespace DoubleEagle
 
             for (int i = 0; i < defaultRevealSlotSteps.Length; i++)
             {
-                int column = i;
-                foreach (int index in defaultRevealSlotSteps[column])
+                foreach (int index in defaultRevealSlotSteps[i])
                 {
                     SymbolType symbol = symbols[index];
 

@@ -57,8 +57,7 @@ namespace Games.BF._Scripts
 				// s. duration must not be zero.
 				var t = Mathf.PingPong(Time.timeSinceLevelLoad * (1f / duration), 1f);
 				var pingPongScale = Vector3.Lerp(slotsymbol.defaultRenderScale, scale, t);
-				var lerpedScale = Vector3.Lerp(slotsymbol.defaultRenderScale, pingPongScale, transition);
-				slotsymbol.scale = lerpedScale;
+				slotsymbol.scale = Vector3.Lerp(slotsymbol.defaultRenderScale, pingPongScale, transition);
 				yield return YieldInstructionUtility.WaitForUpdate;
 			}
 		}

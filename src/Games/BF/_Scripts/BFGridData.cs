@@ -274,8 +274,7 @@ namespace Games.BF._Scripts
 
                 for (var j = 0; j < gameplay.winlinesData.Length; j++)
                 {
-                    var wd = gameplay.winlinesData[j];
-                    totalPlayPrize += wd.prize;
+                    totalPlayPrize += gameplay.winlinesData[j].prize;
                 }
 
                 // A free play's total is the sum of its winline prizes; no winlines gives 0.
