@@ -114,13 +114,13 @@ namespace DoubleEagle
 
             // This is the peak of the rise: the current position lifted by coinUpMovementAmount.
             // With the default 3, y 1 becomes y 4.
-            var xMovement = transform.position;
-            xMovement.y += coinUpMovementAmount;
+            var peakPosition = transform.position;
+            peakPosition.y += coinUpMovementAmount;
 
             // Scale runs over both legs, so it reaches the pivot scale as the coin lands. That
             // takes 2 s with the defaults.
             transform.DOScale(initialTransformPivot.localScale, coinUpMovementDuration + coinDownMovementDuration);
-            transform.DOMove(xMovement, coinUpMovementDuration).OnComplete(() =>
+            transform.DOMove(peakPosition, coinUpMovementDuration).OnComplete(() =>
             {
                 // Plays the flip timeline again at the peak, before the drop.
                 revealDirector.Play();

@@ -111,7 +111,7 @@ namespace DoubleEagle
             totalPicks = gridData.eagleFishingPicks;
             // Integer division: a totalPrize of 1234 gives 12. The split works on this value and
             // is then reconciled against the unrounded total.
-            int wager = gridData.totalPrize / 100;
+            int roundedTotalPrize = gridData.totalPrize / 100;
             currentPick = 0;
 
             // With three or more picks, a looping anticipation animation starts from the second
@@ -128,7 +128,7 @@ namespace DoubleEagle
             (welcomePopup as DE_PopupIntroStandard).SetWelcomeText(totalPicks);
             infoPanel.SetInitialState(totalPicks, gameController.CurrentWager, gameController.CashAmount, currentPick);
 
-            SplitPrize(wager, totalPicks, gridData.totalPrize);
+            SplitPrize(roundedTotalPrize, totalPicks, gridData.totalPrize);
 
             // A fresh copy each round. Picked spots are removed from this copy, while the
             // serialized fishSpots list stays whole.
@@ -144,11 +144,11 @@ namespace DoubleEagle
             bear.StartPlayIdle();
         }
 
-        private void SplitPrize(int totalPrize, int picks, int nonroundedtotalprize)
+        private void SplitPrize(int roundedTotalPrize, int picks, int nonroundedtotalprize)
         {
             // Example: a first argument of 12 gives weight RoundToInt(3.6) = 4.
-            int weight = Mathf.RoundToInt(totalPrize * 0.3f);
-            winValues = m_PrizeDistributor.StartDistribution(totalPrize, weight, picks, false);
+            int weight = Mathf.RoundToInt(roundedTotalPrize * 0.3f);
+            winValues = m_PrizeDistributor.StartDistribution(roundedTotalPrize, weight, picks, false);
 
             // If the split does not add up to the full prize, the whole difference lands on the
             // last pick. The revealed values therefore always total nonroundedtotalprize.

@@ -61,13 +61,13 @@ namespace DoubleEagle
         public override void SetRevealToEndState(SymbolType[] symbols, System.Action onEndReveal)
         {
             base.SetRevealToEndState(symbols, onEndReveal);
-            for (int row = 0; row < defaultRevealSlotSteps.Length; row++)
+            for (int column = 0; column < defaultRevealSlotSteps.Length; column++)
             {
-                foreach (int step in defaultRevealSlotSteps[row])
+                foreach (int slotIndex in defaultRevealSlotSteps[column])
                 {
-                    SymbolType symbol = symbols[step];
-                    slotsList[step].SetSymbol(symbol);
-                    slotsList[step].AppearRaw();
+                    SymbolType symbol = symbols[slotIndex];
+                    slotsList[slotIndex].SetSymbol(symbol);
+                    slotsList[slotIndex].AppearRaw();
                 }
             }
         }
