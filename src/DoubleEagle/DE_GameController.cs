@@ -229,7 +229,7 @@ namespace DoubleEagle
 		{
 			// The collector field is read directly here, so it must be assigned even though later
 			// calls use ?.
-			if (this.collector.ActiveCollectorsCount >= 5)
+			if (this.collector.ActiveCollectorsCount >= this.collector.CollectorAmount)
 			{
 				this.collector?.ResetCollectorState(false);
 			}

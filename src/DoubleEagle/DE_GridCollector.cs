@@ -154,7 +154,7 @@ namespace DoubleEagle
             // The recall is taken after the lights return to idle, once the collect has ended.
             Singleton<AbstractGameController>.Instance.TakeGameRecall("Collected coins");
 
-            if (ActiveCollectorsCount >= 5)
+            if (ActiveCollectorsCount >= CollectorAmount)
             {
                 for (int i = 0; i < collects.Length; i++)
                 {
