@@ -240,9 +240,9 @@ namespace Games.BF._Scripts
         /// </summary>
         protected void SetBonusRendering(bool enabled)
         {
-            foreach (var bc in bonusCameras)
+            foreach (var bonusCamera in bonusCameras)
             {
-                bc.enabled = enabled;
+                bonusCamera.enabled = enabled;
             }
 
             bonusUICanvas.enabled = enabled;

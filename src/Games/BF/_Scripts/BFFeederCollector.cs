@@ -137,7 +137,7 @@ namespace Games.BF._Scripts
                 // Queued symbols without FeederData only light up and animate.
                 if (m_FeederData.Any(x => x.SlotSymbol == slot.GridSlot.Symbol))
                 {
-                    FeederData find = m_FeederData.Find(x => x.SlotSymbol == slot.GridSlot.Symbol);
+                    FeederData feederData = m_FeederData.Find(x => x.SlotSymbol == slot.GridSlot.Symbol);
 
                     if (bonusIndex != -1 && slot.GridSlot.Symbol == bonusSym)
                     {
@@ -147,22 +147,22 @@ namespace Games.BF._Scripts
                         // the top level.
                         if (triggeringSymbolCount == 0)
                         {
-                            find.CollectedCount = MaxFeederCount;
+                            feederData.CollectedCount = MaxFeederCount;
                         }
                     }
 
-                    m_PersistenceManager.SaveCollector(find.SlotSymbol, find.CollectedCount);
-                    find.SymbolTriggerSfx.Play();
-                    find.ZapSfx.Play();
+                    m_PersistenceManager.SaveCollector(feederData.SlotSymbol, feederData.CollectedCount);
+                    feederData.SymbolTriggerSfx.Play();
+                    feederData.ZapSfx.Play();
                     var trackEntry = m_ZapAnimations.state.SetAnimation(
-                        0, find.Zaps[slot.SlotIndex], false);
+                        0, feederData.Zaps[slot.SlotIndex], false);
                     Singleton<SoundManager>.Instance.PlaySingle("BF_feeder_win");
 
                     // Zaps run one slot after another. Each level-up is started without waiting,
                     // so it overlaps the next slot's zap.
                     yield return new WaitForSpineAnimationComplete(trackEntry);
                     bool isCurrentBonus = bonusSym==slot.GridSlot.Symbol;
-                    StartCoroutine(LevelUpBGVideo(find, isCurrentBonus));
+                    StartCoroutine(LevelUpBGVideo(feederData, isCurrentBonus));
                     m_ZapAnimations.state.ClearTrack(0);
                 }
                 Singleton<AbstractGameLayout>.Instance.cabinetLightController.Play("BaseGame_Idle");

@@ -54,8 +54,8 @@ namespace Games.BF._Scripts
             yield return WaitForSecondsCustom.Get(0.5f, true, false);
             
             // Layer 0 must have a clip playing here, or indexing the empty array throws.
-            var state=treeEagleAnimation.GetCurrentAnimatorClipInfo(0)[0].clip;
-            yield return WaitForSecondsCustom.Get(state.length, true, false);
+            var clip=treeEagleAnimation.GetCurrentAnimatorClipInfo(0)[0].clip;
+            yield return WaitForSecondsCustom.Get(clip.length, true, false);
             // Restarts itself, so breakers repeat every 3–8 s plus clip length until the
             // coroutines are stopped.
             StartCoroutine(RandomIdleBreaker());

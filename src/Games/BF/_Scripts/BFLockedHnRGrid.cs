@@ -266,13 +266,13 @@ namespace Games.BF._Scripts
                 int[] steps = defaultRevealSlotSteps[stepIndex];
                 for (int i = 0; i < steps.Length; i++)
                 {
-                    int value = steps[i];
+                    int index = steps[i];
                     // Replaces the reveal-in behaviour set in RevealIn_Routine.
-                    slots[value].GetSlotSymbol<BFGridSlotSymbolBase>().revealInAnimationBehaviour = GetSlotAnimationInBehaviour();
+                    slots[index].GetSlotSymbol<BFGridSlotSymbolBase>().revealInAnimationBehaviour = GetSlotAnimationInBehaviour();
 
-                    if(!m_Controller.StickiedSymbols.Contains(slots[value] as BFGridSlot))
+                    if(!m_Controller.StickiedSymbols.Contains(slots[index] as BFGridSlot))
                     {
-                        slots[value].Appear(false);
+                        slots[index].Appear(false);
                     }
                 }
 

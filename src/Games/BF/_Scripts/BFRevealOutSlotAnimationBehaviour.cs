@@ -24,12 +24,12 @@ namespace Games.BF._Scripts
         /// </summary>
         protected override ANIMATION UpdateAnimationParameters<ANIMATION>(ANIMATION revealAnimation)
         {
-            var revealAnimation1 = revealAnimation as BFSlotSymbolRevealOutAnimation;
-            revealAnimation1.duration = _revealAnimation.duration;
-            revealAnimation1.endPosOffset = _revealAnimation.endPosOffset;
-            revealAnimation1.motionBlurAmountMultiplier = _revealAnimation.motionBlurAmountMultiplier;
-            revealAnimation1.movementCurve = _revealAnimation.movementCurve;
-            return revealAnimation1 as ANIMATION;
+            var pooledAnimation = revealAnimation as BFSlotSymbolRevealOutAnimation;
+            pooledAnimation.duration = _revealAnimation.duration;
+            pooledAnimation.endPosOffset = _revealAnimation.endPosOffset;
+            pooledAnimation.motionBlurAmountMultiplier = _revealAnimation.motionBlurAmountMultiplier;
+            pooledAnimation.movementCurve = _revealAnimation.movementCurve;
+            return pooledAnimation as ANIMATION;
         }
     }
 }
