@@ -12,7 +12,7 @@ namespace Games.BF._Scripts
 {
     public abstract class BFPopupIntroBase : BFPopupBase
     {
-        private const ControlContext IntroPopExitGameContext = (ControlContext)29;
+        private const ControlContext IntroPopExitGameContext = ControlContext.BONUS_FLASH_SELECT_PLAY_BUTTONS;
 
         [SerializeField] 
         protected GenericButton closeButton;
