@@ -266,7 +266,7 @@ namespace Games.BF._Scripts
                 // This removes the three plays just before the last one and keeps the final play.
                 // With 8 plays, indices 4 to 6 go and the old index 7 becomes the last. There must
                 // be at least 4 plays, or RemoveRange throws.
-                plays.RemoveRange(plays.Count - 3 - 1, 3);
+                plays.RemoveRange(plays.Count - c_TOTALPLAYSCOUNT - 1, c_TOTALPLAYSCOUNT);
                 freeplaysData.plays = plays.ToArray();
             }
 
@@ -439,8 +439,8 @@ namespace Games.BF._Scripts
 
         private void SetPlayCount() {
             infoPanel.SetPlay(currentPlayCount);
-            // The free-plays display uses a fixed 3, the same value as c_TOTALPLAYSCOUNT.
-            videoDeckController.SetFreePlays(currentPlayCount, 3);
+            // The free-plays display uses the fixed c_TOTALPLAYSCOUNT.
+            videoDeckController.SetFreePlays(currentPlayCount, c_TOTALPLAYSCOUNT);
             string playInfoText = string.Format("{0} OF {1}", currentPlayCount, m_TotalPlays);
             OnPlaysUpdated?.Invoke(playInfoText);
         }
@@ -603,9 +603,9 @@ namespace Games.BF._Scripts
             m_TransitionInSfx.Play();
             m_TransitionVideoPlayer.Play(m_TranstionInClip);
 
-            // Waits until the video is past frame 15, the same value as
-            // TRANSITION_IN_FEATURE_SCREEN_FRAME_NUMBER, before rebuilding the grid.
-            while (m_TransitionVideoPlayer.VideoPlayer.frame <= 15)
+            // Waits until the video is past frame TRANSITION_IN_FEATURE_SCREEN_FRAME_NUMBER (15)
+            // before rebuilding the grid.
+            while (m_TransitionVideoPlayer.VideoPlayer.frame <= TRANSITION_IN_FEATURE_SCREEN_FRAME_NUMBER)
             {
                 yield return null;
             }
@@ -645,7 +645,7 @@ namespace Games.BF._Scripts
             // Rendering switches back once the video is past frame 54
             // (TRANSITION_OUT_FEATURE_SCREEN_FRAME_NUMBER). The routine then waits for the video
             // to finish.
-            while (m_TransitionVideoPlayer.VideoPlayer.frame <= 54) {
+            while (m_TransitionVideoPlayer.VideoPlayer.frame <= TRANSITION_OUT_FEATURE_SCREEN_FRAME_NUMBER) {
                 yield return null;
             }
             SetBonusRendering(false);
