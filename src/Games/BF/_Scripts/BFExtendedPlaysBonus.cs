@@ -111,9 +111,9 @@ namespace Games.BF._Scripts
             
             for (int i = 0; i < grid.slotsList.Count; i++)
             {
-                var gridSlot = (grid.slotsList[i] as BFGridSlot).GetSlotSymbol<BFGridSlotSymbol>();
+                var slotSymbol = (grid.slotsList[i] as BFGridSlot).GetSlotSymbol<BFGridSlotSymbol>();
                 // Each bonus grid symbol plays its idle breaker once its trigger animation ends.
-                gridSlot.OnTriggerEndEvent += () => gridSlot.PlayIdleBreaker();
+                slotSymbol.OnTriggerEndEvent += () => slotSymbol.PlayIdleBreaker();
             }
         }
         

@@ -267,9 +267,9 @@ namespace Games.BF._Scripts
                 {
                     for (var i = 0; i < currentStep.Length; i++)
                     {
-                        int j = currentStep[i];
+                        int slotIndex = currentStep[i];
 
-                        var s = slots[j] as BFGridSlotBase;
+                        var s = slots[slotIndex] as BFGridSlotBase;
 
                         s.Appear(false);
                     }
@@ -431,10 +431,10 @@ namespace Games.BF._Scripts
                 // The column of each expectation's last slot through column 4 is valid. Last slots
                 // in columns 2 and 3 give [2, 3, 4]. No expectations give an empty list.
                 var lastIndex = expectationData.LastIndex;
-                var columnSlot = this.GetSlotColumnRow(lastIndex).column;
+                var column = this.GetSlotColumnRow(lastIndex).column;
 
                 // Fills out valid columns for expectation
-                for (int j = columnSlot; j < 5; j++)
+                for (int j = column; j < 5; j++)
                 {
                     if (!expectationValidColumns.Contains(j))
                     {

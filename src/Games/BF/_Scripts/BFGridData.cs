@@ -259,26 +259,26 @@ namespace Games.BF._Scripts
             for (var i = 0; i < count; i++)
             {
                 var currentPlay = (plays[i] as Dictionary<string, object>)["play"] as Dictionary<string, object>;
-                var gameplay = freeplaysData.plays[i];
+                var playGridData = freeplaysData.plays[i];
 
-                SetFreePlaysValues(gameplay, currentPlay);
+                SetFreePlaysValues(playGridData, currentPlay);
 
                 // Free plays never show anticipation, so their expectations are cleared.
-                gameplay.expectationsData = new ExpectationData[0];
+                playGridData.expectationsData = new ExpectationData[0];
                 var totalPlayPrize = 0;
 
-                if (gameplay.winlinesData == null)
+                if (playGridData.winlinesData == null)
                 {
-                    gameplay.winlinesData = new WinlineData[0];
+                    playGridData.winlinesData = new WinlineData[0];
                 }
 
-                for (var j = 0; j < gameplay.winlinesData.Length; j++)
+                for (var j = 0; j < playGridData.winlinesData.Length; j++)
                 {
-                    totalPlayPrize += gameplay.winlinesData[j].prize;
+                    totalPlayPrize += playGridData.winlinesData[j].prize;
                 }
 
                 // A free play's total is the sum of its winline prizes; no winlines gives 0.
-                gameplay.totalPrize = totalPlayPrize;
+                playGridData.totalPrize = totalPlayPrize;
 
                 if (currentPlay.ContainsKey("gameplay"))
                 {
@@ -321,25 +321,25 @@ namespace Games.BF._Scripts
                 {
                     (freeplaysData as BFFreeplaysData).rawPlayPrize = (int) (double) currentPlay["freeplays_raw_play_prize"];
                     
-                    var linkedPlays = (currentPlay["linked_prizes"] as List<object>);
+                    var linkedPrizes = (currentPlay["linked_prizes"] as List<object>);
 
-                    for (int j = 0; j < linkedPlays.Count; j++)
+                    for (int j = 0; j < linkedPrizes.Count; j++)
                     {
                         int prize = 0;
-                        var nextPlay = (linkedPlays[j] as Dictionary<string, object>);
+                        var linkedPrize = (linkedPrizes[j] as Dictionary<string, object>);
 
-                        if (nextPlay.ContainsKey("prize"))
+                        if (linkedPrize.ContainsKey("prize"))
                         {
                             // Same double unboxing as above; entries without a prize mark their
                             // cells with 0.
-                            prize = (int) (double) nextPlay["prize"];
+                            prize = (int) (double) linkedPrize["prize"];
                         }
 
-                        if (nextPlay.ContainsKey("symbols"))
+                        if (linkedPrize.ContainsKey("symbols"))
                         {
                             // Each linked prize writes its value into the cells flagged true. A
                             // later entry overwrites an earlier one on the same cell.
-                            prizesList = ParseBoolArray(nextPlay["symbols"], prizesList, prize);
+                            prizesList = ParseBoolArray(linkedPrize["symbols"], prizesList, prize);
                         }
                     }
                 }

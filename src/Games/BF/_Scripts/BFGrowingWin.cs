@@ -231,8 +231,8 @@ namespace Games.BF._Scripts
         {
             base.OnRollupUpdate(rollupNormalizedLerpTime, relativePrizeLerpTime);
             
-            var vector3 = Vector3.LerpUnclamped(Vector3.one, Vector3.one * 1.3f, relativePrizeLerpTime);
-            prizeText.transform.localScale = vector3 + Vector3.one * Mathf.PingPong(relativePrizeLerpTime, 0.025f);
+            var rollupScale = Vector3.LerpUnclamped(Vector3.one, Vector3.one * 1.3f, relativePrizeLerpTime);
+            prizeText.transform.localScale = rollupScale + Vector3.one * Mathf.PingPong(relativePrizeLerpTime, 0.025f);
         }
 
         /// <summary>

@@ -302,9 +302,9 @@ namespace Games.BF._Scripts
 
         protected override IEnumerator TransitionInRoutineInternal()
         {
-            foreach (var gameObject in m_VideoDeckObjectsToDisable)
+            foreach (var deckObject in m_VideoDeckObjectsToDisable)
             {
-                gameObject.SetActive(true);
+                deckObject.SetActive(true);
             }
             welcomePopup.Show();
             m_TransitionInSfx.Play();

@@ -464,10 +464,10 @@ namespace Games.BF._Scripts
             int[] lastPlaySymbolValues = new int[25];
 
             var plays = m_FreeplaysData.plays;
-            bool multiplier = CheckMultiplier(plays[plays.Length - 1]);
-            m_MultiplierMergeAnimator.gameObject.SetActive(multiplier);
+            bool hasMultiplier = CheckMultiplier(plays[plays.Length - 1]);
+            m_MultiplierMergeAnimator.gameObject.SetActive(hasMultiplier);
             // Without a multiplier the merge audio is stopped; with one, it is left alone.
-            if(!multiplier) Singleton<SoundManager>.Instance.StopSource(m_AudioPool);
+            if(!hasMultiplier) Singleton<SoundManager>.Instance.StopSource(m_AudioPool);
             m_MultiplierValueSprite.sprite = m_MultiplierValueSprites[gridData.FreeplayMultiplier - 1];            
 
             // Here we're checking for non-null symbol values in all previous AbstractGridData
@@ -503,8 +503,8 @@ namespace Games.BF._Scripts
             yield return TransitionOutRoutineInternal();
             bangUpText.gameObject.SetActive(false);
             grid.PlayIdleBreakerForAll();
-            foreach (var obj in baseGameObjs)
-                obj.SetActive(true);
+            foreach (var baseGameObj in baseGameObjs)
+                baseGameObj.SetActive(true);
             InvokeOnTransitionOutEndEvent();
             InvokeOnBonusEndedEvent(true);
             // This is a non-virtual call to the base class's Skip, so the override above does not
@@ -686,15 +686,15 @@ namespace Games.BF._Scripts
         /// StickyCoins is empty.
         /// </summary>
         private bool CheckIfGridIsFull() {
-            bool flag = true;
+            bool full = true;
             for (int i = 0; i < visibleSlotIndex.Length; i++) {
                 if (!StickyCoins.Contains(grid.slotsList[visibleSlotIndex[i]])) {
-                    flag = false;
+                    full = false;
                     break;
                 }
             }
 
-            return flag;
+            return full;
         }
 
         #endregion
