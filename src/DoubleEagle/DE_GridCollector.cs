@@ -16,7 +16,7 @@ namespace DoubleEagle
         /// <summary>
         /// Must match DE_GridCollectorState.AMOUNT.
         /// </summary>
-        public override int CollectorAmount => 5;
+        public override int CollectorAmount => DE_GridCollectorState.AMOUNT;
 
         public override float CollectIntevalTime => collectInterval;
         protected override string StatePrefixName => "DE_BaseGameGridCollector";
