@@ -49,11 +49,11 @@ namespace com.telbeno.cabinet.compliance
             // onPass runs on a background task, not on the caller's thread.
             Task.Factory.StartNew(delegate
             {
-                HashUtils.ChecksumResult obj = new HashUtils.ChecksumResult
+                HashUtils.ChecksumResult result = new HashUtils.ChecksumResult
                 {
                     success = true
                 };
-                onPass?.Invoke(obj);
+                onPass?.Invoke(result);
             });
         }
 

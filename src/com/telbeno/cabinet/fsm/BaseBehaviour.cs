@@ -309,11 +309,11 @@ namespace com.telbeno.cabinet.fsm
                 // The bill is marked Accepted with a timestamp before the acceptor is told to
                 // stack the escrowed bill.
                 case CabinetStateEventType.BILL_INSERTED_CONFIRMATION_SUCCEEDED: 
-                    BillState credits = Cabinet.model.currentBillState.Value; 
-                    credits.status = BillState.BillStateStatus.STACKING; 
-                    credits.timestamp = DateTime.Now; 
+                    BillState insertedBillState = Cabinet.model.currentBillState.Value; 
+                    insertedBillState.status = BillState.BillStateStatus.STACKING; 
+                    insertedBillState.timestamp = DateTime.Now; 
                     
-                    Cabinet.model.currentBillState.Value = credits; 
+                    Cabinet.model.currentBillState.Value = insertedBillState; 
                     Cabinet.HAL.billacceptor.acceptEscrow(); 
                     break; 
                 case CabinetStateEventType.BILL_INSERTED_CONFIRMATION_FAILED: 

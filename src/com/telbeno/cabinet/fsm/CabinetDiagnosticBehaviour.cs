@@ -62,9 +62,9 @@ namespace com.telbeno.cabinet.fsm
 					InitializeHardware();
 					break;
 				case GameEventType.GAME_CHECKSUM_FAILED:
-					HashUtils.ChecksumResult result2 = (HashUtils.ChecksumResult)gameEvent.Data;
-					Cabinet.model.currentChecksum = result2.fileGlobalChecksum;
-					ComplianceChecks.goToInvalidChecksumState(result2.expectedGlobalChecksum, result2.fileGlobalChecksum);
+					HashUtils.ChecksumResult failedResult = (HashUtils.ChecksumResult)gameEvent.Data;
+					Cabinet.model.currentChecksum = failedResult.fileGlobalChecksum;
+					ComplianceChecks.goToInvalidChecksumState(failedResult.expectedGlobalChecksum, failedResult.fileGlobalChecksum);
 					Cabinet.persister.save("Last Checksum Fail", Application.version);
 					LogHelper.saveHistoricalLog("CHECKSUM FAILED - Application Directory Inconsistent");
 

@@ -244,7 +244,7 @@ namespace com.telbeno.cabinet.fsm
                     // balance must hold at least three entries: index 0 is the pre-balance, 1 the
                     // balance after the wager and 2 the post-balance.
                     int preBalance = gamePlayResult.balance[0];
-                    int wager = gamePlayResult.balance[1];
+                    int balanceAfterWager = gamePlayResult.balance[1];
                     int postBalance = gamePlayResult.balance[2];
 
                     Cabinet.model.lastPlay = gamePlayResult;
@@ -255,7 +255,7 @@ namespace com.telbeno.cabinet.fsm
                     // recall log reads currentPlay.
                     Cabinet.model.currentPlay.ticketId = Cabinet.model.lastPlaySummary.Value.ticket_id;
 
-                    addGameRecallLog(preBalance, preBalance - wager, postBalance);
+                    addGameRecallLog(preBalance, preBalance - balanceAfterWager, postBalance);
 
                     Cabinet.gameFSM.DispatchEventInStates(GameEventType.GAME_CONSUME_TICKET_SUCCEEDED, gamePlayResult);
                     break;

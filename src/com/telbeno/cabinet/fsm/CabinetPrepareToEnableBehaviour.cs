@@ -78,11 +78,11 @@ namespace com.telbeno.cabinet.fsm
             return false;
         }
 
-        private void OnGameEvent(GameEvent obj)
+        private void OnGameEvent(GameEvent gameEvent)
         {
-            handleCommonGameEvents(obj);
+            handleCommonGameEvents(gameEvent);
 
-            switch (obj.EventType)
+            switch (gameEvent.EventType)
             {
                 case GameEventType.CABINET_PERFORM_CASHOUT:
                     // With no network or a faulty printer, cashout takes the offline path.
@@ -189,9 +189,9 @@ namespace com.telbeno.cabinet.fsm
                         {
                             // Data is a long array: [0] is the next voucher token and [1] the next
                             // jackpot voucher token. An array shorter than two elements throws.
-                            long[] args = (long[])stateEvent.Data;
-                            Cabinet.model.nextVoucherToken.Value = args[0];
-                            Cabinet.model.nextJackpotVoucherToken.Value = args[1];
+                            long[] voucherTokens = (long[])stateEvent.Data;
+                            Cabinet.model.nextVoucherToken.Value = voucherTokens[0];
+                            Cabinet.model.nextJackpotVoucherToken.Value = voucherTokens[1];
                             // Without Pix, steps 4 and 5 are skipped and the chain goes straight
                             // to terminal-disable.
                             if (Cabinet.model.IsPixInstalled)

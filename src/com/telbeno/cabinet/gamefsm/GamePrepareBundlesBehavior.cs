@@ -719,12 +719,12 @@ namespace com.telbeno.cabinet.gamefsm
             StopCoroutine(_downloadBundlesCoroutine);
         }
 
-        private void OnHardwareButtonCallback(ControlEvent obj)
+        private void OnHardwareButtonCallback(ControlEvent controlEvent)
         {
-            switch (obj.type)
+            switch (controlEvent.type)
             {
                 case ControlEventType.BUTTON_DOWN:
-                    if (obj.action == ButtonAction.CASHOUT)
+                    if (controlEvent.action == ButtonAction.CASHOUT)
                     {
                         GameTerminal.Instance.screenController.cashOutScreen.Activate();
                     }
