@@ -323,7 +323,7 @@ namespace com.telbeno.cabinet
         private void OnGameEvent(GameEvent evt)
         {
             // Event types other than these two are ignored here.
-            switch((GameEventType) evt.EventType)
+            switch(evt.EventType)
             {
                 case GameEventType.CABINET_START_HAL:
                     Cabinet.FSM.Go(CabinetState.DIAGNOSTIC);

@@ -139,14 +139,13 @@ namespace com.telbeno.cabinet
 
         /// <summary>
         /// Returns the stored id and stores id + 1, so ids rise by one per audit event. The lock
-        /// makes the read and increment atomic only against other code locking the same object. The
-        /// stored value is cast to int.
+        /// makes the read and increment atomic only against other code locking the same object.
         /// </summary>
         public static int nextIdLog()
         {
             lock (Cabinet.model.currentIdLog)
             {
-                int val = (int)Cabinet.model.currentIdLog.Value;
+                int val = Cabinet.model.currentIdLog.Value;
                 Cabinet.model.currentIdLog.Value = val + 1;
                 return val;
             }
@@ -162,14 +161,14 @@ namespace com.telbeno.cabinet
             {
                 savePrinterLog(string.Format("PRINTED DUPLICATE {0}: ({1})",
                     ticket.barcode,
-                    MoneyUtils.centsToDollarString((long)ticket.amountInCents).ToUpper()),
+                    MoneyUtils.centsToDollarString(ticket.amountInCents).ToUpper()),
                     ticket.reprintTimestamp);
             }
             else
             {
                 savePrinterLog(string.Format("PRINTED {0}: ({1})",
                     ticket.barcode,
-                    MoneyUtils.centsToDollarString((long)ticket.amountInCents).ToUpper()),
+                    MoneyUtils.centsToDollarString(ticket.amountInCents).ToUpper()),
                     ticket.timestamp);
             }
         }

@@ -35,7 +35,7 @@ namespace com.telbeno.cabinet.network
                     host = host,
                     outputCallback = outputCallback,
                     onFinished = onFinished,
-                    buffersize = (ushort)32,
+                    buffersize = 32,
                     timeout = 5000,
                     ttl = 128,
                     sentCount = 10,
@@ -67,11 +67,11 @@ namespace com.telbeno.cabinet.network
                     return;
                 outputCallback("Approximate time:");
                 outputCallback(string.Format("\tMinimal = {0} ms,", Math.Round(latencies.Min<TimeSpan>(
-                    (Func<TimeSpan, double>)(timeSpan => timeSpan.TotalMilliseconds)))) +
+                    timeSpan => timeSpan.TotalMilliseconds))) +
                                string.Format(" Maximal = {0} ms,", Math.Round(latencies.Max<TimeSpan>(
-                                   (Func<TimeSpan, double>)(timeSpan => timeSpan.TotalMilliseconds)))) +
+                                   timeSpan => timeSpan.TotalMilliseconds))) +
                                string.Format(" Average = {0} ms", Math.Round(latencies
-                                   .Average<TimeSpan>((Func<TimeSpan, double>)(timeSpan => timeSpan.TotalMilliseconds)))));
+                                   .Average<TimeSpan>(timeSpan => timeSpan.TotalMilliseconds))));
             }
 
             internal sealed class PingThreadData
@@ -319,7 +319,7 @@ namespace com.telbeno.cabinet.network
                     onFinished = onFinished,
                     maxHops = 30,
                     timeout = 1000,
-                    buffersize = (ushort) 32,
+                    buffersize = 32,
                     pingAttemts = 3,
                     port = 33434
                 };
@@ -453,10 +453,10 @@ namespace com.telbeno.cabinet.network
                         outputCallback("Network adapter name: " + networkInterface.Name);
                         outputCallback("Network adapter identifier: " + networkInterface.Id);
                         outputCallback("");
-                        outputCallback("Adapter connection status: " + ((object) networkInterface.OperationalStatus).ToString().ToUpper());
+                        outputCallback("Adapter connection status: " + networkInterface.OperationalStatus.ToString().ToUpper());
                         outputCallback("");
                         outputCallback("MAC address: ");
-                        outputCallback("    " + ((object) networkInterface.GetPhysicalAddress()).ToString());
+                        outputCallback("    " + networkInterface.GetPhysicalAddress().ToString());
                         outputCallback("");
                         IPInterfaceProperties interfaceProperties = networkInterface.GetIPProperties();
                         outputCallback("IP address: ");
@@ -465,14 +465,14 @@ namespace com.telbeno.cabinet.network
                             string type = unicastAddress.Address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork ? "IPv4" : "IPv6";
                             // The null-conditional keeps a null mask from throwing and prints
                             // nothing in its place.
-                            outputCallback("    " + type + ": " + ((object) ((IPAddressInformation) unicastAddress).Address).ToString() + "     Subnet Mask: " + ((object) unicastAddress.IPv4Mask)?.ToString());
+                            outputCallback("    " + type + ": " + unicastAddress.Address.ToString() + "     Subnet Mask: " + unicastAddress.IPv4Mask?.ToString());
                         }
                         outputCallback("");
                         if (interfaceProperties.GatewayAddresses.Count > 0)
                         {
                             outputCallback("Default Gateway: ");
                             // Only the first gateway is shown.
-                            outputCallback("    " + ((object) interfaceProperties.GatewayAddresses[0].Address).ToString());
+                            outputCallback("    " + interfaceProperties.GatewayAddresses[0].Address.ToString());
                         }
                         outputCallback("");
                         int count = interfaceProperties.DnsAddresses.Count;
@@ -481,7 +481,7 @@ namespace com.telbeno.cabinet.network
                         {
                             for (int index = 0; index < count; ++index)
                             {
-                                outputCallback("    " + ((object) interfaceProperties.DnsAddresses[index]).ToString());
+                                outputCallback("    " + interfaceProperties.DnsAddresses[index].ToString());
                             }
                         }
                         outputCallback("");
@@ -491,13 +491,13 @@ namespace com.telbeno.cabinet.network
                         outputCallback("Network interface speed: " + num.ToString("0.0") + "Mbps ");
                         outputCallback("Interface description: " + networkInterface.Description);
                         outputCallback("Does this interface only receive data packets: " + networkInterface.IsReceiveOnly.ToString());
-                        outputCallback("The number of bytes received by this interface: " + ((object) networkInterface.GetIPv4Statistics().BytesReceived).ToString());
-                        outputCallback("The number of bytes sent by this interface: " + ((object) networkInterface.GetIPv4Statistics().BytesSent).ToString());
-                        outputCallback("The number of incoming packets dropped by this interface: " + ((object) networkInterface.GetIPv4Statistics().IncomingPacketsDiscarded).ToString());
-                        outputCallback("The number of outgoing packets dropped by this interface: " + ((object) networkInterface.GetIPv4Statistics().OutgoingPacketsDiscarded).ToString());
-                        outputCallback("The number of incoming packets with errors on this interface: " + ((object) networkInterface.GetIPv4Statistics().IncomingPacketsWithErrors).ToString());
-                        outputCallback("The number of outgoing packets with errors on this interface: " + ((object) networkInterface.GetIPv4Statistics().OutgoingPacketsWithErrors).ToString());
-                        outputCallback("The number of data packets whose interface protocol is unknown: " + ((object) networkInterface.GetIPv4Statistics().IncomingUnknownProtocolPackets).ToString());
+                        outputCallback("The number of bytes received by this interface: " + networkInterface.GetIPv4Statistics().BytesReceived.ToString());
+                        outputCallback("The number of bytes sent by this interface: " + networkInterface.GetIPv4Statistics().BytesSent.ToString());
+                        outputCallback("The number of incoming packets dropped by this interface: " + networkInterface.GetIPv4Statistics().IncomingPacketsDiscarded.ToString());
+                        outputCallback("The number of outgoing packets dropped by this interface: " + networkInterface.GetIPv4Statistics().OutgoingPacketsDiscarded.ToString());
+                        outputCallback("The number of incoming packets with errors on this interface: " + networkInterface.GetIPv4Statistics().IncomingPacketsWithErrors.ToString());
+                        outputCallback("The number of outgoing packets with errors on this interface: " + networkInterface.GetIPv4Statistics().OutgoingPacketsWithErrors.ToString());
+                        outputCallback("The number of data packets whose interface protocol is unknown: " + networkInterface.GetIPv4Statistics().IncomingUnknownProtocolPackets.ToString());
                         outputCallback("---------------- -------------------------------------------------- ---");
                     }
                 }
