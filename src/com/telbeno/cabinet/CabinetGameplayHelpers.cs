@@ -83,13 +83,10 @@ namespace com.telbeno.cabinet
             List<EventLog> logsToSend = new List<EventLog>();
             for (int n = 0; n < numLogsToSend; n++)
             {
-                EventLog log = ordered[offset + n];
-                logsToSend.Add(log);
+                logsToSend.Add(ordered[offset + n]);
             }
 
-            EventLog[] ret = logsToSend.ToArray();
-
-            return ret;
+            return logsToSend.ToArray();
         }
 
         /// <summary>
@@ -105,13 +102,10 @@ namespace com.telbeno.cabinet
             List<EventLog> logsToSend = new List<EventLog>();
             for (int n = 0; n < numLogsToSend; n++)
             {
-                EventLog log = ordered[offset + n];
-                logsToSend.Add(log);
+                logsToSend.Add(ordered[offset + n]);
             }
 
-            EventLog[] ret = logsToSend.ToArray();
-
-            return ret;
+            return logsToSend.ToArray();
         }
 
         public static string getGameRecallDirectory(Guid guid)
@@ -139,13 +133,10 @@ namespace com.telbeno.cabinet
             List<GameRecallLog> logsToSend = new List<GameRecallLog>();
             for (int n = 0; n < numLogsToSend; n++)
             {
-                GameRecallLog log = logs[offset + n];
-                logsToSend.Add(log);
+                logsToSend.Add(logs[offset + n]);
             }
 
-            GameRecallLog[] ret = logsToSend.ToArray();
-
-            return ret;
+            return logsToSend.ToArray();
         }
 
         public static void addSecureStorageError(SecureStorageError error)

@@ -30,8 +30,7 @@ namespace com.telbeno.cabinet.fsm
 			// receives the last printed ticket as a credit update.
 			if (TiltsHelper.isWaitingStackConfirmation())
 			{
-				int billAccAmount = Cabinet.model.currentBillState.Value.amount;
-				PrinterHelper.configureLastTicket(TicketType.CASHOUT, billAccAmount);
+				PrinterHelper.configureLastTicket(TicketType.CASHOUT, Cabinet.model.currentBillState.Value.amount);
 
 				TicketInfo lastTicketPrinted = Cabinet.model.lastTicketPrinted.Value;
 				Cabinet.gameFSM.DispatchEventInStates(GameEventType.GAME_CREDITS_UPDATED, lastTicketPrinted);

@@ -22,8 +22,7 @@ namespace com.telbeno.cabinet.fsm
 
         public void DispatchEventInStates(CabinetStateEventType type, object data, Guid id)
         {
-            CabinetStateEvent evt = new CabinetStateEvent(type, data, id);
-            DispatchInAllStates(evt);
+            DispatchInAllStates(new CabinetStateEvent(type, data, id));
         }
 
         /// <summary>

@@ -35,8 +35,7 @@ namespace com.telbeno.cabinet.fsm
             // Events sent before any state is set are dropped, not queued.
             if (base.currentState != null)
             {
-                GameStateEvent item = new GameStateEvent(type, data);
-                gameEvents.Enqueue(item);
+                gameEvents.Enqueue(new GameStateEvent(type, data));
             }
         }
 

@@ -313,9 +313,7 @@ namespace com.telbeno.cabinet.gamefsm
             response.status = "error";
             response.version = response.command = null;
             
-            var eventObj = new GameStateEvent(GameEventType.GAMEPLAY_NO_CONNECTION_OFFLINE, response);
-            
-            return eventObj;
+            return new GameStateEvent(GameEventType.GAMEPLAY_NO_CONNECTION_OFFLINE, response);
         }
 
         /// <summary>

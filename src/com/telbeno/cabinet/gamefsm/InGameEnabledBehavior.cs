@@ -76,8 +76,7 @@ namespace com.telbeno.cabinet.gamefsm
                     break;
 
                 case GameEventType.PLAY_BUTTON_PRESSED_CLIENT:
-                    var dataWager = (KeyValuePair<int, String>) gameEvent.Data;                    
-                    currentWager = dataWager;
+                    currentWager = (KeyValuePair<int, String>) gameEvent.Data;
 
                     break;
 

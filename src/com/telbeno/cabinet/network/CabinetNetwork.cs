@@ -455,10 +455,9 @@ namespace com.telbeno.cabinet.network
                 "com.telbeno.common.messages.nd.GenericNotification"
             });
             // Returns the Guid produced by CALL for this activate request.
-            var activate_GUID = networkManager.CALL<ResponseWithAnswer<ActivateAnswer>>(
+            return networkManager.CALL<ResponseWithAnswer<ActivateAnswer>>(
                 SERVER_ENDPOINT, ACTIVATE_ROUTE, null, null, null, Jsonable.asJson(data),
                     2, 5000, 100000);
-            return activate_GUID;
         }
 
         public void processRequests()

@@ -70,8 +70,7 @@ namespace com.telbeno.cabinet.network {
             JsonNode jticket = gamePlayResultsAnswer.ticket;
             // Requires ticket to hold {"ticket":{"id":n}}. A missing level throws
             // NullReferenceException, and a non-integer id throws on the cast.
-            var meta = jticket["ticket"]["id"];
-            ticket_id = (int)meta;
+            ticket_id = (int)jticket["ticket"]["id"];
         }
 
         public int ticket_id;

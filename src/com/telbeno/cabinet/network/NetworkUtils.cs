@@ -185,9 +185,7 @@ namespace com.telbeno.cabinet.network
             var httpClient = new HttpClient();
             var form = new MultipartFormDataContent();
             form.Add(new StreamContent(stream), "file");
-            var headers = form.Headers;
-            var contentType = new MediaTypeHeaderValue("application/zip");
-            headers.ContentType = contentType;
+            form.Headers.ContentType = new MediaTypeHeaderValue("application/zip");
 
             var response = await httpClient.PostAsync(url, form);
             
