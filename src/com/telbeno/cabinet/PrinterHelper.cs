@@ -126,22 +126,22 @@ namespace com.telbeno.cabinet {
 
             TicketLayout layout = TicketLayout.FULL_PAPER;
 
-            var print = createTicket (ticketType, layout, barcode, amount);
+            var ticket = createTicket (ticketType, layout, barcode, amount);
             // creditsToAdd is added after createTicket, so the stored amount includes it, e.g.
             // 2500 + 100 = 2600.
-            print.amountInCents = print.amountInCents + creditsToAdd;
+            ticket.amountInCents = ticket.amountInCents + creditsToAdd;
             // The type-specific slot keeps its own copy and unconfirmed flag, so
             // checkAndUpdatePendingTicket can bring it back into lastTicketPrinted later.
             if (ticketType == TicketType.CASHOUT) {
 
-                Cabinet.model.lastCashoutTicketPrinted.Value = print;
+                Cabinet.model.lastCashoutTicketPrinted.Value = ticket;
                 Cabinet.model.lastCashoutTicketPrintedConfirmedInServer.Value = false;
             } else {
 
-                Cabinet.model.lastJackpotTicketPrinted.Value = print;
+                Cabinet.model.lastJackpotTicketPrinted.Value = ticket;
                 Cabinet.model.lastJackpotTicketPrintedConfirmedInServer.Value = false;
             }
-            Cabinet.model.lastTicketPrinted.Value = print;
+            Cabinet.model.lastTicketPrinted.Value = ticket;
             Cabinet.model.lastTicketPrintedConfirmedInServer.Value = false;
             return true;
         }

@@ -140,13 +140,13 @@ namespace com.telbeno.cabinet
             try
             {
                 var newBillAcceptorStatus = Cabinet.HAL.billacceptor.status();
-                var stacker = isWaitingStackConfirmation();
+                var waitingStackConfirmation = isWaitingStackConfirmation();
                 // A change in the stack-confirmation flag alone is enough to send a new status.
-                if (lastBillAcceptorStatus != newBillAcceptorStatus || billStackedNotConfirmedInServer != stacker)
+                if (lastBillAcceptorStatus != newBillAcceptorStatus || billStackedNotConfirmedInServer != waitingStackConfirmation)
                 {
                     dirty = true;
                     lastBillAcceptorStatus = newBillAcceptorStatus;
-                    billStackedNotConfirmedInServer = stacker;
+                    billStackedNotConfirmedInServer = waitingStackConfirmation;
                 }
             }
             catch (System.Exception)

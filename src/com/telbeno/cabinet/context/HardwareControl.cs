@@ -167,8 +167,8 @@ namespace com.telbeno.cabinet.context {
         //UTILS TO SET CONTROL PARAMS DURING **EvaluateContexts** EXECUTION **
 
         private void buttons(params ButtonAction[] activelist) {
-            for (int a = 0; a < activelist.Length; a++) {
-                activeButtons.Add(activelist[a]);
+            for (int i = 0; i < activelist.Length; i++) {
+                activeButtons.Add(activelist[i]);
             }
         }
 

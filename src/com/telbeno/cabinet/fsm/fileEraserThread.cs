@@ -17,7 +17,7 @@ namespace com.telbeno.cabinet.fsm
         private static readonly ILog logger = LoggerFactory.getLogger(typeof(FileEraserThread));
         private bool running = false;
         public static FileEraserThread instance = new FileEraserThread();
-        Thread fileRouterThread;
+        Thread eraserThread;
         /// <summary>
         /// 5 * 60 * 1000 = 300000 ms, i.e. five minutes between passes.
         /// </summary>
@@ -33,9 +33,9 @@ namespace com.telbeno.cabinet.fsm
             if (!running)
             {
                 running = true;
-                fileRouterThread = new Thread(Run);
-                fileRouterThread.IsBackground = true;
-                fileRouterThread.Start();
+                eraserThread = new Thread(Run);
+                eraserThread.IsBackground = true;
+                eraserThread.Start();
             }
         }
 
@@ -76,13 +76,13 @@ namespace com.telbeno.cabinet.fsm
                 // Folders in use are removed before counting, so the 25 newest of the remaining
                 // folders are kept. A failed delete is skipped and tried again on the next pass.
                 foreach (
-                    var logDir in
+                    var recallDir in
                     (from p in userDirectories.Select(x => Path.GetFullPath(x)).Except(screenshotsInUse.Select(x => Path.GetFullPath(x))).ToArray() select new DirectoryInfo(p))
                         .OrderByDescending(d => d.LastWriteTime).Skip(25))
                 {
                     try
                     {
-                        logDir.Delete(true);
+                        recallDir.Delete(true);
                     }
                     catch (Exception)
                     {

@@ -71,18 +71,18 @@ namespace com.telbeno.cabinet.gamefsm
                 if (Cabinet.status.playStarted)
                 {
                     Cabinet.status.inGame = true;
-                    GamePlayResultsAnswer mResults = (GamePlayResultsAnswer) data;
+                    GamePlayResultsAnswer gamePlayResults = (GamePlayResultsAnswer) data;
                     // Any jackpot ticket count above zero locks the jackpot. exitGame later routes
                     // to JACKPOT_ERROR ahead of a drop.
-                    Cabinet.model.jackpotLocked = mResults.print_jackpot_ticket > 0;
+                    Cabinet.model.jackpotLocked = gamePlayResults.print_jackpot_ticket > 0;
 
-                    int ticketId = (int) mResults.ticket["ticket"]["id"];
+                    int ticketId = (int) gamePlayResults.ticket["ticket"]["id"];
                     // total_prize is read as an int before widening to long, so a prize above int
                     // range throws here.
-                    string prize = MoneyUtils.centsToDollarString((long) (int) mResults.ticket["ticket"]["total_prize"]);
-                    var msg = String.Format("TICKET ARRIVED FROM SERVER GAMEID: {0} ID: {1}  PRIZE: {2}", mResults.game_id, ticketId, prize);
+                    string prize = MoneyUtils.centsToDollarString((long) (int) gamePlayResults.ticket["ticket"]["total_prize"]);
+                    var msg = String.Format("TICKET ARRIVED FROM SERVER GAMEID: {0} ID: {1}  PRIZE: {2}", gamePlayResults.game_id, ticketId, prize);
                     LogHelper.saveHistoricalLog(msg);
-                    Cabinet.gameEvents.dispatch(GameEventType.GAMEPLAY_STARTED, mResults);
+                    Cabinet.gameEvents.dispatch(GameEventType.GAMEPLAY_STARTED, gamePlayResults);
                     Cabinet.gameFSM.transition(GameState.BASE_GAME_PLAYING);
                 }
                 break ;

@@ -67,7 +67,7 @@ namespace com.telbeno.cabinet.gamefsm
         {
             handlePixEvents(gameEvent);
             handleImmediateGameEvents(gameEvent);
-            CabinetDisableReason data;
+            CabinetDisableReason disableReason;
             switch (gameEvent.EventType)
             {
                
@@ -81,13 +81,13 @@ namespace com.telbeno.cabinet.gamefsm
                     break;
 
                 case GameEventType.DISABLE_CABINET:
-                    data = (CabinetDisableReason) gameEvent.Data;
+                    disableReason = (CabinetDisableReason) gameEvent.Data;
                     inputEnabled = false;
                     // Disables at once when idle, or when waiting on the server with an OFFLINE
                     // reason. Otherwise the disable is deferred to endGameplay through
                     // willDisable.
                     if (currentState == GameCurrentState.IDLE || (currentState == GameCurrentState.WAITING_SERVER &&
-                                                                  data.message == CabinetErrorReason.OFFLINE))
+                                                                  disableReason.message == CabinetErrorReason.OFFLINE))
                     {
                         disabled = true;
                     }
