@@ -213,7 +213,7 @@ namespace com.telbeno.cabinet.fsm
                             PixAuthAnswer PixAuthData = (PixAuthAnswer)stateEvent.Data;
                             // An error of 0 means success. Any other value uninstalls Pix, but the
                             // balance request below is still sent.
-                            if (PixAuthData.error == 0)
+                            if (PixAuthData.error == (int)PixErrors.NO_ERROR)
                             {
                                 Cabinet.model.pixToken = PixAuthData.token;
                                 Cabinet.model.pixKeepAliveInterval = PixAuthData.keepinterval;
