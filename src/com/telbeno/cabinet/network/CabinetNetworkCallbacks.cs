@@ -125,7 +125,7 @@ namespace com.telbeno.cabinet.network
                     // not from the reply. The security key, site, installation id and website URL
                     // come from the reply.
                     Cabinet.model.serial_number.Value = Cabinet.model.currentEnrollmentBeingProcessed.serial_number;
-                    Cabinet.model.harddiskManufacturerSerial.Value = SystemUtil.getHardDiskSerial(); // obtaining it as close to the enrollment call as possible (NOC-3491)
+                    Cabinet.model.harddiskManufacturerSerial.Value = SystemUtil.getHardDiskSerial(); // obtaining it as close to the enrollment call as possible
                     Cabinet.model.alias.Value = Cabinet.model.currentEnrollmentBeingProcessed.alias;
                     Cabinet.model.security_key.Value = answer.security_key;
                     Cabinet.model.id_site = answer.id_site;
