@@ -24,11 +24,11 @@ namespace com.telbeno.cabinet.events
                 // others without breaking this loop.
                 List<Action<IOEvent>> eventCallbacksCopy = eventCallbacks.GetRange(0, eventCallbacks.Count);
 
-                foreach (var e in eventCallbacksCopy)
+                foreach (var callback in eventCallbacksCopy)
                 {
                     try
                     {
-                        e(ioEvent);
+                        callback(ioEvent);
                     }
                     catch (SecurityException exception)
                     {

@@ -55,7 +55,7 @@ namespace com.telbeno.cabinet.gamefsm
         /// goes to DOWNLOAD_BUNDLE. It is set to 5 min on entry, or 1 min while allowed games are
         /// still uncached.
         /// </summary>
-        private DateTime newGameCheckIntervalInSeconds;
+        private DateTime nextGameCheckTime;
 
         public override void onStateEnter()
         {
@@ -72,7 +72,7 @@ namespace com.telbeno.cabinet.gamefsm
             OnLobbyLoaded();
 
             LogHelper.saveHistoricalLog("ENTERED LOBBY");
-            newGameCheckIntervalInSeconds = DateTime.Now.AddSeconds(DEFAULT_GAME_CHECK_INTERVAL_IN_SECONDS);
+            nextGameCheckTime = DateTime.Now.AddSeconds(DEFAULT_GAME_CHECK_INTERVAL_IN_SECONDS);
 
             SystemInfoLogger.instance.updateInfo();
         }
@@ -115,11 +115,11 @@ namespace com.telbeno.cabinet.gamefsm
 
         public override void onStateUpdate(float deltaTime)
         {
-            if (DateTime.Now > newGameCheckIntervalInSeconds)
+            if (DateTime.Now > nextGameCheckTime)
             {
                 // The deadline is moved forward before the transition, so the check cannot fire
                 // again on the next frame.
-                newGameCheckIntervalInSeconds = DateTime.Now.AddSeconds(DEFAULT_GAME_CHECK_INTERVAL_IN_SECONDS);
+                nextGameCheckTime = DateTime.Now.AddSeconds(DEFAULT_GAME_CHECK_INTERVAL_IN_SECONDS);
                 Cabinet.gameFSM.transition(GameState.DOWNLOAD_BUNDLE);
             }
 
@@ -334,7 +334,7 @@ namespace com.telbeno.cabinet.gamefsm
             GamePrepareBundlesBehavior.CurrentDownloadMode = GamePrepareBundlesBehavior.DownloadMode.LOBBY_WITH_CACHED_BUNDLES;
             // If any allowed game is still uncached, the next download check comes after 1 min
             // instead of 5 min.
-            newGameCheckIntervalInSeconds = DateTime.Now.AddSeconds(
+            nextGameCheckTime = DateTime.Now.AddSeconds(
                 gamesPendingCaching ? PENDING_GAME_CHECK_INTERVAL_IN_SECONDS : DEFAULT_GAME_CHECK_INTERVAL_IN_SECONDS);
 
             DoUpdateLobbyInformationAndIcons(GameTerminal.Instance.lobbyInfo, currentAvailableGames);

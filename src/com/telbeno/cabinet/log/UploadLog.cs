@@ -325,8 +325,8 @@ public class UploadLog : MonoBehaviour
             return null;
         }
 
-        var dirInfo = Directory.GetFiles(ramClearDir);
-        return dirInfo.OrderBy(dir => File.GetCreationTime(dir)).LastOrDefault();
+        var files = Directory.GetFiles(ramClearDir);
+        return files.OrderBy(file => File.GetCreationTime(file)).LastOrDefault();
     }
 
     /// <summary>
@@ -340,9 +340,9 @@ public class UploadLog : MonoBehaviour
             return null;
         }
 
-        var dirInfo = Directory.GetDirectories(ramClearDir);
+        var directories = Directory.GetDirectories(ramClearDir);
 
-        return dirInfo.OrderBy(dir => Directory.GetCreationTime(dir)).LastOrDefault();
+        return directories.OrderBy(dir => Directory.GetCreationTime(dir)).LastOrDefault();
     }
 
     /// <summary>
