@@ -40,31 +40,31 @@ namespace com.telbeno.cabinet.network
             // The first pass sizes the array exactly, so {"A":[g1,g2],"B":[g3]} gives 3 slots.
             // Both passes must walk the same unchanged dictionary, or the fill overruns or leaves
             // null slots. With no games the array is empty, not null.
-            int cont = 0;
+            int meterCount = 0;
             foreach (KeyValuePair<string, List<string>> games in gamesMeters)
             {
-                cont += games.Value.Count;
+                meterCount += games.Value.Count;
             }
 
-            gamesTotal.gameMeters = new GameMeter[cont];
-            int count = 0;
+            gamesTotal.gameMeters = new GameMeter[meterCount];
+            int meterIndex = 0;
             foreach (KeyValuePair<string, List<string>> games in gamesMeters)
             {
                 string gameName = games.Key;
-                foreach (string game in games.Value)
+                foreach (string gameId in games.Value)
                 {
                     GameMeter gameMeter = new GameMeter()
                     {
-                        countGamesPlayed = meterAPI.getGameMeter(gameName, game, SecureStorageKey.GAME_METER_COUNT_PLAYED),
-                        valueGamesPlayed = meterAPI.getGameMeter(gameName, game, SecureStorageKey.GAME_METER_VALUE_PLAYED),
-                        countGamesWon    = meterAPI.getGameMeter(gameName, game, SecureStorageKey.GAME_METER_COUNT_WON),
-                        valueGamesWon    = meterAPI.getGameMeter(gameName, game, SecureStorageKey.GAME_METER_VALUE_WON),
+                        countGamesPlayed = meterAPI.getGameMeter(gameName, gameId, SecureStorageKey.GAME_METER_COUNT_PLAYED),
+                        valueGamesPlayed = meterAPI.getGameMeter(gameName, gameId, SecureStorageKey.GAME_METER_VALUE_PLAYED),
+                        countGamesWon    = meterAPI.getGameMeter(gameName, gameId, SecureStorageKey.GAME_METER_COUNT_WON),
+                        valueGamesWon    = meterAPI.getGameMeter(gameName, gameId, SecureStorageKey.GAME_METER_VALUE_WON),
                         gameName         = gameName,
-                        game_id          = game
+                        game_id          = gameId
                     };
 
-                    gamesTotal.gameMeters[count] = gameMeter;
-                    count++;
+                    gamesTotal.gameMeters[meterIndex] = gameMeter;
+                    meterIndex++;
                 }
             }
 
