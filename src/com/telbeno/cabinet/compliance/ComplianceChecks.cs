@@ -92,7 +92,7 @@ namespace com.telbeno.cabinet.compliance
 
         public static void goToInvalidChecksumState(string expectedChecksum, string fileChecksum)
         {
-            InvalidChecksumError item = new InvalidChecksumError(expectedChecksum, fileChecksum);
+            InvalidChecksumError error = new InvalidChecksumError(expectedChecksum, fileChecksum);
             // If storage or the audit log fails, the error is only logged, and the invalid state
             // below still follows.
             try
@@ -103,7 +103,7 @@ namespace com.telbeno.cabinet.compliance
                 
                 AuditLog auditLog = new AuditLog();
                 auditLog.initialize(storage);
-                auditLog.auditLogInvalidChecksum(item);
+                auditLog.auditLogInvalidChecksum(error);
                 ((HALInterface)storage).detach(false);
             }
             catch (Exception ex)

@@ -51,8 +51,8 @@ namespace com.telbeno.cabinet.gamerecall
             var withoutPath = splitted[splitted.Length - 1];
             var withoutPng = withoutPath.Split('-');
             var millisStr = withoutPng[0].Split('.')[0];
-            var millis = long.TryParse(millisStr, out var textMillis);
-            return MillisToDateTime(textMillis);
+            var parsed = long.TryParse(millisStr, out var millis);
+            return MillisToDateTime(millis);
         }
 
         public static string GetImageId(string path)

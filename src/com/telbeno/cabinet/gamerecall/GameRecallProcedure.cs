@@ -62,9 +62,9 @@ namespace com.telbeno.cabinet.gamerecall
             const string sPath = "Software\\Microsoft\\DirectX\\UserGpuPreferences";
             var key = Registry.CurrentUser.OpenSubKey(sPath, true);
             if (key == null) key = Registry.CurrentUser.CreateSubKey(sPath);
-            var value = Process.GetCurrentProcess().MainModule.FileName;
-            const string keyValue1 = "GpuPreference = 2;";
-            key.SetValue(value, keyValue1);
+            var exePath = Process.GetCurrentProcess().MainModule.FileName;
+            const string gpuPreference = "GpuPreference = 2;";
+            key.SetValue(exePath, gpuPreference);
             key.Close();
         }
 
@@ -176,12 +176,12 @@ namespace com.telbeno.cabinet.gamerecall
                             {
                                 // screenshotCounter is read when this callback runs, after the
                                 // increment above.
-                                var cameraPath = ts.ToString() + "." + screenshotCounter + "." + context + ".videodeck.jpg";
-                                var path2 = Path.Combine(gameRecallDirectory, cameraPath);
+                                var videoDeckFileName = ts.ToString() + "." + screenshotCounter + "." + context + ".videodeck.jpg";
+                                var videoDeckPath = Path.Combine(gameRecallDirectory, videoDeckFileName);
                                 CameraScreenshotCapture.instance.captureScreenshot(CameraScreenshotCapture.CameraType.VIDEODECK,
                                     320,
                                     200,
-                                    path2,
+                                    videoDeckPath,
                                     () =>
                                     {
                                         Cabinet.gameEvents.dispatch(GameEventType.cabinet_update_gamerecallevent, gRecall);
