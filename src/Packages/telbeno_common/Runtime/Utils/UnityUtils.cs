@@ -101,13 +101,12 @@ namespace Packages.telbeno_common.Runtime.Utils
         private static string formatdebuglog(byte[] currentState, byte[] type, byte[] classname, Enum category, object[] data)
         {
             var dataStr = string.Join("", data);
-            string formated = "["+
+            return "["+
                 "<color=cyan>"     + str( type,         5) +  "</color>" +
                 "|<color=fuchsia>" + str( currentState, 17) +  "</color>" +
                 "|<color=lime>"    + str( classname,    17) +  "</color>" +
                 "|<color=lightblue>" + StringUtil.padStringToSize(17, category.ToString()) + "</color>" +
                 "]<color=yellow> " + dataStr + "</color>";
-            return formated;
         }
         private static string str(byte[] bytes, int size)
         {
@@ -118,9 +117,7 @@ namespace Packages.telbeno_common.Runtime.Utils
         {
             // Appends ".unity" to form the Addressables key. activateOnLoad is false, so the
             // caller must activate the returned scene. 100 is the load priority.
-            var op = Addressables.LoadSceneAsync(sceneName + ".unity", loadSceneMode, false, 100);
-
-            return op;
+            return Addressables.LoadSceneAsync(sceneName + ".unity", loadSceneMode, false, 100);
         }
 
         public static void LoadScene(string sceneName, LoadSceneMode loadSceneMode)

@@ -16,8 +16,7 @@ namespace com.telbeno.cabinet.gamerecall
         /// </summary>
         public static string GetFolderById(Guid id)
         {
-            var list = GetFolderList();
-            var folders = new List<String>(list);
+            var folders = new List<String>(GetFolderList());
             folders = folders.FindAll(d=> d.Contains(id.ToString()));
             
             if(folders.Count == 0)
