@@ -214,14 +214,14 @@ namespace com.telbeno.cabinet {
             }
 
             if (ticket.type == TicketType.CASHOUT && Cabinet.model.lastCashoutTicketPrinted.Value != null && Cabinet.model.lastCashoutTicketPrinted.Value.barcode == ticket.barcode) {
-                var print = Cabinet.model.lastCashoutTicketPrinted.Value;
+                var cashoutTicket = Cabinet.model.lastCashoutTicketPrinted.Value;
                 // Assigned back to the slot so the change goes through the Value setter.
-                print.reprint = true;
-                Cabinet.model.lastCashoutTicketPrinted.Value = print;
+                cashoutTicket.reprint = true;
+                Cabinet.model.lastCashoutTicketPrinted.Value = cashoutTicket;
             } else if (ticket.type == TicketType.JACKPOT && Cabinet.model.lastJackpotTicketPrinted.Value != null && Cabinet.model.lastJackpotTicketPrinted.Value.barcode == ticket.barcode) {
-                var print = Cabinet.model.lastJackpotTicketPrinted.Value;
-                print.reprint = true;
-                Cabinet.model.lastJackpotTicketPrinted.Value = print;
+                var jackpotTicket = Cabinet.model.lastJackpotTicketPrinted.Value;
+                jackpotTicket.reprint = true;
+                Cabinet.model.lastJackpotTicketPrinted.Value = jackpotTicket;
             }
             ticket.reprint = true;
             Cabinet.model.lastTicketPrinted.Value = ticket;

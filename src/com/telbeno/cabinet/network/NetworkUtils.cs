@@ -485,8 +485,8 @@ namespace com.telbeno.cabinet.network
                         outputCallback("");
                         // Speed is in bits per second. Integer division truncates before
                         // formatting, so 100,000,000 prints "100.0" and 2,500,000 prints "2.0".
-                        long num = networkInterface.Speed / 1000000L;
-                        outputCallback("Network interface speed: " + num.ToString("0.0") + "Mbps ");
+                        long speedMbps = networkInterface.Speed / 1000000L;
+                        outputCallback("Network interface speed: " + speedMbps.ToString("0.0") + "Mbps ");
                         outputCallback("Interface description: " + networkInterface.Description);
                         outputCallback("Does this interface only receive data packets: " + networkInterface.IsReceiveOnly.ToString());
                         outputCallback("The number of bytes received by this interface: " + networkInterface.GetIPv4Statistics().BytesReceived.ToString());
