@@ -218,19 +218,19 @@ namespace com.telbeno.cabinet.fsm
                     lastBillAcceptorEnabledState = Cabinet.FSM.currentStateName;
                     break;
                 case IOEventType.BILLACCEPTOR_STACKED:
-                    this.stackedBillState ();    
+                    this.markBillStateAsStacked ();    
                     break;
                 // Items reported as stacked at power-up mark the current bill state Stacked, like
                 // a normal stack.
                 case IOEventType.BILLACCEPTOR_BILL_IN_STACKER: 
                 case IOEventType.BILLACCEPTOR_VOUCHER_IN_STACKER:
                     logger.DEBUG (LogCategory.HAL, "Bill or voucher was stacked during power up");
-                    this.stackedBillState ();
+                    this.markBillStateAsStacked ();
                     break;
                 // The drivers report a returned bill with no data (only the simulator sends its
                 // amount, which nothing here uses).
                 case IOEventType.BILLACCEPTOR_BILL_IN_RETURN:
-                    this.stackedBillState ();    
+                    this.markBillStateAsStacked ();    
                     break;
                 case IOEventType.TICKETPRINTER_SUCCESS: 
                     PrinterHelper.updateSuccessPrintStats ();
@@ -255,7 +255,7 @@ namespace com.telbeno.cabinet.fsm
         /// The bill state is written back through Value, so the change goes through its setter
         /// rather than only mutating the held object.
         /// </summary>
-        private void stackedBillState() {
+        private void markBillStateAsStacked() {
             BillState billState = Cabinet.model.currentBillState.Value;
             billState.status = BillState.BillStateStatus.STACKED;
             Cabinet.model.currentBillState.Value = billState;
