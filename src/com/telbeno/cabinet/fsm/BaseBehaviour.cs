@@ -403,8 +403,8 @@ namespace com.telbeno.cabinet.fsm
                 // event. Otherwise the amount credited is the one the insert confirmation stored
                 // in the bill state.
                 case CabinetStateEventType.VOUCHER_STACKED_CONFIRMATION_SUCCEDEED: 
-                    BillState voucherState2 = Cabinet.model.currentBillState.Value;
-                    if (voucherState2.status == BillState.BillStateStatus.RETURNED) 
+                    BillState stackedVoucherState = Cabinet.model.currentBillState.Value;
+                    if (stackedVoucherState.status == BillState.BillStateStatus.RETURNED) 
                     {
                         Cabinet.model.cashinStartTime = null;
 
@@ -415,9 +415,9 @@ namespace com.telbeno.cabinet.fsm
                         break; 
                     }
 
-                    int amount2 = voucherState2.amount; 
-                    this.cashinWasSuccessfull (amount2);
-                    LogHelper.addVoucherStackedLog (amount2);
+                    int stackedVoucherAmount = stackedVoucherState.amount; 
+                    this.cashinWasSuccessfull (stackedVoucherAmount);
+                    LogHelper.addVoucherStackedLog (stackedVoucherAmount);
                     Cabinet.model.resetBillState ();
                     break; 
                 case CabinetStateEventType.VOUCHER_STACKED_CONFIRMATION_FAILED: 
