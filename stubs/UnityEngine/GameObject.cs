@@ -222,9 +222,9 @@ namespace UnityEngine
             foreach (Component c in source.components)
             {
                 if (c.destroyed) continue;
-                Component cc = c.CloneFor(copy);
-                copy.components.Add(cc);
-                map[c] = cc;
+                Component componentCopy = c.CloneFor(copy);
+                copy.components.Add(componentCopy);
+                map[c] = componentCopy;
             }
             foreach (Transform child in source.transform.children)
             {
