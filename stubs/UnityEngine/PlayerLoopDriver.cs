@@ -346,10 +346,10 @@ namespace UnityEngine
                     Stop(c);
                     continue;
                 }
-                bool go;
+                bool isReady;
                 try
                 {
-                    go = ready(c);
+                    isReady = ready(c);
                 }
                 catch (Exception e)
                 {
@@ -357,7 +357,7 @@ namespace UnityEngine
                     Stop(c);
                     continue;
                 }
-                if (go) Advance(c);
+                if (isReady) Advance(c);
             }
         }
     }
