@@ -184,39 +184,39 @@ state                   what the cabinet has set on each device";
             Console.WriteLine("   (not a message of this device)");
         }
 
-        static void Typed(string[] word)
+        static void Typed(string[] words)
         {
-            if (word.Length == 0) return;
-            string arg = word.Length > 1 ? word[1] : null;
-            switch (word[0])
+            if (words.Length == 0) return;
+            string arg = words.Length > 1 ? words[1] : null;
+            switch (words[0])
             {
                 case "bill":
                 case "voucher":
                     if (!connected.Contains("billacceptor")) break;
-                    if (!long.TryParse(arg, out long value)) { Console.WriteLine("   " + word[0] + " <number>"); return; }
+                    if (!long.TryParse(arg, out long value)) { Console.WriteLine("   " + words[0] + " <number>"); return; }
                     if (escrowKind != null) { Console.WriteLine("   a " + escrowKind + " is already in escrow"); return; }
                     if (!billEnabled)
                     {
                         // A disabled acceptor takes nothing in: it rejects what is inserted.
-                        Console.WriteLine("   " + word[0] + " refused: the acceptor is disabled");
+                        Console.WriteLine("   " + words[0] + " refused: the acceptor is disabled");
                         BillStatus("REJECTING");
                         Send("billacceptor", "rejecting");
                         Send("billacceptor", "rejected");
                         BillStatus("DISABLED");
                         return;
                     }
-                    escrowKind = word[0];
+                    escrowKind = words[0];
                     escrowValue = value;
                     Send("billacceptor", "accepting");
                     BillStatus("ESCROW");
-                    Send("billacceptor", word[0] == "bill" ? "escrow" : "voucher_escrow", arg);
+                    Send("billacceptor", words[0] == "bill" ? "escrow" : "voucher_escrow", arg);
                     return;
                 case "open":
                 case "close":
                     if (!connected.Contains("door")) break;
                     if (arg == null || !doors.ContainsKey(arg)) { Console.WriteLine("   doors: " + string.Join(", ", doors.Keys)); return; }
-                    if (doors[arg] == (word[0] == "open")) { Console.WriteLine("   already " + (doors[arg] ? "open" : "closed")); return; }
-                    doors[arg] = word[0] == "open";
+                    if (doors[arg] == (words[0] == "open")) { Console.WriteLine("   already " + (doors[arg] ? "open" : "closed")); return; }
+                    doors[arg] = words[0] == "open";
                     Send("door", doors[arg] ? "door_open" : "door_closed", arg.ToLower());
                     return;
                 case "press":
@@ -224,14 +224,14 @@ state                   what the cabinet has set on each device";
                     if (!connected.Contains("buttons")) break;
                     string button = buttons.Keys.FirstOrDefault(b => string.Equals(b, arg, StringComparison.OrdinalIgnoreCase));
                     if (button == null) { Console.WriteLine("   buttons: " + string.Join(", ", buttons.Keys)); return; }
-                    if (buttons[button] == (word[0] == "press")) { Console.WriteLine("   already " + (buttons[button] ? "pressed" : "released")); return; }
+                    if (buttons[button] == (words[0] == "press")) { Console.WriteLine("   already " + (buttons[button] ? "pressed" : "released")); return; }
                     // The device sends the same message for both: each one toggles the button.
-                    buttons[button] = word[0] == "press";
+                    buttons[button] = words[0] == "press";
                     Send("buttons", "btnChanged", button);
                     return;
                 case "battery":
                     if (!connected.Contains("events")) break;
-                    string state = word.Length > 2 ? word[2].ToLower() : null;
+                    string state = words.Length > 2 ? words[2].ToLower() : null;
                     if (arg == null || !batteries.ContainsKey(arg) || (state != "ok" && state != "low")) { Console.WriteLine("   battery <number> ok|low; batteries: " + string.Join(", ", batteries.Keys)); return; }
                     batteries[arg] = state.ToUpper();
                     Send("events", "battery_status", arg, (state == "ok").ToString().ToLower());
@@ -239,7 +239,7 @@ state                   what the cabinet has set on each device";
                 case "powerfail":
                 case "reset":
                     if (!connected.Contains("events")) break;
-                    Send("events", word[0]);
+                    Send("events", words[0]);
                     return;
                 case "state":
                     Console.WriteLine("   connected: " + string.Join(", ", connected));
