@@ -103,8 +103,8 @@ namespace Program.Tests.Cabinet
                 string body = new System.IO.StreamReader(context.Request.InputStream).ReadToEnd();
                 string path = context.Request.Url.AbsolutePath;
                 Requests.Enqueue(context.Request.HttpMethod + " " + path + " " + body);
-                string pt = path.StartsWith("/pt") ? path.Substring(3) : path;
-                var reply = Replies.Where(r => pt.StartsWith(r.Key)).Select(r => r.Value).FirstOrDefault();
+                string unprefixed = path.StartsWith("/pt") ? path.Substring(3) : path;
+                var reply = Replies.Where(r => unprefixed.StartsWith(r.Key)).Select(r => r.Value).FirstOrDefault();
                 byte[] bytes = Encoding.UTF8.GetBytes(reply ?? "failure");
                 context.Response.StatusCode = reply != null ? 200 : 500;
                 context.Response.ContentType = "application/json";
