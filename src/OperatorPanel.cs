@@ -9,7 +9,7 @@ using System;
 public class OperatorPanel : MonoBehaviour
 {
     public Action<bool> exitAction;
-    protected readonly ILog vr = LoggerFactory.getLogger(typeof(OperatorPanel));
+    protected readonly ILog logger = LoggerFactory.getLogger(typeof(OperatorPanel));
     /// <summary>
     /// activeSelf ignores parents, so a panel under an inactive parent still reports active.
     /// </summary>
@@ -23,7 +23,7 @@ public class OperatorPanel : MonoBehaviour
         // The log is written only on a real state change. SetActive always runs.
         if (!IsActive)
         {
-            vr.DEBUG(LogCategory.OPERATORMENU, "Operator panel ENABLED " + this.gameObject.name);
+            logger.DEBUG(LogCategory.OPERATORMENU, "Operator panel ENABLED " + this.gameObject.name);
         }
         this.gameObject.SetActive(true);
     }
@@ -36,7 +36,7 @@ public class OperatorPanel : MonoBehaviour
     {
         if (!IsActive)
         {
-            vr.DEBUG(LogCategory.OPERATORMENU, "Operator panel ENABLED " + this.gameObject.name);
+            logger.DEBUG(LogCategory.OPERATORMENU, "Operator panel ENABLED " + this.gameObject.name);
         }
         this.gameObject.SetActive(true);
     }
@@ -49,7 +49,7 @@ public class OperatorPanel : MonoBehaviour
     {
         if (IsActive)
         {
-            vr.DEBUG(LogCategory.OPERATORMENU, "Operator panel DISABLED " + this.gameObject.name);
+            logger.DEBUG(LogCategory.OPERATORMENU, "Operator panel DISABLED " + this.gameObject.name);
         }
         this.gameObject.SetActive(false);
     }
