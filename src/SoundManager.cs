@@ -728,7 +728,7 @@ public class SoundManager : Singleton<SoundManager>
         PauseTrack(TrackSource.isPlaying, 0.1f, RestoreStoredTrackClip);
     }
 
-    public void PauseTrack(bool nature, float fadeDuration, Action executeOnFinish = null)
+    public void PauseTrack(bool pause, float fadeDuration, Action executeOnFinish = null)
     {
         if (TrackSource == null)
         {
@@ -742,12 +742,12 @@ public class SoundManager : Singleton<SoundManager>
 
         // A true value pauses and saves the current volume; false resumes to the saved volume.
         // Before any pause the saved volume is 0, so resuming then fades to silence.
-        if (nature)
+        if (pause)
         {
             TrackVolumeBeforePause = TrackVolume;
         }
 
-        float target = nature
+        float target = pause
             ? 0
             : TrackVolumeBeforePause;
 
