@@ -340,7 +340,7 @@ public class WFD_QuickCashController : BonusBase
 
     private IEnumerator SetWinningAmount_Routine(List<WFD_QuickCashSymbol> symbols, Action onComplete = null)
     {
-        var t = new List<Tweener>();
+        var bangUpTweens = new List<Tweener>();
         zapCustomAudioClip?.Play();
         for (int i = 0; i < symbols.Count; i++)
         {
@@ -349,12 +349,12 @@ public class WFD_QuickCashController : BonusBase
             // bangUpTexts.Length.
             bangUpTexts[i].gameObject.SetActive(true);
             bangUpTexts[i].transform.position = symbol.transform.position;
-            t.Add(bangUpTexts[i].transform.DOMove(WinTextAnchor.position, moveTextDuration));
+            bangUpTweens.Add(bangUpTexts[i].transform.DOMove(WinTextAnchor.position, moveTextDuration));
         }
 
         // All tweens start together, so waiting on each in turn takes about one moveTextDuration
         // in total.
-        foreach (var tween in t)
+        foreach (var tween in bangUpTweens)
         {
             yield return tween.WaitForCompletion();
         }
