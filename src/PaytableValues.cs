@@ -225,16 +225,16 @@ public class PaytableValues
                 if (matches == null)
                     continue;
 
-                int[] tmatches = JsonSerializer.Deserialize<int[]>(matches);
-                if (tmatches == null || tmatches.Length == 0)
+                int[] matchIndexes = JsonSerializer.Deserialize<int[]>(matches);
+                if (matchIndexes == null || matchIndexes.Length == 0)
                 {
                     continue;
                 }
-                for (int k = 0; k < tmatches.Length; k++)
+                for (int k = 0; k < matchIndexes.Length; k++)
                 {
                     // If an index appears twice in one entry's matches, that entry's qt is added
                     // twice.
-                    if (tmatches[k] == i)
+                    if (matchIndexes[k] == i)
                     {
                         if(multiplier != null)
                         {
@@ -269,10 +269,10 @@ public class PaytableValues
         serialNumber = gameInfo.input_def["version"].ToString();
 
         // parse prizes
-        float tmp;
-        // If TryGetValue fails, tmp stays 0, so payout becomes 0.
-        gameInfo.input_def["payout"].AsValue().TryGetValue(out tmp);
-        payout = tmp;
+        float parsedPayout;
+        // If TryGetValue fails, parsedPayout stays 0, so payout becomes 0.
+        gameInfo.input_def["payout"].AsValue().TryGetValue(out parsedPayout);
+        payout = parsedPayout;
 
         // The same prizelist feeds both the flare counts and the element winners.
         JsonArray prizelist = gameInfo.input_def["prizelist"].AsArray();
@@ -513,9 +513,9 @@ public class PaytableValues
     /// </summary>
     public (int value, int amout) GetHighestBonusPrizeValuesUsingLinQ(SymbolType type)
     {
-        var f = GetHighestBonusPrizeUsingLinQ(type);
-        if (f != null)
-            return (f.value, f.amount);
+        var highestTicket = GetHighestBonusPrizeUsingLinQ(type);
+        if (highestTicket != null)
+            return (highestTicket.value, highestTicket.amount);
         return (0, 0);
     }
     #endregion
