@@ -53,9 +53,9 @@ public class LogViewerPanel : OperatorPanel
         using (FileStream fs = File.Open(LoggerFactory.currentLogFileName,
             FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
         {
-            byte[] b = new byte[fs.Length];
-            await fs.ReadAsync(b, 0, (int)fs.Length);
-            string[] logs = System.Text.Encoding.UTF8.GetString(b).Split(newLine, StringSplitOptions.None);
+            byte[] fileBytes = new byte[fs.Length];
+            await fs.ReadAsync(fileBytes, 0, (int)fs.Length);
+            string[] logs = System.Text.Encoding.UTF8.GetString(fileBytes).Split(newLine, StringSplitOptions.None);
 
             // After reversing, page 1 starts with the newest line. A trailing newline in the file
             // leaves an empty entry that becomes the first line.
