@@ -565,12 +565,12 @@ public static class PulltabsUtility
 	//Since the tables are random, this result can be slightly different on each roll
 	public static int Ceiling(int prize, int minPartPrize, int[] partsRangeQt, int[] partsRangeMod)
 	{
-		int max1 = (int)Math.Ceiling((double)prize / minPartPrize);
+		int maxParts = (int)Math.Ceiling((double)prize / minPartPrize);
 
-		int ceilingMod1 = GetPartRangeMod(max1, partsRangeQt, partsRangeMod);
+		int partsMod = GetPartRangeMod(maxParts, partsRangeQt, partsRangeMod);
 
-		double aux0 = (int)Math.Ceiling((double)max1 / ceilingMod1);
-		int maxValWorst = (int)(aux0 * ceilingMod1 * minPartPrize);
+		double modGroups = (int)Math.Ceiling((double)maxParts / partsMod);
+		int maxValWorst = (int)(modGroups * partsMod * minPartPrize);
 
 		return maxValWorst;
 
