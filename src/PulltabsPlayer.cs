@@ -116,7 +116,7 @@ public class PulltabsPlayer : MonoBehaviour
     /// </summary>
     public void UpdateLocalGameDefinitions()
     {
-        List<GameDefinition> tmpDefinition = new List<GameDefinition>();
+        List<GameDefinition> definitions = new List<GameDefinition>();
 
         foreach (var paytableValue in ActiveGameData.GetPaytables(true))
         {
@@ -126,10 +126,10 @@ public class PulltabsPlayer : MonoBehaviour
             var def = JsonUtils.fromJson2<GameDefinition>(
                 Resources.Load<TextAsset>("_LocalStorage/GameDefinitions/" + formId)
                     .text);
-            tmpDefinition.Add(def);
+            definitions.Add(def);
         }
 
-        localGameDefinitions = tmpDefinition.ToArray();
+        localGameDefinitions = definitions.ToArray();
 
         logger.PLAYER_INFO(GameLogCategory.DEFINITIONS, "Local GameDefinitions updated for " + ActiveGameName);
     }
