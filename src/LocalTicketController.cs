@@ -807,9 +807,7 @@ public class LocalTicketController : MonoBehaviour
         SampleTicketModel currentTicket = currentDemoModeTicketFeature.tickets[0];
         SkipDemoModeTicketTracker(1);
 
-        string data = PulltabsUtility.Serialize(currentTicket, true, PulltabsUtility.ESerializer.Newtonsoft);
-
-        return data;
+        return PulltabsUtility.Serialize(currentTicket, true, PulltabsUtility.ESerializer.Newtonsoft);
     }
 
     /// <summary>
