@@ -129,8 +129,7 @@ public class PixInScreen : GameTerminalScreen<PixInScreen>
     {
         // This adds a space after the first character, so "X12" becomes "X 12". The formatted text
         // must be non-empty or Insert throws.
-        var result = PulltabsUtility.FormatCash(value, false).Insert(1, " ");
-        return result;
+        return PulltabsUtility.FormatCash(value, false).Insert(1, " ");
     }
 
     private void ClearCurrentValue()
