@@ -570,9 +570,7 @@ public static class PulltabsUtility
 		int partsMod = GetPartRangeMod(maxParts, partsRangeQt, partsRangeMod);
 
 		double modGroups = (int)Math.Ceiling((double)maxParts / partsMod);
-		int maxValWorst = (int)(modGroups * partsMod * minPartPrize);
-
-		return maxValWorst;
+		return (int)(modGroups * partsMod * minPartPrize);
 
 	}
 
