@@ -120,9 +120,7 @@ public class PulltabsPlayer : MonoBehaviour
 
         foreach (var paytableValue in ActiveGameData.GetPaytables(true))
         {
-            PaytableValues pt = paytableValue;
-
-            string formId = pt.FormId;
+            string formId = paytableValue.FormId;
             var def = JsonUtils.fromJson2<GameDefinition>(
                 Resources.Load<TextAsset>("_LocalStorage/GameDefinitions/" + formId)
                     .text);
