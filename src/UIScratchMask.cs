@@ -148,9 +148,9 @@ public class UIScratchMask : MonoBehaviour
                 float intensity = Mathf.Clamp01(new Vector2(xPos - xCenter, yPos - yCenter).magnitude / scratchRadius);
                 // The curve value is how much alpha one stamp removes: 1 clears 255, 0.5 about
                 // 127.
-                float f = brushProfile.Evaluate(intensity);
+                float brushStrength = brushProfile.Evaluate(intensity);
 
-                changed |= TryScratchPixel(xPos, yPos, ref pixels, f);
+                changed |= TryScratchPixel(xPos, yPos, ref pixels, brushStrength);
             }
         }
 
