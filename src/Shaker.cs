@@ -85,13 +85,13 @@ public class Shaker
 
             void OnUpdate(UpdateResult<float> result)
             {
-                float p = result.easeTime;
+                float progress = result.easeTime;
 
                 if (shakeMode == EShakeMode.HARD)
                 {
                     // HARD mode scales strength by the curve at the current progress. For example,
                     // strength 0.01 with a curve value of 0.5 gives 0.005 per axis.
-                    value = NoiseGeneretor.GetHardNoise(strength * intensityCurve.Evaluate(p), 0.001f);
+                    value = NoiseGeneretor.GetHardNoise(strength * intensityCurve.Evaluate(progress), 0.001f);
                 }
                 else
                 {
