@@ -31,10 +31,10 @@ public class PlayCustomAudioBehaviour : StateMachineBehaviour
         {
             if (clipPoolObject != null)
             {
-                float w = animator.GetLayerWeight(layerIndex);
+                float layerWeight = animator.GetLayerWeight(layerIndex);
                 // Volume follows the layer weight each frame, so blending a layer out quiets its
                 // sound.
-                clipPoolObject.VolumeMultiplier = w;
+                clipPoolObject.VolumeMultiplier = layerWeight;
             }
         }
     }
