@@ -246,10 +246,10 @@ public class SpriteButton : WorldButtonBase
     {
         if (spriteRenderer == null) { return null; }
 
-        Material m = new Material(spriteRenderer.material);
+        Material newMaterial = new Material(spriteRenderer.material);
 
-        spriteRenderer.material = m;
+        spriteRenderer.material = newMaterial;
 
-        return m;
+        return newMaterial;
     }
 }
