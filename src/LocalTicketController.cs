@@ -582,33 +582,33 @@ public class LocalTicketController : MonoBehaviour
             this.maxTotal = 0;
             foreach (var entry in database.answer)
             {
-                var localsampleV = new LocalSampleFeature();
-                localsampleV.form = entry.form;
-                localsampleV.value = entry.value;
-                localsampleV.range = new Vector2(this.maxTotal, this.maxTotal + entry.samples);
+                var localSample = new LocalSampleFeature();
+                localSample.form = entry.form;
+                localSample.value = entry.value;
+                localSample.range = new Vector2(this.maxTotal, this.maxTotal + entry.samples);
 
                 if (entry.bonus == null)
                 {
-                    localsampleV.bonus = "base";
-                    localsampleV.feature = $"base - {MoneyFormatter.formatWithoutSpace(entry.value, true)}";
+                    localSample.bonus = "base";
+                    localSample.feature = $"base - {MoneyFormatter.formatWithoutSpace(entry.value, true)}";
                     // D8 pads the value to eight digits so the string sort orders by value within
                     // a bonus, e.g. 1200 gives "base-00001200", which sorts after "base-00000500".
-                    localsampleV.sortableFeature = "base-" + entry.value.ToString("D8");
+                    localSample.sortableFeature = "base-" + entry.value.ToString("D8");
                 }
                 else
                 {
-                    localsampleV.bonus = entry.bonus;
-                    localsampleV.feature = $"{entry.bonus} - {MoneyFormatter.formatWithoutSpace(entry.value, true)}";
-                    localsampleV.sortableFeature = entry.bonus + "-" + entry.value.ToString("D8");
+                    localSample.bonus = entry.bonus;
+                    localSample.feature = $"{entry.bonus} - {MoneyFormatter.formatWithoutSpace(entry.value, true)}";
+                    localSample.sortableFeature = entry.bonus + "-" + entry.value.ToString("D8");
                 }
-                localsampleV.tickets = entry.plays;
+                localSample.tickets = entry.plays;
 
                 // Every entry needs at least one play; plays[0] is read here and in the
                 // substitution check.
                 if (entry.plays[0].play.gameplay != null && entry.plays[0].play.gameplay.bonus != null)
                 {
                     string gameplayBonus = gameController.ServerData.GetGameplayBonusCustomAlias(entry.plays[0].play.gameplay.bonus);
-                    localsampleV.gameplayBonus = gameplayBonus;
+                    localSample.gameplayBonus = gameplayBonus;
                 }
 
                 var substitionNames = gameController.ServerData.RawSubstitutionNames;
@@ -622,13 +622,13 @@ public class LocalTicketController : MonoBehaviour
                         // stack with the last match outermost.
                         if (serialized.Contains(substitutionName.name))
                         {
-                            localsampleV.feature = $"{substitutionName.alias} - {localsampleV.feature}";
+                            localSample.feature = $"{substitutionName.alias} - {localSample.feature}";
                         }
                     }
 
                 }
 
-                localSamples.Add(localsampleV);
+                localSamples.Add(localSample);
             }
 
             //sorting feature by reward (lower first)
