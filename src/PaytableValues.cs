@@ -641,7 +641,7 @@ public class PaytableValues
             }
 
             // match pattern
-            var linesMatchPattern = logic["match_pattern"] as JsonNode;
+            var linesMatchPattern = logic["match_pattern"];
             lineMatchPatterns = new List<LineMatchPattern>();
             if (linesMatchPattern != null)
             {
