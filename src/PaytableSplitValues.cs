@@ -177,11 +177,11 @@ public class PaytableSplitValues
                 continue;
 
             string flareQuantity = prize["qt"].ToString();
-            string winAmounts = prize["value"].ToString();
+            string prizeValue = prize["value"].ToString();
             
             // win_amounts takes precedence over value. Without it, value must parse as a single
             // int.
-            List<int> ticketValues = prize.ContainsKey("win_amounts") ? JsonSerializer.Deserialize<List<int>>(prize["win_amounts"]) : CreateIntList(winAmounts);
+            List<int> ticketValues = prize.ContainsKey("win_amounts") ? JsonSerializer.Deserialize<List<int>>(prize["win_amounts"]) : CreateIntList(prizeValue);
             for (int j = 0; j < ticketValues.Count; j++)
             {
                 string key = ticketValues[j].ToString();
