@@ -71,8 +71,8 @@ public class MainButtonBar : ButtonBarBase
     private void SetCurrentTicketId()
     {
         var ticket = Newtonsoft.Json.Linq.JObject.Parse(GameTerminal.Instance.currentTicket)["ticket"];
-        var ticketString = Newtonsoft.Json.Linq.JObject.Parse(ticket?.ToString());
-        string ticketId = ticketString["id"]?.ToString();
+        var ticketObject = Newtonsoft.Json.Linq.JObject.Parse(ticket?.ToString());
+        string ticketId = ticketObject["id"]?.ToString();
         CurrentTicketId.text = TICKET + com.telbeno.cabinet.Cabinet.model.pixCurrentTicketID;
 
     }
@@ -115,9 +115,9 @@ public class MainButtonBar : ButtonBarBase
     {
         var gameController = AbstractGameController.Instance;
         var wagerIndex = gameController.WagerIndex;
-        var wagerAmountCount = gameController.WagerAmounts.Length - 1;
+        var lastWagerIndex = gameController.WagerAmounts.Length - 1;
         decreaseWagerButton.Disabled = wagerIndex == 0;
-        if (wagerIndex == wagerAmountCount)
+        if (wagerIndex == lastWagerIndex)
         {
             increaseWagerButton.Disabled = true;
             return;
