@@ -156,9 +156,9 @@ public class TiltScreen : GameTerminalScreen<TiltScreen>
         if (barcode.Length >= 8)
         {
             var replaceIndex = barcode.Length - 8;
-            var replaceCount = barcode.Length - 4;
+            var replaceEndIndex = barcode.Length - 4;
 
-            barcode = barcode.Substring(0, replaceIndex) + "xxxx" + barcode.Substring(replaceCount);
+            barcode = barcode.Substring(0, replaceIndex) + "xxxx" + barcode.Substring(replaceEndIndex);
         }
         
         voucherPrinted.SetText($"VOUCHER IMPRESSO ({PulltabsUtility.FormatCash(amount, false)})\nCODIGO: {barcode}");
