@@ -111,8 +111,7 @@ public class SceneLoader : MonoBehaviour
         {
             logger.PLAYER_DEBUG(GameLogCategory.LOADING, "Activating scene " + loadedScenes[i].Scene.name);
 
-            var operation = loadedScenes[i].ActivateAsync();
-            yield return operation;
+            yield return loadedScenes[i].ActivateAsync();
 
             // GetSceneByName gets the same string that served as the load key, so this only finds
             // the scene when the key equals the scene's name.
