@@ -149,19 +149,19 @@ public class ReelContainer : MonoBehaviour
 
     public void SetSymbolIndex(int index, SymbolType symbolType)
     {
-        int callNum = (index / 5);
-        int posNum = (index % 5);
+        int rowIndex = (index / 5);
+        int columnIndex = (index % 5);
         int symbolIndex = ConvertTheSymbolToIndex(symbolType);
-        switch (callNum)
+        switch (rowIndex)
         {
             case 0:
-                stopPointsRow1[posNum] = symbolIndex;
+                stopPointsRow1[columnIndex] = symbolIndex;
                 break;
             case 1:
-                stopPointsRow2[posNum] = symbolIndex;
+                stopPointsRow2[columnIndex] = symbolIndex;
                 break;
             case 2:
-                stopPointsRow3[posNum] = symbolIndex;
+                stopPointsRow3[columnIndex] = symbolIndex;
                 break;
             default:
                 break;
