@@ -145,10 +145,10 @@ public class UIScratchMask : MonoBehaviour
 
                 // Sample the brush profile at this distance
                 // where 0 - center of brush, 1 - border of brush
-                float intensity = Mathf.Clamp01(new Vector2(xPos - xCenter, yPos - yCenter).magnitude / scratchRadius);
+                float normalizedDistance = Mathf.Clamp01(new Vector2(xPos - xCenter, yPos - yCenter).magnitude / scratchRadius);
                 // The curve value is how much alpha one stamp removes: 1 clears 255, 0.5 about
                 // 127.
-                float brushStrength = brushProfile.Evaluate(intensity);
+                float brushStrength = brushProfile.Evaluate(normalizedDistance);
 
                 changed |= TryScratchPixel(xPos, yPos, ref pixels, brushStrength);
             }
