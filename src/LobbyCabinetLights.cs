@@ -89,7 +89,7 @@ public class LobbyCabinetLights : MonoBehaviour
     /// </summary>
     private string GetColorStringFromIndex(int colorIndex)
     {
-        var colorString = colorIndex switch
+        return colorIndex switch
         {
             0 => "Lobby_Solid_Blue",
             1 => "Lobby_Solid_Cyan",
@@ -100,8 +100,6 @@ public class LobbyCabinetLights : MonoBehaviour
             6 => "Lobby_Solid_Yellow",
             _ => "Lobby_Solid_Blue"
         };
-
-        return colorString;
     }
 
     public void SetColorDefaults()
