@@ -825,9 +825,9 @@ public class LocalTicketController : MonoBehaviour
         UpdateCurrentDemoModeTicketFeature();
     }
 
-    public (string cfg, string prize, string multiplier, string id, string total) GetDemoModeCurrentTicketTextData()
+    public (string formId, string featureText, string payout, string id, string playTracker) GetDemoModeCurrentTicketTextData()
     {
-        var cfg = loadForm;
+        var formId = loadForm;
         string bonusName = this.gameController.ServerData.GetFeatureAlias(currentDemoModeTicketFeature.bonus);
         if (currentDemoModeTicketFeature.gameplayBonus != null)
         {
@@ -835,11 +835,11 @@ public class LocalTicketController : MonoBehaviour
         }
 
         string feature = currentDemoModeTicketFeature.feature;
-        var prize = $"<b>{bonusName}</b>\n{feature}";
-        var mult = gameController.CurrentPaytable.Payout.ToString();
+        var featureText = $"<b>{bonusName}</b>\n{feature}";
+        var payout = gameController.CurrentPaytable.Payout.ToString();
         var id = currentDemoModeTicketFeature.tickets[0].ticket.id.ToString();
-        var total = $"{demoModeSamplesIndex + 1}/{demoModeSamples.Count}";
-        return (cfg, prize, mult, id, total);
+        var playTracker = $"{demoModeSamplesIndex + 1}/{demoModeSamples.Count}";
+        return (formId, featureText, payout, id, playTracker);
     }
 
     public string GetCurrentTicketJSON()
