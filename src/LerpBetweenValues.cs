@@ -32,9 +32,9 @@ public abstract class LerpBetweenValues<T> : LerpBase
         {
             if (i + 1 < data.Count)
             {
-                var local = v - i;
+                var fraction = v - i;
 
-                setValue = LerpBetween(data[i], data[i + 1], local);
+                setValue = LerpBetween(data[i], data[i + 1], fraction);
             }
             else if (i < data.Count)
             {
