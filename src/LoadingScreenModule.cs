@@ -48,21 +48,21 @@ public class LoadingScreen_Dots : LoadingScreenModule
         // A cycle has 2n+1 steps. Steps 0..n enlarge dots from the left, and later steps shrink
         // them from the left again. With 3 dots the cycle is 7: step 2 enlarges dots 0 and 1, step
         // 5 only dot 2, and step 6 none.
-        var column = dots.Length * 2 + 1;
-        var value = processIndex % column;
+        var cycleLength = dots.Length * 2 + 1;
+        var step = processIndex % cycleLength;
 
-        if (value <= dots.Length)
+        if (step <= dots.Length)
         {
             for (int i = 0; i < dots.Length; i++)
             {
-                dots[i].transform.localScale = Vector3.one * (i < value ? activeScale : passiveScale);
+                dots[i].transform.localScale = Vector3.one * (i < step ? activeScale : passiveScale);
             }
         }
         else
         {
             for (int i = 0; i < dots.Length; i++)
             {
-                dots[i].transform.localScale = Vector3.one * (dots.Length + i >= value ? activeScale : passiveScale);
+                dots[i].transform.localScale = Vector3.one * (dots.Length + i >= step ? activeScale : passiveScale);
             }
         }
     }
