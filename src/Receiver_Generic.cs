@@ -12,12 +12,12 @@ public abstract class Receiver_Generic : MonoBehaviour
     /// </summary>
     public bool Receive(Sender_Generic sender, Data_Generic data)
     {
-        var receivers = Before_Receiving(sender, data);
+        var receivingInfo = Before_Receiving(sender, data);
 
-        data_Sender = receivers.sender;
-        data_Received = receivers.data;
+        data_Sender = receivingInfo.sender;
+        data_Received = receivingInfo.data;
 
-        return After_Receiving(receivers.sender, receivers.data);
+        return After_Receiving(receivingInfo.sender, receivingInfo.data);
     }
     protected virtual (Sender_Generic sender, Data_Generic data) Before_Receiving(Sender_Generic sender, Data_Generic data)
     {
