@@ -12,7 +12,7 @@ public class RTR_TeleprompterMessage : MonoBehaviour
     /// <summary>
     /// Shows the formatted amount after a dollar sign at 70% size, raised 0.1em.
     /// </summary>
-    private readonly string defaultMessage1 = "<voffset=.1em><size=70%>$</size></voffset>{0}";
+    private readonly string cashMessageFormat = "<voffset=.1em><size=70%>$</size></voffset>{0}";
     
     [SerializeField] private float interval = 15f;
     [SerializeField] private float fadeInDuration = 1f;
@@ -61,7 +61,7 @@ public class RTR_TeleprompterMessage : MonoBehaviour
     /// </summary>
     public void SetMessage(int id, int value)
     {
-        messageText[id].text = string.Format(defaultMessage1, MoneyFormatter.formatWithoutSpaceAndDollar(value, true));
+        messageText[id].text = string.Format(cashMessageFormat, MoneyFormatter.formatWithoutSpaceAndDollar(value, true));
     }
 
     private void HideAllMessages()
@@ -91,7 +91,7 @@ public class RTR_TeleprompterMessage : MonoBehaviour
         timer.Start();
     }
 
-    private void GameController_OnBonusTransitionInEnd(BonusBase @base)
+    private void GameController_OnBonusTransitionInEnd(BonusBase bonus)
     {
         // The timer keeps the time it had left when the bonus disabled Update.
         this.enabled = true;
