@@ -34,19 +34,19 @@ public sealed class SFXPoolManager : PoolManagerGeneric<AudioPoolObject>
         {
             return null;
         }
-        AudioPoolObject obj = Spawn(Vector3.zero, Quaternion.identity, transform, true, clip.name, false);
+        AudioPoolObject audioPoolObject = Spawn(Vector3.zero, Quaternion.identity, transform, true, clip.name, false);
 
-        if (obj == null)
+        if (audioPoolObject == null)
         {
             return null;
         }
 
-        obj.SetMixeGroup(mixerGroup);
-        obj.SetCustomAudioAndPlay(clip, 0f);
+        audioPoolObject.SetMixeGroup(mixerGroup);
+        audioPoolObject.SetCustomAudioAndPlay(clip, 0f);
 
-        InvokeOnSpawned(obj);
+        InvokeOnSpawned(audioPoolObject);
 
 
-        return obj;
+        return audioPoolObject;
     }
 }
