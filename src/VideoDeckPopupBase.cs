@@ -48,9 +48,9 @@ public class VideoDeckPopupBase : CanvasGroupVideoDeckWindow
         // Input is cut before the 0.5s fade-out.
         interactable = false;
 
-        yield return CoroutineUtility.FloatRoutine(1f, 0f, 0.5f, EaseStyle.CubicEaseOut, delegate (UpdateResult<float> onUpdate)
+        yield return CoroutineUtility.FloatRoutine(1f, 0f, 0.5f, EaseStyle.CubicEaseOut, delegate (UpdateResult<float> result)
         {
-            canvasGroup.alpha = onUpdate.value;
+            canvasGroup.alpha = result.value;
         });
     }
 
@@ -59,9 +59,9 @@ public class VideoDeckPopupBase : CanvasGroupVideoDeckWindow
         // Raycasts are blocked during the fade-in so touches do not reach what is behind;
         // interactable is set only at the end.
         canvasGroup.blocksRaycasts = true;
-        yield return CoroutineUtility.FloatRoutine(0f, 1f, 0.5f, EaseStyle.CubicEaseOut, delegate (UpdateResult<float> onUpdate)
+        yield return CoroutineUtility.FloatRoutine(0f, 1f, 0.5f, EaseStyle.CubicEaseOut, delegate (UpdateResult<float> result)
         {
-            canvasGroup.alpha = onUpdate.value;
+            canvasGroup.alpha = result.value;
         });
         interactable = true;
         canvasGroup.blocksRaycasts = true;
