@@ -12,7 +12,7 @@ public class TimelinePlayerStateBehaviour : StateMachineBehaviour
     [SerializeField] private float exitNormalizedTime = 0.999f;
     [SerializeField] private int loops;
 
-    private TimelineAnimatorPlayer tPlayer;
+    private TimelineAnimatorPlayer timelinePlayer;
 
     private Animator animator;
     private float previousSpeed;
@@ -22,12 +22,12 @@ public class TimelinePlayerStateBehaviour : StateMachineBehaviour
     {
         if (this.animator == null) this.animator = animator;
 
-        if (tPlayer == null)
+        if (timelinePlayer == null)
         {
-            tPlayer = animator.GetComponent<TimelineAnimatorPlayer>();
+            timelinePlayer = animator.GetComponent<TimelineAnimatorPlayer>();
         }
 
-        tPlayer.OnAnimStateEnter(timeline, animator, stateInfo, layerIndex, exitNormalizedTime, loops, updateMode);
+        timelinePlayer.OnAnimStateEnter(timeline, animator, stateInfo, layerIndex, exitNormalizedTime, loops, updateMode);
         previousSpeed = animator.GetFloat("StateSpeed");
         // StateSpeed becomes 1 / duration, e.g. 0.25 for a 4 s timeline; the previous value is
         // restored on exit.
@@ -40,7 +40,7 @@ public class TimelinePlayerStateBehaviour : StateMachineBehaviour
         // Normalized time times duration: 0.5 of a 4 s timeline is 2 s. Values above 1 reach the
         // end check.
         var timeInSeconds = lastNormalizedTime * timeline.duration;
-        tPlayer.UpdateTimeline(timeInSeconds);
+        timelinePlayer.UpdateTimeline(timeInSeconds);
     }
 
     public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex, UnityEngine.Animations.AnimatorControllerPlayable controller)
@@ -48,7 +48,7 @@ public class TimelinePlayerStateBehaviour : StateMachineBehaviour
         // Passing the end of the current pass forces the end check, so exit events fire even if the
         // state is left early in Animator mode. The whole part of the normalized time counts the
         // passes already played.
-        tPlayer.UpdateTimeline((Mathf.Floor(lastNormalizedTime) + 1) * timeline.duration);
+        timelinePlayer.UpdateTimeline((Mathf.Floor(lastNormalizedTime) + 1) * timeline.duration);
         animator.SetFloat("StateSpeed", previousSpeed);
     }
 
