@@ -31,7 +31,7 @@ public class WinlineLineModule : WinlineModuleBase
         // last.
         rect.pivot = new Vector2(0f, 0.5f);
         rect.localPosition = Vector3.zero;
-        var coroutine = StartCoroutine(CoroutineUtility.CurveRoutine(motionDuration, motionCurve, (t, v) =>
+        yield return StartCoroutine(CoroutineUtility.CurveRoutine(motionDuration, motionCurve, (t, v) =>
         {
             rect.sizeDelta = new Vector2(Mathf.Lerp(startWidth, width, v), rect.sizeDelta.y);
             // After half the time has passed, the pivot moves to the right end and the position
@@ -44,8 +44,6 @@ public class WinlineLineModule : WinlineModuleBase
                 changedPivot = true;
             }
         }));
-
-        yield return coroutine;
     }
 
     public override void Animate(GridSlot[] slots, WinlineData winline)
