@@ -26,12 +26,12 @@ public class WinlineScaleModule : WinlineModuleBase
         subRoutines = new Coroutine[slots.Length];
         for (int i = 0; i < slots.Length; i++)
         {
-            var slot = slots[i].transform;
+            var slotTransform = slots[i].transform;
 
             subRoutines[i] = StartCoroutine(CoroutineUtility.CurveRoutine(scaleDuration, scaleCurve, (t, v) =>
             {
                 // A curve value of 1 means rest size.
-                slot.localScale = defaultSymbolScale * v;
+                slotTransform.localScale = defaultSymbolScale * v;
             }));
 
             // The last slot waits scaleDuration instead, so the routine ends when its scale
