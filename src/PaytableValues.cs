@@ -126,8 +126,8 @@ public class PaytableValues
                     _values[value].gameplay = new FlareTicketValues.Gameplay();
                     if (gameplay.ContainsKey("anticipation"))
                     {
-                        bool bval = bool.Parse(gameplay["anticipation"].ToString());
-                        _values[value].gameplay.anticipation = bval;
+                        bool anticipation = bool.Parse(gameplay["anticipation"].ToString());
+                        _values[value].gameplay.anticipation = anticipation;
                     }
                 }
             }
