@@ -97,18 +97,18 @@ public class StatePrefs<T> where T : class, new()
         if (PlayerPrefs.HasKey(saveKey))
         {
             string serializedString = PlayerPrefs.GetString(saveKey);
-            var stats = PulltabsUtility.Deserialize<StatePrefs<T>>(serializedString, true, ESerializer.UnityBuiltIn);
+            var loadedPrefs = PulltabsUtility.Deserialize<StatePrefs<T>>(serializedString, true, ESerializer.UnityBuiltIn);
 
-            if (stats != null)
+            if (loadedPrefs != null)
             {
-                target = stats;
+                target = loadedPrefs;
                 
-                stats.statesDictionary = new Dictionary<PaytablePrefsID, T>();
+                loadedPrefs.statesDictionary = new Dictionary<PaytablePrefsID, T>();
 
                 // The lists must be the same length. Each index pairs one ID with one state.
-                for (int i = 0; i < stats.prefsIds.Count; ++i)
+                for (int i = 0; i < loadedPrefs.prefsIds.Count; ++i)
                 {
-                    stats.statesDictionary.Add(stats.prefsIds[i], stats.states[i]);
+                    loadedPrefs.statesDictionary.Add(loadedPrefs.prefsIds[i], loadedPrefs.states[i]);
                 }
 
                 logger.PLAYER_DEBUG(GameLogCategory.INFRA, "Loaded " + saveKey + " Value: " + serializedString);
