@@ -44,19 +44,19 @@ namespace com.telbeno.common.io
                 case "escrow":
                     // Bill amounts are boxed as int and voucher values as long; handlers must
                     // unbox with the same type.
-                    _eventManager.dispatch(IOEventType.BILL_ESCROW_EVENT, (object)Convert.ToInt32(command[1]));
+                    _eventManager.dispatch(IOEventType.BILL_ESCROW_EVENT, Convert.ToInt32(command[1]));
                     break;
                 case "stacked":
-                    _eventManager.dispatch(IOEventType.BILL_STACKED_EVENT, (object)Convert.ToInt32(command[1]));
+                    _eventManager.dispatch(IOEventType.BILL_STACKED_EVENT, Convert.ToInt32(command[1]));
                     break;
                 case "voucher_escrow":
-                    _eventManager.dispatch(IOEventType.VOUCHER_ESCROW_EVENT, (object)Convert.ToInt64(command[1]));
+                    _eventManager.dispatch(IOEventType.VOUCHER_ESCROW_EVENT, Convert.ToInt64(command[1]));
                     break;
                 case "voucher_stacked":
-                    _eventManager.dispatch(IOEventType.VOUCHER_STACKED_EVENT, (object)Convert.ToInt64(command[1]));
+                    _eventManager.dispatch(IOEventType.VOUCHER_STACKED_EVENT, Convert.ToInt64(command[1]));
                     break;
                 case "accept_escrow_error":
-                    _eventManager.dispatch(IOEventType.BILL_ACCEPT_ESCROW_FAILED, (object)Convert.ToInt32(command[1]));
+                    _eventManager.dispatch(IOEventType.BILL_ACCEPT_ESCROW_FAILED, Convert.ToInt32(command[1]));
                     break;
                 case "accepting":
                     _eventManager.dispatch(IOEventType.BILL_ACCEPTING_EVENT);
@@ -65,7 +65,7 @@ namespace com.telbeno.common.io
                     _eventManager.dispatch(IOEventType.BILL_REJECTING_EVENT);
                     break;
                 case "returned":
-                    _eventManager.dispatch(IOEventType.BILL_RETURNED_EVENT, (object)Convert.ToInt32(command[1]));
+                    _eventManager.dispatch(IOEventType.BILL_RETURNED_EVENT, Convert.ToInt32(command[1]));
                     break;
                 case "rejected":
                     _eventManager.dispatch(IOEventType.BILL_REJECTED_EVENT);
@@ -78,7 +78,7 @@ namespace com.telbeno.common.io
                     if (status != currentStatus)
                     {
                         _debugStatusCallback?.Invoke(string.Join(":", command));
-                        _eventManager.dispatch(IOEventType.BILL_STATUS_CHANGED, (object)status);
+                        _eventManager.dispatch(IOEventType.BILL_STATUS_CHANGED, status);
                     }
                     currentStatus = status;
                     break;

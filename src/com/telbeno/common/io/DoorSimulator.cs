@@ -83,14 +83,14 @@ namespace com.telbeno.common.io
                     doorType = HalUtils.toPortEnum(command[1]);
                     changeDoorStatus(doorType, true);
                     // Each message raises two events, the _EVENT one first, then the _NOW one.
-                    _eventManager.dispatch(IOEventType.DOOR_OPENED_EVENT, (object)doorType);
-                    _eventManager.dispatch(IOEventType.DOOR_OPENED_NOW, (object)doorType);
+                    _eventManager.dispatch(IOEventType.DOOR_OPENED_EVENT, doorType);
+                    _eventManager.dispatch(IOEventType.DOOR_OPENED_NOW, doorType);
                     break;
                 case "door_closed":
                     doorType = HalUtils.toPortEnum(command[1]);
                     changeDoorStatus(doorType, false);
-                    _eventManager.dispatch(IOEventType.DOOR_CLOSED_EVENT, (object)doorType);
-                    _eventManager.dispatch(IOEventType.DOOR_CLOSED_NOW, (object)doorType);
+                    _eventManager.dispatch(IOEventType.DOOR_CLOSED_EVENT, doorType);
+                    _eventManager.dispatch(IOEventType.DOOR_CLOSED_NOW, doorType);
                     break;
             }
         }
