@@ -26,7 +26,7 @@ namespace com.telbeno.common.log
         public static readonly byte[] DEBUG_TYPE = Encoding.ASCII.GetBytes("DEBUG");
         public static readonly byte[] EXCEP_TYPE = Encoding.ASCII.GetBytes("EXCEP");
 
-        static readonly byte[] CRLF = new byte[] { (byte)13, (byte)10 };
+        static readonly byte[] CRLF = new byte[] { 13, 10 };
         static readonly byte[] SEPARATOR = new byte[] { (byte)'|' };
         static readonly byte[] PAREN_LEFT = new byte[] { (byte)'(' };
         static readonly byte[] PAREN_RIGHT = new byte[] { (byte)')' };
