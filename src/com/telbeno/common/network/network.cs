@@ -418,7 +418,7 @@ namespace com.telbeno.common.network
 
             try
             {
-                HttpWebRequest webreq = (HttpWebRequest)createRequest(url, headers, readwritetimeout);
+                HttpWebRequest webreq = createRequest(url, headers, readwritetimeout);
                 webreq.Method = "POST";
                 webreq.ContentType = contentType;
 
