@@ -622,7 +622,7 @@ namespace com.telbeno.hardware.billacceptor
                 if (statusChanged)
                 {
                     string statusData = (tmpStatus.x_data != null) && tmpStatus.x_data_len > 0 ? " - " + BitConverter.ToString(tmpStatus.x_data, 0, tmpStatus.x_data_len) : "";
-                    string statusCodeStr = ((byte)tmpStatus.Data).ToString("x2");
+                    string statusCodeStr = tmpStatus.Data.ToString("x2");
                     string statusDesc = statusName(tmpStatus.StatusCode) + " (" + statusCodeStr + ")";
                     var statusEnum = (ID003Constants.DGI003_STATUS)tmpStatus.StatusCode;
                     switch (statusEnum)

@@ -44,24 +44,24 @@ namespace com.telbeno.hardware.billacceptor
         /* Status flags; DGI003_FLAG_CURRENCY_INHIBIT and DGI003_FLAG_BARCODE_INHIBIT are for DG_ID003_OPTIONS.Options only. 
          * Therefore they overlap with a value in DG_ID003_SECURITY.Setting. Be aware of the case you are using.
          */
-        public const byte DGID003_FLAG_CURRENCY_INHIBIT = (byte)0x01;
-        public const byte DGID003_FLAG_BARCODE_INHIBIT = (byte)0x02;
+        public const byte DGID003_FLAG_CURRENCY_INHIBIT = 0x01;
+        public const byte DGID003_FLAG_BARCODE_INHIBIT = 0x02;
 
         /// <summary>
         /// These have the same bit values as the two inhibit flags above. The meaning depends on
         /// which structure the byte belongs to.
         /// </summary>
-        public const byte DGID003_FLAG_HANGING_ENABLED = (byte)0x01;
-        public const byte DGID003_FLAG_POWER_ENABLED = (byte)0x02;
+        public const byte DGID003_FLAG_HANGING_ENABLED = 0x01;
+        public const byte DGID003_FLAG_POWER_ENABLED = 0x02;
 
         /// <summary>
         /// Covers the four direction bits: 0x01|0x02|0x04|0x08 = 0x0F.
         /// </summary>
-        public const byte DGID003_FLAG_DIRECTIONS_MASK = (byte)0x0F;
-        public const byte DGID003_FLAG_FACEU_LEFTF = (byte)0x01;
-        public const byte DGID003_FLAG_FACEU_RIGHTF = (byte)0x02;
-        public const byte DGID003_FLAG_FACED_LEFTF = (byte)0x04;
-        public const byte DGID003_FLAG_FACED_RIGHTF = (byte)0x08;
+        public const byte DGID003_FLAG_DIRECTIONS_MASK = 0x0F;
+        public const byte DGID003_FLAG_FACEU_LEFTF = 0x01;
+        public const byte DGID003_FLAG_FACEU_RIGHTF = 0x02;
+        public const byte DGID003_FLAG_FACED_LEFTF = 0x04;
+        public const byte DGID003_FLAG_FACED_RIGHTF = 0x08;
 
         /// <summary>
         /// Passed to id003_set_inhibit_settings to enable acceptance. The value 0 disables it.
