@@ -81,7 +81,7 @@ namespace com.telbeno.hardware.clock
             }
 
             // Dispatched only after the board accepted the write.
-            eventManager.dispatch(IOEventType.EVENT_DATE_TIME_CHANGED, (object) dt);
+            eventManager.dispatch(IOEventType.EVENT_DATE_TIME_CHANGED, dt);
         }
 
         public void initialize(IOEventManager eventManager, object cfg)

@@ -70,7 +70,7 @@ namespace com.telbeno.hardware.clock
             {
                 if (!Quixant.LibQxt.LPComponent.LoggingProcessor.qxt_rtc_setdate(dt, 1))
                     throw new Exception("date time could not be persisted");
-                eventManager.dispatch(IOEventType.EVENT_DATE_TIME_CHANGED, (object) dt);
+                eventManager.dispatch(IOEventType.EVENT_DATE_TIME_CHANGED, dt);
             }
         }
 
