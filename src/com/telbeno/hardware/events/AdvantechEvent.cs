@@ -145,90 +145,90 @@ namespace com.telbeno.hardware.events
                 // DoorInfo.intrusion.
                 case IDLP_EVENT_CODE_INTRUSION_CABINET_GENERIC_DOOR_OPEN:
                 {
-                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_OPEN, (object) 0);
+                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_OPEN, 0);
                     break;
                 }
                 case IDLP_EVENT_CODE_INTRUSION_CABINET_DROP_DOOR_OPEN:
                 {
-                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_OPEN, (object) 1);
+                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_OPEN, 1);
                     break;
                 }
                 case IDLP_EVENT_CODE_INTRUSION_CABINET_SIDE_DOOR_OPEN:
                 {
-                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_OPEN, (object) 2);
+                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_OPEN, 2);
                     break;
                 }
                 case IDLP_EVENT_CODE_INTRUSION_CABINET_BILL_DOOR_OPEN:
                 {
-                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_OPEN, (object) 3);
+                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_OPEN, 3);
                     break;
                 }
                 case IDLP_EVENT_CODE_INTRUSION_CABINET_AUX_DOOR_OPEN:
                 {
-                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_OPEN, (object) 4);
+                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_OPEN, 4);
                     break;
                 }
                 case IDLP_EVENT_CODE_INTRUSION_OPERATOR_MENU_DOOR_OPEN:
                 {
-                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_OPEN, (object) 5);
+                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_OPEN, 5);
                     break;
                 }
                 case IDLP_EVENT_CODE_INTRUSION_CABINET_CASH_DOOR_OPEN:
                 {
-                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_OPEN, (object) 6);
+                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_OPEN, 6);
                     break;
                 }
                 case IDLP_EVENT_CODE_INTRUSION_LOGIC_MENU_DOOR_OPEN:
                 {
-                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_OPEN, (object) 7);
+                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_OPEN, 7);
                     break;
                 }
                 // The closed indices must stay equal to the open indices above so that listeners
                 // can pair the two events.
                 case IDLP_EVENT_CODE_INTRUSION_CABINET_GENERIC_DOOR_CLOSED:
                 {
-                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, (object) 0);
+                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, 0);
                     break;
                 }
                 case IDLP_EVENT_CODE_INTRUSION_CABINET_DROP_DOOR_CLOSED:
                 {
-                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, (object) 1);
+                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, 1);
                     break;
                 }
                 case IDLP_EVENT_CODE_INTRUSION_CABINET_SIDE_DOOR_CLOSED:
                 {
-                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, (object) 2);
+                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, 2);
                     break;
                 }
                 case IDLP_EVENT_CODE_INTRUSION_CABINET_BILL_DOOR_CLOSED:
                 {
-                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, (object) 3);
+                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, 3);
                     break;
                 }
                 case IDLP_EVENT_CODE_INTRUSION_CABINET_AUX_DOOR_CLOSED:
                 {
-                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, (object) 4);
+                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, 4);
                     break;
                 }
                 case IDLP_EVENT_CODE_INTRUSION_OPERATOR_MENU_DOOR_CLOSED:
                 {
-                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, (object) 5);
+                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, 5);
                     break;
                 }
                 case IDLP_EVENT_CODE_INTRUSION_CABINET_CASH_DOOR_CLOSED:
                 {
-                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, (object) 6);
+                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, 6);
                     break;
                 }
                 case IDLP_EVENT_CODE_INTRUSION_LOGIC_MENU_DOOR_CLOSED:
                 {
-                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, (object) 7);
+                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, 7);
                     break;
                 }
 
                 case IDLP_EVENT_CODE_INTRUSION_OPERATOR_MENU_DOOR_ACCESSED:
                 {
-                    _ioEvents.dispatch(IOEventType.EVENT_DATE_TIME_CHANGED, (object) HardwareUtils.convertToDateTime(idlpEvent));
+                    _ioEvents.dispatch(IOEventType.EVENT_DATE_TIME_CHANGED, HardwareUtils.convertToDateTime(idlpEvent));
                     break;
                 }
 

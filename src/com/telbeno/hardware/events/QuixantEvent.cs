@@ -191,48 +191,48 @@ namespace com.telbeno.hardware.events
                     // DOOR_0 and DOOR_9 to DOOR_15 fall through without a dispatch.
                     case (int)QuixantEventCode.INTRUSION_DOOR_1_OPEN:
                     {
-                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_OPEN, (object) 0);
+                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_OPEN, 0);
                         break;
                     }
 
                     case (int)QuixantEventCode.INTRUSION_DOOR_2_OPEN:
                     {
-                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_OPEN, (object) 1);
+                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_OPEN, 1);
                         break;
                     }
 
                     case (int)QuixantEventCode.INTRUSION_DOOR_3_OPEN:
                     {
-                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_OPEN, (object) 2);
+                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_OPEN, 2);
                         break;
                     }
 
                     case (int)QuixantEventCode.INTRUSION_DOOR_4_OPEN:
                     {
-                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_OPEN, (object) 3);
+                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_OPEN, 3);
                         break;
                     }
 
                     case (int)QuixantEventCode.INTRUSION_DOOR_5_OPEN:
                     {
-                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_OPEN, (object) 4);
+                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_OPEN, 4);
                         break;
                     }
 
                     case (int)QuixantEventCode.INTRUSION_DOOR_6_OPEN:
                     {
-                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_OPEN, (object) 5);
+                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_OPEN, 5);
                         break;
                     }
 
                     case (int)QuixantEventCode.INTRUSION_DOOR_7_OPEN:
                     {
-                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_OPEN, (object) 6);
+                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_OPEN, 6);
                         break;
                     }
                     case (int) QuixantEventCode.INTRUSION_DOOR_8_OPEN:
                     {
-                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_OPEN, (object) 7);
+                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_OPEN, 7);
                         break;
                     }
 
@@ -240,49 +240,49 @@ namespace com.telbeno.hardware.events
                     // events for a door carry equal payloads.
                     case (int)QuixantEventCode.INTRUSION_DOOR_1_CLOSED:
                     {
-                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, (object) 0);
+                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, 0);
                         break;
                     }
 
                     case (int)QuixantEventCode.INTRUSION_DOOR_2_CLOSED:
                     {
-                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, (object) 1);
+                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, 1);
                         break;
                     }
 
                     case (int)QuixantEventCode.INTRUSION_DOOR_3_CLOSED:
                     {
-                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, (object) 2);
+                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, 2);
                         break;
                     }
 
                     case (int)QuixantEventCode.INTRUSION_DOOR_4_CLOSED:
                     {
-                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, (object) 3);
+                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, 3);
                         break;
                     }
 
                     case (int)QuixantEventCode.INTRUSION_DOOR_5_CLOSED:
                     {
-                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, (object) 4);
+                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, 4);
                         break;
                     }
 
                     case (int)QuixantEventCode.INTRUSION_DOOR_6_CLOSED:
                     {
-                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, (object) 5);
+                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, 5);
                         break;
                     }
 
                     case (int)QuixantEventCode.INTRUSION_DOOR_7_CLOSED:
                     {
-                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, (object) 6);
+                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, 6);
                         break;
                     }
 
                     case (int) QuixantEventCode.INTRUSION_DOOR_8_CLOSED:
                     {
-                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, (object) 7);
+                        eventManager.dispatch(IOEventType.EVENT_INTRUSION_CLOSED, 7);
                         break;
                     }
 
