@@ -16,7 +16,7 @@ namespace com.telbeno.hardware.light
         /// <summary>
         /// Null until IsX86 is first read, then caches the answer.
         /// </summary>
-        private static bool? _isX86 = (bool?)null;
+        private static bool? _isX86 = null;
 
         internal delegate IntPtr PatternRetrieverDelegate(IntPtr h, Int32 index);
 
