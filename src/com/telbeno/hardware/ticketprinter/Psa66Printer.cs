@@ -200,7 +200,7 @@ namespace com.telbeno.hardware.ticketprinter
                     layoutTemplates = layout;
                     handle = p.handle;
                     printerConfigured = true;
-                    selectedConfigItem = (object)p.config;
+                    selectedConfigItem = p.config;
                     reset();
                 }
             }
