@@ -627,20 +627,17 @@ namespace com.telbeno.common.network
 
         public NetworkRequestState httpGet(string url, int readwritetimeout = 5000, int maxRetries = 2, int timeout = 100 * 1000)
         {
-            NetworkRequestState state = new NetworkRequestState(HttpMethod.Get, url, null, null, null, readwritetimeout, maxRetries, timeout);
-            return state;
+            return new NetworkRequestState(HttpMethod.Get, url, null, null, null, readwritetimeout, maxRetries, timeout);
         }
 
         public NetworkRequestState httpPostJson(string url, string jsonPostData, int readwritetimeout = 5000, int maxRetries = 2)
         {
-            NetworkRequestState state = new NetworkRequestState(HttpMethod.Post, url, jsonPostData, null, null, readwritetimeout, maxRetries);
-            return state;
+            return new NetworkRequestState(HttpMethod.Post, url, jsonPostData, null, null, readwritetimeout, maxRetries);
         }
 
         public NetworkRequestState httpPostMultipart(string url, NameValueCollection values, NameValueCollection files = null, int readwritetimeout = 5000, int maxRetries = 2)
         {
-            NetworkRequestState state = new NetworkRequestState(HttpMethod.Post, url, null, values, files, readwritetimeout, maxRetries);
-            return state;
+            return new NetworkRequestState(HttpMethod.Post, url, null, values, files, readwritetimeout, maxRetries);
         }
     }
 
