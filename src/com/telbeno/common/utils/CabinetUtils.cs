@@ -15,8 +15,7 @@ namespace com.telbeno.common.utils
                     var filename = Path.GetFileName(f);
                     // Drops the 4-character "hal_" prefix and the 5-character ".json" suffix:
                     // hal_x86.json gives x86.
-                    var platformName = filename.Substring(4, filename.Length - 4 - 5);
-                    return platformName;
+                    return filename.Substring(4, filename.Length - 4 - 5);
                 })
                 .ToArray();
         }
