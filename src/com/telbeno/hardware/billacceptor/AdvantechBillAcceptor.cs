@@ -79,9 +79,7 @@ namespace com.telbeno.hardware.billacceptor
                 // The port is parsed from an init string shaped like "x:port=COM3,baud=9600",
                 // which gives "COM3". An init string without ':', or without '=' in its first
                 // comma part, throws.
-                var a = connectedConfig.init.Split(':')[1];
-                var b = a.Split(',')[0];
-                return b.Split('=')[1];
+                return connectedConfig.init.Split(':')[1].Split(',')[0].Split('=')[1];
             }
         }
 
