@@ -714,8 +714,7 @@ namespace com.telbeno.hardware.storage
                 createField<string> (path, key, suffix);
             }
             int assignedIndex = slotMap [keyPath];
-            string val = readContentStringSlot (assignedIndex);
-            return val;
+            return readContentStringSlot (assignedIndex);
         }
 
         /// <summary>
