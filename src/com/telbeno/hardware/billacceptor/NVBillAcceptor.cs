@@ -216,10 +216,10 @@ namespace com.telbeno.hardware.billacceptor {
 						i++;
 						break;
 					case EVT_CREDIT:
-						var ch = buffer[i + 1];
-						value = _validator.GetChannelValue( ch );
+						var creditChannel = buffer[i + 1];
+						value = _validator.GetChannelValue( creditChannel );
 						
-						logger.INFO( LogCategory.HARDWARE, "Credit " + value.FormatToCurrency() + " " + _validator.GetChannelCurrency(ch));
+						logger.INFO( LogCategory.HARDWARE, "Credit " + value.FormatToCurrency() + " " + _validator.GetChannelCurrency(creditChannel));
 
 						i++;
 						break;
@@ -252,9 +252,9 @@ namespace com.telbeno.hardware.billacceptor {
 						_enabled = false;
 						break;
 					case EVT_FRAUD_ATTEMPT:
-						var ch2 = buffer[i + 1];
+						var fraudChannel = buffer[i + 1];
 
-						logger.INFO( LogCategory.HARDWARE, "Fraud attempt, note type: " + _validator.GetChannelValue(ch2) );
+						logger.INFO( LogCategory.HARDWARE, "Fraud attempt, note type: " + _validator.GetChannelValue(fraudChannel) );
 
 						pollStatus = BillAcceptorStatus.ERROR_GENERIC;
 						i++;
@@ -265,17 +265,17 @@ namespace com.telbeno.hardware.billacceptor {
 						pollStatus = BillAcceptorStatus.ERROR_STACKER_FULL;
 						break;
 					case EVT_NOTE_CLEARED_FRONT:
-						var ch3 = buffer[i + 1];
-						logger.INFO( LogCategory.HARDWARE, _validator.GetChannelValue(ch3) + " note cleared from front at reset." );
+						var clearedFrontChannel = buffer[i + 1];
+						logger.INFO( LogCategory.HARDWARE, _validator.GetChannelValue(clearedFrontChannel) + " note cleared from front at reset." );
 						i++;
 						break;
 					case EVT_NOTE_CLEARED_BACK:
 						// Determine if this is a bill or money.
-						var ch4 = buffer[i +1];
+						var clearedBackChannel = buffer[i +1];
 						// Channel 0 here means a barcode voucher rather than a note.
-						if ( ch4 != 0 ) {
+						if ( clearedBackChannel != 0 ) {
 							//Bill
-							var val = _validator.GetChannelValue(ch4);
+							var val = _validator.GetChannelValue(clearedBackChannel);
 							logger.INFO( LogCategory.HARDWARE, val  + " note cleared to stacker at reset." );
 							_eventManager.dispatch( IOEventType.BAR_ACCEPTOR_BILL_CLEARED, val );
 						} else {
@@ -408,12 +408,12 @@ namespace com.telbeno.hardware.billacceptor {
 
 		protected override bool tryConnection() {
 			//Attempt connection
-			foreach (var acceptors in _config.acceptors) {
-				logger.DEBUG( LogCategory.HARDWARE, "Trying to connect to " + acceptors.name + " using SSP" );
-				_validator.CommandStructure.ComPort = acceptors.port;
+			foreach (var acceptor in _config.acceptors) {
+				logger.DEBUG( LogCategory.HARDWARE, "Trying to connect to " + acceptor.name + " using SSP" );
+				_validator.CommandStructure.ComPort = acceptor.port;
 				_validator.CommandStructure.BaudRate = 9600;
 				_validator.CommandStructure.RetryLevel = 3; //Retry the command 3 times before returning a command failed.
-				_validator.CommandStructure.SSPAddress = (byte)acceptors.address;
+				_validator.CommandStructure.SSPAddress = (byte)acceptor.address;
 				_validator.CommandStructure.Timeout = 3000; // SSP Command timeout must be 3000
 				// The port is closed and encryption cleared first, so no state from an earlier
 				// attempt carries over. EnableEncryption sets encryption only after NegotiateKeys
@@ -423,8 +423,8 @@ namespace com.telbeno.hardware.billacceptor {
 				if ( _validator.OpenComPort() ) {
 					logger.DEBUG( LogCategory.HARDWARE, "Connected to port." );
 					if ( EnableEncryption() ) {
-						logger.DEBUG(LogCategory.HARDWARE, "Found " + acceptors.name + " Version: " + getVersion() + " - Boot: " + getBootVersion());
-						_connectedConfig = acceptors;
+						logger.DEBUG(LogCategory.HARDWARE, "Found " + acceptor.name + " Version: " + getVersion() + " - Boot: " + getBootVersion());
+						_connectedConfig = acceptor;
 						return true;
 					}
 				} else {
