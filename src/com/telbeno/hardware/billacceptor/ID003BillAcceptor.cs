@@ -157,14 +157,14 @@ namespace com.telbeno.hardware.billacceptor
                         continue;
                     }
 
-                    bool r = false;
+                    bool statusCheckPassed = false;
                     // statuscheck is a comma-separated list. An empty list accepts any device.
                     // Otherwise one trimmed key found anywhere in the boot version is enough, so
                     // "AB, CD" accepts a boot version containing "CD".
                     string[] keys = _item.statuscheck.Split(",".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
                     if (keys.Length == 0)
                     {
-                        r = true;
+                        statusCheckPassed = true;
                     }
                     else
                     {
@@ -177,7 +177,7 @@ namespace com.telbeno.hardware.billacceptor
                                 var keyTrimmed = key.Trim();
                                 if (foundValue.Contains(keyTrimmed))
                                 {
-                                    r = true;
+                                    statusCheckPassed = true;
                                     break;
                                 }
                                 logger.DEBUG(com.telbeno.common.log.LogCategory.IO,
@@ -186,7 +186,7 @@ namespace com.telbeno.hardware.billacceptor
                         }
                     }
 
-                    if (!r)
+                    if (!statusCheckPassed)
                     {
                         disconnect();
                         continue;
@@ -495,12 +495,12 @@ namespace com.telbeno.hardware.billacceptor
                                     case (int)ID003Constants.DGI003_STATUS.STATUS_VEND_VALID:
                                         notifyStatus = com.telbeno.common.io.BillAcceptorStatus.BUSY;
 
-                                        int c = 0;
+                                        int ackResult = 0;
                                         // VEND_VALID must be acknowledged before the credit is
                                         // confirmed. If the ack fails, no confirmation is sent and
                                         // the device is reset instead.
-                                        c = ID003Wrapper.id003_ack(handle);
-                                        if (isSuccess(c))
+                                        ackResult = ID003Wrapper.id003_ack(handle);
+                                        if (isSuccess(ackResult))
                                         {
                                             if (isProcessingBarcode)
                                             {
