@@ -227,7 +227,7 @@ namespace com.telbeno.hardware.billacceptor
                     result = ID003Wrapper.id003_get_currency_inhibit(handle, currencyInhibits);
                     // Barcode support is reported only if all three calls succeed and bit 1 (mask
                     // 2) of the currency-inhibit byte is clear.
-                    if (isSuccess(result)) barcodeSupported = (currencyInhibits[0] & 2) == 0;
+                    if (isSuccess(result)) barcodeSupported = (currencyInhibits[0] & ID003Constants.DGID003_FLAG_BARCODE_INHIBIT) == 0;
                     else logger.ERROR(LogCategory.BILLIO, "Failed to get barcode status.");
                 }
                 else logger.ERROR(LogCategory.BILLIO, "Failed to Enable barcode.");
@@ -663,7 +663,7 @@ namespace com.telbeno.hardware.billacceptor
         /// </summary>
         private bool isSuccess(int result, byte answer)
         {
-            return isSuccess(result) && answer == 0x50;
+            return isSuccess(result) && answer == ID003Constants.DGI003_REPLY_ACK;
         }
         public void returnBill()
         {
@@ -730,7 +730,7 @@ namespace com.telbeno.hardware.billacceptor
                     {
                         // The device is enabled with 0x01 and inhibited with 0x00. isEnabled reads
                         // any nonzero byte as enabled.
-                        int inhibitResult = ID003Wrapper.id003_set_inhibit_settings(handle, shouldBeEnabled ? (byte)0x01 : (byte)0x00);
+                        int inhibitResult = ID003Wrapper.id003_set_inhibit_settings(handle, shouldBeEnabled ? ID003Constants.DGID003_FLAG_ACCEPTOR_ENABLED : (byte)0x00);
                         // Barcode setup runs again on every enable or disable change.
                         tryToEnableBarcodeSupport();
                         if (isSuccess(inhibitResult)) enabledConsistentState = shouldBeEnabled;
