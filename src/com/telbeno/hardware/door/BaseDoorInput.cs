@@ -168,22 +168,22 @@ namespace com.telbeno.hardware.door
         }
 
         /// <summary>
-        /// obj.Data is the door index dispatched by the event classes. The port is re-read at once
+        /// ioEvent.Data is the door index dispatched by the event classes. The port is re-read at once
         /// instead of waiting up to 500 ms for the next poll.
         /// </summary>
-        void OnIOEvent(IOEvent obj)
+        void OnIOEvent(IOEvent ioEvent)
         {
-            switch (obj.EventType)
+            switch (ioEvent.EventType)
             {
                 case IOEventType.EVENT_INTRUSION_OPEN:
                 {
-                    int port = (int)obj.Data;
+                    int port = (int)ioEvent.Data;
                     // The first door with a matching intrusion is used. An index with no
                     // configured door skips the simulate event but still triggers the re-read.
-                    var x = _config.doors.FirstOrDefault(it => it.intrusion == port);
-                    if (x != null)
+                    var door = _config.doors.FirstOrDefault(it => it.intrusion == port);
+                    if (door != null)
                     {
-                        eventManager.dispatch(IOEventType.EVENT_SIMULATE_DOOR_OPEN, x.type);
+                        eventManager.dispatch(IOEventType.EVENT_SIMULATE_DOOR_OPEN, door.type);
                     }
 
                     readCurrentStateAndUpdate();
@@ -192,11 +192,11 @@ namespace com.telbeno.hardware.door
 
                 case IOEventType.EVENT_INTRUSION_CLOSED:
                 {
-                    int port = (int)obj.Data;
-                    var x = _config.doors.FirstOrDefault(it => it.intrusion == port);
-                    if (x != null)
+                    int port = (int)ioEvent.Data;
+                    var door = _config.doors.FirstOrDefault(it => it.intrusion == port);
+                    if (door != null)
                     {
-                        eventManager.dispatch(IOEventType.EVENT_SIMULATE_DOOR_CLOSE, x.type);
+                        eventManager.dispatch(IOEventType.EVENT_SIMULATE_DOOR_CLOSE, door.type);
                     }
 
                     readCurrentStateAndUpdate();
