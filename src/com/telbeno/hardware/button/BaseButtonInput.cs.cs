@@ -67,12 +67,12 @@ namespace com.telbeno.hardware.button
         }
 
 
-        private void OnIOEvent(IOEvent obj)
+        private void OnIOEvent(IOEvent ioEvent)
         {
-            if (obj.EventType == IOEventType.HAL_CHECK_BUTTONS)
+            if (ioEvent.EventType == IOEventType.HAL_CHECK_BUTTONS)
             {
-                PortInfo b = (PortInfo)obj.Data;
-                changeChecker(b);
+                PortInfo portInfo = (PortInfo)ioEvent.Data;
+                changeChecker(portInfo);
             }
         }
 
