@@ -24,13 +24,13 @@ namespace com.telbeno.common.io
             HardwareSimulatorBridge.instance.sendCommand(deviceName, "enabled_buttons", JsonUtils.toJson(this.config));
         }
 
-        private void onReceiveCommand(string[] obj)
+        private void onReceiveCommand(string[] command)
         {
-            switch(obj[0]) 
+            switch(command[0]) 
             {
                 case "btnChanged":
                 case "keyChanged":
-                    string buttonString = obj[1];
+                    string buttonString = command[1];
                     // Throws if no configured button has that name.
                     var button = config.buttons.First(bt => bt.name == buttonString);
                     // The message carries no state, so each one toggles; a lost or repeated
