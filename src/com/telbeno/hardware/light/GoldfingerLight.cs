@@ -106,7 +106,7 @@ namespace com.telbeno.hardware.light {
 		}
 
 		private void StateUpdaterLoop() {
-			CustomSampler goldfingerLightThread = CustomSampler.Create("Goldfinger Light", false);
+			CustomSampler sampler = CustomSampler.Create("Goldfinger Light", false);
 
 			while (running) {
 				try {

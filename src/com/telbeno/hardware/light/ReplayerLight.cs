@@ -101,7 +101,7 @@ namespace com.telbeno.hardware.light {
 		/// pending, and only the latest one is sent.
 		/// </summary>
 		private void StateUpdaterLoop() {
-			CustomSampler replayerLightThread = CustomSampler.Create("Replayer Light", false);
+			CustomSampler sampler = CustomSampler.Create("Replayer Light", false);
 
 			while (running) {
 				try {
