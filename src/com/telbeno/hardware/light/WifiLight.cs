@@ -79,8 +79,8 @@ namespace com.telbeno.hardware.light
         /// Byte layout: belly 0–11, left 12–59, top 60–89, right 90–137, belly again 138–149, which
         /// is 50 LEDs.
         /// </summary>
-        private byte[] remoteleds = new byte[150];
-        private byte[] emptyleds = new byte[150];
+        private byte[] remoteleds = new byte[end];
+        private byte[] emptyleds = new byte[end];
 
         const int bellySize = 12;
         const int sideSize = 48;
@@ -118,7 +118,7 @@ namespace com.telbeno.hardware.light
             byte[] belly = grbValues[3];
 
             int l = 0;
-            for (var i = 0; i < bellySize; i += 3)
+            for (var i = belly1Start; i < bellySize; i += 3)
             {
                 remoteleds[i + 2] = belly[l++];
                 remoteleds[i + 1] = belly[l++];
