@@ -164,13 +164,13 @@ namespace com.telbeno.hardware.light
             if (!IsX86)
             {
                 if (pattern_buffer == null)
-                    return (UInt32)(qlcSerializePattern64(hPattern, (IntPtr)0) & 0xFFFFFFFF);
+                    return (UInt32)(qlcSerializePattern64(hPattern, IntPtr.Zero) & 0xFFFFFFFF);
 
                 return (UInt32)(qlcSerializePattern64(hPattern, pattern_buffer) & 0xFFFFFFFF);
             }
 
             if (pattern_buffer == null)
-                return qlcSerializePattern32(hPattern, (IntPtr)0);
+                return qlcSerializePattern32(hPattern, IntPtr.Zero);
 
             return qlcSerializePattern32(hPattern, pattern_buffer);
         }
