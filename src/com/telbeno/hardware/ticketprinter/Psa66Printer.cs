@@ -190,17 +190,17 @@ namespace com.telbeno.hardware.ticketprinter
         {
             getStatusTimer.Stop();
             logger.DEBUG(LogCategory.Psa66, "Trying to find printer");
-            var p = finder.findAvailablePrinter();
-            if (p != null)
+            var availablePrinter = finder.findAvailablePrinter();
+            if (availablePrinter != null)
             {
-                connectedConfig = p.config;
-                List<string> layout = Psa66PrinterUtils.loadLayout(AppContext.BaseDirectory + "/" + p.config.layout);
+                connectedConfig = availablePrinter.config;
+                List<string> layout = Psa66PrinterUtils.loadLayout(AppContext.BaseDirectory + "/" + availablePrinter.config.layout);
                 lock (printerLock)
                 {
                     layoutTemplates = layout;
-                    handle = p.handle;
+                    handle = availablePrinter.handle;
                     printerConfigured = true;
-                    selectedConfigItem = p.config;
+                    selectedConfigItem = availablePrinter.config;
                     reset();
                 }
             }
@@ -417,10 +417,10 @@ namespace com.telbeno.hardware.ticketprinter
                 res = Psa66Wrapper.psa66line_cmd_simple(handle, Psa66Enums.DGT_PSA66_CMD.DG_PSA66_CMD_FF);
                 if (!isSuccess(res))
                 {
-                    TicketPrinterStatus status2 = updateStatus();
-                    logger.DEBUG(LogCategory.Psa66, "Print psa66line_cmd_simple failed: ", status2);
+                    TicketPrinterStatus updatedStatus = updateStatus();
+                    logger.DEBUG(LogCategory.Psa66, "Print psa66line_cmd_simple failed: ", updatedStatus);
                     printTimer.Stop();
-                    _eventManager.dispatch(IOEventType.TICKET_PRINT, status2);
+                    _eventManager.dispatch(IOEventType.TICKET_PRINT, updatedStatus);
                     return;
                 }
 
@@ -499,10 +499,10 @@ namespace com.telbeno.hardware.ticketprinter
         /// Stores each string pointer as a 64-bit value at offset * IntPtr.Size. A null string
         /// gives a zero pointer.
         /// </summary>
-        private void alloc(IntPtr array, int offset, string tmp)
+        private void alloc(IntPtr array, int offset, string text)
         {
-            tmp = sanitize(tmp);
-            IntPtr p = Marshal.StringToHGlobalAnsi(tmp);
+            text = sanitize(text);
+            IntPtr p = Marshal.StringToHGlobalAnsi(text);
             Marshal.WriteInt64(new IntPtr(array.ToInt64() + offset * IntPtr.Size), p.ToInt64());
         }
 
@@ -626,10 +626,10 @@ namespace com.telbeno.hardware.ticketprinter
         {
             if (!status().CanPrint)
             {
-                var status2 = updateStatus();
-                logger.DEBUG(LogCategory.Psa66, "Printer not ready: ", status2);
+                var updatedStatus = updateStatus();
+                logger.DEBUG(LogCategory.Psa66, "Printer not ready: ", updatedStatus);
                 printTimer.Stop();
-                _eventManager.dispatch(IOEventType.TICKET_PRINT, status2);
+                _eventManager.dispatch(IOEventType.TICKET_PRINT, updatedStatus);
                 return true;
             }
 
@@ -766,9 +766,9 @@ namespace com.telbeno.hardware.ticketprinter
                 res = Psa66Wrapper.psa66line_cmd_simple(handle, Psa66Enums.DGT_PSA66_CMD.DG_PSA66_CMD_FF);
                 if (!isSuccess(res))
                 {
-                    TicketPrinterStatus status2 = updateStatus();
+                    TicketPrinterStatus updatedStatus = updateStatus();
                     printTimer.Stop();
-                    _eventManager.dispatch(IOEventType.PRINT_TEST, status2);
+                    _eventManager.dispatch(IOEventType.PRINT_TEST, updatedStatus);
                     return;
                 }
 
