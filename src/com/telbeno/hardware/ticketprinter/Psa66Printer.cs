@@ -27,7 +27,7 @@ namespace com.telbeno.hardware.ticketprinter
         private Psa66Status internalStatus = new Psa66Status();
         private IOEventManager _eventManager;
         private Timer printTimer = new Timer(30000);
-        private Timer getStatusTimer = new Timer(10000);
+        private Timer getStatusTimer = new Timer(GET_STATUS_TIMEOUT);
         private Thread watcher;
         private Action<string> _debugStatusCallback;
         private Psa66PrinterFinder finder;
@@ -557,7 +557,7 @@ namespace com.telbeno.hardware.ticketprinter
                 // 10 s while the printer is ready, getStatusTimeout drops the printer back to
                 // searching.
                 getStatusTimer.Stop();
-                getStatusTimer.Interval = 10000; //10 seconds
+                getStatusTimer.Interval = GET_STATUS_TIMEOUT; //10 seconds
                 getStatusTimer.Start();
             }
 
