@@ -31,24 +31,24 @@ namespace com.telbeno.common.hal
         /// Keeps only the text before the first comma, so "A.B, C" becomes "A.B". Tries each loaded
         /// assembly and returns the first match, or null if none matches.
         /// </summary>
-        public static Type GetGlobalType(string s)
+        public static Type GetGlobalType(string typeName)
         {
-            Type t2 = null;
-            if (s.Contains(","))
+            Type type = null;
+            if (typeName.Contains(","))
             {
-                s = s.Split(',')[0].Trim();
+                typeName = typeName.Split(',')[0].Trim();
             }
 
             foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
             {
-                t2 = Type.GetType(s + "," + assembly.GetName());
-                if (t2 != null)
+                type = Type.GetType(typeName + "," + assembly.GetName());
+                if (type != null)
                 {
                     break;
                 }
             }
 
-            return t2;
+            return type;
         }
     }
 }
