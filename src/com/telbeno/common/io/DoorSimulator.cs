@@ -99,10 +99,10 @@ namespace com.telbeno.common.io
         {
             for (var i = 0; i < _config.doors.Length; i++)
             {
-                var pd = _config.doors[i];
-                if (pd.doorType == door)
+                var doorInfo = _config.doors[i];
+                if (doorInfo.doorType == door)
                 {
-                    return pd.open;
+                    return doorInfo.open;
                 }
             }
             // An unconfigured door reads as closed.
