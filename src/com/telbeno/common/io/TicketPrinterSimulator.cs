@@ -94,10 +94,10 @@ namespace com.telbeno.common.io {
                         // Enum.Parse is case-sensitive and throws on an unknown name. The
                         // exception reaches the bridge, which logs it, and the current status
                         // stays as it was.
-                        TicketPrinterStatusType dummy = (TicketPrinterStatusType)Enum.Parse(typeof(TicketPrinterStatusType), state);
+                        TicketPrinterStatusType statusType = (TicketPrinterStatusType)Enum.Parse(typeof(TicketPrinterStatusType), state);
                         // The code is the numeric value of the status type.
-                        status = new TicketPrinterStatus(dummy, (long)dummy);
-                        if (dummy == TicketPrinterStatusType.ERROR_GENERIC)
+                        status = new TicketPrinterStatus(statusType, (long)statusType);
+                        if (statusType == TicketPrinterStatusType.ERROR_GENERIC)
                         {
                             // A generic error gets a fixed code and message so it carries concrete
                             // details.
