@@ -45,24 +45,24 @@ namespace com.telbeno.common.utils
 
         private static string GetWords(string input)
         {
-            string[] t = new string[] { "", " Thousand ", " Million ", " Billion " };
+            string[] scales = new string[] { "", " Thousand ", " Million ", " Billion " };
 
-            int n = 0;
-            string s = "";
+            int scaleIndex = 0;
+            string words = "";
             while (input.Length > 0)
             {
-                string h = (input.Length < 3) ? input : input.Substring(input.Length - 3);
+                string group = (input.Length < 3) ? input : input.Substring(input.Length - 3);
 
                 input = (input.Length < 3) ? "" : input.Remove(input.Length - 3);
-                s = GetWord(int.Parse(h)) + t[n] + s;
+                words = GetWord(int.Parse(group)) + scales[scaleIndex] + words;
 
-                n++;
+                scaleIndex++;
             }
 
-            return s;
+            return words;
         }
 
-        private static string GetWord(int no)
+        private static string GetWord(int number)
         {
             string[] one = new string[] { "One",
                                             "Two",
@@ -94,28 +94,28 @@ namespace com.telbeno.common.utils
                                              "Eighty",
                                              "Ninety"};
 
-            string s = "";
+            string words = "";
 
-            if (no > 99 && no < 1000)
+            if (number > 99 && number < 1000)
             {
-                int i = no / 100;
-                s = s + one[i - 1] + " Hundred ";
-                no %= 100;
+                int i = number / 100;
+                words = words + one[i - 1] + " Hundred ";
+                number %= 100;
             }
 
-            if (no > 19 && no < 100)
+            if (number > 19 && number < 100)
             {
-                int i = no / 10;
-                s = s + ten[i - 1] + " ";
-                no %= 10;
+                int i = number / 10;
+                words = words + ten[i - 1] + " ";
+                number %= 10;
             }
 
-            if (no > 0 && no < 20)
+            if (number > 0 && number < 20)
             {
-                s += one[no - 1];
+                words += one[number - 1];
             }
 
-            return s;
+            return words;
         }
     }
 }
