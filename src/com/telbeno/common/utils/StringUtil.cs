@@ -12,20 +12,20 @@ namespace com.telbeno.common.utils
 
         // PAD String to expected width. 
         // If tmp string is larger. It's going to be truncated. 
-        public static string padStringToSize(int w, string tmp)
+        public static string padStringToSize(int size, string text)
         {
-            if (tmp.Length > w)
+            if (text.Length > size)
             {
-                tmp = tmp.Remove(w);
+                text = text.Remove(size);
             }
-            return tmp.PadRight(w);
+            return text.PadRight(size);
         }
 
-        public static string toSimpleForm(this string tmp)
+        public static string toSimpleForm(this string text)
         {
-            tmp = tmp.ToLower();
-            tmp = simpleFormRgx.Replace(tmp, "");
-            return tmp;
+            text = text.ToLower();
+            text = simpleFormRgx.Replace(text, "");
+            return text;
         }
 
         /**
