@@ -196,9 +196,9 @@ namespace com.telbeno.common.utils
             FileInfo[] files = dir.GetFiles();
             foreach (FileInfo file in files)
             {
-                string temppath = Path.Combine(destDirName, file.Name);
-                if (!File.Exists(temppath))
-                    file.CopyTo(temppath, false);
+                string destPath = Path.Combine(destDirName, file.Name);
+                if (!File.Exists(destPath))
+                    file.CopyTo(destPath, false);
             }
 
             // If copying subdirectories, copy them and their contents to new location.
@@ -206,8 +206,8 @@ namespace com.telbeno.common.utils
             {
                 foreach (DirectoryInfo subdir in dirs)
                 {
-                    string temppath = Path.Combine(destDirName, subdir.Name);
-                    copyDirectory(subdir.FullName, temppath, copySubDirs);
+                    string destPath = Path.Combine(destDirName, subdir.Name);
+                    copyDirectory(subdir.FullName, destPath, copySubDirs);
                 }
             }
         }

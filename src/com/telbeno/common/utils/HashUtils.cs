@@ -94,13 +94,13 @@ namespace com.telbeno.common.utils
                 return result;
             }
 
-            var wm = new WorkerManager(Math.Max(2, Environment.ProcessorCount - 1), progressCallback, () => interruptChecksumFlag);
+            var workerManager = new WorkerManager(Math.Max(2, Environment.ProcessorCount - 1), progressCallback, () => interruptChecksumFlag);
 
             try
             {
-                var checksumLines = generateChecksumList(wm, appDirectory).ToArray();
+                var checksumLines = generateChecksumList(workerManager, appDirectory).ToArray();
                 
-                if (wm.wasInterrupted)
+                if (workerManager.wasInterrupted)
                 {
                     interruptChecksumFlag = false;
                     logger.DEBUG(LogCategory.CHECKSUM, "checksum test bypassed");
@@ -174,23 +174,23 @@ namespace com.telbeno.common.utils
         }
 
         // Generates the resulting lines of the checksum file
-        private static List<string> generateChecksumList(WorkerManager wm, string buildDirectory)
+        private static List<string> generateChecksumList(WorkerManager workerManager, string buildDirectory)
         {
             var filenames = getfilenamesForChecksum(buildDirectory);
             var lines = new List<string>();
             buildDirectory = buildDirectory.TrimEnd('/');
             buildDirectory = buildDirectory.TrimEnd('\\');
 
-            wm.start();
+            workerManager.start();
 
             foreach (var path in filenames)
             {
                 var job = new ChecksumJob(path, buildDirectory, ref lines);
-                wm.addJob(job);
+                workerManager.addJob(job);
             }
         
-            wm.waitForJobsEnd();
-            wm.stop();
+            workerManager.waitForJobsEnd();
+            workerManager.stop();
             
             lines.Sort(StringComparer.Ordinal);
 

@@ -13,15 +13,15 @@ namespace com.telbeno.common.utils
         {
             try
             {
-                using (var s = new ZipOutputStream(File.Create(OutputFilePath)))
+                using (var zipStream = new ZipOutputStream(File.Create(OutputFilePath)))
                 {
-                    s.SetLevel(CompressionLevel);
+                    zipStream.SetLevel(CompressionLevel);
 
                     var buffer = new byte[4096];
 
                     var entry = new ZipEntry(entryName);
                     entry.DateTime = DateTime.Now;
-                    s.PutNextEntry(entry);
+                    zipStream.PutNextEntry(entry);
 
                     using (var fs = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                     {
@@ -31,12 +31,12 @@ namespace com.telbeno.common.utils
                             do
                             {
                                 sourceBytes = reader.Read(buffer, 0, buffer.Length);
-                                s.Write(buffer, 0, sourceBytes);
+                                zipStream.Write(buffer, 0, sourceBytes);
                             } while (sourceBytes > 0);
                         }
                     }
-                    s.Finish();
-                    s.Close();
+                    zipStream.Finish();
+                    zipStream.Close();
                 }
             }
             catch (System.Exception)
