@@ -73,21 +73,18 @@ namespace com.telbeno.common.utils
             var actualLength = 0;
             foreach (var str in strings)
             {
-                int e = Encoding.ASCII.GetBytes(str, 0, str.Length, buffer, actualLength);
-                actualLength += e;
+                actualLength += Encoding.ASCII.GetBytes(str, 0, str.Length, buffer, actualLength);
                 fixed (byte* ptrBuffer = buffer)
                 {
                     actualLength += Encoding.ASCII.GetBytes(&splitChar, 1, (ptrBuffer + actualLength), (buffer.Length - actualLength));
                 }
             }
 
-            var result = new ByteArraySpan
+            return new ByteArraySpan
             {
                 array = buffer,
                 actualLength = actualLength
             };
-            
-            return result;
         }
 
         public static ByteArraySpan asSingleAsciiByteArraySpan(string s)
@@ -96,12 +93,11 @@ namespace com.telbeno.common.utils
             var buffer = ByteArrayPool.getArray(expectedSize);
             
             var len = Encoding.ASCII.GetBytes(s, 0, s.Length, buffer, 0);
-            var result = new ByteArraySpan
+            return new ByteArraySpan
             {
                 array = buffer,
                 actualLength = len
             };
-            return result;
         }
     }
 }
