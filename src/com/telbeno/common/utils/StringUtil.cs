@@ -11,7 +11,7 @@ namespace com.telbeno.common.utils
         private static Regex onlyAlpha = new Regex (@"[^a-zA-Z0-9]");
 
         // PAD String to expected width. 
-        // If tmp string is larger. It's going to be truncated. 
+        // If text is larger. It's going to be truncated. 
         public static string padStringToSize(int size, string text)
         {
             if (text.Length > size)
