@@ -42,11 +42,11 @@ namespace com.telbeno.common.network
 
             foreach (NetworkInterface item in NetworkInterface.GetAllNetworkInterfaces())
             {
-                NetworkInterfaceType _type1 = NetworkInterfaceType.Wireless80211;
-                NetworkInterfaceType _type2 = NetworkInterfaceType.Ethernet;
+                NetworkInterfaceType wirelessType = NetworkInterfaceType.Wireless80211;
+                NetworkInterfaceType ethernetType = NetworkInterfaceType.Ethernet;
 
                 // The order from GetAllNetworkInterfaces decides which address GetIP returns.
-                if ((item.NetworkInterfaceType == _type1 || item.NetworkInterfaceType == _type2) && item.OperationalStatus == OperationalStatus.Up)
+                if ((item.NetworkInterfaceType == wirelessType || item.NetworkInterfaceType == ethernetType) && item.OperationalStatus == OperationalStatus.Up)
                 {
                     foreach (UnicastIPAddressInformation ip in item.GetIPProperties().UnicastAddresses)
                     {
