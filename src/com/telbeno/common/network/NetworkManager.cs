@@ -106,8 +106,8 @@ namespace com.telbeno.common.network
             while (true)
             {
                 // Take blocks until an item arrives, and the loop never exits.
-                RequestResponse rr = deserializeQueue.Take();
-                CustomSampler.Create("Deserialize " + rr.request.responseType.Name + (rr.request.responseType.IsGenericType ? "(" + rr.request.responseType.GetGenericArguments()[0].Name + ")" : ""));
+                RequestResponse requestResponse = deserializeQueue.Take();
+                CustomSampler.Create("Deserialize " + requestResponse.request.responseType.Name + (requestResponse.request.responseType.IsGenericType ? "(" + requestResponse.request.responseType.GetGenericArguments()[0].Name + ")" : ""));
 
                 try
                 {
@@ -116,21 +116,21 @@ namespace com.telbeno.common.network
                         Thread.Sleep(simulatedNetworkDelay);
                     }
 
-                    // On entry rr.data holds the raw JSON string; on success it holds the typed
+                    // On entry requestResponse.data holds the raw JSON string; on success it holds the typed
                     // object.
-                    String data = (String)rr.data;
-                    rr.data = JsonSerializer.Deserialize(data, rr.request.responseType, options);
+                    String data = (String)requestResponse.data;
+                    requestResponse.data = JsonSerializer.Deserialize(data, requestResponse.request.responseType, options);
 
-                    callbackQueue.Enqueue(rr);
+                    callbackQueue.Enqueue(requestResponse);
                 }
                 catch (Exception e)
                 {
                     // A failed deserialization is logged, and its callback runs as for a request
                     // with no reply, with data set to null.
                     logger.EXCEPTION(LogCategory.NETWORK, e, "FAILED DESERIALING");
-                    rr.data = null;
-                    rr.wasReceived = false;
-                    callbackQueue.Enqueue(rr);
+                    requestResponse.data = null;
+                    requestResponse.wasReceived = false;
+                    callbackQueue.Enqueue(requestResponse);
                 }
             }
         }
@@ -262,13 +262,13 @@ namespace com.telbeno.common.network
             // processRequests call.
             if (!callbackQueue.IsEmpty)
             {
-                RequestResponse rr = null;
-                if (callbackQueue.TryDequeue(out rr))
+                RequestResponse requestResponse = null;
+                if (callbackQueue.TryDequeue(out requestResponse))
                 {
-                    checkConnectivity(rr);
+                    checkConnectivity(requestResponse);
                     // This call has no try/catch, so an exception from the callback propagates out
                     // of processRequests.
-                    _callbackMap[rr.request.route.config](rr);
+                    _callbackMap[requestResponse.request.route.config](requestResponse);
                 }
             }
         }
