@@ -42,7 +42,7 @@ namespace com.telbeno.common.network
                 // 500.
                 return networkStatus == WebExceptionStatus.Success ||
                        (
-                            networkStatus == WebExceptionStatus.ProtocolError && (int)httpStatus == 401 //here protocol error is considered success, because HTTP 401 (access denied) is kind of OK
+                            networkStatus == WebExceptionStatus.ProtocolError && httpStatus == HttpStatusCode.Unauthorized //here protocol error is considered success, because HTTP 401 (access denied) is kind of OK
                         );
             }
         }
@@ -60,7 +60,7 @@ namespace com.telbeno.common.network
             get
             {
                 // Only exactly 200 passes; 201 or 204 count as HTTP errors.
-                return (int)httpStatus == 200;
+                return httpStatus == HttpStatusCode.OK;
             }
         }
 
