@@ -520,15 +520,15 @@ namespace com.telbeno.common.bundles
         public static HashSet<IResourceLocation> AllLocations()
         {
             HashSet<IResourceLocation> allLocations = new HashSet<IResourceLocation>();
-            foreach (var loc in Addressables.ResourceLocators)
+            foreach (var locator in Addressables.ResourceLocators)
             {
-                if (loc is ResourceLocationMap map)
+                if (locator is ResourceLocationMap map)
                 {
                     foreach (var list in map.Locations.Values)
                     {
-                        foreach (var loc_ in list)
+                        foreach (var location in list)
                         {
-                            allLocations.Add(loc_);
+                            allLocations.Add(location);
                         }
                     }
                 }
