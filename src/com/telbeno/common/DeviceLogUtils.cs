@@ -24,9 +24,9 @@ public class PortInfo
     public int portNumber;
     public byte currentState;
     public byte previousState;
-    public PortInfo(int p)
+    public PortInfo(int portNumber)
     {
-        portNumber = p;
+        this.portNumber = portNumber;
     }
 
 }
