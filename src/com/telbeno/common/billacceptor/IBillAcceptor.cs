@@ -22,7 +22,7 @@ namespace com.telbeno.common.billacceptor {
 
         void holdBill();
 
-        void enable(bool p);
+        void enable(bool value);
         
         bool isBarcodeSupported { get; }
     }
