@@ -30,8 +30,7 @@ namespace com.telbeno.common.utils
 
         public static void saveJson(string path, object value)
         {
-            var jsonStr = JsonSerializer.Serialize(value);
-            File.WriteAllText(path, jsonStr);
+            File.WriteAllText(path, JsonSerializer.Serialize(value));
         }
 
         public static string toJson(object data)

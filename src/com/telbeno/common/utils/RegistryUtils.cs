@@ -52,13 +52,11 @@ namespace com.telbeno.common.utils
 
         public static RegistryKey getCalsaNorKey(bool officialBuild = true)
         {
-            RegistryKey regKey = RegistryKey
+            return RegistryKey
                 .OpenBaseKey(
                     getBaseKey(officialBuild), RegistryView.Registry64
                 )
                  .OpenSubKey(subKeyPilotName(officialBuild), true);
-
-            return regKey;
         }
         public static bool existsSubkey(RegistryKey key, string name)
         {
@@ -72,13 +70,11 @@ namespace com.telbeno.common.utils
 
         public static RegistryKey getGameTerminalKey(bool officialBuild = true) 
         {
-            RegistryKey regKey = RegistryKey
+            return RegistryKey
                 .OpenBaseKey(
                     getBaseKey(officialBuild), RegistryView.Registry64
                 )
                 .OpenSubKey(@"SOFTWARE\TelbeNo\Game Terminal", true);
-
-            return regKey;
         }
 
         public static RegistryKey getGameKey(string keyName, bool officialBuild = true)
