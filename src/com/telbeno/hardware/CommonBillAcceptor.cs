@@ -163,8 +163,7 @@ namespace com.telbeno.hardware
                         // stay set and are handled on the first pass after the link returns.
                         if (isRecoveryMode)
                         {
-                            var success = retryLink();
-                            if (success)
+                            if (retryLink())
                             {
                                 logger.DEBUG(LogCategory.HARDWARE, "Recovery mode finished.");
                                 isRecoveryMode = false;
