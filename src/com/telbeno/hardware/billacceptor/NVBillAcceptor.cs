@@ -151,8 +151,7 @@ namespace com.telbeno.hardware.billacceptor {
 				}
 			}
 
-			var result = _validator.DoPoll();
-			if (!result) {
+			if (!_validator.DoPoll()) {
 				if (_config.debug)
 					logger.DEBUG(LogCategory.HARDWARE, "poll failed");
 
