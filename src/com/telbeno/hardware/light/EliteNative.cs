@@ -183,8 +183,7 @@ namespace com.telbeno.hardware.light
             if (IsX86)
                 return qlcWriteFrame32(qlHandle, led, strip_size);
 
-            UInt64 size = strip_size;
-            return qlcWriteFrame64(qlHandle, led, size);
+            return qlcWriteFrame64(qlHandle, led, strip_size);
         }
 
         /// <summary>
@@ -195,8 +194,7 @@ namespace com.telbeno.hardware.light
             if (IsX86)
                 return qlcDevCtl32(hDev, ctl_code, ctl_data, ctl_data_size);
 
-            UInt64 size = ctl_data_size;
-            return qlcDevCtl64(hDev, ctl_code, ctl_data, size);
+            return qlcDevCtl64(hDev, ctl_code, ctl_data, ctl_data_size);
         }
     }
 }
