@@ -199,9 +199,9 @@ namespace com.telbeno.hardware.storage
             /// <summary>
             /// Only clears the flag. The buffer keeps its contents until the next get hands it out.
             /// </summary>
-            public void recycle(SlotInfo s)
+            public void recycle(SlotInfo slotInfo)
             {
-                s.used = false;
+                slotInfo.used = false;
             }
         }
 
