@@ -39,10 +39,10 @@ namespace com.telbeno.hardware.storage
             base.initialize(eventManager, config);
             this.eventManager = eventManager;
             this.config = (ByteStorageConfig)config;
-            var t = Type.GetType(this.config.storageProvider);
-            var p = (IStorageProvider)Activator.CreateInstance(t);
-            p.initialize(this.config);
-            provider = p;
+            var providerType = Type.GetType(this.config.storageProvider);
+            var newProvider = (IStorageProvider)Activator.CreateInstance(providerType);
+            newProvider.initialize(this.config);
+            provider = newProvider;
         }
 
         public override void open()
