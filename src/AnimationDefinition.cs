@@ -65,7 +65,7 @@ public class AnimationDefinition<FRAME> : HashableItem where FRAME : UnityEngine
             // A frame rate of zero or less gives zero frame duration and zero Duration, which
             // avoids a division by zero. 30 frames at 60 fps last 0.5 s.
             if (frameRate <= 0) return 0;
-            return 1f / (float)frameRate;
+            return 1f / frameRate;
         }
     }
 
@@ -73,7 +73,7 @@ public class AnimationDefinition<FRAME> : HashableItem where FRAME : UnityEngine
     {
         get
         {
-            return (float) TotalFrames * FrameDuration;
+            return TotalFrames * FrameDuration;
         }
     }
 

@@ -70,7 +70,7 @@ public class BezierAnimatorDrawer : MonoBehaviour
             Vector3 previous = CorrectedVector(bezierDrawerParameters.nodes[0]);
             // Step is 1/(nodes*10), so 4 nodes draw about 40 segments from t = 0, stopping short
             // of t = 1.
-            float totalIncrement = (1f / (float)(bezierDrawerParameters.nodes.Count * 10));
+            float totalIncrement = (1f / (bezierDrawerParameters.nodes.Count * 10));
             float increment = 0;
             while (increment < 1)
             {

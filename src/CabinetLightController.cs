@@ -255,7 +255,7 @@ public class CabinetLightController : Singleton<CabinetLightController>
                 (maxNormalizedBrightness, IPatternLight.LightBrightness.OFF),
 
             _ => (ConvertToScale((int)lightBrightness, minNormalizedBrightness, maxNormalizedBrightness,
-                    (int)goldfingerMaxBrightness),
+                    goldfingerMaxBrightness),
                 lightBrightness)
         };
     }
@@ -295,7 +295,7 @@ public class CabinetLightController : Singleton<CabinetLightController>
                 (maxNormalizedBrightness, IPatternLight.LightBrightness.OFF),
 
             _ => (ConvertToScale((int)lightBrightness, minNormalizedBrightness, maxNormalizedBrightness,
-                    (int)replayerMaxBrightness),
+                    replayerMaxBrightness),
                 lightBrightness)
         };
     }

@@ -126,7 +126,7 @@ public class CustomText : Text
         int len = line.Length - 1;
         // Bitmap metrics are at native size, so scale them, e.g. size 40 on a 20 font gives factor
         // 2.
-        float factor = (float)FSize / (float)m_OriginalFontSize;
+        float factor = (float)FSize / m_OriginalFontSize;
         height = (font.lineHeight) * factor;
         string chr = line;
         foreach (char c in chr)
@@ -167,8 +167,8 @@ public class CustomText : Text
         CharacterInfo[] charInfos = font.characterInfo;
         Vector2 cSize = RectTransformToRect(rectTransform).size;
         // Keeps the box at least 1 even when padding exceeds the size.
-        float height = Mathf.Clamp(cSize.y - (float)m_Padding.y, 1f, int.MaxValue);
-        float width = Mathf.Clamp(cSize.x - (float)m_Padding.x, 1f, int.MaxValue);
+        float height = Mathf.Clamp(cSize.y - m_Padding.y, 1f, int.MaxValue);
+        float width = Mathf.Clamp(cSize.x - m_Padding.x, 1f, int.MaxValue);
         float tWidth = 0f;
         float tHeight = 0f;
         font.RequestCharactersInTexture(text);

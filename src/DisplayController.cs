@@ -110,7 +110,7 @@ public class DisplayController: MonoBehaviour {
 
         // Restore to default 2 window layout
         SetDisplayPosition(DISPLAY1_NAME, 0, 0);
-        SetDisplayPosition(DISPLAY2_NAME, (int)window2.Left, (int)window2.Top);
+        SetDisplayPosition(DISPLAY2_NAME, window2.Left, window2.Top);
     }
 
     void SetDisplayPosition(string displayName, int x, int y)

@@ -555,7 +555,7 @@ public abstract class FreeplaysGrid : GameGrid
         StartCoroutine(CoroutineUtility.CurveRoutine(duration, rollupCurve, (t, v) =>
         {
             int lerpValue = (int)Mathf.Lerp(previousPrizeSum, currentPrizeSum, v);
-            SetWinOutput((int)lerpValue);
+            SetWinOutput(lerpValue);
         }, 
             FinishRollup
         ));

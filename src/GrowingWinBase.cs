@@ -116,7 +116,7 @@ public abstract class GrowingWinBase : AbstractGrowingWin
         yield return AfterGrowingWinRollup();
 
         // Fades the skip button from 1 to 0 over one second, without being awaited.
-        StartCoroutine((IEnumerator)CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(1f, 0f, 1f), Interpolator.Get(EaseStyle.CubicEaseInOut), result =>
+        StartCoroutine(CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(1f, 0f, 1f), Interpolator.Get(EaseStyle.CubicEaseInOut), result =>
         {
             skipButtonAlpha = result.value;
         }, null));

@@ -53,7 +53,7 @@ public class Help_SymbolDisplay : MonoBehaviour
         image.sprite = symbolPreset.sprite;
 
         // The cast drops any fraction of the prize before formatting.
-        prize.text = PulltabsUtility.FormatCash((int)paytableElement.prize);
+        prize.text = PulltabsUtility.FormatCash(paytableElement.prize);
 
         SetupWinnersField(paytableElement, winners);
 
@@ -113,7 +113,7 @@ public class Help_SymbolDisplay : MonoBehaviour
 
             if (element != null)
             {
-                displayElement.prize.text = PulltabsUtility.FormatCash((int)element.prize);
+                displayElement.prize.text = PulltabsUtility.FormatCash(element.prize);
                 SetupWinnersField(element, displayElement.winners);
                 continue;
             }

@@ -109,7 +109,7 @@ namespace Lobby
         {
             // With 8 icons per page, games 0–7 map to page 0, game 8 to page 1 and game 17 to page
             // 2.
-            var pageIndex = Mathf.FloorToInt((float)gameIndex / (float)iconsPerPage);
+            var pageIndex = Mathf.FloorToInt((float)gameIndex / iconsPerPage);
             MoveToPage(pageIndex);
         }
 

@@ -6,7 +6,7 @@ using Object = System.Object;
 
 namespace PlayableTween {
     public abstract class TweenClipBase<T> : PlayableAsset, ITimelineClipAsset where T : PlayableCallbackBehaviour, new() {
-        public virtual ClipCaps clipCaps => (ClipCaps) (ClipCaps.Blending | ClipCaps.SpeedMultiplier | ClipCaps.Extrapolation);
+        public virtual ClipCaps clipCaps => (ClipCaps.Blending | ClipCaps.SpeedMultiplier | ClipCaps.Extrapolation);
 
         /// <summary>
         /// The new() constraint lets each clip asset start with its own template instance to edit.

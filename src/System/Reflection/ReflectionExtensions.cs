@@ -6,8 +6,7 @@ namespace System.Reflection
     {
         public static bool IsConstructedGenericType(this TypeInfo type)
         {
-            // TypeInfo derives from Type, so this cast always succeeds.
-            return ((System.Type)type).IsConstructedGenericType;
+            return type.IsConstructedGenericType;
         }
     }
 }
