@@ -1275,8 +1275,7 @@ public abstract class AbstractGameController : Singleton<AbstractGameController>
     {
         if (!PulltabsUtility.IsBonusSymbol(symbol))
         {
-            int retValue = 2 - ((int)symbol / 3);
-            return retValue;
+            return 2 - ((int)symbol / 3);
         }
         else
             return 2;

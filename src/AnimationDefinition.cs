@@ -89,7 +89,6 @@ public class AnimationDefinition<FRAME> : HashableItem where FRAME : UnityEngine
     {
         if (frames.Length == 0) return default;
         // Repeat wraps both ways. With 5 frames, index 7 gives 2 and index -1 gives 4.
-        int wrapped_index = (int) Mathf.Repeat(index, TotalFrames);
-        return frames[wrapped_index];
+        return frames[(int) Mathf.Repeat(index, TotalFrames)];
     }
 }

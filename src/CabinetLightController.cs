@@ -275,8 +275,7 @@ public class CabinetLightController : Singleton<CabinetLightController>
     private float ConvertToScale(int val, float scaledMin, float scaledMax, int maxVal)
     {
         float d = (scaledMax - scaledMin) / maxVal;
-        var convertToScale = scaledMax - val * d;
-        return convertToScale;
+        return scaledMax - val * d;
     }
 
     /// <summary>

@@ -133,8 +133,7 @@ public class CameraScreenshotCapture : MonoBehaviour
 
         if (validCameras.Count > 0)
         {
-            var bestCam = validCameras.OrderByDescending(c => c.depth).FirstOrDefault();
-            return bestCam;
+            return validCameras.OrderByDescending(c => c.depth).FirstOrDefault();
         }
 
         return null;

@@ -124,8 +124,7 @@ public class DisplayController: MonoBehaviour {
 
     public int GetMonitorCount()
     {
-        int connectedMonitorCount = SOUtils.GetSystemMetrics(SM_CMONITORS);
-        return connectedMonitorCount;
+        return SOUtils.GetSystemMetrics(SM_CMONITORS);
     }
 
 }

@@ -194,8 +194,7 @@ public class EnrollmentScreen : GameTerminalScreen<EnrollmentScreen> {
 
         string reqUrl = ServerURL.text + "/pt" + nr;
 
-        NetworkRequestState call = StableNetworkManager.instance.httpGet(reqUrl, 1000, 2, 1000);
-        return call.callAndWaitForEnd();
+        return StableNetworkManager.instance.httpGet(reqUrl, 1000, 2, 1000).callAndWaitForEnd();
     }
 
     public void OnDiscoverClick()

@@ -92,8 +92,7 @@ namespace offlinePlayHandlerNS
 
             if (cachedDummyTickets.TryGetValue(currentDenomination, out TextAsset textAsset) && textAsset != null)
             {
-                string dummyTicket_JSON_toString = textAsset.text;
-                return GetRandomGamePlay(dummyTicket_JSON_toString);
+                return GetRandomGamePlay(textAsset.text);
             }
             else
             {
