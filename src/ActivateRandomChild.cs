@@ -27,9 +27,9 @@ public class ActivateRandomChild : MonoBehaviour
         }
 
         GameObject randomObj = childs[nextChild];
-        for (int insta = 0; insta < length; insta++)
+        for (int i = 0; i < length; i++)
         {
-            childs[insta].SetActive(childs[insta] == randomObj);
+            childs[i].SetActive(childs[i] == randomObj);
         }
         // The index advances only about two times in three, so the same child can show again on
         // the next call.

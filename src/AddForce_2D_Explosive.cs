@@ -42,11 +42,11 @@ public class AddForce_2D_Explosive : Receiver_Generic
 		yield return new WaitForFixedUpdate();
 		int length = bodies.Length;
 
-		for (int insta = 0; insta < length; insta++)
+		for (int i = 0; i < length; i++)
 		{
 			// Each body gets its own random force and radius, taken between the x and y of each
 			// range.
-			Extensions_Physics.AddExplosionForce(bodies[insta], Random.Range(explosion_force.x, explosion_force.y), explosion_Origin.position, Random.Range(explosion_Radius.x, explosion_Radius.y), 0f, ForceMode2D.Impulse);
+			Extensions_Physics.AddExplosionForce(bodies[i], Random.Range(explosion_force.x, explosion_force.y), explosion_Origin.position, Random.Range(explosion_Radius.x, explosion_Radius.y), 0f, ForceMode2D.Impulse);
 		}
 	}
 }

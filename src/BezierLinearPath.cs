@@ -59,8 +59,8 @@ public class BezierLinearPath : BezierPathBase
         {
             if (index + 1 < m_Nodes.Count)
             {
-                float tdivisor = t - index;
-                result = Vector3.Lerp(m_Nodes[index], m_Nodes[index + 1], tdivisor);
+                float segmentFraction = t - index;
+                result = Vector3.Lerp(m_Nodes[index], m_Nodes[index + 1], segmentFraction);
             }
             else if (index < m_Nodes.Count)
             {

@@ -24,13 +24,13 @@ public abstract class FocusableItemMangerAnimated : FocusableItemManagerBase
 
     protected override void SetItemFocusState(int index, bool focus)
     {
-        var c = animCoroutines[index];
+        var oldRoutine = animCoroutines[index];
         // Stopping the old routine first keeps at most one animation running per item.
-        if (c != null) StopCoroutine(c);
+        if (oldRoutine != null) StopCoroutine(oldRoutine);
 
-        var c2 = AnimateItem(index, focus);
-        animCoroutines[index] = c2;
-        StartCoroutine(c2);
+        var newRoutine = AnimateItem(index, focus);
+        animCoroutines[index] = newRoutine;
+        StartCoroutine(newRoutine);
     }
 
     public override void ClearFocus() {
