@@ -31,7 +31,7 @@ public class CashOutScreen : GameTerminalScreen<CashOutScreen>
         // Read before base.Activate changes IsActive, so this is true only when the screen was
         // closed beforehand; onCashoutScreenOpen then fires once per opening, not on repeated
         // activations.
-        var isAlreadyActive = !IsActive;
+        var wasInactive = !IsActive;
         var hasCreditsToCashout = Cabinet.model.credit_meter > 0;
         var isInCashInContext = hardwareControl.containsAny(ControlContext.CASHIN);
         var isInPixQrCodeContext = hardwareControl.containsAny(ControlContext.PIX_QRCODE);
@@ -53,7 +53,7 @@ public class CashOutScreen : GameTerminalScreen<CashOutScreen>
             // the screen is closed by a door change.
             hardwareControl.contextEnter(ControlContext.CASHOUT, new Action<ControlEvent>(OnControlEvent));
 
-            if (isAlreadyActive)
+            if (wasInactive)
             {
                 onCashoutScreenOpen?.Invoke();
             }

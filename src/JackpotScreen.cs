@@ -29,17 +29,17 @@ public class JackpotScreen : GameTerminalScreen<JackpotScreen>
     {
         // Holds true when the screen was hidden before this call, so onJackpotScreenOpen fires
         // once per opening.
-        bool wasActiveInBeggining = !(IsActive);
+        bool wasInactiveBefore = !(IsActive);
         base.ActivateOverlay();
         // Time is frozen before any flags change and stays frozen until Unpause.
-        if (wasActiveInBeggining)
+        if (wasInactiveBefore)
         {
             Pause();
         }
         Cabinet.status.jackpotScreenOpened = true;
         Cabinet.model.isJackpotConfirmedByUser = false;
 
-        if (wasActiveInBeggining)
+        if (wasInactiveBefore)
         {
             onJackpotScreenOpen?.Invoke();
         }
