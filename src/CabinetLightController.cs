@@ -219,7 +219,7 @@ public class CabinetLightController : Singleton<CabinetLightController>
         // s per update.
         if (frameCounter % FRAME_SKIPPING == 0)
         {
-            float deltatime = Time.fixedDeltaTime * 3;
+            float deltatime = Time.fixedDeltaTime * FRAME_SKIPPING;
 
             lightController?.ProcessFrameUpdate(deltatime);
             CabinetLightManager.Instance.ProcessLightsData();

@@ -89,7 +89,7 @@ public class GeneralSubpanel : OperatorPanel
         }
 
         bool isDetached = billAcceptorStatus == com.telbeno.common.io.BillAcceptorStatus.DETACHED;
-        statusText[7].text = isDetached ? "OPENED" : "CLOSED";
+        statusText[STATUS_DROP_DOOR].text = isDetached ? "OPENED" : "CLOSED";
 
         var printerStatus = Cabinet.HAL.ticketprinter.status();
         statusText[STATUS_PRINTER].text = PrinterHelper.printerStatusScreenMessage(printerStatus);
