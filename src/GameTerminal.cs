@@ -643,8 +643,8 @@ public class GameTerminal : MonoBehaviour
                     // Losing enrollment closes drop and enrollment screens and resets any pending
                     // autoplay cash request.
                     screenController.dropScreen?.Disable();
-                    CabinetDisableReason disableReason2 = (CabinetDisableReason)evt.Data;
-                    screenController.disabledScreen.SetDisabledReason(disableReason2);
+                    CabinetDisableReason lostReason = (CabinetDisableReason)evt.Data;
+                    screenController.disabledScreen.SetDisabledReason(lostReason);
                     lobbyUI?.ResetLobbyCycler();
 
                     if (lobbyUI != null && screenController.enrollmentScreen.IsActive)
@@ -1062,7 +1062,7 @@ public class GameTerminal : MonoBehaviour
         recall.CustomGuid = recall.CustomGuid ?? Cabinet.model.currentPlay.guid;
         
         logger.PLAYER_DEBUG(LogCategory.GAME_TERMINAL, $"Taking GameRecall '{recall.NameContext}' with GUID '{recall.CustomGuid}' with delay '{recall.Delay}'");
-        Action target = () =>
+        Action captureScreenshot = () =>
         {
             GameRecallEvent recallEvent = recall ?? new GameRecallEvent("GenericContext", 0, Cabinet.model.currentPlay.guid);
             recallEvent.Frame = Time.frameCount;
@@ -1072,12 +1072,12 @@ public class GameTerminal : MonoBehaviour
         };
         if (recall.Delay > 0)
         {
-            Action deferredCapture = () => Capture(recall, target);
+            Action deferredCapture = () => Capture(recall, captureScreenshot);
             InvokeAlternatives.Invoke(this, recall.Delay, deferredCapture, false);
         }
         else
         {
-            Capture(recall, target);
+            Capture(recall, captureScreenshot);
         }
     }
 
@@ -1118,25 +1118,25 @@ public class GameTerminal : MonoBehaviour
     /// </summary>
     public void ClearMultipleEventSystems()
     {
-        var objs = FindObjectsOfType<EventSystem>();
+        var eventSystems = FindObjectsOfType<EventSystem>();
         if (persistentEventSystem == null)
         {
-            persistentEventSystem = objs[0];
+            persistentEventSystem = eventSystems[0];
 
             try
             {
-                DontDestroyOnLoad(objs[0]);
+                DontDestroyOnLoad(eventSystems[0]);
             }
             catch (Exception)
             {
             }
         }
 
-        for (int i = 0; i < objs.Length; i++)
+        for (int i = 0; i < eventSystems.Length; i++)
         {
-            if (objs[i] != persistentEventSystem)
+            if (eventSystems[i] != persistentEventSystem)
             {
-                Destroy(objs[i].gameObject);
+                Destroy(eventSystems[i].gameObject);
             }
         }
     }
