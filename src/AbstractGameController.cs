@@ -501,7 +501,7 @@ public abstract class AbstractGameController : Singleton<AbstractGameController>
         });
     }
 
-    private void WaitForOnFrame(System.Action go)
+    private void WaitForOnFrame(System.Action callback)
     {
         if(gameTerminal.cabinetIntegration)
         {
@@ -509,11 +509,11 @@ public abstract class AbstractGameController : Singleton<AbstractGameController>
             // argument.
             var takeContext = new GameRecallEvent("Play", 0f, null, true);
             gameTerminal.TakeGameRecall(takeContext);
-            StartCoroutine(WaitTwoUpdates(go));
+            StartCoroutine(WaitTwoUpdates(callback));
         }
         else
         {
-            go.Invoke();
+            callback.Invoke();
         }
     }
 
@@ -697,9 +697,9 @@ public abstract class AbstractGameController : Singleton<AbstractGameController>
 
         else
         {
-            var temp = (int[])(WagerAmounts.Clone());
-            System.Array.Reverse(temp);
-            wagerIndex = System.Array.IndexOf(WagerAmounts, temp[0]);
+            var reversedWagers = (int[])(WagerAmounts.Clone());
+            System.Array.Reverse(reversedWagers);
+            wagerIndex = System.Array.IndexOf(WagerAmounts, reversedWagers[0]);
         }
 
         if (wagerIndex < 0)
