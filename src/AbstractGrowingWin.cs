@@ -57,11 +57,11 @@ public abstract class AbstractGrowingWin : MonoBehaviour
         }
     }
 
-    private void OnSkipButtonCallback(ControlEvent obj)
+    private void OnSkipButtonCallback(ControlEvent controlEvent)
     {
-        if (obj.type == ControlEventType.BUTTON_DOWN)
+        if (controlEvent.type == ControlEventType.BUTTON_DOWN)
         {
-            if (obj.action == ButtonAction.Start || obj.action == ButtonAction.PlayAgainButton)
+            if (controlEvent.action == ButtonAction.Start || controlEvent.action == ButtonAction.PlayAgainButton)
             {
                 if (Active)
                 {

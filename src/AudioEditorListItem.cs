@@ -77,12 +77,12 @@ public class AudioEditorListItem : PoolObjectBehaviour
         backgroundImage.color = (item.OutputAudioMixerGroup == musicGroup) ? musicColor : sfxColor;
     }
 
-    private void Item_OnSetCustomAudio(AudioPoolObject obj)
+    private void Item_OnSetCustomAudio(AudioPoolObject audioPoolObject)
     {
-        textComponenet.text = obj.name;
+        textComponenet.text = audioPoolObject.name;
     }
 
-    private void Item_OnCrossFadeStart(AudioPoolObject obj)
+    private void Item_OnCrossFadeStart(AudioPoolObject audioPoolObject)
     {
         if (!gameObject.activeInHierarchy) return;
 
@@ -92,12 +92,12 @@ public class AudioEditorListItem : PoolObjectBehaviour
         crossFadeBlinkCoroutine = host.StartCoroutine(BlinkEffect());
     }
 
-    private void Item_OnCrossFadeEnd(AudioPoolObject obj)
+    private void Item_OnCrossFadeEnd(AudioPoolObject audioPoolObject)
     {
         if (crossFadeBlinkCoroutine != null && gameObject.activeInHierarchy)
             host.StopCoroutine(crossFadeBlinkCoroutine);
         canvasGroup.alpha = 1F;
-        textComponenet.text = obj.name;
+        textComponenet.text = audioPoolObject.name;
     }
 
     private IEnumerator BlinkEffect()

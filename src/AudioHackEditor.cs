@@ -123,7 +123,7 @@ public class AudioHackEditor : MonoBehaviour
         UpdateSoundTrackStateDelegate = null;
     }
 
-    private void GameController_OnWillDestroy(AbstractGameController obj)
+    private void GameController_OnWillDestroy(AbstractGameController gameController)
     {
         Singleton<SoundManager>.IfInstanceNotNull(soundManager =>
         {
@@ -135,7 +135,7 @@ public class AudioHackEditor : MonoBehaviour
     /// <summary>
     /// Clears every item at once, with no despawn delay.
     /// </summary>
-    private void SoundManager_OnWillDestroy(SoundManager obj)
+    private void SoundManager_OnWillDestroy(SoundManager soundManager)
     {
         audioListItemPoolManager?.DespawnAllItems();
     }

@@ -38,9 +38,9 @@ public sealed class CM_ShakeManager : Singleton<CM_ShakeManager>
 
         // Impulse sources are keyed by GameObject name. A duplicate child name makes Add throw,
         // which stops Awake.
-        var temp = GetComponentsInChildren<CinemachineImpulseSource>();
+        var impulseSources = GetComponentsInChildren<CinemachineImpulseSource>();
 
-        foreach (CinemachineImpulseSource source in temp)
+        foreach (CinemachineImpulseSource source in impulseSources)
         {
             impulses.Add(source.name, source);
         }

@@ -130,34 +130,34 @@ public class DiagnosticsPanel : OperatorPanel
         }
     }
 
-    private void OnIOEvent(IOEvent obj)
+    private void OnIOEvent(IOEvent ioEvent)
     {
-        switch (obj.EventType)
+        switch (ioEvent.EventType)
         {
             case IOEventType.Button_Pressed:
                 // Each cast assumes the payload type for that event; any other payload throws
                 // InvalidCastException.
-                var buttonInfoLogicElevator = (com.telbeno.common.button.ButtonInfo)obj.Data;
+                var buttonInfoLogicElevator = (com.telbeno.common.button.ButtonInfo)ioEvent.Data;
                 UpdateButton(buttonInfoLogicElevator.name, true);
                 break;
             case IOEventType.Button_Released:
-                var buttonInfo = (com.telbeno.common.button.ButtonInfo)obj.Data;
+                var buttonInfo = (com.telbeno.common.button.ButtonInfo)ioEvent.Data;
                 UpdateButton(buttonInfo.name, false);
                 break;
             case IOEventType.Door_Closed:
-                var doorType = (com.telbeno.common.model.DoorType)obj.Data;
+                var doorType = (com.telbeno.common.model.DoorType)ioEvent.Data;
                 UpdateDoor(doorType, true);
                 break;
             case IOEventType.Door_Opened:
-                doorType = (com.telbeno.common.model.DoorType)obj.Data;
+                doorType = (com.telbeno.common.model.DoorType)ioEvent.Data;
                 UpdateDoor(doorType, false);
                 break;
             case IOEventType.BillAcceptor_Status:
-                var bvStatus = (BillAcceptorStatus)obj.Data;
+                var bvStatus = (BillAcceptorStatus)ioEvent.Data;
                 UpdateBillAcceptorText(bvStatus);
                 break;
             case IOEventType.BatteryStatusChange:
-                var batteryStatusEvent = (com.telbeno.common.model.BatteryStatusChangeEvent)obj.Data;
+                var batteryStatusEvent = (com.telbeno.common.model.BatteryStatusChangeEvent)ioEvent.Data;
                 UpdateBatteryText(batteryStatusEvent.batteryNumber, batteryStatusEvent.status);
                 break;
             default:

@@ -51,11 +51,11 @@ public class GameCamera : GameCameraBase
 
         // GameObject.Find returns only active objects. An unknown name, or an object without a
         // Camera, does nothing.
-        GameObject obj = GameObject.Find(cameraName);
+        GameObject cameraObject = GameObject.Find(cameraName);
 
-        if (obj != null)
+        if (cameraObject != null)
         {
-            Camera camera = obj.GetComponent<Camera>();
+            Camera camera = cameraObject.GetComponent<Camera>();
             if (camera != null)
             {
                 StartCrossFade(camera, duration);

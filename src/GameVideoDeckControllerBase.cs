@@ -65,12 +65,12 @@ public class GameVideoDeckControllerBase<GAMECONTROLLER, GAMELAYOUT, BUTTOBAR, W
     /// <summary>
     /// The BonusBase argument is ignored; these overloads only adapt the signature.
     /// </summary>
-    protected void TurnOffLookup (BonusBase obj)
+    protected void TurnOffLookup (BonusBase bonus)
     {
         TurnOffLookup();
     }
 
-    protected void TurnOnLookup (BonusBase obj)
+    protected void TurnOnLookup (BonusBase bonus)
     {
         TurnOnLookup();
     }

@@ -156,12 +156,12 @@ public class JackpotScreen : GameTerminalScreen<JackpotScreen>
             });
     }
 
-    private void OnHardwareButtonCallback(ControlEvent obj)
+    private void OnHardwareButtonCallback(ControlEvent controlEvent)
     {
-        if (obj.type == ControlEventType.BUTTON_DOWN)
+        if (controlEvent.type == ControlEventType.BUTTON_DOWN)
         {
             // Cashout, play and spin all count as confirming the jackpot.
-            if (obj.action == ButtonAction.CASHOUT || obj.action == ButtonAction.PLAY || obj.action == ButtonAction.SPIN)
+            if (controlEvent.action == ButtonAction.CASHOUT || controlEvent.action == ButtonAction.PLAY || controlEvent.action == ButtonAction.SPIN)
             {
                 ConfirmButton.onClick.Invoke();
             }
@@ -172,7 +172,7 @@ public class JackpotScreen : GameTerminalScreen<JackpotScreen>
         // The cabinet doesn't go through the main handlers functions in those cases
         if (!Cabinet.model.isJackpotProcessingAutomatically && !Cabinet.model.isJackpotConfirmedByUser)
         {
-            CabinetHelpers.defaultOperatorKeyHandler(obj);
+            CabinetHelpers.defaultOperatorKeyHandler(controlEvent);
         }
     }
 

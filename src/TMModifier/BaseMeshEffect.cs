@@ -283,11 +283,11 @@ namespace TMModifier
         /// text is ignored. Text made only of spaces (character count minus space count is 0 or
         /// less) is also skipped.
         /// </summary>
-        private void OnTextChanged(Object obj)
+        private void OnTextChanged(Object changedObject)
         {
             TMP_TextInfo textInfo = textMeshPro.textInfo;
 
-            if (textMeshPro != obj || textInfo.characterCount - textInfo.spaceCount <= 0)
+            if (textMeshPro != changedObject || textInfo.characterCount - textInfo.spaceCount <= 0)
             {
                 return;
             }
