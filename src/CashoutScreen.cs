@@ -13,8 +13,8 @@ public class CashOutScreen : GameTerminalScreen<CashOutScreen>
     [field: SerializeField] public ImageButton yesButton { get; private set; }
     [field: SerializeField] public ImageButton noButton { get; private set; }
 
-    private bool dir = false;
-    float x = 1;
+    private bool outlineFadingIn = false;
+    float outlineAlpha = 1;
     private ImageButton currentButton;
     private bool disableAfterUpdate;
     public Action onCashoutScreenOpen;
@@ -126,30 +126,30 @@ public class CashOutScreen : GameTerminalScreen<CashOutScreen>
             return;
         }
         
-        if (dir)
+        if (outlineFadingIn)
         {
             // Moves the outline alpha between 0 and 1 at two units per second, so one fade takes
             // half a second and the clamp reverses it. Time.deltaTime is scaled, so the pulse
             // stops while Time.timeScale is 0.
-            x += Time.deltaTime * 2;
-            if ( x > 1)
+            outlineAlpha += Time.deltaTime * 2;
+            if ( outlineAlpha > 1)
             {
-                dir = false;
-                x = 1;
+                outlineFadingIn = false;
+                outlineAlpha = 1;
             }
 
-            setOutlineAlpha(x);
+            setOutlineAlpha(outlineAlpha);
         }
         else
         {
-            x -= Time.deltaTime * 2;
-            if ( x < 0)
+            outlineAlpha -= Time.deltaTime * 2;
+            if ( outlineAlpha < 0)
             {
-                dir = true;
-                x = 0;
+                outlineFadingIn = true;
+                outlineAlpha = 0;
             }
 
-            setOutlineAlpha(x);
+            setOutlineAlpha(outlineAlpha);
         }
     }
 

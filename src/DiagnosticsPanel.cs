@@ -57,7 +57,7 @@ public class DiagnosticsPanel : OperatorPanel
     Dictionary<com.telbeno.common.model.DoorType, LabelOnOff> _doors = new Dictionary<com.telbeno.common.model.DoorType, LabelOnOff>();
     private Dictionary<String, ButtonLabelOnOff> _lights = new Dictionary<string, ButtonLabelOnOff>();
 
-    private bool updateRoutine = false;
+    private bool keepUpdating = false;
 
     private bool lightAnimationEnabled = false;
 
@@ -107,7 +107,7 @@ public class DiagnosticsPanel : OperatorPanel
 
         // The flag ends the loop on its next tick after OnDisable. This covers disabling the
         // component, which, unlike deactivating the GameObject, does not stop coroutines.
-        updateRoutine = true;
+        keepUpdating = true;
         StartCoroutine(UpdateRoutine());
     }
 
@@ -115,12 +115,12 @@ public class DiagnosticsPanel : OperatorPanel
     {
         GameTerminal.Instance.hardwareControl.contextExit(ControlContext.OPERATOR_DIAGNNOSTICS);
 
-        updateRoutine = false;
+        keepUpdating = false;
     }
 
     IEnumerator UpdateRoutine()
     {
-        while (updateRoutine)
+        while (keepUpdating)
         {
             UpdateClockText();
             UpdateNetwork();

@@ -18,12 +18,12 @@ public class InternetStatusHelper : MonoBehaviour {
         lastCheck += Time.unscaledDeltaTime;
         // Polls about every 3 seconds of unscaled time, so changing timeScale does not slow it.
         if(lastCheck > 3) {
-            bool states = SOUtils.InternetGetConnectedState(connectionDescriptionPtr, 0);
+            bool isConnected = SOUtils.InternetGetConnectedState(connectionDescriptionPtr, 0);
             // Only a change of state updates the status and dispatches an event, each tagged with
             // a new Guid.
-            if(states != Cabinet.status.online) {
-                Cabinet.status.online = states;
-                Cabinet.FSM.DispatchEventInStates(CabinetStateEventType.INTERNET_CONNECTIVITY_CHANGED, states, System.Guid.NewGuid());
+            if(isConnected != Cabinet.status.online) {
+                Cabinet.status.online = isConnected;
+                Cabinet.FSM.DispatchEventInStates(CabinetStateEventType.INTERNET_CONNECTIVITY_CHANGED, isConnected, System.Guid.NewGuid());
             }
             lastCheck = 0;
         }
