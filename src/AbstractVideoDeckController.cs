@@ -107,8 +107,7 @@ public abstract class AbstractVideoDeckController<T, WINDOW> : Singleton<T> wher
         // Only one touch handler is created, even with several deck controllers.
         if (VideoDeckTouchHandler.instance == null)
         {
-            var t_touchHandlerGO = new GameObject("_VideoDeckTouchHandler_");
-            t_touchHandlerGO.AddComponent<VideoDeckTouchHandler>();
+            new GameObject("_VideoDeckTouchHandler_").AddComponent<VideoDeckTouchHandler>();
         }
     }
 

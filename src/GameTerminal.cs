@@ -618,16 +618,14 @@ public class GameTerminal : MonoBehaviour
                     screenController.syncCreditsPanel.SyncCreditsFailed();
                     break;
                 case GameEventType.LOAD_PIX_HITORY_COMPLETE:
-                    var ans = (CabinetNetwork.PixHistoryAnswer)evt.Data;
-                    screenController.syncCreditsPanel.GetPixTransactionHistoryPageSucceded(ans);
+                    screenController.syncCreditsPanel.GetPixTransactionHistoryPageSucceded((CabinetNetwork.PixHistoryAnswer)evt.Data);
                     break;
                 case GameEventType.LOAD_PIX_HITORY_FAILED:
                     screenController.syncCreditsPanel.GetPixTransactionHistoryPageFailed();
                     break;
                 // The error screen is shown before all scenes are unloaded.
                 case GameEventType.CABINET_DISABLE:
-                    string disabledMessage = (string)evt.Data;
-                    screenController.errorScreen.ActivateAsHardwareError(disabledMessage, "Dispositivo desabilitado");
+                    screenController.errorScreen.ActivateAsHardwareError((string)evt.Data, "Dispositivo desabilitado");
                     UnityUtils.UnloadAllScenes();
                     break;
                 case GameEventType.SERVER_FILE_CORRUPT:
@@ -890,16 +888,14 @@ public class GameTerminal : MonoBehaviour
                     screenController.errorScreen.OnOfflineCashoutSucceeded();
                     break;
                 case GameEventType.VOUCHER_FAILED:
-                    var printerFailedInfo = (TicketInfo)evt.Data;
-                    screenController.printerFailedScreen.Load(printerFailedInfo);
+                    screenController.printerFailedScreen.Load((TicketInfo)evt.Data);
                     
                     break;
                 case GameEventType.VOUCHER_FINALIZE:
                     var printerInfo = (TicketInfo)evt.Data;
                     break;
                 case GameEventType.VOUCHER_PRINTED:
-                    var ticketInfo = (TicketInfo)evt.Data;
-                    screenController.tiltScreen.DeactivateVoucherTopNotification(ticketInfo);
+                    screenController.tiltScreen.DeactivateVoucherTopNotification((TicketInfo)evt.Data);
                     break;
                 case GameEventType.DROP_START:
                     if (screenController.lobbyScreen.IsActive)
@@ -936,12 +932,10 @@ public class GameTerminal : MonoBehaviour
                     autoplayCashRequested = false;
                     break;
                 case GameEventType.GENERIC_ALERT:
-                    string alertMessage = (string)evt.Data;
-                    screenController.tiltScreen.GenericAlertTilt(alertMessage);
+                    screenController.tiltScreen.GenericAlertTilt((string)evt.Data);
                     break;
                 case GameEventType.OPERATOR_MENU_WARNING:
-                    string warningMessage = (string)evt.Data;
-                    screenController.operatorMenuScreen.SetNewWarning(warningMessage);
+                    screenController.operatorMenuScreen.SetNewWarning((string)evt.Data);
                     break;
                 case GameEventType.TOGGLE_EDITOR_CONSOLE:
                     EditorConsole console = FindObjectOfType<EditorConsole>();

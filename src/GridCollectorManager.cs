@@ -126,8 +126,7 @@ public abstract class GridCollectorManager<STATE, GAMECONTROLLER, GRIDSLOT> : Mo
         {
             if (collectorsAbleToCollect > 0)
             {
-                GRIDSLOT slotToCollect = possibleCollectorSlots[i];
-                slotsToCollect.Add(slotToCollect);
+                slotsToCollect.Add(possibleCollectorSlots[i]);
                 collectorsAbleToCollect--;
             }
         }

@@ -13,32 +13,27 @@ public class HackCustomEntryEditor : PoolManagerGeneric<HackCustomEntryItem>
 
 	public void AddBoleanEntry(string entryName, bool startValue, Action<bool> onValueChanged)
 	{
-		HackCustomEntryItem boleanEntryItem = Spawn(Vector3.zero, Quaternion.identity, contentRoot, false, entryName);
-		boleanEntryItem.SetBoleanEntry(entryName, startValue, onValueChanged);
+		Spawn(Vector3.zero, Quaternion.identity, contentRoot, false, entryName).SetBoleanEntry(entryName, startValue, onValueChanged);
 	}
 
 	public void AddIntEntry(string entryName, int startValue, Action<int> onValueChanged)
 	{
-		HackCustomEntryItem intEtryItem = Spawn(Vector3.zero, Quaternion.identity, contentRoot, false, entryName);
-		intEtryItem.SetIntEntry(entryName, startValue, onValueChanged);
+		Spawn(Vector3.zero, Quaternion.identity, contentRoot, false, entryName).SetIntEntry(entryName, startValue, onValueChanged);
 	}
 
 	public void AddFloatEntry(string entryName, float startValue, Action<float> onValueChanged)
 	{
-		HackCustomEntryItem floatEntryItem = Spawn(Vector3.zero, Quaternion.identity, contentRoot, false, entryName);
-		floatEntryItem.SetFloatEntry(entryName, startValue, onValueChanged);
+		Spawn(Vector3.zero, Quaternion.identity, contentRoot, false, entryName).SetFloatEntry(entryName, startValue, onValueChanged);
 	}
 
 	public void AddStringEntry(string entryName, string startValue, Action<string> onValueChanged)
 	{
-		HackCustomEntryItem stringEntryItem = Spawn(Vector3.zero, Quaternion.identity, contentRoot, false, entryName);
-		stringEntryItem.SetStringEntry(entryName, startValue, onValueChanged);
+		Spawn(Vector3.zero, Quaternion.identity, contentRoot, false, entryName).SetStringEntry(entryName, startValue, onValueChanged);
 	}
 
 	public void AddButtonEntry(string entryName, Action onValueChanged)
 	{
-		HackCustomEntryItem buttonEntryItem = Spawn(Vector3.zero, Quaternion.identity, contentRoot, false, entryName);
-		buttonEntryItem.SetButtonEntry(entryName, onValueChanged);
+		Spawn(Vector3.zero, Quaternion.identity, contentRoot, false, entryName).SetButtonEntry(entryName, onValueChanged);
 	}
 
 	public void Start()
@@ -79,8 +74,7 @@ public class HackCustomEntryEditor : PoolManagerGeneric<HackCustomEntryItem>
 		List<HackCustomEntryItem> spawnedItemsCopy = new List<HackCustomEntryItem>(spawnedClonesList);
 		for (int i = 0; i < spawnedItemsCopy.Count; i++)
 		{
-			HackCustomEntryItem item = spawnedItemsCopy[i];
-			Despawn(item, 0);
+			Despawn(spawnedItemsCopy[i], 0);
 		}
 	}
 }

@@ -122,8 +122,7 @@ public class JackpotScreen : GameTerminalScreen<JackpotScreen>
             gameId = Cabinet.model.currentPlay.guid;
         }
 
-        GameRecallEvent gameRecallEvent = new GameRecallEvent(context, 0, gameId);
-        gameTerminal.TakeGameRecall(gameRecallEvent);
+        gameTerminal.TakeGameRecall(new GameRecallEvent(context, 0, gameId));
     }
 
     public override void Disable()

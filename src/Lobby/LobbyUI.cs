@@ -293,8 +293,7 @@ namespace Lobby
 
         private void OnCashUpdate()
         {
-            int cashAmount = PulltabsPlayer.Instance.CashAmount;
-            string cash = FormatCash(cashAmount);
+            string cash = FormatCash(PulltabsPlayer.Instance.CashAmount);
 
             if (creditsOutput != null)
             {

@@ -211,13 +211,11 @@ namespace TMModifier
             baseFontSize = source.baseFontSize;
 
             for (int i = 0; i < source.textModifierSettingsList.Count; i++) {
-                TextModifierSettings oldTextModifierSetting = source.textModifierSettingsList[i];
-                textModifierSettingsList.Add(new TextModifierSettings(oldTextModifierSetting)); 
+                textModifierSettingsList.Add(new TextModifierSettings(source.textModifierSettingsList[i])); 
             }
 
             for (int i = 0; i < source.rangeModifierSettingsList.Count; i++) {
-                RangeModifierSettings oldRangeModifierSetting = source.rangeModifierSettingsList[i];
-                rangeModifierSettingsList.Add(new RangeModifierSettings(oldRangeModifierSetting));
+                rangeModifierSettingsList.Add(new RangeModifierSettings(source.rangeModifierSettingsList[i]));
             }
         }
 
