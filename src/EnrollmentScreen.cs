@@ -188,11 +188,11 @@ public class EnrollmentScreen : GameTerminalScreen<EnrollmentScreen> {
     }
 
     NetworkRequestState madeCallToServerAndWorked() {
-        NetworkManager nm = Cabinet.network.networkManager;
-        NetworkRoute nr = nm.getRouteFor(CabinetNetwork.GET_CURRENT_SESSION_ROUTE,
+        NetworkManager networkManager = Cabinet.network.networkManager;
+        NetworkRoute route = networkManager.getRouteFor(CabinetNetwork.GET_CURRENT_SESSION_ROUTE,
             new Dictionary<string, string> { { "session_token", "invalid" } });
 
-        string reqUrl = ServerURL.text + "/pt" + nr;
+        string reqUrl = ServerURL.text + "/pt" + route;
 
         return StableNetworkManager.instance.httpGet(reqUrl, 1000, 2, 1000).callAndWaitForEnd();
     }
