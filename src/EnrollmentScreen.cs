@@ -292,7 +292,7 @@ public class EnrollmentScreen : GameTerminalScreen<EnrollmentScreen> {
                     {
                         string receiveString = Decrypt(receiveBytes);
 
-                        UdpUrl[] urlsList = (UdpUrl[])JsonUtils.fromJson<UdpUrl[]>(receiveString);
+                        UdpUrl[] urlsList = JsonUtils.fromJson<UdpUrl[]>(receiveString);
                     
                         serverUrl = urlsList[0].url;
                         Logger.DEBUG(LogCategory.GAME_TERMINAL, "Received Discovery data: " + serverUrl);
