@@ -285,7 +285,7 @@ public abstract class FreeplaysGrid : GameGrid
     {
         var plays = playsRaw.ToList();
 
-        var j = 0;
+        var mergedPlays = 0;
         
         while (plays.Count > playsMax)
         {
@@ -315,9 +315,9 @@ public abstract class FreeplaysGrid : GameGrid
 
                 plays.Remove(dataToDistribute);
 
-                j++;
+                mergedPlays++;
                 
-                if(j > 5)
+                if(mergedPlays > 5)
                     break;
             }
         }
@@ -520,8 +520,8 @@ public abstract class FreeplaysGrid : GameGrid
         
         if (CurrentPlays.Last().winlinesData != null)
         {
-            var optimum = CurrentPlays.Last().winlinesData.Length > 0;
-            var delay = playsEndDelay.Lerp(optimum ? 1 : 0);
+            var lastPlayWon = CurrentPlays.Last().winlinesData.Length > 0;
+            var delay = playsEndDelay.Lerp(lastPlayWon ? 1 : 0);
             yield return YieldInstructionUtility.RequestWaitForSeconds(delay);
         }
     }
