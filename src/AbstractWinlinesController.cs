@@ -119,12 +119,12 @@ public abstract class AbstractWinlinesController<WINLINE, GRIDSLOT, DATA> :
 
             for (int i = 0; i < WinlinesData.Length; i++)
             {
-                WINLINE gambWinline = BuildWinline(WinlinesData[i]);
+                WINLINE builtWinline = BuildWinline(WinlinesData[i]);
 
                 // Removing before adding leaves exactly one subscription, even on a module that
                 // already had one.
-                gambWinline.OnEndEnded -= OnWinlineEnded;
-                gambWinline.OnEndEnded += OnWinlineEnded;
+                builtWinline.OnEndEnded -= OnWinlineEnded;
+                builtWinline.OnEndEnded += OnWinlineEnded;
             }
 
             OnWinlinesBuilded();
@@ -206,10 +206,10 @@ public abstract class AbstractWinlinesController<WINLINE, GRIDSLOT, DATA> :
 
         // Kill leads to Despawn through OnWinlineEnded while this loop runs, so it iterates a copy
         // of the list.
-        List<WINLINE> gambling_WinlinesModuleCopy = new List<WINLINE>(spawnedClonesList);
+        List<WINLINE> spawnedWinlinesCopy = new List<WINLINE>(spawnedClonesList);
 
-        for (int i = 0; i < gambling_WinlinesModuleCopy.Count; i++)
-            gambling_WinlinesModuleCopy[i].Interrupt(false);
+        for (int i = 0; i < spawnedWinlinesCopy.Count; i++)
+            spawnedWinlinesCopy[i].Interrupt(false);
 
         isEnded = true;
 
