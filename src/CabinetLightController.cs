@@ -309,9 +309,12 @@ public class CabinetLightController : Singleton<CabinetLightController>
     public Color? GetReplayerColor(IPatternLight.LightPattern lightPattern, IPatternLight.LightColor lightColor)
     {
         // These pattern values get no colour and return null.
-        switch ((int)lightPattern)
+        switch (lightPattern)
         {
-            case 2 or 3 or 5 or 6 or 7 or 8 or 9:
+            case IPatternLight.LightPattern.C_CYCLE_ALL_COLORS or IPatternLight.LightPattern.D_FADE_ALL_COLORS
+                or IPatternLight.LightPattern.F_GREEN_BLUE or IPatternLight.LightPattern.G_MOVING_RAINBOW
+                or IPatternLight.LightPattern.H_MOVING_RAINBOW_SPACED or IPatternLight.LightPattern.I_WHITE_LED_CHASER
+                or IPatternLight.LightPattern.J_RAINBOW:
                 return null;
         }
 
@@ -331,9 +334,12 @@ public class CabinetLightController : Singleton<CabinetLightController>
 
     public Color? GetGoldfingerColor(IPatternLight.LightPattern lightPattern, IPatternLight.LightColor lightColor)
     {
-        switch ((int)lightPattern)
+        switch (lightPattern)
         {
-            case 2 or 3 or 5 or 6 or 7 or 8 or 9:
+            case IPatternLight.LightPattern.C_CYCLE_ALL_COLORS or IPatternLight.LightPattern.D_FADE_ALL_COLORS
+                or IPatternLight.LightPattern.F_GREEN_BLUE or IPatternLight.LightPattern.G_MOVING_RAINBOW
+                or IPatternLight.LightPattern.H_MOVING_RAINBOW_SPACED or IPatternLight.LightPattern.I_WHITE_LED_CHASER
+                or IPatternLight.LightPattern.J_RAINBOW:
                 return null;
         }
 
