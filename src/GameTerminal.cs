@@ -810,7 +810,7 @@ public class GameTerminal : MonoBehaviour
                         // Server balance index 1 is applied as the player's cash. Index 2 is read
                         // below as the jackpot value only when the answer is a jackpot.
                         if (GameController && GameController.SelectedInputMode != InputMode.LocalSamples)
-                            GameController.CashAmount = response.balance[1];
+                            GameController.CashAmount = response.balance[(int)_Core._Scripts.Slot.EWalletType.Credit];
 
                         currentTicket = response.ticket.ToString();
                         OnServerTicketIdRecieved();
