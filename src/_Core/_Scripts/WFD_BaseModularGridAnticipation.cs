@@ -48,7 +48,7 @@ namespace _Core._Scripts
         protected virtual void OnGridStateChanged(GridState currentState, GridState lastState)
         {
             if (currentState != GridState.Anticipation) return;
-            ((GameLayout)GameLayout.InstanceAs<GameLayout>()).cabinetLightController.PlaySequence("Anticipation", "BaseGame_Idle", 4f);
+            GameLayout.InstanceAs<GameLayout>().cabinetLightController.PlaySequence("Anticipation", "BaseGame_Idle", 4f);
             RevealStarted(modularGrid.currentData.symbols, modularGrid.currentData?.expectationsData);
         }
 

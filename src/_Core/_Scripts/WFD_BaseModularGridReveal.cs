@@ -464,7 +464,7 @@ namespace _Core._Scripts
         protected virtual void ProcessExpectations()
         {
             if (currentExpectationData == null || modularGrid.ExpectationSymbols.Count == 0) return;
-            ((GameLayout)GameLayout.InstanceAs<GameLayout>()).cabinetLightController.PlaySequence("Expectation", "BaseGame_Idle", 3f);            
+            GameLayout.InstanceAs<GameLayout>().cabinetLightController.PlaySequence("Expectation", "BaseGame_Idle", 3f);            
 
             // Fading all slots before triggering the anticipation symbols
             if (columnsExpectationIndex.Count > 0)

@@ -9,7 +9,7 @@ namespace _Core._Scripts.Utility.Extensions
     {
         public static void SetColor(this Text text, Color color)
         {
-            ((Graphic)text).color = color;
+            text.color = color;
         }
         
         /// <summary>
@@ -20,9 +20,9 @@ namespace _Core._Scripts.Utility.Extensions
             EaseStyle easeStyle = EaseStyle.Linear)
         {
             void UpdateAction(UpdateResult<float> result) =>
-                ((Graphic)text).SetAlpha(result.value);
+                text.SetAlpha(result.value);
             
-            var color = ((Graphic)text).color;
+            var color = text.color;
             host.StartCoroutine(CoroutineUtility.FloatRoutine(color.a, alpha, duration, easeStyle, UpdateAction));
         }
         
@@ -36,7 +36,7 @@ namespace _Core._Scripts.Utility.Extensions
              void UpdateAction(UpdateResult<Color> result) =>
                 text.SetColor(result.value);
              
-            var startColor = ((Graphic)text).color;
+            var startColor = text.color;
             host.StartCoroutine(CoroutineUtility.ColorRoutine(startColor, color, duration, easeStyle, UpdateAction));
         }
     }
