@@ -144,7 +144,7 @@ namespace Games.WFD2._Scripts
                 }
             }
 
-            ((GameLayout)AbstractGameLayout.InstanceAs<GameLayout>()).cabinetLightController.PlaySequence( "FireDragon_Win", "FireDragon_Idle", 3f);
+            AbstractGameLayout.InstanceAs<GameLayout>().cabinetLightController.PlaySequence( "FireDragon_Win", "FireDragon_Idle", 3f);
         }
 
         protected override void OnGridStateChanged(GridState currentState, GridState lastState)
