@@ -74,7 +74,7 @@ namespace ScriptsSharedByGames.Utils
 			{
 				// The amount added never exceeds what remains, so the sum reaches totalWin exactly
 				// and never overshoots.
-				randomValue = Random.Range(1, (int)remainingTotal + 1);
+				randomValue = Random.Range(1, remainingTotal + 1);
 				randomIndex = Random.Range(0, picks);
 				distributedPrizes[randomIndex] += randomValue;
 				arraySum = SumArray();

@@ -185,7 +185,7 @@ namespace ScriptsSharedByGames.Utils
 						if (m_SpunSlots == NumberOfSpins - 1)
 						{
 							var symbol = Singleton<AbstractGameController>.Instance.Grid.currentData.symbols[threesholdSurpassed[i].IndexInReelStrip + m_Slots.Count * m_ReelIndex];
-							((AbstractGridSlot)threesholdSurpassed[i]).SetSymbol(symbol);
+							threesholdSurpassed[i].SetSymbol(symbol);
 							threesholdSurpassed[i].SetCoinText(symbol == SymbolType.p12 ? 15 : -1);
 						}
 						else
