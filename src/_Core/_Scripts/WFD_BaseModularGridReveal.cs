@@ -494,11 +494,11 @@ namespace _Core._Scripts
                 }
 
                 // For the columns before the currentExpectData
-                for (int otherRevealData = 0; otherRevealData < revealExpectationDataList.Count; otherRevealData++)
+                for (int otherIndex = 0; otherIndex < revealExpectationDataList.Count; otherIndex++)
                 {
-                    if(otherRevealData == expectationIndex) continue;
+                    if(otherIndex == expectationIndex) continue;
 
-                    var otherExpectData = revealExpectationDataList[otherRevealData];
+                    var otherExpectData = revealExpectationDataList[otherIndex];
                     int otherTargetColumnIndex = otherExpectData.LastSlotIndexBeforeItStarts % modularGrid.Bounds.x;
                     
                     // If the other target column is smaller we can play all of the expecting symbols on this reel

@@ -40,19 +40,19 @@ namespace _Core._Scripts
             {
                 T c = components[i];
 
-                var obj = new objectToManageVisibility();
-                obj.index = i + 1;
-                obj.order = obj.index + unfadedSymbolsOrder;
-                obj.target = c.transform;
+                var entry = new objectToManageVisibility();
+                entry.index = i + 1;
+                entry.order = entry.index + unfadedSymbolsOrder;
+                entry.target = c.transform;
 
-                cachedChildComponents.Add(obj);
+                cachedChildComponents.Add(entry);
             }
 
-            var objHolder = new objectToManageVisibility();
-            objHolder.index = 0;
-            objHolder.order = unfadedSymbolsOrder - 1;
-            objHolder.target = fadeImage.transform;
-            cachedChildComponents.Add(objHolder);
+            var overlayEntry = new objectToManageVisibility();
+            overlayEntry.index = 0;
+            overlayEntry.order = unfadedSymbolsOrder - 1;
+            overlayEntry.target = fadeImage.transform;
+            cachedChildComponents.Add(overlayEntry);
 
             Sort();
         }
@@ -80,9 +80,9 @@ namespace _Core._Scripts
         {
             for (int i = 0; i < cachedChildComponents.Count; ++i)
             {
-                objectToManageVisibility obj = cachedChildComponents[i];
+                objectToManageVisibility entry = cachedChildComponents[i];
                 
-                if (target.GetInstanceID() == obj.target.GetInstanceID())
+                if (target.GetInstanceID() == entry.target.GetInstanceID())
                     return i;
             }
 
@@ -96,9 +96,9 @@ namespace _Core._Scripts
         /// </summary>
         private void SetObjectOrder(Transform target, bool unfaded, bool highPriority)
         {
-            objectToManageVisibility obj = cachedChildComponents[GetObjectIndex(target)];
+            objectToManageVisibility entry = cachedChildComponents[GetObjectIndex(target)];
 
-            int order = obj.index;
+            int order = entry.index;
 
             if (unfaded)
             {
@@ -109,7 +109,7 @@ namespace _Core._Scripts
             else if (highPriority)
                 order += fadedHighPrioritySymbolsOrder;
 
-            obj.order = order;
+            entry.order = order;
             Sort();
         }
 
