@@ -25,7 +25,7 @@ namespace Games.WFD2._Scripts
 		protected override void SetSlotValue(AbstractGridSlot slot, int slotIndex)
 		{
 			base.SetSlotValue(slot, slotIndex);
-			WFD_GridSlot gs = (WFD_GridSlot)slot;
+			WFD_GridSlot wfdSlot = (WFD_GridSlot)slot;
 
 			bool gridHasSubstitutionValues;
 			// Both conditions are needed; otherwise the prize label is hidden.
@@ -38,18 +38,18 @@ namespace Games.WFD2._Scripts
 			if (gridHasSubstitutionValues)
 			{
 				WFD_FreeplaysData freeplaysData = modularGrid.currentData.freeplaysData as WFD_FreeplaysData;
-				// Uses 5 per row/column step; for example, slot 7 gives row 2 and col 1 and reads
+				// Uses 5 per row/column step; for example, slot 7 gives column 2 and row 1 and reads
 				// prizes[0][2][1].
-				int row = slotIndex % 5;
-				int col = Mathf.FloorToInt(slotIndex / 5);
+				int column = slotIndex % 5;
+				int row = Mathf.FloorToInt(slotIndex / 5);
 				// If the data is not WFD_FreeplaysData, no text is set and the label keeps its
 				// previous text.
 				if (freeplaysData != null)
-					gs.SetPrizeText(freeplaysData.prizes[0][row][col]);
+					wfdSlot.SetPrizeText(freeplaysData.prizes[0][column][row]);
 			}
 			else
 			{
-				gs.HidePrizeText();
+				wfdSlot.HidePrizeText();
 			}
 		}
 

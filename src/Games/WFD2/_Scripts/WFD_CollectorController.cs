@@ -193,8 +193,8 @@ namespace Games.WFD2._Scripts
         }
         public void UpdateCollector()
         {
-            var collectorProp = persistenceManager.GetCollector(CollectorSymbolType);
-            visualCollectorController.UpdateCollectorState(collectorProp);
+            var savedChestFillIndex = persistenceManager.GetCollector(CollectorSymbolType);
+            visualCollectorController.UpdateCollectorState(savedChestFillIndex);
         }
     }
 }

@@ -284,9 +284,9 @@ namespace Games.WFD2._Scripts
 
         public void SetupBonusDuringTransition()
         {
-            foreach (var grid in mainGridObjs)
+            foreach (var mainGridObj in mainGridObjs)
             {
-                grid.SetActive(false);
+                mainGridObj.SetActive(false);
             }
 
             GridObject.SetActive(true);
@@ -378,9 +378,9 @@ namespace Games.WFD2._Scripts
             welcomePopupCustomAudioClip?.Play();
 
             exitTimeline?.Play();
-            foreach (var grid in mainGridObjs)
+            foreach (var mainGridObj in mainGridObjs)
             {
-                grid.SetActive(true);
+                mainGridObj.SetActive(true);
             }
             GridObject.SetActive(false);
             Logo.gameObject.SetActive(true);

@@ -380,12 +380,12 @@ namespace Games.WFD2._Scripts
                         // Prizes are stored per play as [column][row] on rows of five: first index
                         // is slotIndex % 5, second is slotIndex / 5 rounded down. Slot 7 reads
                         // prizes[play][2][1].
-                        var i2 = slotIndex % 5;
-                        var k2 = Mathf.FloorToInt(slotIndex / 5f);
+                        var column = slotIndex % 5;
+                        var row = Mathf.FloorToInt(slotIndex / 5f);
 
                         // The doubled value comes from the play data, not from the prize the slot
                         // is currently showing.
-                        var value = bonusController.FreeplaysData.prizes[currentPlayIndex][i2][k2];
+                        var value = bonusController.FreeplaysData.prizes[currentPlayIndex][column][row];
                         slot.SetPrizeText(value * 2);
                         Debug.Log($"SP2704 {slot} {value}");
                         yield return YieldInstructionUtility.RequestWaitForSeconds(.5f);
@@ -423,19 +423,19 @@ namespace Games.WFD2._Scripts
         /// </summary>
         private void OnRevealInStart()
         {
-            var mainGridData = bonusController.FreeplaysData.plays[currentPlayIndex];
-            for (int i = 0; i < mainGridData.symbols.Length; i++)
+            var currentFreeplay = bonusController.FreeplaysData.plays[currentPlayIndex];
+            for (int i = 0; i < currentFreeplay.symbols.Length; i++)
             {
-                var type = mainGridData.symbols[i];
+                var type = currentFreeplay.symbols[i];
                 var slot = allSlots[i];
                 if (symbolsToStick.Contains(type) && !stickySlots.Contains(slot))
                 {
                     if (type == SymbolType.VALUE_MULTIPLIER)
                     {
-                        var k = i % 5;
-                        var l = Mathf.FloorToInt(i / 5f);
+                        var column = i % 5;
+                        var row = Mathf.FloorToInt(i / 5f);
 
-                        var prize = bonusController.FreeplaysData.prizes[currentPlayIndex][k][l];
+                        var prize = bonusController.FreeplaysData.prizes[currentPlayIndex][column][row];
 
                         slot.SetSpecialSlot(prize, false);
                     }
@@ -497,11 +497,11 @@ namespace Games.WFD2._Scripts
                 if (!SymbolsToStick.Contains(symbol)) continue;
                 slot.SetSymbol(symbol);
                 slot.SetSpecialSlot(0, false);
-                var k = i % 5;
-                var l = Mathf.FloorToInt(i / 5f);
-                if (data.prizes[0][k][l] > 0 && !jackpotSymbols.Contains(symbol))
+                var column = i % 5;
+                var row = Mathf.FloorToInt(i / 5f);
+                if (data.prizes[0][column][row] > 0 && !jackpotSymbols.Contains(symbol))
                 {
-                    slot.SetSpecialSlot(data.prizes[0][k][l], false);
+                    slot.SetSpecialSlot(data.prizes[0][column][row], false);
                 }
 
                 fadeController.UnFadeTargetObject(slot.transform, false);
@@ -525,16 +525,16 @@ namespace Games.WFD2._Scripts
                 slot.ShowEggSpine(false);
                 slot.ResetSlotReveal();
                 slot.SetSymbol(symbol);
-                var k = i % 5;
-                var l = Mathf.FloorToInt(i / 5f);
+                var column = i % 5;
+                var row = Mathf.FloorToInt(i / 5f);
                 fadeController.FadeTargetObject(allSlots[i].transform, false);
                 if (!symbolsToStick.Contains(symbol)) continue;
                 slot.SetSpecialSlot(0, false);
                 foreach (var prizes in data.prizes)
                 {
-                    if (prizes[k][l] > 0 && !jackpotSymbols.Contains(symbol))
+                    if (prizes[column][row] > 0 && !jackpotSymbols.Contains(symbol))
                     {
-                        slot.SetSpecialSlot(prizes[k][l], false);
+                        slot.SetSpecialSlot(prizes[column][row], false);
                     }
                 }
 

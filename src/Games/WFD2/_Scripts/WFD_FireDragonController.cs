@@ -403,9 +403,9 @@ namespace Games.WFD2._Scripts
                 
                 // Rows the grid grew since the previous play, as set through SetGridSizes. Growing
                 // from 4 to 5 rows puts 1 into the "{1} Linha" placeholder.
-                var newPlaysAwarded = currentGridSize - lastPlayGridSize;
+                var newRowsAwarded = currentGridSize - lastPlayGridSize;
 
-                var pickText = string.Format(awardsText, currentPlay.playsAward.ToString(), newPlaysAwarded);
+                var pickText = string.Format(awardsText, currentPlay.playsAward.ToString(), newRowsAwarded);
                 awardsTextComponent.text = pickText;
                 awardsShadowTextComponent.text = pickText;
                 // The play count grows before the award timeline. The panel and listeners are only

@@ -750,15 +750,15 @@ namespace Games.WFD2._Scripts
             dragonBGImage.color = Color.clear;
             int gridSlotCapacity = Columns * Rows;
             int symbolsCount = freeplaysData.plays[currentPlayIndex].symbols.Length;
-            int columns = symbolsCount / Columns;
+            int visibleRows = symbolsCount / Columns;
             startIndex = gridSlotCapacity - Mathf.Min(gridSlotCapacity, symbolsCount);
 
-            if (columns >= gridSizes.Count || gridSizes[columns] == null)
-                columns = Rows;
+            if (visibleRows >= gridSizes.Count || gridSizes[visibleRows] == null)
+                visibleRows = Rows;
 
-            currentGridRowsAppearing = columns;
-            gridSkeleton.AnimationState.SetAnimation(0, gridSizes[columns], false);
-            gridMask.padding = new Vector4(0, 0, 0, maskPadding[columns]);
+            currentGridRowsAppearing = visibleRows;
+            gridSkeleton.AnimationState.SetAnimation(0, gridSizes[visibleRows], false);
+            gridMask.padding = new Vector4(0, 0, 0, maskPadding[visibleRows]);
         }
 
         /// <summary>

@@ -246,12 +246,12 @@ namespace Games.WFD2._Scripts
             for (int i = 0; i < modularGrid.Slots.Count; i++)
             {
                 var slot = modularGrid.Slots[i];
-                var wFD_GridSlot = (WFD_GridSlot)slot;
+                var wfdSlot = (WFD_GridSlot)slot;
               
                 // Slots carrying a super symbol are left out of the alpha-1 reset below.
-                if (wFD_GridSlot.SuperSymbol)
+                if (wfdSlot.SuperSymbol)
                 {
-                    var superSymbolRef = wFD_GridSlot.superSymbolReference;
+                    var superSymbolRef = wfdSlot.superSymbolReference;
                     for (int j = 0; j < superSymbolRef.linkedSlots.Count; j++)
                     {
                         slotToIgnoreFade.Add(slot);

@@ -189,8 +189,8 @@ namespace Games.WFD2._Scripts
                     List<(int, int)> substituteCoordinates = null;
                     if (substitutionEvent.ContainsKey("substitution_coordinates"))
                     {
-                        List<object> o = substitutionEvent["substitution_coordinates"] as List<object>;
-                        substituteCoordinates = ParseSubstituteCoordinates(o);
+                        List<object> coordinateList = substitutionEvent["substitution_coordinates"] as List<object>;
+                        substituteCoordinates = ParseSubstituteCoordinates(coordinateList);
                     }
 
                     (SymbolType[], int[], Vector2Int) substituteSymbols = ParseSymbols(play["symbols"]);
@@ -304,7 +304,7 @@ namespace Games.WFD2._Scripts
 
                 for (int i = 0; i < freeplays.Count; i++)
                 {
-                    WildFreeplaysData.Play fp = new WildFreeplaysData.Play();
+                    WildFreeplaysData.Play parsedPlay = new WildFreeplaysData.Play();
                     Dictionary<string, object> item = freeplays[i] as Dictionary<string, object>;
 
                     // Each free play entry keeps its data under a "play" key.
@@ -313,10 +313,10 @@ namespace Games.WFD2._Scripts
                     if (item.ContainsKey("symbols"))
                     {
                         (SymbolType[] symbols, int[] _, Vector2Int _) = ParseSymbols(item["symbols"]);
-                        fp.symbols = symbols;
+                        parsedPlay.symbols = symbols;
                         // More than one Wild counts as expanded. Two wilds give true and a single
                         // wild gives false.
-                        fp.expandedWild = symbols.Count(symb => symb == SymbolType.wild) > 1;
+                        parsedPlay.expandedWild = symbols.Count(symb => symb == SymbolType.wild) > 1;
                     }
 
                     if (item.ContainsKey("gameplay"))
@@ -324,7 +324,7 @@ namespace Games.WFD2._Scripts
                         Dictionary<string, object> gamePlay = item["gameplay"] as Dictionary<string, object>;
                         if (gamePlay.ContainsKey("freeplays_award"))
                         {
-                            fp.playsAward = (int)float.Parse(gamePlay["freeplays_award"].ToString());
+                            parsedPlay.playsAward = (int)float.Parse(gamePlay["freeplays_award"].ToString());
                         }
                         
                         // The name comes from the outer play's bonus, not from the free play.
@@ -346,22 +346,22 @@ namespace Games.WFD2._Scripts
                                 symbolsFinal = finalSymbols;
                             }
 
-                            // fp.symbols stays null here when the free play had no symbols.
-                            fp.SubstitutionData = new SubstitutionData(instantWinName, fp.symbols, symbolsFinal, coords);
+                            // parsedPlay.symbols stays null here when the free play had no symbols.
+                            parsedPlay.SubstitutionData = new SubstitutionData(instantWinName, parsedPlay.symbols, symbolsFinal, coords);
                         }
                     }
                     
-                    // Linked prizes are read only for bonusIndex 3. fp.prize is their sum.
+                    // Linked prizes are read only for bonusIndex 3. parsedPlay.prize is their sum.
                     if (item.ContainsKey("linked_prizes") && bonusIndex == 3)
                     {
-                        fp.winlinesData = ParsePrizes(item["linked_prizes"], fp.symbols);
-                        for (int w = 0; w < fp.winlinesData.Length; w++)
+                        parsedPlay.winlinesData = ParsePrizes(item["linked_prizes"], parsedPlay.symbols);
+                        for (int w = 0; w < parsedPlay.winlinesData.Length; w++)
                         {
-                            fp.prize += fp.winlinesData[w].prize;
+                            parsedPlay.prize += parsedPlay.winlinesData[w].prize;
                         }
                     }
                     
-                    WFDfreeplaysData.plays[i] = fp;
+                    WFDfreeplaysData.plays[i] = parsedPlay;
                 }
             }
         }
@@ -399,26 +399,26 @@ namespace Games.WFD2._Scripts
             for (; i < length; i++)
             {
                 Dictionary<string, object> item = (freeplays[i] as Dictionary<string, object>)["play"] as Dictionary<string, object>;
-                AbstractGridData fgd = freeplaysData.plays[i];
+                AbstractGridData playGridData = freeplaysData.plays[i];
 
-                SetFreePlaysValues(fgd, item);
+                SetFreePlaysValues(playGridData, item);
                 // Free plays never show scatter anticipation.
-                fgd.expectationsData = new ExpectationData[0];
+                playGridData.expectationsData = new ExpectationData[0];
                 int freeplaysPrize = 0;
 
                 // Gives later loops an empty array instead of null.
-                if (fgd.winlinesData == null)
+                if (playGridData.winlinesData == null)
                 {
-                    fgd.winlinesData = new WinlineData[0];
+                    playGridData.winlinesData = new WinlineData[0];
                 }
 
-                for (int w = 0; w < fgd.winlinesData.Length; w++)
+                for (int w = 0; w < playGridData.winlinesData.Length; w++)
                 {
-                    WinlineData winline = fgd.winlinesData[w];
+                    WinlineData winline = playGridData.winlinesData[w];
                     freeplaysPrize += winline.prize;
                 }
 
-                fgd.totalPrize = freeplaysPrize;
+                playGridData.totalPrize = freeplaysPrize;
 
                 if (item.ContainsKey("gameplay"))
                 {
@@ -462,18 +462,18 @@ namespace Games.WFD2._Scripts
                     for (int w = 0; w < linkedPrizes.Count; w++)
                     {
                         int prize = 0;
-                        Dictionary<string, object> lpItem = linkedPrizes[w] as Dictionary<string, object>;
-                        if (lpItem.ContainsKey("prize"))
+                        Dictionary<string, object> linkedPrizeItem = linkedPrizes[w] as Dictionary<string, object>;
+                        if (linkedPrizeItem.ContainsKey("prize"))
                         {
-                            prize = (int)(double)lpItem["prize"];
+                            prize = (int)(double)linkedPrizeItem["prize"];
                         }
                         // Per-cell prizes are filled only for bonusIndex 1. Otherwise the grid
                         // stays all zeros.
-                        if (lpItem.ContainsKey("symbols") && 1 == bonusIndex)
+                        if (linkedPrizeItem.ContainsKey("symbols") && 1 == bonusIndex)
                         {
                             // A later linked prize overwrites an earlier one on the same cell
                             // rather than adding to it.
-                            prizes = ParseBoolArray(lpItem["symbols"], prizes, prize);
+                            prizes = ParseBoolArray(linkedPrizeItem["symbols"], prizes, prize);
                         }
                     }
                 }

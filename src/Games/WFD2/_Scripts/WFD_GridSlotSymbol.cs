@@ -162,14 +162,14 @@ namespace Games.WFD2._Scripts
 
         private void ConfigureTargetSymbol(SymbolConfig symbolConfig, Sprite sprite)
         {
-            var SYMBOL_TOP_BOTTOM_ANCHOR_MIN = Vector2.zero;
-            SYMBOL_TOP_BOTTOM_ANCHOR_MIN.x -= symbolConfig.SymbolScale.x;
-            SYMBOL_TOP_BOTTOM_ANCHOR_MIN.y -= symbolConfig.SymbolScale.y;
+            var anchorMin = Vector2.zero;
+            anchorMin.x -= symbolConfig.SymbolScale.x;
+            anchorMin.y -= symbolConfig.SymbolScale.y;
 
-            var SYMBOL_TOP_BOTTOM_ANCHOR_MAX = Vector2.one;
-            SYMBOL_TOP_BOTTOM_ANCHOR_MAX.x += symbolConfig.SymbolScale.width;
-            SYMBOL_TOP_BOTTOM_ANCHOR_MAX.y += symbolConfig.SymbolScale.height;
-            SetAnchors(SYMBOL_TOP_BOTTOM_ANCHOR_MIN, SYMBOL_TOP_BOTTOM_ANCHOR_MAX);
+            var anchorMax = Vector2.one;
+            anchorMax.x += symbolConfig.SymbolScale.width;
+            anchorMax.y += symbolConfig.SymbolScale.height;
+            SetAnchors(anchorMin, anchorMax);
 
             image.preserveAspect = symbolConfig.PreserveAspectRatio;
             if (sprite)

@@ -204,15 +204,15 @@ namespace Games.WFD2._Scripts
                                 //Set values to slot win multiple symbol
                                 if (slot.Symbol == SymbolType.RedWild )
                                 {
-                                    WFD_FreeplaysData fData = modularGrid.currentData.freeplaysData as WFD_FreeplaysData;
+                                    WFD_FreeplaysData freeplaysData = modularGrid.currentData.freeplaysData as WFD_FreeplaysData;
                                     // Assumes 5 columns laid out row by row. For example, index 12
                                     // gives reel 2, row 2, read as prizes[0][2][2].
                                     int reelIndex = index % 5;
                                     int symbolIndex = Mathf.FloorToInt(index / 5);
                                     
-                                    if (fData != null)
+                                    if (freeplaysData != null)
                                     {
-                                        slot.SetPrizeText(fData.prizes[0][reelIndex][symbolIndex]);
+                                        slot.SetPrizeText(freeplaysData.prizes[0][reelIndex][symbolIndex]);
                                     }
                                 }
 
@@ -240,12 +240,12 @@ namespace Games.WFD2._Scripts
                     if (modularGrid.currentData.hasSymbolValues &&
                         substData.prizeSymbols[index] == wfdGrid.SymbolForSubstitutionValues)
                     {
-                        WFD_FreeplaysData fData = modularGrid.currentData.freeplaysData as WFD_FreeplaysData;
+                        WFD_FreeplaysData freeplaysData = modularGrid.currentData.freeplaysData as WFD_FreeplaysData;
                         int reelIndex = index % 5;
                         int symbolIndex = Mathf.FloorToInt(index / 5);
-                        if (fData != null)
+                        if (freeplaysData != null)
                         {
-                            slot.SetPrizeText(fData.prizes[0][reelIndex][symbolIndex]);
+                            slot.SetPrizeText(freeplaysData.prizes[0][reelIndex][symbolIndex]);
                         }
                     }
                     else
