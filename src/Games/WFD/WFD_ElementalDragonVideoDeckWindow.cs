@@ -21,7 +21,7 @@ namespace Games.WFD {
             dragonTreasure.OnPlaysValueChangedEvent += SetPlays;
 			gameController.OnBonusEndEvent += OnBonusEndEvent;
 		}
-		private void OnBonusEndEvent(BonusBase obj) {
+		private void OnBonusEndEvent(BonusBase bonus) {
 
             volumePopup.CloseMe();
         }

@@ -48,7 +48,7 @@ namespace Games.WFD {
 			gameController.OnBonusEndEvent -= OnBonusEndEvent;
 		}
 
-		private void OnBonusEndEvent(BonusBase obj) {
+		private void OnBonusEndEvent(BonusBase bonus) {
 
             volumePopup.CloseMe();
         }
