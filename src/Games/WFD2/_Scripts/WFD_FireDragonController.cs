@@ -298,9 +298,9 @@ namespace Games.WFD2._Scripts
             PopupEndTimeline.Play();
             popUpOutroCustomAudioClip.Play();
 
-            void OnPopupEndTimelineFinished(PlayableDirector obj)
+            void OnPopupEndTimelineFinished(PlayableDirector director)
             {
-                obj.stopped -= OnPopupEndTimelineFinished;
+                director.stopped -= OnPopupEndTimelineFinished;
                 EvtPopupFinished?.Invoke();
                 GameTerminal.Instance.hardwareControl.contextExit(ControlContext.FIRE_DRAGON_INTERACT);
                 OnPlaysValueChangedEvent?.Invoke(0, totalPlays);

@@ -53,7 +53,7 @@ namespace Games.WFD2._Scripts
         /// Any state change stops both the state loop and the coin loop, so the previous state's
         /// audio never carries into the next one.
         /// </summary>
-        private void OnGrowingWinStateChanged(GrowingWinStateKind obj)
+        private void OnGrowingWinStateChanged(GrowingWinStateKind state)
         {
             StopStateLoop();
             StopCoinLoop();

@@ -211,7 +211,7 @@ namespace Games.WFD2._Scripts
         /// <summary>
         /// Any wager change shows a generic message. The new wager value is not used.
         /// </summary>
-        private void OnWagerChange(int obj)
+        private void OnWagerChange(int wager)
         {
             OnGenericMessage();
         }
