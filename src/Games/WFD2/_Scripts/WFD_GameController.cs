@@ -168,8 +168,7 @@ namespace Games.WFD2._Scripts
 
         public void ShowSpecifTeleprompterMessage(string message)
         {
-            var varTeleprompter = (Layout as WFD_GameLayout);
-            varTeleprompter.ShowSpecificMessage(message);
+            (Layout as WFD_GameLayout).ShowSpecificMessage(message);
         }
     }
 }

@@ -147,9 +147,7 @@ namespace Games.WFD2._Scripts
         public override void SetSymbol(SymbolType type)
         {
             base.SetSymbol(type);
-            var pullTabEngineWrapper = PulltabsPlayer.Instance;
-
-            var visualPreset = pullTabEngineWrapper.ActiveGameData.GetSymbolPresets(type);
+            var visualPreset = PulltabsPlayer.Instance.ActiveGameData.GetSymbolPresets(type);
             // With no visual preset, only the base symbol changes. The previous sprite, skeleton
             // and borders stay as they were.
             if (visualPreset == null)
@@ -201,8 +199,7 @@ namespace Games.WFD2._Scripts
             var pivotInPixels = sprite.pivot;
             var spriteSize = sprite.rect.size;
 
-            var pivotInUI = new Vector2(pivotInPixels.x / spriteSize.x, pivotInPixels.y / spriteSize.y);
-            return pivotInUI;
+            return new Vector2(pivotInPixels.x / spriteSize.x, pivotInPixels.y / spriteSize.y);
         }
 
         /// <summary>
@@ -432,8 +429,7 @@ namespace Games.WFD2._Scripts
             {
                 if (config.background.Sprite)
                 {
-                    SymbolComposition comp = config.background;
-                    SetSymbolComposition(comp, background);
+                    SetSymbolComposition(config.background, background);
                 }
                 else
                 {
@@ -445,8 +441,7 @@ namespace Games.WFD2._Scripts
             {
                 if (config.upBorder.Sprite)
                 {
-                    SymbolComposition comp = config.upBorder;
-                    SetSymbolComposition(comp, upBorder);
+                    SetSymbolComposition(config.upBorder, upBorder);
                 }
                 else
                 {
@@ -458,8 +453,7 @@ namespace Games.WFD2._Scripts
             {
                 if (config.downBorder.Sprite)
                 {
-                    SymbolComposition comp = config.downBorder;
-                    SetSymbolComposition(comp, downBorder);
+                    SetSymbolComposition(config.downBorder, downBorder);
                 }
                 else
                 {
