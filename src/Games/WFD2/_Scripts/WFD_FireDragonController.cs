@@ -74,8 +74,8 @@ namespace Games.WFD2._Scripts
         /// <summary>
         /// Grid sizes are counted in rows. The base grid has three rows.
         /// </summary>
-        private int currentGridSize = 3;
-        private int lastPlayGridSize = 3;
+        private int currentGridSize = MAINGRIDOWS;
+        private int lastPlayGridSize = MAINGRIDOWS;
         private const int MAINGRIDOWS = 3;
 
         [Header("Wait Times")]

@@ -37,7 +37,7 @@ namespace Games.WFD2._Scripts
         public int Columns => bounds.x;
         public int Rows => bounds.y;
 
-        int initialGridSize = 3;
+        int initialGridSize = MINIMUNGRIDSIZE;
         
         const int scatterAmmountSingleExpansion = 3;
 
@@ -106,7 +106,7 @@ namespace Games.WFD2._Scripts
         [SerializeField] AnimationReferenceAsset gridBurningLoop;
         [SerializeField] AnimationReferenceAsset gridBurningFadeOut;
 
-        int currentGridRowsAppearing = 3;
+        int currentGridRowsAppearing = MINIMUNGRIDSIZE;
         WildFreeplaysData freeplaysData;
         WFD_FireDragonController controller;
 
@@ -397,7 +397,7 @@ namespace Games.WFD2._Scripts
         public bool HasScatterExpansion()
         {
             // Counts visible Random5x3 slots, not scatterSymbol; three or more returns true.
-            return slots.FindAll(x => x.SlotSymbol.Symbol == SymbolType.Random5x3 && ((WFD_GridSlot)x).ShouldAppear) .Count >= 3;
+            return slots.FindAll(x => x.SlotSymbol.Symbol == SymbolType.Random5x3 && ((WFD_GridSlot)x).ShouldAppear) .Count >= scatterAmmountSingleExpansion;
         }
         
         IEnumerator TriggerScatterSymbols()

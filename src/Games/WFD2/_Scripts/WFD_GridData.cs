@@ -76,7 +76,7 @@ namespace Games.WFD2._Scripts
                     // The last column is scanned only if at least three matches came before it.
                     // For example, with bounds.x = 5 and two matches in columns 0 to 3, the loop
                     // stops, the count stays 2 and no expectation is made.
-                    if (x + 1 == bounds.x && expectationCount < 3)
+                    if (x + 1 == bounds.x && expectationCount < expectationMin)
                     {
                         break;
                     }

@@ -279,7 +279,7 @@ namespace Games.WFD2._Scripts
         {
             // Only sizes 2 and 3 change the impact scale. At size 2, symbols that are neither wild
             // nor D4/D10 keep their current scale.
-            if (currentSize == 2)
+            if (currentSize == twoExplostionSize)
             {
                 if ((Singleton<AbstractGameController>.Instance as WFD_GameController).FireDragon.grid.WildSymbols
                     .Contains(Symbol))
