@@ -53,8 +53,8 @@ namespace core.utils.TextVertexUtilities
                 if (!characterData[i].IsDone)
                 {
                     var charIndex = i;
-                    var b = text.textInfo.characterInfo[charIndex];
-                    if (!b.isVisible)
+                    var charInfo = text.textInfo.characterInfo[charIndex];
+                    if (!charInfo.isVisible)
                     {
                         // An invisible first character never reaches the advance check below, so
                         // the count is bumped here or the chain would stall.
@@ -62,7 +62,7 @@ namespace core.utils.TextVertexUtilities
                         continue;
                     }
         
-                    var vertexIndex = b.vertexIndex;
+                    var vertexIndex = charInfo.vertexIndex;
 
                     characterData[charIndex].Proportion = characterData[charIndex].ElapsedTime / durationPerLetter;
                     float easeIntensity = easePattern.Evaluate(characterData[charIndex].Proportion);
@@ -118,10 +118,10 @@ namespace core.utils.TextVertexUtilities
                         var nextIndex = animatingCharacterCount - 1;
                         if (nextIndex < text.textInfo.characterCount)
                         {
-                            b = text.textInfo.characterInfo[nextIndex];
+                            charInfo = text.textInfo.characterInfo[nextIndex];
                             // An invisible following character is skipped so it does not hold back
                             // the next visible letter.
-                            if (!b.isVisible && animatingCharacterCount < text.textInfo.characterCount) animatingCharacterCount++;
+                            if (!charInfo.isVisible && animatingCharacterCount < text.textInfo.characterCount) animatingCharacterCount++;
                         }
                     }
 

@@ -44,14 +44,14 @@ namespace core.utils.TextVertexUtilities
                 if (!characterData[i].IsDone)
                 {
                     var charIndex = i;
-                    var b = text.textInfo.characterInfo[charIndex];
-                    if (!b.isVisible)
+                    var charInfo = text.textInfo.characterInfo[charIndex];
+                    if (!charInfo.isVisible)
                     {
                         if (animatingCharacterCount <= 1) animatingCharacterCount++;
                         continue;
                     }
 
-                    var vertexIndex = b.vertexIndex;
+                    var vertexIndex = charInfo.vertexIndex;
 
                     characterData[charIndex].Proportion = characterData[charIndex].ElapsedTime / durationPerLetter;
                     var easeIntensity = easePattern.Evaluate(characterData[charIndex].Proportion);
@@ -84,8 +84,8 @@ namespace core.utils.TextVertexUtilities
                         var nextIndex = animatingCharacterCount - 1;
                         if (nextIndex < text.textInfo.characterCount)
                         {
-                            b = text.textInfo.characterInfo[nextIndex];
-                            if (!b.isVisible && animatingCharacterCount < text.textInfo.characterCount) animatingCharacterCount++;
+                            charInfo = text.textInfo.characterInfo[nextIndex];
+                            if (!charInfo.isVisible && animatingCharacterCount < text.textInfo.characterCount) animatingCharacterCount++;
                         }
                     }
             

@@ -38,8 +38,8 @@ namespace core.utils.TextVertexUtilities
                 if (!characterData[i].IsDone)
                 {
                     var charIndex = i;
-                    var b = text.textInfo.characterInfo[charIndex];
-                    if (!b.isVisible)
+                    var charInfo = text.textInfo.characterInfo[charIndex];
+                    if (!charInfo.isVisible)
                     {
                         // An invisible first character would never trigger the advance check, so
                         // the count is bumped to move past it.
@@ -47,7 +47,7 @@ namespace core.utils.TextVertexUtilities
                         continue;
                     }
 
-                    var vertexIndex = b.vertexIndex;
+                    var vertexIndex = charInfo.vertexIndex;
 
                     characterData[charIndex].Proportion = characterData[charIndex].ElapsedTime / durationPerLetter;
                     var easeIntensity = easePattern.Evaluate(characterData[charIndex].Proportion);
@@ -75,8 +75,8 @@ namespace core.utils.TextVertexUtilities
                         var nextIndex = animatingCharacterCount - 1;
                         if (nextIndex < text.textInfo.characterCount)
                         {
-                            b = text.textInfo.characterInfo[nextIndex];
-                            if (!b.isVisible && animatingCharacterCount < text.textInfo.characterCount) animatingCharacterCount++;
+                            charInfo = text.textInfo.characterInfo[nextIndex];
+                            if (!charInfo.isVisible && animatingCharacterCount < text.textInfo.characterCount) animatingCharacterCount++;
                         }
                     }
             
