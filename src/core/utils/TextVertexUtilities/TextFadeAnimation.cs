@@ -128,7 +128,7 @@ namespace core.utils.TextVertexUtilities {
 
             for (int i = 0; i < totalCharacters; i++) {
                 TMP_CharacterInfo charInfo = this.text.textInfo.characterInfo[i];
-                int topLeftIndex = charInfo.vertexIndex;
+                int vertexIndex = charInfo.vertexIndex;
                 int materialIndex = charInfo.materialReferenceIndex;
 
                 byte alpha;
@@ -139,10 +139,10 @@ namespace core.utils.TextVertexUtilities {
                     alpha = 255;
                 }
                 Color32[] colors = this.text.textInfo.meshInfo[materialIndex].colors32;
-                colors[topLeftIndex].a = alpha;
-                colors[topLeftIndex + 1].a = alpha;
-                colors[topLeftIndex + 2].a = alpha;
-                colors[topLeftIndex + 3].a = alpha;
+                colors[vertexIndex].a = alpha;
+                colors[vertexIndex + 1].a = alpha;
+                colors[vertexIndex + 2].a = alpha;
+                colors[vertexIndex + 3].a = alpha;
             }
 
             this.text.UpdateVertexData(TMP_VertexDataUpdateFlags.All);

@@ -23,10 +23,10 @@ namespace core.utils.TextVertexUtilities {
             _maxPoints = new float[totalCharacters];
 
             for (int i = 0; i < totalCharacters; i++) {
-                int topLeftIndex = this.text.textInfo.characterInfo[i].vertexIndex;
+                int vertexIndex = this.text.textInfo.characterInfo[i].vertexIndex;
 
-                _minPoints[i] = this.vertices[topLeftIndex].x;
-                _maxPoints[i] = this.vertices[topLeftIndex + 3].x;
+                _minPoints[i] = this.vertices[vertexIndex].x;
+                _maxPoints[i] = this.vertices[vertexIndex + 3].x;
 
                 // With left 0, right 8 and charactersPivot.x 0.25 the pivot is 2.
                 float horizontalPivot = GetPivotCoordinate(_maxPoints[i], _minPoints[i], this.charactersPivot.x);
@@ -54,7 +54,7 @@ namespace core.utils.TextVertexUtilities {
                     continue;
                 }
 
-                int topLeftIndex = charInfo.vertexIndex;
+                int vertexIndex = charInfo.vertexIndex;
                 characterData[i].Proportion = characterData[i].ElapsedTime / durationPerLetter;
 
                 //Get the position of the vertex based on the percentage completed and the animation curve given
@@ -64,11 +64,11 @@ namespace core.utils.TextVertexUtilities {
                 float minPointX = Mathf.LerpUnclamped(characterData[i].PivotPosition.x, _minPoints[i], proportionOnGraph);
                 float maxPointX = Mathf.LerpUnclamped(characterData[i].PivotPosition.x, _maxPoints[i], proportionOnGraph);
 
-                this.vertices[topLeftIndex].x = minPointX;
-                this.vertices[topLeftIndex + 1].x = minPointX;
+                this.vertices[vertexIndex].x = minPointX;
+                this.vertices[vertexIndex + 1].x = minPointX;
 
-                this.vertices[topLeftIndex + 2].x = maxPointX;
-                this.vertices[topLeftIndex + 3].x = maxPointX;
+                this.vertices[vertexIndex + 2].x = maxPointX;
+                this.vertices[vertexIndex + 3].x = maxPointX;
 
                 //Stops the animation from looping forever by checking if all points have reached their final position
                 if (characterData[i].Proportion >= 1) {
@@ -104,15 +104,15 @@ namespace core.utils.TextVertexUtilities {
             int totalCharacters = this.text.textInfo.characterCount;
 
             for (int i = 0; i < totalCharacters; i++) {
-                int topLeftIndex = this.text.textInfo.characterInfo[i].vertexIndex;
+                int vertexIndex = this.text.textInfo.characterInfo[i].vertexIndex;
 
                 float pivotX = characterData[i].PivotPosition.x;
 
-                this.vertices[topLeftIndex].x = pivotX;
-                this.vertices[topLeftIndex + 1].x = pivotX;
+                this.vertices[vertexIndex].x = pivotX;
+                this.vertices[vertexIndex + 1].x = pivotX;
 
-                this.vertices[topLeftIndex + 2].x = pivotX;
-                this.vertices[topLeftIndex + 3].x = pivotX;
+                this.vertices[vertexIndex + 2].x = pivotX;
+                this.vertices[vertexIndex + 3].x = pivotX;
             }
 
             this.mesh.vertices = this.vertices;

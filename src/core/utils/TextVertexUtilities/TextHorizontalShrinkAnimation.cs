@@ -23,10 +23,10 @@ namespace core.utils.TextVertexUtilities {
             _maxPoints = new float[totalCharacters];
 
             for (int i = 0; i < totalCharacters; i++) {
-                int topLeftIndex = this.text.textInfo.characterInfo[i].vertexIndex;
+                int vertexIndex = this.text.textInfo.characterInfo[i].vertexIndex;
 
-                _minPoints[i] = this.vertices[topLeftIndex].x;
-                _maxPoints[i] = this.vertices[topLeftIndex + 3].x;
+                _minPoints[i] = this.vertices[vertexIndex].x;
+                _maxPoints[i] = this.vertices[vertexIndex + 3].x;
 
                 //Calculate pivot in reference to the larger one, so it doesn't matter where we start.
                 float horizontalPivot = GetPivotCoordinate(_maxPoints[i], _minPoints[i], this.charactersPivot.x);
@@ -53,7 +53,7 @@ namespace core.utils.TextVertexUtilities {
                     continue;
                 }
 
-                int topLeftIndex = charInfo.vertexIndex;
+                int vertexIndex = charInfo.vertexIndex;
                 characterData[i].Proportion = characterData[i].ElapsedTime / durationPerLetter;
 
                 //Get the position of the vertex based on the percentage completed and the animation curve given
@@ -64,11 +64,11 @@ namespace core.utils.TextVertexUtilities {
                 float minPointX = Mathf.LerpUnclamped(_minPoints[i], characterData[i].PivotPosition.x, proportionOnGraph);
                 float maxPointX = Mathf.LerpUnclamped(_maxPoints[i], characterData[i].PivotPosition.x, proportionOnGraph);
 
-                this.vertices[topLeftIndex].x = minPointX;
-                this.vertices[topLeftIndex + 1].x = minPointX;
+                this.vertices[vertexIndex].x = minPointX;
+                this.vertices[vertexIndex + 1].x = minPointX;
 
-                this.vertices[topLeftIndex + 2].x = maxPointX;
-                this.vertices[topLeftIndex + 3].x = maxPointX;
+                this.vertices[vertexIndex + 2].x = maxPointX;
+                this.vertices[vertexIndex + 3].x = maxPointX;
 
                 //Stops the animation from looping forever by checking if all points have reached their final position
                 if (characterData[i].Proportion >= 1) {
@@ -104,16 +104,16 @@ namespace core.utils.TextVertexUtilities {
             int totalCharacters = this.text.textInfo.characterCount;
 
             for (int i = 0; i < totalCharacters; i++) {
-                int topLeftIndex = this.text.textInfo.characterInfo[i].vertexIndex;
+                int vertexIndex = this.text.textInfo.characterInfo[i].vertexIndex;
 
                 float minPoint = _minPoints[i];
                 float maxPoint = _maxPoints[i];
 
-                this.vertices[topLeftIndex].x = minPoint;
-                this.vertices[topLeftIndex + 1].x = minPoint;
+                this.vertices[vertexIndex].x = minPoint;
+                this.vertices[vertexIndex + 1].x = minPoint;
 
-                this.vertices[topLeftIndex + 2].x = maxPoint;
-                this.vertices[topLeftIndex + 3].x = maxPoint;
+                this.vertices[vertexIndex + 2].x = maxPoint;
+                this.vertices[vertexIndex + 3].x = maxPoint;
             }
 
             this.mesh.vertices = this.vertices;
