@@ -32,8 +32,7 @@ namespace core.utils.TextVertexUtilities
         
             for (int i = 0; i < charCount; i++)
             {
-                var charInfo = text.textInfo.characterInfo[i];
-                var vertexIndex = charInfo.vertexIndex;
+                var vertexIndex = text.textInfo.characterInfo[i].vertexIndex;
             
                 _botLeftPoints[i] = vertices[vertexIndex];
                 _topLeftPoints[i] = vertices[vertexIndex + 1];
@@ -139,8 +138,7 @@ namespace core.utils.TextVertexUtilities
             var charCount = text.textInfo.characterCount;
             for (int i = 0; i < charCount; i++)
             {
-                var charInfo = text.textInfo.characterInfo[i];
-                var vertexIndex = charInfo.vertexIndex;
+                var vertexIndex = text.textInfo.characterInfo[i].vertexIndex;
 
                 vertices[vertexIndex] = _botLeftPoints[i];
                 vertices[vertexIndex + 1] = _topLeftPoints[i];

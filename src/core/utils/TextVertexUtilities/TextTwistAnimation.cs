@@ -26,8 +26,7 @@ namespace core.utils.TextVertexUtilities
         
             for (int i = 0; i < charCount; i++)
             {
-                var charInfo = text.textInfo.characterInfo[i];
-                var vertexIndex = charInfo.vertexIndex;
+                var vertexIndex = text.textInfo.characterInfo[i].vertexIndex;
 
                 _minPoints[i] = vertices[vertexIndex].y;
                 _maxPoints[i] = vertices[vertexIndex + 1].y;
@@ -101,8 +100,7 @@ namespace core.utils.TextVertexUtilities
             var charCount = text.textInfo.characterCount;
             for (int i = 0; i < charCount; i++)
             {
-                var charInfo = text.textInfo.characterInfo[i];
-                var vertexIndex = charInfo.vertexIndex;
+                var vertexIndex = text.textInfo.characterInfo[i].vertexIndex;
 
                 var yValue = characterData[i].PivotPosition.y;
 

@@ -18,8 +18,7 @@ namespace core.utils.TextVertexUtilities
         
             for (int i = 0; i < charCount; i++)
             {
-                var charInfo = text.textInfo.characterInfo[i];
-                var vertexIndex = charInfo.vertexIndex;
+                var vertexIndex = text.textInfo.characterInfo[i].vertexIndex;
 
                 // Vertex 0 is the quad's bottom and vertex 1 its top; together they give the rest
                 // height range.
@@ -93,8 +92,7 @@ namespace core.utils.TextVertexUtilities
             var charCount = text.textInfo.characterCount;
             for (int i = 0; i < charCount; i++)
             {
-                var charInfo = text.textInfo.characterInfo[i];
-                var vertexIndex = charInfo.vertexIndex;
+                var vertexIndex = text.textInfo.characterInfo[i].vertexIndex;
 
                 var yValue = characterData[i].PivotPosition.y;
 
