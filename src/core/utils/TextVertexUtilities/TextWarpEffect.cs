@@ -111,14 +111,14 @@ namespace core.utils.TextVertexUtilities
 
                 // Example: a 45 degree slope gives Acos 0.785, which becomes 45 degrees at
                 // orientation 1 and 0.785 degrees at 0.
-                float dot = Mathf.Acos(Vector3.Dot(horizontal, tangent.normalized)) * Mathf.Lerp(1f, BaseTangentAngle, TextOrientation);
+                float slopeAngle = Mathf.Acos(Vector3.Dot(horizontal, tangent.normalized)) * Mathf.Lerp(1f, BaseTangentAngle, TextOrientation);
                 // The sign of the cross product's z picks the side: upward slopes rotate
                 // counterclockwise, downward ones by 360 minus the angle.
-                float dir = Vector3.Cross(horizontal, tangent).z > 0.0f ? dot : 360 - dot;
+                float zRotation = Vector3.Cross(horizontal, tangent).z > 0.0f ? slopeAngle : 360 - slopeAngle;
 
                 Vector3 textSizeVariation = Vector3.one * TextSizeVariation.Evaluate(labelT);
 
-                vertexMatrix = Matrix4x4.TRS(new Vector3(0, zeroY, 0), Quaternion.Euler(0, 0, dir), textSizeVariation);
+                vertexMatrix = Matrix4x4.TRS(new Vector3(0, zeroY, 0), Quaternion.Euler(0, 0, zRotation), textSizeVariation);
 
                 vertices[vertexIndex + 0] = vertexMatrix.MultiplyPoint3x4(vertices[vertexIndex + 0]);
                 vertices[vertexIndex + 1] = vertexMatrix.MultiplyPoint3x4(vertices[vertexIndex + 1]);
