@@ -54,8 +54,7 @@ namespace core.utils.TextVertexUtilities
             // Forces regeneration from the unwarped layout so repeated warps do not stack.
             TextComponent.havePropertiesChanged = true;
             TextComponent.ForceMeshUpdate();
-            var textInfo = TextComponent.textInfo;
-            WarpText(textInfo);
+            WarpText(TextComponent.textInfo);
             TextComponent.UpdateVertexData();
             TextComponent.OnPreRenderText += WarpText;
         }
