@@ -210,15 +210,15 @@ namespace TMModifier
                 lastTextValue = text;
             }
 
-            UIVertex spawnVertex = new UIVertex();
+            UIVertex vertex = new UIVertex();
 
             vertexList.Clear();
             // VertexHelper only reads and writes one vertex at a time, so the whole mesh is copied
             // into a list first.
             for (int i = 0; i < vh.currentVertCount; i++)
             {
-                vh.PopulateUIVertex(ref spawnVertex, i);
-                vertexList.Add(spawnVertex);
+                vh.PopulateUIVertex(ref vertex, i);
+                vertexList.Add(vertex);
             }
 
             // textIndex advances once per quad. Whitespace is skipped so that each quad is matched
@@ -255,18 +255,18 @@ namespace TMModifier
                         }
                     }
 
-                    for (int y = 0; y < RangeModifierSettingsList.Count; y++)
+                    for (int j = 0; j < RangeModifierSettingsList.Count; j++)
                     {
-                        RangeModifierSettings range = RangeModifierSettingsList[y];
+                        RangeModifierSettings range = RangeModifierSettingsList[j];
                         if (range.enable && range.InsideRange(textIndex))
                         {
                             ApplyMofifierValues(range);
                         }
 
                     }
-                    for (int x = 0; x < TextModifierSettingsList.Count; x++)
+                    for (int j = 0; j < TextModifierSettingsList.Count; j++)
                     {
-                        TextModifierSettings item = TextModifierSettingsList[x];
+                        TextModifierSettings item = TextModifierSettingsList[j];
 
                         // Range modifiers only need to be enabled. Text modifiers must also have
                         // passed the last validation.
