@@ -355,17 +355,11 @@ namespace TMModifier
                 v2.position += positionOffset * GlobalAmount * sizeMultiplier;
                 v4.position += positionOffset * GlobalAmount * sizeMultiplier;
 
-                int index1 = i;
-                int index2 = i + 1;
-                int index3 = i + 2;
-                int index4 = i + 3;
-
-
                 // Written back into the same slots GetFourVertex read from, in tuple order.
-                vh.SetUIVertex(v2, index1);
-                vh.SetUIVertex(v3, index2);
-                vh.SetUIVertex(v1, index3);
-                vh.SetUIVertex(v4, index4);
+                vh.SetUIVertex(v2, i);
+                vh.SetUIVertex(v3, i + 1);
+                vh.SetUIVertex(v1, i + 2);
+                vh.SetUIVertex(v4, i + 3);
             }
         }
 
