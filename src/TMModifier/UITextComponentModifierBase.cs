@@ -474,8 +474,7 @@ namespace TMModifier
         /// </summary>
         public static string SettingsToJson(UITextComponentModifierSettings source)
         {
-            string jsonString = JsonUtility.ToJson(source);
-            return "string json = @\"" + jsonString.Replace("\"", "\"\"") + "\";";
+            return "string json = @\"" + JsonUtility.ToJson(source).Replace("\"", "\"\"") + "\";";
         }
         /// <summary>
         /// Takes only the JSON body, without the declaration that SettingsToJson wraps around it.
