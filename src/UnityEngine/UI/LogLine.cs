@@ -56,10 +56,10 @@ namespace UnityEngine.UI
             onButtonClickEvent?.Invoke(message);
         }
 
-        public void SetLineColorType(int t)
+        public void SetLineColorType(int colorType)
         {
-            // t must be a valid index into baseColors.
-            bg.color = baseColors[t];
+            // colorType must be a valid index into baseColors.
+            bg.color = baseColors[colorType];
         }
 
         public void SetLineRawText(string text, char separator)
