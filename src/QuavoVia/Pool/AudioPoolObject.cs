@@ -267,8 +267,8 @@ namespace QuavoVia.Pool
             {
                 // Keeps playback in step: the outgoing sample position is wrapped into the new
                 // clip. At sample 150000, a clip of 100000 samples starts at 50000.
-                int repeatTime = (int)Mathf.Repeat(playingAudioSource.timeSamples, auxAudioSource.clip.samples);
-                auxAudioSource.timeSamples = Mathf.Clamp(repeatTime, 0, auxAudioSource.clip.samples);
+                int wrappedTimeSamples = (int)Mathf.Repeat(playingAudioSource.timeSamples, auxAudioSource.clip.samples);
+                auxAudioSource.timeSamples = Mathf.Clamp(wrappedTimeSamples, 0, auxAudioSource.clip.samples);
             }
             auxAudioSource.Play();
 
