@@ -90,9 +90,9 @@ public abstract class AbstractGrid : GameEntityBase
     {
         for (int i = 0; i < Slots.Count; i++)
         {
-            var s = Slots[i];
-            s.ResetAnimation();
-            s.SetFocused(true, false);
+            var slot = Slots[i];
+            slot.ResetAnimation();
+            slot.SetFocused(true, false);
         }
     }
 
