@@ -268,7 +268,7 @@ public abstract class AbstractGridSlot : GameEntityBase
         {
             StopCoroutine(focusRoutine);
         }
-        Color c = value ? Color.white : darkenColor;
+        Color targetColor = value ? Color.white : darkenColor;
         // For example, a default scale of (1,1,1) with disabledScale 0.9 gives 0.9 when unfocused.
         // With the default of 1, only the colour changes.
         Vector3 targetScale = defaultRenderScale * (value ? 1 : disabledScale);
@@ -279,16 +279,16 @@ public abstract class AbstractGridSlot : GameEntityBase
             // from where it stopped.
             var startColor = slotSymbol.color;
             var startScale = render.transform.localScale;
-            float d = value ? enableDuration : disableDuration;
-            focusRoutine = StartCoroutine(CoroutineUtility.CurveRoutine(d, darkenCurve, (t, v) =>
+            float duration = value ? enableDuration : disableDuration;
+            focusRoutine = StartCoroutine(CoroutineUtility.CurveRoutine(duration, darkenCurve, (t, v) =>
             {
                 SetScale(Vector3.Lerp(startScale, targetScale, v));
-                SetColor(Color.Lerp(startColor, c, v));
+                SetColor(Color.Lerp(startColor, targetColor, v));
             }));
         }
         else
         {
-            SetColor(c);
+            SetColor(targetColor);
             SetScale(targetScale);
         }
     }
