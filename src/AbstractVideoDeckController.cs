@@ -75,9 +75,9 @@ public abstract class AbstractVideoDeckController<T, WINDOW> : Singleton<T> wher
 
             for (int i = 0; i < urpCamData.cameraStack.Count; i++)
             {
-                var cameraStack = urpCamData.cameraStack[i];
-                cameraStack.rect = baseCamera.rect;
-                cameraStack.targetDisplay = baseCamera.targetDisplay;
+                var stackedCamera = urpCamData.cameraStack[i];
+                stackedCamera.rect = baseCamera.rect;
+                stackedCamera.targetDisplay = baseCamera.targetDisplay;
             }
         }
         else
@@ -93,9 +93,9 @@ public abstract class AbstractVideoDeckController<T, WINDOW> : Singleton<T> wher
             // region.
             for (int i = 0; i < urpCamData.cameraStack.Count; i++)
             {
-                var cameraStack = urpCamData.cameraStack[i];
-                cameraStack.rect = baseCamera.rect;
-                cameraStack.targetDisplay = baseCamera.targetDisplay;
+                var stackedCamera = urpCamData.cameraStack[i];
+                stackedCamera.rect = baseCamera.rect;
+                stackedCamera.targetDisplay = baseCamera.targetDisplay;
             }
         }
 
