@@ -249,10 +249,10 @@ public abstract class AbstractGameLayout : Singleton<AbstractGameLayout>
     {
         // Matched against the new denomination. If no entry matches, or the entry has no clip, no
         // sound plays, but contexts are still evaluated.
-        var clip = wagerChangeClips.Find(x => x.wager == denomination);
-        if (clip != null)
+        var wagerChangeClip = wagerChangeClips.Find(x => x.wager == denomination);
+        if (wagerChangeClip != null)
         {
-            clip.clip?.Play();
+            wagerChangeClip.clip?.Play();
         }
         GameTerminal.Instance.hardwareControl.EvaluateContexts();
     }
