@@ -76,15 +76,15 @@ public class AudioHackEditor : MonoBehaviour
     {
         if (Singleton<SoundManager>.Instance != null)
         {
-            SoundManager sourceManager = Singleton<SoundManager>.Instance;
+            SoundManager soundManager = Singleton<SoundManager>.Instance;
 
             // Removing before adding keeps repeated calls, one per fade end, from subscribing the
             // handler twice.
-            sourceManager.SfxPoolManager.OnSpawned -= audioListItemPoolManager.SpawAudioPoolObjectUIListItem;
-            sourceManager.SfxPoolManager.OnSpawned += audioListItemPoolManager.SpawAudioPoolObjectUIListItem;
+            soundManager.SfxPoolManager.OnSpawned -= audioListItemPoolManager.SpawAudioPoolObjectUIListItem;
+            soundManager.SfxPoolManager.OnSpawned += audioListItemPoolManager.SpawAudioPoolObjectUIListItem;
 
-            sourceManager.SfxPoolManager.OnDespawned -= audioListItemPoolManager.DespawAudioPoolObjectUIListItem;
-            sourceManager.SfxPoolManager.OnDespawned += audioListItemPoolManager.DespawAudioPoolObjectUIListItem;
+            soundManager.SfxPoolManager.OnDespawned -= audioListItemPoolManager.DespawAudioPoolObjectUIListItem;
+            soundManager.SfxPoolManager.OnDespawned += audioListItemPoolManager.DespawAudioPoolObjectUIListItem;
 
             // Polling starts only once a SoundManager exists.
             UpdateSoundTrackStateDelegate = UpdateSoundTrackState;
