@@ -182,31 +182,31 @@ public class AutoplayTerminal : Singleton<AutoplayTerminal>
             analytics.totalPrizeWon += data.totalPrize;
         }
 
-        // A play adds at most one to each counter. bonus counts bonus-symbol expectations, and
-        // bonusSymbols counts the non-bonus ones.
+        // A play adds at most one to each counter. bonusExpectations counts bonus-symbol
+        // expectations, and symbolExpectations counts the non-bonus ones.
         if (data.expectationsData != null)
         {
-            int bonus = 0;
-            int bonusSymbols = 0;
+            int bonusExpectations = 0;
+            int symbolExpectations = 0;
 
             for (int i = 0; i < data.expectationsData.Length; i++)
             {
                 if (PulltabsUtility.IsBonusSymbol(data.expectationsData[i].symbol))
                 {
-                    bonus++;
+                    bonusExpectations++;
                 }
                 else
                 {
-                    bonusSymbols++;
+                    symbolExpectations++;
                 }
             }
 
-            if (bonus > 0)
+            if (bonusExpectations > 0)
             {
                 analytics.bonusExpectationCount++;
             }
 
-            if (bonusSymbols > 0)
+            if (symbolExpectations > 0)
             {
                 analytics.symbolExpectationCount++;
             }
