@@ -178,7 +178,7 @@ public class BaseGameVideoDeckWindowBase<GAMECONTROLLER, GAMELAYOUT, BUTTONBAR, 
     
     protected virtual void UpdateWagerButtons()
     {
-        var highestLessThanCurrentWager = -1;
+        var lastAssignedWager = -1;
 
         int currentWager = gameController.CurrentWager;
         // WagerAmounts may repeat values, so only as many toggles as there are distinct amounts
@@ -208,16 +208,16 @@ public class BaseGameVideoDeckWindowBase<GAMECONTROLLER, GAMELAYOUT, BUTTONBAR, 
             for (int j = 0; j < gameController.WagerAmounts.Length; j++)
             {
                 wager = gameController.WagerAmounts[j];
-                // highestLessThanCurrentWager carries the last amount handed out, so toggles
+                // lastAssignedWager carries the last amount handed out, so toggles
                 // receive ascending amounts. For example, amounts {1, 2, 2, 5} give toggles 1, 2
                 // and 5.
-                if (button.wagerValue == 0 && wager > highestLessThanCurrentWager)
+                if (button.wagerValue == 0 && wager > lastAssignedWager)
                 {
                     // Paytables is indexed in step with WagerAmounts and must be at least as long.
                     var prize = gameController.Paytables[j].GetHighestPrizeValue();
                     button.SetValues(wager, prize);
                     button.SetEnabled(true);
-                    highestLessThanCurrentWager = wager;
+                    lastAssignedWager = wager;
                 }
             }
 
