@@ -127,7 +127,7 @@ public class BezierThroughPath : BezierPathBase
 
     /// <summary>
     /// u is mapped linearly across the evenly spaced table, which gives near-constant speed. With
-    /// 11 entries, u = 0.25 gives a = 2.5, halfway between entries 2 and 3.
+    /// 11 entries, u = 0.25 gives position 2.5, halfway between entries 2 and 3.
     /// </summary>
     private Vector3 map(float u)
     {
@@ -137,21 +137,21 @@ public class BezierThroughPath : BezierPathBase
             return m_Nodes[m_Nodes.Count - 1];
         }
 
-        float a = u * (nodesAdjLength - 1);
-        int b = (int)Mathf.Floor(a);
-        int c = (int)Mathf.Ceil(a);
+        float position = u * (nodesAdjLength - 1);
+        int lowerIndex = (int)Mathf.Floor(position);
+        int upperIndex = (int)Mathf.Ceil(position);
 
-        if (b < 0)
+        if (lowerIndex < 0)
         {
-            b = 0;
+            lowerIndex = 0;
         }
 
-        Vector3 va = ptsAdj[b];
-        Vector3 vb = ptsAdj[c];
+        Vector3 lowerPoint = ptsAdj[lowerIndex];
+        Vector3 upperPoint = ptsAdj[upperIndex];
 
-        float ratio = a - b;
+        float ratio = position - lowerIndex;
 
-        return va + ((vb - va) * ratio);
+        return lowerPoint + ((upperPoint - lowerPoint) * ratio);
     }
 
     /// <summary>
