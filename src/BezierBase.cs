@@ -3,7 +3,7 @@ using UnityEngine;
 public abstract class BezierBase
 {
     protected float length;
-    protected float len;
+    protected float stepCount;
     protected float[] arcLengths;
 
     protected bool constantInterpolation;
@@ -26,21 +26,21 @@ public abstract class BezierBase
     /// </summary>
     protected void Initialize()
     {
-        len = 1f / precision;
-        arcLengths = new float[(int)len + 1];
+        stepCount = 1f / precision;
+        arcLengths = new float[(int)stepCount + 1];
         arcLengths[0] = 0f;
 
         Vector3 ptPrev = nodes[0];
-        float clen = 0.0f;
-        for (int i = 1 ; i <= len ; i++) 
+        float cumulativeLength = 0.0f;
+        for (int i = 1 ; i <= stepCount ; i++) 
         {
             var ratio = i * precision;
             Vector3 p = GetBezierPointFromFormula( ratio );
-            clen += (ptPrev - p).magnitude;
-            arcLengths[i] = clen;
+            cumulativeLength += (ptPrev - p).magnitude;
+            arcLengths[i] = cumulativeLength;
             ptPrev = p;
         }
-        length = clen;
+        length = cumulativeLength;
     }
 
     protected abstract Vector3 GetBezierPointFromFormula(float t);
@@ -61,8 +61,8 @@ public abstract class BezierBase
     /// </summary>
     private float map (float u) 
     {
-        float targetLength = u * arcLengths[(int)len];
-        int low = 0, high = (int)len, index = 0;
+        float targetLength = u * arcLengths[(int)stepCount];
+        int low = 0, high = (int)stepCount, index = 0;
         
         while (low < high)
         {
@@ -85,6 +85,6 @@ public abstract class BezierBase
         if (index < 0)
             index = 0;
 
-        return (index + (targetLength - arcLengths[index]) / (arcLengths[index + 1] - arcLengths[index])) / len;
+        return (index + (targetLength - arcLengths[index]) / (arcLengths[index + 1] - arcLengths[index])) / stepCount;
     }
 }
