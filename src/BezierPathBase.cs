@@ -37,13 +37,13 @@ public abstract class BezierPathBase
     /// </summary>
     public virtual Vector3 GetPoint(float t)
     {
-        float cLengthRatio = 0f;
+        float cumulativeLengthRatio = 0f;
         for (int i = 0; i < lengthRatio.Length; i++)
         {
-            cLengthRatio += lengthRatio[i];
-            if (cLengthRatio >= t)
+            cumulativeLengthRatio += lengthRatio[i];
+            if (cumulativeLengthRatio >= t)
             {
-                float u = (t - (cLengthRatio - lengthRatio[i])) / lengthRatio[i];
+                float u = (t - (cumulativeLengthRatio - lengthRatio[i])) / lengthRatio[i];
                 if (!m_ConstantInterpolation)
                     return m_Beziers[i].GetPoint(u);
                 else
