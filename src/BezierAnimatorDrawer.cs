@@ -70,15 +70,15 @@ public class BezierAnimatorDrawer : MonoBehaviour
             Vector3 previous = CorrectedVector(bezierDrawerParameters.nodes[0]);
             // Step is 1/(nodes*10), so 4 nodes draw about 40 segments from t = 0, stopping short
             // of t = 1.
-            float totalIncrement = (1f / (bezierDrawerParameters.nodes.Count * 10));
-            float increment = 0;
-            while (increment < 1)
+            float step = (1f / (bezierDrawerParameters.nodes.Count * 10));
+            float progress = 0;
+            while (progress < 1)
             {
-                float t = increment / 1;
+                float t = progress / 1;
                 var point = CorrectedVector(bezierDrawerParameters.GetPoint(t));
                 Gizmos.DrawLine(previous, point);
                 previous = point;
-                increment += totalIncrement;
+                progress += step;
             }
 
             Gizmos.color = Color.blue;
