@@ -24,14 +24,14 @@ public class AutoPlayInteractableHandler
         elements.Add(element);
     }
 
-    public void AddElements(IInteractableElement[] element)
+    public void AddElements(IInteractableElement[] newElements)
     {
         if (!GameTerminal.Instance.isHacksEnabled)
         {
             return;
         }
 
-        elements.AddRange(element);
+        elements.AddRange(newElements);
     }
 
     public void Interact()
