@@ -93,8 +93,7 @@ public class AnimRoutine : IEnumerator, IAnimRoutine
         if (setToEndState)
         {
             SetTime(1);
-            var loop = config != null ? config.loops : -1;
-            Update(loop);
+            Update(config != null ? config.loops : -1);
             onEndCallback?.Invoke();
         }
 
