@@ -409,8 +409,7 @@ public abstract class AnimationController<RENDERER, FRAME, ID, LIBRARY> : Animat
                 {
                     // Holds the last frame for one frame duration before jumping back to frame 0.
                     // Example: FrameDuration 0.1, speed 2, GlobalSpeed 1 gives 0.05 s.
-                    float d = CurrentAnimation.FrameDuration / speed / GlobalSpeed;
-                    yield return WaitForSecondsCustom.Get(d, true);
+                    yield return WaitForSecondsCustom.Get(CurrentAnimation.FrameDuration / speed / GlobalSpeed, true);
                     SetFrame(CurrentAnimation.GetFrame(0));
                     processModifierFrame = 0;
                     ProcessModifiersImmediate();
@@ -420,8 +419,7 @@ public abstract class AnimationController<RENDERER, FRAME, ID, LIBRARY> : Animat
             }
             while (currentLoop++ < loops)
             {
-                float d = CurrentAnimation.FrameDuration / speed / GlobalSpeed;
-                yield return WaitForSecondsCustom.Get(d, true);
+                yield return WaitForSecondsCustom.Get(CurrentAnimation.FrameDuration / speed / GlobalSpeed, true);
                 SetFrame(CurrentAnimation.GetFrame(0));
                 processModifierFrame = 0;
                 ProcessModifiersImmediate();
@@ -456,8 +454,7 @@ public abstract class AnimationController<RENDERER, FRAME, ID, LIBRARY> : Animat
                 {
                     onLoop?.Invoke();
                     
-                    float d = CurrentAnimation.FrameDuration / speed / GlobalSpeed;
-                    yield return WaitForSecondsCustom.Get(d, true);
+                    yield return WaitForSecondsCustom.Get(CurrentAnimation.FrameDuration / speed / GlobalSpeed, true);
                     SetFrame(CurrentAnimation.GetFrame(0));
                     processModifierFrame = 0;
                     ProcessModifiersImmediate();
@@ -468,8 +465,7 @@ public abstract class AnimationController<RENDERER, FRAME, ID, LIBRARY> : Animat
             {
                 onLoop?.Invoke();
 
-                float d = CurrentAnimation.FrameDuration / speed / GlobalSpeed;
-                yield return WaitForSecondsCustom.Get(d, true);
+                yield return WaitForSecondsCustom.Get(CurrentAnimation.FrameDuration / speed / GlobalSpeed, true);
                 SetFrame(CurrentAnimation.GetFrame(0));
                 processModifierFrame = 0;
                 ProcessModifiersImmediate();
