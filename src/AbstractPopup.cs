@@ -55,14 +55,11 @@ public abstract class AbstractPopup : MonoBehaviour
 
     protected virtual IEnumerator OnRollupRoutine(int prize)
     {
-        var cash = string.Empty;
-                
         yield return CoroutineUtility.CurveRoutine(RollupDuration, rollupCurve, (t, v) =>
         {
             // Mathf.Lerp clamps v to 0..1, so a curve that overshoots still shows values between 0
             // and prize. The cast drops fractions.
-            cash = PulltabsUtility.FormatCash((int)Mathf.Lerp(0,prize,v), false);
-            SetCashValue(cash);
+            SetCashValue(PulltabsUtility.FormatCash((int)Mathf.Lerp(0,prize,v), false));
             OnRollupUpdate(t, v);
         });
     }
