@@ -12,10 +12,10 @@ public sealed class CM_ShakeManager : Singleton<CM_ShakeManager>
     [Header("ContinuousShake")]
     [SerializeField]
     private CinemachineBrain brain;
-    private bool cShaking = false;
-    private CinemachineBasicMultiChannelPerlin cShakeNoise;
-    private CinemachineImpulseDefinition cDefinition;
-    private Coroutine cAttackRoutine;
+    private bool continuousShaking = false;
+    private CinemachineBasicMultiChannelPerlin continuousShakeNoise;
+    private CinemachineImpulseDefinition continuousDefinition;
+    private Coroutine continuousAttackRoutine;
 
 
     [Header("Editor Test Only")]
@@ -88,31 +88,31 @@ public sealed class CM_ShakeManager : Singleton<CM_ShakeManager>
     {
         CinemachineImpulseSource impulse;
 
-        // cShaking becomes true when the attack ramp starts, so another start fails this check
-        // and StopContinuousShake can cut the attack short.
-        if (impulses.TryGetValue(shakeName, out impulse) && !cShaking)
+        // continuousShaking becomes true when the attack ramp starts, so another start fails this
+        // check and StopContinuousShake can cut the attack short.
+        if (impulses.TryGetValue(shakeName, out impulse) && !continuousShaking)
         {
             var vcam = brain.ActiveVirtualCamera as CinemachineVirtualCamera;
-            cShakeNoise = vcam.GetCinemachineComponent<CinemachineBasicMultiChannelPerlin>();
-            if (cShakeNoise == null)
+            continuousShakeNoise = vcam.GetCinemachineComponent<CinemachineBasicMultiChannelPerlin>();
+            if (continuousShakeNoise == null)
             {
-                cShakeNoise = vcam.AddCinemachineComponent<CinemachineBasicMultiChannelPerlin>();
+                continuousShakeNoise = vcam.AddCinemachineComponent<CinemachineBasicMultiChannelPerlin>();
             }
 
-            cDefinition = impulse.m_ImpulseDefinition;
-            cShakeNoise.m_NoiseProfile = cDefinition.m_RawSignal as NoiseSettings;
-            cShakeNoise.m_FrequencyGain = cDefinition.m_FrequencyGain;
+            continuousDefinition = impulse.m_ImpulseDefinition;
+            continuousShakeNoise.m_NoiseProfile = continuousDefinition.m_RawSignal as NoiseSettings;
+            continuousShakeNoise.m_FrequencyGain = continuousDefinition.m_FrequencyGain;
 
-            var envelope = cDefinition.m_TimeEnvelope;
+            var envelope = continuousDefinition.m_TimeEnvelope;
             // The amplitude rises as the attack curve value times the preset gain, then settles at
             // the full gain.
-            cShaking = true;
-            cAttackRoutine = StartCoroutine(CoroutineUtility.CurveRoutine(envelope.m_AttackTime, envelope.m_AttackShape,
-                (t, v) => cShakeNoise.m_AmplitudeGain = v * cDefinition.m_AmplitudeGain,
+            continuousShaking = true;
+            continuousAttackRoutine = StartCoroutine(CoroutineUtility.CurveRoutine(envelope.m_AttackTime, envelope.m_AttackShape,
+                (t, v) => continuousShakeNoise.m_AmplitudeGain = v * continuousDefinition.m_AmplitudeGain,
                 () =>
                 {
-                    cShakeNoise.m_AmplitudeGain = cDefinition.m_AmplitudeGain;
-                    cAttackRoutine = null;
+                    continuousShakeNoise.m_AmplitudeGain = continuousDefinition.m_AmplitudeGain;
+                    continuousAttackRoutine = null;
                 }));
 
             logger.PLAYER_DEBUG(GameLogCategory.INGAME, "Shaking camera with preset: ", shakeName,
@@ -125,21 +125,21 @@ public sealed class CM_ShakeManager : Singleton<CM_ShakeManager>
     }
     public void StopContinuousShake()
     {
-        if (cShaking)
+        if (continuousShaking)
         {
-            if (cAttackRoutine != null)
+            if (continuousAttackRoutine != null)
             {
-                StopCoroutine(cAttackRoutine);
-                cAttackRoutine = null;
+                StopCoroutine(continuousAttackRoutine);
+                continuousAttackRoutine = null;
             }
-            var envelope = cDefinition.m_TimeEnvelope;
+            var envelope = continuousDefinition.m_TimeEnvelope;
             // The decay curve scales the gain on the way down. The amplitude ends at exactly zero.
             StartCoroutine(CoroutineUtility.CurveRoutine(envelope.m_DecayTime, envelope.m_DecayShape,
-                 (t, v) => cShakeNoise.m_AmplitudeGain = v * cDefinition.m_AmplitudeGain,
+                 (t, v) => continuousShakeNoise.m_AmplitudeGain = v * continuousDefinition.m_AmplitudeGain,
                  () =>
                  {
-                     cShakeNoise.m_AmplitudeGain = 0f;
-                     cShaking = false;
+                     continuousShakeNoise.m_AmplitudeGain = 0f;
+                     continuousShaking = false;
                  }));
 
             logger.PLAYER_DEBUG(GameLogCategory.INGAME, "Stopping continuous camera shake");
