@@ -147,13 +147,13 @@ public class CabinetLightBehaviour : PlayableBehaviour
                 time = FixedTime;
             }
 
-            float newT = time * TimeMultiplier;
+            float scaledTime = time * TimeMultiplier;
 
             // At exactly zero the buffer is returned unchanged, keeping the previous frame's
             // colours.
-            if (newT == 0) return idsColor;
+            if (scaledTime == 0) return idsColor;
 
-            time = TimeRemapCurve.Evaluate(newT);
+            time = TimeRemapCurve.Evaluate(scaledTime);
 
             // With 30 lights, StartRange 10 and EndRange 50 give 3 and 15, so 12 lights from index
             // 3 are animated.
