@@ -274,8 +274,8 @@ public class CabinetLightController : Singleton<CabinetLightController>
     /// </summary>
     private float ConvertToScale(int val, float scaledMin, float scaledMax, int maxVal)
     {
-        float d = (scaledMax - scaledMin) / maxVal;
-        return scaledMax - val * d;
+        float step = (scaledMax - scaledMin) / maxVal;
+        return scaledMax - val * step;
     }
 
     /// <summary>
