@@ -55,7 +55,7 @@ public class CabinetLightDataSender : PoolObjectBehaviour
         Director = GetComponent<PlayableDirector>();
     }
 
-    public void SendLightData(LightColorData colorData, int lightID, EStripeType groupId)
+    public void SendLightData(LightColorData colorData, int lightID, EStripeType stripe)
     {
         // The tint is applied before intensity. Both are component-wise multiplies that include
         // alpha: colour (1, 0.5, 0) tinted by white at intensity 0.5 becomes (0.5, 0.25, 0).
@@ -67,7 +67,7 @@ public class CabinetLightDataSender : PoolObjectBehaviour
         colorData.color *= LightIntensity;
 
         // Colours are dropped when no manager exists in the scene.
-        CabinetLightManager.Instance?.UpdateLightData(colorData, lightID, groupId);
+        CabinetLightManager.Instance?.UpdateLightData(colorData, lightID, stripe);
     }
 
     /// <summary>
@@ -92,8 +92,8 @@ public class CabinetLightDataSender : PoolObjectBehaviour
             {
                 return;
             }
-            var firstChild = trackTintedRoot.GetChildTracks();
-            foreach (var track in firstChild)
+            var childTracks = trackTintedRoot.GetChildTracks();
+            foreach (var track in childTracks)
             {
                 foreach (var clip in track.GetClips())
                 {
