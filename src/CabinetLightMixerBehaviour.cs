@@ -85,9 +85,7 @@ public class CabinetLightMixerBehaviour : PlayableBehaviour
         // Each light ID touched by any clip is sent once, after all clips are summed.
         foreach (KeyValuePair<int, Color> entry in lightInformation)
         {
-            Color lightColor = entry.Value;
-            int lightID = entry.Key;
-            SendMixedLightData(lightColor, lightID);
+            SendMixedLightData(entry.Value, entry.Key);
         }
 
         lightInformation.Clear();

@@ -86,8 +86,7 @@ public class CabinetLightTimelineSetup
 
     public void Update(float deltaTime)
     {
-        var graph = timeline.playableGraph; 
-        if (!graph.IsValid())
+        if (!timeline.playableGraph.IsValid())
         {
             return;
         }

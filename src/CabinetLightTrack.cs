@@ -44,9 +44,7 @@ public class CabinetLightTrack : TrackAsset
         // Stores each clip's scaled duration on its template. Example: a 4 s clip at time scale
         // 0.5 stores 2, and local time reaches 2 at its end. TrackClipType limits clips to
         // CabinetLightClip.
-        var clips = GetClips();
-
-        foreach (var clip in clips)
+        foreach (var clip in GetClips())
         {
             CabinetLightClip playableClip = clip.asset as CabinetLightClip;
             playableClip.template.clipDuration = clip.duration * clip.timeScale;
