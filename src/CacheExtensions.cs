@@ -142,8 +142,7 @@ public static class CacheExtensions
 
             foreach (var directory in corrupted)
             {
-                var fixResult = directory.RecreateInfoFile();
-                if (fixResult)
+                if (directory.RecreateInfoFile())
                 {
                     report.AppendLine(" *** [FIXED] - " + SystemIO.Path.Combine(directory.Path, CacheExtensions.INFO_FILENAME));
                 }
