@@ -361,11 +361,11 @@ public class CameraBlendEffect : MonoBehaviour
             // active overlay ends captures the under camera together with all its overlays.
             for (int i = underCamStack.Count - 1; i >= 0; i--)
             {
-                Camera element = underCamStack[i];
+                Camera overlayCamera = underCamStack[i];
 
-                if (element.isActiveAndEnabled)
+                if (overlayCamera.isActiveAndEnabled)
                 {
-                    targetUnderCamera = element;
+                    targetUnderCamera = overlayCamera;
                     break;
                 }
             }
