@@ -96,8 +96,7 @@ public class CameraScreenshotCapture : MonoBehaviour
                 texture2D.Apply(false);
                 // JPG quality 50 keeps audit files small. The write is synchronous on the main
                 // thread.
-                byte[] Encoded = texture2D.EncodeToJPG(50);
-                System.IO.File.WriteAllBytes(request.filename, Encoded);
+                System.IO.File.WriteAllBytes(request.filename, texture2D.EncodeToJPG(50));
                 Destroy(texture2D);
                 RenderTexture.ReleaseTemporary(request.buffer);
                 logger.PLAYER_DEBUG(LogCategory.GENERAL, "Captured GameRecall using camera: ", cam.name);
