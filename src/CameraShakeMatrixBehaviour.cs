@@ -55,7 +55,7 @@ public class CameraShakeMatrixBehaviour : MonoBehaviour
     /// Restoring after each frame keeps the offset to rendering only. The next frame's cache
     /// therefore starts from the unshaken matrix.
     /// </summary>
-    private void EndFrameRendering(ScriptableRenderContext arg1, Camera[] arg2)
+    private void EndFrameRendering(ScriptableRenderContext context, Camera[] cameras)
     {
         cameraShakeMatrix.RestoreMatrix();
 
@@ -67,7 +67,7 @@ public class CameraShakeMatrixBehaviour : MonoBehaviour
             RenderPipelineManager.endFrameRendering -= EndFrameRendering;
         }
     }
-    private void BeginFrameRendering(ScriptableRenderContext arg1, Camera[] arg2)
+    private void BeginFrameRendering(ScriptableRenderContext context, Camera[] cameras)
     {
         if (cameraShakeMatrix.isShaking)
         {
