@@ -154,9 +154,9 @@ public class CameraShake : Singleton<CameraShake>
         float frustumHeight = 2.0f * itsCamera.nearClipPlane * Mathf.Tan(itsCamera.fieldOfView * 0.5f * Mathf.Deg2Rad);
         float frustumWidth = frustumHeight * itsCamera.aspect;
 
-        Matrix4x4 temp = itsCamera.projectionMatrix;
-        temp[0, 2] = (2.0f * x) / frustumWidth;
-        temp[1, 2] = (2.0f * y) / frustumHeight;
-        itsCamera.projectionMatrix = temp;
+        Matrix4x4 projection = itsCamera.projectionMatrix;
+        projection[0, 2] = (2.0f * x) / frustumWidth;
+        projection[1, 2] = (2.0f * y) / frustumHeight;
+        itsCamera.projectionMatrix = projection;
     }
 }
