@@ -22,7 +22,7 @@ public class CameraShake : Singleton<CameraShake>
     [SerializeField]
     private float currentAnimationEllapsedTimeNormalized = 0;
 
-    Matrix4x4 curr;
+    Matrix4x4 easedOffsetMatrix;
     Coroutine shakeRoutine;
 
     private float currentXDeviation;
@@ -43,7 +43,7 @@ public class CameraShake : Singleton<CameraShake>
             // convention of looking down -Z. For example, an offset of (0, 1, 0) translates the
             // view by (0, -1, 0), which raises the camera by one unit.
             Vector3 toSet = new Vector3(-offset.x, -offset.y, offset.z);
-            curr = Matrix4x4.TRS(toSet, Quaternion.identity, new Vector3(1.000f, 1.000f, -1.000f));
+            easedOffsetMatrix = Matrix4x4.TRS(toSet, Quaternion.identity, new Vector3(1.000f, 1.000f, -1.000f));
         }
     }
     private void Update()
@@ -58,13 +58,13 @@ public class CameraShake : Singleton<CameraShake>
                 // Each element is eased toward the target. At 60 fps the factor is 0.1, so about
                 // 10% of the remaining gap closes each frame. Lerp clamps t, so a frame longer
                 // than 1/6 s snaps straight to the target.
-                curr[i, j] = Mathf.Lerp(curr[i, j], target[i, j], Time.deltaTime * 6f);
+                easedOffsetMatrix[i, j] = Mathf.Lerp(easedOffsetMatrix[i, j], target[i, j], Time.deltaTime * 6f);
             }
         }
 
         // This is reassigned every frame, so the transform still moves the camera while the eased
         // offset is layered on top.
-        itsCamera.worldToCameraMatrix = curr * itsCamera.transform.worldToLocalMatrix;
+        itsCamera.worldToCameraMatrix = easedOffsetMatrix * itsCamera.transform.worldToLocalMatrix;
     }
 
 
