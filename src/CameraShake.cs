@@ -42,8 +42,7 @@ public class CameraShake : Singleton<CameraShake>
             // X and Y are negated and the Z scale is -1 because the camera matrix uses the OpenGL
             // convention of looking down -Z. For example, an offset of (0, 1, 0) translates the
             // view by (0, -1, 0), which raises the camera by one unit.
-            Vector3 toSet = new Vector3(-offset.x, -offset.y, offset.z);
-            easedOffsetMatrix = Matrix4x4.TRS(toSet, Quaternion.identity, new Vector3(1.000f, 1.000f, -1.000f));
+            easedOffsetMatrix = Matrix4x4.TRS(new Vector3(-offset.x, -offset.y, offset.z), Quaternion.identity, new Vector3(1.000f, 1.000f, -1.000f));
         }
     }
     private void Update()
