@@ -105,8 +105,7 @@ public class CameraTransitionManager : MonoBehaviour
     public void TransitionTo(string cameraName, float duration = 1f, Action OnTransitionEnded = null, bool disableCameraAfterTransion = true, bool updateCandidatesCamera = false)
     {
         // An unknown name throws KeyNotFoundException.
-        var camera = m_CameraBlendEffect.candidateCamerasDict[cameraName];
-        TransitionTo(camera, duration, OnTransitionEnded, disableCameraAfterTransion, updateCandidatesCamera);
+        TransitionTo(m_CameraBlendEffect.candidateCamerasDict[cameraName], duration, OnTransitionEnded, disableCameraAfterTransion, updateCandidatesCamera);
     }
 
     /// <summary>
