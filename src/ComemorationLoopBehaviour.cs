@@ -29,8 +29,7 @@ public class ComemorationLoopBehaviour : StateMachineBehaviour
     {
         // The parameter is looked up first because GetBool on a missing parameter makes Unity log
         // a warning.
-        AnimatorControllerParameter[] parameters = animator.parameters;
-        foreach (AnimatorControllerParameter parameter in parameters)
+        foreach (AnimatorControllerParameter parameter in animator.parameters)
         {
             if (parameter.name == "Silenced")
             {
