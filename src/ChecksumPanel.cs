@@ -43,12 +43,12 @@ public class ChecksumPanel : OperatorPanel
         ClearActiveBundleBoxes();
         // HashSet order is not defined, so box order can change between activations. Equal entries
         // show only once.
-        var list = downloadedBundlesChecksum.ToList();
-        for (int i = 0; i < list.Count; i++)
+        var bundleChecksums = downloadedBundlesChecksum.ToList();
+        for (int i = 0; i < bundleChecksums.Count; i++)
         {
             // Each entry needs at least one '|'. Without it info[1] throws; text after a second
             // '|' is dropped.
-            var info = list[i].Split('|');
+            var info = bundleChecksums[i].Split('|');
             var checksumBox = Instantiate(bundleBoxPrefab, bundleBoxHolder);
             checksumBox.GetComponentInChildren<TextMeshProUGUI>().text = info[0] + "\n" + info[1];
             checksumBox.SetActive(true);
