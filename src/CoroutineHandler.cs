@@ -39,14 +39,14 @@ public class CoroutineHandler
     {
         for (int i = 0; i < coroutineList.Count; i++)
         {
-            Coroutine localCoroutine = coroutineList[i];
+            Coroutine trackedCoroutine = coroutineList[i];
             
-            if (localCoroutine == null)
+            if (trackedCoroutine == null)
                 continue;
                 
-            if (coroutine == localCoroutine)
+            if (coroutine == trackedCoroutine)
             {
-                host.StopCoroutine(localCoroutine);
+                host.StopCoroutine(trackedCoroutine);
                 coroutineList.RemoveAt(i);
                 return;
             }
@@ -86,9 +86,9 @@ public class CoroutineHandler
     {
         for (int i = 0; i < coroutineList.Count; i++)
         {
-            Coroutine localCoroutine = coroutineList[i];
-            if (localCoroutine != null)
-                yield return localCoroutine;
+            Coroutine trackedCoroutine = coroutineList[i];
+            if (trackedCoroutine != null)
+                yield return trackedCoroutine;
         }
     }
 }
