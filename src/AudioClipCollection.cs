@@ -22,7 +22,7 @@ public class AudioClipCollection : ScriptableObject
     /// <summary>
     /// A null collection converts to null. Each conversion draws a new random clip.
     /// </summary>
-    public static implicit operator CustomAudioClip(AudioClipCollection values) => values != null ? values.RandomClip : null;
+    public static implicit operator CustomAudioClip(AudioClipCollection collection) => collection != null ? collection.RandomClip : null;
 
     /// <summary>
     /// An index at or past the end gives null, while a negative index clamps to the first clip.
