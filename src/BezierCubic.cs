@@ -19,24 +19,24 @@ public class BezierCubic : BezierBase
         float oneMinusT = 1f - t;
         float oneMinusTPowTwo = Mathf.Pow(oneMinusT, 2);
         float oneMinusTPowThree = Mathf.Pow(oneMinusT, 3);
-        float oneMinusTPowTwoTmt = oneMinusTPowTwo * t;
+        float oneMinusTPowTwoTimesT = oneMinusTPowTwo * t;
         float tPowTwo = Mathf.Pow(t, 2);
         float tPowThree = Mathf.Pow(t, 3);
-        float oneMinusTTmtTwo = oneMinusT * tPowTwo;
+        float oneMinusTTimesTPowTwo = oneMinusT * tPowTwo;
 
         float x = oneMinusTPowThree * nodes[0].x
-            + oneMinusTPowTwoTmt * 3.0F * nodes[1].x
-            + oneMinusTTmtTwo * 3.0F * nodes[2].x
+            + oneMinusTPowTwoTimesT * 3.0F * nodes[1].x
+            + oneMinusTTimesTPowTwo * 3.0F * nodes[2].x
             + tPowThree * nodes[3].x;
 
         float y = oneMinusTPowThree * nodes[0].y
-            + oneMinusTPowTwoTmt * 3.0F * nodes[1].y
-            + oneMinusTTmtTwo * 3.0F * nodes[2].y
+            + oneMinusTPowTwoTimesT * 3.0F * nodes[1].y
+            + oneMinusTTimesTPowTwo * 3.0F * nodes[2].y
             + tPowThree * nodes[3].y;
 
         float z = oneMinusTPowThree * nodes[0].z
-            + oneMinusTPowTwoTmt * 3.0F * nodes[1].z
-            + oneMinusTTmtTwo * 3.0F * nodes[2].z
+            + oneMinusTPowTwoTimesT * 3.0F * nodes[1].z
+            + oneMinusTTimesTPowTwo * 3.0F * nodes[2].z
             + tPowThree * nodes[3].z;
 
         return new Vector3(x, y, z);
