@@ -29,10 +29,10 @@ public static class CoroutineUtility_Extensions
     {
         // Each update writes its value into lerpComponent.time before the caller's onUpdate sees
         // it.
-        return host.StartCoroutine(CoroutineUtility.FloatRoutine(config, interpolator, (onupdate =>
+        return host.StartCoroutine(CoroutineUtility.FloatRoutine(config, interpolator, (result =>
         {
-            lerpComponent.time = onupdate.value;
-            onUpdate?.Invoke(onupdate);
+            lerpComponent.time = result.value;
+            onUpdate?.Invoke(result);
         }), onEnd));
     }
 
