@@ -137,8 +137,8 @@ public class DiagnosticsPanel : OperatorPanel
             case IOEventType.Button_Pressed:
                 // Each cast assumes the payload type for that event; any other payload throws
                 // InvalidCastException.
-                var buttonInfoLogicElevator = (com.telbeno.common.button.ButtonInfo)ioEvent.Data;
-                UpdateButton(buttonInfoLogicElevator.name, true);
+                var pressedButton = (com.telbeno.common.button.ButtonInfo)ioEvent.Data;
+                UpdateButton(pressedButton.name, true);
                 break;
             case IOEventType.Button_Released:
                 var buttonInfo = (com.telbeno.common.button.ButtonInfo)ioEvent.Data;
