@@ -123,18 +123,17 @@ public class CustomText : Text
         height = 0;
         CharacterInfo cInfo;
         int idx = 0;
-        int len = line.Length - 1;
+        int lastIndex = line.Length - 1;
         // Bitmap metrics are at native size, so scale them, e.g. size 40 on a 20 font gives factor
         // 2.
         float factor = (float)FSize / m_OriginalFontSize;
         height = (font.lineHeight) * factor;
-        string chr = line;
-        foreach (char c in chr)
+        foreach (char c in line)
         {
             font.GetCharacterInfo(c, out cInfo);
             // The last character counts its glyph width, not its advance, so trailing spacing is
             // left out.
-            width += (idx == len)? (cInfo.glyphWidth * factor) : (cInfo.advance * factor);
+            width += (idx == lastIndex)? (cInfo.glyphWidth * factor) : (cInfo.advance * factor);
             idx++;
         }
     }
@@ -145,13 +144,12 @@ public class CustomText : Text
         height = 0;
         CharacterInfo cInfo;
         int idx = 0;
-        int len = line.Length - 1;
+        int lastIndex = line.Length - 1;
         float h = 0f;
-        string chr = line;
-        foreach (char c in chr)
+        foreach (char c in line)
         {
             font.GetCharacterInfo(c, out cInfo, fontSize);
-            width += (idx == len) ? cInfo.glyphWidth : cInfo.advance;
+            width += (idx == lastIndex) ? cInfo.glyphWidth : cInfo.advance;
             idx++;
             // A dynamic line is as tall as its tallest glyph.
             h = Mathf.Max(h, cInfo.glyphHeight);
