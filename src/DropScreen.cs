@@ -1,5 +1,4 @@
 using com.telbeno.cabinet;
-using com.telbeno.hardware;
 using TMPro;
 using UnityEngine;
 
@@ -19,7 +18,7 @@ public class DropScreen : GameTerminalScreen<DropScreen> {
     }
 
     void Update() {
-        System.DateTime dt = ((SimpleCabinetHAL)Cabinet.HAL).clock.getCurrentDatetime();
+        System.DateTime dt = Cabinet.HAL.clock.getCurrentDatetime();
         if (!lastUpdate.HasValue || lastUpdate.Value.Minute != dt.Minute) {
             systemTime.text = dt.ToString("dd/MM/yyyy hh:mm tt");
             lastUpdate = dt;
