@@ -98,10 +98,10 @@ public class DisplayController: MonoBehaviour {
     }
 
     void HideVideoDeck() {
-        IntPtr window2 = SOUtils.FindWindow(null, DISPLAY2_NAME);
+        IntPtr videoDeckWindow = SOUtils.FindWindow(null, DISPLAY2_NAME);
 
         // 0x0001 keeps the current size, 0x0080 hides the window
-        SOUtils.SetWindowPos(window2, 0, 0, 0, 0, 0, 0x0001 | 0x0080);
+        SOUtils.SetWindowPos(videoDeckWindow, 0, 0, 0, 0, 0, 0x0001 | 0x0080);
     }
 
     // E.g. Set standard position
