@@ -26,9 +26,8 @@ public class DynamicPaytableUI : PaytableUI
                 output.holder = output.outputTMPro?.transform.parent;
             }
 
-            var visualClue = output.holder?.GetComponentInChildren<IPaytableVisualClue>();
             // Added even when null, so visualClues stays index-aligned with Outputs.
-            visualClues.Add(visualClue);
+            visualClues.Add(output.holder?.GetComponentInChildren<IPaytableVisualClue>());
         }
     }
 

@@ -198,7 +198,7 @@ public class EditorConsole : Singleton<EditorConsole>
         // Reads the selector rather than the controller, so DemoMode still previews as DemoMode.
         InputMode mode = (InputMode)inputSelector.SelectedIndex;
 
-        string value = mode switch
+        previewOutput.text = mode switch
         {
             InputMode.Server => "Server - " + featureFilter.Selected,
             InputMode.LocalSamples => $"Local Samples (As3 Sample Checker)",
@@ -206,8 +206,6 @@ public class EditorConsole : Singleton<EditorConsole>
             InputMode.TicketDummy => $"Ticket - " + ticketSelector.Selected,
             _ => "",
         };
-
-        previewOutput.text = value;
     }    
 
     public void Toggle()

@@ -31,8 +31,7 @@ public class ErrorScreen : GameTerminalScreen<ErrorScreen> {
     }
 
     public override void Activate() {
-        long total = Cabinet.model.credit_meter;
-        credits.text = "Créditos\n" + MoneyUtils.centsToDollarString(total);
+        credits.text = "Créditos\n" + MoneyUtils.centsToDollarString(Cabinet.model.credit_meter);
         base.Activate();
     }
 
