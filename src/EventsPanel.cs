@@ -94,8 +94,7 @@ public class EventsPanel : OperatorPanel
         DisableAllPanels();
         // Switching category clears any detail text left from the previous category.
         infoDisplay.text = DEFAULT_DISPLAY_MESSAGE;
-        int index = buttons.IndexOf(btn);
-        panels[index].Activate();
+        panels[buttons.IndexOf(btn)].Activate();
     }
 
     void SelectButton(Button btn)
@@ -226,8 +225,7 @@ public class EventsPanel : OperatorPanel
         // Voucher audit logs are shown all at once as a single page, with no offset.
         totalPages = 1;
         currentPage = 0;
-        var logs = Cabinet.eventLogs.listVoucherAuditLogs();
-        InnerDisplayCurrentPage(logs);
+        InnerDisplayCurrentPage(Cabinet.eventLogs.listVoucherAuditLogs());
     }
 
     void SelectHistoricalLog()
