@@ -278,18 +278,18 @@ public class EventsPanel : OperatorPanel
         //spawn header
         bool isTypeHistorical = selectedType == EventLog.LogType.HISTORICAL;
         // Historical entries are plain text lines, so they use the one-column prefabs.
-        GameObject theHeader = !isTypeHistorical ? logHeader : logHeaderOneColumn;
-        GameObject theLogLine = !isTypeHistorical ? logLine : logLineOneColumn;
-        Instantiate(theHeader, holder);
+        GameObject headerPrefab = !isTypeHistorical ? logHeader : logHeaderOneColumn;
+        GameObject linePrefab = !isTypeHistorical ? logLine : logLineOneColumn;
+        Instantiate(headerPrefab, holder);
 
         for (int i = 0; i < displayingEvents.Length; i++)
         {
-            EventLog l = displayingEvents[i];
-            LogLine thisLogLine = Instantiate(theLogLine, holder).GetComponent<LogLine>();
+            EventLog eventLog = displayingEvents[i];
+            LogLine thisLogLine = Instantiate(linePrefab, holder).GetComponent<LogLine>();
             // Clicking a row shows its content in the info display. The handler goes away with the
             // row when the holder is cleared.
             thisLogLine.onButtonClickEvent += UpdateInfoDisplay;
-            thisLogLine.LoadWithEventLog(l);
+            thisLogLine.LoadWithEventLog(eventLog);
             // Alternates 0 and 1 for striped rows.
             thisLogLine.SetLineColorType(i % 2);
         }
