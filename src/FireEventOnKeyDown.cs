@@ -36,9 +36,9 @@ public class FireEventOnKeyDown : GroupOfEvents
     {
         events.Invoke(data);
 
-        int l = receivers.Length;
+        int receiverCount = receivers.Length;
 
-        for (int i = 0; i < l; i++)
+        for (int i = 0; i < receiverCount; i++)
         {
             receivers[i].Receive(this, data);
         }
