@@ -37,13 +37,13 @@ public class FireEvent_OnValueThreshold : Receiver_Generic
         return base.After_Receiving(sender, data);
     }
 
-    private void EvaluateProgress(float time)
+    private void EvaluateProgress(float value)
     {
-        already_Lower  = time < threshold;
+        already_Lower  = value < threshold;
         // Approximately can be true just below or above threshold, so one value may fire Equal
         // together with Lower or Higher.
-        already_Equal  = (time == threshold || Mathf.Approximately(time, threshold));
-        already_Higher = time > threshold;
+        already_Equal  = (value == threshold || Mathf.Approximately(value, threshold));
+        already_Higher = value > threshold;
 
         // Only persistent listeners set in the inspector are counted. An event that has only
         // runtime listeners is not invoked.
