@@ -101,10 +101,10 @@ public class FireLinkBase : FreeplaysGrid
 
             // "linked_prizes" wins when both keys exist. Only the first entry is read, and its
             // nested "values" lists are flattened in order, so [[1,2],[3]] gives [1,2,3].
-            var prizeStr = playData.ContainsKey("linked_prizes") ? "linked_prizes" : "prizes";
-            if (playData.ContainsKey(prizeStr))
+            var prizesKey = playData.ContainsKey("linked_prizes") ? "linked_prizes" : "prizes";
+            if (playData.ContainsKey(prizesKey))
             {
-                var prizes = playData[prizeStr] as List<object>;
+                var prizes = playData[prizesKey] as List<object>;
 
                 var col_prize = prizes[0] as Dictionary<string, object>;
 
