@@ -88,8 +88,7 @@ public class FireLinkBase : FreeplaysGrid
 
             for (int j = 0; j < currentPlays[i].winlinesData.Length; j++)
             {
-                WinlineData winLineData = currentPlays[i].winlinesData[j];
-                winlinesPrizeSum += winLineData.prize;
+                winlinesPrizeSum += currentPlays[i].winlinesData[j].prize;
             }
 
             // totalPrize counts winline prizes only. The linked prize total is kept separately in
