@@ -35,9 +35,9 @@ public abstract class FocusableItemMangerAnimated : FocusableItemManagerBase
 
     public override void ClearFocus() {
         for (int i = 0; i < animCoroutines.Count; i++) {
-            var c = animCoroutines[i];
+            var routine = animCoroutines[i];
             // Items keep whatever pose the stopped animation had reached.
-            if (c != null) StopCoroutine(c);
+            if (routine != null) StopCoroutine(routine);
         }
         base.ClearFocus();
     }
