@@ -152,11 +152,11 @@ public abstract class FreeplaysGrid : GameGrid
                     elements = nonTrashElements;
             }
             
-            var winlineData = elements.First();
-            var data = AssembleData(winlineData.type, -1, winlineData.prize);
+            var element = elements.First();
+            var data = AssembleData(element.type, -1, element.prize);
             datas.Add(data);
             
-            leftOverPrize -= winlineData.prize;
+            leftOverPrize -= element.prize;
         }
 
         // Zero-prize plays pad the bonus so it always shows at least minPlays reveals.
@@ -289,15 +289,15 @@ public abstract class FreeplaysGrid : GameGrid
         
         while (plays.Count > playsMax)
         {
-            var data = plays.FirstOrDefault(p => p.winlinesData.Length == 0);
+            var emptyPlay = plays.FirstOrDefault(p => p.winlinesData.Length == 0);
 
-            if (data != null)
-                plays.Remove(data);
+            if (emptyPlay != null)
+                plays.Remove(emptyPlay);
             else
             {
-                var dataPiles = plays.Where(p => GetVacantWinlineDirections(p).Length > 0).ToArray();
+                var playsWithVacantDirections = plays.Where(p => GetVacantWinlineDirections(p).Length > 0).ToArray();
 
-                if (dataPiles.Length == 0)
+                if (playsWithVacantDirections.Length == 0)
                 {
                     Debug.Log("Impossible to condense plays further");
                     break;
@@ -308,7 +308,7 @@ public abstract class FreeplaysGrid : GameGrid
                 var dataToDistribute = plays.Last();
                 var winlineToDistribute = dataToDistribute.winlinesData.First();
                 // The play with the fewest free directions is filled first.
-                var targetData = dataPiles.OrderBy(p => GetVacantWinlineDirections(p).Length).First();
+                var targetData = playsWithVacantDirections.OrderBy(p => GetVacantWinlineDirections(p).Length).First();
                 var targetDataDirections = GetVacantWinlineDirections(targetData);
 
                 AddWinline(targetData, winlineToDistribute.symbol, winlineToDistribute.prize, targetDataDirections.First());
