@@ -153,8 +153,7 @@ public abstract class FreeplaysGrid : GameGrid
             }
             
             var element = elements.First();
-            var data = AssembleData(element.type, -1, element.prize);
-            datas.Add(data);
+            datas.Add(AssembleData(element.type, -1, element.prize));
             
             leftOverPrize -= element.prize;
         }
@@ -309,9 +308,8 @@ public abstract class FreeplaysGrid : GameGrid
                 var winlineToDistribute = dataToDistribute.winlinesData.First();
                 // The play with the fewest free directions is filled first.
                 var targetData = playsWithVacantDirections.OrderBy(p => GetVacantWinlineDirections(p).Length).First();
-                var targetDataDirections = GetVacantWinlineDirections(targetData);
 
-                AddWinline(targetData, winlineToDistribute.symbol, winlineToDistribute.prize, targetDataDirections.First());
+                AddWinline(targetData, winlineToDistribute.symbol, winlineToDistribute.prize, GetVacantWinlineDirections(targetData).First());
 
                 plays.Remove(dataToDistribute);
 
@@ -411,8 +409,7 @@ public abstract class FreeplaysGrid : GameGrid
     {
         // On every play, the counter shows the plays left after this one (5 plays shows 4).
         // On the first play the hide is skipped.
-        var playsAmount = GetPlaysAmount(playIndex) - 1;
-        SetPlaysOutput(playsAmount);
+        SetPlaysOutput(GetPlaysAmount(playIndex) - 1);
         
         if (playIndex == 0)
         {
@@ -521,8 +518,7 @@ public abstract class FreeplaysGrid : GameGrid
         if (CurrentPlays.Last().winlinesData != null)
         {
             var lastPlayWon = CurrentPlays.Last().winlinesData.Length > 0;
-            var delay = playsEndDelay.Lerp(lastPlayWon ? 1 : 0);
-            yield return YieldInstructionUtility.RequestWaitForSeconds(delay);
+            yield return YieldInstructionUtility.RequestWaitForSeconds(playsEndDelay.Lerp(lastPlayWon ? 1 : 0));
         }
     }
     
@@ -554,8 +550,7 @@ public abstract class FreeplaysGrid : GameGrid
 
         StartCoroutine(CoroutineUtility.CurveRoutine(duration, rollupCurve, (t, v) =>
         {
-            int lerpValue = (int)Mathf.Lerp(previousPrizeSum, currentPrizeSum, v);
-            SetWinOutput(lerpValue);
+            SetWinOutput((int)Mathf.Lerp(previousPrizeSum, currentPrizeSum, v));
         }, 
             FinishRollup
         ));
