@@ -154,9 +154,7 @@ public class GameCameraBase : Singleton<GameCameraBase>
                 direction = direction.normalized;
             }
 
-            var position = defaultPos + transform.right * direction.x * intensity * v + transform.up * direction.y * intensity * v;
-
-            motionHost.transform.localPosition = position;
+            motionHost.transform.localPosition = defaultPos + transform.right * direction.x * intensity * v + transform.up * direction.y * intensity * v;
         }, () =>
         {
             motionHost.localPosition = defaultPos;
@@ -198,9 +196,7 @@ public class GameCameraBase : Singleton<GameCameraBase>
                 direction = direction.normalized;
             }
 
-            var position = defaultPos + motionHost.right * direction.x * intensity * v + motionHost.up * direction.y * intensity * v;
-
-            motionHost.transform.localPosition = position;
+            motionHost.transform.localPosition = defaultPos + motionHost.right * direction.x * intensity * v + motionHost.up * direction.y * intensity * v;
         }, () =>
         {
             motionHost.localPosition = defaultPos;
@@ -235,9 +231,7 @@ public class GameCameraBase : Singleton<GameCameraBase>
                 direction = direction.normalized;
             }
 
-            var position = defaultPos + transform.right * direction.x * intensity * v + transform.up * direction.y * intensity * v;
-
-            motionHost.transform.position = position;
+            motionHost.transform.position = defaultPos + transform.right * direction.x * intensity * v + transform.up * direction.y * intensity * v;
         }, () =>
         {
             motionHost.position = defaultPos;
