@@ -191,11 +191,9 @@ public class GameController : AbstractGameController
     /// </summary>
     public override void OnServerTicketArrival(string rawTicket, int[] balances)
     {
-        string ticket = rawTicket;
-
         InvokeOnCashChangeEvent(CashAmount);
-        gameTerminal.currentTicket = ticket;
-        GenerateGridData(ticket);
+        gameTerminal.currentTicket = rawTicket;
+        GenerateGridData(rawTicket);
         CashAmount = balances[(int)EWalletType.Credit];
         layout.UpdateWinOutput(0, false);
         InvokeOnPlayStartEvent();
@@ -210,8 +208,7 @@ public class GameController : AbstractGameController
 
     protected override void GenerateGridData(string ticket)
     {
-        AbstractGridData gridData = CreateGridData(ticket, grid);
-        ConfigGridData(gridData, grid);
+        ConfigGridData(CreateGridData(ticket, grid), grid);
     }
 
     protected virtual AbstractGridData CreateGridData(string ticket, AbstractGrid gridParam)
