@@ -136,30 +136,30 @@ public class GameController : AbstractGameController
 
         GridData.SymbolDataBlock[] availableReplacements = data.GetNonAwardingSymbols(excludedWithWilds.ToArray());
 
-        List<WinlineData> listWinlinesData = new List<WinlineData>();
+        List<WinlineData> winlinesThroughSlot = new List<WinlineData>();
 
         for (int i = 0; i < currentGridSymbols.Length; i++)
         {
             if (currentGridSymbols[i] == SymbolType.wild)
             {
-                listWinlinesData.Clear();
+                winlinesThroughSlot.Clear();
 
                 for (int j = 0; j < winlinesData.Length; j++)
                 {
                     if (winlinesData[j].slotIndexes.Contains(i))
                     {
-                        listWinlinesData.Add(winlinesData[j]);
+                        winlinesThroughSlot.Add(winlinesData[j]);
                     }
                 }
 
-                if (listWinlinesData.Count > 0)
+                if (winlinesThroughSlot.Count > 0)
                 {
-                    if (listWinlinesData.Count > 1)
+                    if (winlinesThroughSlot.Count > 1)
                     {
-                        Debug.LogError($"Attempting to remove wild symbol necessary for {listWinlinesData.Count} winlines!");
+                        Debug.LogError($"Attempting to remove wild symbol necessary for {winlinesThroughSlot.Count} winlines!");
                     }
 
-                    currentGridSymbols[i] = listWinlinesData[0].symbol;
+                    currentGridSymbols[i] = winlinesThroughSlot[0].symbol;
                 }
                 else if (availableReplacements.Length > 0)
                 {
