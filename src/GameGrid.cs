@@ -81,8 +81,7 @@ public class GameGrid : BaseGrid
 
         if (firstLoop)
         {
-            var activeWinline = winlines.First();
-            AbstractGameLayout.Instance.PrizeComemoration(activeWinline.ComemorationIndex, 3);
+            AbstractGameLayout.Instance.PrizeComemoration(winlines.First().ComemorationIndex, 3);
 
             if(!isBonus)
                 this.Invoke( delayToPlayWinlineEffects, () => PlayMainWinlineEffects(totalPrize) );
