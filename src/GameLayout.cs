@@ -116,8 +116,7 @@ public class GameLayout : AbstractGameLayout
             for (var time = 0f; time < 1f; time += Time.deltaTime)
             {
                 // For example, start 1000, target 1500 and a curve value of 0.5 show 1250.
-                int cashValue = (int)Mathf.Lerp(rollupData.startCash, rollupData.targetCash, RollupCashCurve.Evaluate(time));
-                SetCashOutput(PulltabsUtility.FormatCash(cashValue));
+                SetCashOutput(PulltabsUtility.FormatCash((int)Mathf.Lerp(rollupData.startCash, rollupData.targetCash, RollupCashCurve.Evaluate(time))));
                 yield return YieldInstructionUtility.WaitForUpdate;
             }
 
