@@ -119,11 +119,11 @@ public class GameRecallDetails : MonoBehaviour
 
         screenshots = new List<GameRecallScreenshot>();
 
-        foreach (var s in GameRecall.GetScreenshotsById(playId))
+        foreach (var screenshotPath in GameRecall.GetScreenshotsById(playId))
         {
-            GameRecallScreenshot ss = Instantiate(screenshotPrefab, contentHolder).GetComponent<GameRecallScreenshot>();
-            ss.Load(s, this);
-            screenshots.Add(ss);
+            GameRecallScreenshot screenshot = Instantiate(screenshotPrefab, contentHolder).GetComponent<GameRecallScreenshot>();
+            screenshot.Load(screenshotPath, this);
+            screenshots.Add(screenshot);
         }
 
         //reset scroll to the start before showing the loaded screenshots
@@ -145,19 +145,19 @@ public class GameRecallDetails : MonoBehaviour
         }
     }
 
-    public void SelectScreenshot(GameRecallScreenshot ss)
+    public void SelectScreenshot(GameRecallScreenshot screenshot)
     {
         UnselectAllScreenshots();
-        ss.Select();
-        img.sprite = ss.sprite;
-        imageId.text = "Image ID: "+ ss.imageId;
+        screenshot.Select();
+        img.sprite = screenshot.sprite;
+        imageId.text = "Image ID: "+ screenshot.imageId;
     }
 
     public void UnselectAllScreenshots()
     {
-        foreach (GameRecallScreenshot ss in screenshots)
+        foreach (GameRecallScreenshot screenshot in screenshots)
         {
-            ss.Unselect();
+            screenshot.Unselect();
         }
     }
 
