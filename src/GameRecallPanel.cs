@@ -115,11 +115,11 @@ public class GameRecallPanel : OperatorPanel
 
         for (int i = 0; i < entries.Count; i++)
         {
-            GameRecallLog g = entries[i];
+            GameRecallLog entry = entries[i];
             GameObject newEntry = Instantiate(entryPrefab, listHolder);
-            GameRecallEntry comp = newEntry.GetComponent<GameRecallEntry>();
+            GameRecallEntry entryRow = newEntry.GetComponent<GameRecallEntry>();
             // The index passed is the row position within the current page.
-            comp.Load(g, this, i);
+            entryRow.Load(entry, this, i);
         }
 
         UpdatePagesLabel();
