@@ -40,36 +40,36 @@ public class GameSelectionPanel : OperatorPanel
         // Without a server game list, no tiles are built and the allowed list is not read.
         if (listOfGames == null || listOfGames.Count == 0) { return; }
 
-        foreach (string g in listOfGames)
+        foreach (string gameTag in listOfGames)
         {
-            GameLabelOnOff newGLOO = Instantiate(prefab, grid);
-            newGLOO.GameTitle = g;
-            newGLOO.Button.onClick.AddListener(() => { OnGameButtonClick(newGLOO); });
-            currentInstantiated.Add(newGLOO);
+            GameLabelOnOff tile = Instantiate(prefab, grid);
+            tile.GameTitle = gameTag;
+            tile.Button.onClick.AddListener(() => { OnGameButtonClick(tile); });
+            currentInstantiated.Add(tile);
         }
 
         // Tiles are built first, then each one takes its on/off state from the model's allowed
         // list.
         currentGames = com.telbeno.cabinet.Cabinet.model.currentGamesAllowed.Value;
-        foreach (GameLabelOnOff gloo in currentInstantiated)
+        foreach (GameLabelOnOff tile in currentInstantiated)
         {
-            if (currentGames.Contains(gloo.GameTitle))
+            if (currentGames.Contains(tile.GameTitle))
             {
-                gloo.isON = true;
+                tile.isON = true;
             }
             else
             {
-                gloo.isON = false;
+                tile.isON = false;
             }
         }
     }
 
     private void OnDisable()
     {
-        foreach (GameLabelOnOff c in currentInstantiated)
+        foreach (GameLabelOnOff tile in currentInstantiated)
         {
             // Tiles are rebuilt on every enable, so they always follow the current server list.
-            Destroy(c.gameObject);
+            Destroy(tile.gameObject);
         }
 
         currentInstantiated = new List<GameLabelOnOff>();
