@@ -47,11 +47,11 @@ public class GameSubpanel : OperatorPanel
         foreach (var gameKeyValuePair in games)
         {
             string gameName = gameKeyValuePair.Key;
-            List<string> gamesList = gameKeyValuePair.Value;
+            List<string> gameIds = gameKeyValuePair.Value;
 
             // Forms within a game are ordered by highest wager first; games keep the order
             // getGames returns.
-            List<GameWager> sortedGameWagerList = GetGameWagerDictionary(gameName, gamesList).OrderByDescending(gw => gw.wager).ToList();
+            List<GameWager> sortedGameWagerList = GetGameWagers(gameName, gameIds).OrderByDescending(gw => gw.wager).ToList();
 
             for (int i = 0; i < sortedGameWagerList.Count; i++)
             {
@@ -66,12 +66,12 @@ public class GameSubpanel : OperatorPanel
         }
     }
 
-    private List<GameWager> GetGameWagerDictionary(string gameName, List<string> gamesList)
+    private List<GameWager> GetGameWagers(string gameName, List<string> gameIds)
     {
         List<GameWager> gameWagerList = new List<GameWager>();
-        for (int j = 0; j < gamesList.Count; j++)
+        for (int j = 0; j < gameIds.Count; j++)
         {
-            string gameId = gamesList[j];
+            string gameId = gameIds[j];
             int gameWager = (int)meterApi.getGameMeter(gameName, gameId, SecureStorageKey.GAME_METER_WAGER);
             gameWagerList.Add(new GameWager(gameId, gameWager));
         }
