@@ -72,8 +72,7 @@ public class GameSubpanel : OperatorPanel
         for (int j = 0; j < gameIds.Count; j++)
         {
             string gameId = gameIds[j];
-            int gameWager = (int)meterApi.getGameMeter(gameName, gameId, SecureStorageKey.GAME_METER_WAGER);
-            gameWagerList.Add(new GameWager(gameId, gameWager));
+            gameWagerList.Add(new GameWager(gameId, (int)meterApi.getGameMeter(gameName, gameId, SecureStorageKey.GAME_METER_WAGER)));
         }
 
         return gameWagerList;
