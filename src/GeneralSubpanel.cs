@@ -63,10 +63,10 @@ public class GeneralSubpanel : OperatorPanel
         {
             if (Cabinet.HAL.battery.getBatteryStatus(i) != com.telbeno.common.battery.BatteryStatus.CORRECT)
             {
-                int batteryIndex = i + 1;
+                int batteryNumber = i + 1;
                 SetNextStatusText(EventLog.LogType.HARDWARE, EventLog.LogCode.BATTERY_LOW,
-                    string.Format("{0}", batteryIndex),
-                    string.Format("BATTERY {0} LOW", batteryIndex));
+                    string.Format("{0}", batteryNumber),
+                    string.Format("BATTERY {0} LOW", batteryNumber));
             }
         }
 
@@ -118,8 +118,8 @@ public class GeneralSubpanel : OperatorPanel
         {
             // Built from the enum name, as in "DROP DOOR OPEN", and used both to search the log
             // and as label text.
-            string FIRST_OPEN_TEXT = doorType + " DOOR OPEN";
-            SetNextStatusText(EventLog.LogType.SECURITY, EventLog.LogCode.DOOR_OPEN, FIRST_OPEN_TEXT, FIRST_OPEN_TEXT);
+            string doorOpenText = doorType + " DOOR OPEN";
+            SetNextStatusText(EventLog.LogType.SECURITY, EventLog.LogCode.DOOR_OPEN, doorOpenText, doorOpenText);
         }
         statusText[doorStatusTextIndex].text = isOpen ? "OPEN" : "CLOSED";
     }
