@@ -1,6 +1,5 @@
 using com.telbeno.cabinet;
 using com.telbeno.common.log;
-using com.telbeno.hardware;
 using System;
 using UnityEngine;
 using UnityEngine.Playables;
@@ -21,9 +20,8 @@ public class GoldfingerLightController : AbstractLightController
 
     public override void Play(string id, GoldfingerLightSettings lightSetting)
     {
-        // Does nothing when the board has no pattern lights. The cast throws if the HAL is not a
-        // SimpleCabinetHAL.
-        if (((SimpleCabinetHAL)Cabinet.HAL).patternlights == null)
+        // Does nothing when the board has no pattern lights.
+        if (Cabinet.HAL.patternlights == null)
         {
             return;
         }
@@ -50,7 +48,7 @@ public class GoldfingerLightController : AbstractLightController
         // The board receives the raw colour and speed, while brightness goes through the channel
         // value computed above.
         this.currentId = id;
-        ((SimpleCabinetHAL)Cabinet.HAL).patternlights.pattern(pattern, color, speed, brightnessChannel);
+        Cabinet.HAL.patternlights.pattern(pattern, color, speed, brightnessChannel);
     }
 
     public override bool IsPlaying(string id)
@@ -62,9 +60,9 @@ public class GoldfingerLightController : AbstractLightController
     public override void Stop(string id, float fadeOut = 0f, bool callOnEnded = false)
     {
         // Turns the board pattern off whatever id is given.
-        if (((SimpleCabinetHAL)Cabinet.HAL).patternlights != null)
+        if (Cabinet.HAL.patternlights != null)
         {
-            ((SimpleCabinetHAL)Cabinet.HAL).patternlights.pattern(IPatternLight.LightPattern.NONE,
+            Cabinet.HAL.patternlights.pattern(IPatternLight.LightPattern.NONE,
                 IPatternLight.LightColor.RED,
                 IPatternLight.LightSpeed.VERY_SLOW,
                 IPatternLight.LightBrightness.OFF);
