@@ -159,8 +159,7 @@ public abstract class GridCollectorManager<STATE, GAMECONTROLLER, GRIDSLOT> : Mo
         {
             for (int i = 0; i < CollectorAmount; i++)
             {
-                string tokenID = "SingleCollect" + i.ToString();
-                coroutineHandler.StopCoroutineWithID(tokenID);
+                coroutineHandler.StopCoroutineWithID("SingleCollect" + i.ToString());
             }
             OnCollectorStateChanged(statePrefsController.CurrentState);
         });
