@@ -152,8 +152,7 @@ public static class GridExtensions
         var bounds = grid.Bounds;
         for (int row = 0; row < bounds.y; row++)
         {
-            int index = column + row * bounds.x;
-            indexList.Add(index);
+            indexList.Add(column + row * bounds.x);
         }
 
         return indexList;
@@ -177,8 +176,7 @@ public static class GridExtensions
             tempSymbList.Clear();
             for (int c = 0; c < bounds.x; c++)
             {
-                var index = grid.BiToOneDimensionalIterator(c, r);
-                tempSymbList.Add(symbols[index]);
+                tempSymbList.Add(symbols[grid.BiToOneDimensionalIterator(c, r)]);
             }
             if (IsValidWinline())
                 winlinesResult.Add((tempSymbList.ToArray(), WinlineOrientation.Horizontal));
@@ -190,8 +188,7 @@ public static class GridExtensions
             tempSymbList.Clear();
             for (int r = 0; r < bounds.y; r++)
             {
-                var index = grid.BiToOneDimensionalIterator(c, r);
-                tempSymbList.Add(symbols[index]);
+                tempSymbList.Add(symbols[grid.BiToOneDimensionalIterator(c, r)]);
             }
             if (IsValidWinline())
                 winlinesResult.Add((tempSymbList.ToArray(), WinlineOrientation.Vertical));
@@ -202,8 +199,7 @@ public static class GridExtensions
         // The diagonals take Bounds.x steps in both column and row, so they assume a square grid.
         for (int i = 0; i < bounds.x; i++)
         {
-            var index = grid.BiToOneDimensionalIterator(i, i);
-            tempSymbList.Add(symbols[index]);
+            tempSymbList.Add(symbols[grid.BiToOneDimensionalIterator(i, i)]);
         }
         if (IsValidWinline())
             winlinesResult.Add((tempSymbList.ToArray(), WinlineOrientation.Diagonal));
@@ -213,8 +209,7 @@ public static class GridExtensions
         {
             // The anti-diagonal runs from column 0 on the last row through the last column on row
             // 0.
-            var index = grid.BiToOneDimensionalIterator(i, bounds.x - 1 - i);
-            tempSymbList.Add(symbols[index]);
+            tempSymbList.Add(symbols[grid.BiToOneDimensionalIterator(i, bounds.x - 1 - i)]);
         }
         if (IsValidWinline())
             winlinesResult.Add((tempSymbList.ToArray(), WinlineOrientation.Diagonal));
@@ -363,8 +358,7 @@ public static class GridExtensions
         var bounds = grid.Bounds;
         for (int row = 0; row < bounds.y; row++)
         {
-            int index = column + row * bounds.x;
-            columnList.Add(grid.Slots[index] as T);
+            columnList.Add(grid.Slots[column + row * bounds.x] as T);
         }
         return columnList;
     }
@@ -374,8 +368,7 @@ public static class GridExtensions
         List<GRIDSLOT> columnList = new List<GRIDSLOT>();
         for (int row = 0; row < bounds.y; row++)
         {
-            int index = column + row * bounds.x;
-            columnList.Add(slots[index]);
+            columnList.Add(slots[column + row * bounds.x]);
         }
         return columnList;
     }
@@ -385,8 +378,7 @@ public static class GridExtensions
         List<GRIDSLOT> rowList = new List<GRIDSLOT>();
         for (int column = 0; column < grid.Bounds.x; column++)
         {
-            int index = column + row * grid.Bounds.x;
-            rowList.Add(grid.Slots[index] as GRIDSLOT);
+            rowList.Add(grid.Slots[column + row * grid.Bounds.x] as GRIDSLOT);
         }
         return rowList;
     }
@@ -408,8 +400,7 @@ public static class GridExtensions
         List<GRIDSLOT> rowList = new List<GRIDSLOT>();
         for (int column = 0; column < bounds.x; column++)
         {
-            int index = column + row * bounds.x;
-            rowList.Add(slots[index]);
+            rowList.Add(slots[column + row * bounds.x]);
         }
         return rowList;
     }
