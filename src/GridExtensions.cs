@@ -166,53 +166,53 @@ public static class GridExtensions
     public static List<(SymbolType[] winlines, WinlineOrientation orientation)> GetWinlines (this BaseGrid grid, SymbolType[] symbols)
     {
         var bounds = grid.Bounds;
-        List<SymbolType> tempSymbList = new List<SymbolType>();
+        List<SymbolType> lineSymbols = new List<SymbolType>();
 
         List<(SymbolType[] winlines, WinlineOrientation orientation)> winlinesResult = new List<(SymbolType[] winlines, WinlineOrientation orientation)>();
 
         // Rows
         for (int r = 0; r < bounds.y; r++)
         {
-            tempSymbList.Clear();
+            lineSymbols.Clear();
             for (int c = 0; c < bounds.x; c++)
             {
-                tempSymbList.Add(symbols[grid.BiToOneDimensionalIterator(c, r)]);
+                lineSymbols.Add(symbols[grid.BiToOneDimensionalIterator(c, r)]);
             }
             if (IsValidWinline())
-                winlinesResult.Add((tempSymbList.ToArray(), WinlineOrientation.Horizontal));
+                winlinesResult.Add((lineSymbols.ToArray(), WinlineOrientation.Horizontal));
         }
 
         // Colummns
         for (int c = 0; c < bounds.x; c++)
         {
-            tempSymbList.Clear();
+            lineSymbols.Clear();
             for (int r = 0; r < bounds.y; r++)
             {
-                tempSymbList.Add(symbols[grid.BiToOneDimensionalIterator(c, r)]);
+                lineSymbols.Add(symbols[grid.BiToOneDimensionalIterator(c, r)]);
             }
             if (IsValidWinline())
-                winlinesResult.Add((tempSymbList.ToArray(), WinlineOrientation.Vertical));
+                winlinesResult.Add((lineSymbols.ToArray(), WinlineOrientation.Vertical));
         }
 
         // Diagonals
-        tempSymbList.Clear();
+        lineSymbols.Clear();
         // The diagonals take Bounds.x steps in both column and row, so they assume a square grid.
         for (int i = 0; i < bounds.x; i++)
         {
-            tempSymbList.Add(symbols[grid.BiToOneDimensionalIterator(i, i)]);
+            lineSymbols.Add(symbols[grid.BiToOneDimensionalIterator(i, i)]);
         }
         if (IsValidWinline())
-            winlinesResult.Add((tempSymbList.ToArray(), WinlineOrientation.Diagonal));
+            winlinesResult.Add((lineSymbols.ToArray(), WinlineOrientation.Diagonal));
 
-        tempSymbList.Clear();
+        lineSymbols.Clear();
         for (int i = 0; i < bounds.x; i++)
         {
             // The anti-diagonal runs from column 0 on the last row through the last column on row
             // 0.
-            tempSymbList.Add(symbols[grid.BiToOneDimensionalIterator(i, bounds.x - 1 - i)]);
+            lineSymbols.Add(symbols[grid.BiToOneDimensionalIterator(i, bounds.x - 1 - i)]);
         }
         if (IsValidWinline())
-            winlinesResult.Add((tempSymbList.ToArray(), WinlineOrientation.Diagonal));
+            winlinesResult.Add((lineSymbols.ToArray(), WinlineOrientation.Diagonal));
 
         return winlinesResult;
 
@@ -225,16 +225,16 @@ public static class GridExtensions
             // initial p1 is never compared.
             SymbolType validType = SymbolType.p1;
             bool validIsInitialized = false;
-            for (int i = 0; i < tempSymbList.Count; i++)
+            for (int i = 0; i < lineSymbols.Count; i++)
             {
-                if (tempSymbList[i] != SymbolType.wild)
+                if (lineSymbols[i] != SymbolType.wild)
                 {
                     if (!validIsInitialized)
                     {
                         validIsInitialized = true;
-                        validType = tempSymbList[i];
+                        validType = lineSymbols[i];
                     }
-                    else if (validType != tempSymbList[i])
+                    else if (validType != lineSymbols[i])
                         return false;
                 }
             }
@@ -343,13 +343,13 @@ public static class GridExtensions
 
     public static List<GRIDSLOT> GetSlotsWithSymbol<GRIDSLOT>(this AbstractGrid grid, SymbolType type) where GRIDSLOT : AbstractGridSlot
     {
-        List<GRIDSLOT> returnArray = new List<GRIDSLOT>();
+        List<GRIDSLOT> slotsWithSymbol = new List<GRIDSLOT>();
         for (int i = 0; i < grid.Slots.Count; i++)
         {
             if (grid.Slots[i].Symbol == type)
-                returnArray.Add(grid.Slots[i] as GRIDSLOT);
+                slotsWithSymbol.Add(grid.Slots[i] as GRIDSLOT);
         }
-        return returnArray;
+        return slotsWithSymbol;
     }
 
     public static List<T> GetColumnSlots<T>(this AbstractGrid grid, int column) where T : AbstractGridSlot
