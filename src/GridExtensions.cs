@@ -284,9 +284,9 @@ public static class GridExtensions
     /// </summary>
     public static Vector2Int OneToBiDimensionalIteratorByRow(Vector2Int bounds, int index)
     {
-        int column = index % bounds.y;
-        int row = (index - column) / bounds.y;
-        return new Vector2Int(row, column);
+        int row = index % bounds.y;
+        int column = (index - row) / bounds.y;
+        return new Vector2Int(column, row);
     }
 
     /// <summary>
