@@ -22,15 +22,15 @@ public class GridWinlineFrameUI : GridWinlineFrame
     {
         // GetComponentsInChildren includes this object and returns results in hierarchy order, so
         // the first CanvasGroup becomes master and the second the frame.
-        var comps = GetComponentsInChildren<CanvasGroup>();
+        var canvasGroups = GetComponentsInChildren<CanvasGroup>();
         // With fewer than two groups, the existing references are kept.
-        if (comps.Length < 2)
+        if (canvasGroups.Length < 2)
             return;
 
-        masterGroup = comps[0];
-        frameGroup = comps[1];
+        masterGroup = canvasGroups[0];
+        frameGroup = canvasGroups[1];
         // The frame's Canvas must sit on the same object as the second CanvasGroup.
-        frameCanvas = comps[1].GetComponent<Canvas>();
+        frameCanvas = canvasGroups[1].GetComponent<Canvas>();
     }
 
     protected override void Start()
