@@ -90,8 +90,7 @@ public class GroupOfEvents : Sender_Generic, IParallelTask, ISpeedScalable
             {
                 // Each miss raises the bonus: chance 0.5 with increment 0.11 adds (1 - 0.61) *
                 // 0.11 = 0.0429.
-                float fireIncrement = (1 - (chanceOfFiring + chanceIncrement)) * chanceIncrement;
-                currentChanceBonus += fireIncrement;
+                currentChanceBonus += (1 - (chanceOfFiring + chanceIncrement)) * chanceIncrement;
             }
         }
     }
@@ -102,8 +101,7 @@ public class GroupOfEvents : Sender_Generic, IParallelTask, ISpeedScalable
 
     public void Reset()
     {
-        var timeNow = Time.time;
-        if (triggeringWindow != 0f) triggeringInterval_Endtime = timeNow + triggeringWindow;
+        if (triggeringWindow != 0f) triggeringInterval_Endtime = Time.time + triggeringWindow;
         currentCallbacksCount = 0;
         _isRunning = false;
     }
