@@ -137,9 +137,9 @@ public abstract class GrowingWinBase : AbstractGrowingWin
         int levels = PulltabsUtility.BetMultiplierTiers.Length - 1;
 
         AnimRoutine animRoutine = null;
-        animRoutine = CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(0f, 1f, curveTotalTimeDuration), (Interpolator)null, onupdate =>
+        animRoutine = CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(0f, 1f, curveTotalTimeDuration), (Interpolator)null, result =>
         {
-            float time = onupdate.value;
+            float time = result.value;
             float prizeTextTime = Mathf.Lerp(0, prize, time);
             float rollupValue = prizeTextTime / 100;
 
