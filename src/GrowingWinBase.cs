@@ -137,7 +137,7 @@ public abstract class GrowingWinBase : AbstractGrowingWin
         int levels = PulltabsUtility.BetMultiplierTiers.Length - 1;
 
         AnimRoutine animRoutine = null;
-        animRoutine = CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(0f, 1f, curveTotalTimeDuration), (Interpolator)null, result =>
+        animRoutine = CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(0f, 1f, curveTotalTimeDuration), null, result =>
         {
             float time = result.value;
             float prizeTextTime = Mathf.Lerp(0, prize, time);
