@@ -31,18 +31,18 @@ public class HardwareControlDebugPanel : MonoBehaviour {
 
 		var owner = Cabinet.hardwareControl.ContextOwner;
 		// Created under the template, then moved to its parent so it becomes a sibling row.
-		GameObject go = Instantiate(textGO, textGO.transform);
-		go.GetComponent<Text>().text = "Context Owner: " + owner.ToString();
-		go.SetActive(true);
-		go.transform.parent = textGO.transform.parent;
+		GameObject ownerRow = Instantiate(textGO, textGO.transform);
+		ownerRow.GetComponent<Text>().text = "Context Owner: " + owner.ToString();
+		ownerRow.SetActive(true);
+		ownerRow.transform.parent = textGO.transform.parent;
 
 		foreach (var context in currentContexts) {
 			// The owner already has its own row, so it is not listed again.
 			if (context != owner) {
-				GameObject go2 = Instantiate(textGO, textGO.transform);
-				go2.GetComponent<Text>().text = "Active Contexts: " + context.ToString();
-				go2.SetActive(true);
-				go2.transform.SetParent(textGO.transform.parent);
+				GameObject contextRow = Instantiate(textGO, textGO.transform);
+				contextRow.GetComponent<Text>().text = "Active Contexts: " + context.ToString();
+				contextRow.SetActive(true);
+				contextRow.transform.SetParent(textGO.transform.parent);
 			}
 		}
 	}
