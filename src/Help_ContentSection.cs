@@ -98,12 +98,10 @@ public class Help_ContentSection : MonoBehaviour
 
     private void FadeIN()
     {
-        CanvasGroup instance = canvasGroup;
-
-        if (instance == null)
+        if (canvasGroup == null)
             return;
 
-        instance.FadeInCanvas(this, 0.35f, Interpolator.Get(EaseStyle.CubicEaseInOut), null);
+        canvasGroup.FadeInCanvas(this, 0.35f, Interpolator.Get(EaseStyle.CubicEaseInOut), null);
     }
 
 
