@@ -74,13 +74,13 @@ public class Help_FlarePopulator : Help_ContentSection
         // Zero-value entries are skipped. Both columns grow together, so each prize stays on the
         // same row as its count. Every row starts with a newline, so two entries give "\na\nb"
         // plus the trailing newline below.
-        foreach (var value in paytableSplit.TotalSplitTicketValues)
+        foreach (var ticketValue in paytableSplit.TotalSplitTicketValues)
         {
-            if (value.value == 0)
+            if (ticketValue.value == 0)
                 continue;
 
-            singlePrizes.text += "\n" + value.value.FormatCash();
-            singlePrizesQuantity.text += "\n" + value.amount.ToString();
+            singlePrizes.text += "\n" + ticketValue.value.FormatCash();
+            singlePrizesQuantity.text += "\n" + ticketValue.amount.ToString();
         }
 
         singlePrizes.text += "\n";
@@ -89,13 +89,13 @@ public class Help_FlarePopulator : Help_ContentSection
         prizes.text = "";
         tickets.text = "";
 
-        foreach (var value in paytable.TotalFlareTicketValues)
+        foreach (var ticketValue in paytable.TotalFlareTicketValues)
         {
-            if (value.value == 0)
+            if (ticketValue.value == 0)
                 continue;
 
-            prizes.text += "\n" + value.value.FormatCash();
-            tickets.text += "\n" + value.amount.ToString();
+            prizes.text += "\n" + ticketValue.value.FormatCash();
+            tickets.text += "\n" + ticketValue.amount.ToString();
         }
 
         prizes.text += "\n";
