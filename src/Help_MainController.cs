@@ -63,7 +63,7 @@ public class Help_MainController : MonoBehaviour
     private Vector3 lowerScale;
     private Vector3 higherScale;
 
-    private const float transitionSpeed = 0.5f;
+    private const float transitionDuration = 0.5f;
 
     [SerializeField]
     private float fakeLoadingTime = 1f;
@@ -100,9 +100,9 @@ public class Help_MainController : MonoBehaviour
         {
             canvas.SetActive(false);
 
-            foreach (var canvasParents in canvas.GetComponentsInChildren<Help_ContentSection>())
+            foreach (var section in canvas.GetComponentsInChildren<Help_ContentSection>())
             {
-                canvasParents.gameObject.SetActive(false);
+                section.gameObject.SetActive(false);
             }
         }
     }
@@ -355,7 +355,7 @@ public class Help_MainController : MonoBehaviour
             canvas.SetActive(true);
         }
 
-        yield return CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(0, 1, transitionSpeed), Interpolator.Get(EaseStyle.CubicEaseInOut), result =>
+        yield return CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(0, 1, transitionDuration), Interpolator.Get(EaseStyle.CubicEaseInOut), result =>
         {
             mainFrame.localScale = Vector3.Lerp(lowerScale, higherScale, result.value);
             canvasGroup.alpha = result.value;
@@ -374,7 +374,7 @@ public class Help_MainController : MonoBehaviour
         canvasGroup.interactable = false;
         canvasGroup.blocksRaycasts = false;
 
-        yield return CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(0, 1, transitionSpeed), Interpolator.Get(EaseStyle.CubicEaseInOut), result =>
+        yield return CoroutineUtility.FloatRoutine(AnimRoutineConfigFloat.Get(0, 1, transitionDuration), Interpolator.Get(EaseStyle.CubicEaseInOut), result =>
         {
             mainFrame.localScale = Vector3.Lerp(higherScale, lowerScale, result.value);
             canvasGroup.alpha = 1 - result.value;
