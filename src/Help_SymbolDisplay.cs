@@ -52,7 +52,6 @@ public class Help_SymbolDisplay : MonoBehaviour
     {
         image.sprite = symbolPreset.sprite;
 
-        // The cast drops any fraction of the prize before formatting.
         prize.text = PulltabsUtility.FormatCash(paytableElement.prize);
 
         SetupWinnersField(paytableElement, winners);
@@ -70,7 +69,7 @@ public class Help_SymbolDisplay : MonoBehaviour
             return;
         }
 
-        // Truncated like the base prize: 150 × 1.5 gives 225, while 5 × 0.5 gives 2.5 and shows 2.
+        // Truncated: 150 × 1.5 gives 225, while 5 × 0.5 gives 2.5 and shows 2.
         var wildPrize = (int)(paytableElement.prize * wildMultiplier);
 
         if (wild != null)
