@@ -45,9 +45,9 @@ public class Help_PrizesPopulator : Help_ContentSection
 
     public override void Populate(GameServerData _serverData)
     {
-        var paytableValues = _serverData.GetCurrentPaytable();
+        var paytable = _serverData.GetCurrentPaytable();
 
-        var paytableElements = new List<PaytableElement>(paytableValues.Elements);
+        var paytableElements = new List<PaytableElement>(paytable.Elements);
 
         foreach (var element in paytableElements)
         {
@@ -73,17 +73,17 @@ public class Help_PrizesPopulator : Help_ContentSection
             {
                 symbolDisplays[element.type].Populate(
                 paytableElements.FindAll((e) => e.type == element.type),
-                preset, paytableValues.WildMultiplier);
+                preset, paytable.WildMultiplier);
             }
             else
             {
                 symbolDisplays[element.type].Populate(
                     element,
-                    preset, paytableValues.WildMultiplier);
+                    preset, paytable.WildMultiplier);
             }
         }
         
-        for (int i = 0; i < paytableValues.BonusFlares.Length; i++)
+        for (int i = 0; i < paytable.BonusFlares.Length; i++)
         {
             // Flares beyond the number of displays are reported once and dropped. Displays beyond
             // the flare count keep their earlier text.
@@ -94,7 +94,7 @@ public class Help_PrizesPopulator : Help_ContentSection
                 break;
             }
 
-            var flare = paytableValues.BonusFlares[i];
+            var flare = paytable.BonusFlares[i];
             bonusFlareDisplays[i].Prizes.text = "";
             bonusFlareDisplays[i].Tickets.text = "";
 
@@ -102,9 +102,9 @@ public class Help_PrizesPopulator : Help_ContentSection
             for (int j = 0; j < flare.ticketValues.Length; j++)
             {
                 bonusFlareDisplays[i].Prizes.text +=
-                    "\n" + paytableValues.BonusFlares[i].ticketValues[j].value.FormatCash(true);
+                    "\n" + paytable.BonusFlares[i].ticketValues[j].value.FormatCash(true);
                 bonusFlareDisplays[i].Tickets.text +=
-                    "\n" + paytableValues.BonusFlares[i].ticketValues[j].amount;
+                    "\n" + paytable.BonusFlares[i].ticketValues[j].amount;
             }
         }
         // ActivateCurrentSection runs after Populate and sets alpha again through the fades.
