@@ -60,11 +60,11 @@ public class KeyboardScript_TMP : MonoBehaviour
             TextField.onEndEdit.Invoke(TextField.text);
     }
 
-    public void ShowLayout(GameObject SetLayout)
+    public void ShowLayout(GameObject layout)
     {
         // Closing everything first keeps at most one layout visible at a time.
         CloseAllLayouts();
-        SetLayout.SetActive(true);
+        layout.SetActive(true);
         closeButton.SetActive(true);
     }
 
