@@ -141,8 +141,8 @@ public class DiagnosticsPanel : OperatorPanel
                 UpdateButton(pressedButton.name, true);
                 break;
             case IOEventType.Button_Released:
-                var buttonInfo = (com.telbeno.common.button.ButtonInfo)ioEvent.Data;
-                UpdateButton(buttonInfo.name, false);
+                var releasedButton = (com.telbeno.common.button.ButtonInfo)ioEvent.Data;
+                UpdateButton(releasedButton.name, false);
                 break;
             case IOEventType.Door_Closed:
                 var doorType = (com.telbeno.common.model.DoorType)ioEvent.Data;
