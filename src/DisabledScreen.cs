@@ -28,7 +28,7 @@ public class DisabledScreen : GameTerminalScreen<DisabledScreen>
     private float currentTimeScale;
     private const float DEFAULT_TIME_SCALE = 1f;
     private const float DEFAULT_CASHOUT_EXPAND_TIME = 5f;
-    private float lastTimeScale = 1f;
+    private float lastTimeScale = DEFAULT_TIME_SCALE;
 
     private string initialRetryText;
     private Coroutine expandCashoutRoutine;
