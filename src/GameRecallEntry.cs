@@ -10,23 +10,23 @@ public class GameRecallEntry : LogLine
     [SerializeField] private GameRecallPanel gameRecall;
 
     private com.telbeno.cabinet.log.GameRecallLog _entry;
-    private int _count;
+    private int _rowIndex;
     private readonly ILog logger = LoggerFactory.getLogger(typeof(GameRecallEntry));
 
     public void OnEntryClick() {
-        logger.PLAYER_DEBUG(GameLogCategory.OPERATOR_SCREEN, "GameRecall Capture #" + _count + " Clicked.");
+        logger.PLAYER_DEBUG(GameLogCategory.OPERATOR_SCREEN, "GameRecall Capture #" + _rowIndex + " Clicked.");
         gameRecall.EnableDetails();
         gameRecall.detailsMode.Load(_entry);
     }
 
-    public void Load(com.telbeno.cabinet.log.GameRecallLog entry, GameRecallPanel panel, int count)
+    public void Load(com.telbeno.cabinet.log.GameRecallLog entry, GameRecallPanel panel, int rowIndex)
     {
         gameRecall = panel;
         _entry = entry;
-        _count = count;
+        _rowIndex = rowIndex;
         SetLineGameRecallEntry(entry);
-        // The count's parity alternates the row colour.
-        SetLineColorType(count % 2);
+        // The row index's parity alternates the row colour.
+        SetLineColorType(rowIndex % 2);
     }
 
     public void SetLineGameRecallEntry(com.telbeno.cabinet.log.GameRecallLog entry)
