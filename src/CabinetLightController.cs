@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using _Core._Scripts.Utility;
 using com.telbeno.cabinet;
-using com.telbeno.hardware;
 using com.telbeno.common.log;
 using UnityEngine;
 using UnityEngine.Playables;
@@ -63,7 +62,7 @@ public class CabinetLightController : Singleton<CabinetLightController>
             return;
         }
 
-        var lightType = ((SimpleCabinetHAL)Cabinet.HAL).patternlights.getLightController();
+        var lightType = Cabinet.HAL.patternlights.getLightController();
 
         // Only these three types map to a controller. The switch has no default arm, so any other
         // value throws.

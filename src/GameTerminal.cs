@@ -16,7 +16,6 @@ using com.telbeno.common.log;
 using com.telbeno.common.model;
 using com.telbeno.common.network;
 using com.telbeno.common.utils;
-using com.telbeno.hardware;
 using com.telbeno.utils;
 using Packages.telbeno_common.Runtime.Utils;
 using UnityEngine;
@@ -980,7 +979,7 @@ public class GameTerminal : MonoBehaviour
                     screenController.jackpotScreen.endJackpot();
                     break;
                 case GameEventType.BEZEL_LIGHTS_SCHEMA_CHANGED:
-                    BezelLightsSchema = ((SimpleCabinetHAL)Cabinet.HAL).lights.getSchema();
+                    BezelLightsSchema = Cabinet.HAL.lights.getSchema();
                     break;
                 case GameEventType.QUARTER_CABINET_OPEN:
                     OnQuarterOpen(evt.Data);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using com.telbeno.cabinet;
-using com.telbeno.hardware;
 using UnityEngine;
 
 /// <summary>
@@ -95,10 +94,9 @@ public class QuixantLightManager : AbstractLightManager
 
         currentDefinition.ProcessLightsData(onAssignPattern);
 
-        // A frame is only sent when the HAL exposes a lights device. The cast requires the HAL to
-        // be a SimpleCabinetHAL.
-        if (((SimpleCabinetHAL)Cabinet.HAL).lights != null)
-            ((SimpleCabinetHAL)Cabinet.HAL).lights.writeFrame(ref ledLightsBytesArray);
+        // A frame is only sent when the HAL exposes a lights device.
+        if (Cabinet.HAL.lights != null)
+            Cabinet.HAL.lights.writeFrame(ref ledLightsBytesArray);
     }
 
     /// <summary>

@@ -38,9 +38,8 @@ public class RawIOPanel : OperatorPanel
 
     public void updatePortInputs()
     {
-        // The cast throws if Cabinet.HAL is not a SimpleCabinetHAL. The loop expects the HAL to
-        // report at most four input ports.
-        SimpleCabinetHAL hal = (SimpleCabinetHAL)Cabinet.HAL;
+        // The loop expects the HAL to report at most four input ports.
+        SimpleCabinetHAL hal = Cabinet.HAL;
         for (int portIndex = 0; portIndex < hal.ports.getNumberInputPorts(); portIndex++)
         {
             LabelOnOff[] portLabels = inputPorts[portIndex];

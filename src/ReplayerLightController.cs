@@ -1,7 +1,6 @@
 using System;
 using com.telbeno.cabinet;
 using com.telbeno.common.log;
-using com.telbeno.hardware;
 using UnityEngine;
 using UnityEngine.Playables;
 
@@ -27,7 +26,7 @@ public class ReplayerLightController : AbstractLightController
     public override void Play(string id, GoldfingerLightSettings lightSetting)
     {
         // With no pattern-light device nothing starts and currentId is unchanged.
-        if (((SimpleCabinetHAL)Cabinet.HAL).patternlights == null) return;
+        if (Cabinet.HAL.patternlights == null) return;
 
         IPatternLight.LightPattern lightMode = lightSetting.Pattern;
         IPatternLight.LightColor lightColor = lightSetting.Color;
@@ -55,7 +54,7 @@ public class ReplayerLightController : AbstractLightController
         // IsPlaying compares against this id.
         currentId = id;
 
-        ((SimpleCabinetHAL)Cabinet.HAL).patternlights.pattern(lightMode, lightColor, lightSpeed, brightness);
+        Cabinet.HAL.patternlights.pattern(lightMode, lightColor, lightSpeed, brightness);
     }
 
     public override bool IsPlaying(string id)
@@ -69,8 +68,8 @@ public class ReplayerLightController : AbstractLightController
     /// </summary>
     public override void Stop(string id, float fadeOut = 0, bool callOnEnded = false)
     {
-        if (((SimpleCabinetHAL)Cabinet.HAL).patternlights != null)
-            ((SimpleCabinetHAL)Cabinet.HAL).patternlights.pattern(IPatternLight.LightPattern.NONE, IPatternLight.LightColor.WHITE, IPatternLight.LightSpeed.OFF, 0);
+        if (Cabinet.HAL.patternlights != null)
+            Cabinet.HAL.patternlights.pattern(IPatternLight.LightPattern.NONE, IPatternLight.LightColor.WHITE, IPatternLight.LightSpeed.OFF, 0);
     }
 
     public override void StopAll()
