@@ -163,25 +163,20 @@ namespace DoubleEagle
 			this.mainGameUICanvas.enabled = enable;
 			this.mainGameUICanvas.worldCamera.enabled = enable;
 
-			if (enable)
+			foreach (var go in disablingContents)
 			{
+				if (!enable)
 				{
-					foreach (var go in disablingContents)
-					{
-						if (!enable)
-						{
-							go.SetActive(!enable);
-						}
-						else
-						{
-							// The tween is used only as a 3-second timer, since its setter is
-							// empty. On return from a bonus, disablingContents are deactivated
-							// after that delay, while enablingContents switch at once.
-							DOTween.To(() => 0, (x) => { }, 1, 3).OnComplete(() => { go.SetActive(!enable); });
-						}
-
-					}
+					go.SetActive(!enable);
 				}
+				else
+				{
+					// The tween is used only as a 3-second timer, since its setter is
+					// empty. On return from a bonus, disablingContents are deactivated
+					// after that delay, while enablingContents switch at once.
+					DOTween.To(() => 0, (x) => { }, 1, 3).OnComplete(() => { go.SetActive(!enable); });
+				}
+
 			}
 				
 			foreach (var go in enablingContents)

@@ -201,5 +201,33 @@ namespace Program.Tests.DoubleEagle
             UnityEngine.Object.DestroyImmediate(root);
             PlayerLoopDriver.Step();
         }
+
+        [Fact]
+        public void BonusTransitionInShowsTheDisablingContentsAndHidesTheEnablingOnes()
+        {
+            var go = new GameObject("DE_GameController");
+            go.SetActive(false);
+            var controller = go.AddComponent<DE_GameController>();
+            var canvas = new GameObject("canvas").AddComponent<Canvas>();
+            canvas.worldCamera = new GameObject("camera").AddComponent<Camera>();
+            var bonusOnly = new GameObject("bonusOnly");
+            bonusOnly.SetActive(false);
+            var mainOnly = new GameObject("mainOnly");
+            void Set(string field, object value) =>
+                typeof(DE_GameController).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(controller, value);
+            Set("mainGameCameras", new List<Camera>());
+            Set("mainGameUICanvas", canvas);
+            Set("disablingContents", new List<GameObject> { bonusOnly });
+            Set("enablingContents", new List<GameObject> { mainOnly });
+
+            typeof(DE_GameController).GetMethod("OnBonusTransitionInPointReachEvent", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(controller, new object[] { null });
+
+            Assert.True(bonusOnly.activeSelf);
+            Assert.False(mainOnly.activeSelf);
+            Assert.False(canvas.enabled);
+            foreach (var made in new[] { go, canvas.gameObject, canvas.worldCamera.gameObject, bonusOnly, mainOnly })
+                UnityEngine.Object.DestroyImmediate(made);
+        }
     }
 }
