@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Text.Json.Nodes;
+using com.telbeno.cabinet.context;
 using com.telbeno.cabinet.network;
 using Games.BF._Scripts;
 using SlotsGame.SharedResources;
@@ -193,6 +194,49 @@ namespace Program.Tests.BF
             {
                 instance.SetValue(null, null);
                 UnityEngine.Object.DestroyImmediate(go);
+            }
+        }
+
+        class ProbeBonus : BFBonusBase
+        {
+            public GenericButton TapButton { set => m_TapToContinueBtn = value; }
+            protected override System.Collections.IEnumerator MainRoutine() { yield break; }
+            protected override System.Collections.IEnumerator TransitionInRoutineInternal() { yield break; }
+            protected override System.Collections.IEnumerator TransitionOutRoutineInternal() { yield break; }
+        }
+
+        [Fact]
+        public void Tapping_to_continue_leaves_the_bonus_buttons_context()
+        {
+            var go = new GameObject("bonus");
+            go.SetActive(false);
+            var bonus = go.AddComponent<ProbeBonus>();
+            var canvas = go.AddComponent<Canvas>();
+            canvas.worldCamera = go.AddComponent<Camera>();
+            typeof(BFBonusBase).GetField("bonusCameras", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(bonus, new List<Camera>());
+            typeof(BFBonusBase).GetField("bonusUICanvas", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(bonus, canvas);
+            var tap = new GameObject("tap").AddComponent<Invisible3DButton>();
+            tap.onClick = new UnityEngine.Events.UnityEvent();
+            bonus.TapButton = tap;
+            go.SetActive(true);
+            // The terminal's controls for this test alone, in a round in play.
+            var controlField = typeof(GameTerminal).GetField("_hardwareControl", BindingFlags.Instance | BindingFlags.NonPublic);
+            var terminalControl = GameTerminal.Instance.hardwareControl;
+            var control = new HardwareControl();
+            control.contextEnter(ControlContext.PLAYING);
+            controlField.SetValue(GameTerminal.Instance, control);
+            try
+            {
+                // As the bonus enters it once its transition in ends.
+                control.contextEnter(ControlContext.BONUS_SELECT_PLAY_BUTTONS, _ => { });
+                tap.onClick.Invoke();
+                Assert.False(control.containsAny(ControlContext.BONUS_SELECT_PLAY_BUTTONS));
+            }
+            finally
+            {
+                controlField.SetValue(GameTerminal.Instance, terminalControl);
+                UnityEngine.Object.DestroyImmediate(go);
+                UnityEngine.Object.DestroyImmediate(tap.gameObject);
             }
         }
     }

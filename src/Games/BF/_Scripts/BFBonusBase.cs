@@ -81,7 +81,7 @@ namespace Games.BF._Scripts
 
             if (m_TapToContinueBtn != null)
             {
-                m_TapToContinueBtn.onClick.AddListener(StartMainRoutine);
+                m_TapToContinueBtn.onClick.AddListener(OnTapToContinueBtnClick);
             }
 
             if (m_RevealBtn != null)
