@@ -110,7 +110,7 @@ namespace ELNEVIA
             waitWhileBonusRunning = new WaitWhile(() => bonusMainCoroutine != null && !waitingPick);
             if (m_TapToContinueBtn != null)
             {
-                m_TapToContinueBtn.onClick.AddListener(StartMainRoutine);
+                m_TapToContinueBtn.onClick.AddListener(OnTapToContinueBtnClick);
             }
 
             if (m_RevealBtn != null)

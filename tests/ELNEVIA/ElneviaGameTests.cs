@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Text.Json.Nodes;
+using com.telbeno.cabinet.context;
 using ELNEVIA;
 using Newtonsoft.Json.Linq;
 using Spine.Unity;
@@ -203,6 +204,49 @@ namespace Program.Tests.Elnevia
             {
                 Object.DestroyImmediate(go);
                 Object.DestroyImmediate(gridObject);
+            }
+        }
+
+        class ProbeBonus : ELNEVIA_BonusBase
+        {
+            public SpriteButton TapButton { set => m_TapToContinueBtn = value; }
+            protected override System.Collections.IEnumerator MainRoutine() { yield break; }
+            protected override System.Collections.IEnumerator TransitionInRoutineInternal() { yield break; }
+            protected override System.Collections.IEnumerator TransitionOutRoutineInternal() { yield break; }
+        }
+
+        [Fact]
+        public void TappingToContinueLeavesTheContinueContext()
+        {
+            var go = new GameObject("bonus");
+            go.SetActive(false);
+            var bonus = go.AddComponent<ProbeBonus>();
+            var canvas = go.AddComponent<Canvas>();
+            canvas.worldCamera = go.AddComponent<Camera>();
+            typeof(ELNEVIA_BonusBase).GetField("bonusCameras", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(bonus, new List<Camera>());
+            typeof(ELNEVIA_BonusBase).GetField("bonusUICanvas", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(bonus, canvas);
+            var tap = new GameObject("tap").AddComponent<SpriteButton>();
+            tap.onClick = new UnityEngine.Events.UnityEvent();
+            bonus.TapButton = tap;
+            go.SetActive(true);
+            // The terminal's controls for this test alone, in a round in play.
+            var controlField = typeof(GameTerminal).GetField("_hardwareControl", BindingFlags.Instance | BindingFlags.NonPublic);
+            var terminalControl = GameTerminal.Instance.hardwareControl;
+            var control = new HardwareControl();
+            control.contextEnter(ControlContext.PLAYING);
+            controlField.SetValue(GameTerminal.Instance, control);
+            try
+            {
+                // As the bonus enters it once its transition in ends.
+                control.contextEnter(ControlContext.CONTINUE, _ => { });
+                tap.onClick.Invoke();
+                Assert.False(control.containsAny(ControlContext.CONTINUE));
+            }
+            finally
+            {
+                controlField.SetValue(GameTerminal.Instance, terminalControl);
+                Object.DestroyImmediate(go);
+                Object.DestroyImmediate(tap.gameObject);
             }
         }
     }
