@@ -1,11 +1,14 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Text;
 using com.telbeno.common.io;
 using com.telbeno.common.model;
 using com.telbeno.hardware;
 using com.telbeno.hardware.billacceptor;
 using com.telbeno.hardware.door;
+using com.telbeno.hardware.events;
 using com.telbeno.hardware.light;
 using com.telbeno.hardware.ticketprinter;
 using Xunit;
@@ -152,6 +155,33 @@ namespace Program.Tests.Hardware
             {
                 doors.detach();
             }
+        }
+
+        /// <summary>The battery statuses the manager's listeners get, in order.</summary>
+        static List<BatteryStatusChangeEvent> BatteryEvents(IOEventManager manager)
+        {
+            var reported = new List<BatteryStatusChangeEvent>();
+            manager.registerCallback(e => { if (e.EventType == IOEventType.EVENT_BATTERY_STATUS_CHANGE) reported.Add((BatteryStatusChangeEvent)e.Data); });
+            return reported;
+        }
+
+        [Fact]
+        public void AdvantechBatteryLowIsReportedLowAndItsReturnToNormalCorrect()
+        {
+            Assert.NotNull(TestSupport.LogFolder);
+            var manager = new IOEventManager();
+            var reported = BatteryEvents(manager);
+            new AdvantechEvent().initialize(manager, null);
+            // The board's callback takes the IDLP record; codes 22 to 27 are low and back to
+            // normal for batteries one to three.
+            var handle = typeof(AdvantechEvent).GetMethod("handleIDLPEvent", BindingFlags.NonPublic | BindingFlags.Static);
+            for (byte code = 22; code <= 27; code++)
+                handle.Invoke(null, new object[] { new IDLPEvent { eventcode = code, year = 24, month = 3, day = 5 } });
+            manager.ProcessEvents();
+
+            Assert.Equal(new[] { 1, 1, 2, 2, 3, 3 }, reported.Select(r => r.batteryNumber));
+            Assert.Equal(new[] { BatteryStatus.LOW, BatteryStatus.CORRECT, BatteryStatus.LOW, BatteryStatus.CORRECT, BatteryStatus.LOW, BatteryStatus.CORRECT },
+                reported.Select(r => r.status).ToArray());
         }
     }
 }

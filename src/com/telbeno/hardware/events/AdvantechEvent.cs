@@ -289,37 +289,37 @@ namespace com.telbeno.hardware.events
                 case IDLP_EVENT_CODE_BATTERY_BATTERY_NUMBER_ONE_LOW:
                 {
                     _ioEvents.dispatch<BatteryStatusChangeEvent>(IOEventType.EVENT_BATTERY_STATUS_CHANGE,
-                        new BatteryStatusChangeEvent() {batteryNumber = 1, status = BatteryStatus.CORRECT});
+                        new BatteryStatusChangeEvent() {batteryNumber = 1, status = BatteryStatus.LOW});
                     break;
                 }
                 case IDLP_EVENT_CODE_BATTERY_BATTERY_NUMBER_ONE_CHANGED_TO_NORMAL:
                 {
                     _ioEvents.dispatch<BatteryStatusChangeEvent>(IOEventType.EVENT_BATTERY_STATUS_CHANGE,
-                        new BatteryStatusChangeEvent() {batteryNumber = 1, status = BatteryStatus.LOW});
+                        new BatteryStatusChangeEvent() {batteryNumber = 1, status = BatteryStatus.CORRECT});
                     break;
                 }
                 case IDLP_EVENT_CODE_BATTERY_BATTERY_NUMBER_TWO_LOW:
                 {
                     _ioEvents.dispatch<BatteryStatusChangeEvent>(IOEventType.EVENT_BATTERY_STATUS_CHANGE,
-                        new BatteryStatusChangeEvent() {batteryNumber = 2, status = BatteryStatus.CORRECT});
+                        new BatteryStatusChangeEvent() {batteryNumber = 2, status = BatteryStatus.LOW});
                     break;
                 }
                 case IDLP_EVENT_CODE_BATTERY_BATTERY_NUMBER_TWO_CHANGED_TO_NORMAL:
                 {
                     _ioEvents.dispatch<BatteryStatusChangeEvent>(IOEventType.EVENT_BATTERY_STATUS_CHANGE,
-                        new BatteryStatusChangeEvent() {batteryNumber = 2, status = BatteryStatus.LOW});
+                        new BatteryStatusChangeEvent() {batteryNumber = 2, status = BatteryStatus.CORRECT});
                     break;
                 }
                 case IDLP_EVENT_CODE_BATTERY_BATTERY_NUMBER_THREE_LOW:
                 {
                     _ioEvents.dispatch<BatteryStatusChangeEvent>(IOEventType.EVENT_BATTERY_STATUS_CHANGE,
-                        new BatteryStatusChangeEvent() {batteryNumber = 3, status = BatteryStatus.CORRECT});
+                        new BatteryStatusChangeEvent() {batteryNumber = 3, status = BatteryStatus.LOW});
                     break;
                 }
                 case IDLP_EVENT_CODE_BATTERY_BATTERY_NUMBER_THREE_CHANGED_TO_NORMAL:
                 {
                     _ioEvents.dispatch<BatteryStatusChangeEvent>(IOEventType.EVENT_BATTERY_STATUS_CHANGE,
-                        new BatteryStatusChangeEvent() {batteryNumber = 3, status = BatteryStatus.LOW});
+                        new BatteryStatusChangeEvent() {batteryNumber = 3, status = BatteryStatus.CORRECT});
                     break;
                 }
             }
