@@ -183,5 +183,22 @@ namespace Program.Tests.Hardware
             Assert.Equal(new[] { BatteryStatus.LOW, BatteryStatus.CORRECT, BatteryStatus.LOW, BatteryStatus.CORRECT, BatteryStatus.LOW, BatteryStatus.CORRECT },
                 reported.Select(r => r.status).ToArray());
         }
+
+        [Fact]
+        public void QuixantBatteryAlarmIsReportedLowAndItsWarningCorrect()
+        {
+            Assert.NotNull(TestSupport.LogFolder);
+            var manager = new IOEventManager();
+            var reported = BatteryEvents(manager);
+            // initialize sets the manager, then stops at the absent board.
+            Assert.Throws<IOException>(() => new QuixantEvent().initialize(manager, new QuixantEvent.QuixantEventConfig()));
+            var handle = typeof(QuixantEvent).GetMethod("HandleInterrupts", BindingFlags.NonPublic | BindingFlags.Static);
+            // Battery 1's alarm (it dropped to its last level), then its warning (back from it).
+            foreach (var code in new[] { QuixantEvent.QuixantEventCode.BATTERY_0_ALARM, QuixantEvent.QuixantEventCode.BATTERY_0_WARNING })
+                handle.Invoke(null, new object[] { new Quixant.LibQxt.intHandler { interrupt = (int)code } });
+            manager.ProcessEvents();
+
+            Assert.Equal(new[] { BatteryStatus.LOW, BatteryStatus.CORRECT }, reported.Select(r => r.status).ToArray());
+        }
     }
 }

@@ -302,24 +302,37 @@ namespace com.telbeno.hardware.events
                         break;
                     }
 
-                    // Warning and alarm for the same battery take one shared branch. The battery
-                    // number is 1-based, so BATTERY_0 is reported as battery 1.
+                    // An alarm (the battery dropped to its last level) is reported LOW, and a warning
+                    // (back from the alarm) CORRECT. The battery number is 1-based, so BATTERY_0 is
+                    // reported as battery 1.
                     case (int) QuixantEventCode.BATTERY_0_WARNING:
-                    case (int) QuixantEventCode.BATTERY_0_ALARM:
                     {
                         eventManager.dispatch<BatteryStatusChangeEvent>(IOEventType.EVENT_BATTERY_STATUS_CHANGE, new BatteryStatusChangeEvent {batteryNumber = 1, status = BatteryStatus.CORRECT});
                         break;
                     }
+                    case (int) QuixantEventCode.BATTERY_0_ALARM:
+                    {
+                        eventManager.dispatch<BatteryStatusChangeEvent>(IOEventType.EVENT_BATTERY_STATUS_CHANGE, new BatteryStatusChangeEvent {batteryNumber = 1, status = BatteryStatus.LOW});
+                        break;
+                    }
                     case (int) QuixantEventCode.BATTERY_1_WARNING:
-                    case (int) QuixantEventCode.BATTERY_1_ALARM:
                     {
                         eventManager.dispatch<BatteryStatusChangeEvent>(IOEventType.EVENT_BATTERY_STATUS_CHANGE, new BatteryStatusChangeEvent {batteryNumber = 2, status = BatteryStatus.CORRECT});
                         break;
                     }
+                    case (int) QuixantEventCode.BATTERY_1_ALARM:
+                    {
+                        eventManager.dispatch<BatteryStatusChangeEvent>(IOEventType.EVENT_BATTERY_STATUS_CHANGE, new BatteryStatusChangeEvent {batteryNumber = 2, status = BatteryStatus.LOW});
+                        break;
+                    }
                     case (int) QuixantEventCode.BATTERY_2_WARNING:
-                    case (int) QuixantEventCode.BATTERY_2_ALARM:
                     {
                         eventManager.dispatch<BatteryStatusChangeEvent>(IOEventType.EVENT_BATTERY_STATUS_CHANGE, new BatteryStatusChangeEvent {batteryNumber = 3, status = BatteryStatus.CORRECT});
+                        break;
+                    }
+                    case (int) QuixantEventCode.BATTERY_2_ALARM:
+                    {
+                        eventManager.dispatch<BatteryStatusChangeEvent>(IOEventType.EVENT_BATTERY_STATUS_CHANGE, new BatteryStatusChangeEvent {batteryNumber = 3, status = BatteryStatus.LOW});
                         break;
                     }
                     // A micro restart is reported as a tamper with no door identity.
