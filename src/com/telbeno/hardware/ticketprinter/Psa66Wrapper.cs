@@ -147,10 +147,10 @@ namespace com.telbeno.hardware.ticketprinter {
         public static extern int psa66_req_status(int iHandle, ref Psa66Structs.DG_PSA66_STATUS pStatus);
 
         [DllImport("libpsa66.dll")]
-        public static extern int psa66_req_inventory(int iHandle, string pBuffer, uint uiBufferLen, out uint puiDataRead);
+        public static extern int psa66_req_inventory(int iHandle, [Out] byte[] pBuffer, uint uiBufferLen, out uint puiDataRead);
 
         [DllImport("libpsa66.dll")]
-        public static extern int psa66_req_template_list(int iHandle, string pBuffer, uint uiBufferLen, out uint puiDataRead);
+        public static extern int psa66_req_template_list(int iHandle, [Out] byte[] pBuffer, uint uiBufferLen, out uint puiDataRead);
 
         /// <summary>
         /// The head-wear value is written back through pHData.
