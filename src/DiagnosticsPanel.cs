@@ -146,11 +146,11 @@ public class DiagnosticsPanel : OperatorPanel
                 break;
             case IOEventType.Door_Closed:
                 var doorType = (com.telbeno.common.model.DoorType)ioEvent.Data;
-                UpdateDoor(doorType, true);
+                UpdateDoor(doorType, false);
                 break;
             case IOEventType.Door_Opened:
                 doorType = (com.telbeno.common.model.DoorType)ioEvent.Data;
-                UpdateDoor(doorType, false);
+                UpdateDoor(doorType, true);
                 break;
             case IOEventType.BillAcceptor_Status:
                 var bvStatus = (BillAcceptorStatus)ioEvent.Data;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -6,6 +7,8 @@ using com.telbeno.cabinet;
 using com.telbeno.cabinet.events;
 using com.telbeno.cabinet.gamerecall;
 using com.telbeno.cabinet.network;
+using com.telbeno.common.io;
+using com.telbeno.common.model;
 using core.utils.TextVertexUtilities;
 using Lobby;
 using Program.Tests.Cabinet;
@@ -411,6 +414,37 @@ namespace Program.Tests.Game
             Assert.NotEqual(label.textInfo.characterInfo[0].bottomLeft, vertices[0]);
             Assert.Equal(label.textInfo.characterInfo[1].bottomLeft, vertices[4]);
             UnityEngine.Object.DestroyImmediate(label.gameObject);
+        }
+
+        /// <summary>An on/off label that keeps its state only, as one with no image set would.</summary>
+        class PlainLabel : LabelOnOff
+        {
+            protected override void SetOnOff(bool state) { }
+        }
+
+        [Fact]
+        public void DiagnosticsShowsADoorOpenWhenItOpensAndClosedWhenItCloses()
+        {
+            const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            var go = new GameObject("Diagnostics");
+            go.SetActive(false);
+            var panel = go.AddComponent<DiagnosticsPanel>();
+            // The door's label is on while the door is open, as Awake sets it from the open doors.
+            var label = go.AddComponent<PlainLabel>();
+            var doors = (Dictionary<DoorType, LabelOnOff>)typeof(DiagnosticsPanel).GetField("_doors", Private).GetValue(panel);
+            doors.Add(DoorType.MAIN, label);
+            var onIOEvent = typeof(DiagnosticsPanel).GetMethod("OnIOEvent", Private);
+            try
+            {
+                onIOEvent.Invoke(panel, new object[] { new IOEvent(IOEventType.Door_Opened, DoorType.MAIN) });
+                Assert.True(label.isON);
+                onIOEvent.Invoke(panel, new object[] { new IOEvent(IOEventType.Door_Closed, DoorType.MAIN) });
+                Assert.False(label.isON);
+            }
+            finally
+            {
+                UnityEngine.Object.DestroyImmediate(go);
+            }
         }
     }
 }
