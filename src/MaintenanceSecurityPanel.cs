@@ -303,6 +303,7 @@ public class MaintenanceSecurityPanel : OperatorPanel
         TicketPrinterStatus status = Cabinet.HAL.ticketprinter.status();
         if (status.CanPrint)
         {
+            Cabinet.HAL.ticketprinter.printReceipt(new TicketPrinterOptions(), Cabinet.model.lastDropTicketPrinted.Value);
             btntxt.text = "PRINTING";
         }
         else

@@ -446,5 +446,35 @@ namespace Program.Tests.Game
                 UnityEngine.Object.DestroyImmediate(go);
             }
         }
+
+        [Fact]
+        public void ReprintingTheLastDropTicketPrintsIt()
+        {
+            GameSide.Start();
+            const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            // The operator menu whose source plays the button's click.
+            var go = new GameObject("Operator menu");
+            go.SetActive(false);
+            var menu = go.AddComponent<OperatorMenuScreen>();
+            typeof(OperatorMenuScreen).GetField("audioSrc", Private).SetValue(menu, go.AddComponent<AudioSource>());
+            var previousMenu = OperatorMenuScreen.OperatorMenu;
+            OperatorMenuScreen.OperatorMenu = menu;
+            var panel = go.AddComponent<MaintenanceSecurityPanel>();
+            var button = new GameObject("Print last drop ticket").AddComponent<UnityEngine.UI.Button>();
+            new GameObject("Label").AddComponent<UnityEngine.UI.Text>().transform.SetParent(button.transform);
+            Cab.model.lastDropTicketPrinted.Value = new TicketDropInfo("DROP", "TOTAL 100");
+            Common.FakeSimulator.Shared.clear();
+            try
+            {
+                panel.OnReprintDropTicketClick(button);
+                Assert.True(Common.FakeSimulator.Shared.got("ticketprinter|print_receipt|DROP|TOTAL 100"));
+            }
+            finally
+            {
+                Cab.model.lastDropTicketPrinted.Value = null;
+                OperatorMenuScreen.OperatorMenu = previousMenu;
+                UnityEngine.Object.DestroyImmediate(go);
+            }
+        }
     }
 }
