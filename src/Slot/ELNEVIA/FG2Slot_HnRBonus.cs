@@ -360,7 +360,9 @@ namespace Slot.ELNEVIA
                         // Only newly landed coins still carry the coin symbol, because held ones
                         // were replaced before the play, so each coin enters the collection once.
                         // The overlay coin at the same index shows the prize, and the grid slot's
-                        // own prize label is cleared.
+                        // own prize label is cleared. The last coin to land is the one the
+                        // collector pick stage reveals.
+                        currentCoinItem = allGridCoinsList[slotIndex];
                         collectedCoinsPrizePair.Add((allGridCoinsList[slotIndex], value));
                         allGridCoinsList[slotIndex].SetAlpha(1f);
                         allGridCoinsList[slotIndex].ShowPrize(value);
