@@ -437,13 +437,13 @@ namespace ELNEVIA
 								
 								if(playIndexToSlotIndex.TryGetValue(j, out int slotIndex)) {
 									var coinSlot = slots[slotIndex];
-									// Only as many coins as there are zap particles get the
-									// multiplied value; later coins keep their revealed prize.
+									// Only as many coins as there are zap particles get a zap;
+									// every coin gets the multiplied value.
 									if (particleIndex < m_particlesZaps.Length) {
 										var particle = m_particlesZaps[particleIndex++];
 										zapCoroutines.Add(StartCoroutine(AnimateZapToCoin(particle,multiplierSlot.transform, coinSlot.transform , 0.5f)));
-										coinRevealData.Add((coinSlot, prize));
 									}
+									coinRevealData.Add((coinSlot, prize));
 								}
 							}
 						}

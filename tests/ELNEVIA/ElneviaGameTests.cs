@@ -38,6 +38,15 @@ namespace Program.Tests.Elnevia
             }
         }
 
+        static void Set(object target, string field, object value)
+        {
+            for (var type = target.GetType(); ; type = type.BaseType)
+            {
+                var f = type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+                if (f != null) { f.SetValue(target, value); return; }
+            }
+        }
+
         class GridDataProbe : ELNEVIA_GridData
         {
             public GridDataProbe(PaytableValues paytable = null) : base(false, paytable) { }
@@ -173,6 +182,62 @@ namespace Program.Tests.Elnevia
             Assert.Equal("Coin_win_loop", slot.coinAnim.AnimationState.GetCurrent(0).Animation.Name);
             Object.DestroyImmediate(slot.coinAnim.gameObject);
             Object.DestroyImmediate(slot.gameObject);
+        }
+
+        class Runner : MonoBehaviour { }
+
+        [Fact]
+        public void EveryCoinTakesTheMultiplierEvenPastTheZapParticles()
+        {
+            _ = TestSupport.LogFolder;
+            var data = new GridDataProbe();
+            string Bonus(string name, int prize) => "{'play':{'symbols':" + Symbols + ",'gameplay':{'bonus':'" + name + "','prize':" + prize + "}}}";
+            data.Freeplays(Play("{'freeplays':[" + Bonus("Coin", 20) + "," + Bonus("Coin", 30) + "," + Bonus("Multipler", 3) + "]}"));
+            var game = new GameObject("game");
+            game.SetActive(false);
+            var controller = game.AddComponent<FG2GameController>();
+            var grid = game.AddComponent<ELNEVIA_Grid>();
+            typeof(AbstractGameController).GetField("grid", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(controller, grid);
+            typeof(AbstractGrid).GetProperty("currentData").SetValue(grid, data);
+            var instance = typeof(Singleton<AbstractGameController>).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static);
+            object previous = instance.GetValue(null);
+            instance.SetValue(null, controller);
+
+            var skeletonData = new SkeletonDataAsset();
+            foreach (string name in new[] { "outro", "Coin_win_intro", "Coin_win_loop", "Multiplier_intro", "Multiplier_Static" })
+                skeletonData.GetSkeletonData(false).Animations.Add(new Spine.Animation(name, 1f));
+            SkeletonAnimation Skeleton() { var s = new GameObject("skeleton").AddComponent<SkeletonAnimation>(); s.skeletonDataAsset = skeletonData; s.Initialize(true); return s; }
+            var slots = Enumerable.Range(0, 3).Select(i => { var slot = Skeleton().gameObject.AddComponent<ELNEVIA_LeprechaunsGoldSlot>(); slot.coinAnim = slot.GetComponent<SkeletonAnimation>(); slot.prizeText = slot.gameObject.AddComponent<TextMeshPro>(); return slot; }).ToList();
+            var character = game.AddComponent<ELNEVIA_LeprechaunCharacterBehaviour>();
+            var video = new GameObject("video").AddComponent<UnityEngine.Video.VideoPlayer>();
+            Set(character, "m_VideoPlayer", video);
+            Set(character, "m_spellAnimation", new UnityEngine.Video.VideoClip { length = 0.05 });
+            var bonus = game.AddComponent<ELNEVIA_LaprechaunGoldController>();
+            Set(bonus, "welcomePopup", Skeleton());
+            Set(bonus, "welcomeOutroPopup", new AnimationReferenceAsset { skeletonDataAsset = skeletonData, animationName = "outro" });
+            Set(bonus, "m_zapsAnimation", Skeleton());
+            Set(bonus, "laprechaunGoldController", character);
+            Set(bonus, "<m_SkipButton>k__BackingField", game.AddComponent<SpriteButton>());
+            Set(bonus, "slots", slots);
+            Set(bonus, "availableIndex", new List<int> { 0, 1, 2 });
+            // One zap particle for two coins.
+            Set(bonus, "m_particlesZaps", new[] { new GameObject("zap") });
+            try
+            {
+                var runner = new GameObject("runner").AddComponent<Runner>();
+                runner.StartCoroutine((System.Collections.IEnumerator)typeof(ELNEVIA_LaprechaunGoldController).GetMethod("MainRoutine", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(bonus, null));
+                for (int frame = 0; frame < 600; frame++) PlayerLoopDriver.Step();
+
+                Assert.Equal(new[] { 3, 60, 90 }, slots.Select(slot => slot.CurrentPrize).OrderBy(prize => prize));
+                Object.DestroyImmediate(runner.gameObject);
+            }
+            finally
+            {
+                instance.SetValue(null, previous);
+                Object.DestroyImmediate(game);
+                Object.DestroyImmediate(video.gameObject);
+                slots.ForEach(slot => Object.DestroyImmediate(slot.gameObject));
+            }
         }
 
         [Fact]
