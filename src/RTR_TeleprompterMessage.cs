@@ -93,15 +93,15 @@ public class RTR_TeleprompterMessage : MonoBehaviour
 
     private void GameController_OnBonusTransitionInEnd(BonusBase bonus)
     {
+        // Disabling stops Update, so the timer does not advance during the bonus.
+        this.enabled = false;
+    }
+    private void GameController_OnBonusTransitionOutStartEvent(BonusBase bonus)
+    {
         // The timer keeps the time it had left when the bonus disabled Update.
         this.enabled = true;
         HideAllMessages();
         RandomizeMessage();
-    }
-    private void GameController_OnBonusTransitionOutStartEvent(BonusBase bonus)
-    {
-        // Disabling stops Update, so the timer does not advance during the bonus.
-        this.enabled = false;
     }
 
     private void Update()

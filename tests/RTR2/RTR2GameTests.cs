@@ -280,6 +280,23 @@ namespace Program.Tests.RTR2
         }
 
         [Fact]
+        public void Teleprompter_pauses_while_a_bonus_plays_and_rotates_again_after_it()
+        {
+            var go = new GameObject("teleprompter");
+            go.SetActive(false);
+            var teleprompter = go.AddComponent<RTR_TeleprompterMessage>();
+            Set(teleprompter, "messages", new List<AlphaGroupBase> { go.AddComponent<AlphaRendererGroup>(), go.AddComponent<AlphaRendererGroup>() });
+            go.SetActive(true);
+            PlayerLoopDriver.Step();
+
+            controller.InvokeOnBonusTransitionEndEvent();
+            Assert.False(teleprompter.enabled);
+            controller.InvokeOnBonusTransitionOutStartEvent();
+            Assert.True(teleprompter.enabled);
+            UnityEngine.Object.DestroyImmediate(go);
+        }
+
+        [Fact]
         public void No_paytables_for_the_input_mode_give_no_current_paytable()
         {
             controller.ServerData.UpdateValues(new com.telbeno.cabinet.network.GameDefinition[0]);
