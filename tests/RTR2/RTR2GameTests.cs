@@ -297,6 +297,28 @@ namespace Program.Tests.RTR2
         }
 
         [Fact]
+        public void Feature_title_takes_the_game_buttons_only_once_it_is_shown()
+        {
+            // A run without the game side's terminal gets one that never wakes, on the cabinet's control.
+            if (GameTerminal.IsInstanceNull)
+            {
+                var terminal = new GameObject("GameTerminal");
+                terminal.SetActive(false);
+                typeof(GameTerminal).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, terminal.AddComponent<GameTerminal>());
+            }
+            var go = new GameObject("feature title");
+            go.SetActive(false);
+            var title = go.AddComponent<RTR_FeatureTitleController>();
+            Set(title, "tapToContinueBtn", go.AddComponent<UnityEngine.UI.Button>());
+            Set(title, "revealBonusBtn", go.AddComponent<UnityEngine.UI.Button>());
+            go.SetActive(true);
+            PlayerLoopDriver.Step();
+
+            Assert.DoesNotContain(com.telbeno.cabinet.context.ControlContext.BONUS_SELECT_PLAY_BUTTONS, GameTerminal.Instance.hardwareControl.activeContexts);
+            UnityEngine.Object.DestroyImmediate(go);
+        }
+
+        [Fact]
         public void No_paytables_for_the_input_mode_give_no_current_paytable()
         {
             controller.ServerData.UpdateValues(new com.telbeno.cabinet.network.GameDefinition[0]);

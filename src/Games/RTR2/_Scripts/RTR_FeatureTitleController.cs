@@ -25,8 +25,6 @@ namespace Games.RTR2._Scripts
 
         private void Start()
         {
-            GameTerminal.Instance.hardwareControl.contextEnter(ControlContext.BONUS_SELECT_PLAY_BUTTONS, OnHardwareControlEvent);
-
             tapToContinueBtn.onClick.AddListener(OnBtnClick);
             revealBonusBtn.onClick.AddListener(OnRevealBonusClick);
         }
