@@ -70,7 +70,8 @@ namespace Games.WFD2._Scripts
         /// <param name="totalWin">Total win.</param>
         private IEnumerator SetTotalWinRollupCoroutine(int currentWin, int totalWin) {
             // The roll-up always lasts about one second, whatever the amount.
-            rollUpSfxPoolObject = Singleton<SoundManager>.Instance.PlayTimeline(RollupLoopSfx, EAudioType.SFX);
+            // Each roll-up keeps its own source, so a later call cannot leave this one playing.
+            AudioPoolObject rollUpSfx = rollUpSfxPoolObject = Singleton<SoundManager>.Instance.PlayTimeline(RollupLoopSfx, EAudioType.SFX);
             for (float time = 0; time < 1; time += Time.deltaTime)
             {
                 // The curve maps time to a fraction of the gap. From 100 to 500 with a curve value
@@ -81,7 +82,7 @@ namespace Games.WFD2._Scripts
             }
             // The loop can end with time just under 1, so the exact total is written after the
             // sound stops. This path never raises the total-win changed event.
-            Singleton<SoundManager>.Instance.StopSource(rollUpSfxPoolObject);
+            Singleton<SoundManager>.Instance.StopSource(rollUpSfx);
             totalWinText?.SetText(totalWin.FormatCash());
             rollUpEndedCustomAudioClip?.Play();
         }
