@@ -42,6 +42,24 @@ namespace Program.Tests.Cabinet
         }
 
         [Fact]
+        public void AScreenshotStillBeingWrittenIsListedOnEveryQueryTillItsJobEnds()
+        {
+            var saver = com.telbeno.cabinet.thread.ScreenSaveToFileThread.Instance;
+            string path = "/recall/" + Guid.NewGuid() + "/shot.jpg";
+            // As a job lists the path it took, before it writes the file.
+            lock (saver.pathsBeingProcessedByJobs) saver.pathsBeingProcessedByJobs.Add(path);
+            try
+            {
+                Assert.Contains(path, saver.screenshotsInQueueAndBeingProcessedByJobs());
+                Assert.Contains(path, saver.screenshotsInQueueAndBeingProcessedByJobs());
+            }
+            finally
+            {
+                lock (saver.pathsBeingProcessedByJobs) saver.pathsBeingProcessedByJobs.Remove(path);
+            }
+        }
+
+        [Fact]
         public void BillAcceptorFlowConfirmsAnEscrowedBillOnItsThreadAndStopsOnRequest()
         {
             CabinetFixture.StartOnline();

@@ -90,11 +90,9 @@ namespace com.telbeno.cabinet.thread
         {
             lock (pathsBeingProcessedByJobs)
             {
-                // Queued paths come first, then paths being written. The in-progress list is
-                // emptied afterwards, so a path still being written appears only in the first call
-                // after its job took it.
+                // Queued paths come first, then paths being written. A path stays in the in-progress
+                // list until its job's finally removes it.
                 var result = screenshotsQueue.Select(x => x.path).Concat(pathsBeingProcessedByJobs).ToArray();
-                pathsBeingProcessedByJobs.Clear();
                 return result;
             }
         }
