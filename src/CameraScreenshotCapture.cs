@@ -88,7 +88,6 @@ public class CameraScreenshotCapture : MonoBehaviour
         //to null after the screenshot. 
         snapshotTaker.Take(cam, request.buffer, null, false, false, null, () =>
         {
-            request.OnComplete?.Invoke();
             try
             {
                 Texture2D texture2D = new Texture2D(request.width, request.height, TextureFormat.ARGB32, false);
@@ -105,6 +104,8 @@ public class CameraScreenshotCapture : MonoBehaviour
             {
                 logger.PLAYER_WARNING(LogCategory.GENERAL, "Exception thrown while Encoding/Saving Recall file. ", e);
             }
+            // Signalled once the file is written, or its failure logged.
+            request.OnComplete?.Invoke();
         });
     }
 

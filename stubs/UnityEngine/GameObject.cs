@@ -27,7 +27,7 @@ namespace UnityEngine
         {
         }
 
-        internal string tag = "Untagged";
+        public string tag { get; set; } = "Untagged";
 
         public int layer { get; set; }
 

@@ -339,6 +339,26 @@ namespace Program.Tests.Game
         }
 
         [Fact]
+        public void ACameraScreenshotIsSignalledOnceItsFileIsWritten()
+        {
+            var camera = new GameObject("Camera").AddComponent<Camera>();
+            camera.gameObject.tag = "MainCamera";
+            var go = new GameObject("Capture");
+            var snapshot = go.AddComponent<TakeSnapshot>();
+            var capture = go.AddComponent<CameraScreenshotCapture>();
+            typeof(CameraScreenshotCapture).GetField("snapshotTaker", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(capture, snapshot);
+            string file = Path.Combine(TestSupport.NewFolder(), "shot.jpg");
+            bool? writtenWhenSignalled = null;
+
+            capture.captureScreenshot(CameraScreenshotCapture.CameraType.GAME, 8, 4, file, () => writtenWhenSignalled = File.Exists(file));
+            for (int frame = 0; frame < 5 && writtenWhenSignalled == null; frame++) PlayerLoopDriver.Step();
+
+            Assert.True(writtenWhenSignalled);
+            UnityEngine.Object.DestroyImmediate(go);
+            UnityEngine.Object.DestroyImmediate(camera.gameObject);
+        }
+
+        [Fact]
         public void TheDeckBackgroundShowsEachWindowsVideo()
         {
             const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
