@@ -42,6 +42,21 @@ namespace Program.Tests.Cabinet
         }
 
         [Fact]
+        public void AnUploadedSnapshotFileIsClosedOnceTheServerAnswers()
+        {
+            CabinetFixture.Start();
+            string file = System.IO.Path.Combine(TestSupport.NewFolder(), "snapshot.zip");
+            System.IO.File.WriteAllText(file, "snapshot");
+            System.Net.Http.HttpResponseMessage answer = null;
+
+            NetworkUtils.upload(CabinetFixture.ServerUrl + "/upload/", file, r => answer = r);
+
+            Assert.True(TestSupport.WaitFor(() => answer != null));
+            // Only a file nobody holds open can be opened unshared.
+            new System.IO.FileStream(file, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite, System.IO.FileShare.None).Dispose();
+        }
+
+        [Fact]
         public void LongPollAsksForNotificationsUnderTheSessionToken()
         {
             CabinetFixture.StartOnline();

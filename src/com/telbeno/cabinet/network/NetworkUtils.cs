@@ -175,8 +175,8 @@ namespace com.telbeno.cabinet.network
 
         /// <summary>
         /// async void, so the caller cannot await this or catch its failures, and it returns before
-        /// the POST completes. The stream goes out as the "file" part. Without a callback the
-        /// status is only logged.
+        /// the POST completes. The stream goes out as the "file" part and is closed after it. Without
+        /// a callback the status is only logged.
         /// </summary>
         public static async void upload(string url, Stream stream, Action<HttpResponseMessage> responseMessage = null)
         {
@@ -187,7 +187,12 @@ namespace com.telbeno.cabinet.network
             form.Add(new StreamContent(stream), "file");
             form.Headers.ContentType = new MediaTypeHeaderValue("application/zip");
 
-            var response = await httpClient.PostAsync(url, form);
+            HttpResponseMessage response;
+            // Disposing the form closes the stream, once the POST has sent it or failed.
+            using (form)
+            {
+                response = await httpClient.PostAsync(url, form);
+            }
             
             logger.INFO(LogCategory.GAMETERMINAL|LogCategory.CABINET, "It was used: " + response.RequestMessage.Method.Method + " on " + response.RequestMessage.RequestUri);
             
