@@ -25,9 +25,8 @@ public sealed class ScaleSpriteAnimationControllerModifier : AnimationController
     // Temp allocation, disposed at the end of this method, so it must not be kept beyond this
     // call.
     NativeArray<Vector3> vertices = new NativeArray<Vector3>(renderer.sprite.GetVertexAttribute<Vector3>(VertexAttribute.Position).ToArray(), Allocator.Temp);
-    float ppu = renderer.sprite.pixelsPerUnit;
-    // The bounds centre is divided by pixelsPerUnit before it is subtracted from each vertex.
-    Vector3 center = renderer.sprite.bounds.center / ppu;
+    // The bounds are in the vertices' local units, so their centre is subtracted as it is.
+    Vector3 center = renderer.sprite.bounds.center;
     for (var i = 0; i < vertices.Length; i++)
     {
       // Passing through Vector2 drops z, so every written vertex has z = 0; the master and
@@ -42,8 +41,7 @@ public sealed class ScaleSpriteAnimationControllerModifier : AnimationController
     // Same computation as the default path, so a matching modifier fully replaces the default
     // result rather than adding to it.
     NativeArray<Vector3> vertices = new NativeArray<Vector3>(renderer.sprite.GetVertexAttribute<Vector3>(VertexAttribute.Position).ToArray(), Allocator.Temp);
-    float ppu = renderer.sprite.pixelsPerUnit;
-    Vector3 center = renderer.sprite.bounds.center / ppu;
+    Vector3 center = renderer.sprite.bounds.center;
     for (var i = 0; i < vertices.Length; i++)
     {
       vertices[i] = Vector2.Scale(vertices[i] - center, ((Vector2.one + modifier.masterScaleV2 / scaleAdjuster) * (Vector2.one + modifier.scaleMultiplier / scaleAdjuster)) - Vector2.one);

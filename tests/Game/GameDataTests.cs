@@ -16,6 +16,7 @@ using Scriptable.Events;
 using TMModifier;
 using TMPro;
 using UnityEngine;
+using UnityEngine.U2D;
 using Xunit;
 using Cab = com.telbeno.cabinet.Cabinet;
 
@@ -356,6 +357,26 @@ namespace Program.Tests.Game
             Assert.True(writtenWhenSignalled);
             UnityEngine.Object.DestroyImmediate(go);
             UnityEngine.Object.DestroyImmediate(camera.gameObject);
+        }
+
+        [Fact]
+        public void AScaleModifierScalesASpriteAboutItsBoundsCentre()
+        {
+            var renderer = new GameObject("Sprite").AddComponent<SpriteRenderer>();
+            // Pivot at the lower left corner, so the bounds centre is off the origin.
+            renderer.sprite = Sprite.Create(new Texture2D(100, 50), new Rect(0, 0, 100, 50), Vector2.zero, 100f);
+            var scale = new ScaleSpriteAnimationControllerModifier();
+            object setting = new ScaleSpriteAnimationControllerModifier.Modifier();
+            // A master scale of 1.6666666 doubles the size: each vertex moves by its offset from the centre.
+            setting.GetType().GetProperty("masterScale").SetValue(setting, 1.6666666f);
+            scale.GetType().BaseType.GetProperty("defaultSetting").SetValue(scale, setting);
+
+            scale.ProcessModifiers(renderer, "sprite", "idle", 0);
+
+            var offsets = renderer.sprite.GetVertexAttribute<Vector3>(UnityEngine.Rendering.VertexAttribute.Normal).ToArray();
+            Assert.Equal(-renderer.sprite.bounds.extents.x, offsets[0].x, 4);
+            Assert.Equal(renderer.sprite.bounds.extents.y, offsets[3].y, 4);
+            UnityEngine.Object.DestroyImmediate(renderer.gameObject);
         }
 
         [Fact]
