@@ -112,13 +112,17 @@ public class CameraShakeMatrix
     }
     public void RestoreMatrix() 
     {
+        // An assigned matrix stays until reset, so without ignoreFinalReset the camera follows its
+        // transform and settings again and the next cache sees it move; with it, the cache is put back.
         if (targetMatrix == EMatrixType.Transformation)
         {
-            itsCamera.worldToCameraMatrix = cachedWorldToCameraMatrix;
+            if (ignoreFinalReset) itsCamera.worldToCameraMatrix = cachedWorldToCameraMatrix;
+            else itsCamera.ResetWorldToCameraMatrix();
         }
         else
         {
-            itsCamera.projectionMatrix = cachedProjectionMatrix;
+            if (ignoreFinalReset) itsCamera.projectionMatrix = cachedProjectionMatrix;
+            else itsCamera.ResetProjectionMatrix();
         }
     }
     public Matrix4x4 OffsetCameraMatrix(float x, float y)

@@ -380,6 +380,31 @@ namespace Program.Tests.Game
         }
 
         [Fact]
+        public void ACameraMovingDuringAMatrixShakeIsViewedFromWhereItIs()
+        {
+            var camera = new GameObject("Camera").AddComponent<Camera>();
+            var go = new GameObject("Shake");
+            go.SetActive(false);
+            var shake = go.AddComponent<CameraShakeMatrixBehaviour>();
+            const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            typeof(CameraShakeMatrixBehaviour).GetField("itsCamera", Private).SetValue(shake, camera);
+            typeof(CameraShakeMatrixBehaviour).GetField("targetMatrix", Private).SetValue(shake, CameraShakeMatrix.EMatrixType.Transformation);
+            typeof(CameraShakeMatrixBehaviour).GetField("strengthOverAnimation", Private).SetValue(shake, AnimationCurve.Linear(0f, 1f, 1f, 1f));
+            go.SetActive(true);
+
+            shake.Shake(0.255f, 1f);
+            PlayerLoopDriver.Step();
+            camera.transform.position = new Vector3(0f, 0f, -10f);
+            PlayerLoopDriver.Step();
+
+            // Between frames the camera's own place is the origin of its view.
+            Assert.Equal(0f, camera.worldToCameraMatrix.MultiplyPoint3x4(camera.transform.position).magnitude, 4);
+            shake.StopShake();
+            UnityEngine.Object.DestroyImmediate(go);
+            UnityEngine.Object.DestroyImmediate(camera.gameObject);
+        }
+
+        [Fact]
         public void TheDeckBackgroundShowsEachWindowsVideo()
         {
             const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
