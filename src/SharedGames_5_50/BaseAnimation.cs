@@ -163,7 +163,11 @@ namespace SharedGames_5_50
 
         public void PlaySpineAnimation(string animName, bool loop = false)
         {
-            StartCoroutine(StartPopup());
+            // As with the Animators in Play, only an animation of this name that the skeleton holds
+            // plays, so a name meant for the sprite sheet or shader Animator passes on to them.
+            if (m_Spine.Skeleton.Data.FindAnimation(animName) == null) return;
+            m_Spine.transform.gameObject.SetActive(true);
+            m_Spine.AnimationState.SetAnimation(0, animName, loop);
         }
 
         /// <summary>

@@ -92,6 +92,25 @@ namespace Program.Tests.SharedGames
         }
 
         [Fact]
+        public void PlayShowsTheSpineAndPlaysTheNamedAnimationAsAsked()
+        {
+            var animation = new GameObject("animation").AddComponent<BaseAnimation>();
+            animation.Spine = new GameObject("spine").AddComponent<SkeletonGraphic>();
+            animation.Spine.skeletonDataAsset = new SkeletonDataAsset();
+            animation.Spine.skeletonDataAsset.GetSkeletonData(false).Animations.Add(new Spine.Animation("idle", 1f));
+            animation.Spine.gameObject.SetActive(false);
+
+            animation.Play("idle", true);
+            for (int frame = 0; frame < 80; frame++) PlayerLoopDriver.Step();
+
+            Assert.True(animation.Spine.gameObject.activeSelf);
+            Assert.Equal("idle", animation.Spine.AnimationState.GetCurrent(0).Animation.Name);
+            Assert.True(animation.Spine.AnimationState.GetCurrent(0).Loop);
+            Object.DestroyImmediate(animation.Spine.gameObject);
+            Object.DestroyImmediate(animation.gameObject);
+        }
+
+        [Fact]
         public void StopAllHidesTheSpinePopupAndStopsTheSpriteSheetClip()
         {
             var animation = new GameObject("animation").AddComponent<BaseAnimation>();
