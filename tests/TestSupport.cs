@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Reflection;
+using com.telbeno.cabinet.context;
 using com.telbeno.common.log;
 
 namespace Program.Tests
@@ -83,6 +85,30 @@ namespace Program.Tests
                 System.Threading.Thread.Sleep(20);
             }
             return true;
+        }
+
+        /// <summary>
+        /// Runs tap on a hardware control of the test's own, swapped into the game terminal in a
+        /// round in play, with context entered as a bonus enters it once its transition in ends.
+        /// Tells whether the context is still held afterwards.
+        /// </summary>
+        public static bool ContextHeldAfter(ControlContext context, Action tap)
+        {
+            var controlField = typeof(GameTerminal).GetField("_hardwareControl", BindingFlags.Instance | BindingFlags.NonPublic);
+            var terminalControl = GameTerminal.Instance.hardwareControl;
+            var control = new HardwareControl();
+            control.contextEnter(ControlContext.PLAYING);
+            control.contextEnter(context, _ => { });
+            controlField.SetValue(GameTerminal.Instance, control);
+            try
+            {
+                tap();
+                return control.containsAny(context);
+            }
+            finally
+            {
+                controlField.SetValue(GameTerminal.Instance, terminalControl);
+            }
         }
     }
 }

@@ -219,22 +219,12 @@ namespace Program.Tests.BF
             tap.onClick = new UnityEngine.Events.UnityEvent();
             bonus.TapButton = tap;
             go.SetActive(true);
-            // The terminal's controls for this test alone, in a round in play.
-            var controlField = typeof(GameTerminal).GetField("_hardwareControl", BindingFlags.Instance | BindingFlags.NonPublic);
-            var terminalControl = GameTerminal.Instance.hardwareControl;
-            var control = new HardwareControl();
-            control.contextEnter(ControlContext.PLAYING);
-            controlField.SetValue(GameTerminal.Instance, control);
             try
             {
-                // As the bonus enters it once its transition in ends.
-                control.contextEnter(ControlContext.BONUS_SELECT_PLAY_BUTTONS, _ => { });
-                tap.onClick.Invoke();
-                Assert.False(control.containsAny(ControlContext.BONUS_SELECT_PLAY_BUTTONS));
+                Assert.False(TestSupport.ContextHeldAfter(ControlContext.BONUS_SELECT_PLAY_BUTTONS, tap.onClick.Invoke));
             }
             finally
             {
-                controlField.SetValue(GameTerminal.Instance, terminalControl);
                 UnityEngine.Object.DestroyImmediate(go);
                 UnityEngine.Object.DestroyImmediate(tap.gameObject);
             }

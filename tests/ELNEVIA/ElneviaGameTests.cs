@@ -294,22 +294,12 @@ namespace Program.Tests.Elnevia
             tap.onClick = new UnityEngine.Events.UnityEvent();
             bonus.TapButton = tap;
             go.SetActive(true);
-            // The terminal's controls for this test alone, in a round in play.
-            var controlField = typeof(GameTerminal).GetField("_hardwareControl", BindingFlags.Instance | BindingFlags.NonPublic);
-            var terminalControl = GameTerminal.Instance.hardwareControl;
-            var control = new HardwareControl();
-            control.contextEnter(ControlContext.PLAYING);
-            controlField.SetValue(GameTerminal.Instance, control);
             try
             {
-                // As the bonus enters it once its transition in ends.
-                control.contextEnter(ControlContext.CONTINUE, _ => { });
-                tap.onClick.Invoke();
-                Assert.False(control.containsAny(ControlContext.CONTINUE));
+                Assert.False(TestSupport.ContextHeldAfter(ControlContext.CONTINUE, tap.onClick.Invoke));
             }
             finally
             {
-                controlField.SetValue(GameTerminal.Instance, terminalControl);
                 Object.DestroyImmediate(go);
                 Object.DestroyImmediate(tap.gameObject);
             }
