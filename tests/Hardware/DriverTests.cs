@@ -185,6 +185,24 @@ namespace Program.Tests.Hardware
         }
 
         [Fact]
+        public void AdvantechOperatorMenuDoorAccessIsReportedAsItsIntrusionNotATimeChange()
+        {
+            Assert.NotNull(TestSupport.LogFolder);
+            var manager = new IOEventManager();
+            var reported = new List<IOEvent>();
+            manager.registerCallback(reported.Add);
+            new AdvantechEvent().initialize(manager, null);
+            var handle = typeof(AdvantechEvent).GetMethod("handleIDLPEvent", BindingFlags.NonPublic | BindingFlags.Static);
+            // Code 18: the operator menu door (index 5) was accessed.
+            handle.Invoke(null, new object[] { new IDLPEvent { eventcode = 18, year = 24, month = 3, day = 5 } });
+            manager.ProcessEvents();
+
+            var intrusion = Assert.Single(reported);
+            Assert.Equal(IOEventType.EVENT_INTRUSION_OPEN, intrusion.EventType);
+            Assert.Equal(5, intrusion.Data);
+        }
+
+        [Fact]
         public void QuixantBatteryAlarmIsReportedLowAndItsWarningCorrect()
         {
             Assert.NotNull(TestSupport.LogFolder);

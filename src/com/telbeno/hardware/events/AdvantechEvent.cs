@@ -226,9 +226,10 @@ namespace com.telbeno.hardware.events
                     break;
                 }
 
+                // An access of the operator menu door is reported as that door's intrusion.
                 case IDLP_EVENT_CODE_INTRUSION_OPERATOR_MENU_DOOR_ACCESSED:
                 {
-                    _ioEvents.dispatch(IOEventType.EVENT_DATE_TIME_CHANGED, HardwareUtils.convertToDateTime(idlpEvent));
+                    _ioEvents.dispatch(IOEventType.EVENT_INTRUSION_OPEN, 5);
                     break;
                 }
 
