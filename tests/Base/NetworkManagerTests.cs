@@ -96,6 +96,27 @@ namespace Program.Tests.Base
             Assert.Null(response.data);
         }
 
+        [Fact]
+        public void EachManagerDeliversOnlyItsOwnDeserializedReplies()
+        {
+            var sender = NetworkManager.AddToScene();
+            var other = NetworkManager.AddToScene();
+            foreach (var manager in new[] { sender, other })
+            {
+                manager.configureEndpoint("server", baseUrl);
+                manager.configureRoute("ok", RequestMethod.GET, "/ok/{id}");
+            }
+            other.configureRouteCallback("ok", r => { });
+
+            // The other manager runs its loop too while the sender's reply is deserialized.
+            NetworkManager.RequestResponse received = null;
+            sender.configureRouteCallback("ok", r => received = r);
+            sender.CALL<Reply>("server", "ok", new System.Collections.Generic.Dictionary<string, string> { { "id", "7" } });
+            Assert.True(TestSupport.WaitFor(() => { other.processRequests(); sender.processRequests(); return received != null; }));
+
+            Assert.Equal("7", ((Reply)received.data).id);
+        }
+
         public void Dispose()
         {
             listener.Close();

@@ -55,10 +55,11 @@ namespace com.telbeno.common.network
         public static int simulatedNetworkDelay = 0;
 
         /// <summary>
-        /// These queues are static, so every instance shares them with the deserializer thread.
+        /// Each instance has its own queues, shared only with its own deserializer thread, so a
+        /// response is delivered by the manager whose callbacks it was sent with.
         /// </summary>
-        private static BlockingCollection<RequestResponse> deserializeQueue = new BlockingCollection<RequestResponse>();
-        private static ConcurrentQueue<RequestResponse> callbackQueue = new ConcurrentQueue<RequestResponse>();
+        private BlockingCollection<RequestResponse> deserializeQueue = new BlockingCollection<RequestResponse>();
+        private ConcurrentQueue<RequestResponse> callbackQueue = new ConcurrentQueue<RequestResponse>();
 
         private static Thread deserializerThread;
 
@@ -86,9 +87,9 @@ namespace com.telbeno.common.network
             GameObject gameObject = new GameObject("NetworkManager");
             gameObject.transform.SetParent(parent);
             NetworkManager networkManager = gameObject.AddComponent<NetworkManager>();
-            // Each AddToScene call starts another consumer of the same static queue. As a
+            // Each AddToScene call starts the consumer of the new instance's queue. As a
             // background thread, it doesn't keep the process alive.
-            deserializerThread = new Thread(OnDeserialize);
+            deserializerThread = new Thread(networkManager.OnDeserialize);
             deserializerThread.IsBackground = true;
             deserializerThread.Start();
             Application.quitting += Application_quitting;
@@ -100,7 +101,7 @@ namespace com.telbeno.common.network
             quitting = true;
         }
 
-        private static void OnDeserialize()
+        private void OnDeserialize()
         {
             CustomSampler.Create("Deserialize");
             while (true)
